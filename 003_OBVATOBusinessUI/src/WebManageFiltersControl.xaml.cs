@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+using OBVATO.Core.UI;
+
+namespace OBVATO.Business.UI
+{
+    public partial class WebManageFiltersControl : JCCoreControl
+    {
+        /// <summary>
+        /// Layout and bindings come entirely from the XAML.
+        /// </summary>
+        public WebManageFiltersControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

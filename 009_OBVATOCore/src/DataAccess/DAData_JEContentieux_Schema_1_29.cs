@@ -1,0 +1,70 @@
+using System;
+using OBVATO.Utilities.Logging;
+using OBVATO.Core.Storage;
+using OBVATO.Core.DataObjects;
+ 
+
+namespace OBVATO.Core.DataAccess
+{
+    /// <summary>
+    /// Provides access to the database
+    /// </summary>
+    internal class DAData_JEContentieux_Schema_1_29 : DAData_JEContentieux_Schema_1_28
+    {
+        /// <summary>
+        /// The logger instance
+        /// </summary>
+        private Logger m_logger;
+
+        /// <summary>
+        /// Initializes an instance of <b>DAData_JEContentieux_Schema_1_29</b>
+        /// </summary>
+        /// <param name="storage">Reference to the driver instance</param>
+        public DAData_JEContentieux_Schema_1_29(
+            DbStorage storage
+        ) : this(
+            new Version(1, 29),
+            storage
+        )
+        {
+        }
+
+        /// <summary>
+        /// Initializes an instance of <b>DAData_JEContentieux_Schema_1_29</b>
+        /// </summary>
+        /// <param name="version">The schema version</param>
+        /// <param name="storage">Reference to the driver instance</param>
+        public DAData_JEContentieux_Schema_1_29(
+            Version version,
+            DbStorage storage
+        ) : base(version, storage)
+        {
+        }
+
+        /// <summary>
+        /// Constructs the query to create the schema
+        /// </summary>
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            // This returns an empty builder, so version 1.29 adds no create statements of its own.
+            return this.Storage.CreateQueryBuilder();
+        }
+
+        /// <summary>
+        /// Returns the logger instance
+        /// </summary>
+        private Logger Log
+        {
+            get
+            {
+                // The logger is created lazily on first access and then cached in m_logger.
+                // Creation is not synchronized.
+                if (m_logger == null)
+                {
+                    m_logger = Logger.GetLogger("OBVATO.Core.DataAccess.DAData_JEContentieux_Schema_1_29");
+                }
+                return m_logger;
+            }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using OBVATO.Utilities.Logging;
+using OBVATO.Core.Storage;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.DataAccess.Schema.Data.JE;
+
+
+namespace OBVATO.Core.DataAccess
+{
+    /// <summary>
+    /// Provides access to the database
+    /// </summary>
+    internal class DAData_JEContentieux_Schema_1_31 : DAData_JEContentieux_Schema_1_30
+    {
+        /// <summary>
+        /// The logger instance
+        /// </summary>
+        private Logger m_logger;
+
+        /// <summary>
+        /// Initializes an instance of <b>DAData_JEContentieux_Schema_1_31</b>
+        /// </summary>
+        /// <param name="storage">Reference to the driver instance</param>
+        public DAData_JEContentieux_Schema_1_31(
+            DbStorage storage
+        ) : this(
+            new Version(1, 31),
+            storage
+        )
+        {
+        }
+
+        /// <summary>
+        /// Initializes an instance of <b>DAData_JEContentieux_Schema_1_31</b>
+        /// </summary>
+        /// <param name="version">The schema version</param>
+        /// <param name="storage">Reference to the driver instance</param>
+        public DAData_JEContentieux_Schema_1_31(
+            Version version,
+            DbStorage storage
+        ) : base(version, storage)
+        {
+        }
+
+        /// <summary>
+        /// Constructs the query to create the schema
+        /// </summary>
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            // This returns an empty builder, so version 1.31 adds no create statements. It does
+            // not call the base override either.
+            return this.Storage.CreateQueryBuilder();
+        }
+
+        /// <summary>
+        /// Returns the logger instance
+        /// </summary>
+        private Logger Log
+        {
+            get
+            {
+                // The logger is created lazily on first access and then cached in m_logger.
+                // Creation is not synchronized.
+                if (m_logger == null)
+                {
+                    m_logger = Logger.GetLogger("OBVATO.Core.DataAccess.DAData_JEContentieux_Schema_1_31");
+                }
+                return m_logger;
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using OBVATO.Core.Configuration;
+using OBVATO.Core.DataAccess.Schema.Ledger;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+using System;
+
+namespace OBVATO.Core.DataAccess
+{
+	/// <summary>
+	/// Ledger version whose changes are in its table scripts only.
+	/// </summary>
+	internal class DALedgerSchema_1_28 : DALedgerSchema_1_27
+  {
+    /// <summary>
+    /// Class constructor.
+    /// </summary>
+    /// <param name="storage">A storage object.</param>
+    public DALedgerSchema_1_28(DbStorage storage) : this(new Version(1, 28), storage)
+    {
+    }
+
+    /// <summary>
+    /// Class constructor.
+    /// </summary>
+    /// <param name="version">A version number.</param>
+    /// <param name="storage">A storage object.</param>
+    public DALedgerSchema_1_28(Version version, DbStorage storage) : base(version, storage)
+    {
+    }
+
+    /// <summary>
+    /// Builds a query to create all tables and other necessary objects in the schema.
+    /// </summary>
+    /// <returns>Query text.</returns>
+    protected override QueryBuilder BuildCreateQuery()
+    {
+      // Runs only this version's Ledger scripts.
+      return Storage.CreateQueryBuilder() +
+        LedgerSchemaRes_1_28.tables;
+    }
+
+    /// <summary>
+    /// Builds the object to table attribute mapping for the SubLedgerTransaction table.
+    /// </summary>
+    /// <param name="mapper">A mapper to configure.</param>
+    protected override void BuildSubLedgerTransactionMapping(StorageAttributesMapper mapper)
+    {
+      // Only calls the base method, so the mapping is the same as in 1_27.
+      base.BuildSubLedgerTransactionMapping(mapper);
+    }
+
+    /// <summary>
+    /// Logger which is used for schema details.
+    /// </summary>
+    private Logger Log { get { return m_logger ?? (m_logger = Logger.GetLogger("OBVATO.Core.DataAccess.DALedgerSchema_1_28")); } }
+    /// <summary>
+    /// Backing field for the logger, created on first use of Log.
+    /// </summary>
+    private Logger m_logger;
+  }
+}

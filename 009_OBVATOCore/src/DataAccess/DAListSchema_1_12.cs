@@ -1,0 +1,52 @@
+using OBVATO.Core.Configuration;
+using OBVATO.Core.DataAccess.Schema.List;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+using System;
+
+namespace OBVATO.Core.DataAccess
+{
+	/// <summary>
+	/// An instance of data access to the List schema.
+	/// </summary>
+	public class DAListSchema_1_12 : DAListSchema_1_11
+  {
+    /// <summary>
+    /// Class constructor.
+    /// </summary>
+    /// <param name="storage">A storage object.</param>
+    public DAListSchema_1_12(DbStorage storage) : this(new Version(1, 12), storage)
+    {
+    }
+
+    /// <summary>
+    /// Class constructor.
+    /// </summary>
+    /// <param name="version">A version number.</param>
+    /// <param name="storage">A storage object.</param>
+    public DAListSchema_1_12(Version version, DbStorage storage) : base(version, storage)
+    {
+    }
+
+    /// <summary>
+    /// Builds a query to create all tables and other necessary objects in the schema.
+    /// </summary>
+    /// <returns>Query text.</returns>
+    protected override QueryBuilder BuildCreateQuery()
+    {
+      // Appends only a data script, no table script; rows are changed but the structure stays the
+      // same.
+      return Storage.CreateQueryBuilder() + ListSchemaRes_1_12.data;
+    }
+
+    /// <summary>
+    /// Logger which is used for schema details.
+    /// </summary>
+    private Logger Log { get { return m_logger ?? (m_logger = Logger.GetLogger("OBVATO.Core.DataAccess.DAListSchema_1_12")); } }
+    /// <summary>
+    /// Backing field for the logger, created on first use of Log.
+    /// </summary>
+    private Logger m_logger;
+  }
+}

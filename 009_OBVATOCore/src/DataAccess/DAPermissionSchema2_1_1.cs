@@ -1,0 +1,58 @@
+using OBVATO.Core.DataAccess.Schema.Permission;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+using System;
+
+namespace OBVATO.Core.DataAccess
+{
+	/// <summary>
+	/// Data Access Schema for PermissionEntity, version 2.1.1.
+	/// </summary>
+	public class DAPermissionSchema2_1_1 : DASchema
+	{
+		/// <summary>
+		/// The name constant.
+		/// </summary>
+		public static string c_name = "business\\permission2";
+
+		/// <summary>
+		/// Constructor. Set the <see cref="System.Version"/>.
+		/// </summary>
+		/// <param name="version">The version.</param>
+        /// <param name="storage">The DbStorage.</param>
+		public DAPermissionSchema2_1_1(Version version, DbStorage storage) : base(typeof(PermissionEntity), c_name, version, storage)
+        { }
+        
+		/// <summary>
+		/// Constructor. Set <see cref="System.Version"/> to 2.1.1.
+		/// </summary>
+        /// <param name="storage">The DbStorage.</param>
+		public DAPermissionSchema2_1_1(DbStorage storage) : this(new Version(1, 1), storage)
+		{ }
+
+        /// <summary>
+        /// Logger.
+        /// </summary>
+        private Logger Log
+        {
+            // The logger is created lazily under this class's name.
+            get {
+              if (m_logger == null)
+                    m_logger = Logger.GetLogger("OBVATO.Core.DataAccess.DAPermissionSchema2_1_1");
+              return m_logger;
+            }
+        }
+        private Logger m_logger;
+
+        /// <summary>
+        /// Create build query.
+        /// </summary>
+        /// <returns>Returns the created build query.</returns>
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            // Appends the 2.1.1 permission data. The schema name is the same one 2.1.0 uses.
+            return Storage.CreateQueryBuilder() + PermissionSchemaRes2_1_1.data;
+        }
+	}
+}

@@ -1,0 +1,69 @@
+using OBVATO.Core.DataAccess.Schema.Permission;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+using System;
+
+namespace OBVATO.Core.DataAccess
+{
+    /// <summary>
+    /// Permission schema step for version 1.19. It contributes only a creation script.
+    /// </summary>
+    public class DAPermissionSchema_1_19 : DAPermissionSchema_1_18
+    {
+        /// <summary>
+        /// Uses 1.19 when this class is the newest step built.
+        /// </summary>
+        public DAPermissionSchema_1_19(DbStorage storage)
+            : this(storage, new Version(1, 19))
+        {
+        }
+
+        /// <summary>
+        /// Receives the version of the newest step and passes it to the base.
+        /// </summary>
+        public DAPermissionSchema_1_19(DbStorage storage,
+                    Version version)
+            : base(storage, version)
+        {
+        }
+
+        /// <summary>
+        /// Returns only the 1.19 script on a new builder, without base scripts.
+        /// </summary>
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            return Storage.CreateQueryBuilder() + PermissionSchemaRes_1_19.data;
+        }
+
+        # region private section
+
+        /// <summary>
+        /// The logger is created on first access and then reused.
+        /// </summary>
+        private Logger Log
+        {
+            get
+            {
+                if (m_logger == null)
+                {
+                    m_logger = OBVATO.Utilities.Logging.Logger.
+                              GetLogger(
+                    "OBVATO.Core.DataAccess.DAPermissionSchema_1_19"
+                    );
+                }
+
+                return m_logger;
+            }
+        }
+
+        # endregion // private section
+
+        # region private fields
+
+        private Logger m_logger;
+
+        # endregion // private fields
+    }
+
+}

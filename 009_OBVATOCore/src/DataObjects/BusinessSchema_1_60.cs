@@ -1,0 +1,75 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Dynamic;
+using OBVATO.Core.Filter;
+using OBVATO.Core.FormatDefs;
+using OBVATO.Core.Localization;
+using OBVATO.Core.Paths;
+using OBVATO.Core.Permission;
+using OBVATO.Core.Search;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities;
+using OBVATO.Utilities.Logging;
+using OBVATO.Utilities.Sql.Query;
+using OBVATO.Core.Types;
+using OBVATO.Core.Validation;
+using OBVATO.Core.BusinessTools;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Description of BusinessSchema_1_60.
+    /// </summary>
+    public sealed class BusinessSchema_1_60 : Schema
+    {
+        #region Public Constants Members
+
+        /// <summary>
+        /// Name of schema.
+        /// </summary>
+        public new const string c_name = "business";
+        #endregion
+
+        #region Constructors
+        /// <summary>
+        /// constructor
+        /// </summary>
+        public BusinessSchema_1_60()
+            : base(c_name)
+        {
+            // This step comes after BusinessSchema_1_59. BusinessSchema2_1_0 names this step as
+            // its parent.
+            AddParent("BusinessSchema_1_59");
+        }
+
+        #endregion
+
+        #region Base Class Overrides
+        /// <summary>
+        /// Returns the data-access object for this step on the given storage.
+        /// </summary>
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DABusinessSchema_1_60(storage);
+        }
+
+        #endregion
+
+        #region Private Members - Log
+        /// <summary>
+        /// Created on first read of Log and then cached.
+        /// </summary>
+        private Logger m_logger;
+        private Logger Log
+        {
+            get
+            {
+                if (m_logger == null)
+                {
+                    m_logger = Logger.GetLogger("OBVATO.Core.DataObjects.BusinessSchema_1_60");
+                }
+                return m_logger;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace OBVATO.Core.DataObjects;
+
+/// <summary>
+/// Records that one classification item depends on another.
+/// </summary>
+public enum ClassificationItemDependencyAttributes
+{
+	ClassificationItemId,
+	DependsOnItemId
+}

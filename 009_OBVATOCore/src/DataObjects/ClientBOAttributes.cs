@@ -1,0 +1,15 @@
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// Values are positional, so new members belong at the end.
+	/// </summary>
+	public enum ClientBOAttributes
+	{
+		Number,
+		ActorId,
+		ResponsibleId,
+		ClientData,
+		RespondantId,
+		ImposedResponsible
+	}
+}

@@ -1,0 +1,15 @@
+namespace OBVATO.Core.DataObjects;
+
+/// <summary>
+/// Values are positional, so new members belong at the end.
+/// </summary>
+public enum ClientTransactionAggregateAttributes
+{
+	SumFacturation,
+	SumEncaissements,
+	SumSolde,
+	SumProvision,
+	SumDepotsFideicomi,
+	SumRetraitFideicomi,
+	SumSoldeFideicomi
+}

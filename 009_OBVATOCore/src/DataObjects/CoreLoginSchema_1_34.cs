@@ -1,0 +1,68 @@
+using OBVATO.Core.Types;
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+using OBVATO.Exceptions.Flow;
+
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Schema to install in order to use the Core.Login
+    /// </summary>
+    public sealed class CoreLoginSchema_1_34 : Schema
+    {
+        #region Member
+
+        private OBVATO.Utilities.Logging.Logger m_logger;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public CoreLoginSchema_1_34()
+            : base("core_login")
+        {
+            // The parent is given by class name, so CoreLoginSchema_1_33 is applied before this
+            // step; renaming that class breaks the "core_login" chain.
+            AddParent("CoreLoginSchema_1_33");
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Get the instance of the DA object used to create Date Storage Schema
+        /// </summary>
+        /// <param name="storage">The DB Storage needed to created the schema content</param>
+        /// <returns></returns>
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            // Each version returns its own data-access worker, which must match this class's
+            // version.
+            return new DACoreLoginSchema_1_34(storage);
+        }
+
+        #endregion
+
+        #region Private properties
+
+        private OBVATO.Utilities.Logging.Logger Log
+        {
+            get
+            {
+                // The logger is created on first use and then reused by this instance.
+                if (m_logger == null)
+                {
+                    m_logger = OBVATO.Utilities.Logging.Logger.GetLogger("OBVATO.Core.DataObjects.CoreLoginSchema_1_34");
+                }
+                return m_logger;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,55 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+using OBVATO.Core.Types;
+using OBVATO.Utilities;
+using OBVATO.Utilities.Logging;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Represent the schema 1.2 of the corporate.
+    /// </summary>
+    public sealed class CorporateSchema_1_2 : Schema
+    {
+        /// <summary>
+        /// Represent the name of this schema.
+        /// </summary>
+        public const string c_name = "corporate";
+
+        private Logger m_logger;
+
+        /// <summary>
+        /// Instantiate a new instance of <see cref="CorporateSchema_1_2"/>
+        /// </summary>
+        public CorporateSchema_1_2()
+            : base(c_name)
+        {
+            // The parent is the previous corporate version, and a dependency is declared on
+            // business schema 1.4.
+            AddParent("CorporateSchema_1_1");
+            AddDependency("BusinessSchema_1_4");
+        }
+
+        /// <summary>
+        /// Returns the data access object for corporate schema 1.2.
+        /// </summary>
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DACorporateSchema_1_2(storage);
+        }
+        /// <summary>
+        /// Gets the logger instance to be used for logging purpose.
+        /// </summary>
+        private Logger Log
+        {
+            get
+            {
+                if (m_logger == null)
+                {
+                    m_logger = Logger.GetLogger("OBVATO.Core.DataObjects.CorporateSchema_1_2");
+                }
+                return m_logger;
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// NumberOfDecimal sets how many digits the currency carries after the point.
+	/// </summary>
+	public enum CurrencyAttributes
+	{
+		IsoCode,
+		Name,
+		Symbol,
+		NumberOfDecimal,
+		ChangeRate,
+		Active,
+	}
+}

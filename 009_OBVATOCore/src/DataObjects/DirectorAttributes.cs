@@ -1,0 +1,12 @@
+namespace OBVATO.Core.DataObjects;
+
+/// <summary>
+/// Values are positional, so new members belong at the end.
+/// </summary>
+public enum DirectorAttributes
+{
+	CorporateId,
+	ActorId,
+	Position,
+	Type
+}

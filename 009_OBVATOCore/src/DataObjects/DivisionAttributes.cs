@@ -1,0 +1,10 @@
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// A division carries only its country.
+	/// </summary>
+	public enum DivisionAttributes
+	{
+		CountryId
+	}
+}

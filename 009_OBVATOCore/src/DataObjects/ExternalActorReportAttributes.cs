@@ -1,0 +1,13 @@
+namespace OBVATO.Core.DataObjects;
+
+/// <summary>
+/// Values are positional, so new members belong at the end.
+/// </summary>
+public enum ExternalActorReportAttributes
+{
+	ExternalId,
+	Source,
+	ActorName,
+	ActorId,
+	SearchString
+}

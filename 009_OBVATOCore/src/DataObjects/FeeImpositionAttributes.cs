@@ -1,0 +1,15 @@
+namespace OBVATO.Core.DataObjects;
+
+/// <summary>
+/// The obsolete members keep their slots, so FeeCode stays at 4.
+/// </summary>
+public enum FeeImpositionAttributes
+{
+	MatterId,
+	EmployeeId,
+	[System.Obsolete]
+	FeeLevelId,
+	[System.Obsolete]
+	FeeId,
+	FeeCode,
+}

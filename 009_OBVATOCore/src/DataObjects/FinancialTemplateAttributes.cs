@@ -1,0 +1,13 @@
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// Type takes its values from FinancialTemplateType.
+	/// </summary>
+	public enum FinancialTemplateAttributes
+	{
+		Type,
+		Name,
+		Description,
+		Definition
+	}
+}

@@ -1,0 +1,7 @@
+namespace OBVATO.Core.DataObjects
+{
+    public interface IGuidesObject
+    {
+        GuideCollection Guides { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace OBVATO.Core.DataObjects
+{
+    public interface IValidationManager
+    {
+        bool IsValid();
+
+        ValidationManager ValidationManager { get; }
+    }
+}

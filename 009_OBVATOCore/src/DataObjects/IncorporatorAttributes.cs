@@ -1,0 +1,9 @@
+namespace OBVATO.Core.DataObjects
+{
+    public enum IncorporatorAttributes
+    {
+        CorporateId,
+        ActorId,
+        Rank
+    }
+}

@@ -1,0 +1,7 @@
+namespace OBVATO.Core.DataObjects
+{
+    public enum IndexedCoreLoginEntity
+    {
+        UserSession = 0
+    }
+}

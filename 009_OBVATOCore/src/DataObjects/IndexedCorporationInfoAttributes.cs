@@ -1,0 +1,20 @@
+namespace OBVATO.Core.DataObjects
+{
+    public enum IndexedCorporationInfoAttributes
+    {
+        ActorId,
+        Address,
+        FinancialYearEnd,
+        LegalFormId,
+        IntialLegalSystemId,
+        CurrentLegalSystemId,
+        ActorName,
+        ActorStart,
+        ActorEnd,
+        LegalFormValue,
+        IntialLegalSystemValue,
+        CurrentLegalSystemValue,
+        ActorCity,
+        ActorIsRestricted
+    }
+}

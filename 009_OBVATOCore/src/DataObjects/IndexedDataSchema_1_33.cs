@@ -1,0 +1,87 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+using OBVATO.Core.Types;
+using OBVATO.Core.Validation;
+using OBVATO.Core.BusinessTools;
+using OBVATO.Utilities;
+using OBVATO.Utilities.Logging;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+
+namespace OBVATO.Core.DataObjects
+{
+    public sealed class IndexedDataSchema_1_33 : Schema
+    {
+        #region Constructors
+        public IndexedDataSchema_1_33()
+                : base("indexed_data")
+        {
+            this.AddParent("IndexedDataSchema_1_32");
+        }
+        #endregion
+
+        protected override Status Migrate(DbStorage storage, IJCProgress progress)
+        {
+            var status = Status.Success;
+            using (LoggerHelper.CreateMethodLogger(Log, "Migrate"))
+            {
+                var context = new Context();
+                context.Storage = storage;
+                context.CurrentUserCode = "jcupdate";
+                context.Mode = ContextMode.Migration;
+
+                if (status == Status.Success)
+                {
+                    status = BTActivity.FixIndexedActivities(context, progress);
+                }
+            }
+            return status;
+        }
+        /// <summary>
+        /// Gets an instance of the DataAccess for this schema.
+        /// </summary>
+        /// <param name="storage">The storage to use to get the instance.</param>
+        /// <returns>An instance of the DataAccess</returns>
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAIndexedDataSchema_1_33(storage);
+        }
+        #region Private Properties
+
+        /// <summary>
+        /// Gets the Logger to be used by this instance.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        [DebuggerNonUserCode]
+        [GeneratedCode("WelveVia Scripts", "1.0.0")]
+        private Logger Log
+        {
+            get
+            {
+                if (this.m_logger == null)
+                {
+                    this.m_logger = Logger.GetLogger("OBVATO.Core.DataObjects.IndexedDataSchema_1_33");
+                }
+                return this.m_logger;
+            }
+        }
+        #endregion
+
+        #region Public Constants
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        [GeneratedCode("WelveVia Scripts", "1.0.0")]
+        public const string c_name = "indexed_data";
+
+        #endregion
+
+        #region Private Fields
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        [GeneratedCode("WelveVia Scripts", "1.0.0")]
+        private Logger m_logger;
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+namespace OBVATO.Core.DataObjects
+{
+    public enum IndexedGLTransactionAttributes
+    {
+        Number,
+        Reference,
+        Description,
+        TransDate,
+        TransType
+    }
+}

@@ -1,0 +1,17 @@
+namespace OBVATO.Core.DataObjects
+{
+    public enum IndexedJaltetroDocMsgAttributes
+    {
+        Sender,
+
+        ToRecipients,
+
+        CcRecipients,
+
+        SentOn,
+
+        Subject,
+
+        Attachment
+    }
+}

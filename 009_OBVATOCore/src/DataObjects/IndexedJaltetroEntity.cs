@@ -1,0 +1,19 @@
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Values are explicit, so a new entity should take the next number, 4.
+    /// </summary>
+    public enum IndexedJaltetroEntity
+    {
+        /// <summary>Représente le modèle de document Fenvevex</summary>
+        Doc = 0,
+
+        /// <summary>Ressource externe de type automatique pour office/vba.</summary>
+        ExternalJaltetroDoc = 1,
+
+        /// <summary>Représente les documents supprimés</summary>
+        DocDeleted = 2,
+
+        JaltetroDocMsg =3,
+    }
+}

@@ -1,0 +1,11 @@
+namespace OBVATO.Core.DataObjects
+{
+  /// <summary>
+  /// Field names of a judicial district.
+  /// </summary>
+  public enum JudicialDistrictAttributes
+  {
+    JudicialDistrictCode,
+    JudicialDistrictName
+  }
+}

@@ -1,0 +1,11 @@
+namespace OBVATO.Core.DataObjects
+{
+  /// <summary>
+  /// Field names of a key and value pair.
+  /// </summary>
+  public enum KeyValueAttributes
+  {
+    Key,
+    Value
+  }
+}

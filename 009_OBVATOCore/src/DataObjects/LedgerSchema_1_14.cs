@@ -1,0 +1,52 @@
+using OBVATO.Utilities.Logging;
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Extensions;
+
+namespace OBVATO.Core.DataObjects
+{
+  //************************************************************************
+  /// <summary>
+  /// Component Ledger 1.14 schema class
+  /// </summary>
+  public sealed class LedgerSchema_1_14: Schema
+  {
+    /// <summary>
+    /// The base key ties this step to the Ledger component chain.
+    /// </summary>
+    public LedgerSchema_1_14():
+      base("ledger")
+    {
+      // The predecessor must exist under exactly this class name.
+      this.AddParent("LedgerSchema_1_13");
+    }
+
+    //----------------------------------------------------------------------
+    /// <summary>
+    /// Target schema related data access object.
+    /// </summary>
+    internal override DASchema GetDataAccessInstance(DbStorage storage)
+    {
+      return new DALedgerSchema_1_14(storage);
+    }
+    
+    //----------------------------------------------------------------------
+    /// <summary>
+    /// Component Ledger 1.14 schema logger
+    /// </summary>
+    private Logger Log
+    {
+      get
+      {
+        // The logger is created on first use only.
+        if (m_logger == null)
+        {
+          m_logger = Logger.GetLogger("OBVATO.Core.DataObjects.LedgerSchema_1_14");
+        }
+        return m_logger;
+      }
+    }
+    private Logger m_logger;
+  } 
+  //************************************************************************
+}

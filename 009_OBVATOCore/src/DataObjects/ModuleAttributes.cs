@@ -1,0 +1,12 @@
+namespace OBVATO.Core.DataObjects
+{
+  /// <summary>
+  /// Field names of a module and its settings version.
+  /// </summary>
+  public enum ModuleAttributes
+  {
+    Name,
+    SettingsVersion,
+    SettingsModifiedOn
+  }
+}

@@ -1,0 +1,12 @@
+namespace OBVATO.Core.DataObjects
+{
+  /// <summary>
+  /// Field names of a moral actor.
+  /// </summary>
+  public enum MoralActorAttributes
+  {
+    Name,
+    MinuteBookId,
+    NameEn
+  }
+}

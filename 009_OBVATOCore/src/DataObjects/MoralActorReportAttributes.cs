@@ -1,0 +1,10 @@
+namespace OBVATO.Core.DataObjects
+{
+  /// <summary>
+  /// Field names of the moral actor report.
+  /// </summary>
+  public enum MoralActorReportAttributes
+  {
+    Name
+  }
+}

@@ -1,0 +1,59 @@
+using OBVATO.Utilities.Logging;
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Extensions;
+
+namespace OBVATO.Core.DataObjects
+{
+  //************************************************************************
+  /// <summary>
+  /// Component Permission 1.6 schema class
+  /// </summary>
+  public sealed class PermissionSchema_1_6: Schema
+  {
+    #region Constants
+
+    /// <summary>Component mame</summary>
+    public const string c_name = "permission";
+
+    #endregion
+
+    /// <summary>
+    /// The base key must stay equal to c_name so this step joins the Permission chain.
+    /// </summary>
+    public PermissionSchema_1_6():
+      base("permission")
+    {
+      // The predecessor must exist under exactly this class name.
+      this.AddParent("PermissionSchema_1_5");
+    }
+
+    //----------------------------------------------------------------------
+    /// <summary>
+    /// Target schema related data access object.
+    /// </summary>
+    internal override DASchema GetDataAccessInstance(DbStorage storage)
+    {
+      return new DAPermissionSchema_1_6(storage);
+    }
+    
+    //----------------------------------------------------------------------
+    /// <summary>
+    /// Component Permission 1.6 schema logger
+    /// </summary>
+    private Logger Log
+    {
+      get
+      {
+        // The logger is created on first use only.
+        if (m_logger == null)
+        {
+          m_logger = Logger.GetLogger("OBVATO.Core.DataObjects.PermissionSchema_1_6");
+        }
+        return m_logger;
+      }
+    }
+    private Logger m_logger;
+  } 
+  //************************************************************************
+}

@@ -1,0 +1,12 @@
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// Default leaves null placement to the data source.
+	/// </summary>
+	public enum SortNullOptions
+	{
+		Default,
+		NullsFirst,
+		NullsLast
+	}
+}

@@ -1,0 +1,11 @@
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// Lists the two sort directions.
+	/// </summary>
+	public enum SortOrder
+	{
+		Ascending,
+		Descending
+	}
+}

@@ -1,0 +1,18 @@
+using OBVATO.Core.DataAccess;
+
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// ActorId, ResponsibleId, SupplierData and RespondantId are mandatory. Number is not.
+	/// </summary>
+	public enum SupplierBOAttributes
+	{
+		Number,
+
+		// mandatory
+		ActorId,
+		ResponsibleId,
+		SupplierData,
+		RespondantId,
+	}
+}

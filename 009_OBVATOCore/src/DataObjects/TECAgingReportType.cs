@@ -1,0 +1,16 @@
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// Lists the groupings an aging report can use.
+	/// </summary>
+	public enum TECAgingReportType
+	{
+		Matter,
+		Client,
+		ERC,
+		ERD,
+		Employee,
+		EmployeeMatter,
+		EmployeeCode,
+	}
+}

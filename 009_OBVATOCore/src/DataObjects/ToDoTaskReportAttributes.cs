@@ -1,0 +1,11 @@
+namespace OBVATO.Core.DataObjects
+{
+	public enum ToDoTaskReportAttributes
+	{
+		ActorId,
+		ActorName,
+		Deadline,
+		EndDate,
+		Content,
+	}
+}

@@ -1,0 +1,16 @@
+namespace OBVATO.Core.DataObjects
+{
+	public enum TrustTransactionAttributes
+	{
+		// mandatory
+		MntFee,
+		MntSettlement,
+		MntBalanceFee,
+		MntBalanceSettlement,
+
+		// optional
+		MainTransactionId,
+		DisponibilityDate,
+		WithdrawToSelf		
+	}
+}

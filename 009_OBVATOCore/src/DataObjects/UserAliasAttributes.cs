@@ -1,0 +1,13 @@
+using OBVATO.Core.DataAccess;
+
+namespace OBVATO.Core.DataObjects
+{
+	/// <summary>
+	/// Maps an alternate user name to a login.
+	/// </summary>
+	public enum UserAliasAttributes
+	{
+		UserName,
+		UserLoginId
+	}
+}

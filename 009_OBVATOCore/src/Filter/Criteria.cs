@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using OBVATO.Core.DataAccess;
+using Newtonsoft.Json;
+
+namespace OBVATO.Core.Filter
+{
+    /// <summary>
+    /// Ordered list of conditions, each joined to the one before by its own operator; the first
+    /// entry's operator is never written.
+    /// </summary>
+    public class Criteria : ICriteria
+    {
+        private List<Tuple<ICriteria, LogicalOperartors>> m_criterions;
+
+        public Criteria()
+        {
+            m_criterions = new List<Tuple<ICriteria, LogicalOperartors>>();
+        }
+
+        public Criteria Add(ICriteria criterion, LogicalOperartors logicalOperator = LogicalOperartors.And)
+        {
+            // Null and empty conditions are dropped, so callers can add optional parts without
+            // checks.
+            if (criterion == null || criterion.IsEmpty)
+                return this;
+
+            m_criterions.Add(new Tuple<ICriteria, LogicalOperartors>(criterion, logicalOperator));
+            return this;
+        }
+
+        public int Count
+        {
+            get { return m_criterions.Count; }
+        }
+        public string ToString(IDataAccess dataAccessBase)
+        {
+            var queryBuilder = dataAccessBase.Storage.CreateQueryBuilder();
+            StringBuilder sql = new StringBuilder();
+            for (int i = 0; i < m_criterions.Count; i++)
+            {
+                if (i > 0)
+                {
+                    sql.Append(" ");
+                    sql.Append(queryBuilder.Operator(m_criterions[i].Item2));
+                    sql.Append(" ");
+                }
+
+                // Nested groups are parenthesised so their inner AND/OR keeps its grouping, e.g.
+                // "a AND (b OR c)".
+                if (m_criterions[i].Item1 is Criteria)
+                    sql.Append("(");
+
+                sql.Append(m_criterions[i].Item1.ToString(dataAccessBase));
+
+                if (m_criterions[i].Item1 is Criteria)
+                    sql.Append(")");
+            }
+
+            return sql.ToString();
+        }
+
+        /// <summary>
+        /// Returns the live list, so changes made by callers alter this object.
+        /// </summary>
+        internal List<Tuple<ICriteria, LogicalOperartors>> GetCriterions()
+        {
+            return m_criterions;
+        }
+
+        public bool IsEmpty
+        {
+            get
+            {
+                return m_criterions.Count == 0;
+            }
+        }
+        public enum LogicalOperartors
+        {
+            And,
+            Or
+        }
+
+        public List<Tuple<ICriteria, LogicalOperartors>> Criterions
+        {
+            get
+            {
+                return m_criterions;
+            }
+
+            set
+            {
+                this.m_criterions = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace OBVATO.Core.Filter
+{
+    /// <summary>
+    /// Marks the entry that selects rows with no value.
+    /// </summary>
+    public class EmptyFilterItem : FilterItem
+    {
+        public EmptyFilterItem(int id, string name)
+            : base(id, name, false)
+        {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using OBVATO.Core.DataObjects;
+
+using System;
+
+namespace OBVATO.Core.SOQUIJ
+{
+    public class SOQUIJSettings : Settings
+    {
+        public SOQUIJSettings(Module module, Version version, string keyPassword, Context context = null)
+            : base(module, version, keyPassword, context)
+        {
+        }
+
+        protected override OBVATO.Utilities.Encryptor CreateEncryptor(string keyPassword)
+        {
+            return null;
+        }
+    }
+}

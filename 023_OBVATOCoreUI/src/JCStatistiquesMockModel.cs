@@ -1,0 +1,40 @@
+namespace OBVATO.Core.UI
+{
+  using System.Windows;
+  using System.Windows.Input;
+  using OBVATO.Core.DataObjects;
+
+  /// <summary>
+  /// Placeholder tile model for the home page.
+  /// </summary>
+  public class JCStatistiquesMockModel : IJCTileItem, IJCExecutableItem
+  {
+    /// <summary>
+    /// Initializes a new instance of the JCStatistiquesMockModel class.
+    /// </summary>
+    /// <param name="context">Data source's context.</param>
+    public JCStatistiquesMockModel(Context context)
+    {
+    }
+
+    /// <summary>
+    /// Each get builds a new control bound to this model; assignments are ignored.
+    /// </summary>
+    public FrameworkElement TileControl
+    {
+      get
+      {
+        return new JCImageTileControl { DataContext = this };
+      }
+
+      set
+      {
+      }
+    }
+
+    /// <summary>
+    /// Left unset by this class; callers assign it.
+    /// </summary>
+    public ICommand DoCommand { get; set; }
+  }
+}

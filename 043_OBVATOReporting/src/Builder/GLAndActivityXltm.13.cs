@@ -1,0 +1,6 @@
+namespace OBVATO.Reporting.Builder
+{
+    public partial class GLAndActivityXltm : BaseXltmReport, IReportBuilder
+    {
+    }
+}

@@ -1,0 +1,128 @@
+using OBVATO.Core.Benchmark;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator.BusinessTools;
+using OBVATO.Reporting.Resources;
+using OBVATO.Utilities.Helpers;
+using OBVATO.Utilities.Logging;
+
+namespace OBVATO.Reporting.Builder
+{
+    public class OpenedMattersPerLawyerReport : BenchmarkBaseReport, IReportBuilder
+    {
+        public OpenedMattersPerLawyerReport(OBVATO.Core.DataObjects.Context context) : base(context)
+        {
+        }
+
+        Logger m_logger;
+        private Logger Log
+        {
+            get
+            {
+                if (m_logger == null)
+                {
+                    m_logger = Logger.GetLogger("OpenedMattersPerLawyerReport");
+                }
+
+                return m_logger;
+            }
+        }
+
+
+        public override int GetReportSystemId()
+        {
+            return 307;
+        }
+
+        public override ReportBuilderParams GetAvailableParams()
+        {
+            return base.GetAvailableParams() | ReportBuilderParams.Matter;
+        }
+
+        public override object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
+        {
+            using (LoggerHelper.CreateMethodLogger(Log, "FetchData"))
+            {
+                RpOpenedMattersByLawer groups = new RpOpenedMattersByLawer(null);
+
+                Title = JCReportingStrings.RpOpenedMattersByLawerTitle;
+                SubTitle = GetDatesString();
+
+                int? matterId = GetMatterId();
+                // A matter and both dates are needed to locate the office and region and to bound
+                // the benchmark query.
+                if (matterId == null || Dates.Start == null || Dates.End == null)
+                {
+                    throw new System.Exception(JCReportingStrings.RpBenchmarkMissingParameters);
+                }
+
+                // Region and office ids are resolved before the try block so they can be logged if
+                // the service call fails.
+                string regionId = BenchmarkHelper.GetRegionId(Context, (int)matterId);
+                string officeId = BenchmarkHelper.GetGETOfficeId(Context, (int)matterId);
+                try
+                {
+                    //Get Data
+                    List<MesuroMaitre.DataContracts.BenchmarkResult> officeData = BenchmarkHelper.GetOfficeReportData(Context, new DateRange(Dates.Start, Dates.End), (int)matterId);
+                    // Office results build the items. Province results are merged in afterwards,
+                    // so this order must hold.
+                    groups = new RpOpenedMattersByLawer(officeData);
+
+                    //Province data
+                    var provinceData = BenchmarkHelper.GetProvinceReportData(Context, new DateRange(Dates.Start, Dates.End), (int)matterId);
+                    groups.SetProvinceResults(provinceData);
+                }
+                catch (Exception exc)
+                {
+                    Log.Error(
+                        $"Error while processing report data from benchmark API : {exc.Message}" +
+                        Environment.NewLine +
+                        $"region {regionId} office {officeId} from {Dates.Start} to {Dates.End}");
+                    // The original exception is only logged. Callers receive a generic message
+                    // without the inner exception.
+                    throw new Exception(JCReportingStrings.RpBenchmarkServiceInvalid);
+                }
+                return groups;
+            }
+        }
+
+        public override HighGraphicData ConvertToGraphic()
+        {
+            // This calls FetchData again with no progress reporting or cancellation. Any missing
+            // parameter or service failure throws here too.
+            RpOpenedMattersByLawer groups = FetchData() as RpOpenedMattersByLawer;
+            HighGraphicData graphic = new HighGraphicData(this);
+
+            // Distinct months are listed in the order of their first appearance. Each series then
+            // adds one value per item, so the points line up with the categories only when every
+            // month has exactly one item.
+            var months = groups.Items.GroupBy(x => x.Month).Select(x => x.First().Month).ToArray();
+            graphic.XAxis.Categories = months;
+            graphic.XAxis.Title = JCReportingStrings.Months;
+            graphic.YAxis.Title = Title;
+
+            List<HighGraphicDataSeriesItem> seerties = new List<HighGraphicDataSeriesItem>();
+            var office = new HighGraphicDataSeriesItem() { Name = JCReportingStrings.Office };
+            var region = new HighGraphicDataSeriesItem() { Name = JCReportingStrings.Region };
+            var province = new HighGraphicDataSeriesItem() { Name = JCReportingStrings.Province };
+            foreach (var grp in groups.Items)
+            {
+                office.Datas.Add(grp.OfficeOpenedFilesPerLawyerAverage);
+                region.Datas.Add(grp.RegionOpenedFilesPerLawyerAverage);
+                province.Datas.Add(grp.ProvinceOpenedFilesPerLawyerAverage);
+            }
+
+            seerties.Add(office);
+            seerties.Add(region);
+            seerties.Add(province);
+
+            graphic.Series = seerties.ToArray();
+            return graphic;
+        }
+
+        public override string DataName => "Data";
+    }
+}

@@ -1,0 +1,12 @@
+using OBVATO.WebApi.Client;
+
+namespace AlvoBex.Client
+{
+    /// <summary>
+    /// Adds only the active-view choice to the base list form.
+    /// </summary>
+    public class EmployeeListForm : ListForm
+    {
+        public ActiveViewType ActiveViewType { get; set; }
+    }
+}
