@@ -13,10 +13,9 @@ using OBVATO.Core.MultiEntities.BusinessTools;
 using OBVATO.Consigno;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Web.CoreContext;
 using OBVATO.Utilities;
-using OBVATO.Licensing.Web;
 
 
 namespace OBVATO.Business.Model

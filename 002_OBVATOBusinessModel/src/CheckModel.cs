@@ -7,7 +7,7 @@ using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Reporting;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;

@@ -30,7 +30,7 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.IncorporationDataObjects;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Storage;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.Storage.Parameters;
 using OBVATO.Core.StringComputerItems;
 using OBVATO.Core.StringComputerItems.Finance;

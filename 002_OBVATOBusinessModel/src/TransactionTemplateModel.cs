@@ -4,7 +4,7 @@ using OBVATO.Core;
 using OBVATO.Core.Storage;
 using OBVATO.Core.MetaData;
 using OBVATO.Classes;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Utilities;
 

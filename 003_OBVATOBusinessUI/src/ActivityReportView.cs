@@ -20,7 +20,7 @@ using OBVATO.Core.UI.Plugin;
 using OBVATO.Core.Helpers;
 using OBVATO.Core.Factory.Export;
 using OBVATO.Core.ExporterFiles;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.Utils;
 using OBVATO.Licensing;
 using OBVATO.Reporting.Builder;

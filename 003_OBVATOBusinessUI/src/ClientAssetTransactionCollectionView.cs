@@ -1,7 +1,7 @@
 using OBVATO.Business.Model;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
 using System.Windows.Input;

@@ -7,7 +7,7 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.UI;
 using OBVATO.Core.Utils;
 using OBVATO.Licensing;

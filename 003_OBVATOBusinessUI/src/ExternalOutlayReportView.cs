@@ -7,8 +7,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Enumerations;
-using OBVATO.Core.UI.Helpers;
-using OBVATO.Core.UI.Resources;
 using OBVATO.Utilities;
 using System;
 using System.Collections;

@@ -3,7 +3,7 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataObjects.Entities;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
 using System.Collections.Generic;

@@ -8,7 +8,7 @@ using OBVATO.Classes;
 using OBVATO.Business.Model;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
 using OBVATO.Core.UI.Model;

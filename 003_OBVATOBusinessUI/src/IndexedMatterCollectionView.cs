@@ -32,7 +32,6 @@ using OBVATO.Core.DataObjects.Model.BusinessTools;
 using OBVATO.Business.Model;
 using OBVATO.Business.UI.ValriRio;
 using OBVATO.Core.Benchmark;
-using OBVATO.Licensing.Modules;
 using OBVATO.DataImporter;
 
 namespace OBVATO.Business.UI

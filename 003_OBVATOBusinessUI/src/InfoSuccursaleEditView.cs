@@ -10,7 +10,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
-using OBVATO.Core.UI.Helpers;
 using OBVATO.Core.Utils;
 using OBVATO.Licensing;
 using OBVATO.Utilities;

@@ -7,7 +7,6 @@ using OBVATO.Core;
 using System.Windows;
 using OBVATO.Business.Model;
 using OBVATO.Core.UI.Behaviors.JCObjectDependancySelection;
-using OBVATO.Core.UI.Behaviors.LocalizableString;
 using OBVATO.Core.UI.Behaviors.SecureAccessControl;
 using OBVATO.Core.DataObjects.Enums;
 using OBVATO.Core.ObjectInheritances;

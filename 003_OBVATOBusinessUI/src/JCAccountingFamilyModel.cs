@@ -2,7 +2,6 @@ using OBVATO.Business.Model;
 using OBVATO.Business.UI;
 using OBVATO.Business.UI.Model.Ledger;
 using OBVATO.Business.UI.Views.Ledger;
-using OBVATO.Business.UI.Views.Tax;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;

@@ -10,7 +10,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Extensions;
-using OBVATO.Core.UI.Helpers;
 using OBVATO.Core.UI.Referentials;
 
 using System.Data;

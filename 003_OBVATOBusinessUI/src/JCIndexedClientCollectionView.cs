@@ -2,7 +2,7 @@ using OBVATO.Business.Model;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.UI;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.UI;

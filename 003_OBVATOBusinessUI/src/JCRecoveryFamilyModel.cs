@@ -1,6 +1,5 @@
 using OBVATO.Business.Model;
 using OBVATO.Business.UI;
-using OBVATO.Business.UI.Model.Matter;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;

@@ -13,7 +13,7 @@ using OBVATO.Core.UI.Behaviors;
 using OBVATO.Licensing;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.Storage;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Business.UI.ValriRio;
 using OBVATO.Core.DocGenerator;
 

@@ -3,7 +3,7 @@ using OBVATO.Core.DataObjects;
 using System.IO;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Tools;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.BusinessTools;
 
 namespace OBVATO.Business.UI

@@ -11,7 +11,6 @@ using OBVATO.Business.Model;
 using OBVATO.Core.UI;
 using JCMsgBox = OBVATO.Core.UI.JCMsgBox;
 using OBVATO.Core.UI.Behaviors;
-using OBVATO.Core.Licensing.Tools;
 using OBVATO.Business.UI.ValriRio;
 using System.Windows.Input;
 using System.Windows.Data;

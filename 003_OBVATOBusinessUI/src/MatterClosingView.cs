@@ -1,6 +1,5 @@
 using OBVATO.Business.Model;
 using OBVATO.Business.Model.Lookups;
-using OBVATO.Business.Model.Lookups.ConflictModule;
 using OBVATO.Business.Model.Lookups.SYRANOR;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;

@@ -18,7 +18,6 @@ using System.Collections.ObjectModel;
 using System.Timers;
 using System.Threading;
 using OBVATO.Core.UI.Services;
-using OBVATO.Core.UI.Helpers;
 
 namespace OBVATO.Business.UI
 {

@@ -6,7 +6,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataObjects.Entities;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
 using OBVATO.Utilities;

@@ -28,7 +28,6 @@ using OBVATO.Core.UI.Model.Filters;
 using OBVATO.Core.Utils;
 using OBVATO.Core.Validation;
 using OBVATO.FileSharing.Client;
-using OBVATO.Libs.Licensing;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Helpers;

@@ -1,6 +1,5 @@
 using OBVATO.Utilities;
 using OBVATO.Utilities.Base;
-using OBVATO.Utilities.Text;
 using OBVATO.Core.DataObjects;
 using System;
 using System.Collections.Generic;

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using Module = OBVATO.Core.DataObjects.Module;
 
 namespace OBVATO.Core.SOQUIJ
 {

@@ -4,7 +4,7 @@ using System;
 
 namespace OBVATO.Core.SOQUIJ
 {
-    public class SOQUIJSettings : Settings
+    public class SOQUIJSettings : OBVATO.Core.DataObjects.Settings
     {
         public SOQUIJSettings(Module module, Version version, string keyPassword, Context context = null)
             : base(module, version, keyPassword, context)

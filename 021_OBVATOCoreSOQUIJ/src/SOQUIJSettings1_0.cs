@@ -1,4 +1,5 @@
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.MetaData;
 
 using System;
 

@@ -8,7 +8,6 @@ using OBVATO.Labels;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.Types;
-using OBVATO.Resources;
 
 namespace OBVATO.Core.UI
 {

@@ -6,7 +6,6 @@ using System.Net;
 using System.Threading;
 using System.Windows;
 using OBVATO.Core.Types;
-using OBVATO.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 

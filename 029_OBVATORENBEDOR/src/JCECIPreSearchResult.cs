@@ -1,4 +1,3 @@
-using OBVATO.RENBEDOR.Client;
 using OBVATO.RENBEDOR.RENBEDORSoap;
 using System;
 using System.Linq;

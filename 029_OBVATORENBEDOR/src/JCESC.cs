@@ -13,7 +13,9 @@ namespace OBVATO.RENBEDOR
         [OBVATO.Utilities.LocalizableDescription("NUANSWithoutSummary", typeof(RENBEDORStrings))]
         NUANSWithoutSummary = 1,
         [OBVATO.Utilities.LocalizableDescription("StaffAssisted", typeof(RENBEDORStrings))]
-        StaffAssisted = 2
+        StaffAssisted = 2,
+        NUANS = NUANSWithoutSummary,
+        NewNUANS = NUANSWithSummary
     }
 
     public enum ESCCRACPreSearchType
@@ -40,7 +42,11 @@ namespace OBVATO.RENBEDOR
         Invoiced = 4,
         Failed = 3,
         ListResult = 5,
-        Deleted = 6
+        Deleted = 6,
+        // Names of the service's states as the request refresh reads them.
+        PENDING = Requested,
+        COMPLETED = Invoiced,
+        NOT_COMPLETE = Failed
     }
 }
 

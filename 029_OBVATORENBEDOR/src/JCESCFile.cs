@@ -46,7 +46,7 @@ namespace OBVATO.RENBEDOR
         /// </summary>
         public void SaveFile(String FileName)
         {
-            using (Trace trace = LoggerHelper.CreateMethodLogger(this.Log, "SaveFile"))
+            using (MethodLogger trace = LoggerHelper.CreateMethodLogger(this.Log, "SaveFile"))
             {
                 try
                 {
@@ -69,7 +69,7 @@ namespace OBVATO.RENBEDOR
         /// </summary>
         private MemoryStream GetMemoryStream()
         {
-            using (Trace trace = LoggerHelper.CreateMethodLogger(this.Log, "GetMemoryStream"))
+            using (MethodLogger trace = LoggerHelper.CreateMethodLogger(this.Log, "GetMemoryStream"))
             {
                 try
                 {

@@ -2,6 +2,7 @@ using OBVATO.RENBEDOR.RENBEDORSoap;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;
 using System;
+using PreSearchType = OBVATO.RENBEDOR.RENBEDOR.PreSearchType;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -16,6 +16,7 @@ namespace OBVATO.RENBEDOR
     using OBVATO.Utilities;
     using System.Reflection;
     using System.Runtime.InteropServices;
+    using Module = OBVATO.Core.DataObjects.Module;
 
     /// <summary>
     /// Gère les commandes d'accès aux serveurs de RENBEDOR

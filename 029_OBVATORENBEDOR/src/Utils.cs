@@ -217,7 +217,7 @@ namespace OBVATO.RENBEDOR
             return renbedorGroup;
         }
 
-        public static RENBEDORData RENBEDORData(RENBEDORGroup[] groups, RENBEDORValue[] values)
+        public static RENBEDORData RENBEDORData(RENBEDORGroup[] groups, params RENBEDORValue[] values)
         {
             RENBEDORData renbedorData = new RENBEDORData();
             renbedorData.groups = groups;

@@ -1,5 +1,4 @@
 using OBVATO.Core.BusinessTools;
-using OBVATO.Utilities.Exception;
 using OBVATO.Utilities.Logging;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.DataObjects;

@@ -23,6 +23,7 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
 using System.Xml.Serialization;
+using Module = OBVATO.Core.DataObjects.Module;
 using static OBVATO.Core.Licensing.DataObjects.ITemplateCategories;
 using static OBVATO.Core.Licensing.DataObjects.ITemplateCategories.Category;
 

@@ -10,10 +10,10 @@ using OBVATO.Licensing;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel.Channels;
-using OBVATO.Core.Client;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.Licensing;
 using OBVATO.Utilities.Logging;
+using Module = OBVATO.Core.DataObjects.Module;
 
 namespace OBVATO.Licensing
 {

@@ -8,6 +8,8 @@ namespace OBVATO.Utilities
     
     public class CsvRow : List<string>
     {
+        private CsvHeader m_Header;
+
         public CsvRow( CsvHeader header = null )
         {
             m_Header = header;

@@ -16,6 +16,17 @@ namespace OBVATO.AuthenticationApi.Client.PingID
         public PingIDError Error { get; set; }
     }
 
+    /// <summary>
+    /// Error returned by the multi-factor service: a PingIDErrorTopLevelCodes code, its message and
+    /// the detail-level errors (PingIDErrorDetailLevelCodes) behind it.
+    /// </summary>
+    public class PingIDError
+    {
+        public string Code { get; set; }
+        public string Message { get; set; }
+        public System.Collections.Generic.List<PingIDErrorDetails> Details { get; set; }
+    }
+
     public class PingIDErrorDetails
     {
         public string Code { get; set; }

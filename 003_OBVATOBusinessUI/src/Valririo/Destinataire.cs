@@ -17,7 +17,6 @@ using OBVATO.Core.BusinessTools.ActiveDirectory;
 using OBVATO.Core.Configuration;
 using OBVATO.Core.DataObjects.Properties;
 using OBVATO.Core.DataObjects.Users;
-using OBVATO.Core.UI.Configuration;
 using OBVATO.Core.UI.SpecificForms.AD;
 using OBVATO.Core.BusinessTools.BusinessRules;
 using OBVATO.Core.SpoutFactory;

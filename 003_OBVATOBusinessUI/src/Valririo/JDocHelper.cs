@@ -18,7 +18,6 @@ using OBVATO.ValriRio.Fields;
 using OBVATO.ImportExport.Interop;
 using OBVATO.Reporting.UI;
 using OBVATO.Utilities;
-using OBVATO.Utilities.Enum;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;

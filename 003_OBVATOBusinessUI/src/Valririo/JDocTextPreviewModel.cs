@@ -12,7 +12,6 @@ using OBVATO.Utilities.Extensions;
 using WORD = Microsoft.Office.Interop.Word;
 using System.Windows;
 using System.Windows.Controls;
-using OBVATO.Core.UI.Resources;
 using System.Windows.Data;
 using System;
 using OBVATO.Utilities.Helpers;

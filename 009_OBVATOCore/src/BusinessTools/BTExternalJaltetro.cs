@@ -10,7 +10,7 @@ using OBVATO.Core.Filter;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Core.Utils;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.Types;
 using OBVATO.Utilities;
 

@@ -15,7 +15,7 @@ using OBVATO.Core.Storage;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Propulse;
 using OBVATO.Core.UDF;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Filter.Interface;

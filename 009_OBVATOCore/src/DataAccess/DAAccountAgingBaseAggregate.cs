@@ -79,28 +79,28 @@ namespace OBVATO.Core.DataAccess
             DateTime date = QueryDate;
 
             queryBuilder += "(SELECT";
-            queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId, override_c: true) + ",";
-            queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date, override_c: true) + ",";
-            queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision, override_c: true) + ",";
-            queryBuilder += "((COALESCE(" + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Billing, override_c: true) + ", 0) - ";
-            queryBuilder += "COALESCE(" + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Cashing, override_c: true) + ", 0)) + ";
+            queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId, fullName: true) + ",";
+            queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date, fullName: true) + ",";
+            queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision, fullName: true) + ",";
+            queryBuilder += "((COALESCE(" + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Billing, fullName: true) + ", 0) - ";
+            queryBuilder += "COALESCE(" + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Cashing, fullName: true) + ", 0)) + ";
             queryBuilder += "COALESCE(SUM(CASE";
-            queryBuilder += "WHEN " + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, override_c: true) + " = " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, override_c: true);
-            queryBuilder += "THEN -" + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.Amount, override_c: true);
-            queryBuilder += "ELSE " + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.Amount, override_c: true);
+            queryBuilder += "WHEN " + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, fullName: true) + " = " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, fullName: true);
+            queryBuilder += "THEN -" + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.Amount, fullName: true);
+            queryBuilder += "ELSE " + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.Amount, fullName: true);
             queryBuilder += "END), 0)) AS cu";
             queryBuilder += "FROM " + TableName(IndexedDataEntity.SubLedgerTransaction);
             queryBuilder += "LEFT JOIN " + TableName(LedgerEntity.AppliedDetail) + " ON ";
             // The join condition uses the same exclusive bound as the WHERE, so applications after
             // the cut-off do not reduce the balance as of that date.
-            queryBuilder += Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.SourceTransDate, override_c: true) + " < " + queryBuilder.FormatParam(date, context_of_use: false);
-            queryBuilder += "AND NOT " + Column(LedgerEntity.AppliedDetail, TrackingAttributes.Deleted, override_c: true);
-            queryBuilder += "AND (" + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, override_c: true) + " = " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, override_c: true);
-            queryBuilder += "OR " + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.SourceId, override_c: true) + " = " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, override_c: true) + ")";
-            queryBuilder += "WHERE " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date, override_c: true) + " < " + queryBuilder.FormatParam(date, context_of_use: false);
+            queryBuilder += Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.SourceTransDate, fullName: true) + " < " + queryBuilder.FormatParam(date, false);
+            queryBuilder += "AND NOT " + Column(LedgerEntity.AppliedDetail, TrackingAttributes.Deleted, fullName: true);
+            queryBuilder += "AND (" + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, fullName: true) + " = " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, fullName: true);
+            queryBuilder += "OR " + Column(LedgerEntity.AppliedDetail, AppliedDetailAttributes.SourceId, fullName: true) + " = " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, fullName: true) + ")";
+            queryBuilder += "WHERE " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date, fullName: true) + " < " + queryBuilder.FormatParam(date, false);
             // Grouping by Id alone while selecting other columns relies on the database accepting
             // functionally dependent columns of a grouped primary key.
-            queryBuilder += "GROUP BY " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, override_c: true) + ") AS tr";
+            queryBuilder += "GROUP BY " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, fullName: true) + ") AS tr";
         }
 
         /// <summary>
@@ -115,9 +115,9 @@ namespace OBVATO.Core.DataAccess
             {
                 queryBuilder += " NOT ";
             }
-            queryBuilder += "(" + Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, override_c: true) + " = " + queryBuilder.FormatParam(14, context_of_use: false) + " OR (";
-            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, override_c: true) + " = " + queryBuilder.FormatParam(24, context_of_use: false) + " AND ";
-            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.PreviousTypeSystemId, override_c: true) + " = " + queryBuilder.FormatParam(14, context_of_use: false) + ")))";
+            queryBuilder += "(" + Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, fullName: true) + " = " + queryBuilder.FormatParam(14, false) + " OR (";
+            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, fullName: true) + " = " + queryBuilder.FormatParam(24, false) + " AND ";
+            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.PreviousTypeSystemId, fullName: true) + " = " + queryBuilder.FormatParam(14, false) + ")))";
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace OBVATO.Core.DataAccess
 
                 if (end != null)
                 {
-                    queryBuilder += Column("tr", IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date) + " < " + queryBuilder.FormatParam(end.Value.AddDays(1), context_of_use: false);
+                    queryBuilder += Column("tr", IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date) + " < " + queryBuilder.FormatParam(end.Value.AddDays(1), false);
                 }
 
                 if (start != null && end != null)
@@ -178,7 +178,7 @@ namespace OBVATO.Core.DataAccess
 
                 if (start != null)
                 {
-                    queryBuilder += Column("tr", IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date) + " >= " + queryBuilder.FormatParam(start.Value, context_of_use: false);
+                    queryBuilder += Column("tr", IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date) + " >= " + queryBuilder.FormatParam(start.Value, false);
                 }
 
                 queryBuilder += " THEN ( ";

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using OBVATO.Core;
 using OBVATO.Core.Storage;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Configuration;
 using OBVATO.Core.Filter;
 
 namespace OBVATO.Core.DataAccess

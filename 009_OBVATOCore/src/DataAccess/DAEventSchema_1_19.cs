@@ -1,4 +1,5 @@
 using System;
+using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities.Logging;
 using OBVATO.Core.DataAccess.Schema.Event;

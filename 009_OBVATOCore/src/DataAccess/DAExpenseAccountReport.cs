@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Configuration;
 using OBVATO.Core.Storage;
 
 namespace OBVATO.Core.DataAccess

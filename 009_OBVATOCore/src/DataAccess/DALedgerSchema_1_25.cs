@@ -1,4 +1,3 @@
-using OBVATO.Core.Configuration;
 using OBVATO.Core.DataAccess.Schema.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;

@@ -56,6 +56,11 @@ namespace OBVATO.Core.DataAccess
             return m_tablesDef.ContainsKey(entityKey);
         }
 
+        public IEnumerable<Enum> Entities
+        {
+            get { return m_tablesDef.Keys; }
+        }
+
         public string ColumnName(Enum entityKey, Enum columnName)
         {
             return AttributesMapping(entityKey).Get(columnName);

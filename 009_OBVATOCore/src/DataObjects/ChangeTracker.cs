@@ -222,8 +222,8 @@ namespace OBVATO.Core.DataObjects
             // count as edits.
             if ((IsRunning() == true) 
                 && (e.PropertyName!=nameof(IBusinessObject.IsDirty))
-                && (e.PropertyName != nameof(IBusinessObject.IsDeleted))
-                && (e.PropertyName != nameof(IBusinessObject.Error)))
+                && (e.PropertyName != nameof(BusinessObject.IsDeleted))
+                && (e.PropertyName != nameof(BusinessObject.Error)))
             {
                 m_hasChanged = true;
                 this.IsDirty = true;

@@ -21,7 +21,7 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// Constructor
         /// </summary> 
-        public LazyBusinessObject(IBusinessObjectCreator<T> creator, BusinessObject parent, Enum attribute, bool assignParentTracker, Context context = null)
+        public LazyBusinessObject(IBusinessObjectCreator<T> creator, BusinessObject parent, Enum attribute, bool assignParentTracker = false, Context context = null)
         {
             m_creator = creator;
             m_parent = parent;

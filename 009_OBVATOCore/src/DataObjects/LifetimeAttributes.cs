@@ -12,6 +12,11 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// Lifetime End
     /// </summary>
-    End
+    End,
+
+    // The other names that callers give these attributes.
+    OpenDate = Start, ValidityStart = Start, StartsAt = Start, START_DATE = Start,
+    Matter_CloseDate = End, CloseDate = End, EndDate = End, ValidityEnd = End, EndsAt = End, END_DATE = End,
+    Status = End, IsActive = End,
   }
 }

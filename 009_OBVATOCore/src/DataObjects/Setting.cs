@@ -12,6 +12,33 @@ namespace OBVATO.Core.DataObjects
   /// </summary>
   public class Setting
   {
+    /// <summary>
+    /// The names of the licensing settings, as the licensing settings handlers define them.
+    /// </summary>
+    public static class SettingKey
+    {
+      public const string LICCache = "LICCache";
+      public const string LICCacheExpire = "LICCacheExpire";
+      public const string LICCacheTimeStamp = "LICCacheTimeStamp";
+      public const string LICNextWarning = "LICNextWarning";
+      public const string LICLastTry = "LICLastTry";
+      public const string LICRegClientNo = "LICRegClientNo";
+      public const string LICRegClientAccess = "LICRegClientAccess";
+      public const string LicSvcUrl = "LicSvcUrl";
+      public const string LicProductKey = "LicProductKey";
+      public const string LICSessionExpiration = "LICSessionExpiration";
+      public const string LICAgreedTermsVersion = "LICAgreedTermsVersion";
+      public const string LICFileDepositURL = "LICFileDepositURL";
+      public const string LICServerPing = "LICServerPing";
+      public const string LICWhatsNewJEWebURL = "LICWhatsNewJEWebURL";
+      public const string LICDownloadedDocTemplate = "LICDownloadedDocTemplate";
+      public const string LICDownloadedActivityTemplate = "LICDownloadedActivityTemplate";
+      public const string LICDownloadedReportTemplate = "LICDownloadedReportTemplate";
+      public const string LICKeepSessionAlivePing = "LICKeepSessionAlivePing";
+      public const string LICAccessTypeCacheTimestamp = "LICAccessTypeCacheTimestamp";
+      public const string LICAccessTypeCacheExiprationTime = "LICAccessTypeCacheExiprationTime";
+    }
+
     private object m_RawValue;
     private object m_value;
     private DateTime m_timestamp;

@@ -17,6 +17,10 @@ namespace OBVATO.Core.DataObjects
       DefaultValue = defaultValue;
     }
 
+    public SettingDefinition(string name, Type type, bool isEncrypted) : this(name, type, isEncrypted, SettingScope.Application)
+    {
+    }
+
     public int InternalId { get; set; }
     public SettingScope Scope { get; private set; }
     public object DefaultValue { get; private set; }

@@ -7,5 +7,11 @@ namespace OBVATO.Core.DataObjects
 	{
 		Application,
 		User,
+		Module,
+		Local,
+		Global,
+		SystemSetting,
+		Context,
+		System,
 	}
 }

@@ -7,5 +7,8 @@ namespace OBVATO.Core.DataObjects
 	{
 		SearchParts,
 		SearchString,
+
+		// The other names that callers give the searched text.
+		Title = SearchString, Name = SearchString, IndexedText = SearchString,
 	}
 }

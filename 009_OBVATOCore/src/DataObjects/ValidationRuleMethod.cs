@@ -1,7 +1,7 @@
 namespace OBVATO.Core.DataObjects
 {
-	/// <summary>
-	/// A validation rule reports its outcome through the result it is given.
-	/// </summary>
-	public delegate void ValidationRuleMethod(ValidationResult result);
+    /// <summary>
+    /// A validation rule: it fills the result with an error message when the value is not valid.
+    /// </summary>
+    public delegate void ValidationRuleMethod(ValidationResult result);
 }

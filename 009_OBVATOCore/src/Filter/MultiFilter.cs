@@ -46,6 +46,14 @@ namespace OBVATO.Core.Filter
         }
 
         /// <summary>
+        /// For filters that build their own condition (no mapped attribute); they offer an empty item.
+        /// </summary>
+        public MultiFilter(string name, string key)
+                : this(name, key, null, null, true)
+        {
+        }
+
+        /// <summary>
         /// Subscribes to items as they join and unsubscribes as they leave, so removed items stop
         /// raising filter events.
         /// </summary>

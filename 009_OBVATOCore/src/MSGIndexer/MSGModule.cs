@@ -5,7 +5,6 @@ using OBVATO.Core.SearchProvider.Filter;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;
-using OBVATO.Utilities.Thread;
 using System;
 using System.Collections.Generic;
 

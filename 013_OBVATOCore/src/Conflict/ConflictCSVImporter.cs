@@ -3,7 +3,7 @@ using OBVATO.Core.Conflict.BusinessTools;
 using OBVATO.Core.Conflict.DataObjects;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.ImportExport;
 using OBVATO.ImportExport.DataObjects;
 using OBVATO.Utilities;

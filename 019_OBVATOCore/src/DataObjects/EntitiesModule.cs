@@ -6,7 +6,6 @@ using OBVATO.Core.MultiEntities.MetaData;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
 using OBVATO.Utilities;
-using OBVATO.Utilities.Action;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;
 using OBVATO.Utilities.Types;

@@ -1,5 +1,4 @@
 using OBVATO.Utilities;
-using OBVATO.Utilities.Log;
 using OBVATO.Core.Types;
 using JCR = OBVATO.Core.Resources;
 using OBVATO.Core.DataObjects;
@@ -35,6 +34,12 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		[LocalizableDescription("ConflictImportRequestType", typeof(JCCORELIBTHIRDPARTY.Resources.ThirdPartyStrings))]
 		ConflictImport = 10,
 		AsyncReport = 11, 
+		// Names the other parts use for the types above.
+		Corpo = EntrepriseSearch,
+		Entreprise = EntrepriseSearch,
+		Name = NameSearch,
+		OntarioDataExtract = DataExtract,
+		DataExtractFRCorporate = DataExtract,
 	}
 
 	/// <summary>
@@ -69,6 +74,24 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		DraftArchived = 11,
 		[LocalizableDescription("RequestOrderInactive", typeof(JCCORELIBTHIRDPARTY.Resources.ThirdPartyStrings))]
 		Inactive = 12,
+		// Names the other parts use for the statuses above: an order just placed, done, invoiced
+		// (which ends a service order successfully), declined.
+		Pending = Requested,
+		Completed = Complete,
+		Realized = Complete,
+		Invoice = Invoiced,
+		Succeed = Invoiced,
+		Refused = Declined,
+		Rejected = Declined,
+		// Statuses of the government services' answers and of the incorporation steps.
+		Accepted = 13,
+		Approved = Accepted,
+		New = 14,
+		Waiting = 15,
+		Cancelled = 16,
+		Adjourned = 17,
+		CreateEnterprise = 18,
+		Unknown = 19,
 	}
 
 	/// <summary>
@@ -90,6 +113,68 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		Completed = 7,
 		[LocalizableDescription("RENBEDORRequestOrderFailed", typeof(JCCORELIBTHIRDPARTY.Resources.ThirdPartyStrings))]
 		Failed = 8,
+		// The steps of the Ontario wizard, under the names its parts use: actor, matter, NUANS
+		// reports (the wizard started), creation of the articles, sending, sent to the service,
+		// invoiced by it.
+		NotStarted = EditActor,
+		GeneralInfo = EditMatter,
+		Names = InCreation,
+		StartedWizard = InCreation,
+		CreateIncorporation = 9,
+		AddressOrBorrowed = CreateIncorporation,
+		SentIncorporation = Created,
+		CommittedServices = Sent,
+		Finalized = Invoiced,
+		Sended = Sent,
+		Creating = InCreation,
+		// The steps of the other incorporation wizards.
+		NotYetSent = 10,
+		PerformingSearch,
+		FormDataEntering,
+		SendingToGov,
+		SendingToSYRANOR,
+		Editing,
+		Initial,
+		PartialData,
+		Verified,
+		SentToRC,
+		Docs,
+		Accepted,
+		Aborted,
+		Rejected,
+		WaitToSend,
+		Realized,
+		Validated,
+		CreatingDocument,
+		CreatingClient,
+		CreatingMatter,
+		SendingDocument,
+		FoundFromMCO,
+		CreatingScanning,
+		Scanning,
+		Closed,
+		New,
+		ActorStepDone,
+		RequestStepDone0,
+		MatterStepDone,
+		SetCorpo,
+		Refusedincorpo,
+		SendCorpo,
+		Request,
+		RefusedRequest,
+		ActorCreated,
+		Form,
+		IncoCreated,
+		Refused,
+		Approved,
+		Adjourned,
+		MatterCreated,
+		StartIncorporation,
+		NewIncorporation,
+		IncorporationInformationQuerry,
+		ContinueIncorporation,
+		NotIncorporated,
+		Incorporated,
 	}
 
 	#region RENBEDORRequest
@@ -141,6 +226,10 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		[LocalizableDescription("SYRANORCompleteSearchNUANSPriority", typeof(JCCORELIBTHIRDPARTY.Resources.ThirdPartyStrings))]
 		SYRANORCompleteSearchNUANSPriority,
 		None,
+		// A NUANS report ordered from the registry service.
+		Regular = ESCNUANSReport,
+		// The name validation of a Quebec incorporation.
+		BTNameSearch,
 	}
 
 	/// <summary>
@@ -153,6 +242,7 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		RENBEDORStaffAssisted = 1,
 		RENBEDORCorporateFile = 2,
 		RENBEDORNationwideNameValidation = 3,
+		EntrepriseSearch = 4,
 	}
 
 	#endregion
@@ -165,6 +255,7 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 	public enum IndexedThirdPartyEntity
 	{
 		Request,
+		IndexedRequest = Request,
 	}
 
 	/// <summary>
@@ -178,6 +269,9 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		OrderStatus,
 		OrderType,
 		MatterId,
+		Status = OrderStatus,
+		RequestClassId = OrderType,
+		RequestMode,
 	}
 
 	#endregion

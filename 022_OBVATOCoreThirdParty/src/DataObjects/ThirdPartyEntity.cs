@@ -19,5 +19,8 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		ObjectData = 0,
 		Type = 1,
 		MatterId = 2,
+		// The class of the data object, under the names the other parts use.
+		TypeId = Type,
+		Classification = Type,
 	}
 }

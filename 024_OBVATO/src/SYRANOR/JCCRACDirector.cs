@@ -8,7 +8,6 @@ using OBVATO.SYRANOR;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 
-using OBVATO.SYRANOR.Resources;
 
 namespace OBVATO.SYRANOR
 {

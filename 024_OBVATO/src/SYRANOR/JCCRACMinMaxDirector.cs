@@ -5,7 +5,6 @@ namespace OBVATO.SYRANOR
     using System;
     using System.Resources;
     using OBVATO.Core.DataObjects;
-    using OBVATO.SYRANOR.Resources;
 
     /// <summary>
     /// Class pour nombre de directeur min et max

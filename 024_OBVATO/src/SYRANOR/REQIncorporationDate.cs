@@ -5,7 +5,6 @@ namespace OBVATO.SYRANOR
     using System;
     using OBVATO.Core.DataObjects;
     using OBVATO.Utilities.Resources;
-    using OBVATO.SYRANOR.Resources;
 
     public class REQIncorporationDate : REQObject
     {

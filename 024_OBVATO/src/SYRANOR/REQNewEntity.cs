@@ -4,7 +4,6 @@ using System.Linq;
 using OBVATO.Core.DataObjects;
 using OBVATO.SYRANOR;
 using System.Resources;
-using OBVATO.SYRANOR.Resources;
 
 namespace OBVATO.SYRANOR
 {

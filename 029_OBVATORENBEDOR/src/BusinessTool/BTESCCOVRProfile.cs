@@ -1,4 +1,3 @@
-using OBVATO.RENBEDOR.BusinessTool.Rules;
 using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;
@@ -6,7 +5,6 @@ using System.Linq;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.BusinessTools;
-using OBVATO.RENBEDOR.Exceptions;
 using OBVATO.Classes;
 
 namespace OBVATO.RENBEDOR.BusinessTool

@@ -15,7 +15,7 @@ using OBVATO.Core.Utils;
 using OBVATO.Core.Exceptions;
 using OBVATO.Core.MultiEntities;
 using OBVATO.Core.MultiEntities.BusinessTools;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 
 using OBVATO.DataContracts;
 using OBVATO.FileSharing.Client;

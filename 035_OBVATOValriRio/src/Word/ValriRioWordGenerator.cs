@@ -7,7 +7,6 @@ using Microsoft.Office.Interop.Word;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator;
 using OBVATO.Core.Types;
-using OBVATO.Core.UI.Helpers;
 using OBVATO.ValriRio.Fields;
 
 using OBVATO.Core.Utils;

@@ -29,7 +29,6 @@ using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Helpers;
-using OBVATO.Utilities.Logger;
 using Stimulsoft.Base;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Blocks;

@@ -35,7 +35,7 @@ namespace OBVATO.Utilities.Logging
             });
         }
 
-        public static MethodLogger CreateMethodLogger(this Logger self, String method)
+        public static MethodLogger CreateMethodLogger(this Logger self, [System.Runtime.CompilerServices.CallerMemberName] String method = "")
         {
             return new MethodLogger(self, method);
         }

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using OBVATO.Business.Model.ValriRio;
-using OBVATO.Business.Model.ValriRio.Module;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataObjects;

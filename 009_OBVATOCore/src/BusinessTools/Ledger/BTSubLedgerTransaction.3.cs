@@ -8,7 +8,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 	using OBVATO.Utilities.Extensions;
 	using OBVATO.Core.Filter;
 	using OBVATO.Core.DataObjects;
-	using OBVATO.Core.Storage.DbStorage;
+	using static OBVATO.Core.Storage.DbStorage;
 	using OBVATO.Core.BusinessTools;
 
 	public static partial class BTSubLedgerTransaction

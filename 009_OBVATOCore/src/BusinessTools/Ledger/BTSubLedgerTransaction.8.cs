@@ -2,7 +2,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
-using OBVATO.Utilities.File;
 using System;
 using System.Collections;
 using System.Collections.Generic;

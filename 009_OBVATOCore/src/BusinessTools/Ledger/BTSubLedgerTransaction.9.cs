@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.Storage.DbStorage.SQL;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;

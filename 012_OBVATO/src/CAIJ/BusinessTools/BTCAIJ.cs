@@ -172,7 +172,7 @@ namespace OBVATO.CAIJ.BusinessTools
         /// <returns></returns>
         public static string GetIntroArticleHTML()
         {
-            string html = OBVATO.Core.CAIJ.Resources.Resource.WelcomeCaij;
+            string html = OBVATO.Business.UI.Resource.CAIJ.CAIJResources.WelcomeCaij;
             return FormatArticleHTML(html);
         }
 

@@ -6,7 +6,6 @@ using OBVATO.Utilities.Logging;
 using System.Linq;
 using OBVATO.Core.DocGenerator.DataAccess;
 using OBVATO.Core.DataAccess;
-using OBVATO.Utilities.Extensions.System.Collections.Generic;
 
 namespace OBVATO.Core.DocGenerator.DataObjects
 {

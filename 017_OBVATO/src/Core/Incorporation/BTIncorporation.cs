@@ -164,7 +164,7 @@ namespace OBVATO.Core.Incorporation
 			{
 				if (divisionAbbr == "ON")
 				{
-					renbeDor = new RENBEDOR.RENBEDOR(context, isTest: true);
+					renbeDor = new RENBEDOR.RENBEDOR(context, WithExchangeWithService: true);
 					return new JCIncorporationResult(BTESCSearch.EntrepriseSearchOntarioOrder(searchString, renbeDor, context));
 				}
 				if (divisionAbbr == "QC")
@@ -182,7 +182,7 @@ namespace OBVATO.Core.Incorporation
 
 				}
 			}
-			 renbeDor = new RENBEDOR.RENBEDOR(context, isTest: true);
+			 renbeDor = new RENBEDOR.RENBEDOR(context, WithExchangeWithService: true);
 			return new JCIncorporationResult(BTESCSearch.EntrepriseSearchAllJuridictionOrder(searchString, renbeDor, context));
 		}
 		/// <summary>
@@ -193,9 +193,9 @@ namespace OBVATO.Core.Incorporation
 			switch (searchType)
 			{
 			case OntarioNameSearchTypes.NUANS:
-				return new JCIncorporationResult(BTESCSearch.SendOntarioNUANSRequest(searchString, context, newRequest: false));
+				return new JCIncorporationResult(BTESCSearch.SendOntarioNUANSRequest(searchString, context, WithSummary: false));
 			case OntarioNameSearchTypes.NewNUANS:
-				return new JCIncorporationResult(BTESCSearch.SendOntarioNUANSRequest(searchString, context, newRequest: true));
+				return new JCIncorporationResult(BTESCSearch.SendOntarioNUANSRequest(searchString, context, WithSummary: true));
 			case OntarioNameSearchTypes.StaffAssisted:
 				return new JCIncorporationResult(BTESCSearch.SendOntarioStaffAssistedSearch(searchString, context));
 			default:

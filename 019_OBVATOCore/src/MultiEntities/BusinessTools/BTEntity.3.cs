@@ -12,7 +12,7 @@ using System.Linq;
 using OBVATO.WebApi.Common.DataAnnotations;
 using OBVATO.Core.LicenseManagement.Declarations;
 using OBVATO.Utilities.Licensing.Declarations;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.LicenseManagement;
 using OBVATO.HubManagement.Service;
 using OBVATO.HubManagement.Tools;

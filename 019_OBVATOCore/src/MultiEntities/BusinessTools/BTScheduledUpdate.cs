@@ -1,7 +1,7 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Utilities.Extensions.ListExtension;
+using static OBVATO.Utilities.Extensions.ListExtension;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

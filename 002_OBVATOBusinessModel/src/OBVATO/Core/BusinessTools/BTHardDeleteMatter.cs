@@ -12,7 +12,7 @@ using OBVATO.Business.Model;
 using OBVATO.Core.Utils;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools.Collaboration;
-using OBVATO.Core.Storage.DbStorage;
+using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.FileSharing.Client;
 using OBVATO.Core.MetaData;
 

@@ -1,5 +1,4 @@
 using OBVATO.Core.DataObjects;
-using OBVATO.Utilities.Exception;
 using OBVATO.Core.Storage;
 using OBVATO.ImportExport.DataAccess;
 using OBVATO.ImportExport.DataObjects;

@@ -1,0 +1,28 @@
+using System;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataAccess
+{
+    /// <summary>
+    /// Step 1.13 of the "matter" schema. It registers no table and maps no column of its
+    /// own, so it runs no script and only records its version.
+    /// </summary>
+    public class DAMatterSchema_1_13 : DAMatterSchema_1_12
+    {
+        public DAMatterSchema_1_13(DbStorage storage)
+            : this(storage, new Version(1, 13))
+        {
+        }
+
+        public DAMatterSchema_1_13(DbStorage storage, Version version)
+            : base(storage, version)
+        {
+        }
+
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            return Storage.CreateQueryBuilder();
+        }
+    }
+}

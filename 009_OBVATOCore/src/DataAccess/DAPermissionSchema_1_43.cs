@@ -1,0 +1,28 @@
+using System;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataAccess
+{
+    /// <summary>
+    /// Step 1.43 of the "permission" schema. It registers no table and maps no column of its
+    /// own, so it runs no script and only records its version.
+    /// </summary>
+    internal class DAPermissionSchema_1_43 : DAPermissionSchema_1_42
+    {
+        public DAPermissionSchema_1_43(DbStorage storage)
+            : this(storage, new Version(1, 43))
+        {
+        }
+
+        public DAPermissionSchema_1_43(DbStorage storage, Version version)
+            : base(storage, version)
+        {
+        }
+
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            return Storage.CreateQueryBuilder();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataAccess
+{
+    /// <summary>
+    /// Step 1.9 of the "permission" schema. It registers no table and maps no column of its
+    /// own, so it runs no script and only records its version.
+    /// </summary>
+    public class DAPermissionSchema_1_9 : DAPermissionSchema_1_8
+    {
+        public DAPermissionSchema_1_9(DbStorage storage)
+            : this(storage, new Version(1, 9))
+        {
+        }
+
+        public DAPermissionSchema_1_9(DbStorage storage, Version version)
+            : base(storage, version)
+        {
+        }
+
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            return Storage.CreateQueryBuilder();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.6 of the "corporate" schema, after 1.5. Its tables and script come from
+    /// DACorporateSchema_1_6.
+    /// </summary>
+    public sealed class CorporateSchema_1_6 : Schema
+    {
+        public const string c_name = "corporate";
+
+        public CorporateSchema_1_6()
+            : base(c_name)
+        {
+            AddParent("CorporateSchema_1_5");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DACorporateSchema_1_6(storage);
+        }
+    }
+}

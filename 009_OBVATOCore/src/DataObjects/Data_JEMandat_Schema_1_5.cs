@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.5 of the "data_je_mandat" schema, after 1.4. Its tables and script come from
+    /// DAData_JEMandat_Schema_1_5.
+    /// </summary>
+    public sealed class Data_JEMandat_Schema_1_5 : Schema
+    {
+        public const string c_name = "data_je_mandat";
+
+        public Data_JEMandat_Schema_1_5()
+            : base(c_name)
+        {
+            AddParent("Data_JEMandat_Schema_1_4");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAData_JEMandat_Schema_1_5(storage);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.4 of the "indexed_data" schema, after 1.3. Its tables and script come from
+    /// DAIndexedDataSchema_1_4.
+    /// </summary>
+    public sealed class IndexedDataSchema_1_4 : Schema
+    {
+        public const string c_name = "indexed_data";
+
+        public IndexedDataSchema_1_4()
+            : base(c_name)
+        {
+            AddParent("IndexedDataSchema_1_3");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAIndexedDataSchema_1_4(storage);
+        }
+    }
+}

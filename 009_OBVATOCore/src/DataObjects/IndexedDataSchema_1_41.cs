@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.41 of the "indexed_data" schema, after 1.40. Its tables and script come from
+    /// DAIndexedDataSchema_1_41.
+    /// </summary>
+    public sealed class IndexedDataSchema_1_41 : Schema
+    {
+        public const string c_name = "indexed_data";
+
+        public IndexedDataSchema_1_41()
+            : base(c_name)
+        {
+            AddParent("IndexedDataSchema_1_40");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAIndexedDataSchema_1_41(storage);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.45 of the "indexed_data" schema, after 1.44. Its tables and script come from
+    /// DAIndexedDataSchema_1_45.
+    /// </summary>
+    public sealed class IndexedDataSchema_1_45 : Schema
+    {
+        public const string c_name = "indexed_data";
+
+        public IndexedDataSchema_1_45()
+            : base(c_name)
+        {
+            AddParent("IndexedDataSchema_1_44");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAIndexedDataSchema_1_45(storage);
+        }
+    }
+}

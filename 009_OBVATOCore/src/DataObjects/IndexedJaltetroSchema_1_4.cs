@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.4 of the "JaltetroIndexed" schema, after 1.3. Its tables and script come from
+    /// DAJaltetroIndexedSchema_1_4.
+    /// </summary>
+    public sealed class IndexedJaltetroSchema_1_4 : Schema
+    {
+        public const string c_name = "JaltetroIndexed";
+
+        public IndexedJaltetroSchema_1_4()
+            : base(c_name)
+        {
+            AddParent("IndexedJaltetroSchema_1_3");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAJaltetroIndexedSchema_1_4(storage);
+        }
+    }
+}

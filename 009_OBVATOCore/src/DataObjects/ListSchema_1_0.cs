@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.0 of the "list" schema, the first one. Its tables and script come from
+    /// DAListSchema_1_0.
+    /// </summary>
+    public sealed class ListSchema_1_0 : Schema
+    {
+        public const string c_name = "list";
+
+        public ListSchema_1_0()
+            : base(c_name)
+        {
+            // The first version has no parent.
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAListSchema_1_0(storage);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.2 of the "permission" schema, after 1.1. Its tables and script come from
+    /// DAPermissionSchema_1_2.
+    /// </summary>
+    public sealed class PermissionSchema_1_2 : Schema
+    {
+        public const string c_name = "permission";
+
+        public PermissionSchema_1_2()
+            : base(c_name)
+        {
+            AddParent("PermissionSchema_1_1");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAPermissionSchema_1_2(storage);
+        }
+    }
+}

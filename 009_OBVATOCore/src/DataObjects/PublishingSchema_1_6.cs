@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.6 of the "publishing" schema, after 1.5. Its tables and script come from
+    /// DAPublishingSchema_1_6.
+    /// </summary>
+    public sealed class PublishingSchema_1_6 : Schema
+    {
+        public const string c_name = "publishing";
+
+        public PublishingSchema_1_6()
+            : base(c_name)
+        {
+            AddParent("PublishingSchema_1_5");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAPublishingSchema_1_6(storage);
+        }
+    }
+}

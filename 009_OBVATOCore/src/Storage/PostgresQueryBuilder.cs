@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
+
+namespace OBVATO.Core.Storage
+{
+    /// <summary>
+    /// QueryBuilder for PostgreSQL: LIKE tests ignore case (ILIKE), the array tests use @> and
+    /// &amp;&amp;, byte arrays are bytea literals and sequences array literals such as '{1,2}'.
+    /// </summary>
+    public class PostgresQueryBuilder : QueryBuilder
+    {
+        /// <summary>
+        /// The SQL token of a comparison, for example "=" or "IN".
+        /// </summary>
+        public override string Operator(Criterion.Operators criterionOperator)
+        {
+            switch (criterionOperator)
+            {
+                case Criterion.Operators.Equal: return "=";
+                case Criterion.Operators.NotEqual: return "<>";
+                case Criterion.Operators.LessThan: return "<";
+                case Criterion.Operators.LessThanOrEqual: return "<=";
+                case Criterion.Operators.GreaterThan: return ">";
+                case Criterion.Operators.GreaterThanOrEqual: return ">=";
+                case Criterion.Operators.In: return "IN";
+                case Criterion.Operators.NotIn: return "NOT IN";
+                case Criterion.Operators.Like:
+                case Criterion.Operators.Similar:
+                case Criterion.Operators.StartsLike:
+                case Criterion.Operators.EndsLike: return "ILIKE";
+                case Criterion.Operators.NotLike: return "NOT ILIKE";
+                case Criterion.Operators.IsNull: return "IS NULL";
+                case Criterion.Operators.IsNotNull: return "IS NOT NULL";
+                case Criterion.Operators.BitwiseEqual: return "&";
+                case Criterion.Operators.Contains: return "@>";
+                case Criterion.Operators.Overlaps: return "&&";
+                default: throw new ArgumentException("No single SQL token for the operator " + criterionOperator);
+            }
+        }
+
+        /// <summary>
+        /// A whole condition: "left op right". The null tests take only the left side; the case
+        /// insensitive equality compares lower cases; the array tests "not contains" and "not
+        /// overlaps" negate @> and &amp;&amp;.
+        /// </summary>
+        public override string Operator(Criterion.Operators criterionOperator, string left, string right = null)
+        {
+            switch (criterionOperator)
+            {
+                case Criterion.Operators.IsNull:
+                case Criterion.Operators.IsNotNull:
+                    return left + " " + Operator(criterionOperator);
+                case Criterion.Operators.EqualIgnoreCase:
+                    return "lower(" + left + ") = lower(" + right + ")";
+                case Criterion.Operators.BitwiseEqual:
+                    return "(" + left + " & " + right + ")";
+                case Criterion.Operators.NotContains:
+                    return "NOT (" + left + " @> " + right + ")";
+                case Criterion.Operators.NotOverlaps:
+                    return "NOT (" + left + " && " + right + ")";
+                case Criterion.Operators.Literal:
+                    return right;
+                default:
+                    return left + " " + Operator(criterionOperator) + " " + right;
+            }
+        }
+
+        protected override string FormatBytes(byte[] bytes)
+        {
+            return "'\\x" + BitConverter.ToString(bytes).Replace("-", string.Empty) + "'::bytea";
+        }
+
+        protected override string FormatArray(IEnumerable<object> items)
+        {
+            return Quote("{" + string.Join(",", items.Select(FormatArrayItem)) + "}");
+        }
+
+        private static string FormatArrayItem(object item)
+        {
+            if (item == null || item is DBNull)
+                return "NULL";
+            if (item is Enum)
+                return Convert.ToInt64(item, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
+            if (item is bool b)
+                return b ? "true" : "false";
+            if (IsNumber(item))
+                return ((IFormattable)item).ToString(null, CultureInfo.InvariantCulture);
+
+            return "\"" + item.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+        }
+    }
+}

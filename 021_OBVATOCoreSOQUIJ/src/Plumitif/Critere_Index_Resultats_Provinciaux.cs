@@ -1,0 +1,11 @@
+namespace OBVATO.Core.SOQUIJ.Plumitif
+{
+    /// <summary>
+    /// Criteria of the provincial index resultats operation. The program reads the dockets through the REST
+    /// service (BTSoquijPlumitif); this contract only completes the older service interfaces.
+    /// </summary>
+    [System.Runtime.Serialization.DataContractAttribute(Name = "Critere_Index_Resultats_Provinciaux", Namespace = "http://schemas.datacontract.org/2004/07/swPlumitifs.Provinciaux")]
+    public partial class Critere_Index_Resultats_Provinciaux
+    {
+    }
+}
