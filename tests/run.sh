@@ -10,8 +10,9 @@ out=$(mktemp)
 mono "$runner" tests/OBVATO.Tests/bin/Release/net48/OBVATO.Tests.dll -noappdomain -parallel none 2>&1 | tee "$out"
 rc=${PIPESTATUS[0]}
 line=$(grep -E 'Total: [0-9]+' "$out" | tail -1)
-total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$line"); errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$line")
-failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$line"); skipped=$(sed -E 's/.*Skipped: ([0-9]+).*/\1/' <<<"$line")
-if [ -z "$line" ]; then total=0; errors=1; failed=0; skipped=0; fi
-echo "$((total - failed - errors - skipped)) passed, $((failed + errors)) failed"
+num() { local v; v=$(grep -oE "$1: [0-9]+" <<<"$line" | grep -oE '[0-9]+'); echo "${v:-0}"; }
+total=$(num Total); errors=$(num Errors); failed=$(num Failed); skipped=$(num Skipped)
+passed=$((total - failed - errors - skipped))
+if [ "$total" -eq 0 ]; then errors=$((errors + 1)); fi   # no test ran: the run failed
+echo "$passed passed, $((failed + errors)) failed"
 [ "$rc" -eq 0 ] && [ $((failed + errors)) -eq 0 ]

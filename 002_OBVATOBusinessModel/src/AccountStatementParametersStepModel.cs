@@ -4,7 +4,6 @@ using OBVATO.Utilities;
 using OBVATO.Core.BusinessTools.Financial;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Business.Model;
-using OBVATO.Models;
 using OBVATO.Utilities.Security;
 using OBVATO.Classes;
 using OBVATO.Utilities.Serialization;

@@ -7,7 +7,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Core.BusinessTools.Ledger;
-using OBVATO.Translation;
 using OBVATO.Core.BusinessTools.Financial;
 using OBVATO.Utilities.Serialization;
 using OBVATO.Classes;

@@ -5,7 +5,6 @@ using OBVATO.Utilities;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.WorkflowTools;
-using OBVATO.Log;
 using System.Linq;
 using OBVATO.Classes;
 using OBVATO.Core.Filter;

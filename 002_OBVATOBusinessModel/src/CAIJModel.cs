@@ -1,4 +1,3 @@
-using OBVATO.CAIJ.BusinessTools;
 using OBVATO.Core.CAIJ;
 using OBVATO.Utilities;
 using OBVATO.Web.CoreContext;

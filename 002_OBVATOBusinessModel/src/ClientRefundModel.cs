@@ -10,7 +10,6 @@ using OBVATO.Core.MetaData;
 using OBVATO.Core.DataObjects.Validation;
 using OBVATO.Core.Tools.Mail;
 using OBVATO.Core.BusinessTools;
-using OBVATO.Core.DataObjects.Storage;
 using System.IO;
 using OBVATO.Core.DataObjects.Reporting;
 using OBVATO.Utilities.Extensions;
@@ -18,8 +17,6 @@ using OBVATO.Utilities.Helpers;
 using OBVATO.RENBEDOR.DataObjects;
 using OBVATO.Core.MultiEntities;
 using System.Globalization;
-using OBVATO.Core.BusinessTools.Parameters;
-using OBVATO.Core.Helpers;
 
 namespace OBVATO.Business.Model
 {

@@ -1,9 +1,5 @@
 using System;
 using OBVATO.Consigno;
-using OBVATO.Consigno.Exceptions;
-using OBVATO.Consigno.Models.API.Project;
-using OBVATO.Consigno.Models.API.Project.Front;
-using OBVATO.Consigno.Requests;
 using OBVATO.Core.BusinessConnect.Interfaces;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.CAIJCreditCard;
@@ -20,7 +16,6 @@ using OBVATO.Core.ViewObjects;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Observer;
-using OBVATO.Web.CSRSec;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;

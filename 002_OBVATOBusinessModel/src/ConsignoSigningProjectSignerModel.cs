@@ -1,10 +1,9 @@
-using OBVATO.Consigno; using OBVATO.Consigno.Exceptions; using OBVATO.Consigno.Models.API.Project;
-using OBVATO.Consigno.Models.API.Project.Front; using OBVATO.Consigno.Requests;
+using OBVATO.Consigno;
 using OBVATO.Core.BusinessConnect.Interfaces; using OBVATO.Core.BusinessTools; using OBVATO.Core.CAIJCreditCard; using OBVATO.Core.SYRANOR;
 using OBVATO.Core.DataObjects; using OBVATO.Core.DAL; using OBVATO.Core.Filter; using OBVATO.Core.Filter.QueryBuilders; using OBVATO.Core.Formatters;
 using OBVATO.Core.Identifiers; using OBVATO.Core.MetaData; using OBVATO.Core.Profile.CoreObjects; using OBVATO.Core.ViewObjects;
 using OBVATO.Utilities; using OBVATO.Utilities.Extensions; using OBVATO.Utilities.Observer;
-using OBVATO.Web.CSRSec; using System; using System.Collections.Generic; using System.Configuration; using System.Data;
+using System; using System.Collections.Generic; using System.Configuration; using System.Data;
 using System.Linq; using System.Xml;
 
 namespace OBVATO.Business.Model

@@ -7,7 +7,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 using OBVATO.RENBEDOR;
 using OBVATO.RENBEDOR.BusinessTool;
-using OBVATO.RENBEDOR.Classes;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 

@@ -1,7 +1,6 @@
 using System;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
-using OBVATO.Core.Utilities;
 
 namespace OBVATO.Business.Model
 {

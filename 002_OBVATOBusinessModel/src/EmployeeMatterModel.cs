@@ -1,4 +1,3 @@
-using OBVATO.BusinessConnect.Classes;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;

@@ -9,7 +9,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core;
 using OBVATO.Core.Validation;
-using OBVATO.Core.Types.Document;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using OBVATO.ValriRio.Fields;

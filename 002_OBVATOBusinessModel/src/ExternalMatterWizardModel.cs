@@ -1,4 +1,3 @@
-using OBVATO.BusinessEntities.Matters;
 using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;

@@ -1,5 +1,4 @@
 using System;
-using OBVATO.Consigno.Core;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;

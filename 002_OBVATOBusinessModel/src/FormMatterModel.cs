@@ -1,5 +1,4 @@
 using OBVATO.Business.Model.ValidationManagers;
-using OBVATO.BusinessConnect.Classes;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;

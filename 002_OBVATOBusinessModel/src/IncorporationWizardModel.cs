@@ -10,7 +10,6 @@ using OBVATO.Core.ThirdParty.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using OBVATO.Core.Incorporation;
-using OBVATO.Core.Notification;
 
 namespace OBVATO.Business.Model
 {

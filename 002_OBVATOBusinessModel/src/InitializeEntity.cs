@@ -1,7 +1,6 @@
 using OBVATO.Core.EmailManager;
 using OBVATO.Core.Infrastructure;
 using OBVATO.Core.Infrastructure.Configuration;
-using OBVATO.Core.Logging;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities.Extensions;
 using System;

@@ -1,4 +1,3 @@
-using OBVATO.BusinessEntities.Diaries.Invoices;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;

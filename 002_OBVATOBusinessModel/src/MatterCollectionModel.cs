@@ -2,7 +2,6 @@ using System.Linq;
 
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
-using OBVATO.Core.Utilities;
 using OBVATO.Utilities;
 using OBVATO.Core.BusinessTools;
 

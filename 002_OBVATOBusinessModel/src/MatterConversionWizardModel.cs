@@ -3,7 +3,6 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Language;
 using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using OBVATO.Business.Client;
 using OBVATO.Core.DataObjects;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using OBVATO.Business.Client;
 using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;

@@ -976,6 +976,18 @@ namespace OBVATO.Business.Model {
             }
         }
         
+        public static string ErrorNoInfoBureau {
+            get {
+                return ResourceManager.GetString("ErrorNoInfoBureau", resourceCulture);
+            }
+        }
+        
+        public static string ErrorNoMatterType {
+            get {
+                return ResourceManager.GetString("ErrorNoMatterType", resourceCulture);
+            }
+        }
+        
         public static string ErrorNoMatterResponsible {
             get {
                 return ResourceManager.GetString("ErrorNoMatterResponsible", resourceCulture);

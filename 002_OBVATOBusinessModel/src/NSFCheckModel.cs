@@ -7,7 +7,6 @@ using OBVATO.Core.DataObjects.Validation;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Tools.Mail;
-using OBVATO.Core.DataObjects.Storage;
 using OBVATO.Core.DataObjects.Reporting;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Utilities.Helpers;

@@ -5,7 +5,6 @@ using OBVATO.Core;
 using OBVATO.Core.Filter;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
-using OBVATO.Core.BusinessTools.Dalvirel;
 
 namespace OBVATO.Business.Model
 {

@@ -5,7 +5,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Classes;
 using OBVATO.Core.ESCompatibility.Web.Services;
 using OBVATO.Web.CoreContext;
-using OBVATO.Web.CoreContext.Models;
 using OBVATO.Core;
 
 namespace OBVATO.Business.Model

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Localization;
 using OBVATO.Business.Model.Helper;
 using OBVATO.Core.BusinessTools;
 

@@ -1,5 +1,4 @@
 using System;
-using OBVATO.Core.Benchmark.MetaData;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;

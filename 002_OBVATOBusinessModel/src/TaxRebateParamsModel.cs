@@ -8,7 +8,6 @@ using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.MetaData;
-using OBVATO.Core.DocGenerator.DataObjects.MetaData;
 using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Business.Model

@@ -10,7 +10,6 @@ using OBVATO.Utilities.Helpers;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.MetaData;
-using OBVATO.Core.DocGenerator.DataObjects.MetaData;
 using OBVATO.Core.BusinessTools.DocGenerator;
 using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Business.Model;

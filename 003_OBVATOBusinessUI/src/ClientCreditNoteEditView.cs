@@ -14,7 +14,6 @@ using System.Windows;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using OBVATO.Core.DocGenerator;
-using OBVATO.Business.UI.Ledger;
 using OBVATO.Core.Utils;
 using OBVATO.Core.UI.Controls;
 using OBVATO.Reporting;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
-using OBVATO.Utilities.Extensions.ObjectExtension;
+using static OBVATO.Utilities.Extensions.ObjectExtension;
 
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;

@@ -15,7 +15,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.Reporting;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
-using OBVATO.Core.UI.Validation;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;

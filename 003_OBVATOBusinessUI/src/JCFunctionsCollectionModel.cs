@@ -366,7 +366,7 @@ namespace OBVATO.Business.UI {
 
             // A company that is already an active shareholder cannot take a function here. The
             // same rule is applied in CanExecuteAddItem.
-            if (corpoActorExist && newItem.Actor.Type == ActorType.Company) {
+            if (corpoActorExist && newItem.Actor.Type == ActorType.Moral) {
                 return null;
             }
 
@@ -410,7 +410,7 @@ namespace OBVATO.Business.UI {
                 if (Corpo != null) {
                     var corpoActor = BTCorpo.GetShareholders(Corpo).FirstOrDefault(x => x.ActorId == actor.Id && !x.End.HasValue);
 
-                    if (corpoActor != null && actor.Type == ActorType.Company) {
+                    if (corpoActor != null && actor.Type == ActorType.Moral) {
                         return false;
                     }
                 }

@@ -71,7 +71,7 @@ namespace OBVATO.Business.UI {
                     }
 
                     //Compagnie.
-                } else if (indexedActor.Type == ActorType.Company) {
+                } else if (indexedActor.Type == ActorType.Moral) {
                     if (isEnded) {
                         return Singleton<JCCoreResource>.Instance.Dictionary["CompanyInactiveIcon"] as Style;
                     } else {

@@ -477,8 +477,8 @@ namespace OBVATO.Business.UI
             {
                 // Each actor type needs its own read permission. Without it, no preview model is
                 // returned and the preview pane is cleared.
-                if ((actor.Type == ActorType.Person && !Singleton<PermissionManager>.Instance.HasAccess(-1103, 1, Context)) ||
-                    (actor.Type == ActorType.Company && !Singleton<PermissionManager>.Instance.HasAccess(-1102, 1, Context)) ||
+                if ((actor.Type == ActorType.Physical && !Singleton<PermissionManager>.Instance.HasAccess(-1103, 1, Context)) ||
+                    (actor.Type == ActorType.Moral && !Singleton<PermissionManager>.Instance.HasAccess(-1102, 1, Context)) ||
                     (actor.Type == ActorType.StateEntity && !Singleton<PermissionManager>.Instance.HasAccess(-1104, 1, Context)))
                 {
                     return null;

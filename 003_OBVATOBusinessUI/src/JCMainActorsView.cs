@@ -204,7 +204,7 @@ namespace OBVATO.Business.UI
                     else if(m_AllowedActorTypes == AllowedActorTypes.PhysicalActors)
                     {
                         crit = new Criteria();
-                        crit.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Type, ActorType.Person));
+                        crit.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Type, ActorType.Physical));
                         actorMenyType = ActorMenuType.PhysicalActor;
                     }
 

@@ -459,9 +459,8 @@ namespace OBVATO.Business.UI
                 return;
             }
 
-            Tuple<TemplateInfo, string>[] filesInfos = null;
-
-            string[] urls = BTLicensing.GetTimetableTemplateLibraryURL(Context, out filesInfos);
+            Tuple<TemplateInfo, string>[] filesInfos = GetTemplateUpdates();
+            string[] urls = filesInfos?.Select(x => x.Item2).ToArray();
             if (urls == null || filesInfos == null)
             {
                 // No update made available from server.
@@ -504,6 +503,16 @@ namespace OBVATO.Business.UI
             {
                 JCMsgBox.ShowError(LicensingStrings.ErrFailedToUpdateTemplates);
             }
+        }
+
+        /// <summary>
+        /// The template libraries the server offers (name and version, download address); null
+        /// when it offers none. A derived list of other templates asks for its own library.
+        /// </summary>
+        protected virtual Tuple<TemplateInfo, string>[] GetTemplateUpdates()
+        {
+            Tuple<TemplateInfo, string>[] filesInfos;
+            return BTLicensing.GetTimetableTemplateLibraryURL(Context, out filesInfos) != null ? filesInfos : null;
         }
 
         private bool CanExecuteUpdateSysTemplatesCmd(object parameter)

@@ -184,7 +184,7 @@ namespace OBVATO.Business.UI
             {
                 // Set only on this close path, after the status was OK.
                 m_SupressDirtyNotification = true;
-                ContainerManager.CloseContainer(confirmationRequested: true);
+                ContainerManager.CloseContainer(dialogResult: true);
             }
             return true;
         }

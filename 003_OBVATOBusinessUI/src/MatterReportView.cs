@@ -23,7 +23,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using OBVATO.Core.Types;
 using OBVATO.Core.UI.Models;
-using OBVATO.Core.UI.Run;
 using OBVATO.Core.Utils;
 using OBVATO.DataImporter;
 using OBVATO.ImportExport;

@@ -4,7 +4,4 @@
 namespace OBVATO.Business.UI.BTonline { }
 namespace OBVATO.Business.UI.BusinessReport.ES { }
 namespace OBVATO.Business.UI.Converters { }
-namespace OBVATO.Business.UI.DataView { }
 namespace OBVATO.Business.UI.FinanceEdit { }
-namespace OBVATO.Business.UI.Ledger { }
-namespace OBVATO.Business.UI.Reporting { }

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Newtonsoft.Json;
 using OBVATO.Core.DocGenerator;
-using OBVATO.Business.UI.Ledger;
 
 namespace OBVATO.Business.UI
 {

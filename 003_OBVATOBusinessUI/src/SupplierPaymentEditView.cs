@@ -9,7 +9,6 @@ using OBVATO.Business.Model;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.MetaData;
 using System.Collections.ObjectModel;
-using OBVATO.Business.UI.Reporting;
 using System.Windows;
 
 namespace OBVATO.Business.UI

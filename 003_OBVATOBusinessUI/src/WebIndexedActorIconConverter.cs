@@ -79,7 +79,7 @@ namespace OBVATO.Business.UI
 						}
 					}
 				}
-				else if (actor.Type == ActorType.Company)
+				else if (actor.Type == ActorType.Moral)
 				{
 					if (bInactive)
 						return Singleton<JCCoreResource>.Instance.Dictionary["CompanyInactiveIcon"] as Style;

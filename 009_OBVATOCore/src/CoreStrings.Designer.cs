@@ -937,6 +937,21 @@ namespace OBVATO.Core
             get { return ResourceManager.GetString("EntityInviteStatusSent", resourceCulture); }
         }
 
+        public static string ErrActivityAssigneeActorEmpty
+        {
+            get { return ResourceManager.GetString("ErrActivityAssigneeActorEmpty", resourceCulture); }
+        }
+
+        public static string ErrActivityCodeMappingNameEmpty
+        {
+            get { return ResourceManager.GetString("ErrActivityCodeMappingNameEmpty", resourceCulture); }
+        }
+
+        public static string ErrActivityDefinitionOutlayInUse
+        {
+            get { return ResourceManager.GetString("ErrActivityDefinitionOutlayInUse", resourceCulture); }
+        }
+
         public static string ErrAlreadySubMatter
         {
             get { return ResourceManager.GetString("ErrAlreadySubMatter", resourceCulture); }
@@ -990,6 +1005,36 @@ namespace OBVATO.Core
         public static string ErrExternalOutlayConvertionMatterNumber
         {
             get { return ResourceManager.GetString("ErrExternalOutlayConvertionMatterNumber", resourceCulture); }
+        }
+
+        public static string ErrGLAccountCategoryEmpty
+        {
+            get { return ResourceManager.GetString("ErrGLAccountCategoryEmpty", resourceCulture); }
+        }
+
+        public static string ErrGLAccountInactiveBalance
+        {
+            get { return ResourceManager.GetString("ErrGLAccountInactiveBalance", resourceCulture); }
+        }
+
+        public static string ErrGLAccountNameEmpty
+        {
+            get { return ResourceManager.GetString("ErrGLAccountNameEmpty", resourceCulture); }
+        }
+
+        public static string ErrGLAccountNumberEmpty
+        {
+            get { return ResourceManager.GetString("ErrGLAccountNumberEmpty", resourceCulture); }
+        }
+
+        public static string ErrGLAccountNumberExist
+        {
+            get { return ResourceManager.GetString("ErrGLAccountNumberExist", resourceCulture); }
+        }
+
+        public static string ErrGLAccountSystemInactive
+        {
+            get { return ResourceManager.GetString("ErrGLAccountSystemInactive", resourceCulture); }
         }
 
         public static string ErrLedgerAlreadyCanceled
@@ -1087,6 +1132,16 @@ namespace OBVATO.Core
             get { return ResourceManager.GetString("ErrPostingAccountTransDateConcilied", resourceCulture); }
         }
 
+        public static string ErrPostingDebitCredit
+        {
+            get { return ResourceManager.GetString("ErrPostingDebitCredit", resourceCulture); }
+        }
+
+        public static string ErrPostingTransactionEmpty
+        {
+            get { return ResourceManager.GetString("ErrPostingTransactionEmpty", resourceCulture); }
+        }
+
         public static string ErrSaveStatus
         {
             get { return ResourceManager.GetString("ErrSaveStatus", resourceCulture); }
@@ -1100,6 +1155,16 @@ namespace OBVATO.Core
         public static string ErrShareTransactionDateRange
         {
             get { return ResourceManager.GetString("ErrShareTransactionDateRange", resourceCulture); }
+        }
+
+        public static string ErrStenographyCodeDuplicate
+        {
+            get { return ResourceManager.GetString("ErrStenographyCodeDuplicate", resourceCulture); }
+        }
+
+        public static string ErrStenographyCodeEmpty
+        {
+            get { return ResourceManager.GetString("ErrStenographyCodeEmpty", resourceCulture); }
         }
 
         public static string ErrSubMatterBureau
@@ -1135,6 +1200,11 @@ namespace OBVATO.Core
         public static string ErrTransactionNoMainBankRef
         {
             get { return ResourceManager.GetString("ErrTransactionNoMainBankRef", resourceCulture); }
+        }
+
+        public static string ErrTransactionNumberEmpty
+        {
+            get { return ResourceManager.GetString("ErrTransactionNumberEmpty", resourceCulture); }
         }
 
         public static string ErrTransactionPostingsBalance
@@ -1322,9 +1392,34 @@ namespace OBVATO.Core
             get { return ResourceManager.GetString("ErrorGuideMoreThanOne", resourceCulture); }
         }
 
+        public static string ErrorInfoBureauActorEmpty
+        {
+            get { return ResourceManager.GetString("ErrorInfoBureauActorEmpty", resourceCulture); }
+        }
+
+        public static string ErrorInfoBureauCurrencyEmpty
+        {
+            get { return ResourceManager.GetString("ErrorInfoBureauCurrencyEmpty", resourceCulture); }
+        }
+
+        public static string ErrorInfoBureauIdentifiantEmpty
+        {
+            get { return ResourceManager.GetString("ErrorInfoBureauIdentifiantEmpty", resourceCulture); }
+        }
+
         public static string ErrorInvoiceWithPayment
         {
             get { return ResourceManager.GetString("ErrorInvoiceWithPayment", resourceCulture); }
+        }
+
+        public static string ErrorJudicialDistrictCodeEmpty
+        {
+            get { return ResourceManager.GetString("ErrorJudicialDistrictCodeEmpty", resourceCulture); }
+        }
+
+        public static string ErrorJudicialDistrictNameEmpty
+        {
+            get { return ResourceManager.GetString("ErrorJudicialDistrictNameEmpty", resourceCulture); }
         }
 
         public static string ErrorLastNameNotSpecified
@@ -1360,6 +1455,11 @@ namespace OBVATO.Core
         public static string ErrorNoCreditTypes
         {
             get { return ResourceManager.GetString("ErrorNoCreditTypes", resourceCulture); }
+        }
+
+        public static string ErrorNumberExpressionSequenceMissing
+        {
+            get { return ResourceManager.GetString("ErrorNumberExpressionSequenceMissing", resourceCulture); }
         }
 
         public static string ErrorPublishedFileNameEmpty

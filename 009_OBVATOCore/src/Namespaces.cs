@@ -1,7 +1,7 @@
 // The namespaces that files of the program import (using) and that hold none of the program's types:
 // an import of a namespace that no file declares does not compile, so each is declared here, empty.
-// Left out: a namespace whose name is also a type's name, or the name of another namespace that code
-// of the enclosing namespaces writes partly qualified (e.g. Utilities.X for OBVATO.Utilities.X): it would hide it.
+// Left out: a namespace whose name is also the name of a type, of an alias or of another namespace that
+// code inside the enclosing namespaces uses by its simple name (e.g. Task, Logging.Logger): it would hide it.
 namespace OBVATO.Core.API.DataObjects { }
 namespace OBVATO.Core.AccessControl { }
 namespace OBVATO.Core.ActionTracking { }
@@ -15,8 +15,6 @@ namespace OBVATO.Core.Analytics { }
 namespace OBVATO.Core.ApplicationService { }
 namespace OBVATO.Core.ArchivingTools { }
 namespace OBVATO.Core.ArteIntf { }
-namespace OBVATO.Core.Attribute { }
-namespace OBVATO.Core.Attributes { }
 namespace OBVATO.Core.AttributesCommon { }
 namespace OBVATO.Core.AttributesCommon.Workflow { }
 namespace OBVATO.Core.Auditing { }
@@ -75,7 +73,6 @@ namespace OBVATO.Core.BusinessTools.Financial { }
 namespace OBVATO.Core.BusinessTools.ImportExport { }
 namespace OBVATO.Core.BusinessTools.IndexedXXX { }
 namespace OBVATO.Core.BusinessTools.Intervenant { }
-namespace OBVATO.Core.BusinessTools.Invoice { }
 namespace OBVATO.Core.BusinessTools.JaltetroIntegration { }
 namespace OBVATO.Core.BusinessTools.Ledger.Processing { }
 namespace OBVATO.Core.BusinessTools.Ledger.Reconciliation { }
@@ -90,7 +87,6 @@ namespace OBVATO.Core.BusinessTools.Reporting.Model { }
 namespace OBVATO.Core.BusinessTools.Search { }
 namespace OBVATO.Core.BusinessTools.SearchEngine { }
 namespace OBVATO.Core.BusinessTools.Security { }
-namespace OBVATO.Core.BusinessTools.Storage.DataAccess { }
 namespace OBVATO.Core.BusinessTools.SystemIntegrity { }
 namespace OBVATO.Core.BusinessTools.TaskScheduling { }
 namespace OBVATO.Core.BusinessTools.Time { }
@@ -109,15 +105,12 @@ namespace OBVATO.Core.Camera.Common { }
 namespace OBVATO.Core.CaseManagement.BO { }
 namespace OBVATO.Core.Catalog { }
 namespace OBVATO.Core.Class.Security { }
-namespace OBVATO.Core.Classes.DataObjects { }
 namespace OBVATO.Core.Classification { }
 namespace OBVATO.Core.ClientContext { }
 namespace OBVATO.Core.ClientTransactions { }
 namespace OBVATO.Core.Cloning { }
 namespace OBVATO.Core.CollectionExtension { }
-namespace OBVATO.Core.CollectionView { }
 namespace OBVATO.Core.Collections { }
-namespace OBVATO.Core.Commands { }
 namespace OBVATO.Core.Common { }
 namespace OBVATO.Core.Communication { }
 namespace OBVATO.Core.Communication.Email { }
@@ -134,7 +127,6 @@ namespace OBVATO.Core.Contacts.BusinessTools { }
 namespace OBVATO.Core.Contacts.DataObjects { }
 namespace OBVATO.Core.ContextAccess { }
 namespace OBVATO.Core.Controller.Ledger.Reports { }
-namespace OBVATO.Core.Controls { }
 namespace OBVATO.Core.Converters { }
 namespace OBVATO.Core.CoreApp { }
 namespace OBVATO.Core.CoreContext { }
@@ -180,7 +172,6 @@ namespace OBVATO.Core.DataObjects.Attributes { }
 namespace OBVATO.Core.DataObjects.BufferedReader { }
 namespace OBVATO.Core.DataObjects.Buildable { }
 namespace OBVATO.Core.DataObjects.Calendar { }
-namespace OBVATO.Core.DataObjects.Clone { }
 namespace OBVATO.Core.DataObjects.Code.ScanProject { }
 namespace OBVATO.Core.DataObjects.Comparers { }
 namespace OBVATO.Core.DataObjects.Compose.Operators { }
@@ -236,8 +227,6 @@ namespace OBVATO.Core.DataObjects.SQLHelpers.Cache { }
 namespace OBVATO.Core.DataObjects.Script { }
 namespace OBVATO.Core.DataObjects.SpecializedRea { }
 namespace OBVATO.Core.DataObjects.SpecializedRea.AdministrationBuilders { }
-namespace OBVATO.Core.DataObjects.String { }
-namespace OBVATO.Core.DataObjects.String.General { }
 namespace OBVATO.Core.DataObjects.Suggestions { }
 namespace OBVATO.Core.DataObjects.Suggestions.Retrievers { }
 namespace OBVATO.Core.DataObjects.Test { }
@@ -261,7 +250,6 @@ namespace OBVATO.Core.Delegation { }
 namespace OBVATO.Core.Delegation.UpdaterEntityTables { }
 namespace OBVATO.Core.Diagnostics.SysConfig { }
 namespace OBVATO.Core.Dialogs { }
-namespace OBVATO.Core.Directory { }
 namespace OBVATO.Core.Display { }
 namespace OBVATO.Core.DistributedLogObjects { }
 namespace OBVATO.Core.DocGenerator.Builder { }
@@ -310,7 +298,6 @@ namespace OBVATO.Core.ErrorServices { }
 namespace OBVATO.Core.Errors { }
 namespace OBVATO.Core.Evaluation { }
 namespace OBVATO.Core.EventArguments { }
-namespace OBVATO.Core.EventManager { }
 namespace OBVATO.Core.Export { }
 namespace OBVATO.Core.ExporterFiles { }
 namespace OBVATO.Core.Expressions { }
@@ -368,7 +355,6 @@ namespace OBVATO.Core.KeysInPreferences { }
 namespace OBVATO.Core.Language { }
 namespace OBVATO.Core.Law.DataObjects { }
 namespace OBVATO.Core.Layout { }
-namespace OBVATO.Core.Ledger { }
 namespace OBVATO.Core.LedgerModules { }
 namespace OBVATO.Core.LicenseManagement { }
 namespace OBVATO.Core.LicenseManagement.DataObjects { }
@@ -379,8 +365,6 @@ namespace OBVATO.Core.Licensing.Tools { }
 namespace OBVATO.Core.Linq { }
 namespace OBVATO.Core.ListControl { }
 namespace OBVATO.Core.Localisation { }
-namespace OBVATO.Core.Localization { }
-namespace OBVATO.Core.Localization.Implementation { }
 namespace OBVATO.Core.Locking { }
 namespace OBVATO.Core.Login { }
 namespace OBVATO.Core.Logon.Domains { }
@@ -409,7 +393,6 @@ namespace OBVATO.Core.Metadata { }
 namespace OBVATO.Core.Methods { }
 namespace OBVATO.Core.Migration { }
 namespace OBVATO.Core.Milestones { }
-namespace OBVATO.Core.Model.Jaltetro { }
 namespace OBVATO.Core.ModelProviders { }
 namespace OBVATO.Core.Models { }
 namespace OBVATO.Core.ModuleManagement { }
@@ -417,10 +400,8 @@ namespace OBVATO.Core.Modules { }
 namespace OBVATO.Core.MultiEntities.BusinessTools.infrastructure { }
 namespace OBVATO.Core.MultiEntities.BusinessTools.utils { }
 namespace OBVATO.Core.MultiEntities.DCs { }
-namespace OBVATO.Core.MultiEntities.DataAccess.Schema { }
 namespace OBVATO.Core.MultiEntities.FormulaTokens { }
 namespace OBVATO.Core.MultiEntities.ScheduledJobs { }
-namespace OBVATO.Core.Notification { }
 namespace OBVATO.Core.ObjectInheritances { }
 namespace OBVATO.Core.Ontario.Litigation { }
 namespace OBVATO.Core.Ontario.SCJ { }
@@ -434,7 +415,6 @@ namespace OBVATO.Core.PerformOperations { }
 namespace OBVATO.Core.Permission { }
 namespace OBVATO.Core.PersonsAndOrganizations { }
 namespace OBVATO.Core.Plugins { }
-namespace OBVATO.Core.Predicate { }
 namespace OBVATO.Core.Preferences { }
 namespace OBVATO.Core.Processing { }
 namespace OBVATO.Core.Processing.DataObjects { }
@@ -477,8 +457,6 @@ namespace OBVATO.Core.SSO { }
 namespace OBVATO.Core.SYRANOR { }
 namespace OBVATO.Core.Sage { }
 namespace OBVATO.Core.Schedule { }
-namespace OBVATO.Core.Search { }
-namespace OBVATO.Core.Search.Range { }
 namespace OBVATO.Core.SearchANN { }
 namespace OBVATO.Core.SearchEngine { }
 namespace OBVATO.Core.SearchProvider.Filter { }
@@ -512,7 +490,6 @@ namespace OBVATO.Core.SubscriptionManagement { }
 namespace OBVATO.Core.SubscriptionManagement.DataObjects { }
 namespace OBVATO.Core.Synchronisation { }
 namespace OBVATO.Core.SystemParameter { }
-namespace OBVATO.Core.Task { }
 namespace OBVATO.Core.Templates { }
 namespace OBVATO.Core.ThirdPartiesIntegrations { }
 namespace OBVATO.Core.ThirdPartiesIntegrations.LexisNexis { }
@@ -562,3 +539,4 @@ namespace OBVATO.Core.Workflow.DataObjects { }
 namespace OBVATO.Core.WorkflowTools { }
 namespace OBVATO.Core.Wrappers { }
 namespace OBVATO.Core.XPGM { }
+namespace OBVATO.Core.DataAccess.DBAccess { }

@@ -147,6 +147,10 @@ namespace OBVATO.Core
         Default = 0,
         
         WPF = 1,
+        
+        CompiledReport = 2,
+        
+        Wpf = WPF,
     }
 }
 
@@ -217,6 +221,10 @@ namespace OBVATO.Core.BusinessTools
         Rename = 2,
         
         NewVersion = 3,
+        
+        LocalCopy = 4,
+        
+        Temporary = 5,
     }
 }
 

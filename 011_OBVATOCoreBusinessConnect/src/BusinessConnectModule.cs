@@ -12,6 +12,7 @@ using System.Text;
 using OBVATO.Core.BusinessTools;
 using System.Security.Cryptography;
 using System.Reflection;
+using Module = OBVATO.Core.DataObjects.Module;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Classes;
 

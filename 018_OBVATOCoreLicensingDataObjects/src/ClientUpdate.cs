@@ -3,6 +3,7 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Licensing.DataAccess;
 using OBVATO.Core.Licensing.DataObjects;
+using OBVATO.Core.Licensing.LicenseObjects;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;

@@ -3,6 +3,7 @@ using OBVATO.Utilities.Extensions;
 using OBVATO.Core.Filter;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Licensing.DataAccess;
+using OBVATO.Core.DataProvider;
 using OBVATO.Utilities.Logging;
 
 namespace OBVATO.Core.Licensing.DataObjects

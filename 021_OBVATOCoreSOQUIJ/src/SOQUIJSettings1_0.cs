@@ -1,5 +1,4 @@
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.MetaData;
 
 using System;
 

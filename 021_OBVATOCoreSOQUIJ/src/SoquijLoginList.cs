@@ -1,4 +1,4 @@
-using OBVATO.Core.MetaData;
+using OBVATO.Core;
 using System.Collections.Generic;
 
 namespace OBVATO.Core.SOQUIJ

@@ -342,7 +342,7 @@ namespace OBVATO.Core.UI
         {
             obj.SetValue(ControlUniqueTagProperty, value);
         }
-        public static string GetControlUniqueTag(DependencyObject obj)
+        public static string GetControlUniqueTag(this DependencyObject obj)
         {
             return (string)obj.GetValue(ControlUniqueTagProperty);
         }

@@ -180,7 +180,7 @@ namespace OBVATO.Core.UI
                         // A North American address offers conversion to international, and the
                         // reverse. The NA field and handler names are crossed with what they
                         // convert to, so check the handler before renaming.
-                        if (Data.Format == AddressFormat.NorthAmerican)
+                        if (Data.Format == AddressFormat.NorthAmerica)
                         {
                             if (m_ConvertToNAButton == null)
                             {

@@ -95,9 +95,9 @@ namespace OBVATO.Core.UI
             // Loads every definition whose classification system is not the minute book section;
             // the second criterion is needed because a NotEquals comparison does not match a null
             // system id.
-            crits1.Add(new Criterion(ListEntity.CLASSIFICATION_DEF, ClassificationDefAttributes.CLASSIFICATION_SYSTEM_ID, ClassificationSystemIds.MinuteBookSection, Criterion.Operators.NotEquals),
+            crits1.Add(new Criterion(ListEntity.CLASSIFICATION_DEF, ClassificationDefAttributes.SystemId, ClassificationSystemIds.MinuteBookSection, Criterion.Operators.NotEquals),
                 Criteria.LogicalOperartors.Or);
-            crits1.Add(new Criterion(ListEntity.CLASSIFICATION_DEF, ClassificationDefAttributes.CLASSIFICATION_SYSTEM_ID, null, Criterion.Operators.IsNull),
+            crits1.Add(new Criterion(ListEntity.CLASSIFICATION_DEF, ClassificationDefAttributes.SystemId, null, Criterion.Operators.IsNull),
                 Criteria.LogicalOperartors.Or);
             // The OR pair is wrapped in its own Criteria so that it forms one grouped condition
             // inside the main criteria.

@@ -99,7 +99,7 @@ namespace OBVATO.Core.UI
         // link of this class id.
         ClassificationItemCollection classIdCollection = new ClassificationItemCollection(null);
 
-        classIdCollection.Load(new Criterion(ListEntity.ClassificationItem, ClassificationItemAttributes.ParentId, Definition.Id), 0, 0);
+        classIdCollection.Load(new Criterion(ListEntity.ClassificationItem, ClassificationItemAttributes.ClassificationDefId, Definition.Id), 0, 0);
         Dictionary<int, ClassificationItem> items = classIdCollection.GetFlatDictionaryItems();
 
         if (items.Any())
@@ -109,7 +109,7 @@ namespace OBVATO.Core.UI
           // Get all custom attribute that will be removed.
           Criteria criteria = new Criteria();
           criteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ObjectClassId, available.ObjectClassId));                   // And
-          criteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.Id, items.Select(x => x.Value.Id).ToArray(), Criterion.Operators.IsIn), Criteria.LogicalOperartors.And);  // Is contained in the 'items' dictionnary.
+          criteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationItemId, items.Select(x => x.Value.Id).ToArray(), Criterion.Operators.IsIn), Criteria.LogicalOperartors.And);  // Is contained in the 'items' dictionnary.
 
           customAttributeCollection.Load(criteria, 0, 0);
           if (customAttributeCollection.Any())

@@ -1,5 +1,4 @@
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Utilities;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -64,6 +64,7 @@ namespace OBVATO.Core.UI
 		private object m_NewItem;
 
 		private ICommand m_OpenItemCommand;
+		private ICommand m_EditItemCommand;
 		private ICommand m_AddItemCommand;
 		private ICommand m_RemoveItemCommand;
 		private ICommand m_DeleteItemCommand;
@@ -152,6 +153,14 @@ namespace OBVATO.Core.UI
 		protected virtual bool FiltersInView
 		{
 			get { return true; }
+		}
+
+		/// <summary>
+		/// Whether the view follows its collection (between AttachCollection and DetachCollection).
+		/// </summary>
+		public bool CollectionIsAttached
+		{
+			get { return m_IsAttached; }
 		}
 
 		/// <summary>
@@ -1106,6 +1115,14 @@ namespace OBVATO.Core.UI
 		}
 
 		/// <summary>
+		/// Adds a column with the edit button of each row (it opens the row's item).
+		/// </summary>
+		protected void AddEditItemCommand()
+		{
+			ColumnDefinitions.Add(new JCCommandColumnDefinition(EditItemCommand) { Width = 30 });
+		}
+
+		/// <summary>
 		/// Extra toolbar entries: commands, command lists or creators of controls.
 		/// </summary>
 		public ObservableCollection<object> ToolbarCommandDefinitions
@@ -1145,6 +1162,19 @@ namespace OBVATO.Core.UI
 					m_OpenItemCommand = value;
 					NotifyPropertyChanged("OpenItemCommand");
 				}
+			}
+		}
+
+		/// <summary>
+		/// Opens the item of a row (the edit button of the row's column).
+		/// </summary>
+		public ICommand EditItemCommand
+		{
+			get
+			{
+				if (m_EditItemCommand == null)
+					m_EditItemCommand = new NamedRelayCommand(UIStrings.ToolTipEdit, x => { if (x != null) SelectedItem = x; ExecuteOpenItem(x); }, x => CanExecuteOpenItem(x)) { IconResourceKey = "EditButton" };
+				return m_EditItemCommand;
 			}
 		}
 

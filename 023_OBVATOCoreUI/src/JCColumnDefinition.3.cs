@@ -14,7 +14,7 @@ namespace OBVATO.Core.UI
       #region Initialization
 
       public JCColumnDefinition(string name, string bindingName, JCColumnDefinition.ColumnType type,
-                        bool canBeFiltered, bool isCustomFilter, IValueConverter converter, object converterParameter)
+                        bool canBeFiltered = false, bool isCustomFilter = false, IValueConverter converter = null, object converterParameter = null)
       {
          Name = name;
          BindingName = bindingName;

@@ -281,6 +281,14 @@ namespace OBVATO.Core.UI
 		}
 
 		/// <summary>
+		/// Shows the window modally (the form with the window's type).
+		/// </summary>
+		public bool ShowModal<T>(T window, string title, FrameworkElement content, Object dataContext) where T : JCCoreWindow
+		{
+			return ShowModal((JCCoreWindow)window, title, content, dataContext);
+		}
+
+		/// <summary>
 		/// Windows the closed.
 		/// </summary>
 		/// <param name="sender">The sender.</param>

@@ -60,7 +60,7 @@ namespace OBVATO.Core.UI
             LocalizableString emailType = null;
             // Moral actors get their office type from the moral list, all others from the physical
             // list, matching the list chosen for the Type column.
-            if ((Emails.Parent as Actor).Type == ActorType.eMoral)
+            if ((Emails.Parent as Actor).Type == ActorType.Moral)
             {
                 emailType = Singleton<LocalizableStringManager>.Instance.GetLocalizableString("moral_email_type", MoralActorEmailSystemIds.Office, Context, true);
             }
@@ -116,7 +116,7 @@ namespace OBVATO.Core.UI
         {
             // Must return the same list names used in CreateNewItem, or new entries get a type
             // missing from the column's list.
-            if ((Emails.Parent as Actor).Type == ActorType.eMoral)
+            if ((Emails.Parent as Actor).Type == ActorType.Moral)
             {
                 return "moral_email_type";
             }

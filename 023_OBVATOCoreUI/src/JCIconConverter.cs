@@ -42,11 +42,11 @@ namespace OBVATO.Core.UI
 				{
 					switch ((ActorType)value)
 					{
-						case ActorType.Person:
+						case ActorType.Physical:
 							// The cast with 'as' yields null if the resource exists but is not a
 							// Style.
 							return Singleton<JCCoreResource>.Instance.Dictionary["PersonIcon"] as Style;
-						case ActorType.Company:
+						case ActorType.Moral:
 							return Singleton<JCCoreResource>.Instance.Dictionary["CompanyIcon"] as Style;
 					}
 				}

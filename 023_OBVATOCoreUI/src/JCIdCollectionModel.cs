@@ -59,7 +59,7 @@ namespace OBVATO.Core.UI
         /// <returns>Available Descriptor, or null</returns>
         private IdNumberDescriptor GetFirstUnusedDescriptor()
         {
-            IdNumberDescriptorCollection descriptors =  AssociatedType != null ? IdNumberDescriptorCollection.Get(AssociatedType): null;
+            IdNumberDescriptorCollection descriptors =  AssociatedType != null ? IdNumberDescriptorCollection.Get(AssociatedType, this.Context): null;
 
             if(descriptors != null && Ids != null)
             {

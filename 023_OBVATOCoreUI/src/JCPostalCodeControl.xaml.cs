@@ -1,6 +1,5 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Types;
-using OBVATO.Core.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Controls;

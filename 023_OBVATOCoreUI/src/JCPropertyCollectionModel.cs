@@ -107,7 +107,7 @@ namespace OBVATO.Core.UI
                             if (!Properties.Any(x => x.Definition.SystemId == definition.SystemId))
                             {
                                 BusinessObjectProperty property = new BusinessObjectProperty(definition, Context);
-                                if (property.Definition.DataType == PropertyDataType.BOOLEAN)
+                                if (property.Definition.DataType == PropertyDataType.Boolean)
                                 {
                                     // Boolean placeholders start as false rather than empty.
                                     property.BoolValue = false;

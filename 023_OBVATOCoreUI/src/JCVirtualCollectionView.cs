@@ -91,6 +91,14 @@ namespace OBVATO.Core.UI
 		}
 
 		/// <summary>
+		/// The selected rows of the virtual list.
+		/// </summary>
+		public new IEnumerable<IVirtualListItem> SelectedItems
+		{
+			get { return base.SelectedItems.OfType<IVirtualListItem>(); }
+		}
+
+		/// <summary>
 		/// The source filters: the view itself does not filter its rows.
 		/// </summary>
 		protected override bool FiltersInView

@@ -3,10 +3,19 @@ using System.Windows;
 namespace OBVATO.Core.UI
 {
 	/// <summary>
-	/// A modal window made on demand around one control.
+	/// A modal window made around one control.
 	/// </summary>
 	public class JCWindow : JCCoreWindow
 	{
+		/// <summary>
+		/// The control the window shows.
+		/// </summary>
+		public FrameworkElement Control
+		{
+			get { return Content as FrameworkElement; }
+			set { Content = value; }
+		}
+
 		/// <summary>
 		/// Shows the control in a new modal window owned by the given window, at the given size
 		/// or sized to the control when no size is given.

@@ -12,7 +12,6 @@ namespace OBVATO.Core.UI.Classification { }
 namespace OBVATO.Core.UI.Classifications { }
 namespace OBVATO.Core.UI.Conflict { }
 namespace OBVATO.Core.UI.ControlModels { }
-namespace OBVATO.Core.UI.Controls { }
 namespace OBVATO.Core.UI.Controls.FilterBuilder.ViewModel { }
 namespace OBVATO.Core.UI.ControlsModels.ATFormsControlModel { }
 namespace OBVATO.Core.UI.Convertors { }
@@ -53,7 +52,6 @@ namespace OBVATO.Core.UI.RegistreNotaire { }
 namespace OBVATO.Core.UI.Report { }
 namespace OBVATO.Core.UI.Report.Columns { }
 namespace OBVATO.Core.UI.Reporting { }
-namespace OBVATO.Core.UI.Run { }
 namespace OBVATO.Core.UI.Security.DataSourceProvider.MenuItems { }
 namespace OBVATO.Core.UI.Services { }
 namespace OBVATO.Core.UI.SpecificForms.AD { }
@@ -61,7 +59,6 @@ namespace OBVATO.Core.UI.Toolkit.Extensibility { }
 namespace OBVATO.Core.UI.UIFilters { }
 namespace OBVATO.Core.UI.UserPreferences { }
 namespace OBVATO.Core.UI.Utilities { }
-namespace OBVATO.Core.UI.Validation { }
 namespace OBVATO.Core.UI.View.Query { }
 namespace OBVATO.Core.UI.ViewFilterBuilder { }
 namespace OBVATO.Core.UI.ViewModel { }

@@ -291,7 +291,7 @@ namespace OBVATO.Core.UI
                 m_Result = Helpers.Try(() =>
                 {
                     File.Copy(m_CurrentJob.TempFile, m_CurrentJob.DestinationFile, true);
-                }, ref m_LastError);
+                }, out m_LastError);
             }
 
             // Temp file is removed in every outcome; a failed delete is ignored.

@@ -50,6 +50,123 @@ namespace OBVATO.Core.UI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Accepter.
+        /// </summary>
+        public static string ActionVerbAccept {
+            get {
+                return ResourceManager.GetString("ActionVerbAccept", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Ajouter.
+        /// </summary>
+        public static string ActionVerbAdd {
+            get {
+                return ResourceManager.GetString("ActionVerbAdd", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Appliquer.
+        /// </summary>
+        public static string ActionVerbApply {
+            get {
+                return ResourceManager.GetString("ActionVerbApply", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Assigner.
+        /// </summary>
+        public static string ActionVerbAssign {
+            get {
+                return ResourceManager.GetString("ActionVerbAssign", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Annuler.
+        /// </summary>
+        public static string ActionVerbCancel {
+            get {
+                return ResourceManager.GetString("ActionVerbCancel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Fermer.
+        /// </summary>
+        public static string ActionVerbClose {
+            get {
+                return ResourceManager.GetString("ActionVerbClose", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Confirmer.
+        /// </summary>
+        public static string ActionVerbConfirm {
+            get {
+                return ResourceManager.GetString("ActionVerbConfirm", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Consulter.
+        /// </summary>
+        public static string ActionVerbConsult {
+            get {
+                return ResourceManager.GetString("ActionVerbConsult", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Continuer.
+        /// </summary>
+        public static string ActionVerbContinue {
+            get {
+                return ResourceManager.GetString("ActionVerbContinue", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Copier.
+        /// </summary>
+        public static string ActionVerbCopy {
+            get {
+                return ResourceManager.GetString("ActionVerbCopy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Créer.
+        /// </summary>
+        public static string ActionVerbCreate {
+            get {
+                return ResourceManager.GetString("ActionVerbCreate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Désactiver.
+        /// </summary>
+        public static string ActionVerbDeactivate {
+            get {
+                return ResourceManager.GetString("ActionVerbDeactivate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Supprimer.
+        /// </summary>
+        public static string ActionVerbDelete {
+            get {
+                return ResourceManager.GetString("ActionVerbDelete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Ne pas .
         /// </summary>
         public static string ActionVerbDoNot {
@@ -59,11 +176,146 @@ namespace OBVATO.Core.UI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Modifier.
+        /// </summary>
+        public static string ActionVerbEdit {
+            get {
+                return ResourceManager.GetString("ActionVerbEdit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Exporter.
+        /// </summary>
+        public static string ActionVerbExport {
+            get {
+                return ResourceManager.GetString("ActionVerbExport", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Donner accès.
+        /// </summary>
+        public static string ActionVerbGiveAccess {
+            get {
+                return ResourceManager.GetString("ActionVerbGiveAccess", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Importer.
+        /// </summary>
+        public static string ActionVerbImport {
+            get {
+                return ResourceManager.GetString("ActionVerbImport", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Marquer.
+        /// </summary>
+        public static string ActionVerbMark {
+            get {
+                return ResourceManager.GetString("ActionVerbMark", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Procéder.
+        /// </summary>
+        public static string ActionVerbProceed {
+            get {
+                return ResourceManager.GetString("ActionVerbProceed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Retirer.
+        /// </summary>
+        public static string ActionVerbRemove {
+            get {
+                return ResourceManager.GetString("ActionVerbRemove", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remplacer.
+        /// </summary>
+        public static string ActionVerbReplace {
+            get {
+                return ResourceManager.GetString("ActionVerbReplace", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Restaurer.
+        /// </summary>
+        public static string ActionVerbRestore {
+            get {
+                return ResourceManager.GetString("ActionVerbRestore", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Enregistrer.
         /// </summary>
         public static string ActionVerbSave {
             get {
                 return ResourceManager.GetString("ActionVerbSave", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Voir.
+        /// </summary>
+        public static string ActionVerbSee {
+            get {
+                return ResourceManager.GetString("ActionVerbSee", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Afficher.
+        /// </summary>
+        public static string ActionVerbShow {
+            get {
+                return ResourceManager.GetString("ActionVerbShow", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mettre à jour.
+        /// </summary>
+        public static string ActionVerbUpdate {
+            get {
+                return ResourceManager.GetString("ActionVerbUpdate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Utiliser.
+        /// </summary>
+        public static string ActionVerbUse {
+            get {
+                return ResourceManager.GetString("ActionVerbUse", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Annuler.
+        /// </summary>
+        public static string ActionVerbVoid {
+            get {
+                return ResourceManager.GetString("ActionVerbVoid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Écrire.
+        /// </summary>
+        public static string ActionVerbWrite {
+            get {
+                return ResourceManager.GetString("ActionVerbWrite", resourceCulture);
             }
         }
         
@@ -685,6 +937,15 @@ namespace OBVATO.Core.UI {
         public static string CorpoFonctionsTitle {
             get {
                 return ResourceManager.GetString("CorpoFonctionsTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Société.
+        /// </summary>
+        public static string CorpoGenericInfoSingular {
+            get {
+                return ResourceManager.GetString("CorpoGenericInfoSingular", resourceCulture);
             }
         }
         
@@ -2543,6 +2804,15 @@ namespace OBVATO.Core.UI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Tous.
+        /// </summary>
+        public static string TxtAll {
+            get {
+                return ResourceManager.GetString("TxtAll", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Montant.
         /// </summary>
         public static string TxtAmount {
@@ -2755,6 +3025,15 @@ namespace OBVATO.Core.UI {
         public static string TxtMatter {
             get {
                 return ResourceManager.GetString("TxtMatter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Intervenants du dossier.
+        /// </summary>
+        public static string TxtMatterActorView {
+            get {
+                return ResourceManager.GetString("TxtMatterActorView", resourceCulture);
             }
         }
         

@@ -1,3 +1,4 @@
+using OBVATO.RENBEDOR.Client;
 using OBVATO.RENBEDOR.RENBEDORSoap;
 using System;
 using System.Linq;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OBVATO.RENBEDOR.RENBEDORSoap;
+using OBVATO.RENBEDOR.Client;
 
 namespace OBVATO.RENBEDOR
 {

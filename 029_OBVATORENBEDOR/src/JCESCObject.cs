@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.MetaData;
+using OBVATO.Core;
 using OBVATO.Core.ThirdParty;
 
 namespace OBVATO.RENBEDOR

@@ -385,4 +385,16 @@ namespace OBVATO.RENBEDOR
             }
         }
     }
+
+    /// <summary>
+    /// Lets the stored JSON of a JCESCOntarioIncorporation (the filing of an incorporation
+    /// request) be read back as one.
+    /// </summary>
+    public class JCESCOntarioIncorporationFactory : OBVATO.Core.MetaDataFactoryRegister<JCESCOntarioIncorporation>
+    {
+        public JCESCOntarioIncorporationFactory()
+            : base(() => new JCESCOntarioIncorporation())
+        {
+        }
+    }
 }

@@ -107,10 +107,16 @@ namespace OBVATO.Licensing
             LoginCurrentState state = new LoginCurrentState();
             using (MethodLogger logger = LoggerHelper.CreateMethodLogger(Log, "Register"))
             {
+                // Without the licensing module no seat can be counted: the session is refused.
                 LicensingModule module = LicensingModule.GetLicensingModule(context);
+                if (module == null)
+                {
+                    state.Error = LicensingStrings.Err_CSNotActivated;
+                    return state;
+                }
                 DateTime now = context.Storage.GetCurrentTime();
 
-                UserSessionCollection openSessions = LoadOpenSessions(context, module, now);
+                List<UserSession> openSessions = LoadOpenSessions(context, module, now);
                 if (openSessions == null)
                 {
                     state.Error = LicensingStrings.Txt_ContextInvalid;
@@ -162,16 +168,17 @@ namespace OBVATO.Licensing
 
         /// <summary>
         /// The sessions not closed; those not touched within the licensing session expiration are
-        /// closed first. Null when the sessions can't be read.
+        /// closed first. Null when the sessions can't be read (none at all is an empty list).
         /// </summary>
-        private static UserSessionCollection LoadOpenSessions(Context context, LicensingModule module, DateTime now)
+        private static List<UserSession> LoadOpenSessions(Context context, LicensingModule module, DateTime now)
         {
             UserSessionCollection sessions = new UserSessionCollection(context);
-            if (sessions.Load(new Criterion(CoreLoginEntity.UserSession, UserSessionAttributes.Closed, false)) != Status.Success)
+            Status status = sessions.Load(new Criterion(CoreLoginEntity.UserSession, UserSessionAttributes.Closed, false));
+            if (status != Status.Success && status != Status.NotFound)
                 return null;
 
             DateTime expired = now.AddSeconds(-module.SessionExpiration);
-            UserSessionCollection open = new UserSessionCollection(context);
+            List<UserSession> open = new List<UserSession>();
             foreach (UserSession session in sessions)
             {
                 if (session.LastTouch < expired)

@@ -55,9 +55,9 @@ namespace OBVATO.Licensing
             {
                 var userSession = new UserSession(loginContext);
                 Criteria criteria = new Criteria();
-                criteria.Add(new Criterion(CoreLoginEntity.UserSession, UserSessionAttributes.SessionGuid, token));
+                criteria.Add(new Criterion(CoreLoginEntity.UserSession, UserSessionAttributes.Token, token));
                 // Cancelled sessions are excluded, so a released token no longer opens a context.
-                criteria.Add(new Criterion(CoreLoginEntity.UserSession, UserSessionAttributes.Cancelled, false));
+                criteria.Add(new Criterion(CoreLoginEntity.UserSession, UserSessionAttributes.Closed, false));
                 if (userSession.Load(criteria) == Status.NoError)
                 {
                     string databaseName = userSession.DbName;

@@ -8,8 +8,8 @@ namespace OBVATO.Core.Utils
     /// ExportName with the given calling convention. A post-build step of the native host's
     /// build reads it; the .NET runtime itself does nothing with it.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = false)]
-    public sealed class ExportDllAttribute : Attribute
+    [System.AttributeUsage(System.AttributeTargets.Method, AllowMultiple = false, Inherited = false)]
+    public sealed class ExportDllAttribute : System.Attribute
     {
         public ExportDllAttribute(string exportName)
             : this(exportName, CallingConvention.StdCall)

@@ -127,8 +127,8 @@ namespace OBVATO.Reporting
             postings.IncludeFakePostings = true;
 
             Criteria critPostings = new Criteria();
-            critPostings.AddDateRangeCriteria(LedgerEntity.Ledger, GLPostingAttributes.TransactionDate, new DateRange(null, EndDate));//dates <= EndDate
-            critPostings.Add(new Criterion(LedgerEntity.Ledger, GLPostingAttributes.AccountId, account.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            critPostings.AddDateRangeCriteria(LedgerEntity.GLPosting, GLPostingAttributes.TransactionDate, new DateRange(null, EndDate));//dates <= EndDate
+            critPostings.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.AccountId, account.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
             postings.Load(critPostings);
 
             if (postings.Any())
@@ -170,12 +170,12 @@ namespace OBVATO.Reporting
                         // linked to a transaction, and not a reconciliation entry.
                         if (!conciliation.Postings.Any(x => x.PostingId == posting.Id) 
                             && posting.TransactionRef != null
-                            && posting.TransactionRef.TransType != GLTransactionType.FinancialConciliation)
+                            && posting.TransactionRef.TransType != GLTransactionType.OpeningInTransit)
                         {
                             GLConciliationPosting compostings = new GLConciliationPosting(conciliation.Context);
                             Criteria critPostingCon = new Criteria();
                             critPostingCon.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.PostingId, posting.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
-                            critPostingCon.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.Conciliated, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+                            critPostingCon.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.Concilied, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
                             bool cont = false;
                             // A cleared entry of an older reconciliation that ended before this
                             // one started means the bank already cleared the posting, so it is
@@ -238,7 +238,7 @@ namespace OBVATO.Reporting
             // Only trust transaction types on this account dated up to EndDate; unlike the base,
             // there is no lower date bound, since the totals are running balances.
             critTransAmts.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.TrustTransactionTypes, Criterion.Operators.In), Criteria.LogicalOperartors.And);
-            critTransAmts.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.AccountId, conciliation.AccountId, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            critTransAmts.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MainAccountId, conciliation.AccountId, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
             critTransAmts.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, conciliation.EndDate, Criterion.Operators.LessThanOrEqual), Criteria.LogicalOperartors.And);
             colTransAmts.Load(critTransAmts);
 

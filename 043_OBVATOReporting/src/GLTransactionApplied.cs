@@ -24,7 +24,7 @@ namespace  OBVATO.Reporting
             SrcAppiedTo = new List<RpTransApplied>();
             // Applied-to rows are listed only for fee payments and matter refunds; purchases and
             // credits keep the empty list.
-            if (trans != null && (trans.TransType == SubLedgerTransactionType.SupplierPaymentFees || trans.TransType == SubLedgerTransactionType.SupplierRefundMatter))
+            if (trans != null && (trans.TransType == SubLedgerTransactionType.SupplierPayment || trans.TransType == SubLedgerTransactionType.SupplierRefund))
             {
                 SrcAppiedTo.AddRange(trans.AppliedDetails.Select(x => new RpTransApplied(x)));
             }
@@ -36,7 +36,7 @@ namespace  OBVATO.Reporting
                 // Default label for any type not handled below, which also counts as a payment.
                 TransLabel = JCReportingStrings.SupplierPaymentMatter;
 
-                if (trans.TransType == SubLedgerTransactionType.SupplierPurchaseMatter)
+                if (trans.TransType == SubLedgerTransactionType.SupplierPurchase)
                 {
                     IsPurchase = true;
                     // Absolute values are compared so the sign convention of either total does not
@@ -50,7 +50,7 @@ namespace  OBVATO.Reporting
                     else
                         TransLabel = JCReportingStrings.SupplierPurchaseMatter;
                 }
-                else if (trans.TransType == SubLedgerTransactionType.SupplierCreditMatter)
+                else if (trans.TransType == SubLedgerTransactionType.SupplierCredit)
                 {
                     IsPurchase = true;
                     // Same rule as for purchases: a credit whose paid amount equals its amount in
@@ -63,7 +63,7 @@ namespace  OBVATO.Reporting
                     else
                         TransLabel = JCReportingStrings.SupplierCreditMatter;
                 }
-                else if (trans.TransType == SubLedgerTransactionType.SupplierRefundMatter)
+                else if (trans.TransType == SubLedgerTransactionType.SupplierRefund)
                 {
                     TransLabel = JCReportingStrings.SupplierRefundMatter;
                     IsPmnt = true;
@@ -84,8 +84,8 @@ namespace  OBVATO.Reporting
                 // ledger link to the sub-ledger transaction id, not the ledger transaction id.
                 ActivityCollection links = new ActivityCollection(data.Context);
                 Criteria critLinks = new Criteria();
-                critLinks.Add(new Criterion(EventEntity.Ledger,
-                    ActivityAttributes.LedgerLinkBusinessObjectId, trans.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+                critLinks.Add(new Criterion(EventEntity.Activity,
+                    ActivityAttributes.SrcTransId, trans.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
                 links.Load(critLinks);
 
                 Activities = links.Select(x => new RpTransActivity(x)).ToList();

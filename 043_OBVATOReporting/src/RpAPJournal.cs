@@ -2,7 +2,6 @@ using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
 using OBVATO.ValriRio.Fields;
-using OBVATO.Reporting.Infrastructure;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using System;

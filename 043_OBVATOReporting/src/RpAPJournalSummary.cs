@@ -4,7 +4,6 @@ using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
 using OBVATO.ValriRio.Fields;
-using OBVATO.Reporting.Infrastructure;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using System;

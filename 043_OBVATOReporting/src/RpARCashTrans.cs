@@ -27,7 +27,7 @@ namespace OBVATO.Reporting
 
             // Only account withdrawals count as withdrawn. Every other transaction type is treated
             // as received.
-            if (trans.TransType == SubLedgerTransactionType.APWithdrawAccount)
+            if (trans.TransType == SubLedgerTransactionType.TrustWithdraw)
             {
                 this.TransWithdrawAmount = Math.Abs(trans.TotalPayAmount);
             }
@@ -68,7 +68,7 @@ namespace OBVATO.Reporting
             this.TransDate = trans.TransDate.GetValueOrDefault();
             this.TransNumber = trans.Reference;
 
-            if (trans.TransType == SubLedgerTransactionType.APTrustWithdrawAccount)
+            if (trans.TransType == SubLedgerTransactionType.TrustMainWithdraw)
             {
                 this.TrustWithdrawAmount = Math.Abs(trans.TotalPayAmount);
             }

@@ -77,7 +77,7 @@ namespace OBVATO.Reporting
 			{
 				// Invoice-like types get the fee and outlay split plus taxable and non-taxable
 				// totals from each invoiced activity.
-				if(BTSubLedgerTransaction.InvoiceTransactionTypes.Contains( trans.TransType ) || trans.TransType == SubLedgerTransactionType.AjustCreditJV || trans.TransType == SubLedgerTransactionType.Invoice || trans.TransType == SubLedgerTransactionType.Disbursment)
+				if(BTSubLedgerTransaction.InvoiceTransactionTypes.Contains( trans.TransType ) || trans.TransType == SubLedgerTransactionType.CreditAccounting || trans.TransType == SubLedgerTransactionType.Invoice || trans.TransType == SubLedgerTransactionType.InvoiceAccounting)
 				{
 					this.Fee = trans.AllFees;
 					this.FeeJ = trans.MntFeeJudicial;
@@ -111,7 +111,7 @@ namespace OBVATO.Reporting
 						}
 					}
 				}
-				else if(trans.TransType == SubLedgerTransactionType.InterestFee)
+				else if(trans.TransType == SubLedgerTransactionType.Interest)
 				{
 					this.Interest = trans.TotalTransAmount;
 				}

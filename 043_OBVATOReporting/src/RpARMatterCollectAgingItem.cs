@@ -20,7 +20,7 @@ namespace OBVATO.Reporting
 			// Financial status, activities and summary are all loaded while constructing the
 			// object, so building many rows runs these queries once for each matter.
 			Finance = FinancialStatusHelper.GetFinancialStatus(matter);
-			Activities = BTActivity.GetCollectionActivities(matter.Id, matter.Context).Select(x => new RpActivityCard(x)).ToList();
+			Activities = BTActivity.GetCollectionActivities(matter.Id, matter.Context, 0).Select(x => new RpActivityCard(x)).ToList();
 			Summary = new FinancialSummaryModel(matter.Context, new[] {matter.Id});
 			// The totals read below come from the summary after this update.
 			Summary.UpdateAmount();

@@ -43,7 +43,7 @@ namespace OBVATO.Reporting
                 {
                     Radiation += trans.TotalTransAmount;
                 }
-                else if (trans.TransType == SubLedgerTransactionType.CreditNote)
+                else if (trans.TransType == SubLedgerTransactionType.Credit)
                 {
                     Credit += trans.TotalTransAmount;
                 }
@@ -56,7 +56,7 @@ namespace OBVATO.Reporting
             {
                 // Non-billing types use TotalPayAmount, while bad-debt provisions use
                 // TotalTransAmount.
-                if (trans.TransType == SubLedgerTransactionType.BadDebtProvision)
+                if (trans.TransType == SubLedgerTransactionType.Provision)
                 {
                     // A provision is shown on its own line and left out of CAR.
                     doRecalcCAR = false;
@@ -89,7 +89,7 @@ namespace OBVATO.Reporting
                 LastPay = DateTimeExtension.GetNewest(LastPay, trans.TransDate);
                 LastClientPay = DateTimeExtension.GetNewest(LastClientPay, trans.TransDate);
             }
-            else if (trans.TransType == SubLedgerTransactionType.TrustPayment)
+            else if (trans.TransType == SubLedgerTransactionType.TrustWithdraw)
             {
                 LastPay = DateTimeExtension.GetNewest(LastPay, trans.TransDate);
                 LastClientPay = DateTimeExtension.GetNewest(LastClientPay, trans.TransDate);

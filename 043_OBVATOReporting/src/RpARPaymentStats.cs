@@ -27,7 +27,7 @@ namespace OBVATO.Reporting
                 InvoiceNumber = invoice.Number;
                 InvoiceAmount = invoice.TotalTransAmount;
                 InvoiceDate = invoice.TransDate;
-                InvoiceIsCredit = invoice.TransType == SubLedgerTransactionType.CreditNote;
+                InvoiceIsCredit = invoice.TransType == SubLedgerTransactionType.Credit;
                 // True when the invoice still has a remaining balance after payments.
                 InvoiceHasBalance = DecimalExtension.AmountIsNotZero(invoice.Balance);
             }

@@ -31,7 +31,7 @@ namespace OBVATO.Reporting
                     Other = trans.TotalTransAmount;
                 }
             }
-            else if (trans.TransType == SubLedgerTransactionType.BadDebtProvision)
+            else if (trans.TransType == SubLedgerTransactionType.Provision)
             {
                 BadDeptProv = trans.TotalTransAmount;
             }
@@ -44,7 +44,7 @@ namespace OBVATO.Reporting
 
             // CAR is the amount billed minus the amount paid, for example 500 billed and 200 paid
             // gives 300. Bad-debt provisions are left out of it.
-            if (trans.TransType != SubLedgerTransactionType.BadDebtProvision)
+            if (trans.TransType != SubLedgerTransactionType.Provision)
                 CAR = trans.TotalTransAmount - trans.TotalPayAmount;
         }
 

@@ -29,11 +29,11 @@ namespace OBVATO.Reporting
             this.TransType = trade.TransType.GetEnumDescription();
 
             // Si on a une facture payée avec le débiteur
-            if (trade.TransType == SubLedgerTransactionType.InvoicedPaymentByPayor)
+            if (trade.TransType == SubLedgerTransactionType.MultiPayment)
             {
                 // A payment by a payor is shown as an ordinary invoice payment, with the payor's
                 // name added only when the client transaction is flagged ByPayor.
-                this.TransType = SubLedgerTransactionType.InvoicedPayment.GetEnumDescription();
+                this.TransType = SubLedgerTransactionType.Payment.GetEnumDescription();
 
                 if (trade is ClientTransaction)
                 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using OBVATO.Core.DataObjects;
-using OBVATO.Business.Tools;
 using OBVATO.Core.Filter;
 using OBVATO.Classes;
 using OBVATO.Utilities;
@@ -589,8 +588,8 @@ namespace OBVATO.Reporting
             NoteCollection notes = new NoteCollection(context);
 
             Criteria cr = new Criteria();
-            cr.Add(new Criterion(BusinessEntity.Note, NoteAttributes.SourceCid, ClassIds.Get(typeof(Activity))));
-            cr.Add(new Criterion(BusinessEntity.Note, NoteAttributes.SourceId, this.Id));
+            cr.Add(new Criterion(BusinessEntity.Note, NoteAttributes.ObjectClassId, ClassIds.Get(typeof(Activity))));
+            cr.Add(new Criterion(BusinessEntity.Note, NoteAttributes.ObjectId, this.Id));
             notes.Load(cr);
 
             this.Notes = notes.Select(x => new RpNoteRow(x.Value, x.Date)).ToList();

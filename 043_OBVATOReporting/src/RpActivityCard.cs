@@ -4,6 +4,7 @@ using System.Linq;
 using OBVATO.Core.DataObjects;
 using OBVATO.Classes;
 using System.Diagnostics;
+using Activity = OBVATO.Core.DataObjects.Activity;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities;
 using OBVATO.Core.MetaData;

@@ -120,7 +120,7 @@ namespace OBVATO.Reporting
             // Constitution keeps only its dates.
             CorporationInfo corpo = new CorporationInfo(0, actor.Context);
 
-            if ((Status)corpo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ACTOR, actor.Id)) == Status.OK)
+            if ((Status)corpo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, actor.Id)) == Status.OK)
             {
                 OtherNames = new List<RpOtherName>();
                 foreach (OBVATO.Core.Corporate.DataObjects.OtherName on in corpo.OtherNames)
@@ -260,7 +260,7 @@ namespace OBVATO.Reporting
             // is filled even when the corporate record did not load.
             ActorCollection collection = new ActorCollection(actor.Context);
 
-            Criterion criterion = new Criterion(BusinessEntity.PhysicalActor, PhysicalActorAttributes.MORAL_COMPANY, actor.Id);
+            Criterion criterion = new Criterion(BusinessEntity.PhysicalActor, PhysicalActorAttributes.CompanyId, actor.Id);
 
             collection.Load(criterion);
 
@@ -336,7 +336,7 @@ namespace OBVATO.Reporting
             // per share. Example: 100 voting shares at 2 votes plus 50 at 1 vote gives 250 company
             // votes.
             decimal totalSharecompanyVotes = applicableShareCategories.Sum(x => x.Quantity *
-                   (x.Category.VotePerShare.GetValueOrDefault()));
+                   (x.Category.VotePerShare));
 
             foreach (ShareholderReportGenerator.SharePerCategoryPerShareholderReport.SharePerCategoryPerShareholderForDate shareHolderData in share.Results)
             {
@@ -351,7 +351,7 @@ namespace OBVATO.Reporting
                 // gives 60.
                 decimal shareholderVotes = shareHolderData.SharesPerCategory.Sum(
                     x => x.Category.CanVote ?
-                x.Category.VotePerShare.GetValueOrDefault() * x.Quantity : 0);
+                x.Category.VotePerShare * x.Quantity : 0);
 
                 //Across all categories
 
@@ -377,7 +377,7 @@ namespace OBVATO.Reporting
                     if (row.Voting)
                     {
                         row.NumberOfVote = shareCategory.Quantity *
-                            shareCategory.Category.VotePerShare.GetValueOrDefault();
+                            shareCategory.Category.VotePerShare;
 
                         // The guard prevents division by zero. The ratio is a fraction of 0 to 1,
                         // not a number out of 100, and it compares shares in the category.

@@ -4,7 +4,6 @@ namespace OBVATO.Reporting
 	using System.Collections.Generic;
 	using System.Linq;
 	using OBVATO.Core.DataObjects;
-	using found = OBVATO.SYRANOR.Constantes.FoundationLegalType;
 	using OBVATO.SYRANOR.BusinessTools;
 	using OBVATO.Utilities;
 

@@ -1,6 +1,5 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.ValriRio.Fields;
-using OBVATO.MesuroMaitre.Common;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Utilities;
 using Stimulsoft.Report;

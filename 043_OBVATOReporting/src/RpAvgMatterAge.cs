@@ -1,7 +1,6 @@
 using OBVATO.MesuroMaitre.DataContracts;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.Data.Utils;
-using OBVATO.Reporting.Transformation.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

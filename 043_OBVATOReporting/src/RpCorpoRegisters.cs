@@ -5,7 +5,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataObjects.LanguageDictionnary;
 using OBVATO.Core.DataObjects.Options;
 using OBVATO.Core.Reporting;
-using OBVATO.Tools;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Extensions.XtraRichEdit;
@@ -280,7 +279,7 @@ namespace OBVATO.Reporting
             // approximate the value of final detail (result from run time of register detail editor)
             if (trans != null)
             {
-                IsCapitalIncreaseDescrease =trans.Operation == ShareOperations.IncreaseOfShareCapital || trans.Operation == ShareOperations.DecreaseOfShareCapital;
+                IsCapitalIncreaseDescrease =trans.Operation == ShareOperations.CapitalActionIncrease || trans.Operation == ShareOperations.CapitalActionDecrease;
 
                 // On rajoute le détail de RadiationRadiation ou autre selon le type de l'opération visée par le détail
                 var detailItems = trans.GetRegisterDetails(share.CustomDetails);
@@ -298,21 +297,21 @@ namespace OBVATO.Reporting
                         // Rows sharing the linked transaction are split into three groups:
                         // cancellation rows, stock-balance rows, and every other row. This row's
                         // operation decides which group it reads.
-                        if (trans.Operation == ShareOperations.MultiShareConversionCancellation)
+                        if (trans.Operation == ShareOperations.Cancellation)
                         {
                             multiConvItems = allShares.Where(x => x.LinkedTransactionId == trans.LinkedTransactionId
-                                    && x.OperationType == (int)ShareOperations.MultiShareConversionCancellation).ToList();
+                                    && x.OperationType == (int)ShareOperations.Cancellation).ToList();
                         }
-                        else if (trans.Operation == ShareOperations.MultiShareConversionStockBalance)
+                        else if (trans.Operation == ShareOperations.StockBalance)
                         {
                             multiConvItems = allShares.Where(x => x.LinkedTransactionId == trans.LinkedTransactionId
-                                    && x.OperationType == (int)ShareOperations.MultiShareConversionStockBalance).ToList();
+                                    && x.OperationType == (int)ShareOperations.StockBalance).ToList();
                         }
                         else
                         {
                             multiConvItems = allShares.Where(x => x.LinkedTransactionId == trans.LinkedTransactionId
-                                && (x.OperationType != (int)ShareOperations.MultiShareConversionStockBalance &&
-                                    x.OperationType != (int)ShareOperations.MultiShareConversionCancellation)).ToList();
+                                && (x.OperationType != (int)ShareOperations.StockBalance &&
+                                    x.OperationType != (int)ShareOperations.Cancellation)).ToList();
                         }
                     }
 
@@ -326,10 +325,10 @@ namespace OBVATO.Reporting
                     if (detailItems.Count() > 0)
                     {
                         // get corresponding detail type item
-                        var cibledKey = trans.Operation == ShareOperations.MultiShareConversionCancellation ? ShareOperations.MultiShareConversionCancellation.ToString() : ShareOperations.Conversion.ToString();
-                        if (trans.Operation == ShareOperations.MultiShareConversionStockBalance)
+                        var cibledKey = trans.Operation == ShareOperations.Cancellation ? ShareOperations.Cancellation.ToString() : ShareOperations.Conversion.ToString();
+                        if (trans.Operation == ShareOperations.StockBalance)
                         {
-                            cibledKey = ShareOperations.MultiShareConversionStockBalance.ToString();
+                            cibledKey = ShareOperations.StockBalance.ToString();
                         }
 
                         var kv = detailItems.FirstOrDefault(x=> x.Key == cibledKey);
@@ -344,23 +343,23 @@ namespace OBVATO.Reporting
                     // conversion gives another operation.
                     if (string.IsNullOrEmpty(Details))
                     {
-                        var sourceOperation = ShareOperations.IssuOfShares;                        
+                        var sourceOperation = ShareOperations.Emission;                        
                         if (allShares != null)
                         {
                             var firstSrcItem = allShares.Where(x => x.LinkedTransactionId == trans.LinkedTransactionId &&
-                                                                        (x.OperationType != (int)ShareOperations.MultiShareConversionStockBalance &&
-                                                                        x.OperationType != (int)ShareOperations.MultiShareConversionCancellation)).ToList();
+                                                                        (x.OperationType != (int)ShareOperations.StockBalance &&
+                                                                        x.OperationType != (int)ShareOperations.Cancellation)).ToList();
                             if (firstSrcItem.Count > 0)
                             {
                                 sourceOperation = (ShareOperations)firstSrcItem.First().OperationType;
                             }
                         }
 
-                        if (trans.Operation == ShareOperations.MultiShareConversionCancellation)
+                        if (trans.Operation == ShareOperations.Cancellation)
                         {
                             Details = MultiShareConversionEditor.GetDefaultCancellationLabel(sourceOperation, sourceCategories, destCategories, matterRef);
                         }
-                        else if (trans.Operation == ShareOperations.MultiShareConversionStockBalance)
+                        else if (trans.Operation == ShareOperations.StockBalance)
                         {
                             Details = MultiShareConversionEditor.GetDefaultStockBalanceLabel(destCategories, matterRef);
                         }
@@ -382,18 +381,18 @@ namespace OBVATO.Reporting
 
                     // problème: on ne veut que la catégorie dont il s'agit à ce moment là. On ne peux pas la trouver par son id compte tenu qu'elle peux disparaitre avec une nouvelle valeur
                     // SI on retrouve le category id dans la target, alors il est bon pfb.
-                    if (trans.Operation ==ShareOperations.IssuOfShares ||
-                                          trans.Operation ==ShareOperations.AddClass ||
-                                         trans.Operation ==ShareOperations.ReclassificationOfShares ||
-                                         trans.Operation == ShareOperations.SplitOfShares ||
-                                         trans.Operation == ShareOperations.ConsolidationOfShares
-                                         || trans.Operation == ShareOperations.Withdrawal)
+                    if (trans.Operation ==ShareOperations.Emission ||
+                                          trans.Operation ==ShareOperations.Emission ||
+                                         trans.Operation ==ShareOperations.Redesignation ||
+                                         trans.Operation == ShareOperations.Split ||
+                                         trans.Operation == ShareOperations.Consolidation
+                                         || trans.Operation == ShareOperations.ShareholderRedemption)
                     {
                         kv = detailItems.FirstOrDefault(x=> x.Key != share.CategoryId.ToString());
                     }
-                    else if (trans.Operation == ShareOperations.Transfer ||
-                            trans.Operation == ShareOperations.Donation ||
-                            trans.Operation == ShareOperations.Redemption)
+                    else if (trans.Operation == ShareOperations.Transfert ||
+                            trans.Operation == ShareOperations.Transmission ||
+                            trans.Operation == ShareOperations.CompanyRedemption)
                     {
                         kv = detailItems.FirstOrDefault(x=> x.Key != share.ActorId.ToString());
                     }

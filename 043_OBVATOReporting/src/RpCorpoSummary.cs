@@ -162,7 +162,7 @@ namespace OBVATO.Reporting
                     // The corporation info is loaded by its moral actor id. The id 0 passed to the
                     // constructor is replaced by whatever the criterion load finds.
                     var corpo = new CorporationInfo(0, bep.Context);
-                    corpo.Load(new OBVATO.Core.Filter.Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.MoralActor, bep.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
+                    corpo.Load(new OBVATO.Core.Filter.Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, bep.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
 
 
 

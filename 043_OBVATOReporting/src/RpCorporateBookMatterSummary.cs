@@ -30,7 +30,7 @@ namespace OBVATO.Reporting
                     // The corporation is loaded by the client's actor id, and corp can never be
                     // null after new, so the block below always runs.
                     var corp = new CorporationInfo(0, client.Context);
-                    corp.Load(new Criterion(CorporateEntities.Corporation, CorporationInfoAttributes.ID, client.Id));
+                    corp.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, client.Id));
                     if (corp != null)
                     {
                         // Each legal-form system id sets exactly one flag; an id outside 0–8

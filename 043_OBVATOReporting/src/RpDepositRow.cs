@@ -43,7 +43,7 @@ namespace OBVATO.Reporting
             CheckNumber = trans.Reference;
             // For trust bank deposits, the amount and description come from the first GL posting's
             // credit, not from the sub-ledger totals.
-            if (trans is TrustTransaction && trans.TransType == SubLedgerTransactionType.BankDeposit)
+            if (trans is TrustTransaction && trans.TransType == SubLedgerTransactionType.TrustAdvance)
             {
                 // deposit trust
                 if (trans.GLTransactionRef != null && trans.GLTransactionRef.Postings.Any())
@@ -62,7 +62,7 @@ namespace OBVATO.Reporting
                     MatterNumber = string.Join(", ", related.Select(x => x.MatterRef.Number).ToArray());
                 }
             }
-            else if (trans is ClientTransaction && trans.TransType == SubLedgerTransactionType.ClientPayment)
+            else if (trans is ClientTransaction && trans.TransType == SubLedgerTransactionType.Payment)
             {
                 // For a client payment, the amount is the sum of the linked transactions' pay
                 // amounts. If nothing is linked, the amount stays 0.

@@ -57,7 +57,7 @@ namespace OBVATO.Reporting
             var login = new UserLogin(employee.Context);
             // Any status other than Success is treated as "no login", so Code is empty, HasAccess
             // is false and Profils is an empty list.
-            if (login.Load(new Core.Filter.Criterion(CoreLoginEntity.UserLoginEntity, UserLoginAttributes.ActorId, employee.ActorId)) != Core.DataObjects.Status.Success)
+            if (login.Load(new Core.Filter.Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.ActorId, employee.ActorId)) != Core.DataObjects.Status.Success)
             {
                 login = null;
             }

@@ -1,7 +1,6 @@
 using OBVATO.Business.Model;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
-using OBVATO.Reporting.Attributes;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities.Extensions;
 using System;

@@ -2,8 +2,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
-using OBVATO.Reporting.Attributes;
-using OBVATO.Reporting.Business;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Interfaces;

@@ -53,7 +53,7 @@ namespace OBVATO.Reporting
 
             Employee employee = new Employee(matter.Context);
 
-            if (employee.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.BusinessEntity.Employee, EmployeeAttributes.Id, actorId, OBVATO.Core.Filter.Criterion.Operators.Eq)) == Status.Loaded)
+            if (employee.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.BusinessEntity.Employee, StandardAttributes.Id, actorId, OBVATO.Core.Filter.Criterion.Operators.Equal)) == OBVATO.Core.DataObjects.Status.Loaded)
             {
                 physical = actor is PhysicalActor;
             }

@@ -61,7 +61,7 @@ namespace OBVATO.Reporting
 			Options = new RpInvoiceOptions();
 	        Matter = RpMatterInfos.CreateWithCache(matter);
 			// draft must not be null here, unlike in the other constructor.
-			InvoiceDate = draft.InvoiceDate;
+			InvoiceDate = draft.InvoiceDate.GetValueOrDefault();
 			DraftAmount = draft.SubTotal;
 			DraftAmountModified = false;
 		}

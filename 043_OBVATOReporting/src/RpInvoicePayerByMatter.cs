@@ -12,7 +12,7 @@ namespace OBVATO.Reporting
         {
             // The matter comes from the first transaction only, so every transaction passed in
             // should share that MatterId. An empty list throws.
-            Matter matter = Singleton<MatterCreator>.Instance.Create(transactions.First().MatterId, context);
+            Matter matter = Singleton<MatterCreator>.Instance.Create(transactions.First().MatterId.GetValueOrDefault(), context);
 
             Matter = new RpMatterInfos(matter);
 

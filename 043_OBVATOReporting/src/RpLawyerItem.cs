@@ -1,6 +1,5 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.ValriRio.Fields;
-using OBVATO.MesuroMaitre.Common;
 using OBVATO.Reporting.BusinessTools;
 using System.Linq;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
-using OBVATO.Reporting.Infrastructure;
 using OBVATO.Utilities;
 
 namespace OBVATO.Reporting

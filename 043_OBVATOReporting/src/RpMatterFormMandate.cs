@@ -7,7 +7,6 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
-using OBVATO.Reporting.Infrastructure;
 using OBVATO.Utilities;
 
 namespace OBVATO.Reporting
@@ -86,7 +85,7 @@ namespace OBVATO.Reporting
         {
             var link = item.FormItemLink;
             if (link == null) return;
-            if (link.Type != FormItemTypes.FormItemLinkExtSection)
+            if (link.Type != FormItemTypes.Section)
             {
                 answers.Add(new RpFormAnswerItem(item, parentsSectionName));
             }
@@ -97,7 +96,7 @@ namespace OBVATO.Reporting
             {
                 parentsSectionName = new List<string>();
             }
-            if (link.Type == FormItemTypes.FormItemLinkExtSection)
+            if (link.Type == FormItemTypes.Section)
             {
                 parentsSectionName.Add(link.Label.Value);
             }
@@ -233,7 +232,7 @@ namespace OBVATO.Reporting
             // Title and label items produce a row with no question, answer or section, because the
             // constructor returns before filling any field.
             var link = item.FormItemLink;
-            if (link == null || link.Type == FormItemTypes.FormItemLinkExtTitle || link.Type == FormItemTypes.FormItemLinkExtLabel) return;
+            if (link == null || link.Type == FormItemTypes.Label || link.Type == FormItemTypes.Label) return;
             // Section names fill the levels in order from outermost down. Beyond nine, every
             // further name overwrites TenSection, so only the last one survives. For example, with
             // 12 names TenSection holds the 12th.
@@ -287,7 +286,7 @@ namespace OBVATO.Reporting
             }
             // Intervenor answers are formatted from the stored link answer with the context. Every
             // other type uses the item's own formatter.
-            if(link.Type == FormItemTypes.FormItemLinkIntervenor)
+            if(link.Type == FormItemTypes.Intervenor)
             {
                 Answer = BTForm.FormatIntervenorAnswer(item.Link.Answer, item.Context);
             }

@@ -18,7 +18,7 @@ namespace OBVATO.Reporting
             Criteria crt = new Criteria();
             // Only invoiced activities of this matter are summed. Unlike the base, a null matter
             // throws here.
-            crt.Add(new Criterion(IndexedDataEntity.InvoicedActivity, IndexedActivityAttributes.MatterId, matter.Id, Criterion.Operators.Eq));
+            crt.Add(new Criterion(IndexedDataEntity.InvoicedActivity, IndexedActivityAttributes.MatterId, matter.Id, Criterion.Operators.Equal));
 
             InvoicedActivityAggregate invoicedActivityAggregate = new InvoicedActivityAggregate(matter.Context, false);
             invoicedActivityAggregate.Load(crt);

@@ -206,7 +206,7 @@ namespace OBVATO.Reporting
                 // A null boolean is shown as "No".
                 return keyValue.BoolValue == true ? CoreStrings.TxtYes : CoreStrings.TxtNo;
             }
-            else if (def.DataType == CustomMatterMetaDataType.Currency && keyValue.DecimalValue != null)
+            else if (def.DataType == CustomMatterMetaDataType.Decimal && keyValue.DecimalValue != null)
             {
                 // The number is shown without any currency formatting, using the current culture.
                 return keyValue.DecimalValue.Value.ToString();
@@ -219,11 +219,11 @@ namespace OBVATO.Reporting
             {
                 return keyValue.DateValue.Value.ToShortDateString();
             }
-            else if (def.DataType == CustomMatterMetaDataType.DateTime && keyValue.DateValue != null)
+            else if (def.DataType == CustomMatterMetaDataType.Time && keyValue.DateValue != null)
             {
                 return keyValue.DateValue.Value.ToString();
             }
-            else if (def.DataType == CustomMatterMetaDataType.Measure && keyValue.DecimalValue != null)
+            else if (def.DataType == CustomMatterMetaDataType.Percentage && keyValue.DecimalValue != null)
             {
                 return keyValue.DecimalValue.Value.ToString();
             }
@@ -238,7 +238,7 @@ namespace OBVATO.Reporting
                     return classifItem.PathValue;
                 }
             }
-            else if (def.DataType == CustomMatterMetaDataType.ShortText || def.DataType == CustomMatterMetaDataType.LongText)
+            else if (def.DataType == CustomMatterMetaDataType.Text || def.DataType == CustomMatterMetaDataType.Text)
             {
                 return keyValue.StringValue;
             }

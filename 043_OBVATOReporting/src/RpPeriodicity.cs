@@ -24,19 +24,15 @@ using Stimulsoft.Base;
 using Stimulsoft.Base.Context;
 using Stimulsoft.Report;
 using OBVATO.Core.Conflict;
-using OBVATO.Core.DataObjects.Configuration;
 using OBVATO.Core.DataObjects.Mapper;
 using OBVATO.Core.DataObjects.Database;
 using System.Data.SqlClient;
-using OBVATO.Configuration;
 
 using OBVATO.Core.Administration;
 using OBVATO.Core.BusinessTools.ImportExport;
 using OBVATO.Core.BusinessTools.Architecture;
 using OBVATO.Core.DataObjects.Visitors;
-using OBVATO.Core.Classes;
 using OBVATO.Core.Benchmark;
-using OBVATO.Core.Context;
 
 namespace OBVATO.Reporting
 {

@@ -1,6 +1,5 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
-using OBVATO.Reporting.Attributes;
 using OBVATO.Reporting.Resources;
 using System;
 

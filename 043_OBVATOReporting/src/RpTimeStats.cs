@@ -1,7 +1,6 @@
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator;
-using OBVATO.Reporting.Periodic;
 using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
    using System;
 using System.Collections.Generic;
 using System.Linq;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
@@ -56,10 +57,10 @@ namespace OBVATO.Reporting
                 var criteria = new Criteria();
                 // Transactions dated on or after reportDate for this account are selected; the
                 // distinct matter refs become the list.
-                criteria.Add(new Criterion(LedgerEntity.Trust, SubLedgerTransactionAttributes.TransDate, reportDate,
-                    Criterion.Operators.GreaterOrEqual), Criteria.LogicalOperartors.And);
-                criteria.Add(new Criterion(LedgerEntity.Trust, SubLedgerTransactionAttributes.TrustAccountRef, trust.Id), Criteria.LogicalOperartors.And);
-                var matterIds = coll.GetIds(SubLedgerTransactionAttributes.MatterRef, criteria, true);
+                criteria.Add(new Criterion(LedgerEntity.TrustTransaction, SubLedgerTransactionAttributes.TransDate, reportDate,
+                    Criterion.Operators.GreaterThanOrEqual), Criteria.LogicalOperartors.And);
+                criteria.Add(new Criterion(LedgerEntity.TrustTransaction, SubLedgerTransactionAttributes.MainAccountId, trust.Id), Criteria.LogicalOperartors.And);
+                var matterIds = coll.GetIds(SubLedgerTransactionAttributes.MatterId, criteria, true);
                 if (matterIds != null && matterIds.Any())
                 {
                     var list = BTMatter.GetMatterReportList(trust.Context, null, null, null,

@@ -56,7 +56,7 @@ namespace OBVATO.Reporting
                 // The asset counts as held only when the most recent movement is a Credit. A later
                 // Debit clears the state even if older credits exist, and CurrentLocation is then
                 // left null.
-                if (lastTransaction.Type == ClientAssetTransactionType.Credit)
+                if (lastTransaction.Type == ClientAssetTransactionType.TakingPossession)
                 {
                     CurrentlyInCharge = true;
                     CurrentLocation = lastTransaction.AssetLocation;
@@ -64,15 +64,15 @@ namespace OBVATO.Reporting
             }
 
             // LastReceiptDate
-            lastTransaction = data.Transactions.Where(x => x.Type == ClientAssetTransactionType.Credit).OrderByDescending(x => x.Date).ThenByDescending(x => x.Id).FirstOrDefault();
+            lastTransaction = data.Transactions.Where(x => x.Type == ClientAssetTransactionType.TakingPossession).OrderByDescending(x => x.Date).ThenByDescending(x => x.Id).FirstOrDefault();
             if (lastTransaction != null) LastReceiptDate = lastTransaction.Date;
 
             // LastGiveDate
-            lastTransaction = data.Transactions.Where(x => x.Type == ClientAssetTransactionType.Debit).OrderByDescending(x => x.Date).ThenByDescending(x => x.Id).FirstOrDefault();
+            lastTransaction = data.Transactions.Where(x => x.Type == ClientAssetTransactionType.RemissionOfPossesion).OrderByDescending(x => x.Date).ThenByDescending(x => x.Id).FirstOrDefault();
             if (lastTransaction != null) LastGiveDate = lastTransaction.Date;
 
             // FirstReceiptDate
-            lastTransaction = data.Transactions.Where(x => x.Type == ClientAssetTransactionType.Credit).OrderBy(x=>x.Date).ThenBy(x => x.Id).FirstOrDefault();
+            lastTransaction = data.Transactions.Where(x => x.Type == ClientAssetTransactionType.TakingPossession).OrderBy(x=>x.Date).ThenBy(x => x.Id).FirstOrDefault();
             if (lastTransaction != null) FirstReceiptDate = lastTransaction.Date;
 
 
@@ -178,7 +178,7 @@ namespace OBVATO.Reporting
             if (includeChild)
             {
                 var col = new OBVATO.Core.DataObjects.SubLedgerTransactionCollection(data.Context);
-                col.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.LedgerTransactionDetail, OBVATO.Core.DataObjects.TrustTransactionAttributes.RefToParentId, data.Id));
+                col.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.TrustTransaction, OBVATO.Core.DataObjects.TrustTransactionAttributes.MainTransactionId, data.Id));
                 foreach (var x in col.OfType<OBVATO.Core.DataObjects.TrustTransaction>())
                 {
                     Details.Add(new RpTrustDetails(x,false));

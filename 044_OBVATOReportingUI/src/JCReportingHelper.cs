@@ -665,7 +665,7 @@ namespace OBVATO.Reporting.UI
 									Singleton<Contexts>.Instance.CurrentContext);
 								Criteria cr = new Criteria();
 								cr.Add(new Criterion(ListEntity.ClassificationDefLink, ClassificationDefLinkAttributes.ObjectClassId, ClassIds.Get(typeof(OBVATO.Core.DocGenerator.DataObjects.ReportTemplate))));
-								cr.Add(new Criterion(ListEntity.ClassificationDefLink, ClassificationDefLinkAttributes.DefinitionId, clsDocType.Id));
+								cr.Add(new Criterion(ListEntity.ClassificationDefLink, ClassificationDefLinkAttributes.ClassificationDefId, clsDocType.Id));
 								lDocType.Load(cr);
 								// With editing enabled, this makes sure the document-type
 								// classification is linked to report templates, creating the link

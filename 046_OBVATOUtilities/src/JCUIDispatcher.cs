@@ -84,7 +84,7 @@ namespace OBVATO.Utilities
         /// </summary>
         /// <param name="t"></param>
         /// <param name="task"></param>
-        public static Task ContinueWithUI(Task t, Action task, bool waitFor)
+        public static Task ContinueWithUI(Task t, Action task, bool waitFor = false)
         {
             if (Instance.Current == null)
                 throw new Exception("UI Dispatcher not Initialized");

@@ -34,7 +34,6 @@ namespace OBVATO.Utilities.Events { }
 namespace OBVATO.Utilities.ExceptionHandling { }
 namespace OBVATO.Utilities.Exceptions { }
 namespace OBVATO.Utilities.ExtensionMethods { }
-namespace OBVATO.Utilities.Extensions.ObjectExtension { }
 namespace OBVATO.Utilities.Extensions.SystemTypes { }
 namespace OBVATO.Utilities.Extensions.XtraRichEdit { }
 namespace OBVATO.Utilities.Extern { }

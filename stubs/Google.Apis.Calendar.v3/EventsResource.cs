@@ -27,20 +27,20 @@ namespace Google.Apis.Calendar.v3
             return new UpdateRequest(m_Service, body, calendarId, eventId);
         }
 
-        /// <summary>Whom Google notifies of the change.</summary>
-        public enum SendUpdatesEnum
-        {
-            [StringValue("all")]
-            All,
-            [StringValue("externalOnly")]
-            ExternalOnly,
-            [StringValue("none")]
-            None,
-        }
-
         public abstract class EventRequest : ClientServiceRequest<Event>
         {
             private readonly Event m_Body;
+
+            /// <summary>Whom Google notifies of the change.</summary>
+            public enum SendUpdatesEnum
+            {
+                [StringValue("all")]
+                All,
+                [StringValue("externalOnly")]
+                ExternalOnly,
+                [StringValue("none")]
+                None,
+            }
 
             protected EventRequest(IClientService service, Event body, string calendarId) : base(service)
             {

@@ -11,13 +11,14 @@ namespace Stimulsoft.Pdf.Security { }
 namespace Stimulsoft.Report.Blocks { }
 namespace Stimulsoft.Report.Blocks.Headers { }
 
-// AWSoft PDF, WPF Toolkit charting, Infragistics grids, Windows API Code Pack
+// AWSoft PDF, WPF Toolkit charting, Infragistics grids, Windows API Code Pack, EWS autodiscover
 namespace AWSoft.EPDF.Core.IO { }
 namespace System.Windows.Controls.DataVisualization { }
 namespace System.Windows.Controls.DataVisualization.Charting { }
 namespace Infragistics.Collections { }
 namespace Infragistics.Controls.Grids { }
 namespace Microsoft.WindowsAPICodePack.Shell { }
+namespace Microsoft.Exchange.WebServices.Autodiscover { }
 
 // Other vendors' libraries: no file of the program declares or uses a type of these
 namespace Dalvirel.Common.Reporting.Go { }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using OBVATO.Core.UI;
 
-using OBVATO.Business.UI.DataView;
 using OBVATO.Core.DataObjects;
 using OBVATO.ValriRio.Word;
 using Microsoft.Office.Interop.Word;

@@ -77,9 +77,9 @@ namespace OBVATO.Core.BusinessTools
             if (status == Status.InvalidObject)
             {
                 string msg = string.Empty;
-                string separator = CoreStringsHelper.GetErrorSeparator(Context.FrenchCA);
+                string separator = CoreStringsHelper.GetErrorSeparator(0);
                 // Empty messages are dropped so that the join yields no doubled separators.
-                List<string> validation_messages = act_code_map.ValidationManager.GetMessages(Context.FrenchCA).Where(x => !string.IsNullOrEmpty(x)).ToList();
+                List<string> validation_messages = act_code_map.ValidationManager.GetMessages(0).Where(x => !string.IsNullOrEmpty(x)).ToList();
                 if (validation_messages.Count > 0)
                 {
                     // The message starts with a separator, e.g. two messages give "sep + m1 + sep

@@ -481,7 +481,7 @@ namespace OBVATO.Core.BusinessTools
 		{
 			foreach (var item in addressCollection)
 			{
-				if (item.Format == AddressFormat.NorthAmerican)
+				if (item.Format == AddressFormat.NorthAmerica)
 				{
 					NorthAmericanAddress naAll = item as NorthAmericanAddress;
 

@@ -148,7 +148,7 @@ namespace OBVATO.Core.BusinessTools
                 int? maxCountAsked = permisionMngr.GetAllowedCount(-717, context);
                 if (maxCountAsked == null || maxCountAsked < 0 || countM < maxCountAsked) //do we have playby or demo version? if no, then do it, otherwise check MaxCount
                 {
-                    List<ClassificationItem> matterTypeList = GetMatterTypeList(context, OBVATO.Core.Security.AccessRight.Create);
+                    List<ClassificationItem> matterTypeList = GetMatterTypeList(context, OBVATO.Core.AccessRight.Create);
                     if (matterTypeList.Count > 0)
                     {
                         // With no requested types, any creatable type is enough. Otherwise at

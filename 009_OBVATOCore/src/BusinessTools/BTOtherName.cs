@@ -20,7 +20,6 @@ using OBVATO.Core.Translation;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.MetaDataCache.DataObject;
 using OBVATO.Core.MetaDataCache.BusinessTools;
-using OBVATO.Core.Logging;
 using System.Linq;
 namespace OBVATO.Core.BusinessTools
 {

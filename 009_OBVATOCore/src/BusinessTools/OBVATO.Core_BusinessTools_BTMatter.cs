@@ -5,7 +5,6 @@ using System.Linq;
 using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataAccess;
-using OBVATO.Core.Logging;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities;

@@ -47,7 +47,7 @@ namespace OBVATO.Core.DataAccess
                 queryBuilder += ", ";
             }
                         
-            AppendAccountSum(queryBuilder: queryBuilder, fromTransactionDate: null, toTransactionDate: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
+            AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
             queryBuilder += ", ";
 
             AppendProvisionSum(queryBuilder, AccountAgingReportAttributes.ProvBadDebt);
@@ -167,7 +167,7 @@ namespace OBVATO.Core.DataAccess
                 }
                 else if (attribute.Equals(AccountAgingReportAttributes.AgingTotal))
                 {
-                    AppendAccountSum(queryBuilder: queryBuilder, fromTransactionDate: null, toTransactionDate: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
+                    AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
                 }
                 else if (attribute.Equals(AccountAgingReportAttributes.HasOpenCollection))
                 {

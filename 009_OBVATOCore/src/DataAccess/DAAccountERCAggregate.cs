@@ -19,7 +19,7 @@ namespace OBVATO.Core.DataAccess
             AppendIntervalsSums(queryBuilder);
             queryBuilder += ", ";
 
-            AppendAccountSum(queryBuilder: queryBuilder, fromTransactionDate: null, toTransactionDate: null, asAttribute: AccountAgingAggregateAttributes.AgingTotal);
+            AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingAggregateAttributes.AgingTotal);
             queryBuilder += ", ";
 
             // Null provisions count as zero, so the sum is zero instead of null when every

@@ -32,7 +32,7 @@ namespace OBVATO.Core.DataAccess
                 queryBuilder += ", ";
             }
 
-            AppendAccountSum(queryBuilder: queryBuilder, fromTransactionDate: null, toTransactionDate: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
+            AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
             queryBuilder += ", ";
 
             AppendProvisionSum(queryBuilder, AccountAgingReportAttributes.ProvBadDebt);
@@ -124,7 +124,7 @@ namespace OBVATO.Core.DataAccess
                 }
                 else if (attribute.Equals(AccountAgingReportAttributes.AgingTotal))
                 {
-                    AppendAccountSum(queryBuilder: queryBuilder, fromTransactionDate: null, toTransactionDate: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
+                    AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
                 }
             }
 

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Filter;
-using OBVATO.Service.Cache;
-using OBVATO.Framework.Globalization;
-using OBVATO.Framework.SecuritySystem;
-using OBVATO.Framework.ExceptionHandling;
 
 namespace OBVATO.Core.DataAccess
 {

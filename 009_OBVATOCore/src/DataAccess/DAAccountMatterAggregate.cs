@@ -1,11 +1,7 @@
 using System;
-using OBVATO.Service.Cache;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Filter;
-using OBVATO.Framework.Globalization;
-using OBVATO.Framework.ExceptionHandling;
-using OBVATO.Framework.SecuritySystem;
 
 namespace OBVATO.Core.DataAccess
 {

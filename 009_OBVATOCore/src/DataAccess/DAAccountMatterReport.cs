@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using OBVATO.Core.BusinessTools.Document;
 using OBVATO.Core.BusinessTools.Ledger;
-using OBVATO.Core.BusinessTools.Storage.DataAccess;
 using OBVATO.Core.Cloning;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Exceptions;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Logging;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Translation;
 using OBVATO.Core.Utility;

@@ -14,7 +14,7 @@ namespace OBVATO.Core.DataAccess {
             queryBuilder += "(SELECT ";
             AppendIntervalsSums(queryBuilder);
             queryBuilder += ", ";
-            AppendAccountSum(queryBuilder, AccountAgingAggregateAttributes.AgingTotal);
+            AppendAccountSum(queryBuilder, null, null, AccountAgingAggregateAttributes.AgingTotal);
             // A NULL provision counts as zero, so a transaction without a provision still adds to
             // the row.
             queryBuilder += ", SUM(COALESCE(" + Column("tr", IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision) + ",0)) AS " + Column(AccountAgingAggregateAttributes.ProvBadDebt);

@@ -44,7 +44,7 @@ namespace OBVATO.Core.DataAccess
             {
                 AppendSortExpression(queryBuilder, null, sortDescriptor);
             }
-            AppendOffsetLimit(queryBuilder, offset, limit, usingMultipleTable: false);
+            AppendOffsetLimit(queryBuilder, offset, limit, useCTE: false);
             return queryBuilder;
         }
 
@@ -74,7 +74,7 @@ namespace OBVATO.Core.DataAccess
             {
                 AppendSortExpression(queryBuilder, null, sortDescriptor);
             }
-            AppendOffsetLimit(queryBuilder, offset, limit, usingMultipleTable: false);
+            AppendOffsetLimit(queryBuilder, offset, limit, useCTE: false);
             return queryBuilder;
         }
 

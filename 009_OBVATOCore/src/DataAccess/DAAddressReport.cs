@@ -50,21 +50,21 @@ namespace OBVATO.Core.DataAccess
             var query = this.Storage.CreateQueryBuilder();
             query += "SELECT ";
 
-            query += Column(BusinessEntity.Address, StandardAttributes.Id, escape: true) + " AS " + Column(StandardAttributes.Id) + ", ";
-            query += Column(BusinessEntity.Address, AddressAttributes.Type, escape: true) + " AS " + Column(AddressReportAttributes.TypeId) + ", ";
-            query += Column(BusinessEntity.Address, AddressAttributes.ActorId, escape: true) + " AS " + Column(AddressReportAttributes.ActorId) + ", ";
-            query += Column(BusinessEntity.Address, AddressAttributes.AdditionalDeliveryInformation, escape: true) + " AS " + Column(AddressReportAttributes.AdditionalDeliveryInformation) + ", ";
-            query += Column(BusinessEntity.Address, AddressAttributes.IsConfidential, escape: true) + " AS " + Column(AddressReportAttributes.IsConfidential) + ", ";
-            query += Column(BusinessEntity.Address, AddressAttributes.Format, escape: true) + " AS " + Column(AddressReportAttributes.Format) + ", ";
+            query += Column(BusinessEntity.Address, StandardAttributes.Id, fullName: true) + " AS " + Column(StandardAttributes.Id) + ", ";
+            query += Column(BusinessEntity.Address, AddressAttributes.Type, fullName: true) + " AS " + Column(AddressReportAttributes.TypeId) + ", ";
+            query += Column(BusinessEntity.Address, AddressAttributes.ActorId, fullName: true) + " AS " + Column(AddressReportAttributes.ActorId) + ", ";
+            query += Column(BusinessEntity.Address, AddressAttributes.AdditionalDeliveryInformation, fullName: true) + " AS " + Column(AddressReportAttributes.AdditionalDeliveryInformation) + ", ";
+            query += Column(BusinessEntity.Address, AddressAttributes.IsConfidential, fullName: true) + " AS " + Column(AddressReportAttributes.IsConfidential) + ", ";
+            query += Column(BusinessEntity.Address, AddressAttributes.Format, fullName: true) + " AS " + Column(AddressReportAttributes.Format) + ", ";
 
             // City and postal code come only from the North America table. Because that join is a
             // LEFT JOIN, they are NULL for addresses with no row there.
-            query += Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.City, escape: true) + " AS " + Column(AddressReportAttributes.City) + ", ";
-            query += Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.PostalCode, escape: true) + " AS " + Column(AddressReportAttributes.PostalCode) + ", ";
+            query += Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.City, fullName: true) + " AS " + Column(AddressReportAttributes.City) + ", ";
+            query += Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.PostalCode, fullName: true) + " AS " + Column(AddressReportAttributes.PostalCode) + ", ";
            
-            query += Column(BusinessEntity.Address, LifetimeAttributes.Start, escape: true) + " AS " + Column(AddressReportAttributes.StartDate) + ", ";
-            query += Column(BusinessEntity.Address, LifetimeAttributes.End, escape: true) + " AS " + Column(AddressReportAttributes.EndDate) + ", ";
-            query += Column(BusinessEntity.Address, RankAttributes.Rank, escape: true) + " AS " + Column(AddressReportAttributes.Rank) + ", ";
+            query += Column(BusinessEntity.Address, LifetimeAttributes.Start, fullName: true) + " AS " + Column(AddressReportAttributes.StartDate) + ", ";
+            query += Column(BusinessEntity.Address, LifetimeAttributes.End, fullName: true) + " AS " + Column(AddressReportAttributes.EndDate) + ", ";
+            query += Column(BusinessEntity.Address, RankAttributes.Rank, fullName: true) + " AS " + Column(AddressReportAttributes.Rank) + ", ";
             // The address text is assembled by AppendAddressQuery according to Format.
             AppendAddressQuery(query, AddressReportAttributes.Address);
             query += ", ";
@@ -157,11 +157,11 @@ namespace OBVATO.Core.DataAccess
 
                 if (attribute.Equals(StandardAttributes.Id))
                 {
-                    query += Column(BusinessEntity.Address, StandardAttributes.Id, escape: true) + " AS " + Column(StandardAttributes.Id);
+                    query += Column(BusinessEntity.Address, StandardAttributes.Id, fullName: true) + " AS " + Column(StandardAttributes.Id);
                 }
                 else if (attribute.Equals(AddressReportAttributes.ActorId))
                 {
-                    query += Column(BusinessEntity.Address, AddressAttributes.ActorId, escape: true) + " AS " + Column(AddressReportAttributes.ActorId);
+                    query += Column(BusinessEntity.Address, AddressAttributes.ActorId, fullName: true) + " AS " + Column(AddressReportAttributes.ActorId);
                 }
             }            
 
@@ -241,15 +241,15 @@ namespace OBVATO.Core.DataAccess
         /// <param name="asEnum">As enumeration</param>
         public void AppendAddressQuery(QueryBuilder query, Enum asEnum = null)
         {            
-            query += " ( CASE WHEN " + Column(BusinessEntity.Address, AddressAttributes.Format, escape: true) + "=" + query.FormatParam("northamerica", false);
+            query += " ( CASE WHEN " + Column(BusinessEntity.Address, AddressAttributes.Format, fullName: true) + "=" + query.FormatParam("northamerica", false);
             query += " THEN ";
-            query += Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.CivicAddress, escape: true);
+            query += Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.CivicAddress, fullName: true);
             query += " ELSE ";
-            query += Column(BusinessEntity.InternationalAddress, InternationalAddressAttributes.Line1, escape: true);
+            query += Column(BusinessEntity.InternationalAddress, InternationalAddressAttributes.Line1, fullName: true);
             // The separator is concatenated with line 2 inside coalesce, so a NULL line 2 drops
             // the separator too. For example, line 1 "12 Main" with line 2 NULL yields "12 Main".
             // A NULL line 1 still makes the whole text NULL.
-            query += "  || coalesce(' \r\n' || " + Column(BusinessEntity.InternationalAddress, InternationalAddressAttributes.Line2, escape: true) + ", '')";
+            query += "  || coalesce(' \r\n' || " + Column(BusinessEntity.InternationalAddress, InternationalAddressAttributes.Line2, fullName: true) + ", '')";
             query += " END ) ";
 
             if (asEnum != null)
@@ -270,11 +270,11 @@ namespace OBVATO.Core.DataAccess
         /// <param name="asEnum">As enumeration</param>
         public void AppendLocalizableStringValueQuery(QueryBuilder query, string listTypeName, Enum entity, Enum attribute, Enum asEnum = null)
         {
-            query += "(SELECT " + Column(ListEntity.SystemString, SystemStringAttributes.Value, escape: true);
+            query += "(SELECT " + Column(ListEntity.SystemString, SystemStringAttributes.Value, fullName: true);
             query += "FROM " + TableName(ListEntity.SystemString);
-            query += "WHERE " + Column(ListEntity.SystemString, SystemStringAttributes.Type, escape: true) + " = " + query.FormatParam(listTypeName, false)
-                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.StringId, escape: true) + " = " + Column(entity, attribute, escape: true)
-                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.Language, escape: true) + " = " + query.FormatParam(m_language, false);
+            query += "WHERE " + Column(ListEntity.SystemString, SystemStringAttributes.Type, fullName: true) + " = " + query.FormatParam(listTypeName, false)
+                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.StringId, fullName: true) + " = " + Column(entity, attribute, fullName: true)
+                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.Language, fullName: true) + " = " + query.FormatParam(m_language, false);
             query += ")";
 
             if (asEnum != null)
@@ -290,7 +290,7 @@ namespace OBVATO.Core.DataAccess
         /// <param name="asEnum">As enumeration</param>
         public void AppendTypeQuery(QueryBuilder query, Enum asEnum = null)
         {            
-            query += " ( CASE WHEN " + Column(BusinessEntity.Actor, ActorAttributes.Type, escape: true) + " = 'moral' ";
+            query += " ( CASE WHEN " + Column(BusinessEntity.Actor, ActorAttributes.Type, fullName: true) + " = 'moral' ";
             query += "THEN ";
             // The nested lookups are emitted without aliases because they form branches of the
             // CASE, and only the whole CASE gets a name.

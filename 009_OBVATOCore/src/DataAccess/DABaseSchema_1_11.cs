@@ -4,7 +4,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Validators;
 
-using OBVATO.Core.DataAccess.Utils;
 using OBVATO.Core.DataAccess.Schema.Base;
 
 using OBVATO.Core.Utils;

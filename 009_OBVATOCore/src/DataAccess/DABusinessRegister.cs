@@ -5,7 +5,6 @@ using OBVATO.Core.Storage;
 
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataAccess.Schema;
-using OBVATO.Core.DataAccess.Utils;
 
 using OBVATO.Core.Utils;
 

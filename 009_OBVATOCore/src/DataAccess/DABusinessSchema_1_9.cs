@@ -4,7 +4,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities.Logging;
 using Newtonsoft.Json.Linq;
-using OBVATO.Core.Storage.Scripts;
 
 namespace OBVATO.Core.DataAccess
 {

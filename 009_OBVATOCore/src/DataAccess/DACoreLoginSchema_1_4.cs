@@ -2,7 +2,6 @@ using System;
 using OBVATO.Core.DataAccess.Schema.CoreLogin;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
-using OBVATO.Core.Storage.Scripts;
 using OBVATO.Utilities.Diagnostics;
 using OBVATO.Utilities.Logging;
 

@@ -1,8 +1,6 @@
 using System;
-using OBVATO.Core.DataAccess.Schema.Data_JEAvocat;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
-using OBVATO.Core.Storage.Scripts;
 using OBVATO.Utilities.Logging;
 
 namespace OBVATO.Core.DataAccess

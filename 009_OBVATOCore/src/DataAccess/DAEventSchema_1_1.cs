@@ -2,7 +2,6 @@ using System;
 using OBVATO.Core.DataAccess.Schema.Event;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.HistoryManagement;
-using OBVATO.Core.Logging;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities.Logging;
 

@@ -51,18 +51,18 @@ namespace OBVATO.Core.DataAccess
             var query = this.Storage.CreateQueryBuilder();
             query += "SELECT ";
 
-            query += Column(BusinessEntity.IdNumber, StandardAttributes.Id, escape: true) + " AS " + Column(StandardAttributes.Id) + ", ";
-            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.ObjectId, escape: true) + " AS " + Column(IdNumberReportAttributes.ObjectId) + ", ";
-            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.ObjectClassId, escape: true) + " AS " + Column(IdNumberReportAttributes.ObjectClassId) + ", ";
-            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.DescriptorId, escape: true) + " AS " + Column(IdNumberReportAttributes.DescriptorId) + ", ";
+            query += Column(BusinessEntity.IdNumber, StandardAttributes.Id, fullName: true) + " AS " + Column(StandardAttributes.Id) + ", ";
+            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.ObjectId, fullName: true) + " AS " + Column(IdNumberReportAttributes.ObjectId) + ", ";
+            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.ObjectClassId, fullName: true) + " AS " + Column(IdNumberReportAttributes.ObjectClassId) + ", ";
+            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.DescriptorId, fullName: true) + " AS " + Column(IdNumberReportAttributes.DescriptorId) + ", ";
             // The confidential flag comes from the joined descriptor table. Because that join is a
             // LEFT JOIN, an id number with no matching descriptor yields NULL here rather than
             // being dropped from the report.
-            query += Column(BusinessEntity2.IdNumberDescriptor, IdNumberDescriptorAttributes.ConfidentialFeatureId, escape: true) + " AS " + Column(IdNumberReportAttributes.DescriptorConfidential) + ", ";
-            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.JurisdictionId, escape: true) + " AS " + Column(IdNumberReportAttributes.JurisdictionId) + ", ";
-            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.Value, escape: true) + " AS " + Column(IdNumberReportAttributes.Value) + ", ";
-            query += Column(BusinessEntity.IdNumber, LifetimeAttributes.Start, escape: true) + " AS " + Column(IdNumberReportAttributes.StartDate) + ", ";
-            query += Column(BusinessEntity.IdNumber, LifetimeAttributes.End, escape: true) + " AS " + Column(IdNumberReportAttributes.EndDate) + ", ";
+            query += Column(BusinessEntity2.IdNumberDescriptor, IdNumberDescriptorAttributes.ConfidentialFeatureId, fullName: true) + " AS " + Column(IdNumberReportAttributes.DescriptorConfidential) + ", ";
+            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.JurisdictionId, fullName: true) + " AS " + Column(IdNumberReportAttributes.JurisdictionId) + ", ";
+            query += Column(BusinessEntity.IdNumber, IdNumberAttributes.Value, fullName: true) + " AS " + Column(IdNumberReportAttributes.Value) + ", ";
+            query += Column(BusinessEntity.IdNumber, LifetimeAttributes.Start, fullName: true) + " AS " + Column(IdNumberReportAttributes.StartDate) + ", ";
+            query += Column(BusinessEntity.IdNumber, LifetimeAttributes.End, fullName: true) + " AS " + Column(IdNumberReportAttributes.EndDate) + ", ";
             // The descriptor name is looked up under the "id_number_type" list type, using the
             // descriptor's description id as the string key.
             AppendLocalizableStringValueQuery(query, "id_number_type", BusinessEntity.IdNumberDescriptor, IdNumberDescriptorAttributes.Description, IdNumberReportAttributes.DescriptorName);
@@ -152,11 +152,11 @@ namespace OBVATO.Core.DataAccess
 
                 if (attribute.Equals(StandardAttributes.Id))
                 {
-                    query += Column(BusinessEntity.IdNumber, StandardAttributes.Id, escape: true) + " AS " + Column(StandardAttributes.Id);
+                    query += Column(BusinessEntity.IdNumber, StandardAttributes.Id, fullName: true) + " AS " + Column(StandardAttributes.Id);
                 }
                 else if (attribute.Equals(IdNumberReportAttributes.Value))
                 {
-                    query += Column(BusinessEntity.IdNumber, IdNumberAttributes.Value, escape: true) + " AS " + Column(IdNumberReportAttributes.Value);
+                    query += Column(BusinessEntity.IdNumber, IdNumberAttributes.Value, fullName: true) + " AS " + Column(IdNumberReportAttributes.Value);
                 }
             }            
 
@@ -224,22 +224,22 @@ namespace OBVATO.Core.DataAccess
         /// <param name="asEnum">As enumeration</param>
         public void AppendLocalizableStringValueQuery(QueryBuilder query, string listTypeName, Enum entity, Enum attribute, Enum asEnum = null)
         {
-            query += "(CASE WHEN " + Column(entity, attribute, escape: true) + " > 0";
+            query += "(CASE WHEN " + Column(entity, attribute, fullName: true) + " > 0";
             query += "THEN ";
-            query += "(SELECT " + Column(ListEntity.UserString, UserStringAttributes.Value, escape: true);
+            query += "(SELECT " + Column(ListEntity.UserString, UserStringAttributes.Value, fullName: true);
             query += "FROM " + TableName(ListEntity.UserString);
             // The list type and language are passed as query parameters rather than spliced into
             // the SQL text.
-            query += "WHERE " + Column(ListEntity.UserString, UserStringAttributes.Type, escape: true) + " = " + query.FormatParam(listTypeName, false)
-                + " AND " + Column(ListEntity.UserString, UserStringAttributes.StringId, escape: true) + " = " + Column(entity, attribute, escape: true)
-                + " AND " + Column(ListEntity.UserString, UserStringAttributes.Language, escape: true) + " = " + query.FormatParam(m_language, false);
+            query += "WHERE " + Column(ListEntity.UserString, UserStringAttributes.Type, fullName: true) + " = " + query.FormatParam(listTypeName, false)
+                + " AND " + Column(ListEntity.UserString, UserStringAttributes.StringId, fullName: true) + " = " + Column(entity, attribute, fullName: true)
+                + " AND " + Column(ListEntity.UserString, UserStringAttributes.Language, fullName: true) + " = " + query.FormatParam(m_language, false);
             query += ")";
             query += "ELSE ";
-            query += "(SELECT " + Column(ListEntity.SystemString, SystemStringAttributes.Value, escape: true);
+            query += "(SELECT " + Column(ListEntity.SystemString, SystemStringAttributes.Value, fullName: true);
             query += "FROM " + TableName(ListEntity.SystemString);
-            query += "WHERE " + Column(ListEntity.SystemString, SystemStringAttributes.Type, escape: true) + " = " + query.FormatParam(listTypeName, false)
-                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.StringId, escape: true) + " = " + Column(entity, attribute, escape: true)
-                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.Language, escape: true) + " = " + query.FormatParam(m_language, false);
+            query += "WHERE " + Column(ListEntity.SystemString, SystemStringAttributes.Type, fullName: true) + " = " + query.FormatParam(listTypeName, false)
+                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.StringId, fullName: true) + " = " + Column(entity, attribute, fullName: true)
+                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.Language, fullName: true) + " = " + query.FormatParam(m_language, false);
             query += ")";
             query += " END)";
 
@@ -258,22 +258,22 @@ namespace OBVATO.Core.DataAccess
         /// </summary>
         public void AppendClassificationValueQuery(QueryBuilder query, Enum entity, Enum attribute, Enum asEnum = null)
         {
-            query += "(SELECT CASE WHEN " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value, escape: true) + " > 0";
-            query += "THEN " + Column(ListEntity.UserString, UserStringAttributes.Value, escape: true);
-            query += "ELSE " + Column(ListEntity.SystemString, SystemStringAttributes.Value, escape: true) + " END";
+            query += "(SELECT CASE WHEN " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value, fullName: true) + " > 0";
+            query += "THEN " + Column(ListEntity.UserString, UserStringAttributes.Value, fullName: true);
+            query += "ELSE " + Column(ListEntity.SystemString, SystemStringAttributes.Value, fullName: true) + " END";
             query += "FROM " + TableName(ListEntity.ClassificationItem);
             // The string tables are joined with LEFT JOINs so the item row survives when no
             // translation exists. The CASE then yields NULL instead of the subquery returning no
             // row.
-            query += "LEFT JOIN " + TableName(ListEntity.UserString) + " ON " + Column(ListEntity.UserString, UserStringAttributes.Type, escape: true) + " = " + query.FormatParam("classification_item_value", false)
-                + " AND " + Column(ListEntity.UserString, UserStringAttributes.StringId, escape: true) + " = " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value, escape: true)
-                + " AND " + Column(ListEntity.UserString, UserStringAttributes.Language, escape: true) + " = " + query.FormatParam(m_language, false);
-            query += "LEFT JOIN " + TableName(ListEntity.SystemString) + " ON " + Column(ListEntity.SystemString, SystemStringAttributes.Type, escape: true) + " = " + query.FormatParam("classification_item_value", false)
-                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.StringId, escape: true) + " = " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value, escape: true)
-                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.Language, escape: true) + " = " + query.FormatParam(m_language, false);
+            query += "LEFT JOIN " + TableName(ListEntity.UserString) + " ON " + Column(ListEntity.UserString, UserStringAttributes.Type, fullName: true) + " = " + query.FormatParam("classification_item_value", false)
+                + " AND " + Column(ListEntity.UserString, UserStringAttributes.StringId, fullName: true) + " = " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value, fullName: true)
+                + " AND " + Column(ListEntity.UserString, UserStringAttributes.Language, fullName: true) + " = " + query.FormatParam(m_language, false);
+            query += "LEFT JOIN " + TableName(ListEntity.SystemString) + " ON " + Column(ListEntity.SystemString, SystemStringAttributes.Type, fullName: true) + " = " + query.FormatParam("classification_item_value", false)
+                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.StringId, fullName: true) + " = " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value, fullName: true)
+                + " AND " + Column(ListEntity.SystemString, SystemStringAttributes.Language, fullName: true) + " = " + query.FormatParam(m_language, false);
             // The subquery must match at most one classification item, because a scalar subquery
             // with several rows is an error.
-            query += "WHERE " + Column(ListEntity.ClassificationItem, StandardAttributes.Id, escape: true) + " = " + Column(entity, attribute, escape: true);
+            query += "WHERE " + Column(ListEntity.ClassificationItem, StandardAttributes.Id, fullName: true) + " = " + Column(entity, attribute, fullName: true);
             query += ")";
 
             if (asEnum != null)

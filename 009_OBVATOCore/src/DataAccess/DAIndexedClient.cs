@@ -6,9 +6,7 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;
-using OBVATO.Core.DataObjects.Activity;
 using OBVATO.Core.Security;
-using OBVATO.Core.Filter.Actor;
 using OBVATO.Core.StorageCockroachDB.Extension;
 using System.Text;
 using OBVATO.Core.SearchANN;
@@ -74,7 +72,7 @@ namespace OBVATO.Core.DataAccess
             // Only 0 maps to an individual actor. Any other integer, such as 1 or 7, maps to an
             // entity actor.
             if (attribute.Equals(IndexedClientAttributes.ActorType) && value is Int32)
-                return ((Int32)value == 0 ? ActorType.IndividualActor : ActorType.EntityActor);
+                return ((Int32)value == 0 ? ActorType.Physical : ActorType.Moral);
 
             if (attribute.Equals(IndexedClientAttributes.ActorGender) && value is Int32)
             {

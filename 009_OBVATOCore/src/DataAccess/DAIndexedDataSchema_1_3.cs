@@ -1,4 +1,3 @@
-using OBVATO.Core.DataAccess.DataSubmission;
 using OBVATO.Core.DataAccess.Schema;
 using OBVATO.Core.DataAccess.Schema.IndexedData;
 using OBVATO.Core.DataObjects;

@@ -4,7 +4,6 @@ using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
-using OBVATO.ExceptionHandling;
 
 namespace OBVATO.Core.DataAccess
 {

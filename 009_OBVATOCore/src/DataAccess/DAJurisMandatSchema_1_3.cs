@@ -1,5 +1,4 @@
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.DataAccess.Schema.Settings;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities.Logging;
 using System;

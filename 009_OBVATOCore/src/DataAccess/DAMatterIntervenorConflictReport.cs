@@ -3,8 +3,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Meta;
 using OBVATO.Core.Storage;
-using OBVATO.OpenSearchWrapper.Query;
-using OBVATO.OpenSearchWrapper.Query.Builders;
 using OBVATO.Utilities.Logging;
 using System.Collections.Generic;
 using System.Globalization;

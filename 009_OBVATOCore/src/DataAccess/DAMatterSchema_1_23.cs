@@ -1,12 +1,14 @@
 using System;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
+using OBVATO.Core.DataAccess.Schema.Matter;
 
 namespace OBVATO.Core.DataAccess
 {
     /// <summary>
-    /// Step 1.23 of the "matter" schema. It registers no table and maps no column of its
-    /// own, so it runs no script and only records its version.
+    /// Step 1.23 of the "matter" schema: the jurisdictions and the judicial districts, which the
+    /// migration of MatterSchema_1_23 fills from its data resources. Each name is the id of a
+    /// localizable string ("judicial_district_name"...).
     /// </summary>
     public class DAMatterSchema_1_23 : DAMatterSchema_1_22
     {
@@ -18,11 +20,30 @@ namespace OBVATO.Core.DataAccess
         public DAMatterSchema_1_23(DbStorage storage, Version version)
             : base(storage, version)
         {
+            RegisterTable(MatterEntity.Jurisdiction, "business.jurisdiction", BuildJurisdictionMapping);
+            RegisterTable(MatterEntity.JudicialDistrict, "business.judicial_district", BuildJudicialDistrictMapping);
         }
 
         protected override QueryBuilder BuildCreateQuery()
         {
-            return Storage.CreateQueryBuilder();
+            return Storage.CreateQueryBuilder() + MatterSchemaRes_1_23.tables;
+        }
+
+        protected virtual void BuildJurisdictionMapping(StorageAttributesMapper mapper)
+        {
+            mapper.AddMapping(StandardAttributes.Id, "id");
+            AddTrackingMappings(mapper);
+            mapper.AddMapping(JurisdictionAttributes.JurisdictionCode, "code");
+            mapper.AddMapping(JurisdictionAttributes.JurisdictionChamber, "chamber");
+            mapper.AddMapping(JurisdictionAttributes.JurisdictionName, "name");
+        }
+
+        protected virtual void BuildJudicialDistrictMapping(StorageAttributesMapper mapper)
+        {
+            mapper.AddMapping(StandardAttributes.Id, "id");
+            AddTrackingMappings(mapper);
+            mapper.AddMapping(JudicialDistrictAttributes.JudicialDistrictCode, "code");
+            mapper.AddMapping(JudicialDistrictAttributes.JudicialDistrictName, "name");
         }
     }
 }

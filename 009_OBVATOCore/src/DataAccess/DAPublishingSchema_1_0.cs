@@ -2,7 +2,6 @@ using OBVATO.Core.DataAccess.Schema;
 using OBVATO.Core.DataAccess.Schema.Event;
 using OBVATO.Core.DataAccess.Schema.Publishing;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.DataObjects.Job;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Utilities.Logging;

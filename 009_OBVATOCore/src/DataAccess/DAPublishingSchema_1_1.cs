@@ -1,5 +1,4 @@
 using System;
-using OBVATO.Core.DataAccess.Schema.Invoice;
 using OBVATO.Core.DataAccess.Schema.Publishing;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;

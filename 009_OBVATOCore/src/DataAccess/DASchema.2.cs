@@ -248,7 +248,7 @@ namespace OBVATO.Core.DataAccess
 
         #region logger
 
-        private OBVATO.Utilities.Logging.Logger Log {
+        protected OBVATO.Utilities.Logging.Logger Log {
             get
             {
                 if (m_logger == null)

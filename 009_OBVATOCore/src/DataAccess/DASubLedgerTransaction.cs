@@ -571,7 +571,7 @@ namespace OBVATO.Core.DataAccess
             // do not interleave their read-modify-write. If the lock cannot be taken, nothing is
             // loaded or changed.
             Status status = Storage.SetLock("DAClientTransaction.ApplyPaymentAmount."+id, true);
-            if (!status)
+            if (status != Status.Success)
                 return status;
 
             // Only the listed attributes are requested from the load, so just the id, balance,
@@ -586,7 +586,7 @@ namespace OBVATO.Core.DataAccess
             // A failed load, for example an unknown or deleted id, returns its status without
             // saving.
             status = DoLoad(id, attributes);
-            if (!status)
+            if (status != Status.Success)
                 return status;
 
             // The stored type is read as an int and cast, since the attribute may arrive in

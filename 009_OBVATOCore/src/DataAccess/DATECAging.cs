@@ -1,6 +1,5 @@
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
-using OBVATO.Core.DataAccess.BusinessObjects;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;

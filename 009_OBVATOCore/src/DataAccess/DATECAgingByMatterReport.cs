@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using OBVATO.Core.Data;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.DataAccess.Utils;
 
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;

@@ -63,6 +63,37 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
+        /// Adds the attributes of another collection that this one does not hold yet, with their
+        /// values; the attributes already held keep theirs.
+        /// </summary>
+        public void Merge(JCAttributeCollection attributes)
+        {
+            if (attributes == null)
+                return;
+
+            foreach (KeyValuePair<Enum, object> attribute in attributes)
+            {
+                if (!ContainsKey(attribute.Key))
+                    base.Add(attribute.Key, attribute.Value);
+            }
+        }
+
+        /// <summary>
+        /// Takes the value of every attribute of another collection, adding the attributes this one
+        /// does not hold; attributes the other does not hold keep their values.
+        /// </summary>
+        public void Overwrite(JCAttributeCollection attributes)
+        {
+            if (attributes == null)
+                return;
+
+            foreach (KeyValuePair<Enum, object> attribute in attributes)
+            {
+                base[attribute.Key] = attribute.Value;
+            }
+        }
+
+        /// <summary>
         /// Sets every value to null and keeps the attributes.
         /// </summary>
         public void ClearValues()

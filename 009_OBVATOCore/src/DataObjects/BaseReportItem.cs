@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Text.RegularExpressions;
 using OBVATO.Core.DataAccess;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -7,8 +11,10 @@ namespace OBVATO.Core.DataObjects
     /// One read-only row of a report: the values read by the report's data access collector,
     /// looked up by attribute on each access.
     /// </summary>
-    public class BaseReportItem
+    public class BaseReportItem : INotifyPropertyChanged
     {
+        private static readonly Regex s_TrailingStringId = new Regex(@"\((\d+)\)\s*$");
+
         public BaseReportItem(JCAttributeCollection attributes, Context context)
         {
             Attributes = attributes ?? new JCAttributeCollection();
@@ -35,5 +41,33 @@ namespace OBVATO.Core.DataObjects
         public JCAttributeCollection Attributes { get; private set; }
 
         public Context Context { get; private set; }
+
+        /// <summary>
+        /// The lines of a column read as "text (string id)", each id replaced by its text in the
+        /// string list: "514-555-1234 (3)" gives "514-555-1234 (Office)".
+        /// </summary>
+        protected string[] FormatLinesWithStringId(object value, string stringListType)
+        {
+            string[] lines = value as string[];
+            if (lines == null)
+                return new string[0];
+
+            LocalizableStringManager manager = Singleton<LocalizableStringManager>.Instance;
+            return lines.Where(x => x != null).Select(line =>
+            {
+                Match match = s_TrailingStringId.Match(line);
+                if (!match.Success)
+                    return line;
+                string text = manager.GetText(stringListType, int.Parse(match.Groups[1].Value), Context);
+                return line.Substring(0, match.Index) + "(" + text + ")";
+            }).ToArray();
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void NotifyPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 }

@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
 using OBVATO.Classes;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
@@ -20,7 +23,7 @@ namespace OBVATO.Core.DataObjects
     /// BOChangeTracker started once the object is built or loaded, and the validation rules that
     /// subclasses register in InitializeValidationManager decide IsValid.
     /// </summary>
-    public abstract class BusinessObject : IBusinessObject, INotifyPropertyChanged, IDataErrorInfo
+    public abstract class BusinessObject : IBusinessObject, INotifyPropertyChanged, IDataErrorInfo, IEditableObject
     {
         #region Private fields
 
@@ -35,10 +38,16 @@ namespace OBVATO.Core.DataObjects
         private ValidationManager m_validationManager;
         private DataAccessBase m_dataAccessInstance;
         private readonly List<ILazy> m_dependencies = new List<ILazy>();
+        private LazyBusinessObjectCollection<NotificationCollection> m_notifications;
+        private LazyBusinessObjectCollection<DataPermissionCollection> m_permissions;
+        private LazyBusinessObjectCollection<BusinessObjectPropertyCollection> m_properties;
         private bool m_isNew;
         private bool m_isDirty;
         private bool m_isDeleted;
         private bool m_isLoaded;
+        private bool m_isLoading;
+        private bool m_isValidating;
+        private JCAttributeCollection m_editSnapshot;
         private Logger m_logger;
 
         #endregion
@@ -154,7 +163,7 @@ namespace OBVATO.Core.DataObjects
             if (IsNew)
                 return Status.Success;
 
-            foreach (ILazy dependency in m_dependencies)
+            foreach (ILazy dependency in m_dependencies.Concat(LoadedSideCollections).ToList())
                 dependency.Reset();
 
             return Load();
@@ -173,6 +182,7 @@ namespace OBVATO.Core.DataObjects
                 }
 
                 m_changeTracker.Stop();
+                m_isLoading = true;
                 DbStorageRef storageRef = Context.Storage.NewReference();
                 try
                 {
@@ -196,6 +206,7 @@ namespace OBVATO.Core.DataObjects
                     NotifyPropertyChanged(string.Empty);
                 }
 
+                m_isLoading = false;
                 StartTracker();
             }
             return status;
@@ -321,10 +332,11 @@ namespace OBVATO.Core.DataObjects
 
                 m_isNew = false;
                 m_isLoaded = true;
+                SavedEvent?.Invoke(this, new SavedEventArgs(wasNew ? SavedState.Created : SavedState.Updated));
             }
 
             // The dependencies are written once the object has its id, which they refer to.
-            foreach (ILazy dependency in m_dependencies)
+            foreach (ILazy dependency in m_dependencies.Concat(LoadedSideCollections))
             {
                 status = dependency.Save();
                 if (status != Status.Success)
@@ -361,7 +373,7 @@ namespace OBVATO.Core.DataObjects
                     return status;
             }
 
-            foreach (ILazy dependency in m_dependencies)
+            foreach (ILazy dependency in m_dependencies.Concat(LoadedSideCollections))
             {
                 status = dependency.Delete();
                 if (status != Status.Success)
@@ -436,12 +448,35 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public virtual bool IsValid()
         {
-            bool isValid = ValidationManager.Validate(true);
+            m_isValidating = true;
+            bool isValid;
+            try
+            {
+                isValid = ValidationManager.Validate(true);
+            }
+            finally
+            {
+                m_isValidating = false;
+            }
             if (!isValid && Context != null && Context.LogValidationErrors)
                 Log.Warn("{0} {1} is not valid: {2}", GetType().Name, Id, string.Join("; ", ValidationManager.GetMessages()));
             NotifyPropertyChanged(nameof(Error));
             return isValid;
         }
+
+        /// <summary>
+        /// True while IsValid runs the rules.
+        /// </summary>
+        public bool IsValidating
+        {
+            get { return m_isValidating; }
+        }
+
+        /// <summary>
+        /// Whether a change revalidates the object (the list views revalidate their changed
+        /// items when it is set); on by default.
+        /// </summary>
+        public bool ValidateErrors { get; set; } = true;
 
         public ValidationManager ValidationManager
         {
@@ -584,6 +619,42 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// A meta data object kept as JSON text in an attribute (its column holds the text): read
+        /// from the text once, then the object held in the field, edited in place.
+        /// </summary>
+        protected T GetJsonAttribute<T>(Enum attribute, ref T field) where T : BaseMetaData
+        {
+            if (field == null)
+            {
+                object value = Attributes[attribute];
+                if (value is T)
+                    field = (T)value;
+                else if (value is string && !string.IsNullOrWhiteSpace((string)value) && (string)value != "null")
+                    field = JsonConvert.DeserializeObject<BaseMetaData>((string)value, new MetaDataConverter()) as T;
+            }
+            return field;
+        }
+
+        /// <summary>
+        /// Keeps the object in the field and its JSON text in the attribute.
+        /// </summary>
+        protected bool SetJsonAttribute<T>(Enum attribute, T value, ref T field, [CallerMemberName] string propertyName = null) where T : BaseMetaData
+        {
+            field = value;
+            return SetAttribute(attribute, value != null ? JsonConvert.SerializeObject(value) : null, propertyName);
+        }
+
+        /// <summary>
+        /// Writes again the JSON text of an object held in a field, so that the edits made in place
+        /// are saved (called before the attributes are written).
+        /// </summary>
+        protected void UpdateJsonAttribute<T>(Enum attribute, T field, string propertyName) where T : BaseMetaData
+        {
+            if (field != null)
+                SetAttribute(attribute, JsonConvert.SerializeObject(field), propertyName);
+        }
+
+        /// <summary>
         /// The value that a reference attribute holds (the referenced object's id).
         /// </summary>
         public object GetRefId(Enum attribute)
@@ -640,6 +711,61 @@ namespace OBVATO.Core.DataObjects
             }
         }
 
+        /// <summary>
+        /// The notifications left on the object (by class and id), read on first use.
+        /// </summary>
+        public NotificationCollection Notifications
+        {
+            get
+            {
+                if (m_notifications == null)
+                    m_notifications = new LazyBusinessObjectCollection<NotificationCollection>(Singleton<NotificationCollectionCreator>.Instance, this, true, NotificationAttributes.ObjectId, Context);
+                return m_notifications.Value;
+            }
+        }
+
+        /// <summary>
+        /// The accesses given to users on the object (by class and id), read on first use.
+        /// </summary>
+        public DataPermissionCollection Permissions
+        {
+            get
+            {
+                if (m_permissions == null)
+                    m_permissions = new LazyBusinessObjectCollection<DataPermissionCollection>(Singleton<DataPermissionCollectionCreator>.Instance, this, true, DataPermissionAttributes.ObjectId, Context);
+                return m_permissions.Value;
+            }
+        }
+
+        /// <summary>
+        /// The properties given to the object (by class and id), read on first use.
+        /// </summary>
+        public BusinessObjectPropertyCollection Properties
+        {
+            get
+            {
+                if (m_properties == null)
+                    m_properties = new LazyBusinessObjectCollection<BusinessObjectPropertyCollection>(Singleton<BusinessObjectPropertyCollectionCreator>.Instance, this, true, BusinessObjectPropertyAttributes.ObjectId, Context);
+                return m_properties.Value;
+            }
+        }
+
+        /// <summary>
+        /// The notification, permission and property lists that were read: saved after the
+        /// object (their changes only), deleted before it. Those never read are left alone.
+        /// </summary>
+        private IEnumerable<ILazy> LoadedSideCollections
+        {
+            get
+            {
+                foreach (ILazy side in new ILazy[] { m_notifications, m_permissions, m_properties })
+                {
+                    if (side != null && !side.IsNull())
+                        yield return side;
+                }
+            }
+        }
+
         #endregion
 
         #region Change tracking
@@ -662,6 +788,27 @@ namespace OBVATO.Core.DataObjects
         public bool HasChanged
         {
             get { return m_changeTracker.HasChanged(); }
+        }
+
+        /// <summary>
+        /// True when the tracker holds a change of the attribute since the load or the save.
+        /// </summary>
+        public bool HasAttributeChanged(Enum attribute)
+        {
+            return m_changeTracker.Changes.ContainsKey(attribute);
+        }
+
+        /// <summary>
+        /// The value the attribute had at the load or the last save: the first old value the
+        /// tracker kept for it, else its current value (null when it was never set).
+        /// </summary>
+        public object OriginalAttributeValue(Enum attribute)
+        {
+            Change change;
+            if (m_changeTracker.Changes.TryGetValue(attribute, out change))
+                return change.Initial;
+            object value;
+            return Attributes.TryGetValue(attribute, out value) ? value : null;
         }
 
         public bool IsDirty
@@ -697,7 +844,94 @@ namespace OBVATO.Core.DataObjects
 
         #endregion
 
+        #region Editing
+
+        /// <summary>
+        /// Starts an edit that CancelEdit can undo: the attributes are kept as they are now.
+        /// </summary>
+        public void BeginEdit()
+        {
+            if (m_editSnapshot == null)
+                m_editSnapshot = Attributes.Clone();
+        }
+
+        /// <summary>
+        /// Puts back the attributes kept by BeginEdit and notifies every property.
+        /// </summary>
+        public void CancelEdit()
+        {
+            if (m_editSnapshot == null)
+                return;
+
+            Attributes.Clear();
+            foreach (KeyValuePair<Enum, object> attribute in m_editSnapshot)
+                Attributes[attribute.Key] = attribute.Value;
+            m_editSnapshot = null;
+            NotifyPropertyChanged(string.Empty);
+        }
+
+        /// <summary>
+        /// Keeps the edited values.
+        /// </summary>
+        public void EndEdit()
+        {
+            m_editSnapshot = null;
+        }
+
+        public bool IsEditing()
+        {
+            return m_editSnapshot != null;
+        }
+
+        /// <summary>
+        /// A copy of the object with the attribute values it had before the changes tracked
+        /// since its load or save.
+        /// </summary>
+        public BusinessObject GetOriginalObject()
+        {
+            BusinessObject original = (BusinessObject)MemberwiseClone();
+            original.m_attributes = Attributes.Clone();
+            foreach (KeyValuePair<Enum, Change> change in m_changeTracker.Changes)
+                original.m_attributes[change.Key] = change.Value.Initial;
+            original.PropertyChanged = null;
+            original.SavedEvent = null;
+            return original;
+        }
+
+        #endregion
+
         #region Properties
+
+        /// <summary>
+        /// Where the object stands: Undefined while an id is given but not read yet, Loading while
+        /// it is read, New before its first save, Deleted once deleted, Modified with unsaved
+        /// changes, else Loaded.
+        /// </summary>
+        public BusinessObjectState State
+        {
+            get
+            {
+                if (m_isLoading)
+                    return BusinessObjectState.Loading;
+                if (m_isDeleted)
+                    return BusinessObjectState.Deleted;
+                if (m_isNew)
+                    return BusinessObjectState.New;
+                if (!m_isLoaded)
+                    return BusinessObjectState.Undefined;
+                return IsDirty ? BusinessObjectState.Modified : BusinessObjectState.Loaded;
+            }
+        }
+
+        public enum BusinessObjectState
+        {
+            Undefined,
+            New,
+            Loading,
+            Loaded,
+            Modified,
+            Deleted
+        }
 
         public int Id
         {
@@ -744,6 +978,34 @@ namespace OBVATO.Core.DataObjects
         public string ModifiedBy
         {
             get { return Attributes[TrackingAttributes.ModifiedBy] as string; }
+        }
+
+        /// <summary>
+        /// The name of the actor of the login that created the object (its user code when no
+        /// login has that code).
+        /// </summary>
+        public string CreatedByActor
+        {
+            get { return GetUserActorName(CreatedBy); }
+        }
+
+        /// <summary>
+        /// The name of the actor of the login that last modified the object.
+        /// </summary>
+        public string ModifiedByActor
+        {
+            get { return GetUserActorName(ModifiedBy); }
+        }
+
+        private string GetUserActorName(string userCode)
+        {
+            if (string.IsNullOrEmpty(userCode))
+                return userCode;
+
+            UserLogin login = new UserLogin(Context);
+            if (login.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.UserCode, userCode)) == Status.Success && login.Actor != null)
+                return login.Actor.DisplayName;
+            return userCode;
         }
 
         public JCAttributeCollection Attributes
@@ -795,9 +1057,148 @@ namespace OBVATO.Core.DataObjects
 
         #endregion
 
+        #region Copy and logging
+
+        /// <summary>
+        /// Takes the values of the source's attributes, but its id, its tracking values and the
+        /// attributes of pcToNotCopy. Objects that keep meta data beside their attributes copy them
+        /// too unless excludeMetaDatas.
+        /// </summary>
+        public virtual void CopyFrom(BusinessObject source, bool excludeMetaDatas = true, params Enum[] pcToNotCopy)
+        {
+            if (source == null)
+                return;
+
+            foreach (KeyValuePair<Enum, object> attribute in source.Attributes.ToList())
+            {
+                if (attribute.Key is StandardAttributes || attribute.Key is TrackingAttributes || attribute.Key is ExtraAttributes)
+                    continue;
+                if (pcToNotCopy != null && pcToNotCopy.Contains(attribute.Key))
+                    continue;
+                SetAttribute(attribute.Key, attribute.Value, string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The attributes whose changes are not logged: the tracking values, which the storage
+        /// keeps itself.
+        /// </summary>
+        public virtual ICollection<Enum> AttributesNotToTrack
+        {
+            get
+            {
+                return new List<Enum> { TrackingAttributes.CreatedOn, TrackingAttributes.CreatedBy, TrackingAttributes.ModifiedOn, TrackingAttributes.ModifiedBy, TrackingAttributes.Deleted };
+            }
+        }
+
+        /// <summary>
+        /// The log entry of the object's creation.
+        /// </summary>
+        public virtual void AddCreateLoggingDetails(List<Audit.BOLoggingDetailData> details)
+        {
+            details.Add(NewLoggingDetail(LoggingActions.GenericCreate, null, ToString()));
+        }
+
+        /// <summary>
+        /// The log entry of the object's deletion.
+        /// </summary>
+        public virtual void AddDeleteLoggingDetails(List<Audit.BOLoggingDetailData> details)
+        {
+            details.Add(NewLoggingDetail(LoggingActions.GenericDelete, ToString(), null));
+        }
+
+        /// <summary>
+        /// One log entry for each tracked attribute whose value differs from the initial object.
+        /// </summary>
+        public virtual void AddUpdateLoggingDetails(List<Audit.BOLoggingDetailData> details, BusinessObject initial)
+        {
+            ICollection<Enum> notTracked = AttributesNotToTrack;
+            foreach (KeyValuePair<Enum, Change> change in m_changeTracker.Changes)
+            {
+                if (notTracked.Contains(change.Key))
+                    continue;
+
+                object oldValue = initial != null ? initial.Attributes[change.Key] : change.Value.Initial;
+                if (Equals(oldValue, Attributes[change.Key]))
+                    continue;
+
+                Audit.BOLoggingDetailData detail = NewLoggingDetail(LoggingActions.GenericUpdate, oldValue?.ToString(), Attributes[change.Key]?.ToString());
+                detail.PropertyId = Convert.ToInt32(change.Key);
+                detail.PropertyName = change.Key.ToString();
+                details.Add(detail);
+            }
+        }
+
+        private Audit.BOLoggingDetailData NewLoggingDetail(LoggingActions action, string oldValue, string newValue)
+        {
+            return new Audit.BOLoggingDetailData
+            {
+                Action = action,
+                OldValue = oldValue,
+                NewValue = newValue,
+                PropertyName = GetType().Name,
+                Object = this,
+                ObjectClassId = ClassId
+            };
+        }
+
+        #endregion
+
+        #region Event handlers
+
+        /// <summary>
+        /// Subscribes the handler to the source's PropertyChanged (a value object the object
+        /// holds, such as a localizable string or a meta data object).
+        /// </summary>
+        protected void AddHandler(INotifyPropertyChanged source, PropertyChangedEventHandler handler)
+        {
+            if (source != null)
+                source.PropertyChanged += handler;
+        }
+
+        protected void RemoveHandler(INotifyPropertyChanged source, PropertyChangedEventHandler handler)
+        {
+            if (source != null)
+                source.PropertyChanged -= handler;
+        }
+
+        protected void AddHandler(object source, EventHandler<PropertyChangedEventArgs> handler)
+        {
+            AddHandler(source as INotifyPropertyChanged, new PropertyChangedEventHandler(handler));
+        }
+
+        protected void RemoveHandler(object source, EventHandler<PropertyChangedEventArgs> handler)
+        {
+            RemoveHandler(source as INotifyPropertyChanged, new PropertyChangedEventHandler(handler));
+        }
+
+        /// <summary>
+        /// Subscribes the handler to the source's event of that name.
+        /// </summary>
+        protected void AddHandler<TArgs>(object source, string eventName, EventHandler<TArgs> handler) where TArgs : EventArgs
+        {
+            EventInfo eventInfo = source?.GetType().GetEvent(eventName);
+            if (eventInfo != null)
+                eventInfo.AddEventHandler(source, Delegate.CreateDelegate(eventInfo.EventHandlerType, handler.Target, handler.Method));
+        }
+
+        protected void RemoveHandler<TArgs>(object source, string eventName, EventHandler<TArgs> handler) where TArgs : EventArgs
+        {
+            EventInfo eventInfo = source?.GetType().GetEvent(eventName);
+            if (eventInfo != null)
+                eventInfo.RemoveEventHandler(source, Delegate.CreateDelegate(eventInfo.EventHandlerType, handler.Target, handler.Method));
+        }
+
+        #endregion
+
         #region INotifyPropertyChanged
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Raised each time the object's row is written (Created on the first save).
+        /// </summary>
+        public event EventHandler<SavedEventArgs> SavedEvent;
 
         public void NotifyPropertyChanged(string propertyName)
         {

@@ -1,6 +1,5 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Search;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
 using OBVATO.Utilities.Logging;

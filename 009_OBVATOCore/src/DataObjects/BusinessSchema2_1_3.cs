@@ -1,6 +1,5 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Search;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities.Logging;
 using OBVATO.Utilities.Sql.Query;

@@ -8,7 +8,6 @@ using OBVATO.Utilities.Logging;
 using OBVATO.Utilities.Sql.Query;
 using OBVATO.Core.Types;
 using OBVATO.Core.Validation;
-using OBVATO.Core.Search;
 using OBVATO.Core.MetaDataCreators;
 
 

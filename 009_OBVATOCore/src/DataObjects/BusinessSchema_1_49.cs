@@ -1,7 +1,6 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Dynamic;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Localization;
 using OBVATO.Core.Permission;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities;

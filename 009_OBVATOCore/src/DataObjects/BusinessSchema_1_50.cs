@@ -1,14 +1,12 @@
 using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Search;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Utilities.Logging;
 using OBVATO.Utilities.Sql.Query;
-using OBVATO.Core.Localization;
 
 namespace OBVATO.Core.DataObjects
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Dynamic;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Localization;
 using OBVATO.Core.Permission;
 using OBVATO.Core.Storage;
 using OBVATO.Utilities;
@@ -12,7 +11,6 @@ using OBVATO.Utilities.Logging;
 using OBVATO.Utilities.Sql.Query;
 using OBVATO.Core.Types;
 using OBVATO.Core.Validation;
-using OBVATO.Core.Search;
 using OBVATO.Core.MetaDataCreators;
 
 namespace OBVATO.Core.DataObjects

@@ -692,6 +692,14 @@ namespace OBVATO.Core.DataObjects
 
         #endregion
 
+        /// <summary>
+        /// The system accounts of an office (of every office when null).
+        /// </summary>
+        public SystemAccountCollection GetSystemAccounts(int? infoBureauId)
+        {
+            return BTInfoBureau.GetSystemAccounts(this, infoBureauId);
+        }
+
         #region Cache Items
 
         private ApplicationSettings m_ApplicationSettings;

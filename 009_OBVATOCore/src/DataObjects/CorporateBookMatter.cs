@@ -2,7 +2,6 @@ using Gollos;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
-using OBVATO.MVVM;
 using OBVATO.Utilities;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Corporate.DataObjects;
@@ -39,6 +38,14 @@ namespace OBVATO.Core.DataObjects
         #endregion
 
         #region Methods
+        /// <summary>
+        /// The corporate record of the book's company (the first one when several exist).
+        /// </summary>
+        public CorporationInfo GetCorporationInfo()
+        {
+            return BTMatter.GetCorporationInfo(this);
+        }
+
         public override Status DoSave()
         {
             // Runs only when the company is new to this book: either the matter is new or the

@@ -1,7 +1,6 @@
 using OBVATO.Core.Types;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Storage;
-using OBVATO.Exceptions.Flow;
 
 
 namespace OBVATO.Core.DataObjects

@@ -2,6 +2,7 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataAccess.Schema;
 using OBVATO.Core.Storage;
+using OBVATO.Core.Types;
 using System.Collections.Generic;
 
 namespace OBVATO.Core.DataObjects

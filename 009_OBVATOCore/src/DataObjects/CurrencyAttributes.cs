@@ -11,5 +11,7 @@ namespace OBVATO.Core.DataObjects
 		NumberOfDecimal,
 		ChangeRate,
 		Active,
+		/// <summary>The name callers filter the active currencies by (same column as Active).</summary>
+		IsActive = Active,
 	}
 }

@@ -3,7 +3,6 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.Storage;
 using OBVATO.Classes;
 using OBVATO.Core.Filter;
-using OBVATO.Exceptions.Flow;
 using System.Security.Cryptography.X509Certificates;
 using OBVATO.Core.Milestones;
 

@@ -3,7 +3,6 @@ using OBVATO.Core.Types;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Filter;
-using OBVATO.Exceptions.Flow;
 using System.Security.Cryptography.X509Certificates;
 using OBVATO.Core.Milestones;
 using OBVATO.Utilities;

@@ -16,6 +16,9 @@ namespace OBVATO.Core.DataObjects
 		/// Restricted and Allowed are single bits, 1 and 2.
 		/// </summary>
 		Restricted = 1,
-		Allowed = 2
+		Allowed = 2,
+
+		// The other names that callers give the granted access.
+		Full = Allowed, Read = Allowed, ReadOnly = Allowed, GRANTED = Allowed, Allow = Allowed, AllowAccess = Allowed, Grant = Allowed,
 	}
 }

@@ -244,7 +244,7 @@ namespace OBVATO.Core.DataObjects
             child.FinishLoad();
             child.Tracker.Pause();
             child.Parent = parent;
-            child.Tracker.ParentTracker = parent.Children.Tracker;
+            child.Tracker.ParentTracker = ((IBusinessObject)parent.Children).Tracker;
 
             child.Tracker.Resume();
 

@@ -6,7 +6,6 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
-using OBVATO.Data;
 
 namespace OBVATO.Core.DataObjects
 {

@@ -64,6 +64,14 @@ namespace OBVATO.Core.DataObjects
             m_searchParts.Clear();
         }
 
+        /// <summary>
+        /// The object of the entry, read by its id (null when it cannot be read).
+        /// </summary>
+        public T GetBusinessObject()
+        {
+            return InstanceCreator.Create(Id, Context);
+        }
+
         public string[] SearchParts
         {
             get { return Attributes[StandardIndexedAttributes.SearchParts] as string[]; }

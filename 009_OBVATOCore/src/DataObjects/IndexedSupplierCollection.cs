@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using OBVATO.Core.Attribute;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;

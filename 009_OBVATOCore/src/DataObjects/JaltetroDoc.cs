@@ -276,3 +276,257 @@ namespace OBVATO.Core.DataObjects
         ActivityId,
     }
 }
+
+namespace OBVATO.Core.DataObjects
+{
+    using OBVATO.Core.DataAccess;
+    using OBVATO.Core.MetaData;
+
+    /// <summary>
+    /// A document of the document manager, attached to an object (its class and id: a matter, an
+    /// activity, a chat...) in one of its folders. A physical document is a file kept in the
+    /// storage under PhysicalKey (BucketKey for a cloud storage); a virtual one is kept elsewhere
+    /// (VirtualType: WEB, VDR...). A user checks it out to edit it; its older contents are kept as
+    /// versions.
+    /// </summary>
+    public class JaltetroDoc : BusinessObject
+    {
+        private LazyBusinessObject<JaltetroFolder> m_Folder;
+        private LazyBusinessObject<UserLogin> m_CheckoutUser;
+        private LazyBusinessObjectCollection<ClassificationItemLinkCollection> m_Classifications;
+        private LazyBusinessObjectCollection<NoteCollection> m_Notes;
+        private LazyBusinessObjectCollection<MetaDataCollection> m_MetaDataCollection;
+
+        public JaltetroDoc(Context context = null) : base(context)
+        {
+        }
+
+        public JaltetroDoc(int internalId, Context context = null) : base(internalId, context)
+        {
+        }
+
+        public JaltetroDoc(JCAttributeCollection attributes, Context context = null) : base(attributes, context)
+        {
+        }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+            m_Folder = new LazyBusinessObject<JaltetroFolder>(Singleton<JaltetroFolderCreator>.Instance, this, JaltetroDocAttributes.FolderId, false, Context);
+            m_CheckoutUser = new LazyBusinessObject<UserLogin>(Singleton<UserLoginCreator>.Instance, this, JaltetroDocAttributes.CheckoutUserId, false, Context);
+            m_Classifications = CreateLazyDependency(Singleton<ClassificationItemLinkCollectionCreator>.Instance, ClassificationItemLinkAttributes.ObjectId);
+            m_Notes = CreateLazyDependency(Singleton<NoteCollectionCreator>.Instance, NoteAttributes.ObjectId);
+            m_MetaDataCollection = CreateLazyDependency(Singleton<MetaDataCollectionCreator>.Instance, MetaDataAttributes.ObjectId);
+        }
+
+        internal override DataAccessBase GetDAInstance()
+        {
+            return new DAJaltetroDoc(Context.Storage);
+        }
+
+        public override string ToString()
+        {
+            return Name ?? string.Empty;
+        }
+
+        #region Properties
+
+        /// <summary>
+        /// The class of the object the document is attached to.
+        /// </summary>
+        public int ObjectClassId
+        {
+            get { return Convert.ToInt32(Attributes[JaltetroDocAttributes.ObjectClassId]); }
+            set { SetAttribute(JaltetroDocAttributes.ObjectClassId, value); }
+        }
+
+        public int ObjectId
+        {
+            get { return Convert.ToInt32(Attributes[JaltetroDocAttributes.ObjectId]); }
+            set { SetAttribute(JaltetroDocAttributes.ObjectId, value); }
+        }
+
+        /// <summary>
+        /// The file name shown to the user.
+        /// </summary>
+        public string Name
+        {
+            get { return Attributes[JaltetroDocAttributes.Name] as string; }
+            set { SetAttribute(JaltetroDocAttributes.Name, value); }
+        }
+
+        /// <summary>
+        /// The key of the file in the storage (null for a virtual document).
+        /// </summary>
+        public string PhysicalKey
+        {
+            get { return Attributes[JaltetroDocAttributes.PhysicalKey] as string; }
+            set { SetAttribute(JaltetroDocAttributes.PhysicalKey, value); }
+        }
+
+        public string BucketKey
+        {
+            get { return Attributes[JaltetroDocAttributes.BucketKey] as string; }
+            set { SetAttribute(JaltetroDocAttributes.BucketKey, value); }
+        }
+
+        public bool IsVirtual
+        {
+            get { return Convert.ToBoolean(Attributes[JaltetroDocAttributes.IsVirtual]); }
+            set { SetAttribute(JaltetroDocAttributes.IsVirtual, value); }
+        }
+
+        /// <summary>
+        /// Where a virtual document is kept (PHYSICAL, WEB, WEBSHARED, VDR...).
+        /// </summary>
+        public string VirtualType
+        {
+            get { return Attributes[JaltetroDocAttributes.VirtualType] as string; }
+            set { SetAttribute(JaltetroDocAttributes.VirtualType, value); }
+        }
+
+        public long Size
+        {
+            get { return Convert.ToInt64(Attributes[JaltetroDocAttributes.Size]); }
+            set { SetAttribute(JaltetroDocAttributes.Size, value); }
+        }
+
+        public DateTime? FileCreation
+        {
+            get { return Attributes[JaltetroDocAttributes.FileCreation] as DateTime?; }
+            set { SetNullableAttribute(JaltetroDocAttributes.FileCreation, value); }
+        }
+
+        public DateTime? FileModification
+        {
+            get { return Attributes[JaltetroDocAttributes.FileModification] as DateTime?; }
+            set { SetNullableAttribute(JaltetroDocAttributes.FileModification, value); }
+        }
+
+        /// <summary>
+        /// The date that the user gives to the document.
+        /// </summary>
+        public DateTime? UserDefinedDate
+        {
+            get { return Attributes[JaltetroDocAttributes.UserDefinedDate] as DateTime?; }
+            set { SetNullableAttribute(JaltetroDocAttributes.UserDefinedDate, value); }
+        }
+
+        public DateTime? LastAccess
+        {
+            get { return Attributes[JaltetroDocAttributes.LastAccess] as DateTime?; }
+            set { SetNullableAttribute(JaltetroDocAttributes.LastAccess, value); }
+        }
+
+        public DateTime? DeletedDate
+        {
+            get { return Attributes[JaltetroDocAttributes.DeletedDate] as DateTime?; }
+            set { SetNullableAttribute(JaltetroDocAttributes.DeletedDate, value); }
+        }
+
+        public string Comments
+        {
+            get { return Attributes[JaltetroDocAttributes.Comments] as string; }
+            set { SetAttribute(JaltetroDocAttributes.Comments, value); }
+        }
+
+        /// <summary>
+        /// The virtual data room the document is published in.
+        /// </summary>
+        public int? VDRId
+        {
+            get { return Attributes[JaltetroDocAttributes.VDRId] == null ? (int?)null : Convert.ToInt32(Attributes[JaltetroDocAttributes.VDRId]); }
+            set { SetNullableAttribute(JaltetroDocAttributes.VDRId, value); }
+        }
+
+        public bool IsCheckedout
+        {
+            get { return Convert.ToBoolean(Attributes[JaltetroDocAttributes.IsCheckedout]); }
+            set { SetAttribute(JaltetroDocAttributes.IsCheckedout, value); }
+        }
+
+        public DateTime? CheckoutTime
+        {
+            get { return Attributes[JaltetroDocAttributes.CheckoutTime] as DateTime?; }
+            set { SetNullableAttribute(JaltetroDocAttributes.CheckoutTime, value); }
+        }
+
+        public int? CheckoutUserId
+        {
+            get { return Attributes[JaltetroDocAttributes.CheckoutUserId] == null ? (int?)null : Convert.ToInt32(Attributes[JaltetroDocAttributes.CheckoutUserId]); }
+            set
+            {
+                if (SetNullableAttribute(JaltetroDocAttributes.CheckoutUserId, value))
+                {
+                    m_CheckoutUser.Reset();
+                    NotifyPropertyChanged(nameof(CheckoutUser));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The login that checked the document out.
+        /// </summary>
+        public UserLogin CheckoutUser
+        {
+            get { return m_CheckoutUser.Value; }
+            set { SetObjectProperty(nameof(CheckoutUser), m_CheckoutUser, value); }
+        }
+
+        public int? FolderId
+        {
+            get { return Attributes[JaltetroDocAttributes.FolderId] == null ? (int?)null : Convert.ToInt32(Attributes[JaltetroDocAttributes.FolderId]); }
+            set
+            {
+                if (SetNullableAttribute(JaltetroDocAttributes.FolderId, value))
+                {
+                    m_Folder.Reset();
+                    NotifyPropertyChanged(nameof(Folder));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The folder of the document (null at the root of its object).
+        /// </summary>
+        public JaltetroFolder Folder
+        {
+            get { return m_Folder.Value; }
+            set { SetObjectProperty(nameof(Folder), m_Folder, value); }
+        }
+
+        public ClassificationItemLinkCollection Classifications
+        {
+            get { return m_Classifications.Value; }
+        }
+
+        public NoteCollection Notes
+        {
+            get { return m_Notes.Value; }
+        }
+
+        public MetaDataCollection MetaDataCollection
+        {
+            get { return m_MetaDataCollection.Value; }
+        }
+
+        /// <summary>
+        /// The options of the document (a new one is added when the document has none).
+        /// </summary>
+        public JaltetroDocMetaData JaltetroDocMetaData
+        {
+            get
+            {
+                JaltetroDocMetaData metaData = MetaDataCollection.GetData<JaltetroDocMetaData>();
+                if (metaData == null)
+                {
+                    metaData = new JaltetroDocMetaData();
+                    MetaDataCollection.SetMetaData(metaData);
+                }
+                return metaData;
+            }
+        }
+
+        #endregion
+    }
+}

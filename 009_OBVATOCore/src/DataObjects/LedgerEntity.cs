@@ -100,6 +100,10 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// Payor copy of a subledger transaction applied
     /// </summary>
-    AppliedDetailPayor
+    AppliedDetailPayor,
+    /// <summary>
+    /// Another name of GLConciliationPostings (same value), as the reconciliation screens and reports name it
+    /// </summary>
+    GLConciliationPosting = GLConciliationPostings
   }
 }

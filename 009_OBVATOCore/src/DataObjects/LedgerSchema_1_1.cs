@@ -4,7 +4,6 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
-using OBVATO.Enumeration;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;
 

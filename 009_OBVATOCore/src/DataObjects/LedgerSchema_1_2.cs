@@ -3,7 +3,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
-using OBVATO.Enumeration;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;
 

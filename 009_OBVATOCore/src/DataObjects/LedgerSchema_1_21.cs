@@ -2,7 +2,6 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects.DedicatedCollections;
 using OBVATO.Core.DataObjects.DedicatedObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Helpers;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
 using OBVATO.Utilities.Caching;

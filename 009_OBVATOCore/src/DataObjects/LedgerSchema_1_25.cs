@@ -1,5 +1,4 @@
 using OBVATO.Core.BusinessTools;
-using OBVATO.Core.BusinessTools.Document.Docs;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;

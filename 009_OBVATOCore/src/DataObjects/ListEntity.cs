@@ -53,6 +53,13 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// A rule to verify uniqueness in classification item occurrence
     /// </summary>
-    ClassificationItemDependency
+    ClassificationItemDependency,
+
+    // The other names that callers give these entities.
+    Item = UserString, UserStringRef = UserString, ClassId = UserString,
+    ClassificationDefs = ClassificationDef, CLASSIFICATION_DEF = ClassificationDef, Classification = ClassificationDef,
+    EquivalenceCodes = ClassificationDef, TABLE_NAME = ClassificationDef,
+    CLASSIFICATION_ITEM = ClassificationItem, ClassificationItems = ClassificationItem, ClassificationItemId = ClassificationItem,
+    CATEGORY_ITEM_LINK = ClassificationItemLink,
   }
 }

@@ -57,6 +57,10 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// Gestion des invitations entre entités
     /// </summary>
-    EntityInvite
+    EntityInvite,
+
+    // The other names that callers give these entities.
+    Instance = Matter, MatterInfo = Matter, All = Matter, Id = Matter, Root = Matter, Number = Matter, MatterID = Matter, Class = Matter,
+    Client = ClientBO,
   }
 }

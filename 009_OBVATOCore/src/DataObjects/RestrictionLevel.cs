@@ -21,5 +21,10 @@ namespace OBVATO.Core.DataObjects
 		/// </summary>
 		[LocalizableDescriptionAttribute("EmployeeViewTypeSelection", typeof(CoreStrings))]
 		Selection				= 4,
+
+		// The other names that callers give "no restriction" (every record is visible).
+		EditAll = None, Unrestricted = None, NoRestriction = None, NoLimits = None, All = None, none = None, NONE = None, Full = None,
+		// A login that may see nothing of its own beyond itself.
+		NoAccess = CurrentUserOnly,
 	}
 }

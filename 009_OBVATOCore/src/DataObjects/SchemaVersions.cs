@@ -10,7 +10,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.Query;
 using OBVATO.Core.Session;
 using OBVATO.Core.Types;
-using OBVATO.Core.Helpers;
 using OBVATO.Core.BusinessTools;
 using GddModel;
 using System.Security.Cryptography.X509Certificates;

@@ -21,6 +21,10 @@ namespace OBVATO.Core.DataObjects
     {
     }
 
+    public SettingDefinition(string name, Type type) : this(name, type, false)
+    {
+    }
+
     public int InternalId { get; set; }
     public SettingScope Scope { get; private set; }
     public object DefaultValue { get; private set; }

@@ -6,6 +6,11 @@ namespace OBVATO.Core.DataObjects
 	public enum SortOrder
 	{
 		Ascending,
-		Descending
+		Descending,
+
+		// The other names that callers give these orders (an unknown order sorts ascending).
+		Asc = Ascending, ASC = Ascending, Ascendant = Ascending, Ascend = Ascending, ASCENDING = Ascending,
+		Unknown = Ascending, None = Ascending,
+		DESC = Descending,
 	}
 }

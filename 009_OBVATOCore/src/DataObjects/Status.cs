@@ -44,7 +44,7 @@ namespace OBVATO.Core.DataObjects
 		OperationCannotBeCompleted = UnknownError, JOB_SCHEDULING_ERROR = UnknownError,
 		Pending = UnknownError, Undefined = UnknownError, GInitVal = UnknownError,
 		Modified = UnknownError, NOT_RESOLVED = UnknownError, NullReferenceError = UnknownError,
-		Warning = UnknownError, UserLoginDeleteError = UnknownError,
+		Warning = UnknownError, UserLoginDeleteError = UnknownError, Cancel = UnknownError,
 		InvalidArgument = InvalidArguments, InvalidParameter = InvalidArguments,
 		InvalidParameters = InvalidArguments, INVALID_ARGUMENT = InvalidArguments,
 		Error_Invalid_Argument = InvalidArguments, FAILED_PARAMETERS = InvalidArguments,

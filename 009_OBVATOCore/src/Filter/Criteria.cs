@@ -80,7 +80,10 @@ namespace OBVATO.Core.Filter
         public enum LogicalOperartors
         {
             And,
-            Or
+            Or,
+            // Other names that callers give the same operators.
+            NA = And,
+            OR = Or
         }
 
         public List<Tuple<ICriteria, LogicalOperartors>> Criterions

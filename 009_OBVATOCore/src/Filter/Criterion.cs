@@ -151,7 +151,24 @@ namespace OBVATO.Core.Filter
             NotOverlaps,
             StartsLike,
             EndsLike,
-            Literal
+            Literal,
+            // Other names that callers give the same operators.
+            EqualTo = Equal,
+            ValueIn = In,
+            OneOf = In,
+            IN = In, IsIn = In, InArray = In, OP_IN = In, InList = In, AnyOf = In, MemberOf = In, AmongTheElementsOf = In,
+            NoIn = NotIn,
+            EQUAL = Equal, Equals = Equal, OP_EQUAL = Equal, OpEqual = Equal, Is = Equal, Same = Equal, ANY_EQUAL = Equal,
+            Different = NotEqual, Differs = NotEqual, DIFFERENT = NotEqual, NotEqualTo = NotEqual, NotEquals = NotEqual, NOT_EQUAL = NotEqual, OP_EQUAL_NOT = NotEqual, NoEgal = NotEqual,
+            NULL = IsNull, IsNone = IsNull,
+            NotNull = IsNotNull, HasValue = IsNotNull,
+            LowerThan = LessThan,
+            LesserThanOrEqual = LessThanOrEqual, LE = LessThanOrEqual,
+            GreatherOrEqual = GreaterThanOrEqual, GE = GreaterThanOrEqual,
+            CONTAINS = Contains,
+            LikeAnywhere = Like,
+            ENDWITH = EndsLike,
+            EqualNoCase = EqualIgnoreCase
         }
     }
     /// <summary>

@@ -97,6 +97,20 @@ namespace OBVATO.Core.Filter
 
         #endregion
 
+        /// <summary>
+        /// A yes/no filter on a boolean column (item 0 is yes, item 1 no, as the collections make them).
+        /// </summary>
+        protected static BooleanArrayINFilter CreateYesNoFilter(string name, string key, Enum entity, Enum attribute, bool loadItems, string groupKey = null, string groupName = null)
+        {
+            var filter = new BooleanArrayINFilter(name, key, entity, attribute) { GroupKey = groupKey, GroupName = groupName };
+            if (loadItems)
+            {
+                filter.Add(new FilterItem(0, CoreStrings.TxtYes, false));
+                filter.Add(new FilterItem(1, CoreStrings.TxtNo, false));
+            }
+            return filter;
+        }
+
         #region Criteria
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace OBVATO.Core.DataObjects
         public const string c_SystemKey = "sys";
 
         private readonly Dictionary<string, string> m_Values;
-        private readonly ChangeTracker m_Tracker;
+        private bool m_IsDirty;
         private int m_Id;
         private int m_SystemId;
         private int m_Rank;
@@ -39,10 +39,6 @@ namespace OBVATO.Core.DataObjects
             foreach (string language in SupportedLanguages)
                 m_Values[language] = string.Empty;
             m_Values[c_SystemKey] = string.Empty;
-            m_Tracker = new ChangeTracker(this);
-            if (isReadOnly)
-                m_Tracker.Disable();
-            m_Tracker.Start();
         }
 
         /// <summary>
@@ -164,7 +160,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public bool IsDirty
         {
-            get { return m_Tracker.HasChanged(); }
+            get { return m_IsDirty; }
         }
 
         /// <summary>
@@ -172,7 +168,17 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public void ResetTracker()
         {
-            m_Tracker.Clear();
+            m_IsDirty = false;
+        }
+
+        /// <summary>
+        /// Any change but of a read-only entry marks it as changed.
+        /// </summary>
+        public override void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            if (!m_IsReadOnly)
+                m_IsDirty = true;
+            base.NotifyPropertyChanged(propertyName);
         }
 
         /// <summary>

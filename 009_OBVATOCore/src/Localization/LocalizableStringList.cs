@@ -28,6 +28,7 @@ namespace OBVATO.Core.DataObjects
         private readonly Context m_Context;
         private readonly ChangeTracker m_ChangeTracker;
         private Logger m_Logger;
+        private LoadOption m_LoadOption = LoadOption.Both;
 
         public LocalizableStringList(StringListDescriptor descriptor, Context context = null)
         {
@@ -87,8 +88,17 @@ namespace OBVATO.Core.DataObjects
             return $"{m_Descriptor.TypeName}_{parentId}";
         }
 
+        /// <summary>
+        /// Reads the list again from the database, with the entries last asked for.
+        /// </summary>
+        public Status Refresh()
+        {
+            return Load(m_LoadOption);
+        }
+
         public Status Load(LoadOption loadOption = LoadOption.Both)
         {
+            m_LoadOption = loadOption;
             if (m_Context?.Storage == null)
             {
                 Log.Error("storage not defined!");

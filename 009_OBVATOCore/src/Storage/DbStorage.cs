@@ -793,7 +793,7 @@ namespace OBVATO.Core.Storage
         /// </summary>
         /// <param name="methodToCall">Delegate to the Transaction method</param>
         /// <param name="rethrow">rethrow on exception</param>
-        public Status Transaction(MethodInTransaction methodToCall, bool checkReferenceIntegrity, bool rethrow)
+        public Status Transaction(MethodInTransaction methodToCall, bool checkReferenceIntegrity = false, bool rethrow = false)
         {
             Status status = Status.Success;
 

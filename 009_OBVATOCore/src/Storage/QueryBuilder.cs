@@ -14,7 +14,8 @@ namespace OBVATO.Core.DataObjects
     /// line break between them only where two words would run together: "SELECT a" + "FROM t"
     /// gives two lines, while "GRANT \"" + name + "\";" stays one identifier. Values go through
     /// FormatParam, which writes them as
-    /// SQL literals (strings quoted and escaped), because the commands run the text as it stands;
+    /// SQL literals (strings quoted and escaped; a Litteral is SQL text of the code and stays as
+    /// it is), because the commands run the text as it stands;
     /// criteria render their conditions with a builder of their own and hand back only the text.
     /// </summary>
     public abstract class QueryBuilder
@@ -135,7 +136,7 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// "SUM(expression) AS alias"; without an alias only the call.
         /// </summary>
-        public string AggregateFunction(AggregateFunctions function, string expression, string alias)
+        public string AggregateFunction(AggregateFunctions function, string expression, string alias = null)
         {
             string name;
             switch (function)
@@ -149,6 +150,27 @@ namespace OBVATO.Core.DataObjects
 
             string result = name + "(" + expression + ")";
             return string.IsNullOrEmpty(alias) ? result : result + " AS " + alias;
+        }
+
+        /// <summary>
+        /// Whether the text holds the SQL keyword as a word (any case) from startIndex on, outside
+        /// quoted literals.
+        /// </summary>
+        public bool ContainsKeyword(string keyword, int startIndex = 0)
+        {
+            return FindKeyword(keyword, startIndex, false) >= 0;
+        }
+
+        /// <summary>
+        /// Makes the query built so far a common table expression of that name and selects all of
+        /// it, so that what is added next (LIMIT, OFFSET) applies to the finished result:
+        /// "q" becomes "WITH name AS (q) SELECT * FROM name".
+        /// </summary>
+        public void EncapsulateWithCTE(string name)
+        {
+            string query = CommandText.Trim().TrimEnd(';');
+            m_text.Clear();
+            m_text.Append("WITH " + name + " AS (" + query + ")\nSELECT * FROM " + name);
         }
 
         /// <summary>
@@ -189,6 +211,8 @@ namespace OBVATO.Core.DataObjects
         {
             if (value == null || value is DBNull)
                 return "NULL";
+            if (value is Litteral)
+                return value.ToString();
             if (value is string s)
                 return Quote(s);
             if (value is char ch)
@@ -241,6 +265,15 @@ namespace OBVATO.Core.DataObjects
 
         private bool HasTopLevelWhere()
         {
+            return FindKeyword("WHERE", 0, true) >= 0;
+        }
+
+        /// <summary>
+        /// The position of the keyword as a whole word outside quoted literals (and outside
+        /// parentheses when topLevel), or -1.
+        /// </summary>
+        private int FindKeyword(string keyword, int startIndex, bool topLevel)
+        {
             string text = CommandText;
             int depth = 0;
             bool inQuote = false;
@@ -255,13 +288,13 @@ namespace OBVATO.Core.DataObjects
                     depth++;
                 else if (c == ')')
                     depth--;
-                else if (depth == 0 && (c == 'w' || c == 'W')
-                    && string.Compare(text, i, "WHERE", 0, 5, StringComparison.OrdinalIgnoreCase) == 0
-                    && (i == 0 || !char.IsLetterOrDigit(text[i - 1]) && text[i - 1] != '_')
-                    && (i + 5 == text.Length || !char.IsLetterOrDigit(text[i + 5]) && text[i + 5] != '_'))
-                    return true;
+                else if (i >= startIndex && (!topLevel || depth == 0)
+                    && string.Compare(text, i, keyword, 0, keyword.Length, StringComparison.OrdinalIgnoreCase) == 0
+                    && (i == 0 || !IsWordChar(text[i - 1]))
+                    && (i + keyword.Length == text.Length || !IsWordChar(text[i + keyword.Length])))
+                    return i;
             }
-            return false;
+            return -1;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace OBVATO.Core.Types
         /// <summary>
         /// Number of allowed units for the given licence code.
         /// </summary>
-        int GetAllowedCount(string code, bool CS);
+        int GetAllowedCount(string code, bool CS = true);
 
         DateTime? GetServerTime();
 

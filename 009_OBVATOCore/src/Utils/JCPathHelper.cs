@@ -35,7 +35,7 @@ namespace OBVATO.Core.Utils
 
         public static string GetConfigFromInstance(string instance)
         {
-            return AlrodorConceptRegistry.GetConfigPath(instance);
+            return FenmeRoRegistry.GetConfigPath(instance);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace OBVATO.Core.Utils
         public static string GetInstanceFromConfig(string configfile)
         {
             string instance = String.Empty;
-            List<string> instances = AlrodorConceptRegistry.GetInstances();
+            List<string> instances = FenmeRoRegistry.GetInstances();
             foreach (string inst in instances)
             {
                 if (String.Equals(GetConfigFromInstance(inst), configfile, StringComparison.OrdinalIgnoreCase))
@@ -150,7 +150,7 @@ namespace OBVATO.Core.Utils
             string instance = string.Empty;
             if (!string.IsNullOrWhiteSpace(path) && Directory.Exists(path))
             {
-                List<string> instances = AlrodorConceptRegistry.GetInstances();
+                List<string> instances = FenmeRoRegistry.GetInstances();
                 for (int i = 0; i < instances.Count; i++)
                 {
                     bool found = false;

@@ -74,7 +74,7 @@ namespace OBVATO.Core.Utils
         public static Version GetDllVersion(string instance, string dllSubPath = c_VersionDllSubPath)
         {
             Version appVersion = null;
-            string instanceFolder = AlrodorConceptRegistry.GetInstallationPath(instance);
+            string instanceFolder = FenmeRoRegistry.GetInstallationPath(instance);
             if (!String.IsNullOrEmpty(instanceFolder) && Directory.Exists(instanceFolder))
             {
                 try

@@ -1184,7 +1184,7 @@ namespace OBVATO.Core.CRM.DataObjects
                 {
                     p.PlanStatus = PlanStatusEnum.Proposition;
                     p.IsArchived = true;
-                    DataAccessInstance.Save(p.Attributes);
+                    DataAccessInstance.Save(p.Attributes, false);
                 }
 
                 // lock is value locked

@@ -14,7 +14,7 @@ namespace OBVATO.Core.CRM.DataObjects
       var bo = new ProductItem(id, context);
 
       // A failed load yields null rather than a half-filled item, so callers must check for null.
-      if( bo.Load() != ErrorCode.Success )
+      if( bo.Load() != Status.Success )
         return null;
 
       return bo;

@@ -14,7 +14,7 @@ namespace OBVATO.Core.CRM.DataObjects
       var bo = new ProductItemPrice(id, context);
 
       // Returns null when the price cannot be loaded, never a partly loaded price.
-      if( bo.Load() != ErrorCode.Success )
+      if( bo.Load() != Status.Success )
         return null;
 
       return bo;

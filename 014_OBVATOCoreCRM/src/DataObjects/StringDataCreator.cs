@@ -14,7 +14,7 @@ namespace OBVATO.Core.CRM.DataObjects
       var bo = new StringData(id, context);
 
       // Null signals a failed load; callers must handle it.
-      if( bo.Load() != ErrorCode.Success )
+      if( bo.Load() != Status.Success )
         return null;
 
       return bo;

@@ -17,6 +17,7 @@ using System.IO;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;
 using System.Reflection;
+using Module = OBVATO.Core.DataObjects.Module;
 using OBVATO.ImportExport.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Licensing;

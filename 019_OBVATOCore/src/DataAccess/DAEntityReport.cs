@@ -3,7 +3,6 @@ using System.Data;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
-using OBVATO.Core.Storage.Interfaces.ADO2;
 using OBVATO.Utilities.Logging;
 
 namespace OBVATO.Core.DataAccess

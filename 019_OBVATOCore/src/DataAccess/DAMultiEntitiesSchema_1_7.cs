@@ -1,7 +1,6 @@
 using System;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
-using OBVATO.Core.Storage.Interfaces.ADO2;
 using OBVATO.Core.MultiEntities.DataAccess.Schema;
 using OBVATO.Utilities.Logging;
 

@@ -136,7 +136,7 @@ namespace OBVATO.Core.DataObjects
         /// Gets or sets the name of the environment.
         /// </summary>
         /// <returns>The name (AKA "Code"). Ex: "DEV1", "COMPTALDRH"</returns>
-        public OBVATO.Utilities.LocalizableString Name
+        public LocalizableString Name
         {
             get
             {
@@ -145,7 +145,7 @@ namespace OBVATO.Core.DataObjects
                 // through the ref argument.
                 if (m_Name == null && this.Attributes[AppEnvironmentAttributes.NameId] != null)
                 {
-                    m_Name = OBVATO.Utilities.Singleton<LocalizableStringManager>.Instance.GetLocalizableString(_Strings.env_app_name, (int)this.Attributes[AppEnvironmentAttributes.NameId], this.Context, false);
+                    m_Name = OBVATO.Utilities.Singleton<LocalizableStringManager>.Instance.GetLocalizableString(MultiEntitiesListTypeNames.AppEnvName, (int)this.Attributes[AppEnvironmentAttributes.NameId], this.Context, false);
                 }
                 return m_Name;
             }

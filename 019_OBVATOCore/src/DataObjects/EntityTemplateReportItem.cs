@@ -1,4 +1,5 @@
 using OBVATO.Core.DataAccess;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.DataObjects
 {

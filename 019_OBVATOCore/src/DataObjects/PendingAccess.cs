@@ -1,5 +1,4 @@
 using OBVATO.Core.DataAccess;
-using OBVATO.Core.Utilities;
 using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.DataObjects
@@ -11,9 +10,9 @@ namespace OBVATO.Core.DataObjects
     public class PendingAccess : BusinessObject
     {
         #region Constructors
-        public PendingAccess(OBVATO.Core.Context context = null) : this(0, context) { }
-        public PendingAccess(int internalId, OBVATO.Core.Context context = null) : base(internalId, context) { }
-        public PendingAccess(JCAttributeCollection attributes, OBVATO.Core.Context context = null) : base(attributes, context) { }
+        public PendingAccess(Context context = null) : this(0, context) { }
+        public PendingAccess(int internalId, Context context = null) : base(internalId, context) { }
+        public PendingAccess(JCAttributeCollection attributes, Context context = null) : base(attributes, context) { }
         #endregion
 
 

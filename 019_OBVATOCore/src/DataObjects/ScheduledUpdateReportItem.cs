@@ -1,5 +1,6 @@
 using OBVATO.Core;
 using OBVATO.Core.DataAccess;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.DataObjects
 {

@@ -81,7 +81,7 @@ namespace OBVATO.Core.ThirdParty.BusinessTool
 		{
 			// Skips syncing entirely when the user could not select indexed requests, leaving the
 			// filters untouched.
-			if (PermissionManager.Instance.CouldHaveAccess(typeof(IndexedRequest), (int)Actions.Select, context))
+			if (PermissionManager.Instance.CouldHaveAccess(typeof(IndexedRequest), (int)BTFeaturePermission.Actions.Read, context))
 			{
 				var dao = new DAIndexedRequest(context.Storage);
 				// By default only the search words and extra criteria narrow the sync, so each
@@ -179,7 +179,7 @@ namespace OBVATO.Core.ThirdParty.BusinessTool
 			// neither written.
 			return context.Storage.Transaction(() =>
 			{
-				MaitreImporter maitreImporter = new MaitreImporter(context);
+				MaitreImporter maitreImporter = new MaitreImporter(context, null);
 
 				if ( importMaitre.MetaData.Result != null && importMaitre.MetaData.Result.Matter != null )
 				{
@@ -203,7 +203,7 @@ namespace OBVATO.Core.ThirdParty.BusinessTool
 			if ( importMaitre == null || importMaitre.MetaData == null || importMaitre.MetaData.Result == null )
 				return null;
 
-			MaitreImporter maitreImporter = new MaitreImporter(context);
+			MaitreImporter maitreImporter = new MaitreImporter(context, null);
 			maitreImporter.OverrideMatterTypeClassificationId = matterTypeClassificationId;
 
 			var importData = importMaitre.MetaData.Result;

@@ -108,7 +108,7 @@ namespace OBVATO.Core.ThirdParty.BusinessTool
             // otherwise they are left as they are.
             if (Singleton<PermissionManager>.Instance.CouldHaveAccess(
                 typeof(IndexedRequest),
-                (int)StandardPermissions.READ,
+                (int)BTFeaturePermission.Actions.Read,
                 context))
             {
                 DARequestReport daRequestReport = new DARequestReport(context.Storage);
@@ -157,14 +157,14 @@ namespace OBVATO.Core.ThirdParty.BusinessTool
                             Criterion.Operators.Contains), Criteria.LogicalOperartors.NA);
                     searchCriteria.Add(
                         new Criterion(
-                            IndexedDataEntity.IndexedMatter,
-                            IndexedMatterAttributes.Title,
+                            IndexedDataEntity.Matter,
+                            StandardIndexedAttributes.Title,
                             word,
                             Criterion.Operators.Like),
                             Criteria.LogicalOperartors.OR);
                     searchCriteria.Add(
                         new Criterion(
-                            IndexedDataEntity.IndexedActor,
+                            IndexedDataEntity.Actor,
                             IndexedActorAttributes.Name,
                             word,
                             Criterion.Operators.Like),

@@ -271,7 +271,6 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		MatterId,
 		Status = OrderStatus,
 		RequestClassId = OrderType,
-		RequestMode,
 	}
 
 	#endregion

@@ -12,7 +12,7 @@ namespace OBVATO.Core.ThirdParty.DataObjects
         /// <summary>
         /// Attributes and context go straight to the base.
         /// </summary>
-        public RequestReportItem(DataAccess.JCAttributeCollection attributes, Context context) : base(attributes, context) { }
+        public RequestReportItem(Core.DataAccess.JCAttributeCollection attributes, Context context) : base(attributes, context) { }
 
         public string MatterNumber => Attributes[RequestReportAttributes.MatterNumber].CastTo<string>();
         public string MatterDescription => Attributes[RequestReportAttributes.MatterDescription].CastTo<string>();

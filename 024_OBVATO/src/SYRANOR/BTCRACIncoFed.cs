@@ -77,7 +77,7 @@ namespace OBVATO.SYRANOR
             // returns with an empty entity list and the earlier entries are lost.
             Incorporation.NewEntity = new ObservableCollection<JCCRACFedNewEntity>();
             CorporationInfo corpoInfo = new CorporationInfo(actor, context);
-            if (corpoInfo.Load(new Criterion(CorporateEntities.Actor, CorporationInfoAttributes.Id, actor.Id)) != Status.OK) return;
+            if (corpoInfo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, actor.Id)) != Status.OK) return;
 
             #region Directeurs
             // Only administrators with no end date are kept. A person who is both director and

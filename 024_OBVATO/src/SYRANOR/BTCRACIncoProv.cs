@@ -3,8 +3,6 @@ using OBVATO.SYRANOR.DataObjects;
 using System.ComponentModel;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Classes;
-using OBVATO.Core.Classes.DataObjects;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Workflow.DataObjects;
@@ -92,7 +90,7 @@ namespace OBVATO.SYRANOR
             }
 
             var corpo = new CorporationInfo(actor, context);
-            if (corpo.Load(new Filter.Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.MoralActor, actor.Id)) == Status.Ok)
+            if (corpo.Load(new Core.Filter.Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, actor.Id)) == Status.Ok)
             {
                 FillExistingEntity(Incorporation, actor, corpo, context);
 
@@ -448,7 +446,7 @@ namespace OBVATO.SYRANOR
 		public static void UpdateNameAndNEQ(JCCRACQuebecIncorporation inco, MoralActor actor, Context context)
         {
             var corpo = new CorporationInfo(actor, context);
-            if (corpo.Load(new Filter.Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.MoralActor, actor.Id)) == Status.Ok)
+            if (corpo.Load(new Core.Filter.Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, actor.Id)) == Status.Ok)
             {
                 if (inco.CorporateName.IsNumericName)
                 {

@@ -22,7 +22,7 @@ namespace OBVATO.SYRANOR
         /// </summary>
         public static MoralActor ConvertEntrepriseInfoProfileToMoralActor(REQEnterpriseInfoProfile enterpriseInfoProfile, Context context)
         {
-            MoralActor newMoralActor = new MoralActor(context, ActorType.Legal);
+            MoralActor newMoralActor = new MoralActor(context, ActorType.Moral);
             var logger = Logger.GetLogger("BTEntrepriseInfoProfile");
  
             using (var methodLogger = LoggerHelper.CreateMethodLogger(logger, "ConvertEntrepriseInfoProfileToMoralActor"))
@@ -144,7 +144,7 @@ namespace OBVATO.SYRANOR
             ClassificationDef caeDef = new ClassificationDef(context);
             // When the CAE classification fails to load, no activities are added and no error is
             // raised.
-            if (caeDef.Load(new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.ClassificationSystem, ClassificationSystemIds.Cae)) == Status.Ok)
+            if (caeDef.Load(new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.SystemId, ClassificationSystemIds.Cae)) == Status.Ok)
             {
                 List<ClassificationItem> items = caeDef.Items.GetRecursiveList();
                 // Codes are trimmed on the stored side only, so a CAE value from the profile that
@@ -257,7 +257,7 @@ namespace OBVATO.SYRANOR
             }
             else
             {
-                MoralActor moralActor = new MoralActor(context, ActorType.Legal);
+                MoralActor moralActor = new MoralActor(context, ActorType.Moral);
                 // Throws when DisplayName is null. That exception reaches the catch block of the
                 // corporation conversion.
                 moralActor.Name = entity.DisplayName.Trim().CapitalizeEachFirstLetterFromPhrase(context.Culture);
@@ -269,7 +269,7 @@ namespace OBVATO.SYRANOR
 
         public static MoralActor CreateEstablishmentActor(REQEtablishment establishment, Context context)
         {
-            MoralActor establishmentMoralActor = new MoralActor(context, ActorType.Legal);
+            MoralActor establishmentMoralActor = new MoralActor(context, ActorType.Moral);
             establishmentMoralActor.Name = establishment.Name;
             // The establishment address is added straight away without the duplicate check. The
             // principal establishment becomes headquarters, and any other becomes a branch.

@@ -237,7 +237,7 @@ namespace OBVATO.SYRANOR
             entity.EntityType = "PHY";
 
             // An undefined gender is filed as "M", because the filing only accepts "M" or "F".
-            if (actor.Gender == Gender.M || actor.Gender == Gender.Undefined)
+            if (actor.Gender == Gender.Male || actor.Gender == Gender.NotGendered)
                 entity.Gender = "M";
             else
                 entity.Gender = "F";
@@ -270,7 +270,7 @@ namespace OBVATO.SYRANOR
             if (entity.Address == null || !entity.AvailableAddresses.Any(x => x.Equals(entity.Address)))
                 entity.Address = BTCRACAddress.ConvertToSYRANOR(actor.Addresses.FirstOrDefault(x => x.Type != null && (x.End == null || x.End > DateTime.Now) && (x.Type.SystemId == PhysicalActorAddressSystemIds.Domicile || x.Type.SystemId == PhysicalActorAddressSystemIds.Residence)));
                 
-            if (actor.Gender == Gender.M || actor.Gender == Gender.Undefined)
+            if (actor.Gender == Gender.Male || actor.Gender == Gender.NotGendered)
                 entity.Gender = "M";
             else
                 entity.Gender = "F";
@@ -291,7 +291,7 @@ namespace OBVATO.SYRANOR
             
             // Extraire le numéro de constitution
             OBVATO.Core.Corporate.DataObjects.CorporationInfo corpInfo = new OBVATO.Core.Corporate.DataObjects.CorporationInfo(actor, context);
-            if (corpInfo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.Corporation_Id, actor.Id)) == Status.Loaded)
+            if (corpInfo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, actor.Id)) == Status.Loaded)
             {
                 if (corpInfo.CurrentLegalSystem != null)
                 {

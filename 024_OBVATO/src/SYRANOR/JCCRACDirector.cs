@@ -8,6 +8,7 @@ using OBVATO.SYRANOR;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 
+using OBVATO.SYRANOR.Resources;
 
 namespace OBVATO.SYRANOR
 {

@@ -1,16 +1,7 @@
-using OBVATO.ValriRio.MultiLanguage;
 using System;
-using OBVATO.Core.Attributes;
-using OBVATO.ValriRio.Base;
-using OBVATO.ValriRio.TbLinkedEnterprise;
-using OBVATO.ValriRio.TbLinkedEnterprise.Base;
 using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Base;
 using OBVATO.Core;
-using OBVATO.ValriRio.TbLinkedEnterprise.Properties;
-using OBVATO.Core.Forms;
-using OBVATO.Core.Task;
 
 namespace OBVATO.SYRANOR
 {

@@ -5,6 +5,7 @@ namespace OBVATO.SYRANOR
     using System;
     using System.Resources;
     using OBVATO.Core.DataObjects;
+    using OBVATO.SYRANOR.Resources;
 
     /// <summary>
     /// Class pour nombre de directeur min et max

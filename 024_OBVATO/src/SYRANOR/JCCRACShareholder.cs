@@ -1,7 +1,5 @@
 using OBVATO.SYRANOR;
 using System.Windows;
-using OBVATO.Net;
-using static OBVATO.SYRANOR.SYRANOR;
 using OBVATO.Utilities.Sources;
 using OBVATO.Utilities;
 using OBVATO.Core;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using OBVATO.SYRANOR;
 using System.Windows;
-using OBVATO.Net;
-using static OBVATO.SYRANOR.SYRANOR;
 using OBVATO.Utilities.Sources;
 using OBVATO.Utilities;
 using OBVATO.Core;

@@ -1,12 +1,6 @@
-using OBVATO.ValriRio.MultiLanguage;
-using OBVATO.Core.Attributes;
-using OBVATO.Authentication.Common;
 using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Base;
 using OBVATO.Core;
-using OBVATO.Core.Forms;
-using OBVATO.Core.Task;
 
 namespace OBVATO.SYRANOR
 {

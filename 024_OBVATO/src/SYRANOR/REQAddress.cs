@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json;
 using OBVATO.Core.DataObjects;
 
@@ -220,6 +221,20 @@ namespace OBVATO.SYRANOR
         public override int GetHashCode()
         {
             return (Number + "|" + Street + "|" + City + "|" + PostalCode).GetHashCode();
+        }
+
+        /// <summary>
+        /// The address on one line, as printed on the forms: "app-number type street, city,
+        /// province, postal code, country", leaving out what is not given; the whole text when the
+        /// address was given so. Empty for an empty address.
+        /// </summary>
+        public override string ToString()
+        {
+            string number = string.IsNullOrEmpty(App) ? Number : App + "-" + Number;
+            string street = string.Join(" ", new[] { number, StreetType, Street }.Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => x.Trim()));
+            if (string.IsNullOrEmpty(street) && !string.IsNullOrWhiteSpace(CompletedAddress))
+                return CompletedAddress.Trim();
+            return string.Join(", ", new[] { street, City, Province, PostalCode, Country }.Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => x.Trim()));
         }
     }
 }

@@ -291,9 +291,17 @@ namespace OBVATO.SYRANOR
                 }
             }
         }
+        /// <summary>
+        /// Created empty when read before being set.
+        /// </summary>
         public REQAddress Address
         {
-            get { return m_Address; }
+            get
+            {
+                if (m_Address == null)
+                    m_Address = new REQAddress();
+                return m_Address;
+            }
             set
             {
                 if (m_Address != value)

@@ -1,23 +1,11 @@
-using OBVATO.ValriRio.MultiLanguage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using OBVATO.Authentication.Common;
 using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Base;
 using OBVATO.Core;
-using OBVATO.Core.Forms;
-using OBVATO.Core.Task;
-using OBVATO.Core.Localization;
-using OBVATO.Core.Attributes;
-using OBVATO.ValriRio.TbLinkedEnterprise.Base;
-using OBVATO.ValriRio.UI.Base.View;
-using OBVATO.ValriRio.Base.View;
 using OBVATO.Core.Utils;
 using Newtonsoft.Json;
-using OBVATO.Dms.ViewModel;
-using OBVATO.Dms.Model;
 
 namespace OBVATO.SYRANOR
 {

@@ -5,6 +5,7 @@ namespace OBVATO.SYRANOR
     using System;
     using OBVATO.Core.DataObjects;
     using OBVATO.Utilities.Resources;
+    using OBVATO.SYRANOR.Resources;
 
     public class REQIncorporationDate : REQObject
     {

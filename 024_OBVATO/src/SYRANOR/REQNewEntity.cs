@@ -4,6 +4,7 @@ using System.Linq;
 using OBVATO.Core.DataObjects;
 using OBVATO.SYRANOR;
 using System.Resources;
+using OBVATO.SYRANOR.Resources;
 
 namespace OBVATO.SYRANOR
 {

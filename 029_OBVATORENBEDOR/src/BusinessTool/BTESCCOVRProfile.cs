@@ -1,3 +1,4 @@
+using OBVATO.RENBEDOR.BusinessTool.Rules;
 using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;
@@ -5,6 +6,7 @@ using System.Linq;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.BusinessTools;
+using OBVATO.RENBEDOR.Exceptions;
 using OBVATO.Classes;
 
 namespace OBVATO.RENBEDOR.BusinessTool
@@ -25,7 +27,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
         {
             // The name, identification number, start date and headquarters are each optional, and
             // a missing one leaves that field untouched.
-            MoralActor actor = new MoralActor(context, OBVATO.Core.DataObjects.ActorType.Corporation);
+            MoralActor actor = new MoralActor(context, OBVATO.Core.DataObjects.ActorType.Moral);
             actor.Name = Profile.BusinessLegalName;
             CreateIdentificationNumbers(Profile.RegistrationIncorporationNumber, actor, context);
             SetExistanceDate(Profile.RegistrationIncorporationDate, actor);

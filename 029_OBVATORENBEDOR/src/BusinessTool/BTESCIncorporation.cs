@@ -80,7 +80,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
             if (CorpInfo.Load(
                 new OBVATO.Core.Filter.Criterion(
                     CorporateEntities.CorporationInfo,
-                    CorporationInfoAttributes.CorpoActorID,
+                    CorporationInfoAttributes.ActorId,
                     Actor.Id,
                     OBVATO.Core.Filter.Criterion.Operators.Equal
                 )

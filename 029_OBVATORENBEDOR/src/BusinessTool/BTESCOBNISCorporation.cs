@@ -19,7 +19,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
         public static MoralActor ConvertRENBEDORCorporationToMoralActor(JCESCOBNISCorporation corpo, Context context, IEnumerable<Country> countries)
         {
             // ---- 1. We create the corporation, set its name and add an address ----
-            MoralActor company = new MoralActor(context, ActorType.Company);
+            MoralActor company = new MoralActor(context, ActorType.Moral);
             company.Name = corpo.CorporationName;
 
             // The Jur gives only one address named mailing address so we set this one as the headquarter address
@@ -167,7 +167,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
             physicalActor.LastName = entity.LastName;
 
             // ---- The Ojnio dont have gender ----
-            physicalActor.Gender = Gender.Undefined;
+            physicalActor.Gender = Gender.NotGendered;
 
             // ---- We search to see if the actor is already created. If yes there is no reason to create it again ----
             // ---- Ex: a director may also be the vice-president, we dont want to create the same person twice so we check if the actor already exist ----

@@ -122,7 +122,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
             CorporationInfo info = new CorporationInfo(Actor, context);
             // Directors and officers are added only when corporation info loads without error.
             // Otherwise the return carries just the name, addresses and filer.
-            if (info.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.Actor, Actor.Id)) == Status.NoError)
+            if (info.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, Actor.Id)) == Status.NoError)
             {
                 foreach (CorpoActor admin in BTCorpo.GetAdministrators(info))
                 {

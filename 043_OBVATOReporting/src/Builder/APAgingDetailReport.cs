@@ -2,7 +2,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Localization;
 using OBVATO.Core.Types;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.DocGenerator.BusinessTools;
@@ -14,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using OBVATO.Core.Localization.Implementation;
 
 namespace OBVATO.Reporting.Builder
 {
@@ -41,7 +39,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Restrictions | ReportBuilderParams.Matters | ReportBuilderParams.PagedMode;
+            return base.GetAvailableParams() | ReportBuilderParams.InfoBureauChoice | ReportBuilderParams.MatterChoice;
         }
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = default(CancellationToken?))
         {
@@ -81,7 +79,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     if (MatterIds.Any())
                     {
-                        AddMatterCriteria(topCriteria, IndexedDataEntity.AccountAgingReport, StandardAttributes.Id);
+                        AddMatterCriteria(topCriteria, null, StandardAttributes.Id);
                         this.PresetCriteria = topCriteria;
                     }
                 }
@@ -94,7 +92,7 @@ namespace OBVATO.Reporting.Builder
                     {
                         // Adds to the caller's criteria in place; if PresetCriteria is not a
                         // Criteria instance the cast yields null.
-                        AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.AccountAgingReport, StandardAttributes.Id);
+                        AddMatterCriteria(PresetCriteria as Criteria, null, StandardAttributes.Id);
                     }
                 }
             }
@@ -109,7 +107,7 @@ namespace OBVATO.Reporting.Builder
             {
                 var transactions = BTAccountAging.GetAccountAgingReport(
                     true,
-                    AccountAgingReportType.ARAging,
+                    AccountAgingReportType.Detail,
                     Dates.End,
                     Context, null, //fSort,
                     null, //fFilterAttributes,
@@ -209,7 +207,7 @@ namespace OBVATO.Reporting.Builder
                 case AccountAgingReportType.ERC:
                     result = 11;
                     break;
-                case AccountAgingReportType.Payor:
+                case AccountAgingReportType.Payer:
                     result = 10;
                     break;
             }

@@ -42,7 +42,7 @@ namespace OBVATO.Reporting.Builder
         /// <returns></returns>
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.EndDate;
+            return base.GetAvailableParams() | ReportBuilderParams.DateEnd;
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace OBVATO.Reporting.Builder
                 var matCriteria = new Criteria();
                 if (MatterIds != null && MatterIds.Any())
                 {
-                    AddMatterCriteria(matCriteria, IndexedDataEntity.Files, StandardAttributes.Id);
+                    AddMatterCriteria(matCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                     PresetCriteria = matCriteria;
                 }
                 else
@@ -89,18 +89,18 @@ namespace OBVATO.Reporting.Builder
             {
                 // Matter criteria are added to a preset only when it is a Criteria instance.
                 if (MatterIds != null && MatterIds.Any())
-                    AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.Files, StandardAttributes.Id);
+                    AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.Matter, StandardAttributes.Id);
             }
 
             int offset = 0;
             // Fetches the aging rows in pages of 10000 until the count taken before the loop is
             // reached.
             int limit =10000;
-            long count = BTAccountAging.GetAccountAgingReportCount(true, AccountAgingReportType.All, Dates.End, Context,  PresetCriteria:PresetCriteria);
+            long count = BTAccountAging.GetAccountAgingReportCount(true, AccountAgingReportType.Report, Dates.End, Context,  PresetCriteria:PresetCriteria);
 
             while (offset < count)
             {
-                var tempItems = BTAccountAging.GetAccountAgingReport(true, AccountAgingReportType.All, Dates.End, Context, PresetCriteria: PresetCriteria, Limit: (uint)limit, Offset: (uint)offset);
+                var tempItems = BTAccountAging.GetAccountAgingReport(true, AccountAgingReportType.Report, Dates.End, Context, PresetCriteria: PresetCriteria, Limit: (uint)limit, Offset: (uint)offset);
                 var mc = new MatterCollection(Context);
                 var matterIds = tempItems.Select(x => x.MatterId).Distinct().ToArray();
                 // Matters are loaded only when the page has rows, so that no In criterion is built
@@ -175,16 +175,16 @@ namespace OBVATO.Reporting.Builder
             int viewSystemId = 0;
             switch (agingType)
             {
-                case AccountAgingReportType.ClientTrust:
+                case AccountAgingReportType.Client:
                     viewSystemId = 7;
                     break;
-                case AccountAgingReportType.ClientTrustOwing:
+                case AccountAgingReportType.ERD:
                     viewSystemId = 12;
                     break;
-                case AccountAgingReportType.ClientPrepayment:
+                case AccountAgingReportType.ERC:
                     viewSystemId = 11;
                     break;
-                case AccountAgingReportType.ARBalance:
+                case AccountAgingReportType.Payer:
                     viewSystemId = 10;
                     break;
                 default:
@@ -307,8 +307,8 @@ namespace OBVATO.Reporting.Builder
             GLTransactionCollection glCol = new GLTransactionCollection(Context);
             aCrit = new Criteria();
             var transTypes = new[] { ClassIds.Get(typeof(SubLedgerTransaction)), ClassIds.Get(typeof(SupplierTransaction)) };
-            aCrit.Add(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.TransactionTypeId, transTypes, Criterion.Operators.In));
-            aCrit.Add(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.SubTransactionId, APTransId.ToArray(), Criterion.Operators.In));
+            aCrit.Add(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.RefObjectClassId, transTypes, Criterion.Operators.In));
+            aCrit.Add(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.RefObjectId, APTransId.ToArray(), Criterion.Operators.In));
             AddDateRangeCriteria(aCrit, LedgerEntity.GLTransaction, GLTransactionAttributes.TransDate);
             // Only transaction ids are needed here, because postings are loaded next by
             // transaction id.
@@ -318,7 +318,7 @@ namespace OBVATO.Reporting.Builder
 
             var glPostings = new GLPostingCollection(Context);
             aCrit = new Criteria();
-            aCrit.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.GLTransactionId, glCol.Select(x => x.Id).ToArray(), Criterion.Operators.In));
+            aCrit.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.TransactionId, glCol.Select(x => x.Id).ToArray(), Criterion.Operators.In));
             glPostings.Load(aCrit);
             if (!glPostings.Any())
                 return data;
@@ -407,19 +407,19 @@ namespace OBVATO.Reporting.Builder
             {
                 switch ((GLAccountCategory)item.CategoryId)
                 {
-                    case GLAccountCategory.Assets:
+                    case GLAccountCategory.Asset:
                         data.Asset.Add(item);
                         break;
-                    case GLAccountCategory.Liabilities:
+                    case GLAccountCategory.Liability:
                         data.Liability.Add(item);
                         break;
-                    case GLAccountCategory.NetEquity:
+                    case GLAccountCategory.Equity:
                         data.Equity.Add(item);
                         break;
-                    case GLAccountCategory.Revenues:
+                    case GLAccountCategory.Revenue:
                         data.Revenue.Add(item);
                         break;
-                    case GLAccountCategory.Expenses:
+                    case GLAccountCategory.Expense:
                         data.Expense.Add(item);
                         break;
                     default:
@@ -436,15 +436,15 @@ namespace OBVATO.Reporting.Builder
             surplusAcc.Id = int.MaxValue;
             surplusAcc.Number = "";
             surplusAcc.Name = "Surplus";
-            surplusAcc.CategoryId = (int)GLAccountCategory.NetEquity;
-            surplusAcc.Category = GLAccountCategory.NetEquity.GetEnumDescription();
+            surplusAcc.CategoryId = (int)GLAccountCategory.Equity;
+            surplusAcc.Category = GLAccountCategory.Equity.GetEnumDescription();
             if (surplus.AmountIsNegative())
                 surplusAcc.Debit = Math.Abs(surplus);
             else
                 surplusAcc.Credit = Math.Abs(surplus);
             // The surplus line follows the normal balance kind of the equity category, the same as
             // the other equity accounts.
-            surplusAcc.NormalBalanceIsDebit = BTGL.GetCategoryBalanceKind(GLAccountCategory.NetEquity) == GLBalanceKind.Debit;
+            surplusAcc.NormalBalanceIsDebit = BTGL.GetCategoryBalanceKind(GLAccountCategory.Equity) == GLBalanceKind.Debit;
             data.Equity.Add(surplusAcc);
             return data;
         }

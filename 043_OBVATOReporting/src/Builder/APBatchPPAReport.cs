@@ -42,8 +42,8 @@ namespace OBVATO.Reporting.Builder
 
             SubLedgerTransactionCollection ppaCol = new SubLedgerTransactionCollection(this.Context);
             var crit = new Criteria();
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Type, SubLedgerTransactionType.SpecialPPABatch));
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Mode, SubLedgerTransactionMode.Normal));
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, SubLedgerTransactionType.SupplierPayment));
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransMode, SubLedgerTransactionMode.Undefined));
             crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Voided, null, Criterion.Operators.IsNotNull));
             // Sorting by id descending with MaxCount 1 selects only the newest matching batch.
             ppaCol.SortDescriptor.Add(LedgerEntity.SubLedgerTransaction, TrackingAttributes.Id, SortOrder.Descending);
@@ -65,7 +65,7 @@ namespace OBVATO.Reporting.Builder
                 }
 
                 GLTransactionCollection tranCol = new GLTransactionCollection(this.Context);
-                tranCol.Load(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.SubLedgerTransaction, lastBathPpa.Id));
+                tranCol.Load(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.RefObjectId, lastBathPpa.Id));
 
                 // Number is taken from the first GL transaction of the batch, if there is one;
                 // otherwise it stays unset.

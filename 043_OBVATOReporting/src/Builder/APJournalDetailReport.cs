@@ -7,7 +7,6 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Utilities;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Reporting.Hierarchies.AP;
 using OBVATO.Utilities.Helpers;
 
 
@@ -38,18 +37,18 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)OBVATO.Business.Model.Enums.ReportSystems.APJVD;
+            return OBVATO.Classes.ReportSystemIds.APJournalDetail;
         }
         public override int GetParentSystemId()
         {
-            return (int)OBVATO.Business.Model.Enums.ReportSystems.APJV;
+            return OBVATO.Classes.ReportSystemIds.APJournalSummary;
         }
         /// <summary>
         /// Retourne les paramètres autorisés pour ce type de rapport
         /// </summary>
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | (ReportBuilderParams.Id);
+            return base.GetAvailableParams();
         }
         /// <summary>
         /// Retourne les paramètres du rapport à enregistrer pour une éventuelle régénération du rapport.
@@ -141,7 +140,7 @@ namespace OBVATO.Reporting.Builder
             // pick the rows besides the supplier type filter.
             if (ObjectIds == null)
             {
-                AddDateRangeCriteria(critFilter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SearchDate);
+                AddDateRangeCriteria(critFilter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate);
                 AddMatterCriteria(critFilter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
             }
             else

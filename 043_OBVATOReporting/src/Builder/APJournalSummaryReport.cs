@@ -40,7 +40,7 @@ namespace OBVATO.Reporting.Builder
         public override ReportBuilderParams GetAvailableParams()
         {
             // Adding the Dates flag to the base parameters lets the caller pick the date range.
-            return base.GetAvailableParams() | ReportBuilderParams.Dates;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
 
         public override object FetchData(IJCProgress progress = default, CancellationToken? cancellationToken = default)
@@ -53,9 +53,9 @@ namespace OBVATO.Reporting.Builder
             List<RpAPJournal> journal = new List<RpAPJournal>();
             SubLedgerTransactionCollection transactions = new SubLedgerTransactionCollection(this.Context);
             Criteria filter = new Criteria();
-            filter.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SubLedgerTransactionType, BTSubLedgerTransaction.SupplierTransactionTypes, Criterion.Operators.In, null), Criteria.LogicalOperartors.And);
-            BTCriteria.AddDateRangeCriteria(filter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.PostingDate, Dates);
-            AddMatterCriteria(filter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Matter);
+            filter.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.SupplierTransactionTypes, Criterion.Operators.In, null), Criteria.LogicalOperartors.And);
+            BTCriteria.AddDateRangeCriteria(filter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, Dates);
+            AddMatterCriteria(filter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
             transactions.Load(filter, 0, 0);
             // OfType drops every loaded transaction that is not a SupplierTransaction. Rows are
             // added in ascending Id order, whatever order Load returns.

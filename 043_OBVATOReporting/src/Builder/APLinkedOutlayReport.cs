@@ -7,8 +7,6 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.DocGenerator.Forms;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
-using OBVATO.Core.Localization;
-using OBVATO.Core.Localization.Implementation;
 using OBVATO.Core.Security;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.BusinessTools;
@@ -51,8 +49,8 @@ namespace OBVATO.Reporting.Builder
             var transCol = new SubLedgerTransactionCollection(Context);
             var transCrit = new Criteria();
             // An array value with EqualTo matches any of the listed types, here cheques or wires.
-            transCrit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Type, new[] { SubLedgerTransactionType.Cheque, SubLedgerTransactionType.Wire }, Criterion.Operators.EqualTo), Criteria.LogicalOperartors.And);
-            AddDateRangeCriteria(transCrit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Date);
+            transCrit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, new[] { SubLedgerTransactionType.SupplierPayment, SubLedgerTransactionType.ExternalPayment }, Criterion.Operators.EqualTo), Criteria.LogicalOperartors.And);
+            AddDateRangeCriteria(transCrit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate);
             AddMatterCriteria(transCrit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
 
             // Only ids are fetched here; activities are then loaded by transaction id in one
@@ -63,7 +61,7 @@ namespace OBVATO.Reporting.Builder
             if (transIds.Any())
             {
                 var actCrit = new Criteria();
-                actCrit.Add(new Criterion(EventEntity.Activity, ActivityAttributes.TransactionId, transIds.ToArray(), Criterion.Operators.EqualTo), Criteria.LogicalOperartors.And);
+                actCrit.Add(new Criterion(EventEntity.Activity, ActivityAttributes.SrcTransId, transIds.ToArray(), Criterion.Operators.EqualTo), Criteria.LogicalOperartors.And);
 
                 var actCol = new ActivityCollection(Context);
                 actCol.Load(actCrit);

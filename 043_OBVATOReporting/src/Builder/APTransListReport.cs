@@ -7,7 +7,6 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Utilities;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Reporting.Hierarchies.AP;
 using OBVATO.Utilities.Helpers;
 
 
@@ -43,14 +42,14 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)OBVATO.Business.Model.Enums.ReportSystems.APTL;
+            return OBVATO.Classes.ReportSystemIds.APTransactionList;
         }
         /// <summary>
         /// Retourne les paramètres autorisés pour ce type de rapport
         /// </summary>
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | (ReportBuilderParams.Id);
+            return base.GetAvailableParams();
         }
         /// <summary>
         /// Retourne les paramètres du rapport à enregistrer pour une éventuelle régénération du rapport.
@@ -126,7 +125,7 @@ namespace OBVATO.Reporting.Builder
             if (ObjectIds== null)
             {
                 // Filtre des dates sur SearchDate dans le cas des groupes, la recherche de date peut être à une date autre que la date de transaction sur l'item (ex. Groupe balance fin d'exercice de plusieurs transactions de dates différentes)
-                BTCriteria.AddDateRangeCriteria(critFilter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SearchDate, Dates);
+                BTCriteria.AddDateRangeCriteria(critFilter, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, Dates);
             }
             else
             {

@@ -2,8 +2,6 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using OBVATO.Core.Localization.Implementation;
-using OBVATO.Core.Localization;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Functions;
 using OBVATO.Core.Operations;

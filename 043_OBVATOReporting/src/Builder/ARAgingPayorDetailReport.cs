@@ -1,7 +1,6 @@
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Localization;
 using OBVATO.Core.Types;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.DocGenerator.BusinessTools;
@@ -13,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using OBVATO.Core.Localization.Implementation;
 
 namespace OBVATO.Reporting.Builder
 {
@@ -39,7 +37,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Restrictions | ReportBuilderParams.Matters | ReportBuilderParams.PagedMode;
+            return base.GetAvailableParams() | ReportBuilderParams.InfoBureauChoice | ReportBuilderParams.MatterChoice;
         }
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = default(CancellationToken?))
         {
@@ -79,7 +77,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     if (MatterIds.Any())
                     {
-                        AddMatterCriteria(topCriteria, IndexedDataEntity.AccountAgingReport, StandardAttributes.Id);
+                        AddMatterCriteria(topCriteria, null, StandardAttributes.Id);
                         this.PresetCriteria = topCriteria;
                     }
                 }
@@ -90,7 +88,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     if (MatterIds.Any())
                     {
-                        AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.AccountAgingReport, StandardAttributes.Id);
+                        AddMatterCriteria(PresetCriteria as Criteria, null, StandardAttributes.Id);
                     }
                 }
             }
@@ -106,7 +104,7 @@ namespace OBVATO.Reporting.Builder
             {
                 var transactions = BTAccountAging.GetAccountAgingReport(
                     false,
-                    AccountAgingReportType.PayorARAging,
+                    AccountAgingReportType.PayerDetail,
                     Dates.End,
                     Context, null, //fSort,
                     null, //fFilterAttributes,

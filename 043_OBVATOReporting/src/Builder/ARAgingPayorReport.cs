@@ -10,7 +10,6 @@ using OBVATO.Core.DocGenerator.Patterns;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.Patterns;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
@@ -37,14 +36,13 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemType.ARAgingPayorReport;
+            return (int)Classes.ReportSystemIds.ARReceivablePayorList;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Dates
-                                             | ReportBuilderParams.Subtitle
-                                             | ReportBuilderParams.MatterType;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange
+                                             | ReportBuilderParams.MatterChoice;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -77,7 +75,7 @@ namespace OBVATO.Reporting.Builder
                 var criteria = new Criteria();
                 if (MatterIds != null && MatterIds.Any())
                 {
-                    AddMatterCriteria(criteria, IndexedDataEntity.AccountAging, AccountAgingReportAttributes.MatterId);
+                    AddMatterCriteria(criteria, null, AccountAgingReportAttributes.MatterId);
                     PresetCriteria = criteria;
                 }
             }
@@ -85,7 +83,7 @@ namespace OBVATO.Reporting.Builder
             {
                 if (MatterIds != null && MatterIds.Any())
                 {
-                    AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.AccountAging,
+                    AddMatterCriteria(PresetCriteria as Criteria, null,
                         AccountAgingReportAttributes.MatterId);
                 }
             }
@@ -97,7 +95,7 @@ namespace OBVATO.Reporting.Builder
             {
                 var accountAgingReport = BTAccountAging.GetAccountAgingReport(
                     false,
-                    AccountAgingReportType.ARAgingPayorReport,
+                    AccountAgingReportType.Payer,
                     Dates.End,
                     Context,
                     null,

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Core.BusinessTools;
+using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.BusinessTools.Reporting;
 using OBVATO.Core.BusinessTools.Reporting.Model;
 using OBVATO.Core.DataObjects;
@@ -42,9 +43,8 @@ namespace OBVATO.Reporting.Builder
         public override ReportBuilderParams GetAvailableParams()
         {
             var ret = base.GetAvailableParams();
-            ret |= ReportBuilderParams.Dates;
-            ret |= ReportBuilderParams.MatterIdsParam;
-            ret |= ReportBuilderParams.PrintMetaData;
+            ret |= ReportBuilderParams.DateRange;
+            ret |= ReportBuilderParams.MatterChoice;
 
             return ret;
         }
@@ -88,7 +88,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     AddMatterCriteria(
                         criteria,
-                        IndexedDataEntity.AccountAging,
+                        null,
                         StandardAttributes.Id);
 
                     this.PresetCriteria = criteria;
@@ -102,7 +102,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     AddMatterCriteria(
                         this.PresetCriteria as Criteria,
-                        IndexedDataEntity.AccountAging,
+                        null,
                         StandardAttributes.Id);
                 }
             }
@@ -116,7 +116,7 @@ namespace OBVATO.Reporting.Builder
             {
                 var aging = BTAccountAging.GetAccountAgingReport(
                     false,
-                    AccountAgingReportType.MatterDetailed,
+                    AccountAgingReportType.Detail,
                     this.Dates.End,
                     this.Context,
                     null,
@@ -234,13 +234,13 @@ namespace OBVATO.Reporting.Builder
                 case AccountAgingReportType.Matter:
                     ret = 7;
                     break;
-                case AccountAgingReportType.MatterInterv:
+                case AccountAgingReportType.ERD:
                     ret = 12;
                     break;
-                case AccountAgingReportType.MatterClient:
+                case AccountAgingReportType.ERC:
                     ret = 11;
                     break;
-                case AccountAgingReportType.MatterManager:
+                case AccountAgingReportType.Payer:
                     ret = 10;
                     break;
             }

@@ -23,12 +23,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)OBVATO.Business.Model.Enums.ReportSystems.ARCB;
+            return OBVATO.Classes.ReportSystemIds.ARCollectionList;
         }
 
         public override Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | Core.DocGenerator.BusinessTools.ReportBuilderParams.Date | Core.DocGenerator.BusinessTools.ReportBuilderParams.Leader | Core.DocGenerator.BusinessTools.ReportBuilderParams.Type;
+            return base.GetAvailableParams() | Core.DocGenerator.BusinessTools.ReportBuilderParams.DateEnd | Core.DocGenerator.BusinessTools.ReportBuilderParams.EmployeeChoice;
         }
         public override object FetchData(Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
@@ -43,7 +43,7 @@ namespace OBVATO.Reporting.Builder
             Criteria critFilter = new Criteria();
             if (presetMatterIds != null && presetMatterIds.Any())
             {
-                critFilter.Add(new Criterion(IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.MatterId,
+                critFilter.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId,
                                                     presetMatterIds,
                                                     Criterion.Operators.In));
             }
@@ -52,10 +52,10 @@ namespace OBVATO.Reporting.Builder
             critFilter.Add(new Criterion(ListEntity.ClassificationItem, ClassificationItemAttributes.Code,
                                               (int)TimeClassesCodes.CollectionLegalFile, Criterion.Operators.Equal, "code_type_classification"));
 
-            critFilter.Add(new Criterion(IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.IsTemporary,
-                                               false, Criterion.Operators.Equal));
+            critFilter.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.IsCompleted,
+                                               true, Criterion.Operators.Equal));
 
-            iaCol.SortDescriptor.Add(IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.ActivityDate, SortOrder.Ascending);
+            iaCol.SortDescriptor.Add(IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime, SortOrder.Ascending);
 
             // Matter ids come from non-temporary collection activities, restricted to the preset
             // matters when given.

@@ -52,7 +52,7 @@ namespace OBVATO.Reporting.Builder
                 list.SortDescriptor.Add(LedgerEntity.SubLedgerTransaction, StandardAttributes.Id, SortOrder.Descending);
                 list.MaxCount = 1;
                 list.Load(
-                   new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransactionType,
+                   new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType,
                        SubLedgerTransactionType.Invoice));
                 // If that single row is not a ClientTransaction, the result stays empty and older
                 // rows are never tried.

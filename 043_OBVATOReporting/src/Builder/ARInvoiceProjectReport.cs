@@ -41,7 +41,7 @@ namespace OBVATO.Reporting.Builder
 				// Only the first activity's matter drives the choice, so a selection spanning
 				// several matters uses the first one's template.
 				var criterion = new Criterion(EventEntity.Activity, StandardAttributes.Id, ActivityIds.First(), Criterion.Operators.Equal);
-				var ids = activities.GetIds(ActivityAttributes.Matter, criterion, true);
+				var ids = activities.GetIds(ActivityAttributes.MatterId, criterion, true);
 				matterId = ids.First();
 
 			}
@@ -94,7 +94,7 @@ namespace OBVATO.Reporting.Builder
 
 		public override ReportBuilderParams GetAvailableParams()
 		{
-			return ReportBuilderParams.Date|ReportBuilderParams.IncludeAllMattresses;
+			return ReportBuilderParams.DateEnd|ReportBuilderParams.MatterChoice;
 		}
 
 		
@@ -177,7 +177,7 @@ namespace OBVATO.Reporting.Builder
 				// Skips loading when there are no ids, leaving coll empty instead of querying with
 				// an empty inclusion list.
 				if (loadIds.Length > 0)
-					coll.Load(new Criterion(EventEntity.Activity, StandardAttributes.Id, loadIds, Criterion.Operators.Inclusion), 0u, 0u);
+					coll.Load(new Criterion(EventEntity.Activity, StandardAttributes.Id, loadIds, Criterion.Operators.In), 0u, 0u);
 				if (invoice.IsFlatRate)
 				{
 					// On a flat-rate invoice only outlays and activities of matters not priced at
@@ -224,8 +224,8 @@ namespace OBVATO.Reporting.Builder
 					//check forfait
 					var matters = new MatterCollection(Context);
 					var criteria = new Criteria();
-					criteria.Add(new Criterion(MatterEntity.Matter, StandardAttributes.Id, report.MatterIds.ToArray(), Criterion.Operators.Inclusion), OBVATO.Core.Filter.Criteria.LogicalOperartors.AND);
-					criteria.Add(new Criterion(MatterEntity.Matter, MatterAttributes.PricingMode, OBVATO.Classes.PricingModeIds.FlatRate, Criterion.Operators.Equal), OBVATO.Core.Filter.Criteria.LogicalOperartors.AND);
+					criteria.Add(new Criterion(MatterEntity.Matter, StandardAttributes.Id, report.MatterIds.ToArray(), Criterion.Operators.In), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
+					criteria.Add(new Criterion(MatterEntity.Matter, MatterAttributes.PricingModeSystemId, OBVATO.Classes.PricingModeIds.FlatRate, Criterion.Operators.Equal), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
 					matters.Load(criteria, 0, 0);
 					if (matters.Any())
 					{
@@ -249,11 +249,11 @@ namespace OBVATO.Reporting.Builder
 			}
 			var activities = new ActivityCollection(Context);
 			var criteria = new Criteria();
-			criteria.Add(new Criterion(EventEntity.Activity, StandardAttributes.Id, ActivityIds, Criterion.Operators.Inclusion), Criteria.LogicalOperartors.AND);
+			criteria.Add(new Criterion(EventEntity.Activity, StandardAttributes.Id, ActivityIds, Criterion.Operators.In), Criteria.LogicalOperartors.And);
 			// Deleted activities are excluded; the remaining ids are matter ids, so the preview is
 			// built per matter, not per activity.
-			criteria.Add(new Criterion(EventEntity.Activity, ActivityAttributes.Deleted, null, Criterion.Operators.False), Criteria.LogicalOperartors.AND);
-			var ids = activities.GetIds(ActivityAttributes.Matter, criteria, true);
+			criteria.Add(new Criterion(EventEntity.Activity, TrackingAttributes.Deleted, false, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+			var ids = activities.GetIds(ActivityAttributes.MatterId, criteria, true);
 			if (ids != null && ids.Any())
 				return FetchByMatters(progress, ids.ToArray());
 			return result;

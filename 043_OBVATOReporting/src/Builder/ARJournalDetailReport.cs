@@ -1,5 +1,4 @@
 using System.Data;
-using OBVATO.Business.Resources;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
@@ -7,7 +6,6 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.Resources;
-using OBVATO.Reporting.RpModel;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using System;
@@ -54,7 +52,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.DateRangeParam | ReportBuilderParams.MatterParam | ReportBuilderParams.IdentifiersParam;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange | ReportBuilderParams.MatterChoice;
         }
 
         public override ReportParams GetReportParams(OBVATO.Core.DataObjects.Context context)
@@ -99,7 +97,7 @@ namespace OBVATO.Reporting.Builder
             var crit = new Criteria();
             // Only client transaction types are loaded here, unlike the combined client and trust
             // listing.
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Type, BTSubLedgerTransaction.ClientTransactionTypes));
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes));
 
             // A non-empty filter replaces ids passed to the constructor; an empty one yields null
             // and the date path is used.

@@ -46,9 +46,8 @@ namespace OBVATO.Reporting.Builder
 		public override ReportBuilderParams GetAvailableParams()
 		{
 			return base.GetAvailableParams()
-			| ReportBuilderParams.StartDate
-			| ReportBuilderParams.EndDate
-			| ReportBuilderParams.MainMatters
+			| ReportBuilderParams.DateRange
+			| ReportBuilderParams.MatterChoice
 			;
 		}
 
@@ -64,9 +63,9 @@ namespace OBVATO.Reporting.Builder
 			var criteria = new Criteria();
 			// All criteria are joined with And: client transaction types, the date range on
 			// TransactionDate, then the selected main files on MainMatterId.
-			criteria.Add(new Criterion((LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.TransactionType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.In), Criteria.LogicalOperartors.And);
-			BTCriteria.AddDateRangeCriteria(criteria, (LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.TransactionDate, Dates);
-			AddMatterCriteria(criteria, (LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.MainMatterId);
+			criteria.Add(new Criterion((LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+			BTCriteria.AddDateRangeCriteria(criteria, (LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.TransDate, Dates);
+			AddMatterCriteria(criteria, (LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.MatterId);
 
 			transactions.Load(criteria);
 

@@ -8,7 +8,6 @@ using OBVATO.Core.DocGenerator.Patterns;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.Patterns;
 using OBVATO.Utilities;
 
 
@@ -34,12 +33,12 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemType.AgingLinkedOutlay;
+            return (int)Classes.ReportSystemIds.ARLinkedOutlay;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Subtitle;
+            return base.GetAvailableParams();
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -49,8 +48,8 @@ namespace OBVATO.Reporting.Builder
             var transCollection = new SubLedgerTransactionCollection(Context);
             var criteria = new Criteria();
             // Both disbursement transaction types are matched, so either kind is included.
-            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.ActTransType,
-                new[] { SubLedgerTransactionType.Disbursement, SubLedgerTransactionType.Deboursements }, Criterion.Operators.IN), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType,
+                new[] { SubLedgerTransactionType.SupplierPurchase, SubLedgerTransactionType.SupplierPurchase }, Criterion.Operators.IN), Criteria.LogicalOperartors.And);
             AddDateRangeCriteria(criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate);
             var ids = transCollection.GetIds(null, criteria);
             // With no matching transactions, activities are not queried and an empty list is
@@ -60,8 +59,8 @@ namespace OBVATO.Reporting.Builder
                 criteria = new Criteria();
                 // The file filter applies to the activity's client field, not to the transaction
                 // itself.
-                AddMatterCriteria(criteria, EventEntity.Activity, ActivityAttributes.Client);
-                criteria.Add(new Criterion(EventEntity.Activity, ActivityAttributes.RelatedTransactionId, ids.ToArray(), Criterion.Operators.IN), Criteria.LogicalOperartors.And);
+                AddMatterCriteria(criteria, EventEntity.Activity, ActivityAttributes.MatterId);
+                criteria.Add(new Criterion(EventEntity.Activity, ActivityAttributes.SrcTransId, ids.ToArray(), Criterion.Operators.IN), Criteria.LogicalOperartors.And);
                 var activities = new ActivityCollection(Context);
                 activities.Load(criteria);
                 foreach (var activity in activities)

@@ -4,7 +4,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
-using OBVATO.Reporting.DataObjects;
 using OBVATO.Utilities.Extensions;
 using System.Collections.Generic;
 using System.Linq;

@@ -13,7 +13,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.DataObjects;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
@@ -48,9 +47,8 @@ namespace OBVATO.Reporting.Builder
         public override ReportBuilderParams GetAvailableParams()
         {
             var ret = base.GetAvailableParams();
-            ret |= ReportBuilderParams.Dates;
-            ret |= ReportBuilderParams.MatterIdsParam;
-            ret |= ReportBuilderParams.PrintMetaData;
+            ret |= ReportBuilderParams.DateRange;
+            ret |= ReportBuilderParams.MatterChoice;
 
             return ret;
         }
@@ -87,14 +85,14 @@ namespace OBVATO.Reporting.Builder
             criteria.Add(
                 new Criterion(
                     LedgerEntity.SubLedgerTransaction,
-                    SubLedgerTransactionAttributes.TransactionTypeId,
+                    SubLedgerTransactionAttributes.TransType,
                     trTypes.Select( x => (int) x).ToArray(),
                     Criterion.Operators.InList));
 
             BTCriteria.AddDateRangeCriteria(
                 criteria,
                 LedgerEntity.SubLedgerTransaction,
-                SubLedgerTransactionAttributes.TransStamp,
+                SubLedgerTransactionAttributes.TransDate,
                 Dates);
             AddMatterCriteria( criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
 
@@ -174,7 +172,7 @@ namespace OBVATO.Reporting.Builder
                     Criteria.LogicalOperartors.And);
 
             var outlayAging = BTTEC.GetTECAgingReport(
-                TECAgingReportType.MatterTEC,
+                TECAgingReportType.Matter,
                 this.Dates.End,
                 this.Context,
                 null,
@@ -201,7 +199,7 @@ namespace OBVATO.Reporting.Builder
                     Criteria.LogicalOperartors.And);
 
             var activityAging = BTTEC.GetTECAgingReport(
-                TECAgingReportType.MatterTEC,
+                TECAgingReportType.Matter,
                 this.Dates.End,
                 this.Context,
                 null,

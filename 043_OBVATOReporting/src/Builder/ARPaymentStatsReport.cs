@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Linq;
 
 using OBVATO.Utilities;
@@ -8,6 +10,8 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.BusinessTools.PersonnelTools;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
+using OBVATO.Core.Types;
 using OBVATO.Core.DocGenerator.BusinessTools;
 
 namespace OBVATO.Reporting.Builder
@@ -39,7 +43,82 @@ namespace OBVATO.Reporting.Builder
 
 		public override ReportBuilderParams GetAvailableParams()
 		{
-			return base.GetAvailableParams() | ReportBuilderParams.WithDateRange | ReportBuilderParams.WithDiagram | ReportBuilderParams.WithSingleActor | ReportBuilderParams.WithSummary;
+			return base.GetAvailableParams() | ReportBuilderParams.DateRange | ReportBuilderParams.EmployeeChoice;
+		}
+
+		/// <summary>
+		/// The client payments of the period, for the chosen matters: one row for each invoice a
+		/// payment is applied to, split between the employees of the invoice's distribution in
+		/// proportion to their share (only the chosen employees, or those of the user's restriction,
+		/// are kept). A payment that is not applied gives one row of its unapplied amount, and an
+		/// invoice without distribution one row that is not split.
+		/// </summary>
+		public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
+		{
+			if (string.IsNullOrEmpty(SubTitle))
+				SubTitle = GetDatesString();
+
+			var criteria = new Criteria();
+			criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType,
+				new[] { SubLedgerTransactionType.Payment, SubLedgerTransactionType.MultiPayment, SubLedgerTransactionType.ExternalPayment }, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+			AddDateRangeCriteria(criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate);
+			AddMatterCriteria(criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
+			var payments = new SubLedgerTransactionCollection(Context);
+			payments.Load(criteria);
+
+			HashSet<int> actorIds = GetActorIds();
+			var result = new List<RpARPaymentStats>();
+			foreach (SubLedgerTransaction payment in payments.OrderBy(x => x.TransDate).ThenBy(x => x.Id))
+			{
+				List<AppliedDetail> applied = payment.AppliedDetails.Where(x => !x.IsDeleted).ToList();
+				decimal unapplied = Math.Abs(payment.TotalPayAmount) - applied.Sum(x => Math.Abs(x.Amount));
+				if (!applied.Any())
+				{
+					if (actorIds == null)
+						result.Add(new RpARPaymentStats(payment, null) { Unapplied = unapplied });
+					continue;
+				}
+
+				foreach (AppliedDetail detail in applied)
+				{
+					SubLedgerTransaction invoice = detail.AppliedToRef;
+					var distribution = invoice is ClientTransaction
+						? ((ClientTransaction)invoice).Distribution.Where(x => x.TotalMnt != 0).ToList()
+						: new List<SubLedgerDistribution>();
+					decimal total = distribution.Sum(x => x.TotalMnt);
+					if (total == 0)
+					{
+						if (actorIds == null)
+							result.Add(CreateSplit(payment, invoice, detail, null, 1m, unapplied));
+						continue;
+					}
+					foreach (SubLedgerDistribution share in distribution.Where(x => actorIds == null || actorIds.Contains(x.ActorId)))
+						result.Add(CreateSplit(payment, invoice, detail, share.ActorRef, share.TotalMnt / total, unapplied));
+				}
+
+				if (cancellationToken != null && cancellationToken.Value.IsCancellationRequested)
+					break;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The row of the part of an applied amount that goes to one employee (ratio 1 when not
+		/// split); the fee, outlay and tax parts are shared in the same ratio.
+		/// </summary>
+		private static RpARPaymentStats CreateSplit(SubLedgerTransaction payment, SubLedgerTransaction invoice, AppliedDetail detail, Actor employee, decimal ratio, decimal unapplied)
+		{
+			return new RpARPaymentStats(payment, invoice)
+			{
+				BalanceBeforeSplit = Math.Abs(detail.Amount),
+				SplitEmploye = employee != null ? new RpActorItem(employee) : null,
+				SplitPercent = Math.Round(ratio * 100m, 2),
+				SplitFee = Math.Round(detail.FeeAmount * ratio, 2),
+				SplitOutlay = Math.Round(detail.OutlayAmount * ratio, 2),
+				SplitTax = Math.Round((detail.Tax1Amount + detail.Tax2Amount) * ratio, 2),
+				SplitInterest = Math.Round((Math.Abs(detail.Amount) - detail.FeeAmount - detail.OutlayAmount - detail.Tax1Amount - detail.Tax2Amount) * ratio, 2),
+				Unapplied = unapplied,
+			};
 		}
 
 		public override long GetCount()

@@ -39,7 +39,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Dates | ReportBuilderParams.Matter;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange | ReportBuilderParams.MatterChoice;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -56,8 +56,8 @@ namespace OBVATO.Reporting.Builder
                 ActivityCodeType.VacationHeading, Context);
 
             var criteria = new Criteria();
-            OBVATO.Core.BusinessTools.BTCriteria.AddDateRangeCriteria(criteria, IndexedDataEntity.Invoice,
-                IndexedActivityAttributes.OccurredOn, Dates);
+            OBVATO.Core.BusinessTools.BTCriteria.AddDateRangeCriteria(criteria, IndexedDataEntity.SubLedgerTransaction,
+                IndexedActivityAttributes.StartTime, Dates);
 
             // With no matters selected, the matter filter is left out and all matters are
             // included.
@@ -73,7 +73,7 @@ namespace OBVATO.Reporting.Builder
             var rowLimit = 4995;
             var offset = 0;
             var reportItems = BTInvoicedActivity.GetInvoicedActivityReportList(
-                InvoicedActivityViewType.ByEmployee, false, Context, null, null, null, criteria, null,
+                InvoicedActivityViewType.Employee, false, Context, null, null, null, criteria, null,
                 rowLimit, offset);
 
             // Pages are fetched at offset steps of rowLimit until an empty page comes back, so a
@@ -142,7 +142,7 @@ namespace OBVATO.Reporting.Builder
 
                 offset += rowLimit;
                 reportItems = BTInvoicedActivity.GetInvoicedActivityReportList(
-                    InvoicedActivityViewType.ByEmployee, false, Context, null, null, null, criteria, null,
+                    InvoicedActivityViewType.Employee, false, Context, null, null, null, criteria, null,
                     rowLimit, offset);
             }
 

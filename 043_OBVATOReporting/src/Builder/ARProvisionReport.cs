@@ -11,7 +11,6 @@ using OBVATO.Core.DocGenerator.Patterns;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.Patterns;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
@@ -38,14 +37,13 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemType.ARProvision;
+            return (int)Classes.ReportSystemIds.ARRadiationReport;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.MatterType
-                                             | ReportBuilderParams.Subtitle
-                                             | ReportBuilderParams.Dates;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice
+                                             | ReportBuilderParams.DateRange;
         }
 
         /// <summary>
@@ -73,7 +71,7 @@ namespace OBVATO.Reporting.Builder
                 var criteria = new Criteria();
                 if (MatterIds != null && MatterIds.Any())
                 {
-                    AddMatterCriteria(criteria, IndexedDataEntity.AccountAging, AccountAgingReportAttributes.MatterId);
+                    AddMatterCriteria(criteria, null, AccountAgingReportAttributes.MatterId);
                     PresetCriteria = criteria;
                 }
             }
@@ -81,7 +79,7 @@ namespace OBVATO.Reporting.Builder
             {
                 if (MatterIds != null && MatterIds.Any())
                 {
-                    AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.AccountAging,
+                    AddMatterCriteria(PresetCriteria as Criteria, null,
                         AccountAgingReportAttributes.MatterId);
                 }
             }
@@ -91,15 +89,15 @@ namespace OBVATO.Reporting.Builder
             var criteriaSub = new Criteria();
             if (MatterIds != null && MatterIds.Any())
             {
-                AddMatterCriteria(criteriaSub, IndexedDataEntity.AccountAging,
+                AddMatterCriteria(criteriaSub, null,
                     AccountAgingReportAttributes.MatterId);
             }
 
             // Only provision-type subledger lines are read; they serve to find which files ever
             // had a provision.
             criteriaSub.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction,
-                IndexedSubLedgerTransactionAttributes.ActTransType, (int)ActTransType.Provision,
-                Criterion.Operators.EqualsTo));
+                IndexedSubLedgerTransactionAttributes.Type, (int)ActTransType.Provision,
+                Criterion.Operators.Equal));
             if (Dates.Start != null || Dates.End != null)
             {
                 // With no end date, or start equal to end, only the start-date bound is applied.
@@ -108,26 +106,26 @@ namespace OBVATO.Reporting.Builder
                 if ((Dates.End == null) || ((Dates.End != null) && (Dates.Start != null) && Dates.Start.Value == Dates.End.Value))
                 {
                     criteriaSub.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction,
-                            IndexedSubLedgerTransactionAttributes.TransDate, Dates.Start.Value,
-                            Criterion.Operators.EqualsOrEarlierThan),
+                            IndexedSubLedgerTransactionAttributes.Date, Dates.Start.Value,
+                            Criterion.Operators.LessThanOrEqual),
                         Criteria.LogicalOperartors.And);
                 }
                 else
                 {
                     if (Dates.Start == null)
                         criteriaSub.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction,
-                                IndexedSubLedgerTransactionAttributes.TransDate, Dates.End.Value,
-                                Criterion.Operators.OlderOrEqualsTo),
+                                IndexedSubLedgerTransactionAttributes.Date, Dates.End.Value,
+                                Criterion.Operators.LessThanOrEqual),
                             Criteria.LogicalOperartors.And);
                     else
                     {
                         criteriaSub.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction,
-                                IndexedSubLedgerTransactionAttributes.TransDate, Dates.Start.Value,
-                                Criterion.Operators.EqualsOrEarlierThan),
+                                IndexedSubLedgerTransactionAttributes.Date, Dates.Start.Value,
+                                Criterion.Operators.LessThanOrEqual),
                             Criteria.LogicalOperartors.And);
                         criteriaSub.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction,
-                                IndexedSubLedgerTransactionAttributes.TransDate, Dates.End.Value,
-                                Criterion.Operators.OlderOrEqualsTo),
+                                IndexedSubLedgerTransactionAttributes.Date, Dates.End.Value,
+                                Criterion.Operators.LessThanOrEqual),
                             Criteria.LogicalOperartors.And);
                     }
                 }
@@ -161,7 +159,7 @@ namespace OBVATO.Reporting.Builder
             // et on ajoute aussi les provisions qui ont le solde 0
             MatterIds = provisions.Select(x => x.Key).ToArray();
             var criteria2 = new Criteria();
-            AddMatterCriteria(criteria2, IndexedDataEntity.AccountAging, AccountAgingReportAttributes.MatterId);
+            AddMatterCriteria(criteria2, null, AccountAgingReportAttributes.MatterId);
             var skip = 0;
             var take = 10000;
             var canfetch = true;
@@ -172,7 +170,7 @@ namespace OBVATO.Reporting.Builder
                 // back.
                 var accountAgingReport = BTAccountAging.GetAccountAgingReport(
                     false,
-                    AccountAgingReportType.Radiation,
+                    AccountAgingReportType.Matter,
                     Dates.End,
                     Context,
                     null,
@@ -288,16 +286,16 @@ namespace OBVATO.Reporting.Builder
             var viewType = (int)ReportViewSystemType.None;
             switch (type)
             {
-                case AccountAgingReportType.ARAgingReport:
+                case AccountAgingReportType.Report:
                     viewType = (int)ReportViewSystemType.ARAging;
                     break;
-                case AccountAgingReportType.ARAgingCreditorReport:
+                case AccountAgingReportType.Client:
                     viewType = (int)ReportViewSystemType.ARAgingCreditor;
                     break;
-                case AccountAgingReportType.ARAgingPayorReport:
+                case AccountAgingReportType.Payer:
                     viewType = (int)ReportViewSystemType.ARAgingPayor;
                     break;
-                case AccountAgingReportType.Radiation:
+                case AccountAgingReportType.Matter:
                     viewType = (int)ReportViewSystemType.Provision;
                     break;
             }

@@ -19,12 +19,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.Arfa_Summary;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)ReportType.Arfa_Summary;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace OBVATO.Reporting.Builder
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Code, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.DefinitionCode, SortOrder.Ascending);
 
             // The cast yields null if the base returns anything other than a
             // List<RpInvoicedActivity>, and the next line would then throw.

@@ -19,12 +19,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.Arfa_Summary_ErD_Matter;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryERDMatter;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)ReportType.Arfa_Summary;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
         }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace OBVATO.Reporting.Builder
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterERD_FullNameFile, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterMatterNumber, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.ERDActorName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
 
             List<RpInvoicedActivity> rpInvoicedActivities = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 

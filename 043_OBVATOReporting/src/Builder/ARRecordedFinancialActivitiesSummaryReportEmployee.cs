@@ -33,7 +33,7 @@ namespace OBVATO.Reporting.Builder
         public override Object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationActorShortname, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
             
             // No filter is applied, so every fetched row counts in the totals and in its
             // employee's group.

@@ -35,8 +35,8 @@ namespace OBVATO.Reporting.Builder
         public override Object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationActorShortname, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationCode, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.DefinitionCode, SortOrder.Ascending);
 
             // No rows are filtered here, so report totals include every fetched activity.
             var rowObj = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;

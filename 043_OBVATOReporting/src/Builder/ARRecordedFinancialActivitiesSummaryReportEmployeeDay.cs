@@ -35,8 +35,8 @@ namespace OBVATO.Reporting.Builder
         public override Object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationActorShortname, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationFromDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.OccurredOn, SortOrder.Ascending);
 
             var rowObj = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 

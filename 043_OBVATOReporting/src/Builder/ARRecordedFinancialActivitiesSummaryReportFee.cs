@@ -33,7 +33,7 @@ namespace OBVATO.Reporting.Builder
         public override Object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationFeeCode, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.FeeCode, SortOrder.Ascending);
 
             // Rows without a fee code are removed before totals, so report totals ignore
             // activities that have no fee.

@@ -33,8 +33,8 @@ namespace OBVATO.Reporting.Builder
         public override Object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationFeeCode, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.AdministrationMatterRef, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.FeeCode, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
 
             // Rows with a null or empty fee code are dropped, and report totals are computed only
             // on what remains.

@@ -18,12 +18,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.Arfa_Summary_Matter;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryMatter;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)ReportType.Arfa_Summary;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace OBVATO.Reporting.Builder
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterMatterNumber, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
 
             List<RpInvoicedActivity> rpInvoicedActivities = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 

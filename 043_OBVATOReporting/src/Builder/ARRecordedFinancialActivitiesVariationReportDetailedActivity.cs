@@ -18,12 +18,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.Arfa_Variation_DetailedActivity;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationDetailedActivity;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)ReportType.Arfa_Variation;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationParent;
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace OBVATO.Reporting.Builder
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.CreationTimestamp, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.OccurredOn, SortOrder.Ascending);
 
             List<RpInvoicedActivity> rpInvoicedActivities = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
             // Outlays and non-billable rows are dropped before any total is computed, so the

@@ -32,8 +32,8 @@ namespace OBVATO.Reporting.Builder
             // by entry start. Without it the groups lose their order and each group's activities
             // are no longer chronological.
             this.SortDescriptor = new SortDescriptor();
-            this.SortDescriptor.Add(null, InvoicedActivityReportAttributes.ActorId);
-            this.SortDescriptor.Add(null, InvoicedActivityReportAttributes.ActivityEntryStart);
+            this.SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeId);
+            this.SortDescriptor.Add(null, InvoicedActivityReportAttributes.OccurredOn);
             List<RpInvoicedActivity> data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
             // Outlays and non-billable items are filtered out here, after sorting; Where keeps the
             // order.

@@ -31,7 +31,7 @@ namespace OBVATO.Reporting.Builder
             // The fetch is sorted by ERD name so the groups appear alphabetically; GroupBy keeps
             // first-seen order.
             this.SortDescriptor = new SortDescriptor();
-            this.SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterERDName);
+            this.SortDescriptor.Add(null, InvoicedActivityReportAttributes.ERDActorName);
             List<RpInvoicedActivity> data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
             // Outlays and non-billable entries are excluded before any total or group is computed.
             data = data.Where(x => !x.IsOutlay && x.IsFacturable).ToList();

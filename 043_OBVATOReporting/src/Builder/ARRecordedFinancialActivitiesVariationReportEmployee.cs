@@ -17,18 +17,18 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.Arfa_Variation_Employee;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationEmployee;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)ReportType.Arfa_Variation;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationParent;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.ActorFullName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
 
             List<RpInvoicedActivity> rpInvoicedActivities = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
             // Filtering comes before the totals so the footer matches the rows that are shown.

@@ -9,9 +9,7 @@ using OBVATO.Core.DocGenerator.Patterns;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.Patterns;
 using OBVATO.Reporting.Resources;
-using OBVATO.Strings;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 
@@ -35,19 +33,19 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemType.ARTimeSellerCostingPostingActorSummary;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingSummaryEmployee;
         }
 
         public override int GetParentSystemId()
         {
-            return (int) ReportSystemType.ARTimeSellerCostingPostingActorByDateSummary;
+            return (int) Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
         }
                 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
             // Sorting by time is set before the base fetch so the base query uses it.
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Time);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.ElapsedTime);
             var lines = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
             // Disbursement lines are removed first, so every total below covers time entries only.
             lines = lines.Where(x => x.IsOutlay == false).ToList();

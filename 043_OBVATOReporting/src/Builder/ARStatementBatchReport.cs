@@ -44,7 +44,7 @@ namespace OBVATO.Reporting.Builder
                 IndexedMatter matterRef = new IndexedMatter(Context);
                 matterRef.Load(new Criterion(IndexedDataEntity.Matter, StandardAttributes.Id, MatterIds.First()));
                 IndexedMatterCollection col = new IndexedMatterCollection(Context);
-                col.Load(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ClientId, matterRef.ClientActorId));
+                col.Load(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ClientActorId, matterRef.ClientActorId));
                 MatterIds = col.Select(x => x.Id).ToArray();
             }
             else

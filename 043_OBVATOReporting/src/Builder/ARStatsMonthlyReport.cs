@@ -3,6 +3,7 @@ using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
+using OBVATO.Core.Types;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
@@ -35,7 +36,7 @@ namespace OBVATO.Reporting.Builder
         }
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams()  | ReportBuilderParams.DATES | ReportBuilderParams.ACTORS | ReportBuilderParams.MATTER_GROUP | ReportBuilderParams.ACTOR_GROUP;
+            return base.GetAvailableParams()  | ReportBuilderParams.DateRange | ReportBuilderParams.EmployeeChoice | ReportBuilderParams.MatterChoice;
         }
 
         
@@ -60,10 +61,10 @@ namespace OBVATO.Reporting.Builder
 
             SubLedgerTransactionCollection bills = new SubLedgerTransactionCollection(Context);
             Criteria crit = new Criteria();
-            crit.Add(new Criterion(LedgerEntity.SUBJOURNALTRANSACTION, SubLedgerTransactionAttributes.TYPE, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.IN), Criteria.LogicalOperartors.And);
-            BTCriteria.AddDateRangeCriteria(crit, LedgerEntity.SUBJOURNALTRANSACTION, SubLedgerTransactionAttributes.TRANS_DATE, Dates);
-            AddMatterCriteria(crit, LedgerEntity.SUBJOURNALTRANSACTION, SubLedgerTransactionAttributes.MATTER_ID);
-            ICriteria matterPermCriteria = BTMatter.GetAllowedMatterIdsCriteria(LedgerEntity.SUBJOURNALTRANSACTION, SubLedgerTransactionAttributes.MATTER_ID, Context);
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.IN), Criteria.LogicalOperartors.And);
+            BTCriteria.AddDateRangeCriteria(crit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, Dates);
+            AddMatterCriteria(crit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
+            ICriteria matterPermCriteria = BTMatter.GetAllowedMatterIdsCriteria(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId, Context);
             bills.Load(BTCriteria.JoinCriteria(crit, matterPermCriteria));
 
             // Item1 is the current month and Item2 is the same month one year earlier. Both start
@@ -117,17 +118,17 @@ namespace OBVATO.Reporting.Builder
             foreach (var period in periods)
             {
                 crit = new Criteria();
-                BTCriteria.AddDateRangeCriteria(crit, EventEntity.INVOICEDACTIVITY, ActivityTimeAttributes.ACTIVITY_DATE, new DateRange(period.Item1.Start, period.Item1.End));
-                AddMatterCriteria(crit, IndexedDataEntity.INDEXED_ACTIVITY, IndexedActivityAttributes.MATTER_ID);
+                BTCriteria.AddDateRangeCriteria(crit, EventEntity.INVOICEDACTIVITY, ActivityTimeAttributes.OccurredOn, new DateRange(period.Item1.Start, period.Item1.End));
+                AddMatterCriteria(crit, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
                 // Only time that has an invoiced-activity id is counted.
-                crit.Add(new Criterion(EventEntity.INVOICEDACTIVITY, StandardAttributes.ID, null, Criterion.Operators.IS_NOT_NULL), Criteria.LogicalOperartors.And);
+                crit.Add(new Criterion(EventEntity.INVOICEDACTIVITY, StandardAttributes.ID, null, Criterion.Operators.IsNotNull), Criteria.LogicalOperartors.And);
 
                 // This is the page size. The loop ends only on an empty page, so each month costs
                 // at least one extra query.
                 int count = 4995;
                 int offset = 0;
 
-                InvoicedActivityReport list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.LIST, false, Context, sortTimes, null, null, crit, null, count, offset);
+                InvoicedActivityReport list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, Context, sortTimes, null, null, crit, null, count, offset);
                 while (list.Count > 0)
                 {
                     foreach (InvoicedActivityReportItem time in list.Where(x => actorIds == null || actorIds.Contains(x.EmployeeId)))
@@ -148,18 +149,18 @@ namespace OBVATO.Reporting.Builder
                         }
                     }
                     offset += count;
-                    list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.LIST, false, Context, sortTimes, null, null, crit, null, count, offset);
+                    list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, Context, sortTimes, null, null, crit, null, count, offset);
                 }
 
                 // This repeats the paging for the comparison month, which is the Item2 of the same
                 // tuple.
                 crit = new Criteria();
-                BTCriteria.AddDateRangeCriteria(crit, EventEntity.INVOICEDACTIVITY, ActivityTimeAttributes.ACTIVITY_DATE, new DateRange(period.Item2.Start, period.Item2.End));
-                AddMatterCriteria(crit, IndexedDataEntity.INDEXED_ACTIVITY, IndexedActivityAttributes.MATTER_ID);
-                crit.Add(new Criterion(EventEntity.INVOICEDACTIVITY, StandardAttributes.ID, null, Criterion.Operators.IS_NOT_NULL), Criteria.LogicalOperartors.And);
+                BTCriteria.AddDateRangeCriteria(crit, EventEntity.INVOICEDACTIVITY, ActivityTimeAttributes.OccurredOn, new DateRange(period.Item2.Start, period.Item2.End));
+                AddMatterCriteria(crit, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
+                crit.Add(new Criterion(EventEntity.INVOICEDACTIVITY, StandardAttributes.ID, null, Criterion.Operators.IsNotNull), Criteria.LogicalOperartors.And);
 
                 offset = 0;
-                list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.LIST, false, Context, sortTimes, null, null, crit, null, count, offset);
+                list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, Context, sortTimes, null, null, crit, null, count, offset);
                 while (list.Count > 0)
                 {
                     foreach (InvoicedActivityReportItem time in list.Where(x => actorIds == null || actorIds.Contains(x.EmployeeId)))
@@ -180,7 +181,7 @@ namespace OBVATO.Reporting.Builder
                         }
                     }
                     offset += count;
-                    list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.LIST, false, Context, sortTimes, null, null, crit, null, count, offset);
+                    list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, Context, sortTimes, null, null, crit, null, count, offset);
                 }
             }
 

@@ -35,7 +35,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.UseDateRange | ReportBuilderParams.UseDateOptions | ReportBuilderParams.UseActorIdList | ReportBuilderParams.UseMatters;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange | ReportBuilderParams.EmployeeChoice | ReportBuilderParams.MatterChoice;
         }
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
@@ -47,11 +47,11 @@ namespace OBVATO.Reporting.Builder
             List<RpARStats> result = new List<RpARStats>();
             SubLedgerTransactionCollection transactions = new SubLedgerTransactionCollection(this.Context);
             Criteria crit1 = new Criteria();
-            crit1.Add(new Criterion(LedgerEntity.LedgerSubLedgerTransaction, SubLedgerTransactionAttributes.TransactionType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.IN));
-            BTCriteria.AddDateRangeCriteria(crit1, LedgerEntity.LedgerSubLedgerTransaction, SubLedgerTransactionAttributes.Date, this.Dates);
-            this.AddMatterCriteria(crit1, LedgerEntity.LedgerSubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
+            crit1.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.IN));
+            BTCriteria.AddDateRangeCriteria(crit1, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, this.Dates);
+            this.AddMatterCriteria(crit1, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
             // add restriction on id
-            ICriteria crit2 = BTMatter.GetAllowedMatterIdsCriteria(LedgerEntity.LedgerSubLedgerTransaction, SubLedgerTransactionAttributes.MatterId, this.Context);
+            ICriteria crit2 = BTMatter.GetAllowedMatterIdsCriteria(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId, this.Context);
             // The allowed-matter criteria are joined to the type, date and matter filters before
             // loading.
             transactions.Load(BTCriteria.JoinCriteria(crit1, crit2));

@@ -13,12 +13,12 @@ namespace OBVATO.Reporting.Builder
     {
         public ARTecActivityDetailReport(Context context) : base(context)
         {
-            ViewType = InvoicedActivityViewType.AllTEC;
+            ViewType = InvoicedActivityViewType.TecDetailed;
         }
 
         public override int GetReportSystemId()
         {
-            return (int)OBVATO.Business.Model.Enums.ReportSystems.ARTA;
+            return OBVATO.Classes.ReportSystemIds.ARTecDetail;
         }
 
         /// <summary>
@@ -30,19 +30,19 @@ namespace OBVATO.Reporting.Builder
             int result = 0;
             switch (vtype)
             {
-                case TECAgingReportType.AllTEC:
-                case TECAgingReportType.NotBilled:
-                case TECAgingReportType.NotPostedWithBilled:
-                    result = (int)Business.Model.Enums.ReportViews.UnInvoicedOnlyDateDetailView;
+                case TECAgingReportType.Matter:
+                case TECAgingReportType.Client:
+                case TECAgingReportType.ERC:
+                    result = (int)ReportViewSystemType.UnInvoicedOnlyDateDetailView;
                     break;
-                case TECAgingReportType.Billed:
-                    result = (int)Business.Model.Enums.ReportViews.InvoicedOnlyDateDetailView;
+                case TECAgingReportType.ERD:
+                    result = (int)ReportViewSystemType.InvoicedOnlyDateDetailView;
                     break;
-                case TECAgingReportType.Posted:
-                    result = (int)Business.Model.Enums.ReportViews.PostedOnlyDateDetailView;
+                case TECAgingReportType.Employee:
+                    result = (int)ReportViewSystemType.PostedOnlyDateDetailView;
                     break;
-                case TECAgingReportType.NotPosted:
-                    result = (int)Business.Model.Enums.ReportViews.UnPostedOnlyDateDetailView;
+                case TECAgingReportType.EmployeeMatter:
+                    result = (int)ReportViewSystemType.UnPostedOnlyDateDetailView;
                     break;
                 default:
                     result = 0;
@@ -86,7 +86,7 @@ namespace OBVATO.Reporting.Builder
 
             if (ObjectIds != null && ObjectIds.Any())
             {
-                crit.Add(new Core.Filter.Criterion(Core.DataObjects.IndexedDataEntity.IndexedActivity, Core.DataObjects.StandardAttributes.Id, ObjectIds, Core.Filter.Criterion.Operators.In), Core.Filter.Criteria.LogicalOperartors.And);
+                crit.Add(new Core.Filter.Criterion(Core.DataObjects.IndexedDataEntity.Activity, Core.DataObjects.StandardAttributes.Id, ObjectIds, Core.Filter.Criterion.Operators.In), Core.Filter.Criteria.LogicalOperartors.And);
             }
 
             // The activity criteria is cut off at the end date; Dates must be set or this throws.

@@ -84,7 +84,7 @@ namespace OBVATO.Reporting.Builder
 
             var TecCriteria = new Criteria();
             // The period filter is applied to activity date and time.
-            BTCriteria.AddDateRangeCriteria(TecCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.ActivityDateActivityTime, this.Dates);
+            BTCriteria.AddDateRangeCriteria(TecCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime, this.Dates);
 
             // A null or empty ActivityIds adds no id filter, so every activity in the period is
             // included.
@@ -96,7 +96,7 @@ namespace OBVATO.Reporting.Builder
             // The cast fails when Dates has no end, so a range with an end date is required.
             TecCriteria.Add(OBVATO.Core.BusinessTools.BTActivity.GetTECIndexedActitiyAdditionalCriteria(this.MatterIds, (DateTime)this.Dates.End, this.Context));
 
-            var reportTck = new TECReport(this.Context) { ReportType = TECReportType.ByEmployee };
+            var reportTck = new TECReport(this.Context) { ReportType = TECReportType.Employee };
             reportTck.Load(TecCriteria);
             tec.Employees = reportTck.Select(employee => new OBVATO.Reporting.Data.RpTecByEmployee()
             {

@@ -73,7 +73,7 @@ namespace OBVATO.Reporting.Builder
             
 
             var TecCriteria = new Criteria();
-            BTCriteria.AddDateRangeCriteria(TecCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.ActivityDateActivityTime, this.Dates);
+            BTCriteria.AddDateRangeCriteria(TecCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime, this.Dates);
 
             // A null or empty ActivityIds adds no id filter, so every activity in the period is
             // included.
@@ -85,7 +85,7 @@ namespace OBVATO.Reporting.Builder
             // The cast fails when Dates has no end, so a range with an end date is required.
             TecCriteria.Add(OBVATO.Core.BusinessTools.BTActivity.GetTECIndexedActitiyAdditionalCriteria(this.MatterIds, (DateTime)this.Dates.End, this.Context));
 
-            var reportTck = new TECReport(this.Context) { ReportType = TECReportType.ByEmployeeMatter };
+            var reportTck = new TECReport(this.Context) { ReportType = TECReportType.EmployeeMatter };
             reportTck.Load(TecCriteria);
 
             // The loaded rows are one per employee and matter; grouping by employee gathers each

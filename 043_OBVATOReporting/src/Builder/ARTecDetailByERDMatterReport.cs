@@ -3,7 +3,6 @@ using OBVATO.Core.Types;
 using OBVATO.Core.DataObjects;
 using Stimulsoft.Report.Wpf;
 using OBVATO.Core.DocGenerator.BusinessTools;
-using OBVATO.Reporting.SYRANOR;
 
 namespace OBVATO.Reporting.Builder
 {

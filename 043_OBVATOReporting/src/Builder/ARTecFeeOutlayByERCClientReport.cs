@@ -5,8 +5,6 @@ using Stimulsoft.Report.Wpf;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.DocGenerator.BusinessTools.Services;
-using OBVATO.Reporting.DataComputer;
-using OBVATO.Reporting.SYRANOR;
 using System.Collections.Generic;
 
 namespace OBVATO.Reporting.Builder

@@ -8,9 +8,7 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.DocGenerator.Docs;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
-using OBVATO.Core.Utilities;
 using OBVATO.MesuroMaitre.DataContracts;
-using OBVATO.Reporting.Extensions;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataBridge;
@@ -134,7 +132,7 @@ namespace OBVATO.Reporting.Builder
                 // One IndexedClient load runs per client group, so the number of lookups grows
                 // with the number of distinct clients in the period.
                 IndexedClient ic = new IndexedClient(Context);
-                var test = ic.Load(new Criterion(IndexedDataEntity.IndexedClient, IndexedClientAttributes.Id, record.ActorId));
+                var test = ic.Load(new Criterion(IndexedDataEntity.Client, StandardAttributes.Id, record.ActorId));
                 // When the lookup is not Ready, ERCName keeps its default and the client row is
                 // still added.
                 if (test == Status.Ready)

@@ -6,7 +6,6 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.Resources;
-using OBVATO.Reporting.RpModel;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using System;
@@ -54,7 +53,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.CriteriaParam | ReportBuilderParams.MatterParam | ReportBuilderParams.IdentifiersParam;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
         }
 
         public override ReportParams GetReportParams(OBVATO.Core.DataObjects.Context context)
@@ -108,7 +107,7 @@ namespace OBVATO.Reporting.Builder
             var crit = new Criteria();
             // Both client and trust types are loaded together so each matter's rows carry both
             // balances side by side.
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Type, (BTSubLedgerTransaction.ClientTransactionTypes.Union(BTSubLedgerTransaction.TrustTransactionTypes).ToArray())));
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (BTSubLedgerTransaction.ClientTransactionTypes.Union(BTSubLedgerTransaction.TrustTransactionTypes).ToArray())));
 
             if (Criteria != null)
             {

@@ -80,7 +80,7 @@ namespace OBVATO.Reporting.Builder
             // The lead matter is only asked for when neither a wizard model nor prebuilt data is
             // supplied.
             if (WizardModel == null && ReportData == null)
-                return base.GetAvailableParams() | ReportBuilderParams.SpecifyLeadMatter;
+                return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
             else
                 return base.GetAvailableParams();
         }
@@ -147,7 +147,7 @@ namespace OBVATO.Reporting.Builder
                     if (client != null)
                     {
                         matters.Load(
-                            new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.IM_ClientActorRef, client.ActorId));
+                            new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ClientActorId, client.ActorId));
                     }
                     WizardModel = new AccountStatementWizardModel(Context, matters.Select(x => x.Id).ToArray());
                     WizardModel.ExecuteNext();
@@ -205,7 +205,7 @@ namespace OBVATO.Reporting.Builder
                         dummyRow.Description = ModelStrings.AccStatementInterestsGenerated;
                         dummyRow.Number = "";
                         dummyRow.PaidAmount = 0;
-                        dummyRow.TransType = SubLedgerTransactionType.Interests.GetEnumDescription();
+                        dummyRow.TransType = SubLedgerTransactionType.Interest.GetEnumDescription();
                         // Running total continues from the last real transaction, e.g. 200 prior
                         // plus 15 interest gives 215.
                         dummyRow.Normalized_SumRunning = dummyRow.Normalized;

@@ -38,7 +38,7 @@ public class ActiveMatterListReport : BaseReport, IReportBuilder
 
     public override ReportBuilderParams GetAvailableParams()
     {
-        return base.GetAvailableParams() | ReportBuilderParams.MatterIds;
+        return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
     }
 
     public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -96,11 +96,11 @@ public class ActiveMatterListReport : BaseReport, IReportBuilder
         {
             var activity = new InvoicedActivityAggregate(Context, false)
             {
-                ReportType = InvoicedActivityViewType.ParMandat
+                ReportType = InvoicedActivityViewType.Matters
             };
             var crit = new Criteria();
             crit.Add(IndexedActivityJoin.MatterId, matter.Id, Criterion.Operators.Equal);
-            crit.Add(IndexedActivityJoin.ActivityDate, end, Criterion.Operators.Less);
+            crit.Add(IndexedActivityJoin.ActivityDate, end, Criterion.Operators.LessThan);
 
             activity.Load(crit);
             matterInfoCollection.Add(new RpActiveMatterFullInfos(matter, activity, Dates.End.Value));
@@ -134,14 +134,14 @@ public class ActiveMatterListReport : BaseReport, IReportBuilder
         if (Dates.Start != null)
         {
             tauxDebutCrit.Add(MatterJoin.EndDate, null, Criterion.Operators.IsNull);
-            tauxDebutCrit.Add(MatterJoin.EndDate, Dates.Start.Value, Criterion.Operators.Greater,
+            tauxDebutCrit.Add(MatterJoin.EndDate, Dates.Start.Value, Criterion.Operators.GreaterThan,
                 Criteria.LogicalOperartors.Or);
         }
 
         // A matter is kept if it opened before the day after the end date or has no opening date.
         if (Dates.End != null)
         {
-            tauxFinCrit.Add(MatterJoin.OpenedOn, Dates.End.Value.AddDays(1), Criterion.Operators.Less);
+            tauxFinCrit.Add(MatterJoin.OpenedOn, Dates.End.Value.AddDays(1), Criterion.Operators.LessThan);
             tauxFinCrit.Add(MatterJoin.OpenedOn, null, Criterion.Operators.IsNull, Criteria.LogicalOperartors.Or);
         }
 

@@ -57,7 +57,7 @@ namespace OBVATO.Reporting.Builder
             // A null ActivityDefIds means no filter, so every activity definition is listed. An
             // empty array still builds an IN criterion, unlike ClientListReport.
             if (ActivityDefIds != null)
-                a_Crit = new Criterion(EventEntity.ACTIVITYDEF, StandardAttributes.ID, ActivityDefIds, Criterion.Operators.IN, null);
+                a_Crit = new Criterion(EventEntity.ActivityDefinition, StandardAttributes.ID, ActivityDefIds, Criterion.Operators.IN, null);
 
             ActivityDefinitionCollection a_Def = new ActivityDefinitionCollection(Context);
             // The count is taken once, before paging, and sets the progress maximum and the number
@@ -69,14 +69,14 @@ namespace OBVATO.Reporting.Builder
                 progress.Value = 0;
             }
 
-            var x_Source = li_Count.Paginate(
+            var x_Source = EnumerableHelper.Paginate(li_Count, 
                                                    (offset, limit) =>
                                                    {
                                                        // Each page gets a fresh collection with the same
                                                        // ascending ID sort, so offsets stay stable across
                                                        // pages and no row repeats or is skipped.
                                                        a_Def = new ActivityDefinitionCollection(Context);
-                                                       a_Def.SortDescriptor.Add(EventEntity.ACTIVITYDEF,
+                                                       a_Def.SortDescriptor.Add(EventEntity.ActivityDefinition,
                                                                                 StandardAttributes.ID,
                                                                                 SortOrder.ASCENDING);
                                                        a_Def.Load(a_Crit, offset, limit);
@@ -104,7 +104,7 @@ namespace OBVATO.Reporting.Builder
         {
             Criterion a_Crit = null;
             if (ActivityDefIds != null)
-                a_Crit = new Criterion(EventEntity.ACTIVITYDEF, StandardAttributes.ID, ActivityDefIds, Criterion.Operators.IN,
+                a_Crit = new Criterion(EventEntity.ActivityDefinition, StandardAttributes.ID, ActivityDefIds, Criterion.Operators.IN,
                     null);
 
             var a_Def = new ActivityDefinitionCollection(Context);

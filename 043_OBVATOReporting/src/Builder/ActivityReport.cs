@@ -62,8 +62,7 @@ namespace OBVATO.Reporting.Builder
         {
             return base.GetAvailableParams()
                 | ReportBuilderParams.DateRange
-                | ReportBuilderParams.Matter
-                | ReportBuilderParams.ActivityFilter;
+                | ReportBuilderParams.MatterChoice;
         }
 
         /// <summary>
@@ -234,9 +233,9 @@ namespace OBVATO.Reporting.Builder
             }
             else
             {
-                AddMatterCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.FK_Matter_Id);
+                AddMatterCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
 
-                AddDateRangeCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.Date);
+                AddDateRangeCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime);
 
                 // The additional activity criteria are added only on the fallback path, not when
                 // ids or an explicit Criteria are used.

@@ -6,7 +6,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.ValriRio.Fields;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.DataContracts;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
@@ -57,7 +56,7 @@ namespace OBVATO.Reporting.Builder
 			}
 			// People are loaded a page at a time, sorted by name, with addresses, classifications,
 			// emails, phones and properties fetched per page instead of per person.
-			var data = count.Paginate((offset, limit) =>
+			var data = EnumerableHelper.Paginate(count, (offset, limit) =>
 			{
 				actors = new ActorCollection(Context);
 				actors.SortDescriptor.Add(BusinessEntity.Actor, StandardAttributes.Name);
@@ -140,7 +139,7 @@ namespace OBVATO.Reporting.Builder
 								{
 									var transactions = new ShareTransactionCollection(Context);
 									var criteria = new Criteria();
-									criteria.Add(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.AccountId, accounts.Select(x => x.Id).ToArray(), Criterion.Operators.In));
+									criteria.Add(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.CreditAccountId, accounts.Select(x => x.Id).ToArray(), Criterion.Operators.In));
 									transactions.Load(criteria, 0, 0);
 
 									// Only a certificate that was issued and not cancelled counts;
@@ -189,7 +188,7 @@ namespace OBVATO.Reporting.Builder
 
 				// Relations
 				var relations = new IntervenorRelationCollection(Context);
-				relations.Load(new Criterion(MatterEntity.IntervenorRelation, IntervenorRelationAttributes.RelatedActorId, actor.Id), 0, 0);
+				relations.Load(new Criterion(MatterEntity.IntervenorRelation, IntervenorRelationAttributes.RelatedToId, actor.Id), 0, 0);
 
 				foreach (var rel in relations)
 				{
@@ -213,7 +212,7 @@ namespace OBVATO.Reporting.Builder
 
 				// Contact
 				var contacts = new ContactCollection(Context);
-				contacts.Load(new Criterion(BusinessEntity.Contact, ContactAttributes.ContactActorId, actor.Id), 0, 0);
+				contacts.Load(new Criterion(BusinessEntity.Contact, ContactAttributes.ActorId, actor.Id), 0, 0);
 
 				foreach (var contact in contacts)
 				{
@@ -244,7 +243,7 @@ namespace OBVATO.Reporting.Builder
 				var accountants = new AccountantCollection(Context);
 				// This query finds corporations for which the person is the accounting firm, and
 				// uses the role label as the title.
-				accountants.Load(new Criterion(CorporateEntities.Accountant, AccountantAttributes.AccountingFirmId, actor.Id), 0, 0);
+				accountants.Load(new Criterion(CorporateEntities.Accountant, AccountantAttributes.AccountantFirmId, actor.Id), 0, 0);
 
 				foreach (var item in accountants)
 				{
@@ -273,7 +272,7 @@ namespace OBVATO.Reporting.Builder
 				var listBanks = new BankInfoCollection(Context);
 				// In the same way, the institution query lists the corporations this person banks
 				// for, and the corporation query that follows lists the person's own banks.
-				listBanks.Load(new Criterion(CorporateEntities.BankInfo, BankInfoAttributes.InstitutionId, actor.Id), 0, 0);
+				listBanks.Load(new Criterion(CorporateEntities.BankInfo, BankInfoAttributes.BankId, actor.Id), 0, 0);
 
 				foreach (var item in listBanks)
 				{

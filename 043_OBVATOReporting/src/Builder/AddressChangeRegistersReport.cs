@@ -27,14 +27,13 @@ namespace OBVATO.Reporting.Builder
         }
         public override int GetReportSystemId()
         {
-            return (int)JCReportingSystemId.AddressChangeRegisters;
+            return (int)Classes.ReportSystemIds.AddressChangeRegistersReport;
         }
         public override ReportBuilderParams GetAvailableParams()
         {
             return base.GetAvailableParams()
-                | ReportBuilderParams.MatterId
-                | ReportBuilderParams.Dates
-                | ReportBuilderParams.CorpoId;
+                | ReportBuilderParams.MatterChoice
+                | ReportBuilderParams.DateRange;
         }
         public override object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {

@@ -29,10 +29,10 @@ namespace OBVATO.Reporting.Builder
         /// <summary>
         /// ID système du rapport 
         /// </summary>
-        /// <returns>Rapport ReportSystemId.AdministratorAndDirectorRegisters</returns>
-        public override int GetReportSystemId() { return (int)(ReportSystemId.AdministratorAndDirectorRegisters); }
+        /// <returns>Rapport Classes.ReportSystemIds.AdminAndDirectorRegistersReport</returns>
+        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.AdminAndDirectorRegistersReport); }
 
-        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.SelectDate | ReportBuilderParams.ExportParams | ReportBuilderParams.HTMLExportParams; }
+        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 
         /// <summary>
         /// ID de la corporation pour laquelle on doit produire le rapport. N'est utilisé que si aucun ActorId n'est fourni par le rapport.

@@ -30,10 +30,10 @@ namespace OBVATO.Reporting.Builder
         /// <summary>
         /// ID système du rapport 
         /// </summary>
-        /// <returns>Rapport ReportSystemId.AdminDetailsRegistersReport</returns>
-        public override int GetReportSystemId() { return (int)(ReportSystemId.AdminDetailsRegistersReport); }
+        /// <returns>Rapport Classes.ReportSystemIds.AdminDetailsRegistersReport</returns>
+        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.AdminDetailsRegistersReport); }
 
-        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.SelectDate | ReportBuilderParams.ExportParams | ReportBuilderParams.HTMLExportParams; }
+        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 
         /// <summary>
         /// ID de la corporation pour laquelle on doit produire le rapport. N'est utilisé que si aucun ActorId n'est fourni par le rapport.

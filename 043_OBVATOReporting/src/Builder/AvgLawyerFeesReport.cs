@@ -38,7 +38,7 @@ namespace OBVATO.Reporting.Builder
         }
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Matter;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
         }
         public override object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {

@@ -1,19 +1,24 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
+using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Reporting;
+using OBVATO.Reporting.Resources;
 using OBVATO.Utilities.Helpers;
 
 namespace OBVATO.Reporting.Builder {
     /// <summary>
-    /// Trial balance. Only the title, the annual-range parameter and the "Accounts" data name are
-    /// set here; a count of 0 is always returned.
+    /// Trial balance: every account with its debit or credit balance at the end date (today when
+    /// none); the accounts of the statement of earnings count from the start of the range, or of
+    /// the fiscal year of the end date, the others from their first posting. A count of 0 is always
+    /// returned.
     /// </summary>
     public class TrialBalanceReport : BaseReport, IReportBuilder {
 
@@ -27,7 +32,30 @@ namespace OBVATO.Reporting.Builder {
         }
 
         public override ReportBuilderParams GetAvailableParams() {
-            return base.GetAvailableParams() | ReportBuilderParams.CommandParams_UseAnnualRange;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
+        }
+
+        public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null) {
+            DateTime end = Dates.End ?? DateTime.Today;
+            DateTime? start = Dates.Start;
+            if (!start.HasValue) {
+                start = BTGL.GetFiscalYearStart(Context, end);
+                if (start == DateTime.MinValue) start = null;
+            }
+            if (string.IsNullOrEmpty(SubTitle))
+                SubTitle = string.Format(JCReportingStrings.TxtPeriodTo, end.ToShortDateString());
+
+            var accounts = new GLAccountCollection(Context);
+            accounts.Load();
+            var result = new List<RpGLAccount>();
+            foreach (GLAccount account in accounts.OrderBy(x => x.Number)) {
+                bool ofEarnings = account.Category == GLAccountCategory.Revenue || account.Category == GLAccountCategory.Expense;
+                var range = new DateRange(ofEarnings ? start : null, end);
+                result.Add(new RpGLAccount(account, account.GetBalance(range, GLBalanceKind.Debit)));
+                if (cancellationToken != null && cancellationToken.Value.IsCancellationRequested)
+                    break;
+            }
+            return result;
         }
 
         public override long GetCount() {
@@ -59,7 +87,7 @@ namespace OBVATO.Reporting.Builder {
         }
 
         public override ReportBuilderParams GetAvailableParams() {
-            return base.GetAvailableParams() | ReportBuilderParams.CommandParams_UseMatterFilter | ReportBuilderParams.CommandParams_UseInfoBureauFilter;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice | ReportBuilderParams.InfoBureauChoice;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null) {
@@ -74,7 +102,7 @@ namespace OBVATO.Reporting.Builder {
             }
             if (InfoBureauIds != null && InfoBureauIds.Length > 0)
             {
-                ctr.Add(new Criterion(MatterEntity.Matter, MatterAttributes.CorporateInformationBureau, InfoBureauIds, Criterion.Operators.In));
+                ctr.Add(new Criterion(MatterEntity.Matter, MatterAttributes.InfoBureauId, InfoBureauIds, Criterion.Operators.In));
             }
 
             // If there are no classification items for matter type 10, the report returns an empty
@@ -83,7 +111,7 @@ namespace OBVATO.Reporting.Builder {
             if (ctrs == null || !ctrs.Any())
                 return matters;
 
-            ctr.Add(new Criterion(MatterEntity.Matter, MatterAttributes.MatterTypeAsClassificationItem, ctrs.ToArray(), Criterion.Operators.In));
+            ctr.Add(new Criterion(MatterEntity.Matter, MatterAttributes.MatterTypeClassificationId, ctrs.ToArray(), Criterion.Operators.In));
 
             // Matters are loaded 999 at a time, and each page's classifications, intervenors and
             // metadata are loaded in bulk, so a page needs a fixed number of queries.
@@ -95,7 +123,7 @@ namespace OBVATO.Reporting.Builder {
                 mat = new MatterCollection(Context);
                 // A stable sort by ID keeps offset paging from skipping or repeating rows between
                 // pages.
-                mat.SortDescriptor.Add(MatterEntity.Matter, StandardAttributes.ID, SortOrder.ASC, SortNullOptions.None);
+                mat.SortDescriptor.Add(MatterEntity.Matter, StandardAttributes.ID, SortOrder.ASC, SortNullOptions.Default);
 
                 mat.Load(ctr, offset, (uint)limit);
 

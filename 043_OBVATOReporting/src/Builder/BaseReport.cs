@@ -24,7 +24,6 @@ using OBVATO.Core.Types;
 using OBVATO.Core.Utils;
 using OBVATO.MesuroMaitre.DataContracts;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.Filter;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
@@ -95,7 +94,7 @@ namespace OBVATO.Reporting.Builder
 
 		public abstract long GetCount();
 
-		public virtual ReportDataOutputType GetReportDataOutputType() { return ReportDataOutputType.ReportData; }
+		public virtual ReportDataOutputType GetReportDataOutputType() { return ReportDataOutputType.MRTData; }
 
 		private ReportParams m_ReportParams;
 
@@ -125,39 +124,39 @@ namespace OBVATO.Reporting.Builder
 
 			// Full dates take priority. DatesMax applies only when neither Dates nor DatesPos is
 			// set, and it keeps only the end date.
-			if (builderParams.HasFlag(ReportBuilderParams.Dates) || builderParams.HasFlag(ReportBuilderParams.DatesPos))
+			if (builderParams.HasFlag(ReportBuilderParams.DateRange) || builderParams.HasFlag(ReportBuilderParams.QuarterRange))
 			{
 				DateRange dates = reportParams.GetDateRange(Context);
 				this.SetDatesParams(dates.Start, dates.End);
 			}
-			else if (builderParams.HasFlag(ReportBuilderParams.DatesMax))
+			else if (builderParams.HasFlag(ReportBuilderParams.DateEnd))
 			{
 				DateRange dates = reportParams.GetDateRange(Context);
 				this.SetDatesParams(null, dates.End);
 			}
-			if (builderParams.HasFlag(ReportBuilderParams.Dates2))
+			if (builderParams.HasFlag(ReportBuilderParams.DateRangeComparative))
 			{
 				DateRange dates = reportParams.GetComparativeDateRange(Context);
 				this.SetComparativeDates(dates.Start, dates.End);
 			}
-			if (builderParams.HasFlag(ReportBuilderParams.InfoBureau))
+			if (builderParams.HasFlag(ReportBuilderParams.InfoBureauChoice))
 			{
 				this.InfoBureauIds = reportParams.GetInfoBureauIds(Context);
 			}
 			// Case criteria are also read when only the office flag is set.
-			if (builderParams.HasFlag(ReportBuilderParams.MatterChoices) || builderParams.HasFlag(ReportBuilderParams.InfoBureau))
+			if (builderParams.HasFlag(ReportBuilderParams.MatterChoice) || builderParams.HasFlag(ReportBuilderParams.InfoBureauChoice))
 			{
 				this.MatterCriteria = reportParams.GetSelectedMatterCriteria(Context);
 			}
-			if (builderParams.HasFlag(ReportBuilderParams.PartnerChoices) || builderParams.HasFlag(ReportBuilderParams.CustomizationFileChoices))
+			if (builderParams.HasFlag(ReportBuilderParams.ActorChoice) || builderParams.HasFlag(ReportBuilderParams.EmployeeChoice))
 			{
 				this.ActorIds = reportParams.ActorIds;
 			}
-			if (builderParams.HasFlag(ReportBuilderParams.ChooseExcelTemplate))
+			if (builderParams.HasFlag(ReportBuilderParams.ExcelTemplate))
 			{
 				this.ExcelTemplateId = reportParams.SelectedExcelTemplate;
 			}
-			if (builderParams.HasFlag(ReportBuilderParams.ChooseVariant))
+			if (builderParams.HasFlag(ReportBuilderParams.VariantChoice))
 			{
 				this.TemplateId = reportParams.ReportId;
 			}
@@ -175,7 +174,7 @@ namespace OBVATO.Reporting.Builder
 			if (Directory.Exists(BaseReportPath))
 			{
 				var all = new ReportTemplateCollection(Context);
-				all.Load(new Criterion(DocGeneratorEntity.ReportsTemplates, ReportTemplateAttributes.ReportSystemId, BTBuilder.GetParentAndChilds(GetReportSystemId(), Context).ToArray(), Criterion.Operators.In));
+				all.Load(new Criterion(DocGeneratorEntity.ReportTemplate, ReportTemplateAttributes.SystemId, BTBuilder.GetParentAndChilds(GetReportSystemId(), Context).ToArray(), Criterion.Operators.In));
 				m_AvailableTemplates = all.ToList();
 			}
 
@@ -497,12 +496,12 @@ namespace OBVATO.Reporting.Builder
 		//TAG
 		public virtual ReportBuilderParams GetAvailableParams()
 		{
-			ReportBuilderParams result = ReportBuilderParams.PersonalData;
+			ReportBuilderParams result = ReportBuilderParams.FormatChoice;
 
 			// Choosing a variant is offered only when more than one template exists.
 			if (this.AvailableTemplates.Count > 1)
 			{
-				result |= ReportBuilderParams.ChooseVariant;
+				result |= ReportBuilderParams.VariantChoice;
 			}
 
 			return result;
@@ -726,7 +725,7 @@ namespace OBVATO.Reporting.Builder
 			}
 			else
 			{
-				filter.Add(new Criterion(entity, attribute, null, Criterion.Operators.Exists));
+				filter.Add(new Criterion(entity, attribute, null, Criterion.Operators.IsNotNull));
 			}
 		}
 		
@@ -747,7 +746,7 @@ namespace OBVATO.Reporting.Builder
 			IEnumerable<int> result = null;
 			foreach (Tuple<Enum, Core.Filter.ICriteria> matterCriteria in m_MatterCriteria)
 			{
-				if (IndexedDataEntity.IndexMatterActor.Equals(matterCriteria.Item1))
+				if (IndexedDataEntity.MatterActor.Equals(matterCriteria.Item1))
 				{
 					var collection = new IndexedMatterActorCollection(Context);
 					var actorIds = collection.GetIds(IndexedMatterActorAttributes.MatterId, matterCriteria.Item2, true);
@@ -756,7 +755,7 @@ namespace OBVATO.Reporting.Builder
 					// kept.
 					result = result == null ? actorIds : result.Intersect(actorIds);
 				}
-				else if (IndexedDataEntity.IndexMatter.Equals(matterCriteria.Item1))
+				else if (IndexedDataEntity.Matter.Equals(matterCriteria.Item1))
 				{
 					var collection = new IndexedMatterCollection(Context);
 					var matterIdsFromFilter = collection.GetIds(StandardAttributes.Id, matterCriteria.Item2, true).ToList();

@@ -24,7 +24,7 @@ namespace OBVATO.Reporting.Builder
         #region Methods
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportDataOutputType GetReportDataOutputType()
         {
-            return OBVATO.Core.DocGenerator.BusinessTools.ReportDataOutputType.DataSet;
+            return OBVATO.Core.DocGenerator.BusinessTools.ReportDataOutputType.Excel;
         }
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {

@@ -25,7 +25,7 @@ namespace OBVATO.Reporting.Builder
             if (MatterIds == null || MatterIds.Count() == 0)
             {
                 IndexedMatterCollection matters = new IndexedMatterCollection(Context);
-                matters.SortDescriptor.Add(IndexedDataEntity.MATTER, StandardAttributes.ID,
+                matters.SortDescriptor.Add(IndexedDataEntity.Matter, StandardAttributes.ID,
                                          SortOrder.ASCENDING);
                 if (matters.Load(0, 2)  == Status.OK)
                 {

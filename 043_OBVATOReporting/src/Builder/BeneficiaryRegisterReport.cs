@@ -29,10 +29,10 @@ namespace OBVATO.Reporting.Builder
         /// <summary>
         /// ID système du rapport 
         /// </summary>
-        /// <returns>Rapport ReportSystemId.BeneficiaryRegister</returns>
-        public override int GetReportSystemId() { return (int)(ReportSystemId.BeneficiaryRegister); }
+        /// <returns>Rapport Classes.ReportSystemIds.BeneficiaryRegistersReport</returns>
+        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.BeneficiaryRegistersReport); }
 
-        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.SelectDate | ReportBuilderParams.ExportParams | ReportBuilderParams.HTMLExportParams; }
+        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 
         /// <summary>
         /// ID de la corporation pour laquelle on doit produire le rapport. N'est utilisé que si aucun ActorId n'est fourni par le rapport.

@@ -28,10 +28,10 @@ namespace OBVATO.Reporting.Builder
         /// <summary>
         /// ID système du rapport 
         /// </summary>
-        /// <returns>Rapport ReportSystemId.CertificateRegisters</returns>
-        public override int GetReportSystemId() { return (int)(ReportSystemId.CertificateRegisters); }
+        /// <returns>Rapport Classes.ReportSystemIds.CertificatesRegistersReport</returns>
+        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.CertificatesRegistersReport); }
 
-        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.SelectDate | ReportBuilderParams.ExportParams | ReportBuilderParams.HTMLExportParams; }
+        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 
         /// <summary>
         /// ID de la corporation pour laquelle on doit produire le rapport. N'est utilisé que si aucun ActorId n'est fourni par le rapport.

@@ -5,7 +5,6 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Utilities;
 using OBVATO.Core.Types;
 using System.Threading;
-using OBVATO.ValriRio.Fields.Helpers;
 using OBVATO.Core.MetaData;
 
 namespace OBVATO.Reporting.Builder
@@ -59,7 +58,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemIds.CheckPrint;
+            return (int)Classes.ReportSystemIds.CheckCard;
         }
 
         public override void AssignReportData(Stimulsoft.Report.StiReport report, IJCProgress progress = null, CancellationToken? cancellationToken = null, bool forced=false)

@@ -4,7 +4,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.Resources;
-using OBVATO.Reporting.RpModel;
 using OBVATO.Utilities;
 using Stimulsoft.Report;
 using System;

@@ -6,8 +6,6 @@ using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Types;
-using OBVATO.Data;
-using OBVATO.Data.Utilities;
 using OBVATO.Utilities;
 
 

@@ -5,7 +5,6 @@ using OBVATO.Core.BaseObjects;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.FormObjects;
-using OBVATO.Core.Helpers;
 using OBVATO.Core.Types;
 
 namespace OBVATO.Reporting.Builder
@@ -62,7 +61,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystem.ClientCredit;
+            return (int)Classes.ReportSystemIds.ARClientCredit;
         }
 
         public ClientCreditNoteModel CreditNote { get; set; }

@@ -77,7 +77,7 @@ namespace OBVATO.Reporting.Builder
                         criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DocGenerator.DataObjects.DocGeneratorEntity.ReportTemplate, OBVATO.Core.DataObjects.StandardAttributes.Id, definition.ReportTemplateIds.ToArray(), OBVATO.Core.Filter.Criterion.Operators.In, null));
                         // Only templates listed by the model that also belong to this report's
                         // system id are loaded.
-                        criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DocGenerator.DataObjects.DocGeneratorEntity.ReportTemplate, OBVATO.Core.DocGenerator.DataObjects.ReportTemplateAttributes.ReportSystemId, this.GetReportSystemId(), OBVATO.Core.Filter.Criterion.Operators.Equal, null));
+                        criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DocGenerator.DataObjects.DocGeneratorEntity.ReportTemplate, OBVATO.Core.DocGenerator.DataObjects.ReportTemplateAttributes.SystemId, this.GetReportSystemId(), OBVATO.Core.Filter.Criterion.Operators.Equal, null));
                         collection.Load(criteria);
                         if (collection.Any())
                         {
@@ -162,8 +162,8 @@ namespace OBVATO.Reporting.Builder
             var invoices = new OBVATO.Core.DataObjects.SubLedgerTransactionCollection(wizard.Context);
             OBVATO.Core.Filter.Criteria criteria = new OBVATO.Core.Filter.Criteria();
             criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.MatterId, wizard.SrcMatterIds, OBVATO.Core.Filter.Criterion.Operators.In, null));
-            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransType, new OBVATO.Core.DataObjects.SubLedgerTransactionType[] { OBVATO.Core.DataObjects.SubLedgerTransactionType.ClientInvoice, OBVATO.Core.DataObjects.SubLedgerTransactionType.ExternalInvoice }, OBVATO.Core.Filter.Criterion.Operators.In, null));
-            invoices.SortDescriptor.Add(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransDate, OBVATO.Core.DataObjects.SortOrder.DESC, OBVATO.Core.DataObjects.SortNullOptions.First);
+            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransType, new OBVATO.Core.DataObjects.SubLedgerTransactionType[] { OBVATO.Core.DataObjects.SubLedgerTransactionType.Invoice, OBVATO.Core.DataObjects.SubLedgerTransactionType.FakeInvoice }, OBVATO.Core.Filter.Criterion.Operators.In, null));
+            invoices.SortDescriptor.Add(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransDate, OBVATO.Core.DataObjects.SortOrder.DESC, OBVATO.Core.DataObjects.SortNullOptions.NullsFirst);
             // Sorting by date descending with MaxCount 1 keeps only the latest invoice. Nulls sort
             // first, so a transaction without a date would be the one taken.
             invoices.MaxCount = 1;
@@ -588,12 +588,12 @@ namespace OBVATO.Reporting.Builder
                     // Only the invoice's own matter is searched here, whereas the wizard
                     // constructor searches every source matter and applies no date cut-off.
                     criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.MatterId, this.Invoice.MatterId, OBVATO.Core.Filter.Criterion.Operators.Equal, null));
-                    criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransType, new OBVATO.Core.DataObjects.SubLedgerTransactionType[] { OBVATO.Core.DataObjects.SubLedgerTransactionType.ClientInvoice, OBVATO.Core.DataObjects.SubLedgerTransactionType.ExternalInvoice }, OBVATO.Core.Filter.Criterion.Operators.In, null));
+                    criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransType, new OBVATO.Core.DataObjects.SubLedgerTransactionType[] { OBVATO.Core.DataObjects.SubLedgerTransactionType.Invoice, OBVATO.Core.DataObjects.SubLedgerTransactionType.FakeInvoice }, OBVATO.Core.Filter.Criterion.Operators.In, null));
                     // The cut-off is strictly before the end date. With the end set to today, an
                     // invoice dated today is not taken as the last invoice.
                     if (range.End.HasValue)
                         criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransDate, range.End, OBVATO.Core.Filter.Criterion.Operators.LowerThan, null));
-                    invoices.SortDescriptor.Add(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransDate, OBVATO.Core.DataObjects.SortOrder.DESC, OBVATO.Core.DataObjects.SortNullOptions.First);
+                    invoices.SortDescriptor.Add(OBVATO.Core.DataObjects.LedgerEntity.SubLedgerTransaction, OBVATO.Core.DataObjects.SubLedgerTransactionAttributes.TransDate, OBVATO.Core.DataObjects.SortOrder.DESC, OBVATO.Core.DataObjects.SortNullOptions.NullsFirst);
                     invoices.MaxCount = 1;
                     invoices.Load(criteria);
                     if (invoices.Any())

@@ -44,7 +44,7 @@ namespace OBVATO.Reporting.Builder
             // Both null and empty ClientIds mean no filter, so an empty selection lists every
             // client rather than none.
             if (ClientIds != null && ClientIds.Length > 0)
-                a_Crit = new Criterion(IndexedDataEntity.CLIENT, StandardAttributes.ID, ClientIds, Criterion.Operators.IN, null);
+                a_Crit = new Criterion(IndexedDataEntity.Client, StandardAttributes.ID, ClientIds, Criterion.Operators.IN, null);
 
             IndexedClientCollection a_Source = new IndexedClientCollection(Context);
             // The count is taken once, before paging, and sets the progress maximum and the number
@@ -56,14 +56,14 @@ namespace OBVATO.Reporting.Builder
                 progress.Value = 0;
             }
 
-            var x_Source = li_Count.Paginate(
+            var x_Source = EnumerableHelper.Paginate(li_Count, 
                                                     (offset, limit) =>
                                                     {
                                                         // Each page gets a fresh collection with the same
                                                         // ascending ID sort, so offsets stay stable between
                                                         // pages.
                                                         a_Source = new IndexedClientCollection(Context);
-                                                        a_Source.SortDescriptor.Add(IndexedDataEntity.CLIENT,
+                                                        a_Source.SortDescriptor.Add(IndexedDataEntity.Client,
                                                                                  StandardAttributes.ID,
                                                                                  SortOrder.ASCENDING);
                                                         a_Source.Load(a_Crit, offset, limit);
@@ -89,7 +89,7 @@ namespace OBVATO.Reporting.Builder
             Criterion a_Crit = null;
             // Same filter rule as FetchData, so the count matches the rows fetched.
             if (ClientIds != null && ClientIds.Length > 0)
-                a_Crit = new Criterion(IndexedDataEntity.CLIENT, StandardAttributes.ID, ClientIds, Criterion.Operators.IN, null);
+                a_Crit = new Criterion(IndexedDataEntity.Client, StandardAttributes.ID, ClientIds, Criterion.Operators.IN, null);
 
             IndexedClientCollection a_Source = new IndexedClientCollection(Context);
             return a_Source.QueryCount(a_Crit);

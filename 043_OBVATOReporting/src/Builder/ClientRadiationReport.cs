@@ -5,7 +5,6 @@ using Stimulsoft.Report.Wpf;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.DocGenerator.BusinessTools.Services;
-using OBVATO.Reporting.DataComputer;
 using OBVATO.Core.ClientTransactions;
 using OBVATO.Business.Model;
 using System.Collections.Generic;

@@ -34,8 +34,8 @@ namespace OBVATO.Reporting.Builder
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {
             return base.GetAvailableParams()
-                   | ReportBuilderParams.Dates
-                   | ReportBuilderParams.Custom;
+                   | ReportBuilderParams.DateRange
+                   | ReportBuilderParams.CustomParams;
         }
 
         /// <summary>
@@ -104,12 +104,12 @@ namespace OBVATO.Reporting.Builder
                         };
             var criteria = new Criteria();
             // Keeps matters whose open/close span overlaps the chosen dates, both ends inclusive.
-            criteria.AddMultiDateRangeCriteria(IndexedDataEntity.MatterIndex,
-                                               IndexedMatterAttributes.OpenDate,
-                                               IndexedMatterAttributes.CloseDate,
+            criteria.AddMultiDateRangeCriteria(IndexedDataEntity.Matter,
+                                               IndexedMatterAttributes.Start,
+                                               IndexedMatterAttributes.End,
                                                Dates, containsStart: true, containsEnd: true);
             // Matters in these three states are left out of the statistics.
-            criteria.Add(new Criterion(IndexedDataEntity.MatterIndex, IndexedMatterAttributes.StateId, new int[]
+            criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.MatterState, new int[]
                                                                                                         {
                                                                                                             18,
                                                                                                             23,

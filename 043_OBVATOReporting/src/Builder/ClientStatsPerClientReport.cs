@@ -46,12 +46,12 @@ namespace OBVATO.Reporting.Builder
         #region Methods
         public override int GetReportSystemId()
         {
-            return (int)StandardReportIds.ClientStatsPerClient;
+            return (int)Classes.ReportSystemIds.ClientStatsPerClient;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.TasksDateTime | ReportBuilderParams.ClassificationFilter;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
         
         /// <summary>
@@ -139,7 +139,7 @@ namespace OBVATO.Reporting.Builder
             // ClientActor entity under the "clientactor" alias.
             if (ObjectIds != null && ObjectIds.Any())
             {
-                criteria.Add(new Criterion(IndexedDataEntity.ClientActor, StandardAttributes.ID, ObjectIds.ToArray(), Criterion.Operators.In, "clientactor"));
+                criteria.Add(new Criterion(IndexedDataEntity.Client, StandardAttributes.ID, ObjectIds.ToArray(), Criterion.Operators.In, "clientactor"));
             }
             else if (MatterIds != null && MatterIds.Any())
             {

@@ -37,12 +37,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)StandardReportIds.ClientStatsPerERC;
+            return (int)Classes.ReportSystemIds.ClientStatsPerERC;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.TasksDateTime;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -56,7 +56,7 @@ namespace OBVATO.Reporting.Builder
             // precedence over MatterIds. Null or empty adds no filter.
             if (ObjectIds != null && ObjectIds.Any())
             {
-                criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ResponsibleCollaboratorId, ObjectIds.ToArray(), Criterion.Operators.In));
+                criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ERCActorId, ObjectIds.ToArray(), Criterion.Operators.In));
             }
             else if (MatterIds != null && MatterIds.Any())
             {

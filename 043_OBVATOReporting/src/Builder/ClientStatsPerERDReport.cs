@@ -37,12 +37,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)StandardReportIds.ClientStatsPerERD;
+            return (int)Classes.ReportSystemIds.ClientStatsPerERD;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.TasksDateTime;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -58,7 +58,7 @@ namespace OBVATO.Reporting.Builder
             // applies. A null or empty list adds no filter, so every partner is reported.
             if (ObjectIds != null && ObjectIds.Any())
             {
-                criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ResponsibleActorId, ObjectIds.ToArray(), Criterion.Operators.In));
+                criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ResponsibleId, ObjectIds.ToArray(), Criterion.Operators.In));
             }
             else if (MatterIds != null && MatterIds.Any())
             {

@@ -2,7 +2,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
-using OBVATO.Reporting.RpModel;
 using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;
@@ -27,7 +26,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.DateRangeParam;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
 
         public override Object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -37,10 +36,10 @@ namespace OBVATO.Reporting.Builder
             var crit = new Criteria();
             // Matters are matched by overlap of the open to close span with the range, rather than
             // only by open date.
-            OBVATO.Core.BusinessTools.BTCriteria.AddMultiDateRangeCriteria(crit, IndexedDataEntity.Matter, IndexedMatterAttributes.OpenDate, IndexedMatterAttributes.CloseDate, Dates, true, true);
+            OBVATO.Core.BusinessTools.BTCriteria.AddMultiDateRangeCriteria(crit, IndexedDataEntity.Matter, IndexedMatterAttributes.Start, IndexedMatterAttributes.End, Dates, true, true);
             // These fee type groups are always left out of the statistics, whatever the
             // parameters.
-            crit.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.FeeTypeGroupId, new int[] { 18, 23, 14 }, Criterion.Operators.NotIn));
+            crit.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, new int[] { 18, 23, 14 }, Criterion.Operators.NotIn));
             stat.Load(crit);
 
             var list = new List<RpClientStatsAggregateItem>();

@@ -47,12 +47,12 @@ namespace OBVATO.Reporting.Builder
         #region Methods
         public override int GetReportSystemId()
         {
-            return (int)StandardReportIds.ClientStatsPerMatter;
+            return (int)Classes.ReportSystemIds.ClientStatsPerMatter;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.TasksDateTime | ReportBuilderParams.ClassificationFilter;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
         
         public override ReportParams GetReportParams(Context context)

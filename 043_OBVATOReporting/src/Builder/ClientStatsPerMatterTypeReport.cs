@@ -30,12 +30,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)StandardReportIds.ClientStatsPerMatterType;
+            return (int)Classes.ReportSystemIds.ClientStatsPerMatterType;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.TasksDateTime;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
         
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -45,10 +45,10 @@ namespace OBVATO.Reporting.Builder
             ClientStatsPerMatterType clientStatsPerMatterType = new ClientStatsPerMatterType(Context) { Dates = Dates };
 
             var criteria = new Criteria();
-            BTCriteria.AddMultiDateRangeCriteria(criteria, IndexedDataEntity.Matter, IndexedMatterAttributes.MatterStart, IndexedMatterAttributes.MatterEnd, Dates, true, true);
+            BTCriteria.AddMultiDateRangeCriteria(criteria, IndexedDataEntity.Matter, IndexedMatterAttributes.Start, IndexedMatterAttributes.End, Dates, true, true);
             // Matters whose status is New, Open or Billed are excluded through NotIn; this report
             // never uses the shared client-stats criteria that the other builders use.
-            criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Status, new int[] { (int)MatterStatusList.New, (int)MatterStatusList.Open, (int)MatterStatusList.Billed }, Criterion.Operators.NotIn));
+            criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.MatterState, new int[] { (int)MatterStatusList.New, (int)MatterStatusList.Open, (int)MatterStatusList.Billed }, Criterion.Operators.NotIn));
 
             clientStatsPerMatterType.Load(criteria);
 

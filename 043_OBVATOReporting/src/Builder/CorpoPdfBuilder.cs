@@ -587,7 +587,7 @@ namespace OBVATO.Reporting.Builder
                         string corpName = BTCorpo.GetCorporationName(certificate.IssuedFrom.Corporation, certificate.IssuedFrom.Date);
                         // The issuing corporation name as of the certificate date replaces the
                         // value loaded by the report.
-                        report.First().Attributes[CertificateReportAttributes.ISSUINGCORPNAME] = corpName;
+                        report.First().Attributes[CertificateReportAttributes.CorpoName] = corpName;
 
                         // l'utilisateur peut voir des informations qu'il ne peut pas changer dans le certificat
                         // par exemple le nom de propriétaire car il y a un nom dans le compte d'actionnaire qui est relié au certificat

@@ -1,8 +1,8 @@
 using System;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.BusinessTools;
-using OBVATO.Reporting.Utility;
 using OBVATO.Core.Types;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.Interfaces;
@@ -27,10 +27,10 @@ namespace OBVATO.Reporting.Builder
         /// <summary>
         /// ID système du rapport 
         /// </summary>
-        /// <returns>Rapport ReportSystemId.CorpoSummary</returns>
-        public override int GetReportSystemId() { return (int)(ReportSystemId.CorpoSummary); }
+        /// <returns>Rapport Classes.ReportSystemIds.CorporateSummaryReport</returns>
+        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.CorporateSummaryReport); }
 
-        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.SelectDate; }
+        public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 
         /// <summary>
         /// ID de la corporation pour laquelle on doit produire le rapport. N'est utilisé que si aucun ActorId n'est fourni par le rapport.

@@ -36,7 +36,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId() => 511;
 
-        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.LanguageCode | ReportBuilderParams.StandardFilters | ReportBuilderParams.MatterIds;
+        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = default(CancellationToken?))
         {

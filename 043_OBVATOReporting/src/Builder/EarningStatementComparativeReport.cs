@@ -38,7 +38,7 @@ namespace OBVATO.Reporting.Builder
 		}
 
 		public override ReportBuilderParams GetAvailableParams() {
-			return base.GetAvailableParams() | ReportBuilderParams.FromTo | ReportBuilderParams.From | ReportBuilderParams.To;
+			return base.GetAvailableParams() | ReportBuilderParams.DateRange | ReportBuilderParams.DateRangeComparative;
 		}
 
         public override object FetchData(IJCProgress progress = null, System.Threading.CancellationToken? cancellationToken = default)		
@@ -129,7 +129,7 @@ namespace OBVATO.Reporting.Builder
 			RpGLAccountGrouped.AssignSortKey(rpEarningStatement.Expense);
 			RpGLAccountGrouped.AssignSortKey(rpEarningStatement.Revenue);
 
-			GLAccount netIncomeAccount = BTGL.GetSystemAccount(Context, SystemAccNet.NetIncome);
+			GLAccount netIncomeAccount = BTGL.GetSystemAccount(Context, OBVATO.Classes.LedgerSystemAccountIds.NetEarnings);
 			if (netIncomeAccount != null) rpEarningStatement.NetIncomeName = netIncomeAccount.Name.ToString();
 			else rpEarningStatement.NetIncomeName = JCReportingStrings.NetIncomeDefName;
 			return rpEarningStatement;
@@ -188,7 +188,7 @@ namespace OBVATO.Reporting.Builder
 		}
 
 		public override ReportBuilderParams GetAvailableParams() {
-			return base.GetAvailableParams() | ReportBuilderParams.FromTo | ReportBuilderParams.To;
+			return base.GetAvailableParams() | ReportBuilderParams.DateRange;
 		}
 
 		public override object FetchData(IJCProgress progress = null, System.Threading.CancellationToken? cancellationToken = default) {
@@ -213,21 +213,21 @@ namespace OBVATO.Reporting.Builder
 
 			var accounts = new GLAccountCollection(Context);
 			accounts.Load(
-				new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, new[] { GLAccountCategory.Charge, GLAccountCategory.Revenue })
+				new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, new[] { GLAccountCategory.Expense, GLAccountCategory.Revenue })
 				);
 
 
 			// Lines are added in account-number order before AssignSortKey runs.
 			foreach (var account in accounts.OrderBy(x => x.Number)) {
 				var groupedAccount = new RpGLAccountGrouped(account, GetBalance(account));
-				if (account.Category == GLAccountCategory.Charge) rpEarningStatement.Expense.Add(groupedAccount);
+				if (account.Category == GLAccountCategory.Expense) rpEarningStatement.Expense.Add(groupedAccount);
 				if (account.Category == GLAccountCategory.Revenue) rpEarningStatement.Revenue.Add(groupedAccount);
 			}
 
 			RpGLAccountGrouped.AssignSortKey(rpEarningStatement.Expense);
 			RpGLAccountGrouped.AssignSortKey(rpEarningStatement.Revenue);
 
-			GLAccount netIncomeAccount = BTGL.GetSystemAccount(Context, SystemAccNet.NetIncome);
+			GLAccount netIncomeAccount = BTGL.GetSystemAccount(Context, OBVATO.Classes.LedgerSystemAccountIds.NetEarnings);
 			if (netIncomeAccount != null) rpEarningStatement.NetIncomeName = netIncomeAccount.Name.ToString();
 			else rpEarningStatement.NetIncomeName = JCReportingStrings.NetIncomeDefName;
 			return rpEarningStatement;
@@ -250,9 +250,9 @@ namespace OBVATO.Reporting.Builder
 			decimal result = 0;
 
 			if (InfoBureauIds == null || InfoBureauIds.Length == 0) {
-				result = account.GetBalance(Dates, GLBalanceKind.Net);
+				result = account.GetBalance(Dates, GLBalanceKind.Default);
 			} else {
-				result = InfoBureauIds.Sum(x => account.GetBalance(Dates, GLBalanceKind.Net, x, null));
+				result = InfoBureauIds.Sum(x => account.GetBalance(Dates, GLBalanceKind.Default, x, null));
 			}
 
 			return result;
@@ -263,7 +263,7 @@ namespace OBVATO.Reporting.Builder
 			if (InfoBureauIds == null || InfoBureauIds.Length == 0) return "";
 
 			var infoBureaux = new InfoBureauCollection(Context);
-			infoBureaux.Load(new Criterion(Entity.Bureau, StandardAttributes.ID, InfoBureauIds.ToArray()));
+			infoBureaux.Load(new Criterion(BusinessEntity.InfoBureau, StandardAttributes.ID, InfoBureauIds.ToArray()));
 
 			// Offices are listed in the same order as InfoBureauIds, not in the order the load
 			// returns them.

@@ -42,8 +42,8 @@ namespace OBVATO.Reporting.Builder
             var data = new List<RpEmployeeFee>();
             var criteria = new Criteria();
             // Keeps only fees whose target actor class is Employee and whose ForActorId is 0.
-            criteria.Add(new Criterion(BusinessEntity.Fee, FeeAttributes.ForActorClassId, ClassIds.Get(typeof(Employee)), Criterion.Operators.Equal));
-            criteria.Add(new Criterion(BusinessEntity.Fee, FeeAttributes.ForActorId, 0, Criterion.Operators.Equal));
+            criteria.Add(new Criterion(BusinessEntity.Fee, FeeAttributes.ObjectClassId, ClassIds.Get(typeof(Employee)), Criterion.Operators.Equal));
+            criteria.Add(new Criterion(BusinessEntity.Fee, FeeAttributes.ObjectId, 0, Criterion.Operators.Equal));
             // With no employee ids the filter is left out, so fees of every employee are listed.
             if (EmployeeIds != null && EmployeeIds.Length > 0)
             {
@@ -142,7 +142,7 @@ namespace OBVATO.Reporting.Builder
         /// </summary>
         public override long GetCount()
         {
-            var criteria = EmployeeIds != null && EmployeeIds.Length > 0 ? new Criterion(BusinessEntity.Fee, FeeAttributes.Id, this.EmployeeIds, Criterion.Operators.InList) : null;
+            var criteria = EmployeeIds != null && EmployeeIds.Length > 0 ? new Criterion(BusinessEntity.Fee, FeeAttributes.EmployeeId, this.EmployeeIds, Criterion.Operators.InList) : null;
             FeeCollection fees = new FeeCollection(Context);
             long rows = fees.QueryCount(criteria);
             return rows;

@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using OBVATO.Reporting.Resources;
 using System.Data;
 using System.Threading;
-using OBVATO.Core.Logging;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Helpers;
 
@@ -98,7 +97,7 @@ namespace OBVATO.Reporting.Builder
 
             Criteria reportFilter = new Criteria();
             // Only rows stored for the current template's id are included.
-            reportFilter.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.ReportId, TemplateId) { Operator = Criterion.Operators.Equals });
+            reportFilter.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.ReportTemplateId, TemplateId) { Operator = Criterion.Operators.Equals });
 
             Criteria reportFilterUser = new Criteria();
 
@@ -106,8 +105,8 @@ namespace OBVATO.Reporting.Builder
             // This keeps rows whose creator differs from the current user or is null. With no
             // current user, only rows without a creator remain.
             if (currentUser != null)
-                reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.CreatedBy, currentUser.UserName) { Operator = Criterion.Operators.Different }, Criteria.LogicalOperartors.Or);
-            reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.CreatedBy, null) { Operator = Criterion.Operators.IsNull }, Criteria.LogicalOperartors.Or);
+                reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, TrackingAttributes.CreatedBy, currentUser.UserName) { Operator = Criterion.Operators.Different }, Criteria.LogicalOperartors.Or);
+            reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, TrackingAttributes.CreatedBy, null) { Operator = Criterion.Operators.IsNull }, Criteria.LogicalOperartors.Or);
 
             reportFilter.Add(reportFilterUser);
 
@@ -168,14 +167,14 @@ namespace OBVATO.Reporting.Builder
             // This builds the same template and creator filter as FetchData, with the creator test
             // written as NotIn.
             Criteria reportFilter = new Criteria();
-            reportFilter.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.ReportId, TemplateId) { Operator = Criterion.Operators.Equals });
+            reportFilter.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.ReportTemplateId, TemplateId) { Operator = Criterion.Operators.Equals });
 
             Criteria reportFilterUser = new Criteria();
 
             UserLogin currentUser = Context.GetCurrentUserLogin();
             if (currentUser != null)
-                reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.CreatedBy, new string [] { currentUser.UserName }) { Operator = Criterion.Operators.NotIn }, Criteria.LogicalOperartors.Or);
-            reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.CreatedBy, null) { Operator = Criterion.Operators.IsNull }, Criteria.LogicalOperartors.Or);
+                reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, TrackingAttributes.CreatedBy, new string [] { currentUser.UserName }) { Operator = Criterion.Operators.NotIn }, Criteria.LogicalOperartors.Or);
+            reportFilterUser.Add(new Criterion(DocGeneratorEntity.ExternalReportData, TrackingAttributes.CreatedBy, null) { Operator = Criterion.Operators.IsNull }, Criteria.LogicalOperartors.Or);
 
             reportFilter.Add(reportFilterUser);
 

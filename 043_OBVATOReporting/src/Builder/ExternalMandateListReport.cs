@@ -36,12 +36,12 @@ namespace OBVATO.Reporting.Builder
 
 		public override int GetReportSystemId()
 		{
-			return ReportDef.IdExternalMandateListReport;
+			return Classes.ReportSystemIds.ExternalMandateList;
 		}
 
 		public override ReportBuilderParams GetAvailableParams()
 		{
-			return base.GetAvailableParams() | ReportBuilderParams.MatterIds;
+			return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
 		}
 
 		public override object FetchData(IJCProgress progress = null, System.Threading.CancellationToken? cancellationToken = null)

@@ -7,7 +7,6 @@ using OBVATO.Core.Types;
 using OBVATO.Core.Filter;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
-using OBVATO.Core.Logging;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Helpers;
 
@@ -57,7 +56,7 @@ namespace OBVATO.Reporting.Builder
         /// </summary>
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Date;
+            return base.GetAvailableParams() | ReportBuilderParams.DateEnd;
         }
         /// <summary>
         /// <see cref="IReportBuilder.FetchData"/>
@@ -77,7 +76,7 @@ namespace OBVATO.Reporting.Builder
             // A null or empty matter list adds no parent-matter condition, so mandates from every
             // matter are considered.
             if (MatterIds != null && MatterIds.Length > 0)
-                praMandateCriteria.Add(new Criterion(MatterEntity.ExternalMandate, ExternalMandateAttributes.MatterParentId, MatterIds) { Operator = Criterion.Operators.In });
+                praMandateCriteria.Add(new Criterion(MatterEntity.ExternalMandate, ExternalMandateAttributes.MatterId, MatterIds) { Operator = Criterion.Operators.In });
             #region Criterion filters
 
             //Filter by open date
@@ -85,13 +84,13 @@ namespace OBVATO.Reporting.Builder
             {
                 // The start date is optional. Without it, the open filter has only an upper bound
                 // and the close filter only the end-day bound.
-                filterMandateByOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.OpenDate, Dates.Start.Value) { Operator = Criterion.Operators.GreaterOrEqual });
-                filterMandateByCloseDateOrNoOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.CloseDate, Dates.Start.Value) { Operator = Criterion.Operators.GreaterOrEqual });
+                filterMandateByOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.OpenDate, Dates.Start.Value) { Operator = Criterion.Operators.GreaterThanOrEqual });
+                filterMandateByCloseDateOrNoOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.CloseDate, Dates.Start.Value) { Operator = Criterion.Operators.GreaterThanOrEqual });
             }
             // Dates.End is always set above, so this upper bound on the open date always applies.
-            filterMandateByOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.OpenDate, Dates.End) { Operator = Criterion.Operators.LowerOrEqual });
+            filterMandateByOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.OpenDate, Dates.End) { Operator = Criterion.Operators.LessThanOrEqual });
             //Filter by close show date
-            filterMandateByCloseDateOrNoOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.CloseDate, Dates.End.Value.AddDays(1)) { Operator = Criterion.Operators.Lower });           
+            filterMandateByCloseDateOrNoOpenDates.Add(new Criterion(MatterEntity.ExternalMandate, LifetimeAttributes.CloseDate, Dates.End.Value.AddDays(1)) { Operator = Criterion.Operators.LessThan });           
 
             #endregion
 

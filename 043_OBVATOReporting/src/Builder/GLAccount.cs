@@ -11,7 +11,6 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Enums;
 using OBVATO.Core.Expressions;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Localization;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities.Extensions;
@@ -84,9 +83,9 @@ namespace OBVATO.Reporting.Builder
             Title = "Journal Général"; SubTitle = "";
         }
 
-        public override int GetReportSystemId() => (int)SystemReports.Type.GLTransactionListReport;
+        public override int GetReportSystemId() => (int)Classes.ReportSystemIds.GLTransactionList;
  
-        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.UseDateRange;
+        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.DateRange;
 
 
         private IEnumerable<int>? m_ObjectIds = null;
@@ -116,7 +115,7 @@ namespace OBVATO.Reporting.Builder
             // is ignored and trust transactions are included, so the chosen entries always appear.
             if (ObjectIds == null)
             {
-                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.GLTransaction, (int)GLTransactionAttributes.Date, Dates);
+                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.GLTransaction, (int)GLTransactionAttributes.TransDate, Dates);
             }
             else
             {
@@ -155,9 +154,9 @@ namespace OBVATO.Reporting.Builder
             Title = JCReportingStrings.GLAccountDetailedListReportTitle; SubTitle = "";
         }
 
-        public override int GetReportSystemId() => (int)SystemReports.Type.GLAccountDetailsReport;
+        public override int GetReportSystemId() => (int)Classes.ReportSystemIds.GLAccountDetails;
 
-        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.UseDateRange;
+        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.DateRange;
 
         private IEnumerable<int>? m_ObjectIds = null;
         public IEnumerable<int>? ObjectIds
@@ -204,11 +203,11 @@ namespace OBVATO.Reporting.Builder
             }
             else if (TrustAccountOnly)
             {
-                criteria.Add(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.TProvisions, Criterion.Operators.Equal));
+                criteria.Add(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Trust, Criterion.Operators.Equal));
             }
             else  // ie not trust account
             {
-                criteria.Add(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.TProvisions, Criterion.Operators.Different));
+                criteria.Add(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Trust, Criterion.Operators.Different));
             }
             GLAccounts.Load(criteria, 0, 0);
             // These virtual transactions are computed once for the date range and shared by every
@@ -225,7 +224,7 @@ namespace OBVATO.Reporting.Builder
                 decimal opening = 0M;
                 if (Dates.Start.HasValue)
                 {
-                    opening = account.GetBalance(Dates.Start.Value, true, GLBalanceKind.Actual);
+                    opening = account.GetBalance(Dates.Start.Value, true, GLBalanceKind.Default);
                 }
                     
                 // The opening is split into the debit or credit column by sign. Zero goes to this

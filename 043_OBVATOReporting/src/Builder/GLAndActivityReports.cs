@@ -137,7 +137,7 @@ namespace OBVATO.Reporting.Builder
 			if(activity == null)
 			{
 				var coll = new ActivityCollection(this.Context);
-				coll.SortDescriptor.Add(EventEntity.Id);
+				coll.SortDescriptor.Add(EventEntity.Activity, StandardAttributes.Id);
 				coll.Load(0, 1);
 				// With no activities at all this stays null, and the card is still built from a
 				// null activity.

@@ -11,10 +11,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Types;
 using OBVATO.Core.XPGM;
-using OBVATO.MesuroMaitre.DataContracts.DataInfo;
-using OBVATO.MesuroMaitre.Structure;
-using OBVATO.Reporting.InputParameters;
-using OBVATO.Reporting.SQL;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.InstanceToStringConversion;
@@ -38,23 +34,21 @@ namespace OBVATO.Reporting.Builder
         {
             switch (customDef.DataType)
             {
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.TextArea:
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.ShortText:
+                case OBVATO.Core.MetaData.CustomMatterMetaDataType.Text:
                     data.TextValue = keyValue.StringValue;
                     break;
 
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.YesNo:
+                case OBVATO.Core.MetaData.CustomMatterMetaDataType.Boolean:
                     // A missing Yes/No value is shown as No, not left blank.
                     bool val = keyValue.BoolValue ?? false;
                     data.TextValue = val ? OBVATO.Core.CoreStrings.TxtYes : OBVATO.Core.CoreStrings.TxtNo;
                     break;
 
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.DateOnly:
+                case OBVATO.Core.MetaData.CustomMatterMetaDataType.Date:
                     if (keyValue.DateValue != null)
                         data.DateValue = keyValue.DateValue;    // Pour le format 
                     break;
 
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.Amount:
                 case OBVATO.Core.MetaData.CustomMatterMetaDataType.Decimal:
                     if (keyValue.DecimalValue != null)
                         data.AmountValue = keyValue.DecimalValue.Value;   // Pour le format 
@@ -65,12 +59,12 @@ namespace OBVATO.Reporting.Builder
                         data.NumberValue = keyValue.IntegerValue.Value; // Pour le format 
                     break;
 
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.DateTime:
+                case OBVATO.Core.MetaData.CustomMatterMetaDataType.Time:
                     if (keyValue.DateValue != null)
                         data.DateTimeValue = keyValue.DateValue; // Pour le format 
                     break;
 
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.ClassificationList:
+                case OBVATO.Core.MetaData.CustomMatterMetaDataType.Classification:
 
                     // Lookup happens only when the definition has an ObjectId and the stored value
                     // is an integer item id. Otherwise TextValue keeps whatever it had before.
@@ -89,7 +83,7 @@ namespace OBVATO.Reporting.Builder
                     }
                     break;
 
-                case OBVATO.Core.MetaData.CustomMatterMetaDataType.Matter:
+                case OBVATO.Core.MetaData.CustomMatterMetaDataType.MatterLink:
                     if (keyValue.IntegerValue != null)
                     {
                         // The stored integer is a matter id. The display text is that matter's
@@ -135,20 +129,18 @@ namespace OBVATO.Reporting.Builder
                         // matches, the method returns null.
                         switch (customData[index].Item2)
                         {
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.TextArea:
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.ShortText:
+                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.Text:
                                 return trans.StringValue;
 
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.YesNo:
+                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.Boolean:
                                 bool val = trans.BoolValue ?? false;
                                 return val ? OBVATO.Core.CoreStrings.TxtYes : OBVATO.Core.CoreStrings.TxtNo;
 
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.DateOnly:
+                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.Date:
                                 if (trans.DateValue != null)
                                     return trans.DateValue;    // Pour le format de fecha
                                 break;
 
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.Amount:
                             case OBVATO.Core.MetaData.CustomMatterMetaDataType.Decimal:
                                 if (trans.DecimalValue != null)
                                     return trans.DecimalValue.Value;   // Pour le format de moneda
@@ -159,12 +151,12 @@ namespace OBVATO.Reporting.Builder
                                     return trans.IntegerValue.Value; // Pour le format de Integer
                                 break;
 
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.DateTime:
+                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.Time:
                                 if (trans.DateValue != null)
                                     return trans.DateValue; // Pour le format de fecha
                                 break;
 
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.ClassificationList:
+                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.Classification:
                                 // Here the item is loaded directly by its id. SetDataType instead
                                 // searches within the field's classification.
                                 if (trans.IntegerValue != null)
@@ -178,7 +170,7 @@ namespace OBVATO.Reporting.Builder
 
                                 break;
 
-                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.Matter:
+                            case OBVATO.Core.MetaData.CustomMatterMetaDataType.MatterLink:
                                 if (trans.IntegerValue != null)
                                 {
                                     int matterIdTmp = Convert.ToInt32(trans.IntegerValue);
@@ -219,7 +211,7 @@ namespace OBVATO.Reporting.Builder
                     if (Dates.End != null)
                     {
                         // Joined with Or to the IsNotNull condition just added, not with And.
-                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.IsGreater), Criteria.LogicalOperartors.Or);
+                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.GreaterThan), Criteria.LogicalOperartors.Or);
                     }
                 }
                 else
@@ -228,7 +220,7 @@ namespace OBVATO.Reporting.Builder
                     // that date. Without one, the IsNull condition is used instead.
                     if (Dates.End != null)
                     {
-                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.IsLesserOrEqual));
+                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.LessThanOrEqual));
                     }
                     else
                     {
@@ -286,16 +278,16 @@ namespace OBVATO.Reporting.Builder
             // The column order here is the sheet's column order. The format array passed to
             // SaveSheet is taken from the same collection, so the two stay aligned.
             var cols = new OBVATO.Utilities.Excel.ExcelDataColumns<RpTecMatterVariation>(m_UseDataConversion);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_MatterId, CellFormatting.No, d => d.MatterId);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_MatterNumber, CellFormatting.No, d => d.MatterNumber);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_MatterDesc, CellFormatting.No, d => d.MatterDesc);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ClientId, CellFormatting.No, d => d.ClientId);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ClientNum, CellFormatting.No, d => d.ClientNumber);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_Client, CellFormatting.No, d => d.Client);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERCId, CellFormatting.No, d => d.ERCId);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERC, CellFormatting.No, d => d.ERC);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERDId, CellFormatting.No, d => d.ERDId);
-            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERD, CellFormatting.No, d => d.ERD);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_MatterId, CellFormatting.Normal, d => d.MatterId);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_MatterNumber, CellFormatting.Normal, d => d.MatterNumber);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_MatterDesc, CellFormatting.Normal, d => d.MatterDesc);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ClientId, CellFormatting.Normal, d => d.ClientId);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ClientNum, CellFormatting.Normal, d => d.ClientNumber);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_Client, CellFormatting.Normal, d => d.Client);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERCId, CellFormatting.Normal, d => d.ERCId);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERC, CellFormatting.Normal, d => d.ERC);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERDId, CellFormatting.Normal, d => d.ERDId);
+            cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_ERD, CellFormatting.Normal, d => d.ERD);
             // Amount columns run from opening WIP, through the period movements, to closing WIP
             // and then Variation. Each is a direct property of the row and is not computed here.
             cols.AddColumn(OBVATO.Business.Model.ColumnStrings.Col_OpeningWIP, CellFormatting.Amount, d => d.OpeningWIP);
@@ -335,14 +327,14 @@ namespace OBVATO.Reporting.Builder
                     crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNotNull));
                     if (Dates.End != null)
                     {
-                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.IsGreater), Criteria.LogicalOperartors.Or);
+                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.GreaterThan), Criteria.LogicalOperartors.Or);
                     }
                 }
                 else
                 {
                     if (Dates.End != null)
                     {
-                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.IsLesserOrEqual));
+                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.LessThanOrEqual));
                     }
                     else
                     {

@@ -96,7 +96,7 @@ namespace OBVATO.Reporting.Builder
             // Rows are fetched only when the context is unrestricted, when the report type is
             // NumberOfDocument, or when it is DateLogged. In every other case the sheet is still
             // written, with its columns but no rows.
-            if (!(restrictionLevel != RestrictionLevel.Unrestricted && reportType != TECAgingReportType.NumberOfDocument) || reportType == TECAgingReportType.DateLogged)
+            if (!(restrictionLevel != RestrictionLevel.Unrestricted && reportType != TECAgingReportType.Matter) || reportType == TECAgingReportType.Client)
             {
                 var ageReport = BTTEC.GetTECAgingReport(reportType, Dates.End, Context, null, null, null, criteria, null, 0, 0);
                 tecCollection = ageReport.OfType<TECAgingReportItem>().ToList();
@@ -132,7 +132,7 @@ namespace OBVATO.Reporting.Builder
 
             // Classification columns apply only to the matter-activity view. Other views keep the
             // base columns.
-            if (reportType == InvoicedActivityViewType.MatterActivity)
+            if (reportType == InvoicedActivityViewType.Code)
             {
                 AddMatterVMClassificationColumns(columns, Context);
                 AddActivityVMClassificationColumns(columns, Context);
@@ -161,7 +161,7 @@ namespace OBVATO.Reporting.Builder
 
             var columns = BTExcelColumns.GetInvoicedActivityColumns(Context, reportType, m_UseDataConversion);
 
-            if (reportType == InvoicedActivityViewType.MatterActivity)
+            if (reportType == InvoicedActivityViewType.Code)
             {
                 AddMatterVMClassificationColumns(columns, Context);
                 AddActivityVMClassificationColumns(columns, Context);
@@ -260,7 +260,7 @@ namespace OBVATO.Reporting.Builder
             // The ID is a second sort key, so transactions on the same activity date keep a fixed,
             // newest-first order.
             sortCriteria.Add(IndexedDataEntity.SubLedgerTransaction,
-                IndexedSubLedgerTransactionAttributes.ActivityDateUTC, SortOrder.Descending);
+                IndexedSubLedgerTransactionAttributes.Date, SortOrder.Descending);
             sortCriteria.Add(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.ID,
                 SortOrder.Descending);
 
@@ -277,7 +277,7 @@ namespace OBVATO.Reporting.Builder
 
             // The date range is added with And, so only transactions whose activity date falls
             // within the reporting dates are listed.
-            AddDateRangeCriteria(criteria, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.ActivityDateUTC);
+            AddDateRangeCriteria(criteria, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date);
 
             var filter = (FilterCollection)null;
 

@@ -14,12 +14,7 @@ using OBVATO.SYRANOR;
 using OBVATO.SYRANOR.Access;
 using OBVATO.SYRANOR.Access.Lists;
 using OBVATO.DataContracts;
-using OBVATO.Ft.Services;
-using OBVATO.MesuroMap.Election;
 using OBVATO.MesuroMaitre.DataContracts;
-using OBVATO.MesuroMaitre.DataContracts.Ft.Doc;
-using OBVATO.Mfr.Services.Doc;
-using OBVATO.Reporting.Sco;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Excel;
 using OBVATO.Utilities.Json;
@@ -30,13 +25,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.AccessControl;
-using OBVATO.FileProcess.Interpretor.Dictionary;
-using OBVATO.Reporting.BillingTranslation;
 using System.Data;
 using System.Security.Principal;
 using OBVATO.Core.Benchmark;
-using OBVATO.Ft.DataTable.Builder;
-using OBVATO.Ft.Services.BTransfer;
 using OBVATO.ValriRio.Fields;
 
 namespace OBVATO.Reporting.Builder
@@ -106,13 +97,13 @@ namespace OBVATO.Reporting.Builder
             SortDescriptor sortDescriptor = new SortDescriptor();
             // Rows follow the date, then Id, so transactions sharing a date still come out in a
             // fixed order.
-            sortDescriptor.Add(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.Date, SortOrder.Ascending);
+            sortDescriptor.Add(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.TransDate, SortOrder.Ascending);
             sortDescriptor.Add(IndexedDataEntity.GLTransaction, StandardAttributes.Id, SortOrder.Ascending);
             string[] loadingProperties = null;
 
             Criteria filterCriteria = new Criteria();
 
-            this.AddDateRangeCriteria(filterCriteria, LedgerEntity.GLTransaction, GLTransactionAttributes.PostingDate);
+            this.AddDateRangeCriteria(filterCriteria, LedgerEntity.GLTransaction, GLTransactionAttributes.TransDate);
 
             GLTransactionCollection allTransactions = new GLTransactionCollection(Context);
             // Loads every transaction in the date range at once; zero arguments are passed for
@@ -226,7 +217,7 @@ namespace OBVATO.Reporting.Builder
                 // Links are loaded for the Matter class and its derived classes, so matters of any
                 // derived type are covered.
                 lnkCriteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ObjectClassId, ClassIds.GetDerivedClassIds(typeof(Matter), true).ToArray(), Criterion.Operators.Contains), Criteria.LogicalOperartors.And);
-                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationDefId, SortOrder.Ascending);
+                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationItemId, SortOrder.Ascending);
                 lnkCollection.Load(lnkCriteria, 0, 0);
 
                 // All links for matters are loaded once and grouped by definition; each cell then
@@ -237,7 +228,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     // The lambda captures def per iteration, which the foreach variable allows;
                     // each column reads its own definition.
-                    columns.AddColumn("Classification:" + def.Name.Coalesce(), CellFormatting.Text, (x) =>
+                    columns.AddColumn("Classification:" + def.Name.ToString(), CellFormatting.Normal, (x) =>
                     {
                         return GetClassificationValue(def, x.Id, lnkLookup[def.Id]);
                     });
@@ -257,14 +248,14 @@ namespace OBVATO.Reporting.Builder
                 ClassificationItemLinkCollection lnkCollection = new ClassificationItemLinkCollection(Context);
                 Criteria lnkCriteria = new Criteria();
                 lnkCriteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ObjectClassId, ClassIds.GetDerivedClassIds(typeof(Matter), true).ToArray(), Criterion.Operators.Contains), Criteria.LogicalOperartors.And);
-                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationDefId, SortOrder.Ascending);
+                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationItemId, SortOrder.Ascending);
                 lnkCollection.Load(lnkCriteria, 0, 0);
 
                 var lnkLookup = lnkCollection.ToLookup(x => x.ClassificationDefId);
 
                 foreach (ClassificationDef def in classificationDefs.OrderBy(x => x.Id))
                 {
-                    columns.AddColumn("Dossier:" + def.Name.Coalesce(), CellFormatting.Text, (x) =>
+                    columns.AddColumn("Dossier:" + def.Name.ToString(), CellFormatting.Normal, (x) =>
                     {
                         return GetClassificationValue(def, x.MatterId, lnkLookup[def.Id]);
                     });
@@ -287,14 +278,14 @@ namespace OBVATO.Reporting.Builder
                 // Activity links match the single Activity class id exactly, unlike matters, where
                 // derived classes are included.
                 lnkCriteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ObjectClassId, ClassIds.Get(typeof(Activity)), Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
-                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationDefId, SortOrder.Ascending);
+                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationItemId, SortOrder.Ascending);
                 lnkCollection.Load(lnkCriteria, 0, 0);
 
                 var lnkLookup = lnkCollection.ToLookup(x=>x.ClassificationDefId);
 
                 foreach (ClassificationDef def in classificationDefs.OrderBy(x => x.Id))
                 {
-                    columns.AddColumn("Activite:" + def.Name.Coalesce(), CellFormatting.Text, (x) =>
+                    columns.AddColumn("Activite:" + def.Name.ToString(), CellFormatting.Normal, (x) =>
                     {
                         return GetClassificationValue(def, x.ActivityId, lnkLookup[def.Id]);
                     });
@@ -313,14 +304,14 @@ namespace OBVATO.Reporting.Builder
                 ClassificationItemLinkCollection lnkCollection = new ClassificationItemLinkCollection(Context);
                 Criteria lnkCriteria = new Criteria();
                 lnkCriteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ObjectClassId, ClassIds.GetDerivedClassIds(typeof(Matter), true).ToArray(), Criterion.Operators.Contains), Criteria.LogicalOperartors.And);
-                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationDefId, SortOrder.Ascending);
+                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationItemId, SortOrder.Ascending);
                 lnkCollection.Load(lnkCriteria, 0, 0);
 
                 var lnkLookup = lnkCollection.ToLookup(x => x.ClassificationDefId);
 
                 foreach (ClassificationDef def in classificationDefs.OrderBy(x => x.Id))
                 {
-                    columns.AddColumn("Dossier:" + def.Name.Coalesce(), CellFormatting.Text, (x) =>
+                    columns.AddColumn("Dossier:" + def.Name.ToString(), CellFormatting.Normal, (x) =>
                     {
                         return GetClassificationValue(def, x.MatterId, lnkLookup[def.Id]);
                     });
@@ -340,14 +331,14 @@ namespace OBVATO.Reporting.Builder
                 ClassificationItemLinkCollection lnkCollection = new ClassificationItemLinkCollection(Context);
                 Criteria lnkCriteria = new Criteria();
                 lnkCriteria.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ObjectClassId, ClassIds.Get(typeof(Activity)), Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
-                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationDefId, SortOrder.Ascending);
+                lnkCollection.SortDescriptor.Add(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationItemId, SortOrder.Ascending);
                 lnkCollection.Load(lnkCriteria, 0, 0);
 
                 var lnkLookup = lnkCollection.ToLookup(x=>x.ClassificationDefId);
 
                 foreach (ClassificationDef def in classificationDefs.OrderBy(x => x.Id))
                 {
-                    columns.AddColumn("Activite:" + def.Name.Coalesce(), CellFormatting.Text, (x) =>
+                    columns.AddColumn("Activite:" + def.Name.ToString(), CellFormatting.Normal, (x) =>
                     {
                         return GetClassificationValue(def, x.ERCActivityId, lnkLookup[def.Id]);
                     });

@@ -6,10 +6,6 @@ using OBVATO.Core;
 using OBVATO.Core.Conflict;
 using OBVATO.Core.DocGenerator;
 using OBVATO.Core.Tools.Reporting;
-using OBVATO.DataContracts.CRAP;
-using OBVATO.DataContracts.CRAP.Analytic;
-using OBVATO.DataContracts.CRAP.Letter;
-using OBVATO.DataContracts.CRAP.SelfAssessment;
 using OBVATO.ValriRio.Fields;
 using OBVATO.Utilities.Excel;
 
@@ -41,46 +37,46 @@ namespace OBVATO.Reporting.Builder
             // text changes with the culture the export runs under. Value throws
             // InvalidOperationException if that period is null, and that one missing date aborts
             // the whole sheet.
-            columns.AddColumn( monthlyVar.Periods.YCM01.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM01  );
-            columns.AddColumn( monthlyVar.Periods.YCM02.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM02  );
-            columns.AddColumn( monthlyVar.Periods.YCM03.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM03  );
-            columns.AddColumn( monthlyVar.Periods.YCM04.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM04  );
-            columns.AddColumn( monthlyVar.Periods.YCM05.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM05  );
-            columns.AddColumn( monthlyVar.Periods.YCM06.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM06  );
-            columns.AddColumn( monthlyVar.Periods.YCM07.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM07  );
-            columns.AddColumn( monthlyVar.Periods.YCM08.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM08  );
-            columns.AddColumn( monthlyVar.Periods.YCM09.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM09  );
-            columns.AddColumn( monthlyVar.Periods.YCM10.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM10  );
-            columns.AddColumn( monthlyVar.Periods.YCM11.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM11  );
-            columns.AddColumn( monthlyVar.Periods.YCM12.Value.ToShortDateString(), CellFormatting.Money, a => a.YCM12  );
+            columns.AddColumn( monthlyVar.Periods.YCM01.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM01  );
+            columns.AddColumn( monthlyVar.Periods.YCM02.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM02  );
+            columns.AddColumn( monthlyVar.Periods.YCM03.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM03  );
+            columns.AddColumn( monthlyVar.Periods.YCM04.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM04  );
+            columns.AddColumn( monthlyVar.Periods.YCM05.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM05  );
+            columns.AddColumn( monthlyVar.Periods.YCM06.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM06  );
+            columns.AddColumn( monthlyVar.Periods.YCM07.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM07  );
+            columns.AddColumn( monthlyVar.Periods.YCM08.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM08  );
+            columns.AddColumn( monthlyVar.Periods.YCM09.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM09  );
+            columns.AddColumn( monthlyVar.Periods.YCM10.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM10  );
+            columns.AddColumn( monthlyVar.Periods.YCM11.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM11  );
+            columns.AddColumn( monthlyVar.Periods.YCM12.Value.ToShortDateString(), CellFormatting.Amount, a => a.YCM12  );
 
             // The previous-year block repeats the current-year pattern. Each header reads its own
             // period date, so nothing requires it to be exactly twelve months earlier.
-            columns.AddColumn( monthlyVar.Periods.YP1M01.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M01  );
-            columns.AddColumn( monthlyVar.Periods.YP1M02.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M02  );
-            columns.AddColumn( monthlyVar.Periods.YP1M03.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M03  );
-            columns.AddColumn( monthlyVar.Periods.YP1M04.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M04  );
-            columns.AddColumn( monthlyVar.Periods.YP1M05.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M05  );
-            columns.AddColumn( monthlyVar.Periods.YP1M06.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M06  );
-            columns.AddColumn( monthlyVar.Periods.YP1M07.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M07  );
-            columns.AddColumn( monthlyVar.Periods.YP1M08.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M08  );
-            columns.AddColumn( monthlyVar.Periods.YP1M09.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M09  );
-            columns.AddColumn( monthlyVar.Periods.YP1M10.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M10  );
-            columns.AddColumn( monthlyVar.Periods.YP1M11.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M11  );
-            columns.AddColumn( monthlyVar.Periods.YP1M12.Value.ToShortDateString(), CellFormatting.Money, a => a.YP1M12  );
+            columns.AddColumn( monthlyVar.Periods.YP1M01.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M01  );
+            columns.AddColumn( monthlyVar.Periods.YP1M02.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M02  );
+            columns.AddColumn( monthlyVar.Periods.YP1M03.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M03  );
+            columns.AddColumn( monthlyVar.Periods.YP1M04.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M04  );
+            columns.AddColumn( monthlyVar.Periods.YP1M05.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M05  );
+            columns.AddColumn( monthlyVar.Periods.YP1M06.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M06  );
+            columns.AddColumn( monthlyVar.Periods.YP1M07.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M07  );
+            columns.AddColumn( monthlyVar.Periods.YP1M08.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M08  );
+            columns.AddColumn( monthlyVar.Periods.YP1M09.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M09  );
+            columns.AddColumn( monthlyVar.Periods.YP1M10.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M10  );
+            columns.AddColumn( monthlyVar.Periods.YP1M11.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M11  );
+            columns.AddColumn( monthlyVar.Periods.YP1M12.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP1M12  );
 
-            columns.AddColumn( monthlyVar.Periods.YP2M01.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M01  );
-            columns.AddColumn( monthlyVar.Periods.YP2M02.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M02  );
-            columns.AddColumn( monthlyVar.Periods.YP2M03.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M03  );
-            columns.AddColumn( monthlyVar.Periods.YP2M04.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M04  );
-            columns.AddColumn( monthlyVar.Periods.YP2M05.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M05  );
-            columns.AddColumn( monthlyVar.Periods.YP2M06.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M06  );
-            columns.AddColumn( monthlyVar.Periods.YP2M07.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M07  );
-            columns.AddColumn( monthlyVar.Periods.YP2M08.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M08  );
-            columns.AddColumn( monthlyVar.Periods.YP2M09.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M09  );
-            columns.AddColumn( monthlyVar.Periods.YP2M10.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M10  );
-            columns.AddColumn( monthlyVar.Periods.YP2M11.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M11  );
-            columns.AddColumn( monthlyVar.Periods.YP2M12.Value.ToShortDateString(), CellFormatting.Money, a => a.YP2M12  );
+            columns.AddColumn( monthlyVar.Periods.YP2M01.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M01  );
+            columns.AddColumn( monthlyVar.Periods.YP2M02.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M02  );
+            columns.AddColumn( monthlyVar.Periods.YP2M03.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M03  );
+            columns.AddColumn( monthlyVar.Periods.YP2M04.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M04  );
+            columns.AddColumn( monthlyVar.Periods.YP2M05.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M05  );
+            columns.AddColumn( monthlyVar.Periods.YP2M06.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M06  );
+            columns.AddColumn( monthlyVar.Periods.YP2M07.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M07  );
+            columns.AddColumn( monthlyVar.Periods.YP2M08.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M08  );
+            columns.AddColumn( monthlyVar.Periods.YP2M09.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M09  );
+            columns.AddColumn( monthlyVar.Periods.YP2M10.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M10  );
+            columns.AddColumn( monthlyVar.Periods.YP2M11.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M11  );
+            columns.AddColumn( monthlyVar.Periods.YP2M12.Value.ToShortDateString(), CellFormatting.Amount, a => a.YP2M12  );
 
             // Rows with a null, empty or whitespace-only Account are dropped before the dataset is
             // built. An account with all-zero amounts is still written out.

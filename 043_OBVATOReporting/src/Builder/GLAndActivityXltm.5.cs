@@ -19,8 +19,8 @@ namespace OBVATO.Reporting.Builder
         {
             ActivityCollection activities = new ActivityCollection(UnrestrictedContext);
             Criteria filter = new Criteria();
-            AddDateRangeCriteria(filter, EventEntity.Activity, ActivityAttributes.StandardStart);
-            AddMatterCriteria(filter, EventEntity.Activity, ActivityAttributes.StandardMatter);
+            AddDateRangeCriteria(filter, EventEntity.Activity, ActivityAttributes.StartTime);
+            AddMatterCriteria(filter, EventEntity.Activity, ActivityAttributes.MatterId);
 
             var activityDetailedList = new List<BTActivityDetailedReportItem>();
             // The row count is taken with UnrestrictedContext, while each batch below is loaded
@@ -51,58 +51,58 @@ namespace OBVATO.Reporting.Builder
             ExcelDataColumns<BTActivityDetailedReportItem> filters = new ExcelDataColumns<BTActivityDetailedReportItem>(this.m_UseDataConversion);
             // Convert.ToInt32 throws if an id is not numeric or is outside the int range, and that
             // stops the whole export.
-            filters.AddColumn(ColumnStrings.Col_Id, CellFormatting.Text, n => Convert.ToInt32(n.Activity.Event.StandardId));
-            filters.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Text, n => n.Activity.Matter.StandardId);
-            filters.AddColumn(ColumnStrings.Col_MatterDesc, CellFormatting.Text, n => n.Activity.Matter.StandardName);
-            filters.AddColumn(ColumnStrings.Col_Tarification, CellFormatting.Text, n => EnumTools.GetDescription<EventAttributesExtension.Tarification>(n.TarificationNr));
-            filters.AddColumn(ColumnStrings.Col_ClientId, CellFormatting.Integr, n => Convert.ToInt32(n.Activity.Client.StandardId));
-            filters.AddColumn(ColumnStrings.Col_Client, CellFormatting.Text, n => n.Activity.Client.StandardName);
-            filters.AddColumn(ColumnStrings.Col_ERDId, CellFormatting.Integr, n => Convert.ToInt32(n.Activity.Erd.StandardId));
-            filters.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Text, n => n.Activity.Erd.StandardName);
-            filters.AddColumn(ColumnStrings.Col_ERCId, CellFormatting.Integr, n => Convert.ToInt32(n.Activity.Erc.StandardId));
-            filters.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Text, n => n.Activity.Erc.StandardName);
-            filters.AddColumn(ColumnStrings.Col_Planification, CellFormatting.Text, n => n.Activity.Planification.Name);
-            filters.AddColumn(ColumnStrings.Col_Description, CellFormatting.Text, n => n.Activity.Event.StandardName);
-            filters.AddColumn(ColumnStrings.Col_Location, CellFormatting.Text, n => n.Activity.Location);
+            filters.AddColumn(ColumnStrings.Col_Id, CellFormatting.Normal, n => Convert.ToInt32(n.Activity.Event.StandardId));
+            filters.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Normal, n => n.Activity.Matter.StandardId);
+            filters.AddColumn(ColumnStrings.Col_MatterDesc, CellFormatting.Normal, n => n.Activity.Matter.StandardName);
+            filters.AddColumn(ColumnStrings.Col_Tarification, CellFormatting.Normal, n => EnumTools.GetDescription<EventAttributesExtension.Tarification>(n.TarificationNr));
+            filters.AddColumn(ColumnStrings.Col_ClientId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Client.StandardId));
+            filters.AddColumn(ColumnStrings.Col_Client, CellFormatting.Normal, n => n.Activity.Client.StandardName);
+            filters.AddColumn(ColumnStrings.Col_ERDId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Erd.StandardId));
+            filters.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, n => n.Activity.Erd.StandardName);
+            filters.AddColumn(ColumnStrings.Col_ERCId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Erc.StandardId));
+            filters.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, n => n.Activity.Erc.StandardName);
+            filters.AddColumn(ColumnStrings.Col_Planification, CellFormatting.Normal, n => n.Activity.Planification.Name);
+            filters.AddColumn(ColumnStrings.Col_Description, CellFormatting.Normal, n => n.Activity.Event.StandardName);
+            filters.AddColumn(ColumnStrings.Col_Location, CellFormatting.Normal, n => n.Activity.Location);
             filters.AddColumn(ColumnStrings.Col_Start, CellFormatting.DateTime, n => GetActivityStart(n.Activity));
             filters.AddColumn(ColumnStrings.Col_End, CellFormatting.DateTime, n => GetActivityEnd(n.Activity));
-            filters.AddColumn(ColumnStrings.Col_PlanifiedTime, CellFormatting.Integr, n => FormatTime(n.Activity.PlannedTime));
+            filters.AddColumn(ColumnStrings.Col_PlanifiedTime, CellFormatting.Integer, n => FormatTime(n.Activity.PlannedTime));
             filters.AddColumn(ColumnStrings.Col_TecDate, CellFormatting.Date, n => GetTecDate(n.StatusDates));
-            filters.AddColumn(ColumnStrings.Col_Status, CellFormatting.Text, n => n.Status);
-            filters.AddColumn(ColumnStrings.Col_Billed, CellFormatting.Special, n => n.Activity.Billed);
+            filters.AddColumn(ColumnStrings.Col_Status, CellFormatting.Normal, n => n.Status);
+            filters.AddColumn(ColumnStrings.Col_Billed, CellFormatting.Boolean, n => n.Activity.Billed);
             filters.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, n => GetInvoiceDate(n.StatusDates));
-            filters.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Text, n => GetInvoiceNumber(n.StatusDates));
-            filters.AddColumn(ColumnStrings.Col_TotalFeeTime, CellFormatting.Integr, n => FormatTime(GetTotalFeeTime(n)));
-            filters.AddColumn(ColumnStrings.Col_OutlayQuantity, CellFormatting.Integr, n => n.OutlayInfo.Quantity);
-            filters.AddColumn(ColumnStrings.Col_OutlayPrice, CellFormatting.Money, n => n.OutlayInfo.Amount);
-            filters.AddColumn(ColumnStrings.Col_Total, CellFormatting.Money, n => GetTotal(n));
-            filters.AddColumn(ColumnStrings.Col_FixedTotal, CellFormatting.Money, n => GetFixedTotal(n));
-            filters.AddColumn(ColumnStrings.Col_Code, CellFormatting.Text, n => GetCodeNr(n));
-            filters.AddColumn(ColumnStrings.Col_CodeType, CellFormatting.Text, n => GetCodeType(n));
-            filters.AddColumn(ColumnStrings.Col_FeeOrOutlay, CellFormatting.Text, n => GetFeeOrOutlay(n));
-            filters.AddColumn(ColumnStrings.Col_Billable, CellFormatting.Special, n => n.Activity.Billable);
-            filters.AddColumn(ColumnStrings.Col_AssigneeId, CellFormatting.Integr, n => Convert.ToInt32(n.Activity.Assignee.StandardId));
-            filters.AddColumn(ColumnStrings.Col_Assignee, CellFormatting.Text, n => n.Activity.Assignee.StandardName);
+            filters.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Normal, n => GetInvoiceNumber(n.StatusDates));
+            filters.AddColumn(ColumnStrings.Col_TotalFeeTime, CellFormatting.Integer, n => FormatTime(GetTotalFeeTime(n)));
+            filters.AddColumn(ColumnStrings.Col_OutlayQuantity, CellFormatting.Integer, n => n.OutlayInfo.Quantity);
+            filters.AddColumn(ColumnStrings.Col_OutlayPrice, CellFormatting.Amount, n => n.OutlayInfo.Amount);
+            filters.AddColumn(ColumnStrings.Col_Total, CellFormatting.Amount, n => GetTotal(n));
+            filters.AddColumn(ColumnStrings.Col_FixedTotal, CellFormatting.Amount, n => GetFixedTotal(n));
+            filters.AddColumn(ColumnStrings.Col_Code, CellFormatting.Normal, n => GetCodeNr(n));
+            filters.AddColumn(ColumnStrings.Col_CodeType, CellFormatting.Normal, n => GetCodeType(n));
+            filters.AddColumn(ColumnStrings.Col_FeeOrOutlay, CellFormatting.Normal, n => GetFeeOrOutlay(n));
+            filters.AddColumn(ColumnStrings.Col_Billable, CellFormatting.Boolean, n => n.Activity.Billable);
+            filters.AddColumn(ColumnStrings.Col_AssigneeId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Assignee.StandardId));
+            filters.AddColumn(ColumnStrings.Col_Assignee, CellFormatting.Normal, n => n.Activity.Assignee.StandardName);
             // The periodicity columns below give an empty string when an item has no periodicity,
             // so a recurring activity and a one-time activity have the same number of cells.
-            filters.AddColumn(ColumnStrings.Col_HasPeriodicity, CellFormatting.Special, n => n.Periodicity != null);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityType, CellFormatting.Text, n => n.Periodicity != null ? n.Periodicity.Event.StandardName : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityCalendar, CellFormatting.Text, n => n.Periodicity != null ? n.Periodicity.RecCalculationType : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityFrequency, CellFormatting.Text, n => n.Periodicity != null ? n.Periodicity.Detail.RFrequency.ToString() : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityOccurences, CellFormatting.Text, n => n.Periodicity != null ? n.Periodicity.Count.ToString() : string.Empty);
+            filters.AddColumn(ColumnStrings.Col_HasPeriodicity, CellFormatting.Boolean, n => n.Periodicity != null);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityType, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.Event.StandardName : string.Empty);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityCalendar, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.RecCalculationType : string.Empty);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityFrequency, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.Detail.RFrequency.ToString() : string.Empty);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityOccurences, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.Count.ToString() : string.Empty);
             // Dates are passed through FormatDate here, unlike the other date columns, so that the
             // empty-string case and the dated case are both strings.
             filters.AddColumn(ColumnStrings.Col_PeriodicityStart, CellFormatting.Date, n => n.Periodicity != null ? FormatDate(n.Periodicity.Start) : string.Empty);
             filters.AddColumn(ColumnStrings.Col_PeriodicityEnd, CellFormatting.Date, n => n.Periodicity != null ? FormatDate(n.Periodicity.End) : string.Empty);
             filters.AddColumn(ColumnStrings.Col_TimeEntryDate, CellFormatting.Date, n => n.Activity.EntryDatetime);
-            filters.AddColumn(ColumnStrings.Col_TimeEntryAmount, CellFormatting.Money, n => Convert.ToDouble(n.Activity.TotalEntryAmount));
-            filters.AddColumn(ColumnStrings.Col_TimeEntryCode, CellFormatting.Text, n => n.Activity.EntryCode);
-            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployeeId, CellFormatting.Integr, n => Convert.ToInt32(n.Activity.Employee.StandardId));
-            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployee, CellFormatting.Text, n => n.Activity.Employee.StandardName);
-            filters.AddColumn(ColumnStrings.Col_ClassDef, CellFormatting.Text, n => GetActivityClassDef(n.Activity));
-            filters.AddColumn(ColumnStrings.Col_ClassItem, CellFormatting.Text, n => GetActivityClassItem(n.Activity));
+            filters.AddColumn(ColumnStrings.Col_TimeEntryAmount, CellFormatting.Amount, n => Convert.ToDouble(n.Activity.TotalEntryAmount));
+            filters.AddColumn(ColumnStrings.Col_TimeEntryCode, CellFormatting.Normal, n => n.Activity.EntryCode);
+            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployeeId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Employee.StandardId));
+            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployee, CellFormatting.Normal, n => n.Activity.Employee.StandardName);
+            filters.AddColumn(ColumnStrings.Col_ClassDef, CellFormatting.Normal, n => GetActivityClassDef(n.Activity));
+            filters.AddColumn(ColumnStrings.Col_ClassItem, CellFormatting.Normal, n => GetActivityClassItem(n.Activity));
             filters.AddColumn(ColumnStrings.Col_NoteDate, CellFormatting.DateTime, n => n.Activity.NoteDate);
-            filters.AddColumn(ColumnStrings.Col_NoteText, CellFormatting.Text, n => n.Activity.Note);
+            filters.AddColumn(ColumnStrings.Col_NoteText, CellFormatting.Normal, n => n.Activity.Note);
 
             // Fill the DataSet.
             DataSet activityDataSet = ExcelDataSet.CreateDataSet(filters, activityDetailedList.OfType<BTActivityDetailedReportItem>().ToList(), ModelStrings.Activities);
@@ -121,17 +121,17 @@ namespace OBVATO.Reporting.Builder
             // Create a new DataSet and add tables to it.
             ExcelDataColumns<RpAREmployeOperations> filters = new ExcelDataColumns<RpAREmployeOperations>(this.m_UseDataConversion);
             filters.AddColumn(ColumnStrings.Col_Date, CellFormatting.Date, n => n.Date);
-            filters.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Text, n => n.Employee.StandardName);
-            filters.AddColumn(ColumnStrings.Col_TimeF, CellFormatting.Money, n => n.TimeF);
-            filters.AddColumn(ColumnStrings.Col_TimeNF, CellFormatting.Money, n => n.TimeNF);
-            filters.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.Money, n => n.HourFact);
-            filters.AddColumn(ColumnStrings.Col_MntInvoiced, CellFormatting.Money, n => n.MntInvoiced);
-            filters.AddColumn(ColumnStrings.Col_MntAdjustement, CellFormatting.Money, n => n.MntAdjustement);
-            filters.AddColumn(ColumnStrings.Col_MntRadiation, CellFormatting.Money, n => n.MntRadiation);
-            filters.AddColumn(ColumnStrings.Col_MntCredit, CellFormatting.Money, n => n.MntCredit);
-            filters.AddColumn(ColumnStrings.Col_TimeWIPCanceled, CellFormatting.Money, n => n.TimeWIPCanceled);
-            filters.AddColumn(ColumnStrings.Col_MntWIPCanceled, CellFormatting.Money, n => n.MntWIPCanceled);
-            filters.AddColumn(ColumnStrings.Col_MntPaid, CellFormatting.Money, n => n.MntPaid);
+            filters.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, n => n.Employee.StandardName);
+            filters.AddColumn(ColumnStrings.Col_TimeF, CellFormatting.Amount, n => n.TimeF);
+            filters.AddColumn(ColumnStrings.Col_TimeNF, CellFormatting.Amount, n => n.TimeNF);
+            filters.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.Amount, n => n.HourFact);
+            filters.AddColumn(ColumnStrings.Col_MntInvoiced, CellFormatting.Amount, n => n.MntInvoiced);
+            filters.AddColumn(ColumnStrings.Col_MntAdjustement, CellFormatting.Amount, n => n.MntAdjustement);
+            filters.AddColumn(ColumnStrings.Col_MntRadiation, CellFormatting.Amount, n => n.MntRadiation);
+            filters.AddColumn(ColumnStrings.Col_MntCredit, CellFormatting.Amount, n => n.MntCredit);
+            filters.AddColumn(ColumnStrings.Col_TimeWIPCanceled, CellFormatting.Amount, n => n.TimeWIPCanceled);
+            filters.AddColumn(ColumnStrings.Col_MntWIPCanceled, CellFormatting.Amount, n => n.MntWIPCanceled);
+            filters.AddColumn(ColumnStrings.Col_MntPaid, CellFormatting.Amount, n => n.MntPaid);
 
             // The table is named after the sheet, while the activity table uses
             // ModelStrings.Activities as its name.

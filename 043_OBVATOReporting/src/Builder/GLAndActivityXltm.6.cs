@@ -15,7 +15,6 @@ using System.Diagnostics;
 using OBVATO.Utilities.Excel;
 using OBVATO.Classes;
 using OBVATO.Utilities.Helpers;
-using OBVATO.Reporting.BO;
 using OBVATO.Core;
 
 namespace OBVATO.Reporting.Builder
@@ -31,29 +30,29 @@ namespace OBVATO.Reporting.Builder
 		{
 			Criteria crit = new Criteria();
 			
-			AddDateRangeCriteria(crit, IndexedDataEntity.Diary, IndexedActivityAttributes.ActivityDate);
-			AddMatterCriteria(crit, IndexedDataEntity.Diary, IndexedActivityAttributes.Matter);
+			AddDateRangeCriteria(crit, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime);
+			AddMatterCriteria(crit, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
 
-			crit.Add(new Criterion(EventEntity.Activity, ActivityDefinitionAttributes.IsRealized, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+			crit.Add(new Criterion(EventEntity.Activity, ActivityAttributes.IsCompleted, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
 			
 			var activityCanceledClassification = OBVATO.Core.BusinessTools.BTActivity.GetDefaultStatusClassification(UnrestrictedContext, ActivityStatusIds.Canceled);
 			// When no default canceled classification exists, no status filter is added and
 			// canceled activities are kept.
 			if (activityCanceledClassification != null)
-				crit.Add(new Criterion(IndexedDataEntity.Diary, IndexedActivityAttributes.Status, activityCanceledClassification.Id, Criterion.Operators.NotEqual), Criteria.LogicalOperartors.And);
+				crit.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.State, activityCanceledClassification.Id, Criterion.Operators.NotEqual), Criteria.LogicalOperartors.And);
 
 
 			var compareExpression = new Criteria();
 
 			var andExpresion = new Criteria();
-			andExpresion.Add(new Criterion(EventEntity.Activity, ActivityDefinitionAttributes.HasChargeableTime, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
-			// IsFlagged checks a flag in PricingMode rather than equality, so a matter whose mode
+			andExpresion.Add(new Criterion(EventEntity.Activity, ActivityDefinitionAttributes.IsFacturable, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+			// BitwiseEqual checks a flag in PricingMode rather than equality, so a matter whose mode
 			// holds several flags still matches.
-			andExpresion.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, BTFinancial.PricingMode_IncludingOutlay, Criterion.Operators.IsFlagged), Criteria.LogicalOperartors.And);
+			andExpresion.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, BTFinancial.PricingMode_IncludingOutlay, Criterion.Operators.BitwiseEqual), Criteria.LogicalOperartors.And);
 			//Or 
 			var orExpresion = new Criteria();
-			orExpresion.Add(new Criterion(EventEntity.Activity, ActivityDefinitionAttributes.HasChargeableTime, false, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
-			orExpresion.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, BTFinancial.PricingMode_IncludingFee, Criterion.Operators.IsFlagged), Criteria.LogicalOperartors.And);
+			orExpresion.Add(new Criterion(EventEntity.Activity, ActivityDefinitionAttributes.IsFacturable, false, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+			orExpresion.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, BTFinancial.PricingMode_IncludingFee, Criterion.Operators.BitwiseEqual), Criteria.LogicalOperartors.And);
 
 			
  			// The two groups join as (chargeable AND matter priced including outlay) OR (not
@@ -66,31 +65,31 @@ namespace OBVATO.Reporting.Builder
 			// This is added with And last, so each row must meet the earlier conditions and also
 			// one of the two pricing branches.
 			crit.Add(compareExpression, Criteria.LogicalOperartors.And);
-			InvoicedActivityReport report = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Undefined, false, UnrestrictedContext, null, null, null, crit);
+			InvoicedActivityReport report = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, UnrestrictedContext, null, null, null, crit);
 
 
 
 			var cols = new ExcelDataColumns<InvoicedActivityReportItem>(m_UseDataConversion);
 
-			cols.AddColumn(ColumnStrings.Col_Id, CellFormatting.String, (item) => item.ActivityId.ToString());
-			cols.AddColumn(ColumnStrings.Col_Date, CellFormatting.Date, (item) => item.ActivityDate.LocalDateTime);
-			cols.AddColumn(ColumnStrings.Col_TecDate, CellFormatting.Date, (item) => item.TecDate?.LocalDateTime);
-			cols.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, (item) => item.InvoiceDate?.LocalDateTime);
-			cols.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.String, (item) => item.InvoiceNumber);
-			cols.AddColumn(ColumnStrings.Col_Client, CellFormatting.String, (item) => item.ClientName);
-			cols.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.String, (item) => item.MatterNumber);
-			cols.AddColumn(ColumnStrings.Col_MatterDesc, CellFormatting.String, (item) => item.MatterDescription);
-			cols.AddColumn(ColumnStrings.Col_ActivityCode, CellFormatting.String, (item) => item.ActivityCode);
-			cols.AddColumn(ColumnStrings.Col_Description, CellFormatting.String, (item) => item.TimeDescription);
-			cols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.String, (item) => item.ProviderShortName);
-			cols.AddColumn(ColumnStrings.Col_FeeCode, CellFormatting.String, (item) => item.ChargeableCode);
-			cols.AddColumn(ColumnStrings.Col_FeeRate, CellFormatting.RateCurrency, (item) => item.ProviderRate);
-			cols.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.RateCurrency, (item) => item.ChargeableTime);
-			cols.AddColumn(ColumnStrings.Col_HourFee, CellFormatting.RateCurrency, (item) => item.HourlyFee);
-			cols.AddColumn(ColumnStrings.Col_FixedFee, CellFormatting.RateCurrency, (item) => item.FixedFee);
-			cols.AddColumn(ColumnStrings.Col_Outlay, CellFormatting.RateCurrency, (item) => item.Outlay);
-			cols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.String, (item) => item.ErcName);
-			cols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.String, (item) => item.ErdName);
+			cols.AddColumn(ColumnStrings.Col_Id, CellFormatting.Normal, (item) => item.ActivityId.ToString());
+			cols.AddColumn(ColumnStrings.Col_Date, CellFormatting.Date, (item) => item.ActivityDate.ToLocalTime());
+			cols.AddColumn(ColumnStrings.Col_TecDate, CellFormatting.Date, (item) => item.TecDate?.ToLocalTime());
+			cols.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, (item) => item.InvoiceDate?.ToLocalTime());
+			cols.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Normal, (item) => item.InvoiceNumber);
+			cols.AddColumn(ColumnStrings.Col_Client, CellFormatting.Normal, (item) => item.ClientName);
+			cols.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Normal, (item) => item.MatterNumber);
+			cols.AddColumn(ColumnStrings.Col_MatterDesc, CellFormatting.Normal, (item) => item.MatterDescription);
+			cols.AddColumn(ColumnStrings.Col_ActivityCode, CellFormatting.Normal, (item) => item.ActivityCode);
+			cols.AddColumn(ColumnStrings.Col_Description, CellFormatting.Normal, (item) => item.TimeDescription);
+			cols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, (item) => item.ProviderShortName);
+			cols.AddColumn(ColumnStrings.Col_FeeCode, CellFormatting.Normal, (item) => item.ChargeableCode);
+			cols.AddColumn(ColumnStrings.Col_FeeRate, CellFormatting.Amount, (item) => item.ProviderRate);
+			cols.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.Amount, (item) => item.ChargeableTime);
+			cols.AddColumn(ColumnStrings.Col_HourFee, CellFormatting.Amount, (item) => item.HourlyFee);
+			cols.AddColumn(ColumnStrings.Col_FixedFee, CellFormatting.Amount, (item) => item.FixedFee);
+			cols.AddColumn(ColumnStrings.Col_Outlay, CellFormatting.Amount, (item) => item.Outlay);
+			cols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, (item) => item.ErcName);
+			cols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, (item) => item.ErdName);
 
 			var dataSet = ExcelDataSet.CreateDataSet(cols, report.OfType<InvoicedActivityReportItem>().ToList(), sheetName);
 			SaveSheet(s, dataSet, cols.Select(x => x.Format).ToArray(), tmpPath, sheetName);
@@ -151,7 +150,7 @@ namespace OBVATO.Reporting.Builder
 
 			var toFilter = new Criteria();
 
-			toFilter.Add(new Criterion(null, ActorMatterReportAttributes.MatterId, matterIds.ToArray(), Criterion.Operators.IsFlagged));
+			toFilter.Add(new Criterion(null, ActorMatterReportAttributes.MatterId, matterIds.ToArray(), Criterion.Operators.In));
 			// Gets the actor ids linked to the matter ids, drawn from ActorRoleId. The filter
 			// takes the whole matter id array in one criterion.
 			var actorIds = r.GetIds(null, ActorMatterReportAttributes.ActorRoleId, null, toFilter, true);
@@ -201,23 +200,23 @@ namespace OBVATO.Reporting.Builder
 
 
 			// Matter and Employee are dereferenced without a null check, so every row needs both.
-			excelCols.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.String, (o) => o.Matter.Number);
-			excelCols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.String, (o) => o.OpenedByName);
-			excelCols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.String, (o) => o.ResponsibleName);
-			excelCols.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.String, (o) => o.InvoiceNumber);
-			excelCols.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, (o) => o.InvoiceDate.LocalDateTime);
-			excelCols.AddColumn(ColumnStrings.Col_MntInvoice, CellFormatting.RateCurrency, (o) => o.InvoiceAmount);
-			excelCols.AddColumn(ColumnStrings.Col_PaiementDate, CellFormatting.Date, (o) => o.PaidDate?.LocalDateTime);
-			excelCols.AddColumn(ColumnStrings.Col_MntPaid, CellFormatting.RateCurrency, (o) => o.PaidAmount);
-			excelCols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.String, (o) => o.Employee.ShortName);
+			excelCols.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Normal, (o) => o.Matter.Number);
+			excelCols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, (o) => o.OpenedByName);
+			excelCols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, (o) => o.ResponsibleName);
+			excelCols.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Normal, (o) => o.InvoiceNumber);
+			excelCols.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, (o) => o.InvoiceDate.ToLocalTime());
+			excelCols.AddColumn(ColumnStrings.Col_MntInvoice, CellFormatting.Amount, (o) => o.InvoiceAmount);
+			excelCols.AddColumn(ColumnStrings.Col_PaiementDate, CellFormatting.Date, (o) => o.PaidDate?.ToLocalTime());
+			excelCols.AddColumn(ColumnStrings.Col_MntPaid, CellFormatting.Amount, (o) => o.PaidAmount);
+			excelCols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, (o) => o.Employee.ShortName);
 			// Distribution is written with RateCurrency format like the amounts, not as a
 			// percentage format.
-			excelCols.AddColumn(ColumnStrings.Col_Percent, CellFormatting.RateCurrency, (o) => o.Distribution);
-			excelCols.AddColumn(ColumnStrings.Col_Taxes, CellFormatting.RateCurrency, (o) => o.Taxes);
-			excelCols.AddColumn(ColumnStrings.Col_Outlay, CellFormatting.RateCurrency, (o) => o.Disbursement);
-			excelCols.AddColumn(ColumnStrings.Col_Fee, CellFormatting.RateCurrency, (o) => o.Fee);
-			excelCols.AddColumn(ColumnStrings.Col_Interest, CellFormatting.RateCurrency, (o) => o.Interest);
-			excelCols.AddColumn(ColumnStrings.Col_Unapplied, CellFormatting.RateCurrency, (o) => o.Unapplied);
+			excelCols.AddColumn(ColumnStrings.Col_Percent, CellFormatting.Amount, (o) => o.Distribution);
+			excelCols.AddColumn(ColumnStrings.Col_Taxes, CellFormatting.Amount, (o) => o.Taxes);
+			excelCols.AddColumn(ColumnStrings.Col_Outlay, CellFormatting.Amount, (o) => o.Disbursement);
+			excelCols.AddColumn(ColumnStrings.Col_Fee, CellFormatting.Amount, (o) => o.Fee);
+			excelCols.AddColumn(ColumnStrings.Col_Interest, CellFormatting.Amount, (o) => o.Interest);
+			excelCols.AddColumn(ColumnStrings.Col_Unapplied, CellFormatting.Amount, (o) => o.Unapplied);
 
 			var dataSet = ExcelDataSet.CreateDataSet(excelCols, list, sheetName);
 

@@ -11,7 +11,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
-using OBVATO.Reporting.Tools;
 
 using OBVATO.Utilities.Excel;
 
@@ -69,14 +68,14 @@ namespace OBVATO.Reporting.Builder
       MetaDataCollection metaDatas = new MetaDataCollection(Context);
       Criteria criteria2 = new Criteria();
       // Only metadata rows of the Excel template class are candidates for the saved tab settings.
-      criteria2.Add(BusinessEntity.MetaData, MetaDataAttributes.ClassId, ClassIds.Get(typeof(OBVATO.Core.DocGenerator.DataObjects.ExcelTemplate)));
+      criteria2.Add(BusinessEntity.MetaData, MetaDataAttributes.ObjectClassId, ClassIds.Get(typeof(OBVATO.Core.DocGenerator.DataObjects.ExcelTemplate)));
       Criteria criteria3 = new Criteria();
-      criteria3.Add(BusinessEntity.MetaData, MetaDataAttributes.DeleteRelatedId, 0);
+      criteria3.Add(BusinessEntity.MetaData, MetaDataAttributes.ObjectId, 0);
       // DeleteRelatedId equal to 0 or to this template's id; with the descending sort on line 78,
       // a row tied to this template comes before the row with 0, which applies to every template.
-      criteria3.Add(BusinessEntity.MetaData, MetaDataAttributes.DeleteRelatedId, ExcelTemplate.Id, Criterion.Operators.EqualTo, null, Criteria.LogicalOperartors.Or);
+      criteria3.Add(BusinessEntity.MetaData, MetaDataAttributes.ObjectId, ExcelTemplate.Id, Criterion.Operators.EqualTo, null, Criteria.LogicalOperartors.Or);
       criteria2.Add(criteria3);
-      metaDatas.SortDescriptor.Add(BusinessEntity.MetaData, MetaDataAttributes.DeleteRelatedId, SortOrder.Descending, SortNullOptions.NotApplicable);
+      metaDatas.SortDescriptor.Add(BusinessEntity.MetaData, MetaDataAttributes.ObjectId, SortOrder.Descending, SortNullOptions.Default);
       metaDatas.Load(criteria2);
       // When no settings row exists, the built-in roles and activity codes stay in force and the
       // sheet is still produced.
@@ -110,7 +109,7 @@ namespace OBVATO.Reporting.Builder
       {
         // Each code is OR-ed in as a case-insensitive "contains" match, so one code can load
         // several definitions whose codes include it as a substring.
-        criteria.Add(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Code, item, Criterion.Operators.ContainsIgnoreCaps, null, Criteria.LogicalOperartors.Or);
+        criteria.Add(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Code, item, Criterion.Operators.Like, null, Criteria.LogicalOperartors.Or);
       }
       activityDefs.Load(criteria);
       //Crée un tableau de pair nom / id de chaque role
@@ -125,22 +124,22 @@ namespace OBVATO.Reporting.Builder
       }
 
       var xlsData = new ExcelDataColumns<RpFormMatterStats>(m_UseDataConversion);
-      xlsData.AddColumn("Numéro de dossier", CellFormatting.Default, e => e.MatterMatterNumber);
-      xlsData.AddColumn("Type", CellFormatting.Default, e => e.MatterTypeValue);
-      xlsData.AddColumn("Statut", CellFormatting.Default, e => e.MatterStatusValue);
-      xlsData.AddColumn("ERD", CellFormatting.Default, e => e.MatterErdValue);
-      xlsData.AddColumn("Ouvert le", CellFormatting.DateD, e => e.DtOpenning);
-      xlsData.AddColumn("Fermé le", CellFormatting.DateD, e => e.DtClosing);
+      xlsData.AddColumn("Numéro de dossier", CellFormatting.Normal, e => e.MatterMatterNumber);
+      xlsData.AddColumn("Type", CellFormatting.Normal, e => e.MatterTypeValue);
+      xlsData.AddColumn("Statut", CellFormatting.Normal, e => e.MatterStatusValue);
+      xlsData.AddColumn("ERD", CellFormatting.Normal, e => e.MatterErdValue);
+      xlsData.AddColumn("Ouvert le", CellFormatting.Date, e => e.DtOpenning);
+      xlsData.AddColumn("Fermé le", CellFormatting.Date, e => e.DtClosing);
       foreach (var nameAndId in listRole)
       {
         // The lambda reads the loop variable; since C# 5 each foreach pass has its own variable,
         // so every column keeps its own role.
-        xlsData.AddColumn($@"Intervenant {nameAndId.Item1}", CellFormatting.Default, e => e.MatterIntervenorApplicantValue(nameAndId.Item1, nameAndId.Item2));
+        xlsData.AddColumn($@"Intervenant {nameAndId.Item1}", CellFormatting.Normal, e => e.MatterIntervenorApplicantValue(nameAndId.Item1, nameAndId.Item2));
       }
 
-      xlsData.AddColumn("Classification 1", CellFormatting.Default, e => e.MatterClassification1Value);
-      xlsData.AddColumn("Classification 2", CellFormatting.Default, e => e.MatterClassification2Value);
-      xlsData.AddColumn("Classification 3", CellFormatting.Default, e => e.MatterClassification3Value);
+      xlsData.AddColumn("Classification 1", CellFormatting.Normal, e => e.MatterClassification1Value);
+      xlsData.AddColumn("Classification 2", CellFormatting.Normal, e => e.MatterClassification2Value);
+      xlsData.AddColumn("Classification 3", CellFormatting.Normal, e => e.MatterClassification3Value);
 
       // Every activity code adds nine columns, so with the 20 default codes this loop adds 180
       // columns after the three classification columns.
@@ -148,21 +147,21 @@ namespace OBVATO.Reporting.Builder
       {
         // Index 0 asks for the first activity of this code and index 1 for the last; the three
         // "1ière" columns use 0 and the three "dernière" columns use 1.
-        xlsData.AddColumn($@"Date de la 1ière activité - {item}", CellFormatting.DateD, e => e.ActivityListDtStart(item, 0));
-        xlsData.AddColumn($@"Destinataires de la 1ière activité - {item}", CellFormatting.Default, e => e.ActivityListIntervenorNames(item, 0));
-        xlsData.AddColumn($@"Statut de la 1ière activité - {item}", CellFormatting.Default, e => e.ActivityListStatus(item, 0));
-        xlsData.AddColumn($@"Date de la dernière activité - {item}", CellFormatting.DateD, e => e.ActivityListDtStart(item, 1));
-        xlsData.AddColumn($@"Destinataires de la dernière activité - {item}", CellFormatting.Default, e => e.ActivityListIntervenorNames(item, 1));
-        xlsData.AddColumn($@"Statut de la dernière activité - {item}", CellFormatting.Default, e => e.ActivityListStatus(item, 1));
+        xlsData.AddColumn($@"Date de la 1ière activité - {item}", CellFormatting.Date, e => e.ActivityListDtStart(item, 0));
+        xlsData.AddColumn($@"Destinataires de la 1ière activité - {item}", CellFormatting.Normal, e => e.ActivityListIntervenorNames(item, 0));
+        xlsData.AddColumn($@"Statut de la 1ière activité - {item}", CellFormatting.Normal, e => e.ActivityListStatus(item, 0));
+        xlsData.AddColumn($@"Date de la dernière activité - {item}", CellFormatting.Date, e => e.ActivityListDtStart(item, 1));
+        xlsData.AddColumn($@"Destinataires de la dernière activité - {item}", CellFormatting.Normal, e => e.ActivityListIntervenorNames(item, 1));
+        xlsData.AddColumn($@"Statut de la dernière activité - {item}", CellFormatting.Normal, e => e.ActivityListStatus(item, 1));
 
-        xlsData.AddColumn($@"Nombre d'entrée de temps - {item}", CellFormatting.Int, e => e.NbrTimeEntry(item));
-        xlsData.AddColumn($@"Temps moyen - {item}", CellFormatting.Byn, e => e.AvgTimeEntry(item));
-        xlsData.AddColumn($@"Nombre d'activités - {item}", CellFormatting.Int, e => e.NbrActivityOfDefCode(item));
+        xlsData.AddColumn($@"Nombre d'entrée de temps - {item}", CellFormatting.Integer, e => e.NbrTimeEntry(item));
+        xlsData.AddColumn($@"Temps moyen - {item}", CellFormatting.Number, e => e.AvgTimeEntry(item));
+        xlsData.AddColumn($@"Nombre d'activités - {item}", CellFormatting.Integer, e => e.NbrActivityOfDefCode(item));
       }
       // FD is added even when it is not among the selected codes, and only its last activity date
       // is shown.
-      xlsData.AddColumn("Date de la dernière activité FD", CellFormatting.DateD, e => e.ActivityListDtStart("FD", 1));
-      xlsData.AddColumn("Code FD", CellFormatting.Default, e => e.MatterActivityDefinitionFdValue);
+      xlsData.AddColumn("Date de la dernière activité FD", CellFormatting.Date, e => e.ActivityListDtStart("FD", 1));
+      xlsData.AddColumn("Code FD", CellFormatting.Normal, e => e.MatterActivityDefinitionFdValue);
       var dataSet = ExcelDataSet.CreateDataSet(xlsData, matterFormStats, sheetName);
       // The formats are passed in the same order the columns were added, so each format lines up
       // with its column.
@@ -233,22 +232,22 @@ namespace OBVATO.Reporting.Builder
       // Data conversion is always on here, while the other sheet uses the m_UseDataConversion
       // setting.
       ExcelDataColumns<MatterJurisMandatFormItem> xlsData = new ExcelDataColumns<MatterJurisMandatFormItem>(useDataConversion: true);
-      xlsData.AddColumn("Numéro de dossier", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.MatterNumber);
-      xlsData.AddColumn($@"Nom de l'applicant", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.ApplicantName);
-      xlsData.AddColumn("Nom de l'approbateur", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.ApprovingName);
-      xlsData.AddColumn("Nom de l'assigné", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.JurisMandatAssigneeName);
-      xlsData.AddColumn("Première section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.FirstSection);
-      xlsData.AddColumn("Deuxième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.SecondSection);
-      xlsData.AddColumn("Troisième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.ThirdSection);
-      xlsData.AddColumn("Quatrième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.FourthSection);
-      xlsData.AddColumn("Cinquième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.FiveSection);
-      xlsData.AddColumn("Sixième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.SixSection);
-      xlsData.AddColumn("Septième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.SevenSection);
-      xlsData.AddColumn("Huitième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.EigthSection);
-      xlsData.AddColumn("Neuvième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.NineSection);
-      xlsData.AddColumn("Dixième section", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.TenSection);
-      xlsData.AddColumn("Question", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.Question);
-      xlsData.AddColumn("Réponse", CellFormatting.Default, (MatterJurisMandatFormItem e) => e.Answer);
+      xlsData.AddColumn("Numéro de dossier", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.MatterNumber);
+      xlsData.AddColumn($@"Nom de l'applicant", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.ApplicantName);
+      xlsData.AddColumn("Nom de l'approbateur", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.ApprovingName);
+      xlsData.AddColumn("Nom de l'assigné", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.JurisMandatAssigneeName);
+      xlsData.AddColumn("Première section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.FirstSection);
+      xlsData.AddColumn("Deuxième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.SecondSection);
+      xlsData.AddColumn("Troisième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.ThirdSection);
+      xlsData.AddColumn("Quatrième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.FourthSection);
+      xlsData.AddColumn("Cinquième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.FiveSection);
+      xlsData.AddColumn("Sixième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.SixSection);
+      xlsData.AddColumn("Septième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.SevenSection);
+      xlsData.AddColumn("Huitième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.EigthSection);
+      xlsData.AddColumn("Neuvième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.NineSection);
+      xlsData.AddColumn("Dixième section", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.TenSection);
+      xlsData.AddColumn("Question", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.Question);
+      xlsData.AddColumn("Réponse", CellFormatting.Normal, (MatterJurisMandatFormItem e) => e.Answer);
       ExcelDataSet dataSet = ExcelDataSet.CreateDataSet(xlsData, matterFormStats, sheetName);
       SaveSheet(s, dataSet, xlsData.Select((ExcelDataColumn<MatterJurisMandatFormItem> e) => e.Formatting).ToArray(), tmpPath, sheetName);
     }

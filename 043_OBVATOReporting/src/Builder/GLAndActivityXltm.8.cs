@@ -68,10 +68,10 @@ namespace OBVATO.Reporting.Builder
 
                     ReferencementCollection allrefs = new ReferencementCollection(Context);
                     Criteria cr = new Criteria();
-                    cr.Add(new Criterion(MatterEntity.Referencement, ReferencementAttributes.ObjectId, ids.ToArray(), Criterion.Operators.Contained));
+                    cr.Add(new Criterion(MatterEntity.Referencement, ReferencementAttributes.ObjectId, ids.ToArray(), Criterion.Operators.In));
                     // Restricts the referencements to matter classes, including derived ones, so
                     // that ids belonging to other object classes are not matched.
-                    cr.Add(new Criterion(MatterEntity.Referencement, ReferencementAttributes.ObjectClassId, ClassIds.GetDerivedClassIds(typeof(Matter), true).ToArray(), Criterion.Operators.Contained));
+                    cr.Add(new Criterion(MatterEntity.Referencement, ReferencementAttributes.ObjectClassId, ClassIds.GetDerivedClassIds(typeof(Matter), true).ToArray(), Criterion.Operators.In));
 
                     allrefs.Load(cr);
 
@@ -259,12 +259,12 @@ namespace OBVATO.Reporting.Builder
 
                 if (mctype == CustomMatterMetaDataType.Date)
                     dataType = CellFormatting.Date;
-                else if (mctype == CustomMatterMetaDataType.DateTime)
+                else if (mctype == CustomMatterMetaDataType.Time)
                     dataType = CellFormatting.DateTime;
                 else if (mctype == CustomMatterMetaDataType.Decimal)
                     dataType = CellFormatting.Number;
-                else if (mctype == CustomMatterMetaDataType.Int || mctype == CustomMatterMetaDataType.Boolean)
-                    dataType = CellFormatting.Int;
+                else if (mctype == CustomMatterMetaDataType.Integer || mctype == CustomMatterMetaDataType.Boolean)
+                    dataType = CellFormatting.Integer;
 
                 string colname = keyGp.First().Item1;
                 columns.AddColumn(colname, dataType, mreport =>

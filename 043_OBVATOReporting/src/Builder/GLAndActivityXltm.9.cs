@@ -5,7 +5,6 @@ using System.Linq;
 using OBVATO.Business.Model;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
-using OBVATO.Core.BusinessTools.Client;
 using OBVATO.Core.Conflict;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator;
@@ -26,7 +25,7 @@ namespace OBVATO.Reporting.Builder
 
             Context context = this.UnrestrictedContext;
             Criteria matterCriteria = new Criteria();
-            AddMatterCriteria(matterCriteria, IndexedDataEntity.MatterAll, StandardAttributes.All);
+            AddMatterCriteria(matterCriteria, IndexedDataEntity.Matter, StandardAttributes.All);
             var criteria = BTMatter.BuildIndexedMatterPresetCriteria(matterCriteria, null, context, false, true);
             matterData = BTMatter.GetMatterReportList(this.Context, null, null, null, criteria, null, 0, 0);
 
@@ -136,12 +135,12 @@ namespace OBVATO.Reporting.Builder
                 var format = CellFormatting.Normal;
                 if (cm == CustomMatterMetaDataType.Date)
                     format = CellFormatting.Date;
-                else if (cm == CustomMatterMetaDataType.DateTime)
+                else if (cm == CustomMatterMetaDataType.Time)
                     format = CellFormatting.DateTime;
-                else if (cm == CustomMatterMetaDataType.Number)
-                    format = CellFormatting.IntegerNumber;
-                else if (cm == CustomMatterMetaDataType.Currency || cm == CustomMatterMetaDataType.Decimal)
-                    format = CellFormatting.CurrencyDecimalNumber;
+                else if (cm == CustomMatterMetaDataType.Integer)
+                    format = CellFormatting.Integer;
+                else if (cm == CustomMatterMetaDataType.Decimal || cm == CustomMatterMetaDataType.Decimal)
+                    format = CellFormatting.Amount;
 
 
                 var colname = grp.First().Item1;
@@ -157,7 +156,7 @@ namespace OBVATO.Reporting.Builder
 
                         if (field != null)
                         {
-                            if (field.Type == CustomMatterMetaDataType.Currency)
+                            if (field.Type == CustomMatterMetaDataType.Decimal)
                             {
                                 return field.Value;
                             }
@@ -166,7 +165,7 @@ namespace OBVATO.Reporting.Builder
                                 DateTime tempValue = CustomMatterMetaDataKeyValue.GetDateValue(field.Value);
                                 return tempValue;
                             }
-                            else if (field.Type == CustomMatterMetaDataType.DateTime)
+                            else if (field.Type == CustomMatterMetaDataType.Time)
                             {
                                 DateTime tempValue = CustomMatterMetaDataKeyValue.GetDateValue(field.Value);
                                 return tempValue;
@@ -180,7 +179,7 @@ namespace OBVATO.Reporting.Builder
                                 // ";".
                                 return string.Join(";", tempValues.Select(x => x.name1).ToArray());
                             }
-                            else if (field.Type == CustomMatterMetaDataType.Number)
+                            else if (field.Type == CustomMatterMetaDataType.Integer)
                             {
                                 // Convert.ToInt32 throws on text that is not a whole number, and a
                                 // value outside the Int32 range overflows. Either case ends the
@@ -220,7 +219,7 @@ namespace OBVATO.Reporting.Builder
 
             Context context = this.UnrestrictedContext;
             Criteria matterCriteria = new Criteria();
-            AddMatterCriteria(matterCriteria, IndexedDataEntity.MatterAll, StandardAttributes.All);
+            AddMatterCriteria(matterCriteria, IndexedDataEntity.Matter, StandardAttributes.All);
             var criteria = BTMatter.BuildIndexedMatterPresetCriteria(matterCriteria, null, context, false, true);
             matterData = BTMatter.GetMatterReportList(this.Context, null, null, null, criteria, null, 0, 0);
 
@@ -377,8 +376,8 @@ namespace OBVATO.Reporting.Builder
             data.AddColumn("Champs", CellFormatting.Normal, (item, filler) => item.Field);
             data.AddColumn("IDUnique", CellFormatting.Normal, (item, filler) => item.Key);
             data.AddColumn("Text", CellFormatting.Normal, (item, filler) => item.StringValue);
-            data.AddColumn("Nombre", CellFormatting.IntegerNumber, (item, filler) => item.IntegerValue);
-            data.AddColumn("Montant", CellFormatting.CurrencyDecimalNumber, (item, filler) => item.DecimalValue);
+            data.AddColumn("Nombre", CellFormatting.Integer, (item, filler) => item.IntegerValue);
+            data.AddColumn("Montant", CellFormatting.Amount, (item, filler) => item.DecimalValue);
             data.AddColumn("Date", CellFormatting.Date, (item, filler) => item.DateValue);
             data.AddColumn("DateHeure", CellFormatting.DateTime, (item, filler) => item.DateTimeValue);
 

@@ -132,7 +132,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.CheckUISettingUpdate;
+            return base.GetAvailableParams();
         }
 
 
@@ -191,22 +191,22 @@ namespace OBVATO.Reporting.Builder
 
             sheetsAndPopulateFunc[c_Tab360TecTous] = (tab) => PopulateF360TecTousSheet(excelCreator, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360TecDossier] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.Matter, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360TecClient] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.CompanyCustomer, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360TecERC] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.EmployeeResponsible, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360TecERD] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.EmployeeDirRedac, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360TecClient] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.Client, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360TecERC] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.ERC, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360TecERD] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.ERD, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360TecEmployee] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.Employee, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360TecEmployeeDossier] = (tab) => PopulateF360TecAgingSheet(excelCreator, TECAgingReportType.EmployeeMatter, tab, tmpPath);
 
-            sheetsAndPopulateFunc[c_Tab360ActEnregTous] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.Global, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360ActEnregTous] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.Detailed, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360ActEnregEmploye] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.Employee, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360ActEnregEmployeCode] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.EmployeeActivity, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360ActEnregEmployeCode] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.EmployeeCode, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360ActEnregEmployeDossier] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.EmployeeMatter, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360ActEnregDossier] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.Matter, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360ActFactTous] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.Global, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360ActEnregDossier] = (tab) => PopulateF360ActEnregSheet(excelCreator, InvoicedActivityViewType.Matters, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360ActFactTous] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.Detailed, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360ActFactEmploye] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.Employee, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360ActFactEmployeCode] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.EmployeeActivity, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360ActFactEmployeCode] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.EmployeeCode, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360ActFactEmployeDossier] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.EmployeeMatter, tab, tmpPath);
-            sheetsAndPopulateFunc[c_Tab360ActFactDossier] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.Matter, tab, tmpPath);
+            sheetsAndPopulateFunc[c_Tab360ActFactDossier] = (tab) => PopulateF360ActFactSheet(excelCreator, InvoicedActivityViewType.Matters, tab, tmpPath);
 
             sheetsAndPopulateFunc[c_Tab360CARDossier] = (tab) => PopulateF360CARSheet(excelCreator, AccountAgingReportType.Matter, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360CAPDossier] = (tab) => PopulateF360CAPSheet(excelCreator, AccountAgingReportType.Matter, tab, tmpPath);
@@ -300,8 +300,8 @@ namespace OBVATO.Reporting.Builder
         protected void PopulateInfoSheet(ExcelFileCreator s, string sheetName, string tmpPath)
         {
             ExcelDataColumns<Tuple<string, DateTime?>> columns = new ExcelDataColumns<Tuple<string, DateTime?>>(m_UseDataConversion);
-            columns.AddColumn(ColumnStrings.Col_Description, CellFormatting.Text, t => t.Item1);
-            columns.AddColumn(ColumnStrings.Col_Date, CellFormatting.ShortDate, t => t.Item2);
+            columns.AddColumn(ColumnStrings.Col_Description, CellFormatting.Normal, t => t.Item1);
+            columns.AddColumn(ColumnStrings.Col_Date, CellFormatting.Date, t => t.Item2);
 
 
             // The fiscal year end stays null, leaving an empty cell, when there is no ledger

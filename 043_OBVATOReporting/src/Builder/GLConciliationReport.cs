@@ -36,7 +36,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemIds.BalanceSheetLastYear;
+            return (int)Classes.ReportSystemIds.GLConciliation;
         }
 
 

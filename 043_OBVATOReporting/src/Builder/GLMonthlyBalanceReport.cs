@@ -25,7 +25,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemIds.IncomeStatementLastYear;
+            return (int)Classes.ReportSystemIds.GLMonthlyBalance;
         }
 
         public override ReportBuilderParams GetAvailableParams()
@@ -76,12 +76,12 @@ namespace OBVATO.Reporting.Builder
             GLAccountCollection colGLAccounts = new GLAccountCollection(Context);
 
             // Bank accounts are left out of both groups below.
-            ICriteria critGLAccounts = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.BankAccount, Criterion.Operators.NotEqual);
+            ICriteria critGLAccounts = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Trust, Criterion.Operators.NotEqual);
             colGLAccounts.Load(critGLAccounts);
 
             // Accounts that are neither assets nor liabilities get one row with firm-wide
             // balances.
-            foreach (GLAccount account in colGLAccounts.Where(x => (!(x.Category == GLAccountCategory.Assets || x.Category == GLAccountCategory.Liability))).OrderBy(x => x.Number))
+            foreach (GLAccount account in colGLAccounts.Where(x => (!(x.Category == GLAccountCategory.Asset || x.Category == GLAccountCategory.Liability))).OrderBy(x => x.Number))
             {
                 RPGLMonthlyValue newInfo = new RPGLMonthlyValue(account);
                 rp.Values.Add(newInfo);
@@ -99,7 +99,7 @@ namespace OBVATO.Reporting.Builder
 
             // Asset and liability accounts get one row per office, with balances filtered by that
             // office's Id.
-            foreach (GLAccount account in colGLAccounts.Where(x => ((x.Category == GLAccountCategory.Assets || x.Category == GLAccountCategory.Liability))).OrderBy(x => x.Number))
+            foreach (GLAccount account in colGLAccounts.Where(x => ((x.Category == GLAccountCategory.Asset || x.Category == GLAccountCategory.Liability))).OrderBy(x => x.Number))
             {
 
                 foreach (InfoBureau office in colOffices)

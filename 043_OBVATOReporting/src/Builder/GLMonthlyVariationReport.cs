@@ -72,7 +72,7 @@ namespace OBVATO.Reporting.Builder
 
 			// Balance-sheet accounts get one line each covering all offices, which is why office 0
 			// is passed below.
-			foreach (GLAccount account in accounts.Where(x => x.Category != GLAccountCategory.Charge && x.Category != GLAccountCategory.Revenue).OrderBy(x => x.Number)) {
+			foreach (GLAccount account in accounts.Where(x => x.Category != GLAccountCategory.Expense && x.Category != GLAccountCategory.Revenue).OrderBy(x => x.Number)) {
 				rpAccount = new RPGLMonthlyVarValue(account);
 				rpdata.Values.Add(rpAccount);
 				for (int year = 0; year < 3; year++) {
@@ -80,18 +80,18 @@ namespace OBVATO.Reporting.Builder
 						// Each period runs from the first day of the month to the month end stored
 						// above.
 						var periodInterval = new DateRange(rpdata.Periods.EndOfMonth[year, month].FirstDayOfMonth(), rpdata.Periods.EndOfMonth[year, month]);
-						rpAccount.DebitValue[year, month] = account.GetBalance(periodInterval, GLBalanceKind.Net, 0,
-														new Criterion(LedgerEntity.Posting, GLPostingAttributes.Debit, 0, Criterion.Operators.NotEqual));
+						rpAccount.DebitValue[year, month] = account.GetBalance(periodInterval, GLBalanceKind.Default, 0,
+														new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.Debit, 0, Criterion.Operators.NotEqual));
 
 						rpAccount.CreditValue[year, month] = account.GetBalance(periodInterval, GLBalanceKind.Credit, 0,
-														new Criterion(LedgerEntity.Posting, GLPostingAttributes.Credit, 0, Criterion.Operators.NotEqual));
+														new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.Credit, 0, Criterion.Operators.NotEqual));
 					}
 				}
 			}
 
 			// Income and expense accounts get one line per office, so the number of lines is the
 			// number of accounts times the number of offices.
-			foreach (GLAccount account in accounts.Where(x => x.Category == GLAccountCategory.Charge || x.Category == GLAccountCategory.Revenue).OrderBy(x => x.Number)) {
+			foreach (GLAccount account in accounts.Where(x => x.Category == GLAccountCategory.Expense || x.Category == GLAccountCategory.Revenue).OrderBy(x => x.Number)) {
 				foreach (InfoBureau office in offices) {
 					rpAccount = new RPGLMonthlyVarValue(account);
 					rpAccount.Office = office.Identifiant;
@@ -99,11 +99,11 @@ namespace OBVATO.Reporting.Builder
 					for (int year = 0; year < 3; year++) {
 						for (int month = 11; month >= 0; month--) {
 							var periodInterval = new DateRange(rpdata.Periods.EndOfMonth[year, month].FirstDayOfMonth(), rpdata.Periods.EndOfMonth[year, month]);
-							rpAccount.DebitValue[year, month] = account.GetBalance(periodInterval, GLBalanceKind.Net, office.Id,
-															new Criterion(LedgerEntity.Posting, GLPostingAttributes.Debit, 0, Criterion.Operators.NotEqual));
+							rpAccount.DebitValue[year, month] = account.GetBalance(periodInterval, GLBalanceKind.Default, office.Id,
+															new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.Debit, 0, Criterion.Operators.NotEqual));
 
 							rpAccount.CreditValue[year, month] = account.GetBalance(periodInterval, GLBalanceKind.Credit, office.Id,
-															new Criterion(LedgerEntity.Posting, GLPostingAttributes.Credit, 0, Criterion.Operators.NotEqual));
+															new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.Credit, 0, Criterion.Operators.NotEqual));
 						}
 					}
 				}

@@ -1,5 +1,11 @@
+using System.Linq;
+using System.Threading;
+using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
 using OBVATO.Core.Results;
+using OBVATO.Core.Types;
+using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using System.Collections.Generic;
@@ -7,7 +13,7 @@ using System.Collections.Generic;
 namespace OBVATO.Reporting.Builder
 {
     /// <summary>
-    /// Journal of applied GL transactions; the rows are not fetched in this class, and ObjectIds
+    /// Journal of applied GL transactions with their sub-ledger details; ObjectIds
     /// can narrow them to given ids.
     /// </summary>
     public class GLTransactionAppliedReport : BaseReport, IReportBuilder
@@ -44,6 +50,42 @@ namespace OBVATO.Reporting.Builder
             return base.GetAvailableParams();
         }
          
+        /// <summary>
+        /// The ledger transactions of ObjectIds, or else those of the supplier sub-ledger in the period,
+        /// by date then id, each with the sub-ledger transaction it comes from (null for a journal entry).
+        /// </summary>
+        public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
+        {
+            if (string.IsNullOrEmpty(SubTitle))
+                SubTitle = GetDatesString();
+
+            var result = new List<RpGLTransactionApplied>();
+            var criteria = new Criteria();
+            if (ObjectIds != null)
+            {
+                criteria.Add(new Criterion(LedgerEntity.GLTransaction, StandardAttributes.Id, ObjectIds.ToArray(), Criterion.Operators.In));
+            }
+            else
+            {
+                var classIds = new[] { ClassIds.Get(typeof(SubLedgerTransaction)), ClassIds.Get(typeof(SupplierTransaction)) };
+                criteria.Add(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.RefObjectClassId, classIds, Criterion.Operators.In));
+                AddDateRangeCriteria(criteria, LedgerEntity.GLTransaction, GLTransactionAttributes.TransDate);
+            }
+
+            var transactions = new GLTransactionCollection(Context);
+            transactions.Load(criteria);
+            foreach (GLTransaction transaction in transactions.OrderBy(x => x.TransDate).ThenBy(x => x.Id))
+            {
+                SubLedgerTransaction source = transaction.RefObjectId > 0
+                    ? Singleton<SubLedgerTransactionCreator>.Instance.Create(transaction.RefObjectId, Context)
+                    : null;
+                result.Add(new RpGLTransactionApplied(transaction, source));
+                if (cancellationToken != null && cancellationToken.Value.IsCancellationRequested)
+                    break;
+            }
+            return result;
+        }
+
         public override long GetCount()
         {
             return 0;

@@ -27,7 +27,7 @@ public class InvoiceTrustWithdrawalReport : BaseReport, IReportBuilder
 
     public override ReportBuilderParams GetAvailableParams()
     {
-        return base.GetAvailableParams() | ReportBuilderParams.ObjectIds;
+        return base.GetAvailableParams();
     }
 
     public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -53,7 +53,7 @@ public class InvoiceTrustWithdrawalReport : BaseReport, IReportBuilder
         }
         else
         {
-            AddDateRangeCriteria(globalCriteria, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.StatusDate);
+            AddDateRangeCriteria(globalCriteria, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date);
         }
         // An empty criteria set is passed as null rather than as an empty filter.
         if (globalCriteria.IsEmpty) globalCriteria = null;

@@ -31,7 +31,7 @@ namespace OBVATO.Reporting.Builder
 
 		public override ReportBuilderParams GetAvailableParams()
 		{
-			return base.GetAvailableParams() | ReportBuilderParams.IncludeAllMattresses;
+			return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
 		}
 
 		public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = default(CancellationToken?))
@@ -50,10 +50,10 @@ namespace OBVATO.Reporting.Builder
 			if (this.PresetCriteria == null)
 			{
 				var c = new Criteria();
-				c.AddDateRangeCriteria(IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Date, this.Dates);
+				c.AddDateRangeCriteria(IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime, this.Dates);
 				if (this.MatterIds != null && this.MatterIds.Any())
 				{
-					this.AddMatterCriteria(c, IndexedDataEntity.IndexedMatter, StandardAttributes.Id);
+					this.AddMatterCriteria(c, IndexedDataEntity.Matter, StandardAttributes.Id);
 					// Explicit matters skip the matter-type exclusion applied in the other branch.
 					this.PresetCriteria = c;
 				}
@@ -67,7 +67,7 @@ namespace OBVATO.Reporting.Builder
 					});
 				}
 			}
-			OBVATO.Core.DataObjects.InvoicedActivityReport invoicedActivity = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Billed, true, Context, null, null, null, this.PresetCriteria, null, 0, 0);
+			OBVATO.Core.DataObjects.InvoicedActivityReport invoicedActivity = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, true, Context, null, null, null, this.PresetCriteria, null, 0, 0);
 			result = (from x in invoicedActivity
 				select new RpInvoicedActivity(x)).ToList<RpInvoicedActivity>();
 			return result;

@@ -1,10 +1,6 @@
 using OBVATO.Business.Model;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Types;
-using OBVATO.Data;
-using OBVATO.Data.DataReader_;
-using OBVATO.Data.Dto;
-using OBVATO.System;
 using System.Threading;
 
 namespace OBVATO.Reporting.Builder

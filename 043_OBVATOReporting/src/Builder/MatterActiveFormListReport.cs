@@ -35,7 +35,7 @@ namespace OBVATO.Reporting.Builder
             return 404;
 
         }
-        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.SpecifyDate;
+        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.DateEnd;
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
@@ -60,10 +60,10 @@ namespace OBVATO.Reporting.Builder
             var ids = col.GetIds(null, finCrit, true);
             var metaData = new MetaDataCollection(Context);
             var metadataCrit = new Criteria();
-            metadataCrit.Add(new Criterion(BusinessEntity.MetaData, MetaDataAttributes.Assembly, "MatterMultipleFormsBaseMetaData", Criterion.Operators.IsLike));
+            metadataCrit.Add(new Criterion(BusinessEntity.MetaData, MetaDataAttributes.MetaDataObject, "MatterMultipleFormsBaseMetaData", Criterion.Operators.Like));
             // Gathers the ids of entities whose metadata assembly name is like the multiple-forms
             // metadata type.
-            var metaDataIds = metaData.GetIds(MetaDataAttributes.Entity, metadataCrit, true);
+            var metaDataIds = metaData.GetIds(MetaDataAttributes.ObjectId, metadataCrit, true);
             // The intersection is skipped when either list is null or empty, so no metadata match
             // leaves the date-filtered ids unchanged instead of emptying them.
             if (metaDataIds != null && metaDataIds.Any() && ids != null && ids.Any())

@@ -4,7 +4,6 @@ using OBVATO.Core.DataObjects;
 using Stimulsoft.Report.Wpf;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
-using OBVATO.Reporting.DataComputer;
 using OBVATO.Reporting.BusinessTools;
 using System.Collections.Generic;
 using System;
@@ -29,7 +28,7 @@ namespace OBVATO.Reporting.Builder
 		}
         public override ReportBuilderParams GetAvailableParams()
         {
-			return base.GetAvailableParams() | ReportBuilderParams.MATTERIDS | ReportBuilderParams.OBJECTIDS;
+			return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
         }
 		public override ReportParams GetReportParams(Context context)
 		{
@@ -69,23 +68,23 @@ namespace OBVATO.Reporting.Builder
 			// Restricts the load to sub-ledger transactions of system id 1.
 			var invSystemIds = new[] { 1 };
 
-			criteria.Add(new Criterion(IndexedDataEntity.slt, IndexedSubLedgerTransactionAttributes.ListBySystemIds, invSystemIds, Criterion.Operators.Match));
+			criteria.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, invSystemIds, Criterion.Operators.In));
 
 			// A non-null but empty matter array is still added as a criterion.
 			if (MatterIds != null)
             {
-				criteria.Add(new Criterion(IndexedDataEntity.slt, IndexedSubLedgerTransactionAttributes.MatterId, MatterIds, Criterion.Operators.Match));
+				criteria.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId, MatterIds, Criterion.Operators.In));
             }
 
 			// Explicit object ids replace the date range; without them the report is limited to
 			// the selected dates.
 			if (ObjectIds != null)
 			{
-				criteria.Add(new Criterion(IndexedDataEntity.slt, StandardAttributes.Id, ObjectIds.ToArray(), Criterion.Operators.Match));
+				criteria.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, ObjectIds.ToArray(), Criterion.Operators.In));
 			}
 			else
             {
-				AddDateRangeCriteria(criteria, IndexedDataEntity.slt, IndexedSubLedgerTransactionAttributes.Date);
+				AddDateRangeCriteria(criteria, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date);
 			}
 
 			if (criteria.IsEmpty)

@@ -41,7 +41,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.HasObjects;
+            return base.GetAvailableParams();
         }
 
         /// <summary>
@@ -54,8 +54,8 @@ namespace OBVATO.Reporting.Builder
 
             var col = new IndexedMatterCollection(Context);
             var criteria = new Criteria();
-            AddDateRangeCriteria(criteria, DataObjects.IndexedDataEntity.IndexedMatter,
-                                        DataObjects.IndexedMatterAttributes.CreationDate);
+            AddDateRangeCriteria(criteria, Core.DataObjects.IndexedDataEntity.Matter,
+                                        Core.DataObjects.IndexedMatterAttributes.CreationDate);
 
             // The integers are matter type ids to exclude, combined with the date range by
             // JoinCriteria.
@@ -83,8 +83,8 @@ namespace OBVATO.Reporting.Builder
                 // is loaded.
                 foreach (var code in ActivityDefCodes)
                 {
-                    actDefscriteria.Add(new Criterion(DataObjects.EventEntity.ActivityDefinition, 
-                        DataObjects.ActivityDefinitionAttributes.Code, 
+                    actDefscriteria.Add(new Criterion(Core.DataObjects.EventEntity.ActivityDefinition, 
+                        Core.DataObjects.ActivityDefinitionAttributes.Code, 
                         code, Criterion.Operators.Equal), Criteria.LogicalOperartors.Or);
                 }
                 actDefsCol.Load(actDefscriteria);
@@ -94,9 +94,9 @@ namespace OBVATO.Reporting.Builder
                 // closing fields stay unset for every matter.
                 var fermetureDef = new ActivityDefinition(Context);
                 var fermetureClassification = BTClassification.GetClassificationDef(Context, ClassificationSystemIds.ClosingMatterCode);
-                if (fermetureDef.Load(new Criterion(DataObjects.EventEntity.ActivityDefinition,
-                       DataObjects.ActivityDefinitionAttributes.Code,
-                       "FD", Criterion.Operators.Equal)) != DataObjects.Status.OK)
+                if (fermetureDef.Load(new Criterion(Core.DataObjects.EventEntity.ActivityDefinition,
+                       Core.DataObjects.ActivityDefinitionAttributes.Code,
+                       "FD", Criterion.Operators.Equal)) != Core.DataObjects.Status.OK)
                 {
                     fermetureDef = null;
                 }
@@ -107,7 +107,7 @@ namespace OBVATO.Reporting.Builder
                     foreach (var partition in EnumerableExtension.Partition(ids.OrderBy(x => x), 999))
                     {
                         var matterCol = new MatterCollection(Context);
-                        matterCol.Load(new Criterion(MatterEntity.Matter, DataObjects.StandardAttributes.ID, partition.ToArray(), Criterion.Operators.In));
+                        matterCol.Load(new Criterion(MatterEntity.Matter, Core.DataObjects.StandardAttributes.ID, partition.ToArray(), Criterion.Operators.In));
 
 
 
@@ -225,7 +225,7 @@ namespace OBVATO.Reporting.Builder
                                 }
                             }
 
-                            DataObjects.ActivityCollection? actCol = null;
+                            Core.DataObjects.ActivityCollection? actCol = null;
                             Criteria actCriteria = null;
 
                             // Fetches only the newest closing activity: StartTime descending, with
@@ -233,11 +233,11 @@ namespace OBVATO.Reporting.Builder
                             if (fermetureDef != null)
                             {
                                 actCriteria = new Criteria();
-                                actCriteria.Add(new Criterion(DataObjects.EventEntity.Activity, DataObjects.ActivityAttributes.MatterId, current.Id, Criterion.Operators.Equal));
-                                actCriteria.Add(new Criterion(DataObjects.EventEntity.Activity, DataObjects.ActivityAttributes.ActivityDefinitionId, fermetureDef.Id, Criterion.Operators.Equal));
-                                actCol = new DataObjects.ActivityCollection(Context);
-                                actCol.SortDescriptor.Add(DataObjects.EventEntity.Activity, DataObjects.ActivityAttributes.StartTime, DataObjects.SortOrder.Descending);
-                                actCol.SortDescriptor.Add(DataObjects.EventEntity.Activity, DataObjects.StandardAttributes.ID, DataObjects.SortOrder.Ascending);
+                                actCriteria.Add(new Criterion(Core.DataObjects.EventEntity.Activity, Core.DataObjects.ActivityAttributes.MatterId, current.Id, Criterion.Operators.Equal));
+                                actCriteria.Add(new Criterion(Core.DataObjects.EventEntity.Activity, Core.DataObjects.ActivityAttributes.ActivityDefinitionId, fermetureDef.Id, Criterion.Operators.Equal));
+                                actCol = new Core.DataObjects.ActivityCollection(Context);
+                                actCol.SortDescriptor.Add(Core.DataObjects.EventEntity.Activity, Core.DataObjects.ActivityAttributes.StartTime, Core.DataObjects.SortOrder.Descending);
+                                actCol.SortDescriptor.Add(Core.DataObjects.EventEntity.Activity, Core.DataObjects.StandardAttributes.ID, Core.DataObjects.SortOrder.Ascending);
                                 actCol.MaxCount = 1;
                                 actCol.Load(actCriteria);
                                 var lastAct = actCol.FirstOrDefault();
@@ -264,18 +264,18 @@ namespace OBVATO.Reporting.Builder
                             foreach (var actDef in actDefsCol)
                             {
                                 actCriteria = new Criteria();
-                                actCriteria.Add(new Criterion(DataObjects.EventEntity.Activity, DataObjects.ActivityAttributes.MatterId, current.Id, Criterion.Operators.Equal));
-                                actCriteria.Add(new Criterion(DataObjects.EventEntity.Activity, DataObjects.ActivityAttributes.ActivityDefinitionId, actDef.Id, Criterion.Operators.Equal));
+                                actCriteria.Add(new Criterion(Core.DataObjects.EventEntity.Activity, Core.DataObjects.ActivityAttributes.MatterId, current.Id, Criterion.Operators.Equal));
+                                actCriteria.Add(new Criterion(Core.DataObjects.EventEntity.Activity, Core.DataObjects.ActivityAttributes.ActivityDefinitionId, actDef.Id, Criterion.Operators.Equal));
 
                                 var activityItem = new RpFormActivityStats();
                                 activityItem.DefId = actDef.Id;
                                 activityItem.DefCode = actDef.Code;
 
-                                actCol = new DataObjects.ActivityCollection(Context);
+                                actCol = new Core.DataObjects.ActivityCollection(Context);
                                 // Ascending StartTime gives the first occurrence; the ID sort
                                 // settles ties on equal start times.
-                                actCol.SortDescriptor.Add(DataObjects.EventEntity.Activity, DataObjects.ActivityAttributes.StartTime, DataObjects.SortOrder.Ascending);
-                                actCol.SortDescriptor.Add(DataObjects.EventEntity.Activity, DataObjects.StandardAttributes.ID, DataObjects.SortOrder.Ascending);
+                                actCol.SortDescriptor.Add(Core.DataObjects.EventEntity.Activity, Core.DataObjects.ActivityAttributes.StartTime, Core.DataObjects.SortOrder.Ascending);
+                                actCol.SortDescriptor.Add(Core.DataObjects.EventEntity.Activity, Core.DataObjects.StandardAttributes.ID, Core.DataObjects.SortOrder.Ascending);
                                 actCol.MaxCount = 1;
                                 actCol.Load(actCriteria);
                                 var firstAct = actCol.FirstOrDefault();
@@ -286,9 +286,9 @@ namespace OBVATO.Reporting.Builder
                                     activityItem.FirstAssigness = string.Join(";", firstAct.Assignees.Select(x => x.Actor.DisplayName).OrderBy(x => x));
                                 }
 
-                                actCol = new DataObjects.ActivityCollection(Context);
-                                actCol.SortDescriptor.Add(DataObjects.EventEntity.Activity, DataObjects.ActivityAttributes.StartTime, DataObjects.SortOrder.Descending);
-                                actCol.SortDescriptor.Add(DataObjects.EventEntity.Activity, DataObjects.StandardAttributes.ID, DataObjects.SortOrder.Ascending);
+                                actCol = new Core.DataObjects.ActivityCollection(Context);
+                                actCol.SortDescriptor.Add(Core.DataObjects.EventEntity.Activity, Core.DataObjects.ActivityAttributes.StartTime, Core.DataObjects.SortOrder.Descending);
+                                actCol.SortDescriptor.Add(Core.DataObjects.EventEntity.Activity, Core.DataObjects.StandardAttributes.ID, Core.DataObjects.SortOrder.Ascending);
                                 actCol.MaxCount = 1;
                                 actCol.Load(actCriteria);
                                 var lastAct = actCol.FirstOrDefault();
@@ -299,7 +299,7 @@ namespace OBVATO.Reporting.Builder
                                     activityItem.LastAssigness = string.Join(";", lastAct.Assignees.Select(x => x.Actor.DisplayName).OrderBy(x => x));
                                 }
 
-                                actCol = new DataObjects.ActivityCollection(Context);
+                                actCol = new Core.DataObjects.ActivityCollection(Context);
                                 // The count covers every matching activity, not only the first and
                                 // last ones read above.
                                 var idsAccivityCol = actCol.GetIds(null, actCriteria);
@@ -308,7 +308,7 @@ namespace OBVATO.Reporting.Builder
                                 {
                                     var actTimeCol = new ActivityTimeCollection(Context);
                                     var actTimeCriteria = new Criteria();
-                                    actTimeCriteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.Activity, idsAccivityCol.ToArray(), Criterion.Operators.In));
+                                    actTimeCriteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, idsAccivityCol.ToArray(), Criterion.Operators.In));
                                     actTimeCol.Load(actTimeCriteria);
                                     // TimeEntryCount and TimeEntryTotal stay at their defaults
                                     // when the matter has no activity of this definition.

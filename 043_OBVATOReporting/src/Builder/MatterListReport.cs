@@ -3,7 +3,6 @@ namespace OBVATO.Reporting.Builder
     using Core;
     using Core.BusinessTools;
     using Core.DataObjects;
-    using Core.DataObjects.Businesses;
     using Core.DocGenerator.BusinessTools;
     using Core.Filter;
     using Core.Types;
@@ -35,8 +34,7 @@ namespace OBVATO.Reporting.Builder
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {
             return base.GetAvailableParams()
-                   | ReportBuilderParams.Matters
-                   | ReportBuilderParams.StateWithMultiChoice;
+                   | ReportBuilderParams.MatterChoice;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = new CancellationToken?())
@@ -61,10 +59,10 @@ namespace OBVATO.Reporting.Builder
             }
             // Pages of 1000 each get a fresh sorted collection so loaded related data is per page
             // and page order stays stable.
-            var report = itemsCount.Paginate((offset, limit) =>
+            var report = EnumerableHelper.Paginate(itemsCount, (offset, limit) =>
                                                  {
                                                      matters = new MatterCollection(Context);
-                                                     matters.SortDescriptor.Add(MatterEntity.MatterInfo);
+                                                     matters.SortDescriptor.Add(MatterEntity.Matter, StandardAttributes.Id);
                                                      matters.Load(criteria, offset, limit);
                                                      var reportClassificationItemLinkCollection =
                                                          matters.LoadRelatedClassifications();
@@ -133,7 +131,7 @@ namespace OBVATO.Reporting.Builder
 
             if (InfoBureauIds != null && InfoBureauIds.Length > 0)
             {
-                criteria.Add(new Criterion(MatterEntity.MatterInfo, MatterAttributes.InfoBuId, InfoBureauIds,
+                criteria.Add(new Criterion(MatterEntity.MatterInfo, MatterAttributes.InfoBureauId, InfoBureauIds,
                                           Criterion.Operators.In));
             }
 

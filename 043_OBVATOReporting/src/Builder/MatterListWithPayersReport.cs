@@ -34,12 +34,12 @@ namespace OBVATO.Reporting.Builder
 
 		public override int GetReportSystemId()
 		{
-			return ReportDef.IdMatterListWithPayersReport;
+			return Classes.ReportSystemIds.MatterListWithPayers;
 		}
 
 		public override ReportBuilderParams GetAvailableParams()
 		{
-			return base.GetAvailableParams() | ReportBuilderParams.MatterIds | ReportBuilderParams.Template;
+			return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
 		}
 
 		public override object FetchData(IJCProgress progress = null, System.Threading.CancellationToken? cancellationToken = null)

@@ -34,8 +34,7 @@ namespace OBVATO.Reporting.Builder
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {
             return base.GetAvailableParams()
-                   | ReportBuilderParams.Matters
-                   | ReportBuilderParams.StateWithMultiChoice;
+                   | ReportBuilderParams.MatterChoice;
         }
 
 
@@ -50,16 +49,16 @@ namespace OBVATO.Reporting.Builder
                 filter = new Criteria();
             }
 
-            filter.Add(new Criterion(IndexedDataEntity.MatterIndex, IndexedMatterAttributes.CloseDate, null, Criterion.Operators.Null));
+            filter.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.End, null, Criterion.Operators.IsNull));
             var activityCriteria = new Criteria();
-            activityCriteria.Add(new Criterion(IndexedDataEntity.ActivityIndex, IndexedActivityAttributes.HasTraceAndBilling, false));
+            activityCriteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.IsFacturable, false));
 
             // Joins the matter filter with the activity condition so the id query only looks at
             // matters already matching the filter.
             activityCriteria = BTCriteria.JoinCriteria(filter, activityCriteria) as Criteria;
 
             var matterWithoutActivityReport = new MatterWithoutActivityReport(context);
-            var ids = matterWithoutActivityReport.GetIds(IndexedDataEntity.MatterIndex,
+            var ids = matterWithoutActivityReport.GetIds(IndexedDataEntity.Matter,
                                                          StandardAttributes.Id, 
                                                          null, 
                                                          activityCriteria,
@@ -69,7 +68,7 @@ namespace OBVATO.Reporting.Builder
             // otherwise.
             if (ids.Count > 0)
             {
-                filterOnDossier.Add(new Criterion(IndexedDataEntity.MatterIndex, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.NotIn));
+                filterOnDossier.Add(new Criterion(IndexedDataEntity.Matter, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.NotIn));
             }
 
             return BTCriteria.JoinCriteria(filter, filterOnDossier) as Criteria;
@@ -99,10 +98,10 @@ namespace OBVATO.Reporting.Builder
             // Each page loads the report rows then their matters, and fills classifications for
             // matters, intervenors and intervenor relations, each through links, items and
             // definitions in that order.
-            var reportCollection = itemsCount.Paginate((offset, limit) =>
+            var reportCollection = EnumerableHelper.Paginate(itemsCount, (offset, limit) =>
             {
                 matterWithoutActivityReport = new MatterWithoutActivityReport(Context);
-                matterWithoutActivityReport.SortDescriptor.Add(IndexedDataEntity.MatterIndex);
+                matterWithoutActivityReport.SortDescriptor.Add(IndexedDataEntity.Matter, StandardAttributes.Id);
                 // Offset and limit are cast to int here, unlike the other reports which pass them
                 // as they are.
                 matterWithoutActivityReport.Load(filter, (int)offset, (int)limit);
@@ -182,15 +181,15 @@ namespace OBVATO.Reporting.Builder
 
             if (MatterIds != null && MatterIds.Any())
             {
-                criteria.Add(new Criterion(IndexedDataEntity.MatterIndex, StandardAttributes.Id, MatterIds,
+                criteria.Add(new Criterion(IndexedDataEntity.Matter, StandardAttributes.Id, MatterIds,
                                           Criterion.Operators.In));
             }
             else
             {
-                var presetsCriteria = BTMatter.BuildIndexedMatterPresetCriteria(null, true, Context);
+                var presetsCriteria = BTMatter.BuildIndexedMatterPresetCriteria(null, true, Context, true);
                 criteria.Add(BTMatter.BuildMatterReportCriteria(Context,
-                                                                activitiesFilter: null,
-                                                                matterCriteria: presetsCriteria));
+                                                                null, null,
+                                                                presetsCriteria));
             }
 
             return AddReportCriteria(Context, criteria);

@@ -35,7 +35,7 @@ namespace OBVATO.Reporting.Builder
             return 402;
 
         }
-        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.SpecifyDate;
+        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.DateEnd;
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {

@@ -173,8 +173,8 @@ namespace OBVATO.Reporting.Builder
         /// <returns></returns>
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {
-            RpBusinessLawMatterSummary rp = null;
-            rp = new RpBusinessLawMatterSummary(GetMatter());
+            RpMatterSummary rp = null;
+            rp = new RpMatterSummary(GetMatter());
             return rp;
         }
     }

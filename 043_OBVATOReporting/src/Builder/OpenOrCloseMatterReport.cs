@@ -34,7 +34,7 @@ namespace OBVATO.Reporting.Builder
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {
             return base.GetAvailableParams()
-                   | ReportBuilderParams.Dates;
+                   | ReportBuilderParams.DateRange;
         }
 
         /// <summary>
@@ -67,10 +67,10 @@ namespace OBVATO.Reporting.Builder
             // Each page of 1000 gets a fresh collection and loads its own classifications,
             // intervenors and metadata, so memory holds one page of related data at a time;
             // sorting keeps page boundaries stable.
-            var report = itemsCount.Paginate((offset, limit) =>
+            var report = EnumerableHelper.Paginate(itemsCount, (offset, limit) =>
                                                  {
                                                      matters = new MatterCollection(Context);
-                                                     matters.SortDescriptor.Add(MatterEntity.MatterInfo);
+                                                     matters.SortDescriptor.Add(MatterEntity.Matter, StandardAttributes.Id);
                                                      matters.Load(criteria, offset, limit);
                                                      var reportClassificationItemLinkCollection = matters.LoadRelatedClassifications();
                                                      var reportClassificationItemCollection =

@@ -33,7 +33,7 @@ namespace OBVATO.Reporting.Builder
         public override ReportBuilderParams GetAvailableParams()
         {
             // Adds the PrcName parameter to whatever the benchmark base report already accepts.
-            return base.GetAvailableParams() | ReportBuilderParams.PrcName;
+            return base.GetAvailableParams();
         }
 
         public override object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)

@@ -4,7 +4,6 @@ using OBVATO.Core.DataObjects;
 using Stimulsoft.Report.Wpf;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
-using OBVATO.Reporting.DataComputer;
 using OBVATO.Reporting.BusinessTools;
 using System.Collections.Generic;
 using System;
@@ -36,7 +35,7 @@ namespace OBVATO.Reporting.Builder
         }
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.MATTERIDS | ReportBuilderParams.OBJECTIDS;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
         }
         public override ReportParams GetReportParams(Context context)
         {
@@ -75,22 +74,22 @@ namespace OBVATO.Reporting.Builder
             // Only sub-ledger transactions of system id 1 are loaded.
             var invSystemIds = new[] { 1 };
 
-            criteria.Add(new Criterion(IndexedDataEntity.slt, IndexedSubLedgerTransactionAttributes.ListBySystemIds, invSystemIds, Criterion.Operators.Match));
+            criteria.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, invSystemIds, Criterion.Operators.In));
 
             // A non-null empty matter array still becomes a criterion.
             if (MatterIds != null)
             {
-                criteria.Add(new Criterion(IndexedDataEntity.slt, IndexedSubLedgerTransactionAttributes.MatterId, MatterIds, Criterion.Operators.Match));
+                criteria.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId, MatterIds, Criterion.Operators.In));
             }
 
             // Explicit object ids take the place of the date range filter.
             if (ObjectIds != null)
             {
-                criteria.Add(new Criterion(IndexedDataEntity.slt, StandardAttributes.Id, ObjectIds.ToArray(), Criterion.Operators.Match));
+                criteria.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, ObjectIds.ToArray(), Criterion.Operators.In));
             }
             else
             {
-                AddDateRangeCriteria(criteria, IndexedDataEntity.slt, IndexedSubLedgerTransactionAttributes.Date);
+                AddDateRangeCriteria(criteria, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date);
             }
 
             if (criteria.IsEmpty)

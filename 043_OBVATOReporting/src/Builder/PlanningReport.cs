@@ -36,12 +36,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystem.Planning;
+            return (int)Classes.ReportSystemIds.PlanningList;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Attorney | ReportBuilderParams.Status;
+            return base.GetAvailableParams() | ReportBuilderParams.EmployeeChoice;
         }
         
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

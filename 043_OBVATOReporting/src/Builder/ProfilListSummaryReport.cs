@@ -40,7 +40,7 @@ namespace OBVATO.Reporting.Builder
             // A null RoleIds loads every role link; a non-null array, even an empty one, filters
             // with an In criterion.
             if (RoleIds != null)
-                status = col.Load(new Criterion(CoreLoginEntity.RoleLink, RoleLinkAttributes.None, RoleIds, Criterion.Operators.In));
+                status = col.Load(new Criterion(CoreLoginEntity.RoleLink, RoleLinkAttributes.RoleId, RoleIds, Criterion.Operators.In));
             else
                 status = col.Load();
             // On a failed load the empty list is returned rather than an error.

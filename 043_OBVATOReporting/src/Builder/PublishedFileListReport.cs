@@ -43,7 +43,7 @@ namespace OBVATO.Reporting.Builder
 
 		public override int GetReportSystemId()
 		{
-			return ReportDef.IdPublishedFileListReport;
+			return Classes.ReportSystemIds.PublishedFileList;
 		}
 
 		public override object FetchData(IJCProgress progress = null, System.Threading.CancellationToken? cancellationToken = null)

@@ -5,6 +5,7 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Search;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Licensing;
 using Stimulsoft.Report;
 using OBVATO.Utilities.Extensions;
@@ -39,12 +40,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
             {
-            return (int)StandardReportSystemIds.RecordedActivityDetails;
+            return (int)Classes.ReportSystemIds.RecordedActivity;
             }
 
         public override ReportBuilderParams GetAvailableParams()
             {
-            return base.GetAvailableParams() | ReportBuilderParams.IncludeMatter | ReportBuilderParams.PickDates | ReportBuilderParams.PickActors | ReportBuilderParams.ShowStaffLegends;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice | ReportBuilderParams.DateRange | ReportBuilderParams.EmployeeChoice;
             }
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
             {
@@ -62,20 +63,20 @@ namespace OBVATO.Reporting.Builder
             // entirely.
             if (this.TimeEntryObjectIds == null)
                 {
-                this.AddDateRangeCriteria(criteria, EventEntity.ActivityTime, ActivityTimeAttributes.Time);
+                this.AddDateRangeCriteria(criteria, EventEntity.ActivityTime, ActivityTimeAttributes.OccurredOn);
                 // The matter filter reaches time entries through their activity: only activities
                 // in the selected matters that the user is allowed to see are kept.
                 if (this.MatterIds != null)
                     {
                     var newMatters = new ActivityCollection(null);
                     var final_criteria = new Criteria();
-                    this.AddMatterCriteria(final_criteria, EventEntity.Activity, ActivityAttributes.Matter);
-                    ICriteria auth_criteria = BTMatter.GetAllowedMatterIdsCriteria(EventEntity.Activity, ActivityAttributes.Matter, Context);
+                    this.AddMatterCriteria(final_criteria, EventEntity.Activity, ActivityAttributes.MatterId);
+                    ICriteria auth_criteria = BTMatter.GetAllowedMatterIdsCriteria(EventEntity.Activity, ActivityAttributes.MatterId, Context);
                     newMatters.Query(new Enum[] { StandardAttributes.Id }, BTCriteria.JoinCriteria(final_criteria, auth_criteria), 0, 0);
                     if (newMatters.Any())
                         {
                         outlayRemove = newMatters.Select(x => x.Id).ToArray();
-                        criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, outlayRemove, Criterion.Operators.OrdinalIn));
+                        criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, outlayRemove, Criterion.Operators.In));
                         }
                     }
                 // With no date range and no matter filter, every time entry is loaded.
@@ -89,7 +90,7 @@ namespace OBVATO.Reporting.Builder
                 // An empty explicit list loads nothing, so the report then has no time rows.
                 if (this.TimeEntryObjectIds.Any())
                     {
-                    criteria.Add(new Criterion(EventEntity.ActivityTime, StandardAttributes.Id, TimeEntryObjectIds, Criterion.Operators.OrdinalIn));
+                    criteria.Add(new Criterion(EventEntity.ActivityTime, StandardAttributes.Id, TimeEntryObjectIds, Criterion.Operators.In));
                     data_time.Load(criteria);
                     }
                 }
@@ -104,11 +105,11 @@ namespace OBVATO.Reporting.Builder
             criteria = new Criteria();
             if (this.OutlayObjectIds == null)
                 {
-                this.AddDateRangeCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.Date);
-                this.AddMatterCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.Matter);
+                this.AddDateRangeCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime);
+                this.AddMatterCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
                 // Only added when there are ids to exclude.
                 if (ids.Any())
-                    criteria.Add(new Criterion(IndexedDataEntity.Activity, StandardAttributes.Id, ids, Criterion.Operators.OrdinalnotIn));
+                    criteria.Add(new Criterion(IndexedDataEntity.Activity, StandardAttributes.Id, ids, Criterion.Operators.NotIn));
 
                 var outlayTan = outlays.GetIds(StandardAttributes.Id, criteria, true);
                 outlayIds = outlayTan.ToArray();
@@ -122,7 +123,7 @@ namespace OBVATO.Reporting.Builder
                 {
                 var data_outlay = new ActivityCollection(this.Context);
                 data_outlay.Load(
-                    new Criterion(EventEntity.Activity, StandardAttributes.Id, outlayIds.ToArray(), Criterion.Operators.OrdinalIn));
+                    new Criterion(EventEntity.Activity, StandardAttributes.Id, outlayIds.ToArray(), Criterion.Operators.In));
                 if (data_outlay.Any())
                     result.AddRange(data_outlay.Select(x => new RpTimeStats(x)));
                 }

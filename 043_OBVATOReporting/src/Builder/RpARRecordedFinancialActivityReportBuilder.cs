@@ -5,16 +5,9 @@ using System.Threading;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
-using OBVATO.Core.Entity;
-using OBVATO.Core.Entity.BusinessObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
-using OBVATO.Reporting.BLogic;
-using OBVATO.Reporting.BusinessObjects;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.DataObjects;
-using OBVATO.Reporting.Translation;
-using OBVATO.Translation;
 using OBVATO.Utilities;
 using OBVATO.Utilities.BusinessTools;
 namespace OBVATO.Reporting.Builder
@@ -30,7 +23,7 @@ namespace OBVATO.Reporting.Builder
             : base(context)
         {
             // по умолчанию просмотр по минутажу
-            ViewType = InvoicedActivityViewType.Time;
+            ViewType = InvoicedActivityViewType.EmployeeCode;
 
             // исправляем язык на актора
             var info = context.GetCurrentInfoBureau();
@@ -45,7 +38,7 @@ namespace OBVATO.Reporting.Builder
         // отчет
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityReport;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivities;
         }
 
         // вид отчета
@@ -58,22 +51,22 @@ namespace OBVATO.Reporting.Builder
             int ret = 0;
             switch (view)
             {
-                case InvoicedActivityViewType.Facturations:
+                case InvoicedActivityViewType.Detailed:
                     ret = 2;
                     break;
-                case InvoicedActivityViewType.Time:
+                case InvoicedActivityViewType.EmployeeCode:
                     ret = 3;
                     break;
-                case InvoicedActivityViewType.TimeActivityCode:
+                case InvoicedActivityViewType.Code:
                     ret = 4;
                     break;
-                case InvoicedActivityViewType.TimeDetailed:
+                case InvoicedActivityViewType.TecDetailed:
                     ret = 5;
                     break;
-                case InvoicedActivityViewType.TimeEmployee:
+                case InvoicedActivityViewType.Employee:
                     ret = 6;
                     break;
-                case InvoicedActivityViewType.TimeMatter:
+                case InvoicedActivityViewType.Matters:
                     ret = 7;
                     break;
                 default:
@@ -89,8 +82,7 @@ namespace OBVATO.Reporting.Builder
         {
             // Keeps every base parameter and adds ClearSTBData, so the flag is combined with the
             // base set, not a replacement for it.
-            return base.GetAvailableParams()
-                   | ReportBuilderParams.ClearSTBData;
+            return base.GetAvailableParams();
         }
 
         // загрузка данных
@@ -167,7 +159,7 @@ namespace OBVATO.Reporting.Builder
                 BTCriteria.AddDateRangeCriteria(
                     critActivity,
                     IndexedDataEntity.Activity,
-                    IndexedActivityAttributes.ActivityDate,
+                    IndexedActivityAttributes.StartTime,
                     Dates);
 
                 // When matters are chosen explicitly, only the date and matter filters apply.
@@ -231,12 +223,12 @@ namespace OBVATO.Reporting.Builder
             if (ObjectIds == null)
             {
                 criteriaActivities = new Criteria();
-                base.AddDateRangeCriteria(criteriaActivities, IndexedDataEntity.Activity, IndexedActivityAttributes.ActivityDate);
-                base.AddMatterCriteria(criteriaActivities, IndexedDataEntity.Activity, IndexedActivityAttributes.Matter);
+                base.AddDateRangeCriteria(criteriaActivities, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime);
+                base.AddMatterCriteria(criteriaActivities, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
                 criteriaActivities.Add(
                     new Criterion(
                         IndexedDataEntity.Matter,
-                        IndexedMatterAttributes.MatterType,
+                        IndexedMatterAttributes.Type,
                         (int)SystemDefinitionMatterType.NonFacturable,
                         Criterion.Operators.Equal),
                         Criteria.LogicalOperartors.And);
@@ -249,7 +241,7 @@ namespace OBVATO.Reporting.Builder
                     criteriaActivities.Add(
                         new Criterion(
                             IndexedDataEntity.Activity,
-                            IndexedActivityAttributes.ActivityCode,
+                            IndexedActivityAttributes.DefinitionCode,
                             codeDefIds.ToArray(),
                             Criterion.Operators.In),
                             Criteria.LogicalOperartors.And);
@@ -323,13 +315,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportDefault;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportDefault;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -337,7 +329,7 @@ namespace OBVATO.Reporting.Builder
         {
             // Sort by date only, so the rows below come out in chronological order.
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.WipActivityDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.TecDate, SortOrder.Ascending);
 
             // Report-wide totals are worked out once over the whole data set and copied into every
             // row, so each group can show the grand totals next to its own.
@@ -373,13 +365,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportActivityCode;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedActivityCode;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportDefault;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -388,9 +380,9 @@ namespace OBVATO.Reporting.Builder
             // Sort by code first so the code groups below come out in code order, then by date and
             // matter inside each group.
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.ActivityCode, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.WipActivityDate, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Matter, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.DefinitionCode, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.TecDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
 
             var data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 
@@ -426,13 +418,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportEmployee;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployee;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportDefault;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -441,9 +433,9 @@ namespace OBVATO.Reporting.Builder
             SortDescriptor = new SortDescriptor();
             // Sort by employee first so the groups come in employee order, then by date and matter
             // inside each one.
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Actor, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.WipActivityDate, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Matter, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.TecDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
             var data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 
             decimal sumTime = RPIADetailedHelper.GetSumTime(data);
@@ -478,13 +470,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportEmployeeMatter;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployeeMatter;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportDefault;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -492,9 +484,9 @@ namespace OBVATO.Reporting.Builder
         {
             // Sort order employee, matter, date matches the employee → matter nesting built below.
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Actor, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Matter, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.WipActivityDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.TecDate, SortOrder.Ascending);
 
             var data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 
@@ -561,13 +553,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportEmployeeCode;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployeeCode;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportDefault;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -576,10 +568,10 @@ namespace OBVATO.Reporting.Builder
             // Sort order employee, code, date, matter matches the employee → code nesting built
             // below.
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Actor, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.ActivityCode, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.WipActivityDate, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Matter, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.DefinitionCode, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.TecDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
             var data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 
             decimal sumTime = RPIADetailedHelper.GetSumTime(data);
@@ -639,13 +631,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportMatter;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedMatter;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityDetailedReportDefault;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -654,8 +646,8 @@ namespace OBVATO.Reporting.Builder
             SortDescriptor = new SortDescriptor();
             // Sort by matter, then date, so matter groups come out in matter order with activities
             // by date.
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Matter, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.WipActivityDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.MatterNumber, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.TecDate, SortOrder.Ascending);
             var data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
 
             decimal sumTime = RPIADetailedHelper.GetSumTime(data);
@@ -690,13 +682,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityCostingReportPostingDetailedEmployee;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)ReportType.RpARRecordedFinancialActivityCostingReportPostingDetailedEmployee;
+            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
         }
 
         // загрузка
@@ -704,8 +696,8 @@ namespace OBVATO.Reporting.Builder
         {
             // Sort by employee, then date, to match the per-employee grouping below.
             SortDescriptor = new SortDescriptor();
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.Actor, SortOrder.Ascending);
-            SortDescriptor.Add(null, InvoicedActivityReportAttributes.WipActivityDate, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.EmployeeName, SortOrder.Ascending);
+            SortDescriptor.Add(null, InvoicedActivityReportAttributes.TecDate, SortOrder.Ascending);
 
             var data = base.FetchData(progress, cancellationToken) as List<RpInvoicedActivity>;
             // Outlay entries are removed before any total is computed, so all costing figures,

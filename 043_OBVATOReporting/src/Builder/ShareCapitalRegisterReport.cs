@@ -32,7 +32,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId() => 514;
 
-        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.LanguageCode | ReportBuilderParams.StandardFilters | ReportBuilderParams.MatterIds;
+        public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = default(CancellationToken?))
         {
@@ -47,7 +47,7 @@ namespace OBVATO.Reporting.Builder
                 // The operation-type filter is only added when capital operations are defined;
                 // otherwise every transaction of the corporation is loaded.
                 if (actionCapIdx.Count>0)
-                    criteria.Add(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.OperationType, actionCapIdx.ToArray(), Criterion.Operators.InList));
+                    criteria.Add(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation, actionCapIdx.ToArray(), Criterion.Operators.InList));
 
                 if (trans.Load(criteria) == Status.Ok && trans.Count() > 0)
                 {
@@ -56,7 +56,7 @@ namespace OBVATO.Reporting.Builder
                     var accounts = new ShareAccountCollection(Context);
                     // Accounts are loaded for every category at once, then split per category
                     // below.
-                    accounts.Load(new Criterion(CorporateEntities.ShareAccount, ShareAccountAttributes.CategoryId, categories.Select(x => x.Id).ToArray(), Criterion.Operators.InList));
+                    accounts.Load(new Criterion(CorporateEntities.ShareAccount, ShareAccountAttributes.ShareCategoryId, categories.Select(x => x.Id).ToArray(), Criterion.Operators.InList));
                     // Categories are listed by full name, which sets the order of the register.
                     foreach (var categ in categories.OrderBy(x => x.FullName))
                     {

@@ -17,7 +17,6 @@ using OBVATO.Core.Types;
 using OBVATO.Core.Utils;
 using OBVATO.Core.Value;
 using OBVATO.Reporting.BusinessTools;
-using OBVATO.Reporting.Serialization;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Compare;
 using OBVATO.Utilities.Extensions;
@@ -50,7 +49,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Single | ReportBuilderParams.Matter | ReportBuilderParams.Language;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

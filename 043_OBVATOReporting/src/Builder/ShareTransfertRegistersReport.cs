@@ -28,14 +28,13 @@ namespace OBVATO.Reporting.Builder
         }
         public override int GetReportSystemId()
         {
-            return (int)JCReportingSystemId.ShareTransfertRegisters;
+            return (int)Classes.ReportSystemIds.ShareTransfertRegistersReport;
         }
         public override ReportBuilderParams GetAvailableParams()
         {
             return base.GetAvailableParams()
-                | ReportBuilderParams.MatterId
-                | ReportBuilderParams.Dates
-                | ReportBuilderParams.CorpoId;
+                | ReportBuilderParams.MatterChoice
+                | ReportBuilderParams.DateRange;
         }
         public override object FetchData(OBVATO.Core.Types.IJCProgress progress = null, CancellationToken? cancellationToken = null)
         {

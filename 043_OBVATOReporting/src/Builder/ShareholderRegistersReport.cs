@@ -44,7 +44,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Single | ReportBuilderParams.Matter | ReportBuilderParams.Language;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

@@ -34,7 +34,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystem.Soquij;
+            return (int)Classes.ReportSystemIds.Soquij;
         }
         
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

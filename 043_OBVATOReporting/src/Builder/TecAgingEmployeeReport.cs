@@ -45,7 +45,7 @@ namespace OBVATO.Reporting.Builder
 
 		#region --- IReportBuilder Members ---
 		public override int GetReportSystemId() {
-			return (int)SystemReports.TecEmployeeAgingReport;
+			return (int)Classes.ReportSystemIds.ARTecAgingEmployee;
 		}
 
 		/// <summary>
@@ -57,8 +57,8 @@ namespace OBVATO.Reporting.Builder
 
 			int result = 0;
 			switch (reportViewType) {
-				case TECAgingReportType.ActivityEmployeeRecoveryDetail: result = (int)SystemViews.TEC_Matter_Activity_Employee_Recovery_Detail; break;
-				case TECAgingReportType.ActivityEmployeeInProgressDetail: result = (int)SystemViews.TEC_Matter_Activity_Employee_In_Progress_Detail; break;
+				case TECAgingReportType.EmployeeCode: result = (int)ReportViewSystemType.TEC_Matter_Activity_Employee_Recovery_Detail; break;
+				case TECAgingReportType.EmployeeMatter: result = (int)ReportViewSystemType.TEC_Matter_Activity_Employee_In_Progress_Detail; break;
 				default:
 					result = 0;
 					break;
@@ -68,7 +68,7 @@ namespace OBVATO.Reporting.Builder
 		}
 
 		public override ReportBuilderParams GetAvailableParams() {
-			return base.GetAvailableParams() | ReportBuilderParams.To | ReportBuilderParams.MatterSelector | ReportBuilderParams.Summary;
+			return base.GetAvailableParams() | ReportBuilderParams.DateEnd | ReportBuilderParams.MatterChoice;
 		}
 
 		public override object FetchData(IJCProgress progress = null, System.Threading.CancellationToken? cancellationToken = default) {
@@ -94,7 +94,7 @@ namespace OBVATO.Reporting.Builder
 
 			var report = new TECAgingReport(Context) {
 				LimitDate = Dates.End,
-				ReportType = TECAgingReportType.ActivityEmployeeInProgressDetail
+				ReportType = TECAgingReportType.EmployeeMatter
 			};
 
 			var extraCriteria = new Criteria();
@@ -104,9 +104,9 @@ namespace OBVATO.Reporting.Builder
 
 			// Activity ids take priority. When any are given, the matter filter is ignored.
 			if (this.ActivityIds != null && this.ActivityIds.Length > 0) {
-				extraCriteria.Add(new Criterion(Entity.Activity, StandardAttributes.ID, this.ActivityIds.ToArray()), Criteria.LogicalOperartors.And);
+				extraCriteria.Add(new Criterion(EventEntity.Activity, StandardAttributes.ID, this.ActivityIds.ToArray()), Criteria.LogicalOperartors.And);
 			} else if (MatterIds != null && MatterIds.Length > 0) {
-				extraCriteria.Add(new Criterion(Entity.Matter, StandardAttributes.ID, MatterIds), Criteria.LogicalOperartors.And);
+				extraCriteria.Add(new Criterion(MatterEntity.Matter, StandardAttributes.ID, MatterIds), Criteria.LogicalOperartors.And);
 			}
 
 			// The caller's criteria are combined with the module's own restriction for this report
@@ -115,10 +115,10 @@ namespace OBVATO.Reporting.Builder
 
 			// Results are paged 1000 rows at a time. A fresh TECAgingReport is made for each page
 			// so rows from earlier pages do not carry over.
-			var results = report.QueryCount(fullCriteria).Paginate((offset, limit) => {
+			var results = EnumerableHelper.Paginate(report.QueryCount(fullCriteria), (offset, limit) => {
 				report = new TECAgingReport(Context) {
 					LimitDate = Dates.End,
-					ReportType = TECAgingReportType.ActivityEmployeeInProgressDetail
+					ReportType = TECAgingReportType.EmployeeMatter
 				};
 				report.Load(fullCriteria, (int)offset, (int)limit);
 

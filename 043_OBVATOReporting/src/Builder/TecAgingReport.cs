@@ -7,7 +7,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
-using OBVATO.ValriRio.Fields.Types;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
@@ -43,7 +42,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemEnum.TecAgingReport;
+            return (int)Classes.ReportSystemIds.ARTecAging;
         }
 
         /// <summary>
@@ -56,19 +55,19 @@ namespace OBVATO.Reporting.Builder
             int viewSystemId;
             switch (viewType)
             {
-                case TECAgingReportType.MatterAging:
-                case TECAgingReportType.Attorney:
-                case TECAgingReportType.ExAttorney:
-                    viewSystemId = (int)ReportSystemEnum.AttorneyMatterAgingReport;
+                case TECAgingReportType.Matter:
+                case TECAgingReportType.ERC:
+                case TECAgingReportType.ERD:
+                    viewSystemId = (int)ReportViewSystemType.AttorneyMatterAgingReport;
                     break;
-                case TECAgingReportType.MatterAgingWithValue:
-                    viewSystemId = (int)ReportSystemEnum.MatterAgingWithValueReport;
+                case TECAgingReportType.Client:
+                    viewSystemId = (int)ReportViewSystemType.MatterAgingWithValueReport;
                     break;
-                case TECAgingReportType.CreditLimit:
-                    viewSystemId = (int)ReportSystemEnum.CreditLimitReport;
+                case TECAgingReportType.Employee:
+                    viewSystemId = (int)ReportViewSystemType.CreditLimitReport;
                     break;
-                case TECAgingReportType.DisbursementWithCreditLimit:
-                    viewSystemId = (int)ReportSystemEnum.MatterAgingReport;
+                case TECAgingReportType.EmployeeMatter:
+                    viewSystemId = (int)ReportViewSystemType.MatterAgingReport;
                     break;
                 default:
                     viewSystemId = 0;
@@ -83,7 +82,7 @@ namespace OBVATO.Reporting.Builder
         /// </summary>
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.HasMatterFilter | ReportBuilderParams.HasDateFilter | ReportBuilderParams.SupportSharedActivityFilter;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice | ReportBuilderParams.DateRange;
         }
 
         /// <summary>
@@ -120,7 +119,7 @@ namespace OBVATO.Reporting.Builder
             // Aging is computed up to the end of the selected range, and the receivables below use
             // the same limit date.
             report.LimitDate = Dates.End;
-            report.ReportType = TECAgingReportType.MatterAging;
+            report.ReportType = TECAgingReportType.Matter;
 
             var baseRestriction = new Criteria();
 
@@ -197,7 +196,7 @@ namespace OBVATO.Reporting.Builder
                 // Client and trust transaction types are both included in the receivables summary.
                 transactionTypes.AddRange(BTSubLedgerTransaction.ClientTransactionTypes);
                 transactionTypes.AddRange(BTSubLedgerTransaction.TrustTransactionTypes);
-               arcriteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransactionTypeId, transactionTypes.Select(x => (int)x).ToArray(), Criterion.Operators.In));
+               arcriteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, transactionTypes.Select(x => (int)x).ToArray(), Criterion.Operators.In));
                 arcriteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId, matterBatch.ToArray(), Criterion.Operators.In));
                 summary.Load(arcriteria);
                 foreach (var reportItem in summary)

@@ -47,18 +47,18 @@ namespace OBVATO.Reporting.Builder
             TECAgingReportType tECAgingReportType = (TECAgingReportType)viewTypeId;
             int result = 0;
             switch (tECAgingReportType) {
-                case TECAgingReportType.Aging:
-                case TECAgingReportType.UnBillable:
-                case TECAgingReportType.ByClient:
+                case TECAgingReportType.Matter:
+                case TECAgingReportType.EmployeeCode:
+                case TECAgingReportType.Client:
                     result = 7;
                     break;
-                case TECAgingReportType.Detail:
+                case TECAgingReportType.Employee:
                     result = 12;
                     break;
-                case TECAgingReportType.AgingDetail:
+                case TECAgingReportType.EmployeeMatter:
                     result = 11;
                     break;
-                case TECAgingReportType.Classification:
+                case TECAgingReportType.ERC:
                     result = 10;
                     break;
             }
@@ -67,7 +67,7 @@ namespace OBVATO.Reporting.Builder
         }
 
         public override ReportBuilderParams GetAvailableParams() {
-            return base.GetAvailableParams() | ReportBuilderParams.ActivityIds | ReportBuilderParams.TECAgingReportCriteria | ReportBuilderParams.ReportSubTotalCriteria;
+            return base.GetAvailableParams();
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null) {
@@ -92,9 +92,9 @@ namespace OBVATO.Reporting.Builder
                 criteria.Add(new Criterion(IndexedDataEntity.Activity, StandardAttributes.Id, ActivityIds, Criterion.Operators.In, null));
             }
             else if (MatterIds == null || MatterIds.Length == 0) {
-                AddMatterCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.DateTime);
+                AddMatterCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
                 if (Dates.Start.HasValue) {
-                    BTCriteria.AddDateRangeCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.PeriodDate, new DateRange(Dates.Start, null));
+                    BTCriteria.AddDateRangeCriteria(criteria, IndexedDataEntity.Activity, IndexedActivityAttributes.TecDate, new DateRange(Dates.Start, null));
                 }
             }
             else {
@@ -110,13 +110,13 @@ namespace OBVATO.Reporting.Builder
             ICriteria[] criterias = new ICriteria[3]
             {
                 criteria,
-               new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Chargeable, false),
-                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Provisional, false)
+               new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsFacturable, false),
+                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsOutlay, false)
             };
             criteria2 = BTCriteria.JoinCriteria(criterias);
             // Each pass ages work up to Dates.End only; the start date, when set, is applied as a
             // period-date filter in the base criteria instead.
-            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Aging, Dates.End, Context, null, null, null, criteria2);
+            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Matter, Dates.End, Context, null, null, null, criteria2);
             // Matters are loaded in bulk before the loop so that GetMatter finds them in the
             // dictionary instead of creating each matter one at a time.
             PreLoadMatter(tECAgingReport.Select((TECAgingReportItem x) => x.MatterId), dictionary);
@@ -135,11 +135,11 @@ namespace OBVATO.Reporting.Builder
             criterias = new ICriteria[3]
             {
                 criteria,
-                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Chargeable, true),
-                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Provisional, false)
+                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsFacturable, true),
+                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsOutlay, false)
             };
             criteria2 = BTCriteria.JoinCriteria(criterias);
-            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Aging, Dates.End, Context, null, null, null, criteria2);
+            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Matter, Dates.End, Context, null, null, null, criteria2);
             PreLoadMatter(tECAgingReport.Select((TECAgingReportItem x) => x.MatterId), dictionary);
             foreach (TECAgingReportItem item2 in tECAgingReport) {
                 matter = GetMatter(item2.MatterId, dictionary);
@@ -154,11 +154,11 @@ namespace OBVATO.Reporting.Builder
             criterias = new ICriteria[3]
             {
                 criteria,
-                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Chargeable, false),
-                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Provisional, true)
+                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsFacturable, false),
+                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsOutlay, true)
             };
             criteria2 = BTCriteria.JoinCriteria(criterias);
-            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Aging, Dates.End, Context, null, null, null, criteria2);
+            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Matter, Dates.End, Context, null, null, null, criteria2);
             PreLoadMatter(tECAgingReport.Select((TECAgingReportItem x) => x.MatterId), dictionary);
             foreach (TECAgingReportItem item3 in tECAgingReport) {
                 matter = GetMatter(item3.MatterId, dictionary);
@@ -173,11 +173,11 @@ namespace OBVATO.Reporting.Builder
             criterias = new ICriteria[3]
             {
                 criteria,
-                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Chargeable, true),
-                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Provisional, true)
+                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsFacturable, true),
+                new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsOutlay, true)
             };
             criteria2 = BTCriteria.JoinCriteria(criterias);
-            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Aging, Dates.End, Context, null, null, null, criteria2);
+            tECAgingReport = BTTEC.GetTECAgingReport(TECAgingReportType.Matter, Dates.End, Context, null, null, null, criteria2);
             PreLoadMatter(tECAgingReport.Select((TECAgingReportItem x) => x.MatterId), dictionary);
             foreach (TECAgingReportItem item4 in tECAgingReport) {
                 matter = GetMatter(item4.MatterId, dictionary);
@@ -202,7 +202,7 @@ namespace OBVATO.Reporting.Builder
                     List<SubLedgerTransactionType> list2 = new List<SubLedgerTransactionType>();
                     list2.AddRange(BTSubLedgerTransaction.ClientTransactionTypes);
                     list2.AddRange(BTSubLedgerTransaction.TrustTransactionTypes);
-                    criteria3.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Type, list2.Select((SubLedgerTransactionType x) => (int)x).ToArray(), Criterion.Operators.In, null));
+                    criteria3.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, list2.Select((SubLedgerTransactionType x) => (int)x).ToArray(), Criterion.Operators.In, null));
                     criteria3.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId, item5.ToArray(), Criterion.Operators.In, null));
                     aRSummaryReport.Load(criteria3);
                     foreach (ARSummaryReportItem item6 in aRSummaryReport) {
@@ -329,7 +329,33 @@ namespace OBVATO.Reporting.Builder
         }
 
         public override ReportBuilderParams GetAvailableParams() {
-            return base.GetAvailableParams() | ReportBuilderParams.ActivityIds | ReportBuilderParams.TECAgingReportCriteria | ReportBuilderParams.ReportSubTotalCriteria;
+            return base.GetAvailableParams();
+        }
+
+        /// <summary>
+        /// The client and trust transactions of the period paid or received in cash, for the chosen
+        /// matters, by date then id: the client account lines first, then the trust ones.
+        /// </summary>
+        public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null) {
+            if (string.IsNullOrEmpty(SubTitle))
+                SubTitle = GetDatesString();
+
+            var criteria = new Criteria();
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransMode, SubLedgerTransactionMode.Cash, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType,
+                BTSubLedgerTransaction.ClientTransactionTypes.Concat(BTSubLedgerTransaction.TrustTransactionTypes).Distinct().ToArray(), Criterion.Operators.In), Criteria.LogicalOperartors.And);
+            AddDateRangeCriteria(criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate);
+            AddMatterCriteria(criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
+
+            var transactions = new SubLedgerTransactionCollection(Context);
+            transactions.Load(criteria);
+
+            var result = new List<RpARCashTrans>();
+            foreach (var trans in transactions.OfType<ClientTransaction>().OrderBy(x => x.TransDate).ThenBy(x => x.Id))
+                result.Add(new RpARCashTrans(trans));
+            foreach (var trans in transactions.OfType<TrustTransaction>().OrderBy(x => x.TransDate).ThenBy(x => x.Id))
+                result.Add(new RpARCashTrans(trans));
+            return result;
         }
 
         public override long GetCount() {

@@ -28,7 +28,7 @@ namespace OBVATO.Reporting.Builder
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.MatterFilters | ReportBuilderParams.DateRange | ReportBuilderParams.AllowMulti;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice | ReportBuilderParams.DateRange;
         }
 
         public override int GetReportSystemId()
@@ -55,7 +55,7 @@ namespace OBVATO.Reporting.Builder
             // only through AddMatterCriteria and the null checks.
             var matters = MatterIds;
 
-            var criteria = BTMatter.GetAllowedMatterIdsCriteria(IndexedDataEntity.IndexedMatter, StandardAttributes.Id, UserContext);
+            var criteria = BTMatter.GetAllowedMatterIdsCriteria(IndexedDataEntity.Matter, StandardAttributes.Id, UserContext);
             criteria = BTMatter.BuildIndexedMatterExcludeTypeCriteria(criteria, Context, new int[] { 18, 23, 14, 22, 16, 17, 19 });
 
             // An explicit matter filter narrows the allowed set and never widens it. The
@@ -63,7 +63,7 @@ namespace OBVATO.Reporting.Builder
             if (this.MatterIds != null)
             {
                 var mtc = new Criteria();
-                AddMatterCriteria(mtc, IndexedDataEntity.IndexedMatter, StandardAttributes.Id);
+                AddMatterCriteria(mtc, IndexedDataEntity.Matter, StandardAttributes.Id);
                 criteria = BTCriteria.JoinCriteria(criteria, mtc);
             }
 
@@ -96,10 +96,10 @@ namespace OBVATO.Reporting.Builder
                     // The opening balance is taken at the day before Start, so work dated on Start
                     // itself counts as recorded in the period and not in the opening balance.
                     accbeg.LimitDate = Dates.Start.Value.AddDays(-1);
-                    accbeg.ReportType = TECAgingReportType.CumulativeDetails;
+                    accbeg.ReportType = TECAgingReportType.Matter;
 
                     qCriteria = new Criteria();
-                    AddMatterCriteria(qCriteria, IndexedDataEntity.IndexedMatter, StandardAttributes.Id);
+                    AddMatterCriteria(qCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
 
                     accbeg.Load(qCriteria);
 
@@ -115,10 +115,10 @@ namespace OBVATO.Reporting.Builder
                 // Get the end point
                 var accend = new TECAgingReport(Context);
                 accend.LimitDate = Dates.End;
-                accend.ReportType = TECAgingReportType.CumulativeDetails;
+                accend.ReportType = TECAgingReportType.Matter;
 
                 qCriteria = new Criteria();
-                AddMatterCriteria(qCriteria, IndexedDataEntity.IndexedMatter, StandardAttributes.Id);
+                AddMatterCriteria(qCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
 
                 accend.Load(qCriteria);
 
@@ -141,8 +141,8 @@ namespace OBVATO.Reporting.Builder
                 // The activity-level TEC criteria are bounded only by End. Start comes in through
                 // the date range criteria on the activity date.
                 qCriteria.Add(BTActivity.GetTECIndexedActitiyAdditionalCriteria(null, Dates.End, Context, false, true));
-                AddMatterCriteria(qCriteria, IndexedDataEntity.IndexedMatter, StandardAttributes.Id);
-                AddDateRangeCriteria(qCriteria, IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Date);
+                AddMatterCriteria(qCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
+                AddDateRangeCriteria(qCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime);
 
                 var recorded = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, Context, null, null, null, qCriteria, null, 0, 0);
                 if (recorded != null)
@@ -158,10 +158,10 @@ namespace OBVATO.Reporting.Builder
 
                 // Get the invoiced TEC in the period
                 qCriteria = new Criteria();
-                AddMatterCriteria(qCriteria, IndexedDataEntity.IndexedMatter, StandardAttributes.Id);
+                AddMatterCriteria(qCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                 // Invoiced work is dated by its ledger transaction, not by the activity, so work
                 // done before Start and billed within the period is counted here.
-                AddDateRangeCriteria(qCriteria, IndexedDataEntity.IndexedSubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date);
+                AddDateRangeCriteria(qCriteria, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date);
 
                 // The second argument is true here and false for recorded work above, and this is
                 // the only thing that differs between the two lists.
@@ -182,9 +182,9 @@ namespace OBVATO.Reporting.Builder
                 if (acccol != null && acccol.Any())
                 {
                     qCriteria = new Criteria();
-                    AddMatterCriteria(qCriteria, IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Matter);
-                    qCriteria.Add(new Criterion(IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Definition, acccol.ToArray(), Criterion.Operators.In));
-                    AddDateRangeCriteria(qCriteria, IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Date);
+                    AddMatterCriteria(qCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
+                    qCriteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.DefinitionId, acccol.ToArray(), Criterion.Operators.In));
+                    AddDateRangeCriteria(qCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime);
 
                     var iactds = new IndexedActivityCollection(Context);
                     iactds.Load(qCriteria);
@@ -203,9 +203,9 @@ namespace OBVATO.Reporting.Builder
                 if (doubtfuls != null && doubtfuls.Any())
                 {
                     qCriteria = new Criteria();
-                    AddMatterCriteria(qCriteria, IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Matter);
-                    qCriteria.Add(new Criterion(IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Definition, doubtfuls.ToArray(), Criterion.Operators.In));
-                    AddDateRangeCriteria(qCriteria, IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.Date);
+                    AddMatterCriteria(qCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId);
+                    qCriteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.DefinitionId, doubtfuls.ToArray(), Criterion.Operators.In));
+                    AddDateRangeCriteria(qCriteria, IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime);
 
                     var iactds = new IndexedActivityCollection(Context);
                     iactds.Load(qCriteria);
@@ -242,7 +242,7 @@ namespace OBVATO.Reporting.Builder
                             {
                                 // Get previous accounting for this flat rate invoice
                                 var iacts = new IndexedActivityCollection(Context);
-                                iacts.Load(new Criterion(IndexedDataEntity.IndexedActivity, IndexedActivityAttributes.InvoiceId, iact.Id));
+                                iacts.Load(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.InvoiceId, iact.Id));
 
                                 // Between current TEC and previously invoiced for lumpsum invoice compute
                                 var varf = GetVariation(firstact.MatterId, variations);
@@ -271,9 +271,9 @@ namespace OBVATO.Reporting.Builder
                     qCriteria = new Criteria();
                     // This runs only inside the doubtful-accounts branch, so credit entries are
                     // taken back out only when write-off definitions exist and have been added in.
-                    AddMatterCriteria(qCriteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Matter);
-                    AddDateRangeCriteria(qCriteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Date);
-                    qCriteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Type, SubLedgerTransactionType.Credit));
+                    AddMatterCriteria(qCriteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
+                    AddDateRangeCriteria(qCriteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate);
+                    qCriteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, SubLedgerTransactionType.Credit));
                     qCriteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.PricingModeSystemId, new int[] { PricingModeIds.FlatRate, PricingModeIds.LegalAid }, Criterion.Operators.In));
 
                     var iscreds = new SubLedgerTransactionCollection(this.Context);
@@ -287,7 +287,7 @@ namespace OBVATO.Reporting.Builder
                         var iacts = new IndexedActivityCollection(Context);
                         // InvoicedActivities is read from the credit entry itself, so only the
                         // activities reversed by that credit are reloaded and taken back out.
-                        iacts.Load(new Criterion(IndexedDataEntity.IndexedActivity, StandardAttributes.Id, iscred.InvoicedActivities.Select(x => x.Id).ToArray(), Criterion.Operators.In));
+                        iacts.Load(new Criterion(IndexedDataEntity.Activity, StandardAttributes.Id, iscred.InvoicedActivities.Select(x => x.Id).ToArray(), Criterion.Operators.In));
 
                         // Remove those layouts
                         var.AdjustFee -= iacts.OfType<IndexedActivity>().Sum(x => x.Honoraires ?? 0);

@@ -36,7 +36,7 @@ namespace OBVATO.Reporting.Builder
 		public override int GetReportSystemId()
 		{
 
-			return (int)FolderId.Report;
+			return OBVATO.Classes.ReportSystemIds.TimeLog;
 
 		}
 
@@ -44,25 +44,25 @@ namespace OBVATO.Reporting.Builder
 		{
 
 			// The view type id is read as a TECAgingReportType; any other value maps to
-			// ViewId.UnKnown.
+			// ReportViewSystemType.None.
 			TECAgingReportType tecAgingReportType = (TECAgingReportType)viewTypeId;
 			int result = 0;
 			switch (tecAgingReportType)
 			{
-				case TECAgingReportType.ByBudgetUnit:
-					result = (int)ViewId.ReportTECByBudgetUnit;
+				case TECAgingReportType.EmployeeCode:
+					result = (int)ReportViewSystemType.ReportTECByBudgetUnit;
 					break;
-				case TECAgingReportType.ByFileAging:
-					result = (int)ViewId.ReportTECByFileAging;
+				case TECAgingReportType.Client:
+					result = (int)ReportViewSystemType.ReportTECByFileAging;
 					break;
-				case TECAgingReportType.ByMatter:
-					result = (int)ViewId.ReportTECByMatter;
+				case TECAgingReportType.Matter:
+					result = (int)ReportViewSystemType.ReportTECByMatter;
 					break;
-				case TECAgingReportType.ByUser:
-					result = (int)ViewId.ReportTECByUser;
+				case TECAgingReportType.Employee:
+					result = (int)ReportViewSystemType.ReportTECByUser;
 					break;
 				default:
-					result = (int)ViewId.UnKnown;
+					result = (int)ReportViewSystemType.None;
 					break;
 			}
 
@@ -124,7 +124,7 @@ namespace OBVATO.Reporting.Builder
 
 		public override ReportBuilderParams GetAvailableParams()
 		{
-			return base.GetAvailableParams() | ReportBuilderParams.AcceptsActivities | ReportBuilderParams.AcceptsTECCheckers;
+			return base.GetAvailableParams();
 		}
 
 		public override object FetchData(IJCProgress progress = null, System.Threading.CancellationToken? cancellationToken = null)
@@ -152,7 +152,7 @@ namespace OBVATO.Reporting.Builder
 			// Gestion des dates de début/fin
 			if (MinDate.HasValue == true)
 			{
-				criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.OccurredOn, MinDate.Value, Criterion.Operators.GreaterOrEqualTo, null), Criteria.LogicalOperartors.And);
+				criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.OccurredOn, MinDate.Value, Criterion.Operators.GreaterThanOrEqual, null), Criteria.LogicalOperartors.And);
 			}
 
 			if (MaxDate.HasValue == true)

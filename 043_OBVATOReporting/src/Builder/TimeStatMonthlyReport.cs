@@ -26,11 +26,11 @@ namespace OBVATO.Reporting.Builder
             }
         public override int GetReportSystemId()
             {
-            return (int)StandardReportSystemIds.TimeStatsMonthly;
+            return (int)Classes.ReportSystemIds.TimeStatsMonthly;
             }
         public override int GetParentSystemId()
             {
-            return (int)StandardReportSystemIds.TimeStats;
+            return (int)Classes.ReportSystemIds.TimeStats;
             }
         /// <summary>
         /// ajoute un enregistement à la totalisation

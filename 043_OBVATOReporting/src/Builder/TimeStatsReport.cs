@@ -5,6 +5,7 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Search;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Licensing;
 using Stimulsoft.Report;
 using OBVATO.Utilities.Extensions;
@@ -39,12 +40,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
             {
-            return (int)StandardReportSystemIds.TimeStats;
+            return (int)Classes.ReportSystemIds.TimeStats;
             }
 
         public override ReportBuilderParams GetAvailableParams()
             {
-            return base.GetAvailableParams() | ReportBuilderParams.IncludeMatter | ReportBuilderParams.PickDates | ReportBuilderParams.PickActors | ReportBuilderParams.ShowStaffLegends;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice | ReportBuilderParams.DateRange | ReportBuilderParams.EmployeeChoice;
             }
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
             {
@@ -57,7 +58,7 @@ namespace OBVATO.Reporting.Builder
 
 
             var criteria = new Criteria();
-            AddDateRangeCriteria(criteria, EventEntity.ActivityTime, ActivityTimeAttributes.Time);
+            AddDateRangeCriteria(criteria, EventEntity.ActivityTime, ActivityTimeAttributes.OccurredOn);
             AddMatterCriteria(criteria, IndexedDataEntity.Matter, StandardAttributes.Id);
             // Requires a time entry id so only rows carrying a time entry are totalled.
             criteria.Add(new Criterion(EventEntity.ActivityTime, StandardAttributes.Id, null, Criterion.Operators.NotEqual));
@@ -70,12 +71,12 @@ namespace OBVATO.Reporting.Builder
             // the first empty page.
             int limit = 4995;
             int i = 0;
-            var res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Consolidated, false, this.Context, sorts, null, null, criteria, null, limit, i);
+            var res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Matters, false, this.Context, sorts, null, null, criteria, null, limit, i);
             while(res.Count > 0)
                 {
                 res.ForEach(x=>AddData(x, invoicedActivities));
                 i += limit;
-                res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Consolidated, false, this.Context, sorts, null, null, criteria, null, limit, i);
+                res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Matters, false, this.Context, sorts, null, null, criteria, null, limit, i);
                 }
             // si un staff intéressé est demandé, on filtre
             var actors = this.GetActorIds();

@@ -27,11 +27,11 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
             {
-            return (int)StandardReportSystemIds.TimeStatsWeekly;
+            return (int)Classes.ReportSystemIds.TimeStatsWeekly;
             }
         public override int GetParentSystemId()
             {
-            return (int)StandardReportSystemIds.TimeStats;
+            return (int)Classes.ReportSystemIds.TimeStats;
             }
         /// <summary>
         /// ajoute un enregistement à la totalisation

@@ -1,4 +1,5 @@
 using OBVATO.Classes;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
@@ -74,7 +75,7 @@ namespace OBVATO.Reporting.Builder
 
             GLTransactionCollection trans = new GLTransactionCollection(Context);
             Criteria crit = new Criteria();
-            crit.Add(new Criterion(LedgerEntity.Transaction, GLTransactionAttributes.TransType, GLTransactionType.PayrollTaxAudit));
+            crit.Add(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.TransTypeId, GLTransactionType.GL_TaxRebate));
             trans.Load(crit);
 
             // This scans every audit transaction without a date filter, so the cutoff is the
@@ -151,9 +152,9 @@ namespace OBVATO.Reporting.Builder
             { 
                 GLPostingCollection posts = new GLPostingCollection(Context);
                 Criteria crit = new Criteria();
-                crit.Add(new Criterion(LedgerEntity.Posting, GLPostingAttributes.AccountId, account.Id));
-                crit.Add(new Criterion(LedgerEntity.Posting, GLPostingAttributes.Date, Dates.Start, Criterion.Operators.LessThan));
-                crit.Add(new Criterion(LedgerEntity.Posting, StandardAttributes.Id, LastPostingId, Criterion.Operators.LessThanOrEqual));
+                crit.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.AccountId, account.Id));
+                crit.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.TransactionDate, Dates.Start, Criterion.Operators.LessThan));
+                crit.Add(new Criterion(LedgerEntity.GLPosting, StandardAttributes.Id, LastPostingId, Criterion.Operators.LessThanOrEqual));
                 posts.Load(crit);
 
                 foreach (var p in posts)
@@ -164,10 +165,10 @@ namespace OBVATO.Reporting.Builder
 
             GLPostingCollection postings = new GLPostingCollection(Context);
             Criteria criteria = new Criteria();
-            criteria.Add(new Criterion(LedgerEntity.Posting, GLPostingAttributes.AccountId, account.Id));
+            criteria.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.AccountId, account.Id));
             if (Dates is not null) 
             {
-                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.Posting, GLPostingAttributes.Date, Dates);
+                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.GLPosting, GLPostingAttributes.TransactionDate, Dates);
             }
             postings.Load(criteria);
 
@@ -176,7 +177,7 @@ namespace OBVATO.Reporting.Builder
             foreach (var p in postings) 
             {
                 RpPostingAndTransRow detail = new RpPostingAndTransRow(p);
-                if (detail.InternalTransType != GLTransactionType.PayrollTaxAudit)
+                if (detail.InternalTransType != GLTransactionType.GL_TaxRebate)
                 {
                     result.Details.Add(new RpPostingAndTransRow(p));
                 }
@@ -200,8 +201,8 @@ namespace OBVATO.Reporting.Builder
 
             GLTransactionCollection trans = new GLTransactionCollection(Context);
             Criteria crit = new Criteria();
-            BTCriteria.AddDateRangeCriteria(crit, LedgerEntity.Transaction, GLTransactionAttributes.Date, Dates);
-            crit.Add(new Criterion(LedgerEntity.Transaction, GLTransactionAttributes.TransType, GLTransactionType.PayrollTaxAudit));
+            BTCriteria.AddDateRangeCriteria(crit, LedgerEntity.GLTransaction, GLTransactionAttributes.TransDate, Dates);
+            crit.Add(new Criterion(LedgerEntity.GLTransaction, GLTransactionAttributes.TransTypeId, GLTransactionType.GL_TaxRebate));
             trans.Load(crit);
 
             foreach (var t in trans)
@@ -245,9 +246,9 @@ namespace OBVATO.Reporting.Builder
             // A null account id becomes 0 both here and in the comparisons below, so the list and
             // the matching stay consistent.
             int[] accountIds = new int[] { m_TPSTax.PaidGLAccountId ?? 0, m_TPSTax.ReceivedGLAccountId ?? 0, m_TVQTax.PaidGLAccountId ?? 0, m_TVQTax.ReceivedGLAccountId ?? 0 };
-            crit.Add(new Criterion(LedgerEntity.Posting, GLPostingAttributes.AccountId, accountIds, Criterion.Operators.InList));
-            crit.Add(new Criterion(LedgerEntity.Posting, GLPostingAttributes.Date, Dates.Start, Criterion.Operators.LessThan));
-            crit.Add(new Criterion(LedgerEntity.Posting, StandardAttributes.Id, LastPostingId , Criterion.Operators.LessThanOrEqual));
+            crit.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.AccountId, accountIds, Criterion.Operators.InList));
+            crit.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.TransactionDate, Dates.Start, Criterion.Operators.LessThan));
+            crit.Add(new Criterion(LedgerEntity.GLPosting, StandardAttributes.Id, LastPostingId , Criterion.Operators.LessThanOrEqual));
             posts.Load(crit);
 
             foreach (var p in posts) 

@@ -36,12 +36,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemIds.TrustAnnualAccounting;
+            return (int)Classes.ReportSystemIds.TrustAnnualAccounting;
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.TimeFrame;
+            return base.GetAvailableParams() | ReportBuilderParams.DateRange;
         }
 
 
@@ -60,7 +60,7 @@ namespace OBVATO.Reporting.Builder
                 if (account == null)
                 {
                     GLAccountCollection colGLAccounts = new GLAccountCollection(Context);
-                    colGLAccounts.Load(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.BankAccount, Criterion.Operators.Equal));
+                    colGLAccounts.Load(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Trust, Criterion.Operators.Equal));
 
                     account = colGLAccounts.FirstOrDefault();
                 }

@@ -28,13 +28,13 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)ReportSystemIds.TrustAssets;
+            return (int)Classes.ReportSystemIds.TrustAssetJournal;
 
         }
 
         public override ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams() | ReportBuilderParams.Matters | ReportBuilderParams.DynamicSelection;
+            return base.GetAvailableParams() | ReportBuilderParams.MatterChoice;
         }
 
 
@@ -50,7 +50,7 @@ namespace OBVATO.Reporting.Builder
             if (MatterIds != null)
             {
                 mainCriteria = new Criteria();
-                AddMatterCriteria(mainCriteria, LedgerEntity.ClientAsset, ClientAssetAttributes.ClientFileId);
+                AddMatterCriteria(mainCriteria, LedgerEntity.ClientAsset, ClientAssetAttributes.MatterId);
             }
 
             // Add Selection
@@ -76,7 +76,7 @@ namespace OBVATO.Reporting.Builder
                 ClientAssetCollection assets = new ClientAssetCollection(Context);
                 // Ordering by client file then Id gives a fixed order across pages, so paging
                 // neither skips nor repeats rows.
-                assets.SortDescriptor.Add(LedgerEntity.ClientAsset, ClientAssetAttributes.ClientFileId, SortOrder.Ascending);
+                assets.SortDescriptor.Add(LedgerEntity.ClientAsset, ClientAssetAttributes.MatterId, SortOrder.Ascending);
                 assets.SortDescriptor.Add(LedgerEntity.ClientAsset, StandardAttributes.Id, SortOrder.Ascending);
                 assets.Load(mainCriteria, startIndex, maxreturn);
                 startIndex += maxreturn;

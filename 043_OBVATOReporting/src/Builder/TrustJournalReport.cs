@@ -7,7 +7,6 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.SYRANOR;
 using OBVATO.MesuroMaitre.DataContracts;
-using OBVATO.DocGenerator;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 
@@ -60,8 +59,7 @@ namespace OBVATO.Reporting.Builder
 
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams()
-                | OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.DisplayTransactionType;
+            return base.GetAvailableParams();
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -72,13 +70,13 @@ namespace OBVATO.Reporting.Builder
             var crit = new Criteria();
 
             // trust transactions
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransactionTypeId, BTSubLedgerTransaction.TrustTransactionTypes, Criterion.Operators.InList));
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.TrustTransactionTypes, Criterion.Operators.InList));
             // exclude opening
             if (MatterIds == null)
             {
                 // Without a matter filter, rows with no accounting id are dropped, which excludes
                 // openings; with a matter filter they are kept.
-                crit.Add(new Criterion(LedgerEntity.TrustTransaction, TrustTransactionAttributes.AccountingId, null, Criterion.Operators.IsNotNull));
+                crit.Add(new Criterion(LedgerEntity.TrustTransaction, TrustTransactionAttributes.MainTransactionId, null, Criterion.Operators.IsNotNull));
             }
 
             BTCriteria.AddDateRangeCriteria(crit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate,

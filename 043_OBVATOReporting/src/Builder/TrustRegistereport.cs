@@ -51,10 +51,7 @@ namespace OBVATO.Reporting.Builder
 
         public override OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams GetAvailableParams()
         {
-            return base.GetAvailableParams()
-                | OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.DisplayTransactionType
-                | OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.DisplayMatters
-                | OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.DisplayAlphaSortMatter;
+            return base.GetAvailableParams();
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)
@@ -63,7 +60,7 @@ namespace OBVATO.Reporting.Builder
 
             var trans = new SubLedgerTransactionCollection(this.Context);
             var crit = new Criteria();
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransactionTypeId, BTSubLedgerTransaction.TrustTransactionTypes, Criterion.Operators.InList));
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.TrustTransactionTypes, Criterion.Operators.InList));
             BTCriteria.AddDateRangeCriteria(crit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate,
             this.Dates);
             this.AddMatterCriteria(crit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);

@@ -166,7 +166,7 @@ namespace OBVATO.Reporting.BusinessTools
 
 
 
-		public static string GetFirstAndLastName(Actor actor, bool title = false)
+		public static string GetFirstAndLastName(this Actor actor, bool title = false)
 		{
 			if (actor != null)
 			{

@@ -14,7 +14,6 @@ using Stimulsoft.Report.Components;
 
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
-using OBVATO.Reporting.Printing;
 using OBVATO.Core.Utils;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.BusinessTools;

@@ -10,6 +10,7 @@ using OBVATO.Core.Types;
 using OBVATO.Core.Utils;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.Builder;
+using ActivityReport = OBVATO.Reporting.Builder.ActivityReport;
 using OBVATO.Reporting.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;

@@ -42,5 +42,25 @@ namespace OBVATO.Utilities.Extensions
 
             return false;
         }
+
+        /// <summary>
+        /// Adds the item unless it is null.
+        /// </summary>
+        public static void AddIfNotNull<T>(this ICollection<T> collection, T item) where T : class
+        {
+            if (item != null)
+            {
+                collection.Add(item);
+            }
+        }
+
+        /// <summary>
+        /// The items in a collection that also tells when a property of one of them changes.
+        /// </summary>
+        public static ObservableItemCollection<T> ToObservableItemCollection<T>(this IEnumerable<T> items) where T : System.ComponentModel.INotifyPropertyChanged
+        {
+            return new ObservableItemCollection<T>(items);
+        }
+
     }
 }

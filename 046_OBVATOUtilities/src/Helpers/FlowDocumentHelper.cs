@@ -192,6 +192,14 @@ namespace OBVATO.Utilities.Helpers
             return result;
         }
 
+        /// <summary>
+        /// The plain text of the document.
+        /// </summary>
+        public static string ToText(FlowDocument flow)
+        {
+            return new TextRange(flow.ContentStart, flow.ContentEnd).Text;
+        }
+
         public static string GetXaml(FlowDocument flow)
         {
             // XamlWriter escapes values that start with '{' as "{}{". This removes that escape

@@ -82,7 +82,7 @@ namespace OBVATO.Core.DataAccess
             reference.Open();
 
             object value = null;
-            ExecuteScalar(query, ref value);
+            ExecuteScalar(query, out value);
             // The connection is closed on both paths. The exception is passed to Close on failure.
             curVal = value.CastTo<long>();
 

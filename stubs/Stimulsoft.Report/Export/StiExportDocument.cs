@@ -74,7 +74,8 @@ namespace Stimulsoft.Report.Export
                 document.Open();
                 BaseFont regular = BaseFont.CreateFont(BaseFont.HELVETICA, BaseFont.CP1252, false);
                 BaseFont bold = BaseFont.CreateFont(BaseFont.HELVETICA_BOLD, BaseFont.CP1252, false);
-                document.Add(new Pdf.Paragraph(m_Title, new Pdf.Font(bold, 14)));
+                if (m_Title.Length > 0)
+                    document.Add(new Pdf.Paragraph(m_Title, new Pdf.Font(bold, 14)));
                 foreach (var line in m_Lines)
                     document.Add(new Pdf.Paragraph(line, new Pdf.Font(regular, 9)));
                 foreach (var table in m_Tables.Where(x => x.Columns.Count > 0))
@@ -113,7 +114,8 @@ namespace Stimulsoft.Report.Export
                         var rows = new List<IEnumerable<object>>();
                         if (settings.DataExportMode == StiDataExportMode.DataAndHeadersFooters || settings.DataExportMode == StiDataExportMode.AllBands)
                         {
-                            rows.Add(new object[] { m_Title });
+                            if (m_Title.Length > 0)
+                                rows.Add(new object[] { m_Title });
                             rows.AddRange(m_Lines.Select(x => new object[] { x }));
                         }
                         if (settings.DataExportMode != StiDataExportMode.Data)
@@ -182,7 +184,7 @@ namespace Stimulsoft.Report.Export
                         headerPart.Header = new W.Header(Paragraph(m_Title, true));
                         body.Append(new W.SectionProperties(new W.HeaderReference { Type = W.HeaderFooterValues.Default, Id = mainPart.GetIdOfPart(headerPart) }));
                     }
-                    else
+                    else if (m_Title.Length > 0)
                     {
                         body.Append(Paragraph(m_Title, true));
                     }

@@ -76,7 +76,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 
             // Only the newest entry is loaded, ordered by TransDate descending. A failed load
             // returns null, just as when no interest entry exists.
-            if (result.Load(c, 0, 1) != ReturnCode.Success)
+            if (result.Load(c, 0, 1) != Status.Success)
             {
                 return null;
             }

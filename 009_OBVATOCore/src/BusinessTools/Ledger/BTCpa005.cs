@@ -1,5 +1,4 @@
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Module;
 using OBVATO.Core.Security;
 using System;
 using System.Collections.Generic;

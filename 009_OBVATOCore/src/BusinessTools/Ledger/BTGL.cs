@@ -32,8 +32,8 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 GLTransactionType[] source = new GLTransactionType[]
                 {
                     GLTransactionType.Trust_Deposit,
-                    GLTransactionType.Trust_Withdrawal,
-                    GLTransactionType.Trust_Refund
+                    GLTransactionType.Trust_Withdraw,
+                    GLTransactionType.Trust_Advance
                 };
 
                 criteria.Add(new Criterion(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.TransType, source.Cast<int>().ToArray(), Criterion.Operators.In));
@@ -43,8 +43,8 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 GLTransactionType[] source = new GLTransactionType[]
                 {
                     GLTransactionType.Trust_Deposit,
-                    GLTransactionType.Trust_Withdrawal,
-                    GLTransactionType.Trust_Refund
+                    GLTransactionType.Trust_Withdraw,
+                    GLTransactionType.Trust_Advance
                 };
 
                 criteria.Add(new Criterion(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.TransType, source.Cast<int>().ToArray(), Criterion.Operators.NotIn));

@@ -198,7 +198,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         {
             // The sync is skipped entirely when the permission manager reports no possible read
             // access to InvoiceTrustWithdrawal, and the filters are then left as they were.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(InvoiceTrustWithdrawal), PermissionType.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(InvoiceTrustWithdrawal), BTFeaturePermission.Actions.Read, context))
             {
                 DAInvoiceTrustWithdrawalReport da = new DAInvoiceTrustWithdrawalReport(context.Storage);
 

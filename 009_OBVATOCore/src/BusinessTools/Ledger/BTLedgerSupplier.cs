@@ -61,7 +61,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 				SystemAccount account = matter.Context.GetSystemAccounts(matter.InfoBureauId).FirstOrDefault(x => x.SystemId == 101);
 				if (account != null)
 				{
-					if (account.AccountId != null && account.AccountRef != null && !account.AccountRef.IsInactive && (account.AccountRef.SubCategory != GLAccountSubCategory.None))
+					if (account.AccountId != null && account.AccountRef != null && !account.AccountRef.IsInactive && (account.AccountRef.SubCategory != GLAccountSubCategory.NotDefined))
 					{
 						supPurchase.MainAccountId = account.AccountId.Value;
 					}
@@ -188,7 +188,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 			SystemAccount account = matter.Context.GetSystemAccounts(matter.InfoBureauId).FirstOrDefault(x => x.SystemId == 101);
 			if (account != null)
 			{
-				if (account.AccountId != null && account.AccountRef != null && !account.AccountRef.IsInactive && (account.AccountRef.SubCategory != GLAccountSubCategory.None))
+				if (account.AccountId != null && account.AccountRef != null && !account.AccountRef.IsInactive && (account.AccountRef.SubCategory != GLAccountSubCategory.NotDefined))
 				{
 					supPayment.MainAccountId = account.AccountId.Value;
 				}
@@ -230,7 +230,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 			SystemAccount account = matter.Context.GetSystemAccounts(matter.InfoBureauId).FirstOrDefault(x => x.SystemId == 101);
 			if (account != null)
 			{
-				if (account.AccountId != null && account.AccountRef != null && !account.AccountRef.IsInactive && (account.AccountRef.SubCategory != GLAccountSubCategory.None))
+				if (account.AccountId != null && account.AccountRef != null && !account.AccountRef.IsInactive && (account.AccountRef.SubCategory != GLAccountSubCategory.NotDefined))
 				{
 					supRefund.MainAccountId = account.AccountId.Value;
 				}

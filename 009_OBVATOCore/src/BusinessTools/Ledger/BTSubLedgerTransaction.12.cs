@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Ledger;
 using OBVATO.Core.DataObjects.ExchangeServices;
 using OBVATO.Core.Filter;
 using OBVATO.Classes;
@@ -521,7 +520,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 if (transaction.TransType == SubLedgerTransactionType.TrustWithdraw)
                 {
                     var linkedTrustTrans = new SubLedgerTransactionCollection(transaction.Context);
-                    linkedTrustTrans.Load(filter: new Criterion(LedgerEntity.TrustTransaction, TrustTransactionAttributes.MainTransactionId, transaction.Id, Criterion.Operators.Equal));
+                    linkedTrustTrans.Load(criteria: new Criterion(LedgerEntity.TrustTransaction, TrustTransactionAttributes.MainTransactionId, transaction.Id, Criterion.Operators.Equal));
                     foreach (var item in linkedTrustTrans.OfType<TrustTransaction>())
                     {
                         checkInfoObj.Amount += Math.Abs(item.TotalPayAmount);
@@ -554,7 +553,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 amount += transaction.AppliedDetails.Where(x => x.SourceTransDate.GetValueOrDefault() <= atDate).Sum(x => x.Amount);
 
                 var appliedDetails = new AppliedDetailCollection(transaction.Context);
-                appliedDetails.Load(filter: new Criterion(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, transaction.Id, Criterion.Operators.Equal));
+                appliedDetails.Load(criteria: new Criterion(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, transaction.Id, Criterion.Operators.Equal));
                 amount -= appliedDetails.Where(x => x.SourceTransDate.GetValueOrDefault() <= atDate).Sum(x => x.Amount);
             }
 
@@ -581,7 +580,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             Criteria childrenFilter = new Criteria();
             childrenFilter.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SrcTransId, linkedTransactions.Select(x => x.Id).ToArray(), Criterion.Operators.In),
                 Criteria.LogicalOperartors.And);
-            childrenResults.Load(filter: childrenFilter);
+            childrenResults.Load(criteria: childrenFilter);
             return childrenResults;
         }
         /// <summary>

@@ -363,7 +363,7 @@ namespace OBVATO.Core.BusinessTools.Ledger {
             Decimal thirdFeesOutlaysAmount = 0;
             Decimal thirdFeesAmount = 0;
             GLTransaction invoice = new GLTransaction(context);
-            invoice.TransType = IsCancelWIP ? GLTransactionType.FacturationWIP : GLTransactionType.ClientInvoice;
+            invoice.TransType = IsCancelWIP ? GLTransactionType.AR_CancelWIP : GLTransactionType.AR_Invoice;
             invoice.TransDate = tx.TransDate;
             invoice.Description = CoreStrings.TxtGLDescClientInvoice;
             if (tx.MatterRef != null) {

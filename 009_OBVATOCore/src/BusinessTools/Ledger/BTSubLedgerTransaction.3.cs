@@ -45,8 +45,8 @@ namespace OBVATO.Core.BusinessTools.Ledger
 					s = string.Format("{0}{1}{2}", CoreStrings.ErrorInvoiceWithPayment, Environment.NewLine, s);
 				}
 			}
-			var tdate = OBVATO.Core.BusinessTools.BTGL.GetAllowedTransactionDate(transaction.Context, false);
-			var idate = OBVATO.Core.BusinessTools.BTGL.GetAllowedTransactionDate(transaction.Context, true);
+			var tdate = OBVATO.Core.BusinessTools.Ledger.BTGL.GetAllowedTransactionDate(transaction.Context, false);
+			var idate = OBVATO.Core.BusinessTools.Ledger.BTGL.GetAllowedTransactionDate(transaction.Context, true);
 			// The closed-period warning shows only when the date falls outside the ordinary
 			// allowed range but inside the wider one, both bounds inclusive.
 			if (!tdate.Include(transaction.TransDate, true, true) && idate.Include(transaction.TransDate, true, true))
@@ -95,7 +95,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 				if (invoice.InvoiceTrustWithdrawals.Any(x => x.WithdrawalId != null))
 				{
 					var used = invoice.InvoiceTrustWithdrawals.First(x => x.WithdrawalId != null);
-					s = string.Format("{0}{1}{2}", string.Format(CoreStrings.TxtVoidInvoiceTrustUsed, used.Amount.AmountToString(), used.WithdrawalRef.TransDate.GetValueOrDefault().ToShortDateString()), Environment.NewLine, s);
+					s = string.Format("{0}{1}{2}", string.Format(CoreStrings.TxtVoidInvoiceTrustUsed, used.Amount.AmountToString(true), used.WithdrawalRef.TransDate.GetValueOrDefault().ToShortDateString()), Environment.NewLine, s);
 				}
 			}
 			return s;
@@ -265,7 +265,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 				// The reversing entry debits the transaction's main account and credits the
 				// Operating system account for TotalPayAmount.
 				transactionrev.ApplyAmount(transaction.MainAccountRef, transaction.TotalPayAmount, GLBalanceKind.Debit);
-				transactionrev.ApplyAmount((int)GLSystemAccounts.Operating, null, transaction.TotalPayAmount, GLBalanceKind.Credit);
+				transactionrev.ApplyAmount(SystemAccounts.Operating, null, transaction.TotalPayAmount, GLBalanceKind.Credit);
 				toSave.Add(transactionrev);
 				// The transaction is inserted at the front so it is saved before the reversing
 				// entry that refers to it.
@@ -400,8 +400,8 @@ namespace OBVATO.Core.BusinessTools.Ledger
 					s = string.Format("{0}{1}{2}", CoreStrings.ErrorInvoiceWithPayment, Environment.NewLine, s);
 				}
 			}
-			var tdate = OBVATO.Core.BusinessTools.BTGL.GetAllowedTransactionDate(transaction.Context, false);
-			var idate = OBVATO.Core.BusinessTools.BTGL.GetAllowedTransactionDate(transaction.Context, true);
+			var tdate = OBVATO.Core.BusinessTools.Ledger.BTGL.GetAllowedTransactionDate(transaction.Context, false);
+			var idate = OBVATO.Core.BusinessTools.Ledger.BTGL.GetAllowedTransactionDate(transaction.Context, true);
 			if (!tdate.Include(transaction.TransDate, true, true) && idate.Include(transaction.TransDate, true, true))
 			{
 				s = string.Format("{0}{1}{2}", CoreStrings.WarningTransClosedPeriod, Environment.NewLine, s);
@@ -440,7 +440,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 				if (invoice.InvoiceTrustWithdrawals.Any(x => x.WithdrawalId != null))
 				{
 					var used = invoice.InvoiceTrustWithdrawals.First(x => x.WithdrawalId != null);
-					s = string.Format("{0}{1}{2}", string.Format(CoreStrings.TxtVoidInvoiceTrustUsed, used.Amount.AmountToString(), used.WithdrawalRef.TransDate.GetValueOrDefault().ToShortDateString()), Environment.NewLine, s);
+					s = string.Format("{0}{1}{2}", string.Format(CoreStrings.TxtVoidInvoiceTrustUsed, used.Amount.AmountToString(true), used.WithdrawalRef.TransDate.GetValueOrDefault().ToShortDateString()), Environment.NewLine, s);
 				}
 			}
 			return s;

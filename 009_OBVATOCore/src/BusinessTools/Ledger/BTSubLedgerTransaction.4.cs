@@ -1,3 +1,4 @@
+using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;

@@ -407,7 +407,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             Intervenor intervenor = null;
             // Supplier matters resolve the supplier, others the client. Only the reversal
             // description uses it, with no null check.
-            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIdsEnum.Supplier)
+            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIds.Supplier)
             {
                 intervenor = BTIntervenor.GetSupplier(trans.MatterRef);
             }
@@ -416,19 +416,19 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 intervenor = BTIntervenor.GetClient(trans.MatterRef);
             }
 
-            if (trans.TotalTransAmount.AmountIsPositive(incZero: true))
+            if (trans.TotalTransAmount.AmountIsPositive(includeZero: true))
             {
-                gl.Description = GetGLEntryDescription(trans, forLetter: false, forReverse: false);
+                gl.Description = GetGLEntryDescription(trans);
 
-                gl.ApplyAmount((int)SystemAccountEnum.AccountReceivable, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
-                gl.ApplyAmount((int)SystemAccountEnum.AirProvi, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Debit, true);
+                gl.ApplyAmount(SystemAccounts.Ar, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
+                gl.ApplyAmount(SystemAccounts.Provision, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Debit, true);
             }
             else
             {
                 gl.Description = string.Format(CoreStrings.TxtGLDescClientReverseBadDept, trans.MatterRef.Number, intervenor.Actor.DisplayName);
 
-                gl.ApplyAmount((int)SystemAccountEnum.AccountReceivable, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Debit, true);
-                gl.ApplyAmount((int)SystemAccountEnum.AirProvi, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
+                gl.ApplyAmount(SystemAccounts.Ar, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Debit, true);
+                gl.ApplyAmount(SystemAccounts.Provision, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
             }
 
             return gl;
@@ -459,7 +459,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 
             Intervenor client = null;
             Intervenor supplier = null;
-            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIdsEnum.Supplier)
+            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIds.Supplier)
             {
                 supplier = BTIntervenor.GetSupplier(trans.MatterRef);
             }
@@ -468,21 +468,21 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 client = BTIntervenor.GetClient(trans.MatterRef);
             }
 
-            gl.Description = GetGLEntryDescription(trans, forLetter: false, forReverse: false);
+            gl.Description = GetGLEntryDescription(trans);
 
             gl.Reference = trans.Reference;
-            gl.ApplyAmount((int)SystemAccountEnum.BankAndCheque, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
+            gl.ApplyAmount(SystemAccounts.Client_ChequeScaccount, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
 
             if (client_trans.AllFees.AmountIsNotZero())
             {
                 // Fees are negated rather than made absolute: a credit's fees are assumed to be
                 // stored negative, so the debit is positive.
-                gl.ApplyAmount(GetCreditType(trans.Context, trans.TypeId, (int)SystemAccountEnum.FeesCredit, trans.MatterRef.InfoBureauId), -(client_trans.AllFees), GLBalanceKind.Debit, true);
+                gl.ApplyAmount(GetCreditType(trans.Context, trans.TypeId, SystemAccounts.FeesCredit, trans.MatterRef.InfoBureauId), -(client_trans.AllFees), GLBalanceKind.Debit, true);
             }
 
             if (client_trans.AllDisburse.AmountIsNotZero())
             {
-                gl.ApplyAmount(GetCreditType(trans.Context, trans.TypeId, (int)SystemAccountEnum.DisbursementCredit, trans.MatterRef.InfoBureauId), -(client_trans.AllDisburse), GLBalanceKind.Debit, true);
+                gl.ApplyAmount(GetCreditType(trans.Context, trans.TypeId, SystemAccounts.DisbursementCredit, trans.MatterRef.InfoBureauId), -(client_trans.AllDisburse), GLBalanceKind.Debit, true);
             }
 
             if (client_trans.Taxes != null)
@@ -506,7 +506,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         public static GLAccount GetCreditType(Context context, int typeId, int systemAccountId, int? infoBureauId)
         {
             ClassificationItem clItem = new ClassificationItem(typeId, context);
-            if (clItem.Load() != LoadState.Loaded || !clItem.IsActive)
+            if (clItem.Load() != Status.Success || !clItem.IsActive)
             {
                 return BTGL.GetSystemAccount(context, systemAccountId, infoBureauId);
             }
@@ -516,7 +516,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             filters.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ClassificationItemId, clItem.Id));
             filters.Add(new Criterion(ListEntity.ClassificationItemLink, ClassificationItemLinkAttributes.ObjectClassId, ClassIds.Get(typeof(GLAccount))));
 
-            if (links.Load(filters) != LoadState.Loaded || links.Count == 0)
+            if (links.Load(filters) != Status.Success || links.Count == 0)
             {
                 return BTGL.GetSystemAccount(context, systemAccountId, infoBureauId);
             }
@@ -526,12 +526,12 @@ namespace OBVATO.Core.BusinessTools.Ledger
             {
                 // Only the first link with the matching rank is used. Other system account ids
                 // never match, so they always get the fallback.
-                if (link.Rank == 1 && systemAccountId == (int)SystemAccountEnum.FeesCredit)
+                if (link.Rank == 1 && systemAccountId == SystemAccounts.FeesCredit)
                 {
                     accountId = link.ObjectId;
                     break;
                 }
-                else if (link.Rank == 2 && systemAccountId == (int)SystemAccountEnum.DisbursementCredit)
+                else if (link.Rank == 2 && systemAccountId == SystemAccounts.DisbursementCredit)
                 {
                     accountId = link.ObjectId;
                     break;

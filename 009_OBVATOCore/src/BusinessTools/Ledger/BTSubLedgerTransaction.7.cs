@@ -1,4 +1,3 @@
-using OBVATO.Core.Classes;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Utilities;
@@ -35,7 +34,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 
 
             Intervenor clt;
-            if (trans.MatterRef.MatterTypeSystemId == SystemClasses.Customer)
+            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIds.Supplier)
             {
                 clt = BTIntervenor.GetSupplier(trans.MatterRef);
             }
@@ -176,7 +175,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             gl.TransDate = trans.TransDate;
 
             Intervenor clt = null;
-            if (trans.MatterRef.MatterTypeSystemId == SystemClasses.Customer)
+            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIds.Supplier)
             {
                 clt = BTIntervenor.GetSupplier(trans.MatterRef);
             }
@@ -344,7 +343,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 TransDate = trans.TransDate
             };
 
-            if (trans.MatterRef.MatterTypeSystemId == SystemClasses.Customer)
+            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIds.Supplier)
             {
                  BTIntervenor.GetSupplier(trans.MatterRef);
             }
@@ -388,7 +387,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 TransDate = trans.TransDate
             };
 
-            if (trans.MatterRef.MatterTypeSystemId == SystemClasses.Customer)
+            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIds.Supplier)
             {
                 BTIntervenor.GetSupplier(trans.MatterRef);
             }
@@ -435,7 +434,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             };
 
             Intervenor clt = null;
-            if (trans.MatterRef.MatterTypeSystemId == SystemClasses.Customer)
+            if (trans.MatterRef.MatterTypeSystemId == MatterTypeSystemIds.Supplier)
             {
                 clt = BTIntervenor.GetSupplier(trans.MatterRef);
             }

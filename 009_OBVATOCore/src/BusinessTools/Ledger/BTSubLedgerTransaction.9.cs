@@ -3,7 +3,6 @@ using System.Linq;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using static OBVATO.Core.Storage.DbStorage;
-using OBVATO.Core.Storage.DbStorage.SQL;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using System;

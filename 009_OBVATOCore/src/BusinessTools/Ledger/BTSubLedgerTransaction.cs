@@ -147,7 +147,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             // If the caller could never read this type, the filters are left as they are.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedSubLedgerTransaction), DataAccessOperations.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedSubLedgerTransaction), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccessBase dataAccess = new DAIndexedSubLedgerTransaction(context.Storage);
 

@@ -601,7 +601,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             if (string.IsNullOrEmpty(registeredNumber))
             {
                 Tax tax = new Tax(context);
-                int rc = tax.Load(new Criterion(LedgerEntity.Tax, TaxAttributes.SystemId, systemId));
+                int rc = (int)tax.Load(new Criterion(LedgerEntity.Tax, TaxAttributes.SystemId, systemId));
 
                 if (rc == 0)
                 {

@@ -621,7 +621,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         /// </summary>
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(PublishedFile), (int)PublishedFileActions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(PublishedFile), BTFeaturePermission.Actions.Read, context))
             {
                 var report = new OBVATO.Core.DataAccess.DAInvoiceDraftReport(context.Storage, context.Culture.TwoLetterISOLanguageName);
                 var criteria = BuildInvoiceDraftReportCriteria(context, searchWords, syncWithSearchWordsOnly ? null : filters, additionalCriteria);

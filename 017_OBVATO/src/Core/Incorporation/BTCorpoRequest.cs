@@ -15,8 +15,6 @@ using System.Collections.Generic;
 using System.IO;
 using Criteria = OBVATO.Core.Filter.Criteria;
 using Criterion = OBVATO.Core.Filter.Criterion;
-using LocalizedException = OBVATO.Core.DataObjects.LocalizedException;
-using StatusMessage = OBVATO.RENBEDOR.RENBEDORSoap.StatusMessage;
 
 namespace OBVATO.Core.Incorporation
 {
@@ -468,7 +466,7 @@ namespace OBVATO.Core.Incorporation
                 // Each document is stored temporarily against the request, using the request's id
                 // and class, until MoveCorpoFileToMatter reattaches it to a matter. A file that
                 // fails to store is left out of the result.
-                var status = OBVATO.Core.BusinessTools.BTJaltetro.CreateJALTETRODoc(ref doc, context, request.Id, request.ClassId, name, incofile.Data, "", OBVATO.Core.BusinessTools.JaltetroDocSavingMethod.Temporary, "WEB");
+                var status = OBVATO.Core.BusinessTools.BTJaltetro.CreateJALTETRODoc(out doc, context, request.Id, request.ClassId, name, incofile.Data, "", OBVATO.Core.BusinessTools.JaltetroDocSavingMethod.Temporary, "WEB");
                 if (status == Status.NoError && doc != null)
                 {
                     var file = new CorpoRequestFile();

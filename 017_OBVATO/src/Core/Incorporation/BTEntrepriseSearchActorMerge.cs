@@ -59,7 +59,7 @@ namespace OBVATO.Core.Incorporation
             if (ExistinCorpo == null)
             {
                 ExistinCorpo = new CorporationInfo(existing, context);
-                ExistinCorpo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.Actor, existing.Id, Criterion.Operators.EqualTo));
+                ExistinCorpo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, existing.Id, Criterion.Operators.EqualTo));
             }
 
             if (BTExistingActorToImportedActor.CompareActorName(REQActor, existing))
@@ -122,7 +122,7 @@ namespace OBVATO.Core.Incorporation
             if (CorpoInfo == null)
             {
                 CorpoInfo = new CorporationInfo(existing, context);
-                CorpoInfo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.Actor, existing.Id, Criterion.Operators.EqualTo));
+                CorpoInfo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, existing.Id, Criterion.Operators.EqualTo));
             }
 
             Address headOfficeAddress = NewActor.Addresses.Where(x => x.Type.SystemId == MoralActorAddressSystemIds.Headquarters).FirstOrDefault();
@@ -335,7 +335,7 @@ namespace OBVATO.Core.Incorporation
             IdNumberCollection actorIds = new IdNumberCollection(context);
             Criteria criteria = new Criteria();
             criteria.Add(new Criterion(Core.DataObjects.BusinessEntity.IdNumber, IdNumberAttributes.Value, corpoNo, Criterion.Operators.EqualTo));
-            criteria.Add(new Criterion(Core.DataObjects.BusinessEntity.IdNumber, IdNumberAttributes.Descriptor, descriptor.Id, Criterion.Operators.EqualTo),Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(Core.DataObjects.BusinessEntity.IdNumber, IdNumberAttributes.DescriptorId, descriptor.Id, Criterion.Operators.EqualTo),Criteria.LogicalOperartors.And);
             // Loaded with 0, 0 as the last two arguments. If several companies share the number,
             // only the first one returned is used.
             if (actorIds.Load(criteria, 0, 0) == Status.Ok)

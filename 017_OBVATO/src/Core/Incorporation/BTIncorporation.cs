@@ -516,7 +516,7 @@ namespace OBVATO.Core.Incorporation
                 int actorId = request.ActorId;
                 if (actorId == 0)
                 {
-                    return new MoralActor(context, ActorType.Corporation);
+                    return new MoralActor(context, ActorType.Moral);
                 }
             
                 else 

@@ -1061,7 +1061,7 @@ namespace OBVATO.SYRANOR.BusinessTool
         {
             if (addresse == null) return false;
 
-            Criterion crit = new Criterion(BusinessEntity.Address, AddressAttributes.Actor, Actors.Select(x => x.Id).Distinct().ToArray(), Criterion.Operators.OneOf);
+            Criterion crit = new Criterion(BusinessEntity.Address, AddressAttributes.ActorId, Actors.Select(x => x.Id).Distinct().ToArray(), Criterion.Operators.OneOf);
 
             AddressCollection Addresses = new AddressCollection(context);
 
@@ -1100,7 +1100,7 @@ namespace OBVATO.SYRANOR.BusinessTool
         private static bool FindSimilarAddressMoralActor(Address addresse, List<MoralActor> Actors, Context context)
         {
             if (addresse == null) return false;
-            Criterion crit = new Criterion(BusinessEntity.Address, AddressAttributes.Actor, Actors.Select(x => x.Id).Distinct().ToArray(), Criterion.Operators.OneOf);
+            Criterion crit = new Criterion(BusinessEntity.Address, AddressAttributes.ActorId, Actors.Select(x => x.Id).Distinct().ToArray(), Criterion.Operators.OneOf);
 
             AddressCollection Addresses = new AddressCollection(context);
 

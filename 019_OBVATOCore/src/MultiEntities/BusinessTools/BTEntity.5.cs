@@ -855,8 +855,8 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
             {
                 dbref.Open(false);
                 dbref.BeginTransaction();
-                DataAccess.DAEntity entityDA = new DataAccess.DAEntity(multiDBcontext.Storage);
-                Status status = entityDA.ExecuteScalar(query, ref readyEntityId);
+                OBVATO.Core.DataAccess.DAEntity entityDA = new OBVATO.Core.DataAccess.DAEntity(multiDBcontext.Storage);
+                Status status = entityDA.ExecuteScalar(query, out readyEntityId);
                 // Returning here skips EndTransaction; a zero id or an error both mean no ready
                 // entity.
                 if (status != Status.NoError || readyEntityId.CastTo<int>() == 0)

@@ -5,7 +5,7 @@ using OBVATO.Utilities.Serialization;
 namespace OBVATO.Core.MultiEntities.MetaData
 {
     [Serializable]
-    public class UpdateResultMetadata : JsonObject
+    public partial class UpdateResultMetadata : JsonObject
     {
         #region Constructor
 

@@ -9,7 +9,7 @@ namespace OBVATO.Core.MultiEntities.MetaData
     /// attribute.
     /// </summary>
     [Serializable]
-    public class UpdateResultsMetadata : List<UpdateResultMetadata>
+    public partial class UpdateResultsMetadata : List<UpdateResultMetadata>
     {
 
     }

@@ -142,8 +142,8 @@ namespace OBVATO.Core.UI.Model.Filters
             Criteria crit = new Criteria();
             if (Definition.Items.Any())
             {
-                crit.Add(new Criterion(ListEntity.CATEGORY_ITEM_LINK, ClassificationItemLinkAttributes.CATEGORY_ITEM_ID, ItemDescriptions.Keys.ToArray(),Criterion.Operators.IN));
-                crit.Add(new Criterion(ListEntity.CATEGORY_ITEM_LINK, ClassificationItemLinkAttributes.OBJECT_CLASS, m_ObjectClassIds, Criterion.Operators.IN));
+                crit.Add(new Criterion(ListEntity.CATEGORY_ITEM_LINK, ClassificationItemLinkAttributes.ClassificationItemId, ItemDescriptions.Keys.ToArray(),Criterion.Operators.IN));
+                crit.Add(new Criterion(ListEntity.CATEGORY_ITEM_LINK, ClassificationItemLinkAttributes.ObjectClassId, m_ObjectClassIds, Criterion.Operators.IN));
                 col.Load(crit);
             }
             m_SearchableLinks = new Dictionary<int, HashSet<int>>();
@@ -181,7 +181,7 @@ namespace OBVATO.Core.UI.Model.Filters
             {
                 if (m_ItemDescriptions == null)
                 {
-                    ClassificationItemCollection col = new ClassificationItemCollection(Definition, ClassificationItemAttributes.NAME, false, Definition.Context);
+                    ClassificationItemCollection col = new ClassificationItemCollection(Definition, ClassificationItemAttributes.Value, false, Definition.Context);
                     col.Load();
                     m_ItemDescriptions = col.GetFlatDictionaryItems();
                 }

@@ -32,10 +32,10 @@ namespace OBVATO.Reporting.Data.Corpo
             var allConv = new Criteria();
             // Loads conversions of the same corporation credited to this category's accounts,
             // excluding ids already in the list so none are counted twice.
-            allConv.Add(new Criterion(CorporateEntities.SHARE_TRANSACTION, ShareTransactionAttributes.CORPORATION, category.CorporationId, Criterion.Operators.EQUAL, null), Criteria.LogicalOperartors.AND);
-            allConv.Add(new Criterion(CorporateEntities.SHARE_TRANSACTION, ShareTransactionAttributes.OPERATION, BTShareTransaction.GetConversionOperationTypes().ToArray(), Criterion.Operators.IN, null), Criteria.LogicalOperartors.AND);
-            allConv.Add(new Criterion(CorporateEntities.SHARE_TRANSACTION, ShareTransactionAttributes.CREDIT_ACCOUNT, item.AccountIds.ToArray(), Criterion.Operators.IN, null), Criteria.LogicalOperartors.AND);
-            allConv.Add(new Criterion(CorporateEntities.SHARE_TRANSACTION, StandardAttributes.ID, allTransactions.Select(x=>x.Id).ToArray(), Criterion.Operators.NOT_IN, null), Criteria.LogicalOperartors.AND);
+            allConv.Add(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.CorporationId, category.CorporationId, Criterion.Operators.EQUAL, null), Criteria.LogicalOperartors.And);
+            allConv.Add(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation, BTShareTransaction.GetConversionOperationTypes().ToArray(), Criterion.Operators.IN, null), Criteria.LogicalOperartors.And);
+            allConv.Add(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.CreditAccountId, item.AccountIds.ToArray(), Criterion.Operators.IN, null), Criteria.LogicalOperartors.And);
+            allConv.Add(new Criterion(CorporateEntities.ShareTransaction, StandardAttributes.ID, allTransactions.Select(x=>x.Id).ToArray(), Criterion.Operators.NotIn, null), Criteria.LogicalOperartors.And);
             // If loading fails, the register is built from the given transactions only.
             var loadStatus = conv.Load(allConv);
             if (loadStatus == Status.OK)

@@ -33,7 +33,7 @@ namespace OBVATO.Core.UI
             {
                 // North American addresses copy structured fields, and international ones copy
                 // free lines; both keep rank, validity period and the confidential flag.
-                if (address.Format == AddressFormat.NorthAmerican)
+                if (address.Format == AddressFormat.NorthAmerica)
                 {
                     NorthAmericanAddress oldAddress = address as NorthAmericanAddress;
                     NorthAmericanAddress newAddress = new NorthAmericanAddress(actor);

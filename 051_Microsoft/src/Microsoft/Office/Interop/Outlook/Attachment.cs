@@ -36,5 +36,10 @@ namespace Microsoft.Office.Interop.Outlook {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
             get;
         }
+
+        /// <summary>
+        /// Added for the program's calls (stand-in member, see stubs/OBVATO/Office/Outlook.cs).
+        /// </summary>
+        Microsoft.Office.Interop.Outlook.PropertyAccessor PropertyAccessor { get; }
     }
 }

@@ -158,5 +158,20 @@ namespace Microsoft.Office.Interop.Outlook {
         [System.Runtime.InteropServices.DispIdAttribute(61557)]
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         void Send();
+
+        /// <summary>
+        /// Added for the program's calls (stand-in members, see stubs/OBVATO/Office/Outlook.cs).
+        /// </summary>
+        Microsoft.Office.Interop.Outlook.Application Application { get; }
+
+        Microsoft.Office.Interop.Outlook.OlBodyFormat BodyFormat { get; set; }
+
+        Microsoft.Office.Interop.Outlook.Recipients Recipients { get; }
+
+        Microsoft.Office.Interop.Outlook.PropertyAccessor PropertyAccessor { get; }
+
+        string SenderEmailAddress { get; }
+
+        string SenderEmailType { get; }
     }
 }

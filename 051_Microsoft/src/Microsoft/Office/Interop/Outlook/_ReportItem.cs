@@ -40,5 +40,10 @@ namespace Microsoft.Office.Interop.Outlook {
         [System.Runtime.InteropServices.DispIdAttribute(61521)]
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         void SaveAs([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.OptionalAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object Type);
+
+        /// <summary>
+        /// Added for the program's calls (stand-in member, see stubs/OBVATO/Office/Outlook.cs).
+        /// </summary>
+        Microsoft.Office.Interop.Outlook.PropertyAccessor PropertyAccessor { get; }
     }
 }

@@ -1,0 +1,51 @@
+namespace OBVATO.Core.DataAccess.Schema.Corporate {
+    /// <summary>
+    /// SQL scripts of one schema step, read from CorporateSchemaRes_1_0.resx; each member is one script.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    public class CorporateSchemaRes_1_0 {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal CorporateSchemaRes_1_0() {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("OBVATO.Core.DataAccess.Schema.Corporate.CorporateSchemaRes_1_0", typeof(CorporateSchemaRes_1_0).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string data {
+            get {
+                return ResourceManager.GetString("data", resourceCulture);
+            }
+        }
+
+        public static string sequences {
+            get {
+                return ResourceManager.GetString("sequences", resourceCulture);
+            }
+        }
+
+        public static string tables {
+            get {
+                return ResourceManager.GetString("tables", resourceCulture);
+            }
+        }
+    }
+}

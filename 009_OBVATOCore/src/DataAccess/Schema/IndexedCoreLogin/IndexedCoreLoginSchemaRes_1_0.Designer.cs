@@ -1,0 +1,51 @@
+namespace OBVATO.Core.DataAccess.Schema.IndexedCoreLogin {
+    /// <summary>
+    /// SQL scripts of one schema step, read from IndexedCoreLoginSchemaRes_1_0.resx; each member is one script.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    public class IndexedCoreLoginSchemaRes_1_0 {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal IndexedCoreLoginSchemaRes_1_0() {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("OBVATO.Core.DataAccess.Schema.IndexedCoreLogin.IndexedCoreLoginSchemaRes_1_0", typeof(IndexedCoreLoginSchemaRes_1_0).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string schema {
+            get {
+                return ResourceManager.GetString("schema", resourceCulture);
+            }
+        }
+
+        public static string storedprocs {
+            get {
+                return ResourceManager.GetString("storedprocs", resourceCulture);
+            }
+        }
+
+        public static string tables {
+            get {
+                return ResourceManager.GetString("tables", resourceCulture);
+            }
+        }
+    }
+}

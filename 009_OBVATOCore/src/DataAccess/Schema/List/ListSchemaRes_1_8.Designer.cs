@@ -1,0 +1,39 @@
+namespace OBVATO.Core.DataAccess.Schema.List {
+    /// <summary>
+    /// SQL scripts of one schema step, read from ListSchemaRes_1_8.resx; each member is one script.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    public class ListSchemaRes_1_8 {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal ListSchemaRes_1_8() {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("OBVATO.Core.DataAccess.Schema.List.ListSchemaRes_1_8", typeof(ListSchemaRes_1_8).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string tables {
+            get {
+                return ResourceManager.GetString("tables", resourceCulture);
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.DataObjects;
+using OBVATO.Utilities;
+
+namespace OBVATO.Core.Corporate.DataObjects
+{
+    public class ShareTransactionCreator : Singleton<ShareTransactionCreator>, IBusinessObjectCreator<ShareTransaction>
+    {
+        /// <summary>
+        /// The object read by id; null when it cannot be read.
+        /// </summary>
+        public ShareTransaction Create(int id, Context context)
+        {
+            ShareTransaction item = new ShareTransaction(id, context);
+            return item.Load() == Status.Success ? item : null;
+        }
+
+        public ShareTransaction Create(JCAttributeCollection attributes, Context context)
+        {
+            return new ShareTransaction(attributes, context);
+        }
+    }
+}

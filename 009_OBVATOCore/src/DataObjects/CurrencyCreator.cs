@@ -1,0 +1,22 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Utilities;
+
+namespace OBVATO.Core.DataObjects
+{
+    public class CurrencyCreator : Singleton<CurrencyCreator>, IBusinessObjectCreator<Currency>
+    {
+        /// <summary>
+        /// The currency read by id; null when it cannot be read.
+        /// </summary>
+        public Currency Create(int id, Context context)
+        {
+            Currency item = new Currency(id, context);
+            return item.Load() == Status.Success ? item : null;
+        }
+
+        public Currency Create(JCAttributeCollection attributes, Context context)
+        {
+            return new Currency(attributes, context);
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using OBVATO.Core.DataAccess;
+using OBVATO.Utilities;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// The fee (by its code) imposed on an employee's time on a matter, for a period.
+    /// </summary>
+    public class FeeImposition : LifetimeBusinessObject
+    {
+        private LazyBusinessObject<Matter> m_Matter;
+        private LazyBusinessObject<Employee> m_Employee;
+
+        public FeeImposition(Context context = null) : base(context)
+        {
+        }
+
+        public FeeImposition(int internalId, Context context = null) : base(internalId, context)
+        {
+        }
+
+        public FeeImposition(JCAttributeCollection attributes, Context context = null) : base(attributes, context)
+        {
+        }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+            m_Matter = new LazyBusinessObject<Matter>(Singleton<MatterCreator>.Instance, this, FeeImpositionAttributes.MatterId, false, Context);
+            m_Employee = new LazyBusinessObject<Employee>(Singleton<EmployeeCreator>.Instance, this, FeeImpositionAttributes.EmployeeId, false, Context);
+        }
+
+        protected override void InitializeValidationManager()
+        {
+            base.InitializeValidationManager();
+            ValidationManager.Register(nameof(Start), ValidateStart);
+        }
+
+        internal override DataAccessBase GetDAInstance()
+        {
+            return new DAFeeImposition(Context.Storage);
+        }
+
+        public override string ToString()
+        {
+            return FeeCode ?? string.Empty;
+        }
+
+        public int MatterId
+        {
+            get { return Convert.ToInt32(Attributes[FeeImpositionAttributes.MatterId]); }
+            set
+            {
+                if (SetAttribute(FeeImpositionAttributes.MatterId, value))
+                {
+                    m_Matter.Reset();
+                    NotifyPropertyChanged(nameof(Matter));
+                }
+            }
+        }
+
+        public Matter Matter
+        {
+            get { return m_Matter.Value; }
+            set { SetObjectProperty(nameof(Matter), m_Matter, value); }
+        }
+
+        public int EmployeeId
+        {
+            get { return Convert.ToInt32(Attributes[FeeImpositionAttributes.EmployeeId]); }
+            set
+            {
+                if (SetAttribute(FeeImpositionAttributes.EmployeeId, value))
+                {
+                    m_Employee.Reset();
+                    NotifyPropertyChanged(nameof(Employee));
+                }
+            }
+        }
+
+        public Employee Employee
+        {
+            get { return m_Employee.Value; }
+            set { SetObjectProperty(nameof(Employee), m_Employee, value); }
+        }
+
+        /// <summary>
+        /// The code of the fees imposed.
+        /// </summary>
+        /// <summary>
+        /// The imposition starts on a date, not after its end.
+        /// </summary>
+        public void ValidateStart(ValidationResult result)
+        {
+            if (!Start.HasValue)
+                result.ErrorMessage = CoreStrings.ErrorStartNotDefined;
+            else if (End.HasValue && Start.Value > End.Value)
+                result.ErrorMessage = CoreStrings.ErrorStartDateGreaterThanEnd;
+        }
+
+        public string FeeCode
+        {
+            get { return Attributes[FeeImpositionAttributes.FeeCode] as string; }
+            set { SetAttribute(FeeImpositionAttributes.FeeCode, value); }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using OBVATO.Core.DataAccess;
+using OBVATO.Utilities;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// A profile that logins hold (RoleLink): its name (role name list) and, for the profiles
+    /// of the program, its system id (RoleSystemId).
+    /// </summary>
+    public class Role : BusinessObject
+    {
+        private LocalizableString m_Name;
+        private LazyBusinessObjectCollection<FeaturePermissionCollection> m_Permissions;
+
+        public Role(Context context = null) : base(context)
+        {
+        }
+
+        public Role(int internalId, Context context = null) : base(internalId, context)
+        {
+        }
+
+        public Role(JCAttributeCollection attributes, Context context = null) : base(attributes, context)
+        {
+        }
+
+        internal override DataAccessBase GetDAInstance()
+        {
+            return new DARole(Context.Storage);
+        }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+            m_Permissions = CreateLazyDependency(Singleton<FeaturePermissionCollectionCreator>.Instance, FeaturePermissionAttributes.RoleId);
+        }
+
+        public override string ToString()
+        {
+            return Name?.Value ?? string.Empty;
+        }
+
+        public LocalizableString Name
+        {
+            get
+            {
+                if (m_Name == null && Attributes[RoleAttributes.Name] != null)
+                    m_Name = Singleton<LocalizableStringManager>.Instance.GetLocalizableString(ListTypeNames.RoleName, Convert.ToInt32(Attributes[RoleAttributes.Name]), Context);
+                return m_Name;
+            }
+            set { SetAttribute(RoleAttributes.Name, value, ref m_Name); }
+        }
+
+        public int SystemId
+        {
+            get { return Convert.ToInt32(Attributes[RoleAttributes.SystemId]); }
+            set { SetAttribute(RoleAttributes.SystemId, value); }
+        }
+
+        /// <summary>
+        /// The accesses that the role gives to the features.
+        /// </summary>
+        public FeaturePermissionCollection Permissions
+        {
+            get { return m_Permissions.Value; }
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using OBVATO.Core.DataAccess;
+using OBVATO.Utilities;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Profiles held; under a login, its own.
+    /// </summary>
+    public class RoleLinkCollection : BusinessObjectCollection<RoleLink>
+    {
+        public RoleLinkCollection(Context context = null) : base(context)
+        {
+        }
+
+        public RoleLinkCollection(BusinessObject parent, Enum parentIdAttribute, bool assignParentTracker, Context context = null)
+            : base(parent, parentIdAttribute, assignParentTracker, context)
+        {
+        }
+
+        protected override IBusinessObjectCreator<RoleLink> InstanceCreator
+        {
+            get { return Singleton<RoleLinkCreator>.Instance; }
+        }
+
+        /// <summary>
+        /// A link read under a login belongs to it.
+        /// </summary>
+        protected override void InitializeInstance(RoleLink instance)
+        {
+            if (Parent is UserLogin)
+                instance.UserLoginId = Parent.Id;
+        }
+
+        internal override DataAccessBase CreateDAInstance()
+        {
+            return new DARoleLink(Context.Storage);
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Diagnostics;
+
+namespace OBVATO.Core.Storage
+{
+    /// <summary>
+    /// The firm's database, the default data kind of CoreModule ("JCDb"): the latest version of
+    /// every schema of the core (base, lists, logins, business objects, matters, events, indexed
+    /// data, documents, ledgers, corporate records, permissions, audit...). Schemas that a module
+    /// adds on demand (publishing, document generation...) register themselves when used.
+    /// </summary>
+    public class JCDb : DatabaseDescriptor
+    {
+        public JCDb(string name, bool checkParentAndDependencies = true)
+            : base(name, checkParentAndDependencies)
+        {
+        }
+
+        public override bool IsKindOf(DbStorage storage)
+        {
+            Debug.Assert(storage != null, "storage is not defined!");
+
+            return true;
+        }
+
+        /// <summary>
+        /// The base schema comes first: every other one records its version in base.schema_version.
+        /// </summary>
+        protected override void BuildSchemasList()
+        {
+            AddSchema("BaseSchema_1_18");
+            AddSchema("ListSchema_1_12");
+            AddSchema("IntegritySchema_1_5");
+            AddSchema("CoreLoginSchema_1_50");
+            AddSchema("IndexedCoreLoginSchema_1_2");
+            AddSchema("BusinessSchema_1_63");
+            AddSchema("BusinessSchema2_1_4");
+            AddSchema("BusinessSchema3_1_0");
+            AddSchema("MatterSchema_1_33");
+            AddSchema("MatterSchema2_1_0");
+            AddSchema("EventSchema_1_35");
+            AddSchema("IndexedDataSchema_1_69");
+            AddSchema("IndexedDataSchema2_1_1");
+            AddSchema("JaltetroSchema_1_24");
+            AddSchema("IndexedJaltetroSchema_1_8");
+            AddSchema("LedgerSchema_1_28");
+            AddSchema("LedgerSchema2_1_0");
+            AddSchema("CorporateSchema_1_26");
+            AddSchema("CorporateSchema2_1_0");
+            AddSchema("PermissionSchema_1_49");
+            AddSchema("PermissionSchema2_1_2");
+            AddSchema("PermissionSchema3_1_3");
+            AddSchema("AuditSchema_1_2");
+            AddSchema("DashboardSchema_1_1");
+            AddSchema("FiltersSchema_1_0");
+            AddSchema("ServicesSchema_1_4");
+        }
+    }
+}

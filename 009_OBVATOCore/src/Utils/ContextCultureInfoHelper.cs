@@ -1,0 +1,36 @@
+using System.Globalization;
+using OBVATO.Core.DataObjects;
+
+namespace OBVATO.Core.Utils
+{
+    /// <summary>
+    /// Cultures for a context in another language.
+    /// </summary>
+    public static class ContextCultureInfoHelper
+    {
+        /// <summary>
+        /// The culture of the language in the region of the context's culture (e.g. "en" in a
+        /// "fr-CA" context gives "en-CA"), with the date format the context uses for it; the
+        /// language alone when that region does not exist for it.
+        /// </summary>
+        public static CultureInfo CreateCulture(Context context, string language)
+        {
+            CultureInfo contextCulture = context?.Culture ?? CultureInfo.CurrentCulture;
+            string region = contextCulture.IsNeutralCulture || string.IsNullOrEmpty(contextCulture.Name) ? null : new RegionInfo(contextCulture.Name).TwoLetterISORegionName;
+
+            CultureInfo culture;
+            try
+            {
+                culture = new CultureInfo(region == null ? language : language + "-" + region);
+            }
+            catch (CultureNotFoundException)
+            {
+                culture = new CultureInfo(language);
+            }
+
+            if (!culture.IsNeutralCulture && context != null)
+                culture.DateTimeFormat.ShortDatePattern = context.ApplicationSettings.GetCultureDateFormat(culture);
+            return culture;
+        }
+    }
+}

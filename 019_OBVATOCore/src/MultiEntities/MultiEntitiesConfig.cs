@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Core.Types;
+using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
+using OBVATO.Utilities.Logging;
+
+namespace OBVATO.Core.MultiEntities
+{
+    /// <summary>
+    /// Settings of the multi-entities hub, an XML file like ApplicationConfig: the hub database
+    /// (Host, Port, DatabaseName and credentials of the base class), the prefix of the entities'
+    /// database names, the template entities are created from, the e-mail templates, the folder of
+    /// updates, the hub api and the infra of this server. A context made by CreateContext carries
+    /// it (Context.c_MultiEntitiesConfig), which makes that context a multi-entities one.
+    /// </summary>
+    public class MultiEntitiesConfig : ApplicationConfig
+    {
+        private static Logger m_logger;
+
+        public string DbPrefix { get; set; }
+
+        public string EntityTemplate { get; set; }
+
+        public string EmailTemplateRoot { get; set; }
+
+        public string ConfigurationBucketName { get; set; }
+
+        public string UpdateFolder { get; set; }
+
+        public string HubApiURL { get; set; }
+
+        public string CurrentInfraKey { get; set; }
+
+        public List<EmailTemplate> EmailTemplates { get; set; } = new List<EmailTemplate>();
+
+        /// <summary>
+        /// Returns null when the file is missing or is not such a configuration.
+        /// </summary>
+        public static new MultiEntitiesConfig CreateInstance(string fileName)
+        {
+            using (var method = LoggerHelper.CreateMethodLogger(Log, "CreateInstance"))
+            {
+                try
+                {
+                    if (!File.Exists(fileName))
+                    {
+                        method.Error("Configuration file {0} does not exists.", fileName);
+                        return null;
+                    }
+
+                    MultiEntitiesConfig config = new JCXmlSerializer().Deserialize<MultiEntitiesConfig>(fileName);
+                    if (config != null)
+                        config.FileName = fileName;
+                    return config;
+                }
+                catch (Exception ex)
+                {
+                    method.Error("Unable to read configuration file. {0}", ex.Message);
+                    return null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The template of this name (case ignored), null when the configuration has none. The
+        /// folder of an entity's own template is looked up by BTJobDef.GetTemplateFolderPath.
+        /// </summary>
+        public EmailTemplate GetEmailTemplate(string templateName, string entityKey = null)
+        {
+            if (string.IsNullOrWhiteSpace(templateName) || EmailTemplates == null)
+                return null;
+
+            return EmailTemplates.FirstOrDefault(x => string.Equals(x.Name, templateName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// A context logged in on the hub database (MultiEntitiesDb) that carries this
+        /// configuration; null when the hub database cannot be reached.
+        /// </summary>
+        public Context CreateContext(IJCProgress progress = null)
+        {
+            Context context = ContextHelper.CreateContext(DbUserName, DbPassword.ToSecureString(), null, Host, Port, new MultiEntitiesDb(DatabaseName), progress);
+            if (context != null)
+            {
+                context.Configuration = this;
+                context[Context.c_MultiEntitiesConfig] = this;
+            }
+            return context;
+        }
+
+        /// <summary>
+        /// The hub context of the configuration file; null when the file cannot be read or the
+        /// hub database cannot be reached.
+        /// </summary>
+        public static Context CreateContext(string configFile, IJCProgress progress)
+        {
+            MultiEntitiesConfig config = CreateInstance(configFile);
+            return config?.CreateContext(progress);
+        }
+
+        private static Logger Log
+        {
+            get { return m_logger ?? (m_logger = Logger.GetLogger("OBVATO.Core.MultiEntities.MultiEntitiesConfig")); }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+namespace OBVATO.Web.CoreContext.DataAccess.Schemas {
+    /// <summary>
+    /// SQL scripts of one schema step, read from WebSessionSchemaRsc_1_01.resx; each member is one script.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    public class WebSessionSchemaRsc_1_01 {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal WebSessionSchemaRsc_1_01() {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("OBVATO.Web.CoreContext.DataAccess.Schemas.WebSessionSchemaRsc_1_01", typeof(WebSessionSchemaRsc_1_01).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string tables {
+            get {
+                return ResourceManager.GetString("tables", resourceCulture);
+            }
+        }
+    }
+}
