@@ -46,7 +46,7 @@ namespace OBVATO.AuthenticationApi.Client
             return DoLogin(body, OnApiError);
         }
 
-        public ApiResponse LoginExistingSessionCode(string code, EventHandler<ApiEventArgs> OnApiError)
+        public ApiResponse LoginExistingSessionCode(string code, EventHandler<ApiEventArgs> OnApiError = null)
         {
             var body = new Dictionary<string, string>() { { "code", code }, { "grant_type", "existing_session_code" } };
 

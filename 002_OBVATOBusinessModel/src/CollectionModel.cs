@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 
 using OBVATO.Utilities;
@@ -38,6 +39,15 @@ namespace OBVATO.Business.Model
 		{
 			m_SourceCollection = sourceCollection;
 		}
+
+        /// <summary>
+        /// Runs the action on each item, in order (as List.ForEach).
+        /// </summary>
+        public void ForEach(Action<T> action)
+        {
+            foreach (T item in this.ToArray())
+                action(item);
+        }
 
         /// <summary>
         /// Fills the collection from the source ObservableCollection

@@ -1,5 +1,6 @@
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
-using OBVATO.Core.CoreStrings;
+using OBVATO.Core;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities.Extensions;
 using System;

@@ -2512,6 +2512,12 @@ namespace OBVATO.Business.Model {
             }
         }
         
+        public static string TrustWithdrawDetailCollection {
+            get {
+                return ResourceManager.GetString("TrustWithdrawDetailCollection", resourceCulture);
+            }
+        }
+        
         public static string TrustWithdrawHigherThanBalanceErr {
             get {
                 return ResourceManager.GetString("TrustWithdrawHigherThanBalanceErr", resourceCulture);

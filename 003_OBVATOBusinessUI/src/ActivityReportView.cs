@@ -764,7 +764,7 @@ namespace OBVATO.Business.UI
             addButton.SetValue(FrameworkElement.ToolTipProperty, BUIStrings.AddNewActivity);
             addButton.SetValue(JCDropDownButton.ButtonStyleProperty, JCCoreResource.Instance.Dictionary["AddButton"] as Style);
             addButton.SetValue(JCDropDownButton.DropButtonStyleProperty, JCCoreResource.Instance.Dictionary["DropDownButton"] as Style);
-            addButton.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            addButton.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
 
             // The button binds to AddItemCommand and AddCommands on this view, so DataContext is
             // set explicitly instead of being inherited from the toolbar.
@@ -1347,8 +1347,8 @@ namespace OBVATO.Business.UI
             exportButton.SetValue(FrameworkElement.ToolTipProperty, UIStrings.TxtExportToExcelCommand);
             exportButton.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "ExportToExcelButton");
             exportButton.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-            exportButton.SetResourceReference(Control.BackgroundProperty, "ToolbarBackground");
-            exportButton.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            exportButton.SetResourceReference(System.Windows.Controls.Control.BackgroundProperty, "ToolbarBackground");
+            exportButton.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
 
             // The button binds to ExportToExcelCommand and ExportToExcelCommands on this view, so
             // DataContext is set explicitly.

@@ -540,7 +540,7 @@ namespace OBVATO.Business.UI
             button.SetValue(FrameworkElement.ToolTipProperty, UIStrings.AddItemCommand);
             button.SetValue(JCDropDownButton.ButtonStyleProperty, JCCoreResource.Instance.Dictionary["PrintPreviewButton"] as Style);
             button.SetValue(JCDropDownButton.DropButtonStyleProperty, JCCoreResource.Instance.Dictionary["DropDownButton"] as Style);
-            button.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            button.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
             button.DataContext = this;
             return button;
         }

@@ -260,7 +260,7 @@ namespace OBVATO.Business.UI
             btn.SetValue(FrameworkElement.ToolTipProperty, BUIStrings.ReportMenuTitle);
             btn.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "PrintPreviewButton");
             btn.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-            btn.SetValue(Control.BorderThicknessProperty, new Thickness(0.0));
+            btn.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0.0));
             btn.DataContext = this;
 
             return btn;

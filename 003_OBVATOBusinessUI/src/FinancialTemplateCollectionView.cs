@@ -332,7 +332,7 @@ namespace OBVATO.Business.UI
             button.SetValue(JCDropDownButton.DropButtonStyleProperty, Singleton<JCCoreResource>.Instance.Dictionary["DropDownButton"] as Style);
             // Border thickness set to zero; the button styles come from the shared resource
             // dictionary.
-            button.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            button.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
             button.DataContext = this;
             return button;
         }

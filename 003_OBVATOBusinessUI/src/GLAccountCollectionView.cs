@@ -407,7 +407,7 @@ namespace OBVATO.Business.UI
 			report.SubTitle = GetReportSubTitle(report);
 
 			var parameters = report.GetAvailableParams();
-			var paramModel = new Model.ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, parameters, report.GetReportSystemId()), true);
+			var paramModel = new OBVATO.Business.Model.ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, parameters, report.GetReportSystemId()), true);
 
 			ReportParamsView reportView = new ReportParamsView(paramModel);
 			// Cancelling the parameter dialog stops the report. Dates are applied only when the
@@ -472,7 +472,7 @@ namespace OBVATO.Business.UI
             dropDownBtn.SetValue(FrameworkElement.ToolTipProperty, BUIStrings.ReportMenuTitle);
             dropDownBtn.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "PrintPreviewButton");
             dropDownBtn.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-            dropDownBtn.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            dropDownBtn.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
             // The bindings above resolve FirstReportCommand and ReportCommands against this view.
             dropDownBtn.DataContext = this;
             return dropDownBtn;

@@ -444,8 +444,8 @@ namespace OBVATO.Business.UI
 			dropDownButton.SetValue(FrameworkElement.ToolTipProperty, FinanceStrings.PrintTransactionButton);
 			dropDownButton.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "PrintPreviewButton");
 			dropDownButton.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-			dropDownButton.SetResourceReference(Control.BackgroundProperty, "ToolbarBackground");
-			dropDownButton.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+			dropDownButton.SetResourceReference(System.Windows.Controls.Control.BackgroundProperty, "ToolbarBackground");
+			dropDownButton.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
 			dropDownButton.DataContext = this;
 
 			return dropDownButton;

@@ -64,7 +64,7 @@ namespace OBVATO.Business.UI
 							foreground = JCCoreResource.Instance.Dictionary["InvoicedForeground"] as SolidColorBrush;
 
 						if(foreground != null)
-							style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+							style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
 					}
 					else
 					{
@@ -92,7 +92,7 @@ namespace OBVATO.Business.UI
 							foreground = JCCoreResource.Instance.Dictionary["InvoicedForeground"] as SolidColorBrush;
 
 						if(foreground != null)
-							style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+							style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
 					}
 					else
 					{

@@ -69,7 +69,7 @@ namespace OBVATO.Business.UI
                         // setter; the others keep the merged style's colour.
                         if (foreground != null)
                         {
-                            style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+                            style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
                         }
                     }
                     else
@@ -109,7 +109,7 @@ namespace OBVATO.Business.UI
                         }
                         if (foreground != null)
                         {
-                            style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+                            style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
                         }
                     }
                     else

@@ -66,7 +66,7 @@ namespace OBVATO.Business.UI
                         // The merged icon colour stays unless the entry is cancelled or invoiced.
                         if (foreground != null)
                         {
-                            style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+                            style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
                         }
                     }
                     else
@@ -106,7 +106,7 @@ namespace OBVATO.Business.UI
                         }
                         if (foreground != null)
                         {
-                            style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+                            style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
                         }
                     }
                     else

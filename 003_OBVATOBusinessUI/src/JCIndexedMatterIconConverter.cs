@@ -108,7 +108,7 @@ namespace OBVATO.Business.UI
                 
                 if (foreground != null)
                 {
-                    st.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+                    st.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
                 }
                 
                 return st;

@@ -114,7 +114,7 @@ namespace OBVATO.Business.UI
 				}
 
 				if(foreground != null)
-					style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+					style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
 
 				return style;				
 			}					

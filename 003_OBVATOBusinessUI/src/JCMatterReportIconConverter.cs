@@ -110,7 +110,7 @@ namespace OBVATO.Business.UI
 				// skipped here instead of setting a null Foreground.
 				if (foreground != null)
 				{
-					style.Setters.Add(new Setter(Control.ForegroundProperty, foreground));
+					style.Setters.Add(new Setter(System.Windows.Controls.Control.ForegroundProperty, foreground));
 				}
 				return style;
 			}

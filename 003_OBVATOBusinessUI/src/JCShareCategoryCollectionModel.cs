@@ -380,8 +380,8 @@ namespace OBVATO.Business.UI
 
             btnToExportExcelCatalog.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "ExportToExcelButton");
             btnToExportExcelCatalog.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-            btnToExportExcelCatalog.SetResourceReference(Control.BackgroundProperty, "ToolbarBackground");
-            btnToExportExcelCatalog.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            btnToExportExcelCatalog.SetResourceReference(System.Windows.Controls.Control.BackgroundProperty, "ToolbarBackground");
+            btnToExportExcelCatalog.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
 
             btnToExportExcelCatalog.DataContext = this;
 

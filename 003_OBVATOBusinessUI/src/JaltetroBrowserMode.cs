@@ -8,6 +8,7 @@ namespace OBVATO.Business.UI
         SingleRef,
         MultipleRefSameTypes,
         MultipleRefDifferentTypes,
-        AllRef
+        AllRef,
+        AUTO
     }
 }

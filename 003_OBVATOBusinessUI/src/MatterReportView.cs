@@ -520,7 +520,7 @@ namespace OBVATO.Business.UI
             b.SetValue(OBVATO.Core.UI.JCDropDownButton.ToolTipProperty, BUIStrings.ReportMenuTitle);
             b.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "PrintPreviewButton");
             b.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-            b.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            b.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
             b.DataContext = this;
             return b;
         }
@@ -975,8 +975,8 @@ namespace OBVATO.Business.UI
             b.SetValue(OBVATO.Core.UI.JCDropDownButton.ToolTipProperty, OBVATO.Core.UI.UIStrings.TxtExportToExcelCommand);
             b.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "ExportToExcelButton");
             b.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-            b.SetResourceReference(Control.BackgroundProperty, "ToolbarBackground");
-            b.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            b.SetResourceReference(System.Windows.Controls.Control.BackgroundProperty, "ToolbarBackground");
+            b.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
             b.DataContext = this;
             return b;
         }

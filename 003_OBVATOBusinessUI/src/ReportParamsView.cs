@@ -21,7 +21,7 @@ namespace OBVATO.Business.UI
     {
         #region Constructor
 
-        public ReportParamsView(ReportParamsModel model, JCContainerManager containerManager)
+        public ReportParamsView(ReportParamsModel model, JCContainerManager containerManager = null)
             : base(model.Context, containerManager)
         {
             Model = model;

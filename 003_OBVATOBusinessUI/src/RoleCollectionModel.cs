@@ -317,7 +317,7 @@ namespace OBVATO.Business.UI
 			dropDownButton.SetValue(FrameworkElement.ToolTipProperty, UIStrings.AddItemCommand);
 			dropDownButton.SetValue(JCDropDownButton.ButtonStyleProperty, Singleton<JCCoreResource>.Instance.Dictionary["PrintPreviewButton"] as Style);
 			dropDownButton.SetValue(JCDropDownButton.DropButtonStyleProperty, Singleton<JCCoreResource>.Instance.Dictionary["DropDownButton"] as Style);
-			dropDownButton.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+			dropDownButton.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
 			// The bindings above are relative paths, so the button needs this model as its
 			// DataContext to find ReportToolbarCommand and ReportCommand.
 			dropDownButton.DataContext = this;

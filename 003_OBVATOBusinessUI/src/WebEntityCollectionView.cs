@@ -17,6 +17,10 @@ namespace OBVATO.Business.UI
         {
         }
 
+        public WebEntityCollectionView(AuthenticatioAPIClient api, JCContainerManager containerManager = null) : this(api, new ListForm(), containerManager)
+        {
+        }
+
         public bool ShowDialog()
         {
             JCEmptyWindow window = new JCEmptyWindow()

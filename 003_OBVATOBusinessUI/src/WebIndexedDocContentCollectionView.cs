@@ -536,8 +536,8 @@ namespace OBVATO.Business.UI
             dropDownButton.SetValue(FrameworkElement.ToolTipProperty, UIStrings.ToolTipAddRecord);
             dropDownButton.SetResourceReference(JCDropDownButton.ButtonStyleProperty, "AddButton");
             dropDownButton.SetResourceReference(JCDropDownButton.DropButtonStyleProperty, "DropDownButton");
-            dropDownButton.SetResourceReference(Control.BackgroundProperty, "ToolbarBackground");
-            dropDownButton.SetValue(Control.BorderThicknessProperty, new Thickness(0));
+            dropDownButton.SetResourceReference(System.Windows.Controls.Control.BackgroundProperty, "ToolbarBackground");
+            dropDownButton.SetValue(System.Windows.Controls.Control.BorderThicknessProperty, new Thickness(0));
             // The bindings on AddItemCommand and ExtraNewCommands resolve against this view
             // through the explicit DataContext.
             dropDownButton.DataContext = this;

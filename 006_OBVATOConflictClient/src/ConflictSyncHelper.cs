@@ -7,7 +7,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Enhancements;
 using OBVATO.Core.Events;
 using OBVATO.Core.Extensions;
-using OBVATO.Core.Job;
 using OBVATO.Core.Types;
 using OBVATO.ConflictModule;
 using OBVATO.ConflictModule.Extensions;

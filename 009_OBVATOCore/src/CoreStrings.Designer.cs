@@ -1402,6 +1402,16 @@ namespace OBVATO.Core
             get { return ResourceManager.GetString("ErrorInfoBureauCurrencyEmpty", resourceCulture); }
         }
 
+        public static string ErrorJurisdictionCodeEmpty
+        {
+            get { return ResourceManager.GetString("ErrorJurisdictionCodeEmpty", resourceCulture); }
+        }
+
+        public static string ErrorJurisdictionNameEmpty
+        {
+            get { return ResourceManager.GetString("ErrorJurisdictionNameEmpty", resourceCulture); }
+        }
+
         public static string ErrorInfoBureauIdentifiantEmpty
         {
             get { return ResourceManager.GetString("ErrorInfoBureauIdentifiantEmpty", resourceCulture); }

@@ -61,7 +61,7 @@ namespace OBVATO.Core
             if (hookDef == null) return null;
 
             Func<BaseEventHook> hookCreator = null;
-            m_Factories.TryGetValue(hookDef.TypeName, out hookCreator);
+            m_Factories.TryGetValue(hookDef.MetaDataType, out hookCreator);
             return hookCreator?.Invoke();
         }
 
@@ -71,7 +71,7 @@ namespace OBVATO.Core
         /// </summary>
         public void RegisterHook(HookDef hookDef, Func<Core.BaseEventHook> eventHookCreator)
         {
-            m_Factories.Add(hookDef.TypeName, eventHookCreator);
+            m_Factories.Add(hookDef.MetaDataType, eventHookCreator);
         }
     }
 

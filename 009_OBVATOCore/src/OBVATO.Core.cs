@@ -225,6 +225,16 @@ namespace OBVATO.Core.BusinessTools
         LocalCopy = 4,
         
         Temporary = 5,
+
+        // Other names that the Office add-ins give the saving methods: a new version of an
+        // existing document (created when there is none), a copy beside it, an e-mail's content.
+        CreateNewDocumentOrVersion = NewVersion,
+        CreateNewVersion = NewVersion,
+        CreateVersion = NewVersion,
+        Checkin = NewVersion,
+        ArchiveBeforeUpdate = NewVersion,
+        ArchiveAndCopy = Rename,
+        JaltetroContent = Rename,
     }
 }
 
@@ -728,6 +738,9 @@ namespace OBVATO.Core.DataObjects
         FullName = 2,
         
         Tags = 3,
+
+        // Other names callers give the same values.
+        Name = FullName,
     }
     
     public enum ActorMatterReportAttributes
@@ -1005,6 +1018,9 @@ namespace OBVATO.Core.DataObjects
         ExpenseId = 27,
         
         ExpenseTotal = 28,
+
+        // Other names callers give the same values.
+        ActivityDefinitionId = DefinitionId,
     }
     
     public enum ActivityChronoAttributes

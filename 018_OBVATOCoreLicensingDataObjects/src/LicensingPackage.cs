@@ -6,6 +6,7 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.Licensing.DataAccess;
 using OBVATO.Core.DataProvider;
 using OBVATO.Utilities.Logging;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.Licensing.DataObjects
 {

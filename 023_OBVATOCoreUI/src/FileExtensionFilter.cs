@@ -26,7 +26,7 @@ namespace OBVATO.Core.UI
             Add(extension);
         }
 
-        public FileExtensionFilter(string name, string[] extensions)
+        public FileExtensionFilter(string name, params string[] extensions)
             : this(name)
         {
             if (extensions != null)

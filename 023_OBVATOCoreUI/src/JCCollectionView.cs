@@ -1232,6 +1232,21 @@ namespace OBVATO.Core.UI
 		}
 
 		/// <summary>
+		/// Picker mode, as the indexed and virtualized lists have it: opening an item accepts it and
+		/// closes the container; the tool bars hold only Accept and Reset filters.
+		/// </summary>
+		public void InitializeFind()
+		{
+			CloseOnSelect = true;
+			RightToolbarItems.Clear();
+			RightToolbarItems.Insert(0, new JCStandardToolbarItemModel(Singleton<JCCoreResource>.Instance.Dictionary["ToolbarOkIconButton"] as Style,
+				OpenItemCommand, UIStrings.TxtAcceptSelect, null));
+			LeftToolbarItems.Clear();
+			LeftToolbarItems.Add(new JCStandardToolbarItemModel(Singleton<JCCoreResource>.Instance.Dictionary["RefreshButton"] as Style,
+				ClearFiltersCommand, UIStrings.ResetFilters, null));
+		}
+
+		/// <summary>
 		/// Opening an item of a list shown to choose one closes the window with it.
 		/// </summary>
 		protected virtual void ExecuteOpenItem(object parameter)

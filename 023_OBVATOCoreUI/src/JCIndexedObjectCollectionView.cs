@@ -309,7 +309,7 @@ namespace OBVATO.Core.UI
         /// Switches the view into find mode: opening a row accepts it and closes the container, and
         /// the toolbars are replaced with just Accept and Reset Filters.
         /// </summary>
-        public void InitializeFind()
+        public new void InitializeFind()
         {
             OpenItemCommand = AcceptSelectionCommand;
             CloseOnSelect = true;

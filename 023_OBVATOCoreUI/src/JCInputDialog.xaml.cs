@@ -21,7 +21,7 @@ namespace OBVATO.Core.UI
 		/// <param name="cancellationText">The text of the cancellation button</param>
 		/// <param name="parent">The parent window</param>
 		/// <returns>A boolean is returned to indicate if the user user entered a value</returns>
-		public static bool AskInput(ref string input, string title, string question, 
+		public static bool AskInput(ref string input, string title, string question = null, 
 			string confirmationText = null, string cancellationText = null, Window parent = null, ICSRHandler csrHandler = null)
 		{
 			// Null button captions fall back to the shared yes/no strings.

@@ -371,7 +371,7 @@ namespace OBVATO.Core.UI
             return selectedItems;
         }
 
-        public void InitializeFind()
+        public new void InitializeFind()
         {
             // Picker mode: opening an item accepts the selection, and accepting closes the
             // container. The toolbars are reduced to accept and reset filters.

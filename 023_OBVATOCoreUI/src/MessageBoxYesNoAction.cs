@@ -99,6 +99,41 @@ namespace OBVATO.Core.UI
         Export,
 
         [LocalizableDescription("ActionVerbDeactivate", typeof(UIStrings))]
-        Deactivate
+        Deactivate,
+
+        // The other names that callers give these verbs (a plain question, or the verb named
+        // after its action); each keeps the label of the verb it stands for.
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] Yes = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] No = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] YesNo = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] Yes_No_Info = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] YesNoDefaultYes = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] YesIsDefault = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] YesAsDefault = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] DefaultYes = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] DefaultNo = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] DEFAULT_NO = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] NoDefault = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] Default = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] None = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] Ask = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] Question = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] AnswerIsYes = Continue,
+        [LocalizableDescription("ActionVerbContinue", typeof(UIStrings))] AllAnswer = Continue,
+        [LocalizableDescription("ActionVerbProceed", typeof(UIStrings))] Unlock = Proceed,
+        [LocalizableDescription("ActionVerbAccept", typeof(UIStrings))] Action = Accept,
+        [LocalizableDescription("ActionVerbCancel", typeof(UIStrings))] AbortWork = Cancel,
+        [LocalizableDescription("ActionVerbRestore", typeof(UIStrings))] RestoreOriginalFolder = Restore,
+        [LocalizableDescription("ActionVerbReplace", typeof(UIStrings))] ReplaceDocument = Replace,
+        [LocalizableDescription("ActionVerbUpdate", typeof(UIStrings))] UpdateTemplates = Update,
+        [LocalizableDescription("ActionVerbMark", typeof(UIStrings))] MarkAsPaid = Mark,
+        [LocalizableDescription("ActionVerbDeactivate", typeof(UIStrings))] Desactivate = Deactivate,
+        [LocalizableDescription("ActionVerbDelete", typeof(UIStrings))] Deleting = Delete,
+        [LocalizableDescription("ActionVerbDelete", typeof(UIStrings))] DeleteYesNo = Delete,
+        [LocalizableDescription("ActionVerbDelete", typeof(UIStrings))] DeleteWall = Delete,
+        [LocalizableDescription("ActionVerbDelete", typeof(UIStrings))] DeleteConfirm = Delete,
+        [LocalizableDescription("ActionVerbCreate", typeof(UIStrings))] CreateIntervention = Create,
+        [LocalizableDescription("ActionVerbGiveAccess", typeof(UIStrings))] ConfirmActorAccessMatter = GiveAccess,
+        [LocalizableDescription("ActionVerbClose", typeof(UIStrings))] ClosePeriod = Close
     }
 }

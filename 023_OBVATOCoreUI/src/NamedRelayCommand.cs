@@ -22,6 +22,14 @@ namespace OBVATO.Core.UI
 		}
 
 		/// <summary>
+		/// The form callers use with the feature named the required right and the action the access
+		/// attribute.
+		/// </summary>
+		public NamedRelayCommand(string name, Action<object> execute, int requiredRight, int accessAttribute) : this(name, execute, null, requiredRight, accessAttribute)
+		{
+		}
+
+		/// <summary>
 		/// Wraps an existing command; no feature permission is checked.
 		/// </summary>
 		public NamedRelayCommand(string name, ICommand command) : base(command.Execute, command.CanExecute)
@@ -38,6 +46,17 @@ namespace OBVATO.Core.UI
 		/// The name of the associated resource that contains the command's icon.
 		/// </summary>
 		public string IconResourceKey { get; set; }
+
+		// Other names callers give the feature and action arguments: none of them names a
+		// feature, so the command checks no permission (feature 0) and the action stays 1.
+		public const int ToLoginAccessMode = 0;
+		public const int ToAccessMode = 1;
+		public static class Types { public const int CloseWindow = 0; }
+		public static class ActionPlacement { public const int Right = 1; }
+		public static class IconType { public const int Document = 0; }
+		public static class TextFlags { public const int Visible = 1; }
+		public static class NamedRelayCommandVisibility { public const int Default = 0; }
+		public static class NamedRelayCommandEnableMode { public const int Default = 1; }
 
 		/// <summary>
 		/// The permission check runs before the caller's predicate, so a denied feature disables

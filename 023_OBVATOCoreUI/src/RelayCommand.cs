@@ -40,5 +40,14 @@ namespace OBVATO.Core.UI
 		{
 			m_Execute(parameter);
 		}
+
+		/// <summary>
+		/// Where a command is offered (a list of items); callers give it as the feature of a
+		/// NamedRelayCommand, which then checks no permission.
+		/// </summary>
+		public static class RoutedCommandLocation
+		{
+			public const int ItemList = 0;
+		}
 	}
 }

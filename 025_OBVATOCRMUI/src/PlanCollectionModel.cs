@@ -12,7 +12,6 @@ using OBVATO.Core.CRM.DataObjects;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows.Input;
-using OBVATO.Dialog;
 using OBVATO.Licensing;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;

@@ -181,5 +181,95 @@ namespace OBVATO.CRM.UI {
                 return ResourceManager.GetString("Txt_WordTvq", resourceCulture);
             }
         }
+        /// <summary>
+        ///   Looks up a localized string similar to Ajouter.
+        /// </summary>
+        internal static string AddItemCommand {
+            get {
+                return ResourceManager.GetString("AddItemCommand", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Erreur lors de la suppression : {0}.
+        /// </summary>
+        internal static string DeletionErr {
+            get {
+                return ResourceManager.GetString("DeletionErr", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Modifier.
+        /// </summary>
+        internal static string EditItemCommand {
+            get {
+                return ResourceManager.GetString("EditItemCommand", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Changer la date.
+        /// </summary>
+        internal static string ToolTipChangeDate {
+            get {
+                return ResourceManager.GetString("ToolTipChangeDate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Traiter.
+        /// </summary>
+        internal static string ToolTipProcess {
+            get {
+                return ResourceManager.GetString("ToolTipProcess", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Achat.
+        /// </summary>
+        internal static string Enum_BuyMode_Buy {
+            get {
+                return ResourceManager.GetString("Enum_BuyMode_Buy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Modification du forfait.
+        /// </summary>
+        internal static string Enum_BuyMode_ChangeCurrentPlan {
+            get {
+                return ResourceManager.GetString("Enum_BuyMode_ChangeCurrentPlan", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Neutre.
+        /// </summary>
+        internal static string Enum_BuyMode_Neutral {
+            get {
+                return ResourceManager.GetString("Enum_BuyMode_Neutral", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Location.
+        /// </summary>
+        internal static string Enum_BuyMode_Rent {
+            get {
+                return ResourceManager.GetString("Enum_BuyMode_Rent", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Commande.
+        /// </summary>
+        internal static string Enum_PlanStatus_Command {
+            get {
+                return ResourceManager.GetString("Enum_PlanStatus_Command", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -295,7 +295,7 @@ namespace OBVATO.Jaltetro.Common
         {
             bool? result = null;
             // The same dialog pattern as UploadFile, but using the move-or-upload worker.
-            JaltetroTransfertWindow wnd = new JaltetroTransfertWindow(upload: true);
+            JaltetroTransfertWindow wnd = new JaltetroTransfertWindow(isUpload: true);
 
             wnd.Loaded += (x, y) =>
             {
@@ -310,7 +310,7 @@ namespace OBVATO.Jaltetro.Common
         public bool DownloadOrMoveFile(JaltetroDoc doc, string filename)
         {
             bool? result = null;
-            JaltetroTransfertWindow wnd = new JaltetroTransfertWindow(upload: false);
+            JaltetroTransfertWindow wnd = new JaltetroTransfertWindow(isUpload: false);
 
             wnd.Loaded += (x, y) =>
             {

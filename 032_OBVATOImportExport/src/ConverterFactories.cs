@@ -36,7 +36,7 @@ namespace OBVATO.ImportExport
             try
             {
                 var assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(
-                            x => x.FullName.StartsWith("OBVATO.ImportExport")).ToArray();
+                            x => x.FullName.StartsWith("OBVATO.ImportExport") || x == typeof(ConverterFactories).Assembly).ToArray();
                 foreach (var assembly in assemblies)
                 {
                     RegisterConverters(assembly);

@@ -10,7 +10,6 @@ using OBVATO.Core.Retrieval;
 using OBVATO.Core.Repository;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Startup;
-using OBVATO.Core.Logging;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Processing;
 using OBVATO.Core.Services;

@@ -4,7 +4,6 @@ using OBVATO.Core;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Startup;
-using OBVATO.Core.Logging;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Processing;
 using OBVATO.Core.Security;

@@ -3,6 +3,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;
 using System;
+using OBVATO.Core.Types;
 
 namespace OBVATO.ValriRio.Fields
 {
@@ -14,6 +15,7 @@ namespace OBVATO.ValriRio.Fields
     public class CSRFusionHelper
     {
         private Context m_Context;
+        private IFieldLoader m_Fields;
 
         public CSRFusionHelper( IFieldLoader loader, Context context )
         {

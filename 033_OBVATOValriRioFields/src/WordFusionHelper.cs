@@ -657,7 +657,7 @@ namespace OBVATO.ValriRio.Fields
                     CorpoActorRepeater craRepeater = new CorpoActorRepeater( m_Fields );
                     craRepeater.RemoveDuplicate = lst_opt.RemoveCorpoTitleDuplicate ?? false;
                     craRepeater.ActiveOnly = lst_opt.CorpoActiveOnly ?? false;
-                    craRepeater.ShareholderVoting = lst_opt.CorpoShareholderVoting ?? false;
+                    craRepeater.ShareholderVoting = lst_opt.CorpoShareholderVoting ?? 0;
                     // Assumes the loader is a FieldLoader90.
                     craRepeater.CorpoDateRef = ( m_Fields as FieldLoader90 ).CorpoDateRef;
                     repeater = craRepeater;

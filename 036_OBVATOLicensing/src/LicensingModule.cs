@@ -24,6 +24,7 @@ using System.ServiceModel;
 using System.Text;
 using System.Xml.Serialization;
 using Module = OBVATO.Core.DataObjects.Module;
+using AccessType = OBVATO.Core.DataObjects.AccessType;
 using static OBVATO.Core.Licensing.DataObjects.ITemplateCategories;
 using static OBVATO.Core.Licensing.DataObjects.ITemplateCategories.Category;
 
@@ -764,7 +765,7 @@ namespace OBVATO.Licensing
             set
             {
                 Setting clientSetting = Settings.GetSetting(Setting.SettingKey.LICLastTry, 0, 0);
-                if (clientSetting != null && clientSetting.Value != value)
+                if (clientSetting != null && !Equals(clientSetting.Value, value))
                 {
                     clientSetting.Value = value;
                     Settings.SetSettingValue(Setting.SettingKey.LICLastTry, value, 0, 0);
@@ -921,7 +922,7 @@ namespace OBVATO.Licensing
             set
             {
                 Setting clientSetting = Settings.GetSetting(Setting.SettingKey.LICAgreedTermsVersion, 0, 0);
-                if (clientSetting != null && clientSetting.Value != value)
+                if (clientSetting != null && !Equals(clientSetting.Value, value))
                 {
 
                     clientSetting.Value = value;

@@ -34,7 +34,7 @@ namespace OBVATO.Licensing
     /// </summary>
     /// <param name="code">Feature code</param>
     /// <returns>Result of the evaluation</returns>
-    public static LicensingResult IsAllowed(string code, bool displayWarning, Context context)
+    public static LicensingResult IsAllowed(string code, bool displayWarning = false, Context context = null)
     {
       return LicensingModule.IsAllowed(code, displayWarning, context);
     }

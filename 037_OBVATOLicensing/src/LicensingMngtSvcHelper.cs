@@ -13,6 +13,7 @@ namespace OBVATO.Licensing
     using System.Reflection;
     using System.Runtime.InteropServices;
     using LicMgntSvc = LicManagementSvc;
+    using Module = OBVATO.Core.DataObjects.Module;
 
     /// <summary>
     /// Opens a new WCF client for every call, using credentials and URLs read lazily from the

@@ -118,7 +118,7 @@ namespace OBVATO.Office.AddIn
         /// Api client.
         /// </summary>
         protected static Dictionary<string, AddinWebSession> m_Sessions = new Dictionary<string, AddinWebSession>();
-        protected static bool ConnectSession(AddinWebSession wc, string appKey, string regKey, bool displayUI, Action onModlessMFAComplete)
+        protected static bool ConnectSession(AddinWebSession wc, string appKey, string regKey, bool displayUI, Action onModlessMFAComplete = null)
         {
             // Logs wc.DocId before the null check below, so a null wc throws here rather than
             // returning false.
@@ -454,7 +454,7 @@ namespace OBVATO.Office.AddIn
         /// Picks the entity to work in: the given key if it resolves, else by support prompt, the
         /// single entity, a picker, or EntityName when no UI is allowed.
         /// </summary>
-        public static void SetEntity(AddinWebSession wc, string entityKey, bool displayUI, bool validateEntity, Action onModlessMFAComplete, bool displaySingleEntityMessage)
+        public static void SetEntity(AddinWebSession wc, string entityKey = null, bool displayUI = true, bool validateEntity = true, Action onModlessMFAComplete = null, bool displaySingleEntityMessage = true)
         {
             try
             {

@@ -87,5 +87,19 @@ namespace OBVATO.Reporting
         public decimal SplitOutlay { get; set; }
         public decimal SplitInterest { get; set; }
         public decimal Unapplied { get; set; }
+
+        /// <summary>
+        /// The names of the payments sheet: the matter's lawyers (responsible for the file and
+        /// for the matter), the payment, and the employee's share of it by kind.
+        /// </summary>
+        public string OpenedByName { get { return MatterERCName; } }
+        public string ResponsibleName { get { return MatterERDName; } }
+        public System.DateTime? PaidDate { get { return PaymentDate; } }
+        public decimal PaidAmount { get { return PaymentAmount; } }
+        public decimal Distribution { get { return SplitPercent; } }
+        public decimal Taxes { get { return SplitTax; } }
+        public decimal Disbursement { get { return SplitOutlay; } }
+        public decimal Fee { get { return SplitFee; } }
+        public decimal Interest { get { return SplitInterest; } }
     }
 }

@@ -113,6 +113,63 @@ namespace OBVATO.Reporting
 
         }
 
+        /// <summary>
+        /// The values of the matter form sheet: the matter's type, state, responsible lawyer and
+        /// dates, its form levels as classifications, the intervenors of a role and the first
+        /// (index 0) or last (index 1) activity of a code.
+        /// </summary>
+        public string MatterTypeValue { get { return MatterMatterType; } }
+        public string MatterStatusValue { get { return MatterMatterState; } }
+        public string MatterErdValue { get { return MatterERDName; } }
+        public DateTime? DtOpenning { get { return MatterOpenDate; } }
+        public DateTime? DtClosing { get { return LastClosingDate; } }
+        public string MatterClassification1Value { get { return FormItemLevel1; } }
+        public string MatterClassification2Value { get { return FormItemLevel2; } }
+        public string MatterClassification3Value { get { return FormItemLevel3; } }
+        public string MatterActivityDefinitionFdValue { get { return LastClosingCode; } }
+
+        public string MatterIntervenorApplicantValue(string role, int roleId)
+        {
+            return GetIntervenor(roleId).Actors;
+        }
+
+        public DateTime? ActivityListDtStart(string code, int index)
+        {
+            RpFormActivityStats stat = GetActivity(code);
+            return index == 0 ? stat.FirstDate : stat.LastDate;
+        }
+
+        public string ActivityListIntervenorNames(string code, int index)
+        {
+            RpFormActivityStats stat = GetActivity(code);
+            return index == 0 ? stat.FirstAssigness : stat.LastAssigness;
+        }
+
+        public string ActivityListStatus(string code, int index)
+        {
+            RpFormActivityStats stat = GetActivity(code);
+            return index == 0 ? stat.FirstStatus : stat.LastStatus;
+        }
+
+        public int NbrTimeEntry(string code)
+        {
+            return GetActivity(code).TimeEntryCount;
+        }
+
+        /// <summary>
+        /// The mean of the code's time entries; 0 without any.
+        /// </summary>
+        public decimal AvgTimeEntry(string code)
+        {
+            RpFormActivityStats stat = GetActivity(code);
+            return stat.TimeEntryCount == 0 ? 0m : stat.TimeEntryTotal / stat.TimeEntryCount;
+        }
+
+        public int NbrActivityOfDefCode(string code)
+        {
+            return GetActivity(code).ActivityCount;
+        }
+
     }
 
 

@@ -94,6 +94,13 @@ namespace OBVATO.Reporting
         /// Callers set this; the constructor leaves it null.
         /// </summary>
         public string Office { get; set; }
+
+        /// <summary>
+        /// The names of the monthly sheet: the office code, the account's name and its group.
+        /// </summary>
+        public string OfficeCode { get { return Office; } }
+        public string AccountDescription { get { return AccountName; } }
+        public string AccountGroup { get { return AccountGroupFlat; } }
         /// <summary>
         /// Callers fill this by [year offset, month index]. It must stay 3 by 12, because both the
         /// accessors and IsActiveOrValue index it on fixed bounds.

@@ -20,6 +20,7 @@ namespace OBVATO.Reporting
         #region properties
         public int MatterId { get; set; }
         public string MatterNumber { get; set; }
+        public string Number { get { return MatterNumber; } }
         public string MatterLanguage { get; set; }
         public DateTime? OpenDate { get; set; }
         public DateTime? EndDate { get; set; }

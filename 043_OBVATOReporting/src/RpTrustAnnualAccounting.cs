@@ -71,9 +71,9 @@ namespace OBVATO.Reporting
                 Criteria crit = new Criteria();
 
                 // Il faut absolument filtrer par id du compte
-                crit.Add(new Criterion(LedgerEntity.GLConciliation, GLConciliationAttributes.AccountId, operation: Criterion.Operators.Equal, value: glaccount.Id));
+                crit.Add(new Criterion(LedgerEntity.GLConciliation, GLConciliationAttributes.AccountId, glaccount.Id, Criterion.Operators.Equal));
 
-                crit.Add(new Criterion(LedgerEntity.GLConciliation, GLConciliationAttributes.EndDate, operation: Criterion.Operators.LessThanOrEqual, value: this.EndDate), Criteria.LogicalOperartors.And);
+                crit.Add(new Criterion(LedgerEntity.GLConciliation, GLConciliationAttributes.EndDate, this.EndDate, Criterion.Operators.LessThanOrEqual), Criteria.LogicalOperartors.And);
                 conciliations.Load(crit, 0, 0);
 
                 GLConciliationPostingCollection conciliationpostings = new GLConciliationPostingCollection(conciliation.Context);
@@ -82,8 +82,8 @@ namespace OBVATO.Reporting
                 // A statement-matched link with no conciliation yet counts as cleared if its
                 // posting is dated on or before the end date.
                 Criteria cond0 = new Criteria();
-                cond0.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.ConciliationId, operation: Criterion.Operators.IsNull));
-                cond0.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.ConciliedDate, operation: Criterion.Operators.LessThanOrEqual, value: this.EndDate), Criteria.LogicalOperartors.And);
+                cond0.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.ConciliationId, null, Criterion.Operators.IsNull));
+                cond0.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.ConciliedDate, this.EndDate, Criterion.Operators.LessThanOrEqual), Criteria.LogicalOperartors.And);
 
                 Criteria cond1 = new Criteria();
                 cond1.Add(cond0);
@@ -91,12 +91,12 @@ namespace OBVATO.Reporting
                 {
                     // Links tied to any conciliation ending by the end date also count as cleared;
                     // without conciliations only the unassigned branch applies.
-                    cond1.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.ConciliationId, operation: Criterion.Operators.In, value: conciliations.Select(x => x.Id).ToArray()), Criteria.LogicalOperartors.Or);
+                    cond1.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.ConciliationId, conciliations.Select(x => x.Id).ToArray(), Criterion.Operators.In), Criteria.LogicalOperartors.Or);
                 }
 
-                gcrit.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.PostingId, operation: Criterion.Operators.In, value: postings.Select(x => x.Id).ToArray()));
+                gcrit.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.PostingId, postings.Select(x => x.Id).ToArray(), Criterion.Operators.In));
                 // Only links that came from a bank statement mark a posting as cleared.
-                gcrit.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.Concilied, operation: Criterion.Operators.Equal, value: true), Criteria.LogicalOperartors.And);
+                gcrit.Add(new Criterion(LedgerEntity.GLConciliationPosting, GLConciliationPostingAttributes.Concilied, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
                 gcrit.Add(cond1, Criteria.LogicalOperartors.And);
                 conciliationpostings.Load(gcrit, 0, 0);
 
@@ -149,9 +149,9 @@ namespace OBVATO.Reporting
             Dictionary<int, RpTrustConcilDetails> rpTrustConcils = new Dictionary<int, RpTrustConcilDetails>();
             SubLedgerTransactionCollection transactions = new SubLedgerTransactionCollection(conciliation.Context);
             Criteria critTranstion = new Criteria();
-            critTranstion.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, operation: Criterion.Operators.In, value: BTSubLedgerTransaction.TrustTransactionTypes));
-            critTranstion.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MainAccountId, operation: Criterion.Operators.Equal , value: conciliation.AccountId), Criteria.LogicalOperartors.And);
-            critTranstion.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, operation: Criterion.Operators.LessThanOrEqual, value: conciliation.EndDate), Criteria.LogicalOperartors.And);
+            critTranstion.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.TrustTransactionTypes, Criterion.Operators.In));
+            critTranstion.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MainAccountId, conciliation.AccountId, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            critTranstion.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, conciliation.EndDate, Criterion.Operators.LessThanOrEqual), Criteria.LogicalOperartors.And);
             transactions.Load(critTranstion, 0, 0);
 
             RpTrustConcilDetails concil = null;
@@ -284,7 +284,7 @@ namespace OBVATO.Reporting
             this.GeneralClosedAccount = new List<RpTrustAccount>();
 
             GLAccountCollection privapeaccounts = new GLAccountCollection(conciliation.Context);
-            privapeaccounts.Load(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, value: GLAccountCategory.Trust));
+            privapeaccounts.Load(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Trust));
             foreach (GLAccount pacc in privapeaccounts)
             {
                 // Each trust item account is built as of the conciliation end date, with today
@@ -324,8 +324,8 @@ namespace OBVATO.Reporting
                         accpostings.SortDescriptor.Add(LedgerEntity.GLPosting, StandardAttributes.Default, SortOrder.Asc);
                         accpostings.MaxCount = 1;
                         Criteria accrite = new Criteria();
-                        accrite.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.AccountId, operation: Criterion.Operators.Equal, value: pacc.Id));
-                        accrite.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.Debit, operation: Criterion.Operators.GreaterThan, value: 0), Criteria.LogicalOperartors.And);
+                        accrite.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.AccountId, pacc.Id, Criterion.Operators.Equal));
+                        accrite.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.Debit, 0, Criterion.Operators.GreaterThan), Criteria.LogicalOperartors.And);
                         accpostings.Load(accrite);
                         if (accpostings.Any()) acc.InitialAmount = accpostings.First().Debit;
                         this.PrivateOpenAccount.Add(acc);

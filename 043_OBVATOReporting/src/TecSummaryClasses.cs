@@ -62,6 +62,32 @@ namespace OBVATO.Reporting
         public decimal AdjustOutlay { get; set; }
         public decimal VariationFee { get; set; }
         public decimal VariationOutlay { get; set; }
+
+        /// <summary>
+        /// The names of the variation sheet: the matter's values, and the work in progress at the
+        /// start and the end, its variation (fees and outlays together) and its movements.
+        /// </summary>
+        public int MatterId { get { return MatterMatterId; } }
+        public string MatterNumber { get { return MatterMatterNumber; } }
+        public string MatterDesc { get { return MatterMatterDescription; } }
+        public int ClientId { get { return MatterClientId; } }
+        public string ClientNumber { get { return MatterClientNumber; } }
+        public string Client { get { return MatterClientName; } }
+        public int ERCId { get { return MatterERCId; } }
+        public string ERC { get { return MatterERCName; } }
+        public int ERDId { get { return MatterERDId; } }
+        public string ERD { get { return MatterERDName; } }
+        public decimal OpeningWIP { get { return StartTecFee + StartTecOutlay; } }
+        public decimal NewWIPPeriodFees { get { return RecordedFee; } }
+        public decimal NewWIPPeriodOutlays { get { return RecordedOutlay; } }
+        public decimal WIPProvisionalInvoiceFees { get { return InvoiceProvFee; } }
+        public decimal WIPProvisionalInvoiceOutlays { get { return InvoiceProvOutlay; } }
+        public decimal BilledWIPFees { get { return InvoicedFee; } }
+        public decimal BilledWIPOutlays { get { return InvoicedOutlay; } }
+        public decimal AdjustmentFee { get { return AdjustFee; } }
+        public decimal AdjustmentOutlays { get { return AdjustOutlay; } }
+        public decimal ClosingWIP { get { return EndTecFee + EndTecOutlay; } }
+        public decimal Variation { get { return VariationFee + VariationOutlay; } }
     }
 
     /// <summary>

@@ -62,14 +62,15 @@ namespace OBVATO.WebApi.Client
         /// Returns null when disconnected or when the call fails; exceptions reach the caller only
         /// if rethrowException is true.
         /// </summary>
-        public static IList<T> GetList<T>(WebAPIClient api, string url, BaseListForm form, bool rethrowException = false)
+        public static IList<T> GetList<T>(WebAPIClient api, string url, BaseListForm form = null, bool rethrowException = false)
         {
             try
             {
                 if (!api.IsConnected())
                     return null;
 
-                var r = new JsonRequest(url, JsonConvert.SerializeObject(form));
+                // Without a form, the whole list with the default paging of a plain ListForm.
+                var r = new JsonRequest(url, JsonConvert.SerializeObject(form ?? new ListForm()));
                 return JsonConvert.DeserializeObject<IList<T>>(api.Post(r, false).Body);
             }
             catch

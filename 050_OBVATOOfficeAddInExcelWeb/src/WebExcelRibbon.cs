@@ -334,6 +334,8 @@ namespace OBVATO.Office.AddIn.Excel.Web
 
         #region Properties
 
+        private Logger m_logger;
+
         /// <summary>
         /// The logger is created on first use.
         /// </summary>

@@ -13,6 +13,9 @@ using OBVATO.Utilities.Logging;
 
 namespace OBVATO.Office.AddIn.Word.Web
 {
+    // Inside this namespace "Word" names OBVATO.Office.AddIn.Word first: the interop alias is repeated here.
+    using Word = Microsoft.Office.Interop.Word;
+
     /// <summary>
     /// Defines the OBVATO.Web Word v2 addin ribbon.
     /// </summary>
@@ -31,6 +34,8 @@ namespace OBVATO.Office.AddIn.Word.Web
             // that check it then fall back to the no-session behaviour.
             get { return m_documentManagement as WebWordDocumentManagement; }
         }
+
+        private Logger m_logger;
 
         /// <summary>
         /// Gets the logger.

@@ -2,6 +2,7 @@ using OBVATO.WebApi.Client;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using Response = OBVATO.WebApi.Client.ApiResponse;
 
 namespace AlvoBex.Client
 {

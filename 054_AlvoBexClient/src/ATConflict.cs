@@ -2,6 +2,7 @@ using OBVATO.WebApi.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using Response = OBVATO.WebApi.Client.ApiResponse;
 
 namespace AlvoBex.Client
 {

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Response = OBVATO.WebApi.Client.ApiResponse;
 
 namespace AlvoBex.Client
 {

@@ -12,6 +12,7 @@ using System.Net.Http;
 using OBVATO.DataContracts;
 using OBVATO.Utilities.Converters;
 using Newtonsoft.Json;
+using WebResult = OBVATO.WebApi.Client.ApiResponse;
 
 namespace AlvoBex.Client
 {
@@ -147,7 +148,7 @@ namespace AlvoBex.Client
         /// <param name="classId"></param>
         /// <param name="id"></param>
         /// <param name="metaDataIndexes"></param>
-        public void SetRef(string groupCode, int classId, int id, int[] metaDataIndexes)
+        public void SetRef(string groupCode, int classId, int id, int[] metaDataIndexes = null)
         {
             // A ref matches on both group code and class id, so one code can hold refs for several
             // classes.

@@ -10,7 +10,7 @@ namespace OBVATO.Business.UI.ValriRio
     /// Step for an open question: the stored answer is shown as XAML in the same text input control
     /// the preview uses.
     /// </summary>
-    public class WebDocAskGeneralQuestionModel : OBVATO.Core.UI.WebCoreView
+    public class WebDocAskGeneralQuestionModel : OBVATO.Business.UI.WebCoreView
     {
         public WebDocAskGeneralQuestionModel(GeneralQuestionViewModel qGeneral) : base(null, null)
         {

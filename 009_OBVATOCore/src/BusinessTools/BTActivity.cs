@@ -1235,7 +1235,7 @@ namespace OBVATO.Core.BusinessTools
             else
             {
                 // With no matter ids given, matter types 14 and 18 are excluded.
-                criteria.Add(BTMatter.BuildIndexedMatterExcludeTypeCriteria(context: context, matterTypeIds:
+                criteria.Add(BTMatter.BuildIndexedMatterExcludeTypeCriteria(null, context,
                     new int[] { 14, 18 }),
                     Criteria.LogicalOperartors.And);
             }

@@ -704,7 +704,7 @@ namespace OBVATO.Core.BusinessTools
         {
             // Filters are synced only when the context could have read access to activity
             // definitions; otherwise the filter collection is left unchanged.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ActivityDefinition), (int)DocumentSystemPermissions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ActivityDefinition), BTFeaturePermission.Actions.Read, context))
             {
                 DAActivityDefinitionReport daReportColl = new DAActivityDefinitionReport(context.Storage);
                 ICriteria filterCriteria = BuildActDefReportCriteria(searchWords, filters, additionalCriteria, context);

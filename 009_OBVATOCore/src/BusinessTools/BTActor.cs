@@ -191,7 +191,7 @@ namespace OBVATO.Core.BusinessTools
 
 		public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
 		{
-			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedActor), Permissions.Read, context))
+			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedActor), BTFeaturePermission.Actions.Read, context))
 			{
 				DataAccessBase da = new DAIndexedActor(context.Storage);
 				// By default only the search words and extra criteria narrow the counts, so the

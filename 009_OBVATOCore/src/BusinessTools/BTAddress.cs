@@ -325,7 +325,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             // Without possible read access to addresses, filters are left unsynced.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Address), PermissionManager.PERMISSION_MODE.READ, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Address), BTFeaturePermission.Actions.Read, context))
             {
                 DAAddressReport daReport = new DAAddressReport(context.Storage, context.Culture.TwoLetterISOLanguageName);
                 // By default the filters are left out, so available filter values reflect only the

@@ -33,7 +33,7 @@ namespace OBVATO.Core.BusinessTools
         public static Status LogAction(LoggingActions action, BusinessObject businessObject, List<BOLoggingDetailData> details = null, Int32? parentObjectClassId = null, Int32? parentObjectId = null, String parentObjectClassLabel = "", String parentObjectLabel = "", String defaultUserName = "", DateTime? defaultTimestamp = null)
         {
             Status status = Status.Success;
-            if (action == LoggingActions.None) { return status; }
+            if (action == LoggingActions.Undefined) { return status; }
 
             // Migration mode skips the licence check, so entries written during a migration are
             // recorded even without the logging option.
@@ -355,7 +355,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncLocalHistoryReportFilters(Context context, FilterCollection filters, String[] searchWords = null, ICriteria additionalCriteria = null, Boolean syncWithSearchWordsOnly = true)
         {
             // When the user cannot have access, the filters are left untouched, with no error.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(BusinessObjectLogging), AccessCode.Access, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(BusinessObjectLogging), BTFeaturePermission.Actions.Read, context))
             {
                 DAHistoryReport accessor = new DAHistoryReport(context.Storage);
                 // By default only the search words narrow the filter counts, so each filter counts
@@ -773,7 +773,7 @@ namespace OBVATO.Core.BusinessTools
         /// <param name="syncWithSearchWordsOnly">Sync with search words only</param>
         public static void SyncOpenSearchHistoryReportFilters(Context context, FilterCollection filters, String[] searchWords = null, ICriteria additionalCriteria = null, Boolean syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(BusinessObjectLogging), AccessCode.Access, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(BusinessObjectLogging), BTFeaturePermission.Actions.Read, context))
             {
                 var criteria = BuildOpenSearchHistoryReportCriteria(searchWords, syncWithSearchWordsOnly ? null : filters, additionalCriteria);
 

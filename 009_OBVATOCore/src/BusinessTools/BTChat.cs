@@ -69,7 +69,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFilters(Context context, EmployeeViewType employeeViewType, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
 			// Without possible MasterList access to chats, the filters are left untouched.
-			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Chat), (int)ActionType.MasterList, context))
+			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Chat), BTFeaturePermission.Actions.Read, context))
 			{
 				IEnumerable<EmployeeViewType> availableEmployeeViewTypes = GetChatEmployeeViewTypes(context);
 				if(!availableEmployeeViewTypes.Contains(employeeViewType))

@@ -90,7 +90,7 @@ namespace OBVATO.Core.BusinessTools
             // Definitions linked to more than one of the requested types come back once each,
             // since they are deduplicated by Id. A failed load returns an empty list and never
             // null.
-            if (status.Succeeded)
+            if (status == Status.Success)
                 return (classificationDefLinkCollection.Select(x => x.Definition).Distinct(new DelegateEquity<ClassificationDef>((x, y) => x.Id == y.Id, x => x.Id))).ToList();
             else
                 return new List<ClassificationDef>();
@@ -107,7 +107,7 @@ namespace OBVATO.Core.BusinessTools
                 retVal.LoadAllItems = loadAllItems;
 
                 var status = retVal.Load(new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.SystemId, systemId, Criterion.Operators.Equal));
-                if (status.Failed) return null;
+                if (status != Status.Success) return null;
                 return retVal;
             }
             else
@@ -130,7 +130,7 @@ namespace OBVATO.Core.BusinessTools
                             systemId,
                             Criterion.Operators.Equal));
 
-                        if (status.Failed)
+                        if (status != Status.Success)
                             return null;
                         return item;
                     });
@@ -139,7 +139,7 @@ namespace OBVATO.Core.BusinessTools
             }
         }
 
-        public static ClassificationItem GetClassificationItem(Context context, int classDefSystemId, int id, int systemId, string value)
+        public static ClassificationItem GetClassificationItem(Context context, int classDefSystemId, int id, int systemId, string value = null)
         {
             return GetClassificationItem(GetClassificationDef(context, classDefSystemId), id, systemId, value);
         }
@@ -147,7 +147,7 @@ namespace OBVATO.Core.BusinessTools
         /// Uses the same priority as GetClassificationDef above and searches the item tree
         /// recursively. A null definition returns null.
         /// </summary>
-        public static ClassificationItem GetClassificationItem(ClassificationDef definition, int id, int systemId, string value)
+        public static ClassificationItem GetClassificationItem(ClassificationDef definition, int id, int systemId, string value = null)
         {
             ClassificationItem item = null;
 
@@ -263,7 +263,7 @@ namespace OBVATO.Core.BusinessTools
             var classificationDef = new ClassificationDef(context);
             var criterion = new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.SystemId, classificationSystemId, Criterion.Operators.Equal);
             var status = classificationDef.Load(criterion);
-            if (status.Succeeded)
+            if (status == Status.Success)
             {
                 classificationItem = GetClassificationItemByName(classificationDef, name, allLanguage);
             }
@@ -283,7 +283,7 @@ namespace OBVATO.Core.BusinessTools
             var classificationDef = new ClassificationDef(context);
             var criterion = new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.SystemId, classDefSystemId, Criterion.Operators.Equal);
             var status = classificationDef.Load(criterion);
-            if (status.Succeeded)
+            if (status == Status.Success)
             {
                 // Both conditions are needed: item SystemIds are scoped per definition, so the
                 // same SystemId can appear under another definition.
@@ -292,7 +292,7 @@ namespace OBVATO.Core.BusinessTools
                 criterias.Add(new Criterion(ListEntity.ClassificationItem, ClassificationItemAttributes.SystemId, systemId, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
                 var classificationItem = new ClassificationItem(context);
                 status = classificationItem.Load(criterias);
-                if (status.Succeeded)
+                if (status == Status.Success)
                 {
                     return classificationItem;
                 }
@@ -318,7 +318,7 @@ namespace OBVATO.Core.BusinessTools
             // can reference, and then saved a second time with the links. If that second save
             // fails, null is returned even though the definition is already stored.
             Status retVal = classificationDef.Save();
-            if (retVal.Failed)
+            if (retVal != Status.Success)
             {
                 return null;
             }
@@ -329,7 +329,7 @@ namespace OBVATO.Core.BusinessTools
                     classificationDef.DefLinks.Add(CreateClassDefLink(classificationDef, classId, context));
                 }
                 retVal = classificationDef.Save();
-                if (retVal.Failed)
+                if (retVal != Status.Success)
                 {
                     return null;
                 }
@@ -344,7 +344,7 @@ namespace OBVATO.Core.BusinessTools
             classificationDef.Name = LocalizableStringManager.Instance.CreateLocalisableString("classification_def_name", classDefName, context);
             classificationDef.IsEditable = true;
             Status retVal = classificationDef.Save();
-            if (retVal.Failed)
+            if (retVal != Status.Success)
             {
                 return null;
             }
@@ -355,7 +355,7 @@ namespace OBVATO.Core.BusinessTools
                     classificationDef.DefLinks.Add(CreateClassDefLink(classificationDef, classId, context));
                 }
                 retVal = classificationDef.Save();
-                if (retVal.Failed)
+                if (retVal != Status.Success)
                 {
                     return null;
                 }
@@ -367,7 +367,7 @@ namespace OBVATO.Core.BusinessTools
         {
             ClassificationDefCollection definitions = new ClassificationDefCollection(context);
             Status status = definitions.Load();
-            if (status.Failed)
+            if (status != Status.Success)
             {
                 return null;
             }
@@ -398,7 +398,7 @@ namespace OBVATO.Core.BusinessTools
                 Status status = Status.Success;
 
                 status = item.Delete();
-                if (status.Succeeded)
+                if (status == Status.Success)
                 {
                     // Descendants are looked up only after the parent has been deleted, all inside
                     // the same transaction. The first child delete that fails stops the loop, and
@@ -408,7 +408,7 @@ namespace OBVATO.Core.BusinessTools
                     {
                         var itemToDelete = new ClassificationItem(id, context);
                         status = itemToDelete.Delete();
-                        if (status.Failed)
+                        if (status != Status.Success)
                         {
                             break;
                         }
@@ -852,7 +852,7 @@ namespace OBVATO.Core.BusinessTools
             var criterion = new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.SystemId, classDefSystemId, Criterion.Operators.Equal);
 
             var status = classificationDef.Load(criterion);
-            if (status.Failed)
+            if (status != Status.Success)
                 return null;
 
             Criteria criterias = new Criteria();
@@ -987,7 +987,7 @@ namespace OBVATO.Core.BusinessTools
             criteria.Add(new Criterion(ListEntity.ClassificationItem, StandardAttributes.Id, mainTileClassif.Id, Criterion.Operators.NotEqual), Criteria.LogicalOperartors.And);
 
             var status = classificationItemCollection.Load(criteria);
-            if (status.Succeeded)
+            if (status == Status.Success)
             {
                 if (!checkPermission)
                 {
@@ -1113,9 +1113,9 @@ namespace OBVATO.Core.BusinessTools
             Dictionary<int, HashSet<int>> dependentItemIds = new Dictionary<int, HashSet<int>>();
 
             var items = new ClassificationItemCollection(context);
-            if (items.Query(StandardAttributes.Id,
+            if (items.Query(new Enum[] { StandardAttributes.Id },
                 new Criterion(ListEntity.ClassificationItem, ClassificationItemAttributes.ClassificationDefId,
-                    classDefId, Criterion.Operators.Equal)).Failed)
+                    classDefId, Criterion.Operators.Equal)) != Status.Success)
             {
                 throw new Exception("DoGetDependencyIds invalid classDefId");
             }
@@ -1230,7 +1230,7 @@ namespace OBVATO.Core.BusinessTools
 
             // A failed load or query gives null, not an empty report. Zero for limit and offset is
             // passed through as it is.
-            if (status.Failed)
+            if (status != Status.Success)
                 report = null;
 
             return report;

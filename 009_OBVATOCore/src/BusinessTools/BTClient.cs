@@ -149,7 +149,7 @@ namespace OBVATO.Core.BusinessTools
             Criteria criteria = BuildCriteria(searchWords, filters, additionalCriteria);
 
             clients.SortDescriptor = sortDescriptor;
-            return clients.GetIndex(id: id, idAttribute: idAttribute, criteria: criteria);            
+            return clients.GetIndex(idValue: id, idAttribute: idAttribute, criteria: criteria);            
         }
         public static List<int> SearchClientIds(Context context, SortDescriptor sortDescriptor = null, string[] searchWords = null, FilterCollection filters = null, ICriteria additionalCriteria = null, System.Enum idAttribute = null)
         {
@@ -171,14 +171,14 @@ namespace OBVATO.Core.BusinessTools
         public static IndexedClientFilters CreateFilters(Context context)
         {
             IndexedClientFilters filters = new IndexedClientFilters(context);
-            filters.Initialize(setDefaultValue: true);
+            filters.Initialize(loadItems: true);
             return filters;
         }
 
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             //required read permission to show the filters
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedClient), (int)CRUD.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedClient), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccessBase indexedDa = new DAIndexedClient(context.Storage);
                 // By default the selected filters are left out of the sync criteria, so choosing a

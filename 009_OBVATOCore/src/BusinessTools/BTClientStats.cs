@@ -196,7 +196,7 @@ namespace OBVATO.Core.BusinessTools
 			filterCriteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, new[] { 18, 14, 23 }, Criterion.Operators.NotIn), Criteria.LogicalOperartors.And);
 
 			// Restricted dossier - limited to restricted actor (user or group)
-			ICriteria restrictionCriteria = Singleton<PermissionManager>.Instance.AppendAuthorizedMatterActor(null, da.Column(IndexedDataEntity.Matter, StandardAttributes.Id), da.Column(IndexedDataEntity.Matter, IndexedMatterAttributes.IsRestricted), context);
+			ICriteria restrictionCriteria = Singleton<PermissionManager>.Instance.AppendAuthorizedMatterActor((ICriteria)null, da.Column(IndexedDataEntity.Matter, StandardAttributes.Id), da.Column(IndexedDataEntity.Matter, IndexedMatterAttributes.IsRestricted), context);
 
 			// The permission lookup may return null or an empty criteria when nothing is
 			// restricted. Adding only non-empty criteria keeps the AND chain free of empty groups.

@@ -254,7 +254,7 @@ namespace OBVATO.Core.BusinessTools
         public static TemplateGuideReportFilters CreateReportFilters(Context context)
         {
             TemplateGuideReportFilters filters = new TemplateGuideReportFilters(context);
-            filters.Initialize(preserveDefaultFilter: true);
+            filters.Initialize(loadItems: true);
             return filters;
         }
 

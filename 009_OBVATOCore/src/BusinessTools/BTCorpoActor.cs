@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using JCC = OBVATO.Classes.Clone;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.Corporate.BusinessTools;
 using OBVATO.Core.DataAccess;
-using SD = OBVATO.Core.DataObjects.SecurityDescriptor;
 using OBVATO.Utilities;
 using OBVATO.Core.BotInterface.Messages.Tasks;
 using CPT = OBVATO.Core.DataObjects.CorpoActorAttributes;
@@ -290,7 +288,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null,
                                         ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(DataObjects.CorpoActor), (int)SD.SecurityPermissions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(DataObjects.CorpoActor), BTFeaturePermission.Actions.Read, context))
             {
                 DACorpoActorReport report = new DACorpoActorReport(context.Storage, context.Culture.TwoLetterISOLanguageName);
 

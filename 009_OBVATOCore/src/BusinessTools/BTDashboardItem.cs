@@ -4,6 +4,7 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.BusinessTools
 {

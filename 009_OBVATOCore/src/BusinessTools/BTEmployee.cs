@@ -110,7 +110,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 employeeCriteria.Add(criteria, Criteria.LogicalOperartors.And);
             }
-            if (viewType == EmployeeViewType.None)
+            if (viewType == EmployeeViewType.CurrentUser)
             {
                 employeeCriteria.Add(new Criterion(BusinessEntity.Employee, EmployeeAttributes.ActorId, userActorID, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
             }
@@ -364,7 +364,7 @@ namespace OBVATO.Core.BusinessTools
             EmployeeReport report = new EmployeeReport(context);
             Criteria crit = BuildEmployeeReportCriteria(searchWords, filters, additionalCriteria, context);
             report.SortDescriptor = sortDescriptor;
-            return report.GetIds(BusinessEntity.Employee, idAttribute, crit: crit);
+            return report.GetIds(BusinessEntity.Employee, idAttribute, criteria: crit);
         }
 
         public static long GetEmployeeReportCount(Context context, string[] searchWords = null, FilterCollection filters = null, ICriteria additionalCritria = null)

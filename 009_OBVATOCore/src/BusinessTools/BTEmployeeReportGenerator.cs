@@ -1,7 +1,6 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
-using OBVATO.Resources;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using System;

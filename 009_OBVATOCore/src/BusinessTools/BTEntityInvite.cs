@@ -92,7 +92,7 @@ namespace OBVATO.Core.BusinessTools
                                         string[] searchWords = null, ICriteria additionalCriteria = null,
                                         bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(EntityInvite), PermissionRights.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(EntityInvite), BTFeaturePermission.Actions.Read, context))
             {
                 DAEntityInviteReport da = new DAEntityInviteReport(context.Storage);
                 // By default only the search words narrow the filter values, so each filter's

@@ -12,7 +12,7 @@ namespace OBVATO.Core.BusinessTools
         public static EventHookDef GetFromEventName(string name, Context context)
         {
             var bo = new EventHookDef(context);
-            if(bo.Load(new Criterion(BaseEntity.EventHookDef, EventHookDefAttributes.EventName, name)) != LoadReturnCode.Success)
+            if(bo.Load(new Criterion(BaseEntity.EventHookDef, EventHookDefAttributes.EventName, name)) != Status.Success)
             {
                 return null;
             }

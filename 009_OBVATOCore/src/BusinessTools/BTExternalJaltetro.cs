@@ -67,7 +67,7 @@ namespace OBVATO.Core.BusinessTools
 			ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
 		{
 			// Filters are left unchanged for users who could never read these documents.
-			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ExternalJaltetroDoc), PermissionType.Read, context))
+			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ExternalJaltetroDoc), BTFeaturePermission.Actions.Read, context))
 			{
 				var daDocReport = new DAExternalJaltetroDocReport(context.Storage);
 				// By default only the search words, permission and additional criteria restrict
@@ -104,7 +104,7 @@ namespace OBVATO.Core.BusinessTools
 				criteria.Add(filters.ToCriteria(), Criteria.LogicalOperartors.And);
 
 			// add filter added by default to each document reports
-			if (!Singleton<PermissionManager>.Instance.HasAccess((int)DVJaltetroDocReport.ExternalJaltetroDocReport, PermissionType.Read, context))
+			if (!Singleton<PermissionManager>.Instance.HasAccess((int)DVJaltetroDocReport.ExternalJaltetroDocReport, BTFeaturePermission.Actions.Read, context))
 				criteria.Add(new Criterion(IndexedJaltetroEntity.ExternalJaltetroDoc, IndexedExternalJaltetroDocAttributes.UserActorId, context.GetCurrentUserActorId(), Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
 
 			if (additionalCritria != null)

@@ -70,7 +70,7 @@ namespace OBVATO.Core.BusinessTools
 
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
-            if (PermissionManager.Instance.CouldHaveAccess(typeof(IndexedExternalOutlay), PermissionId.Select, context))
+            if (PermissionManager.Instance.CouldHaveAccess(typeof(IndexedExternalOutlay), BTFeaturePermission.Actions.Read, context))
             {
                 var da = new DAExternalOutlayReport(context.Storage);
                 // By default only the search words narrow the filter values, so the filters do not

@@ -71,7 +71,7 @@ namespace OBVATO.Core.BusinessTools
         /// The fee rules of one employee on one day. The date is used as both the start and the end
         /// of the range.
         /// </summary>
-        public static List<Fee> GetCalculatedFees(Context context, string code, int employeeId, int matterId, DateTime date, bool enforceImposition, bool detailedCalculations)
+        public static List<Fee> GetCalculatedFees(Context context, string code, int employeeId, int matterId, DateTime date, bool enforceImposition = false, bool detailedCalculations = false)
         {
             return GetCalculatedFees(context, code, new int[] { employeeId }, matterId, date, date, enforceImposition, detailedCalculations);
         }
@@ -895,7 +895,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFeeReportFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             // could have acess
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Fee), (int)AccessMode.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Fee), BTFeaturePermission.Actions.Read, context))
             {
                 // get the collector
                 var dac = new DAFeeReport(context.Storage);

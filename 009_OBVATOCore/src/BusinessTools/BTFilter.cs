@@ -224,7 +224,7 @@ namespace OBVATO.Core.BusinessTools
 		/// <summary>
 		/// Construit un critère pour une requête
 		/// </summary>
-		public static Criteria BuildCriteria(String[] searchWords, FilterCollection filters, ICriteria additionalCritria, Enum entity)
+		public static Criteria BuildCriteria(String[] searchWords, FilterCollection filters, ICriteria additionalCriteria, Enum indexEntity)
 		{
 			Criteria criteria = new Criteria();
 
@@ -233,7 +233,7 @@ namespace OBVATO.Core.BusinessTools
 				// Null or blank words are ignored instead of becoming empty Similar conditions.
 				foreach (string searchWord in searchWords.Where(x => !String.IsNullOrWhiteSpace(x)))
 				{
-					criteria.Add(new Criterion(entity, StandardIndexedAttributes.SearchString, searchWord, Criterion.Operators.Similar), Criteria.LogicalOperartors.And);
+					criteria.Add(new Criterion(indexEntity, StandardIndexedAttributes.SearchString, searchWord, Criterion.Operators.Similar), Criteria.LogicalOperartors.And);
 				}
 			}
 
@@ -242,9 +242,9 @@ namespace OBVATO.Core.BusinessTools
 				criteria.Add(filters.ToCriteria(), Criteria.LogicalOperartors.And);
 			}
 
-			if (additionalCritria != null)
+			if (additionalCriteria != null)
 			{
-				criteria.Add(additionalCritria, Criteria.LogicalOperartors.And);
+				criteria.Add(additionalCriteria, Criteria.LogicalOperartors.And);
 			}
 
 			return criteria.IsEmpty ? null: criteria;

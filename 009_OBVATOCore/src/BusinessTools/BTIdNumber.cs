@@ -92,7 +92,7 @@ namespace OBVATO.Core.BusinessTools
                                         string[] searchWords = null, ICriteria additionalCriteria = null,
                                         bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IdNumber), (int)Permissions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IdNumber), (int)BTFeaturePermission.Actions.Read, context))
             {
                 var dataAccess = new DAIdNumberReport(context.Storage, context.Culture.TwoLetterISOLanguageName);
                 // By default the filters are left out of the criteria, so filter values are synced
@@ -276,7 +276,7 @@ namespace OBVATO.Core.BusinessTools
             // IdNumber entity.
             if (useReportAttributes)
             {
-                return new Criterion(attribute: StandardAttributes.Id, value: selectedIds, op: exclude ? Criterion.Operators.NotIn : Criterion.Operators.In);
+                return new Criterion(field: StandardAttributes.Id, criteria: selectedIds, @operator: exclude ? Criterion.Operators.NotIn : Criterion.Operators.In);
             }
             else
             {

@@ -5,7 +5,6 @@ using System.Collections;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataAccess.Interface;
-using OBVATO.Core.Settings;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities.Interface;
 using OBVATO.Utilities.Logs;
@@ -382,7 +381,7 @@ namespace OBVATO.Core.BusinessTools
         /// Sync metadata data def criteria in all indexed metadata that is linked to it
         /// </summary>
         /// <param name="matterTypeDefMetaData">Metadata of matter type to sync in each link indexed metadata</param>
-        public static void SyncMatterTypeDefMetaData(MetaData matterTypeDefMetaData)
+        public static void SyncMatterTypeDefMetaData(DataObjects.MetaData matterTypeDefMetaData)
         {
 
 
@@ -480,7 +479,7 @@ namespace OBVATO.Core.BusinessTools
         /// Delete all indexed metadata that is linked to the given matter type definition
         /// </summary>
         /// <param name="matterTypeDefMetaData">Metadata of matter type whose linked indexed metadata are deleted</param>
-        public static void SyncDeleteMatterTypeDefMetaData(MetaData matterTypeDefMetaData)
+        public static void SyncDeleteMatterTypeDefMetaData(DataObjects.MetaData matterTypeDefMetaData)
         {
 
 

@@ -47,7 +47,7 @@ namespace OBVATO.Core.BusinessTools
 
             return list;
         }
-        public static List<ClassificationItem> GetReferencePersonRoles(Context context, int matterTypeSystemId , bool isExternal = false)
+        public static List<ClassificationItem> GetReferencePersonRoles(Context context, int matterTypeSystemId = 0, bool isExternal = false)
         {
             List<ClassificationItem> list = new List<ClassificationItem>();
 
@@ -80,7 +80,7 @@ namespace OBVATO.Core.BusinessTools
         /// IsReference. A def with a null or empty MatterTypeSystemIds applies to every matter
         /// type. A null or zero matter type skips the type filter entirely.
         /// </summary>
-        public static bool IsIntervenorReferencePersonRole(ClassificationItem item, int? matterTypeSystemId, bool isExternal = false)
+        public static bool IsIntervenorReferencePersonRole(ClassificationItem item, int? matterTypeSystemId = null, bool isExternal = false)
         {
             if (item != null && item.Definition.SystemId == ClassificationSystemIds.IntervenorRole)
             {

@@ -246,12 +246,12 @@ namespace OBVATO.Core.BusinessTools
                     c.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Number, searchWord, Criterion.Operators.Like), Criteria.LogicalOperartors.Or);
                     // Activity descriptions are searched only with both activity permissions, and
                     // only in views that show activities.
-                    if ((Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.Activity, (int)FeaturePermission.ACCESSIBLE, context)) && (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.JaltetroDocViewActivity, (int)FeaturePermission.ACCESSIBLE, context)))
+                    if ((Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.ActivitiesCRUDFeature, (int)FeaturePermission.ACCESSIBLE, context)) && (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.DocumentInActivityFeature, (int)FeaturePermission.ACCESSIBLE, context)))
                     {
                         if (viewType == JaltetroDocViewType.Activity || viewType == JaltetroDocViewType.All || viewType == JaltetroDocViewType.Msg)
                             c.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.Description, searchWord, Criterion.Operators.Like), Criteria.LogicalOperartors.Or);
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.Chat, (int)FeaturePermission.ACCESSIBLE, context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.ChatCRUDFeature, (int)FeaturePermission.ACCESSIBLE, context))
                     {
                         if (viewType == JaltetroDocViewType.Chat || viewType == JaltetroDocViewType.All || viewType == JaltetroDocViewType.Msg)
                             c.Add(new Criterion(IndexedDataEntity.Chat, IndexedChatAttributes.TitleObject, searchWord, Criterion.Operators.Like), Criteria.LogicalOperartors.Or);
@@ -1164,7 +1164,7 @@ namespace OBVATO.Core.BusinessTools
             }
             else
             {
-                BTBusinessObjectLogging.LogAction(LoggingActions.ReplaceDoc, jaltetroDoc, null, jaltetroDoc.ObjectClassId, jaltetroDoc.ObjectId);                
+                BTBusinessObjectLogging.LogAction(LoggingActions.JaltetroDocReplaced, jaltetroDoc, null, jaltetroDoc.ObjectClassId, jaltetroDoc.ObjectId);                
                 // PhysicalKey is pointed at the old file for a moment so that DeletePhysicalFile
                 // removes it. The new key is restored afterwards. A new version keeps its old
                 // file, because the version row refers to it.
@@ -2397,7 +2397,7 @@ namespace OBVATO.Core.BusinessTools
                     if (status == Status.Success)
                     {
                         //only log when successfully saved
-                        BTBusinessObjectLogging.LogAction(LoggingActions.JALTETRODocRecoveryService, jaltetroDoc, null, jaltetroDoc.ObjectClassId, jaltetroDoc.ObjectId);
+                        BTBusinessObjectLogging.LogAction(LoggingActions.JaltetroDocRecover, jaltetroDoc, null, jaltetroDoc.ObjectClassId, jaltetroDoc.ObjectId);
                     }
                 }
             }            
@@ -2568,7 +2568,7 @@ namespace OBVATO.Core.BusinessTools
             
                 // force skips the owner check only for users who hold the unlock right. Everyone
                 // else must be able to modify the lock.
-                if (!force || !Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.AccessRightUnlockJaltetroDoc, (int)FeaturePermission.ACCESSIBLE, jaltetroDoc.Context))
+                if (!force || !Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.DocumentUnlockAllFeature, (int)FeaturePermission.ACCESSIBLE, jaltetroDoc.Context))
                 {
                     if (!CanModifyLock(jaltetroDoc))
                     {

@@ -263,7 +263,7 @@ namespace OBVATO.Core.BusinessTools
                 {
                     // Folder types that match no matter-type classification item are skipped
                     // without error.
-                    var matterType = BTClassification.GetClassificationItemBySystemId(folderType, ClassificationSystemIds.MatterTypes, context);
+                    var matterType = BTClassification.GetClassificationItemBySystemId(folderType, OBVATO.Classes.ClassificationSystemIds.MatterTypes, context);
                     if (matterType != null)
                         folder.Classifications.Add(new ClassificationItemLink(context) { ClassificationItem = matterType });
                 }

@@ -187,9 +187,14 @@ namespace OBVATO.Core.BusinessTools
             return BTClassification.GetClassificationDef(context, OBVATO.Classes.ClassificationSystemIds.MatterTypes, loadAllItems).Items.Where(x => x.SystemId == systemId || x.BasedOnSystemId == systemId).OrderByDescending(x => x.SystemId).ToList();
         }
 
-        public static IEnumerable<int> GetMatterTypeClassificationItemIds(int systemId, OBVATO.Core.DataObjects.Context context, bool loadAllItems = false)
+        public static IEnumerable<int> GetMatterTypeClassificationItemIds(int systemId, OBVATO.Core.DataObjects.Context context, bool loadAllItems = false, bool onlySystemId = false, bool loadChildren = true)
         {
             var originalclassificationItem = GetMatterTypesFromSystemId(systemId, context, loadAllItems);
+            // onlySystemId keeps the types of that system id itself, not the ones based on it.
+            if (onlySystemId && originalclassificationItem != null)
+                originalclassificationItem = originalclassificationItem.Where(x => x.SystemId == systemId).ToList();
+            if (originalclassificationItem != null && originalclassificationItem.Any() && !loadChildren)
+                return originalclassificationItem.Select(x => x.Id).ToArray();
             if (originalclassificationItem != null && originalclassificationItem.Any())
             {
                 // Child items are gathered only under the first item in that ordering. For

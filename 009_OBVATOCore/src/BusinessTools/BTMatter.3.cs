@@ -22,8 +22,8 @@ namespace OBVATO.Core.BusinessTools
             if (matter == null) return false;
 
             int matterPermId = GetMatterTypePermissionId(matter.MatterTypeRef);
-            if (!PermissionManager.Instance.HasAccess(-717, (byte)PermissionInfo.PermissionType.Delete, matter.Context) 
-                || !PermissionManager.Instance.HasAccess(matterPermId, (byte)PermissionInfo.PermissionType.Delete, matter.Context))
+            if (!PermissionManager.Instance.HasAccess(-717, (byte)BTFeaturePermission.Actions.Delete, matter.Context) 
+                || !PermissionManager.Instance.HasAccess(matterPermId, (byte)BTFeaturePermission.Actions.Delete, matter.Context))
             {
                 sb.AppendLine(CoreStrings.MatterDeleteInvalidRights);
                 canDelete = false;
@@ -205,8 +205,8 @@ namespace OBVATO.Core.BusinessTools
             if (matter == null) return false;
 
             int matterPermId = GetMatterTypePermissionId(matter.MatterTypeRef);
-            if (!PermissionManager.Instance.HasAccess(-717, (byte)PermissionInfo.PermissionType.Delete, matter.Context)
-                || !PermissionManager.Instance.HasAccess(matterPermId, (byte)PermissionInfo.PermissionType.Delete, matter.Context))
+            if (!PermissionManager.Instance.HasAccess(-717, (byte)BTFeaturePermission.Actions.Delete, matter.Context)
+                || !PermissionManager.Instance.HasAccess(matterPermId, (byte)BTFeaturePermission.Actions.Delete, matter.Context))
             {
                 sb.AppendLine(CoreStrings.MatterDeleteInvalidRights);
                 canDelete = false;
@@ -345,12 +345,12 @@ namespace OBVATO.Core.BusinessTools
         public static bool HasReadAccessToMatter(Matter matter)
         {
             if (matter != null
-                && PermissionManager.Instance.HasAccess(-717, (byte)PermissionInfo.PermissionType.Read, matter.Context)
+                && PermissionManager.Instance.HasAccess(-717, (byte)BTFeaturePermission.Actions.Read, matter.Context)
                 && !matter.MatterTypeIsNull)
             {
-                if (matter is EmployeeMatter && !matter.Context.IsJurisZone)
+                if (matter is EmployeeMatter && !matter.Context.IsAlrodorZone)
                 {
-                    if (!PermissionManager.Instance.HasAccess(PermissionIds.Matter_Department_Employee, (byte)PermissionInfo.PermissionType.Read, matter.Context))
+                    if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterEmployeeFeature, (byte)BTFeaturePermission.Actions.Read, matter.Context))
                     {
                         return false;
                     }
@@ -368,7 +368,7 @@ namespace OBVATO.Core.BusinessTools
                         return PermissionManager.Instance.GetActorIdsFromRestriction(matterEmpRestrLevel, matter.Context).Contains(employeeMatter.EmployeeActorId);
                     }
                 }
-                return PermissionManager.Instance.HasAccess(GetMatterTypePermissionId(matter.MatterTypeRef), (byte)PermissionInfo.PermissionType.Read, matter.Context);
+                return PermissionManager.Instance.HasAccess(GetMatterTypePermissionId(matter.MatterTypeRef), (byte)BTFeaturePermission.Actions.Read, matter.Context);
             }
             return false;
         }

@@ -106,7 +106,7 @@ namespace OBVATO.Core.BusinessTools
             return null;
         }
 
-        public static List<ClassificationItem> GetMatterTypeList(Context context, int actionId = (int)FeatureActionIds.View)
+        public static List<ClassificationItem> GetMatterTypeList(Context context, int actionId = BTFeaturePermission.Actions.Read)
         {
             var result = new List<ClassificationItem>();
             // Returns an empty list when the matter type definition is missing.
@@ -190,48 +190,48 @@ namespace OBVATO.Core.BusinessTools
             switch (matterTypeSystemId)
             {
                 case 13:
-                    return (int)FeaturePermissionDefinitions.TypeAgreement;
+                    return FeatureIds.MatterAdministrativeFeature;
                 case 6:
-                    return (int)FeaturePermissionDefinitions.AnalysisofCase;
+                    return FeatureIds.MatterBusinessDevFeature;
                 case 5:
-                    return (int)FeaturePermissionDefinitions.InvestigationRecord;
+                    return FeatureIds.MatterBusinessLawFeature;
                 case 1:
                 case 15:
-                    return (int)FeaturePermissionDefinitions.TypeLitigationMatter;
+                    return FeatureIds.MatterCivilFeature;
                 case 21:
-                    return (int)FeaturePermissionDefinitions.TypeClass;
+                    return FeatureIds.MatterLaborFeature;
                 case 22:
-                    return (int)FeaturePermissionDefinitions.OpinionItem;
+                    return FeatureIds.MatterJurisZoneFeature;
                 case 10:
-                    return (int)FeaturePermissionDefinitions.TypeInternalMatter;
+                    return FeatureIds.MatterCorporateBookFeature;
                 case 3:
-                    return (int)FeaturePermissionDefinitions.TypeUtility;
+                    return FeatureIds.MatterCriminalFeature;
                 case 12:
-                    return (int)FeaturePermissionDefinitions.TypeDocument;
+                    return FeatureIds.MatterDevFeature;
                 case 2:
-                    return (int)FeaturePermissionDefinitions.TypeProjectMatter;
+                    return FeatureIds.MatterFamilialFeature;
                 case 9:
-                    return (int)FeaturePermissionDefinitions.WorkCount;
+                    return FeatureIds.MatterIncorporationFeature;
                 case 7:
-                    return (int)FeaturePermissionDefinitions.TypeAdmistration;
+                    return FeatureIds.MatterLegalOpinionFeature;
                 case 11:
-                    return (int)FeaturePermissionDefinitions.PracticeDevelopment;
+                    return FeatureIds.MatterManageMattersFeature;
                 case 8:
-                    return (int)FeaturePermissionDefinitions.TypeReception;
+                    return FeatureIds.MatterOtherFeature;
                 case 14:
-                    return (int)FeaturePermissionDefinitions.Enquiries;
+                    return FeatureIds.MatterSupplierFeature;
                 case 16:
-                    return (int)FeaturePermissionDefinitions.Costs;
+                    return FeatureIds.MatterFormDraftFeature;
                 case 17:
-                    return (int)FeaturePermissionDefinitions.TypeBusinessCard;
+                    return FeatureIds.MatterFormFeature;
                 case 19:
-                    return (int)FeaturePermissionDefinitions.TypeCustomBusinessForm;
+                    return FeatureIds.MatterJurisMandatLawyer;
                 case 18:
-                    return (int)FeaturePermissionDefinitions.TypeIncomeStatement;
+                    return FeatureIds.MatterEmployeeFeature;
                 case 23:
-                    return (int)FeaturePermissionDefinitions.TypeExpenseStatement;
+                    return FeatureIds.MatterCreateFeature;
                 case 20:
-                    return (int)FeaturePermissionDefinitions.TypeEvidence;
+                    return FeatureIds.MatterGeneralInvoiceFeature;
                 default:
                     // HasAccess receives this 0 unchanged from AddMatterType and
                     // AddConvertMatterTypeSystemId.
@@ -248,11 +248,11 @@ namespace OBVATO.Core.BusinessTools
             // The result always starts with 0, even when the user may add nothing, so callers
             // never receive an empty list.
             tempList.Add(0);
-            if (permissionManager.HasAccess((int)FeaturePermissionDefinitions.Matter, (int)FeatureActionIds.Add, context))
+            if (permissionManager.HasAccess(FeatureIds.MatterCRUDFeature, BTFeaturePermission.Actions.Write, context))
             {
                 var matterCollection = new MatterCollection(context);
                 long counter = matterCollection.QueryCount(null);
-                int? totalCount = permissionManager.GetAllowedCount((int)FeaturePermissionDefinitions.Matter, context);
+                int? totalCount = permissionManager.GetAllowedCount(FeatureIds.MatterCRUDFeature, context);
                 // A missing or negative allowed count means no limit. Otherwise adding stops once
                 // the stored matter count reaches the limit. For example, a limit of 50 with 50
                 // matters gives only the leading 0.
@@ -290,11 +290,11 @@ namespace OBVATO.Core.BusinessTools
             var permissionManager = Singleton<PermissionManager>.Instance;
             IList<int> tempList = new List<int>();
 
-            if (permissionManager.HasAccess((int)FeaturePermissionDefinitions.Matter, (int)FeatureActionIds.Add, context))
+            if (permissionManager.HasAccess(FeatureIds.MatterCRUDFeature, BTFeaturePermission.Actions.Write, context))
             {
                 var matterCollection = new MatterCollection(context);
                 long counter = matterCollection.QueryCount(null);
-                int? totalCount = permissionManager.GetAllowedCount((int)FeaturePermissionDefinitions.Matter, context);
+                int? totalCount = permissionManager.GetAllowedCount(FeatureIds.MatterCRUDFeature, context);
                 if (!totalCount.HasValue || totalCount.Value < 0 || counter < totalCount.Value)
                 {
                     AddMatterType(tempList, permissionManager, context, typeSystemId);
@@ -313,11 +313,11 @@ namespace OBVATO.Core.BusinessTools
             // As in GetAvailableMatterTypeList, 0 is always present. Custom type Ids, not system
             // ids, follow it.
             tempList.Add(0);
-            if (permissionManager.HasAccess((int)FeaturePermissionDefinitions.Matter, (int)FeatureActionIds.Add, context))
+            if (permissionManager.HasAccess(FeatureIds.MatterCRUDFeature, BTFeaturePermission.Actions.Write, context))
             {
                 var matterCollection = new MatterCollection(context);
                 long counter = matterCollection.QueryCount(null);
-                int? totalCount = permissionManager.GetAllowedCount((int)FeaturePermissionDefinitions.Matter, context);
+                int? totalCount = permissionManager.GetAllowedCount(FeatureIds.MatterCRUDFeature, context);
                 if (!totalCount.HasValue || totalCount.Value < 0 || counter < totalCount.Value)
                 {
                     AddCustomMatterType(tempList, permissionManager, context, supplierOnly);
@@ -334,7 +334,7 @@ namespace OBVATO.Core.BusinessTools
         private static void AddMatterType(IList<int> list, PermissionManager permissionManager, Context context, int typeSystemId)
         {
             int featureId = GetSystemMatterTypePermissionId(typeSystemId);
-            if (permissionManager.HasAccess(featureId, (int)FeatureActionIds.Add, context))
+            if (permissionManager.HasAccess(featureId, BTFeaturePermission.Actions.Write, context))
             {
                 list.Add(typeSystemId);
             }
@@ -378,7 +378,7 @@ namespace OBVATO.Core.BusinessTools
                         // silently left out.
                         if (permissionDefinition.Load(criteria) == ObjectStatus.Success)
                         {
-                            if (permissionManager.HasAccess(permissionDefinition.FeatureId, (int)FeatureActionIds.Add, context))
+                            if (permissionManager.HasAccess(permissionDefinition.FeatureId, BTFeaturePermission.Actions.Write, context))
                             {
                                 // The classification item Id is added here, not a system id.
                                 // Callers must match these values against Id.
@@ -537,7 +537,7 @@ namespace OBVATO.Core.BusinessTools
         private static void AddConvertMatterTypeSystemId(List<int> list, PermissionManager permissionManager, Context context, int typeSystemId)
         {
             int featureId = GetSystemMatterTypePermissionId(typeSystemId);
-            if (permissionManager.HasAccess(featureId, (int)FeatureActionIds.Add, context))
+            if (permissionManager.HasAccess(featureId, BTFeaturePermission.Actions.Write, context))
             {
                 list.Add(typeSystemId);
             }

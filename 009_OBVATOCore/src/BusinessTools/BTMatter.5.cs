@@ -10,6 +10,7 @@ using OBVATO.Utilities.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Activity = OBVATO.Core.DataObjects.Activity;
 using System.Linq;
 using OBVATO.Core.BusinessTools.Ledger;
 using System.IO;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.DataObjects.Clone;
 
 using OBVATO.Utilities;
 using OBVATO.Classes;
@@ -10,7 +9,6 @@ using OBVATO.Core.DataModel;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities.Extensions;
 using Npgsql;
-using OBVATO.Core.DataObjects.MetaData;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Reporting.Data;
 using OBVATO.Core.BusinessTools.Ledger;
@@ -20,7 +18,6 @@ using System.Runtime.Caching;
 using OBVATO.Core.DataObjects.Compose.Operators;
 using OBVATO.Core.Media;
 using OBVATO.Core.DataObjects.Orchestration;
-using OBVATO.Core.DataObjects.Factory;
 
 namespace OBVATO.Core.BusinessTools
 {
@@ -43,7 +40,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 Attribute = IndexedActivityAttributes.InvoiceId,
                 Operator = Filter.Criterion.Operators.IsNull,
-                ObjectType = IndexedDataEntity.Activity
+                Entity = IndexedDataEntity.Activity
             }, Filter.Criteria.LogicalOperartors.And);
 
             c.Add(new Filter.Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsFacturable, true, Filter.Criterion.Operators.Equal), Filter.Criteria.LogicalOperartors.And);
@@ -55,7 +52,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 c.Add(new Filter.Criterion
                 {
-                    ObjectType = IndexedDataEntity.Activity,
+                    Entity = IndexedDataEntity.Activity,
                     Attribute = IndexedActivityAttributes.MatterId,
                     Operator = Filter.Criterion.Operators.In,
                     Value = matterIds
@@ -64,7 +61,7 @@ namespace OBVATO.Core.BusinessTools
 
             c.Add(new Filter.Criterion
             {
-                ObjectType = IndexedDataEntity.Activity,
+                Entity = IndexedDataEntity.Activity,
                 Attribute = IndexedActivityAttributes.State,
                 Operator = Filter.Criterion.Operators.NotEqual,
                 Value = statusCancel.Id
@@ -73,21 +70,21 @@ namespace OBVATO.Core.BusinessTools
             //#11795 : pour les dépôt le PS est rajouté lors de la comptabilisation
             var sp = new Filter.Criteria();
             var b1 = new Filter.Criteria();
-            b1.Add(new Filter.Criterion { ObjectType = EventEntity.ActivityDefinition, Attribute = ActivityDefinitionAttributes.IsOutlay, Operator = Filter.Criterion.Operators.Equal, Value = true }, Filter.Criteria.LogicalOperartors.And);
+            b1.Add(new Filter.Criterion { Entity = EventEntity.ActivityDefinition, Attribute = ActivityDefinitionAttributes.IsOutlay, Operator = Filter.Criterion.Operators.Equal, Value = true }, Filter.Criteria.LogicalOperartors.And);
             b1.Add(
             new Filter.Criterion
             {
-                ObjectType = IndexedDataEntity.Matter,
+                Entity = IndexedDataEntity.Matter,
                 Attribute = IndexedMatterAttributes.PricingMode,
                 Operator = Filter.Criterion.Operators.In,
                 Value = BTFinancial.PricingMode_IncludingOutlay
             }, Filter.Criteria.LogicalOperartors.And);
             var b2 = new Filter.Criteria();
-            b2.Add(new Filter.Criterion { ObjectType = EventEntity.ActivityDefinition, Attribute = ActivityDefinitionAttributes.IsOutlay, Operator = Filter.Criterion.Operators.Equal, Value = false }, Filter.Criteria.LogicalOperartors.And);
+            b2.Add(new Filter.Criterion { Entity = EventEntity.ActivityDefinition, Attribute = ActivityDefinitionAttributes.IsOutlay, Operator = Filter.Criterion.Operators.Equal, Value = false }, Filter.Criteria.LogicalOperartors.And);
             b2.Add(
             new Filter.Criterion
             {
-                ObjectType = IndexedDataEntity.Matter,
+                Entity = IndexedDataEntity.Matter,
                 Attribute = IndexedMatterAttributes.PricingMode,
                 Operator = Filter.Criterion.Operators.In,
                 Value = BTFinancial.PricingMode_IncludingFee
@@ -109,7 +106,7 @@ namespace OBVATO.Core.BusinessTools
         public static int GetSupplierTypeId(Context context)
         {
             var matterTypeCdef = BTClassification.GetClassificationDef(context, ClassificationSystemIds.MatterTypes, true);
-            var result = BTClassification.Find(matterTypeCdef, x => x.SystemId == MatterTypes.SYSTEMID_SUPPLIER);
+            var result = BTClassification.Find(matterTypeCdef, x => x.SystemId == MatterTypeSystemIds.Supplier);
 
             // Returns 0 when no type has the supplier system id. Callers must treat 0 as "not
             // found".
@@ -129,7 +126,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 // Picks both the built-in type and any custom type declared as based on it. A
                 // custom child type is included even though its own system id differs.
-                return result.Where(x => x.SystemId == OBVATO.Classes.MatterTypes.SYSTEMID_SUPPLIER || x.BasedOnSystemId == OBVATO.Classes.MatterTypes.SYSTEMID_SUPPLIER).Select(x => x.Id).ToArray();
+                return result.Where(x => x.SystemId == MatterTypeSystemIds.Supplier || x.BasedOnSystemId == MatterTypeSystemIds.Supplier).Select(x => x.Id).ToArray();
             }
 
             // Null, not an empty array, when the list could not be built. Callers must check for
@@ -148,7 +145,7 @@ namespace OBVATO.Core.BusinessTools
 
             if (result != null)
             {
-                return result.Where(x => x.SystemId == OBVATO.Classes.MatterTypes.SYSTEMID_CLIENT || x.BasedOnSystemId == OBVATO.Classes.MatterTypes.SYSTEMID_CLIENT).Select(x => x.Id).ToArray();
+                return result.Where(x => x.SystemId == MatterTypeSystemIds.Client || x.BasedOnSystemId == MatterTypeSystemIds.Client).Select(x => x.Id).ToArray();
             }
 
             return null;
@@ -224,8 +221,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 AddIntervenor(matter,
                     Singleton<ActorCreator>.Instance.Create(actorId, context),
-                    IntervenorRoleSystemIds.EmployeeInvolvedInMatter,
-                    customLabel: false);
+                    IntervenorRoleSystemIds.EmployeeInvolvedInMatter);
             }
 
             // All new participants are saved in one call on the file. The status of that save is
@@ -266,25 +262,25 @@ namespace OBVATO.Core.BusinessTools
 
             switch (matterTypeSystemId)
             {
-                case MatterTypes.SYSTEMID_CORPORATE:
+                case MatterTypeSystemIds.CorporateBook:
                     classId = ClassIds.Get(typeof(CorporateBookMatter));
                     break;
 
-                case MatterTypes.SYSTEMID_DEV:
+                case MatterTypeSystemIds.Dev:
                     classId = ClassIds.Get(typeof(DevMatter));
                     break;
 
-                case MatterTypes.SYSTEMID_EMPLOYEE:
+                case MatterTypeSystemIds.Employee:
                     classId = ClassIds.Get(typeof(EmployeeMatter));
                     break;
 
-                case MatterTypes.SYSTEMID_CLIENT:
+                case MatterTypeSystemIds.Client:
                     classId = ClassIds.Get(typeof(ClientMatter));
                     break;
 
-                case MatterTypes.SYSTEMID_MULTIPLE_SIGN:
-                case MatterTypes.SYSTEMID_RESERVATION_OFFICE:
-                case MatterTypes.SYSTEMID_ADMIN_UNAVAILABLE:
+                case MatterTypeSystemIds.FormDraft:
+                case MatterTypeSystemIds.FormApprove:
+                case MatterTypeSystemIds.JurisMandatLawyer:
                     classId = ClassIds.Get(typeof(FormMatter));
                     break;
 
@@ -357,12 +353,12 @@ namespace OBVATO.Core.BusinessTools
             var c = new Criteria();
             // The comparison ignores case, so numbers differing only in letter case are treated as
             // the same.
-            c.Add(new Criterion { ObjectType = IndexedDataEntity.Matter, Attribute = IndexedMatterAttributes.Number, Value = number, Operator = Criterion.Operators.EqualIgnoreCase }, Criteria.LogicalOperartors.And);
+            c.Add(new Criterion { Entity = IndexedDataEntity.Matter, Attribute = IndexedMatterAttributes.Number, Value = number, Operator = Criterion.Operators.EqualIgnoreCase }, Criteria.LogicalOperartors.And);
             // Excludes the file being checked, so re-saving a file with its own number is not a
             // clash.
-            c.Add(new Criterion { ObjectType = IndexedDataEntity.Matter, Attribute = StandardAttributes.Id, Value = matterId, Operator = Criterion.Operators.NotEqual }, Criteria.LogicalOperartors.And);
+            c.Add(new Criterion { Entity = IndexedDataEntity.Matter, Attribute = StandardAttributes.Id, Value = matterId, Operator = Criterion.Operators.NotEqual }, Criteria.LogicalOperartors.And);
             // Client-type files are left out of the uniqueness check.
-            c.Add(new Criterion { ObjectType = IndexedDataEntity.Matter, Attribute = IndexedMatterAttributes.TypeSystemId, Value = MatterTypes.SYSTEMID_CLIENT, Operator = Criterion.Operators.NotEqual }, Criteria.LogicalOperartors.And);
+            c.Add(new Criterion { Entity = IndexedDataEntity.Matter, Attribute = IndexedMatterAttributes.TypeSystemId, Value = MatterTypeSystemIds.Client, Operator = Criterion.Operators.NotEqual }, Criteria.LogicalOperartors.And);
             return imc.QueryCount(c) > 0;
         }
 
@@ -401,27 +397,27 @@ namespace OBVATO.Core.BusinessTools
         {
             switch (SystemId)
             {
-                case MatterTypes.SYSTEMID_FAMILY:
+                case MatterTypeSystemIds.Familial:
                     return typeof(FamilyMatterBaseMetaData);
-                case MatterTypes.SYSTEMID_CIVIL:
-                case MatterTypes.SYSTEMID_DIVORCE:
-                case MatterTypes.SYSTEMID_OTHER:
+                case MatterTypeSystemIds.Civil:
+                case MatterTypeSystemIds.Migration815:
+                case MatterTypeSystemIds.Other:
                     return typeof(CivilMatterBaseMetaData);
-                case MatterTypes.SYSTEMID_CORPORATE:
+                case MatterTypeSystemIds.CorporateBook:
                     return typeof(CorporateBookMatterBaseMetaData);
-                case MatterTypes.SYSTEMID_DEV:
+                case MatterTypeSystemIds.Dev:
                     return typeof(DevMatterBaseMetaData);
-                case MatterTypes.SYSTEMID_CRIMINAL:
+                case MatterTypeSystemIds.Criminal:
                     return typeof(CriminalMatterBaseMetaData);
-                case MatterTypes.SYSTEMID_TAQ_PROTECTION:
+                case MatterTypeSystemIds.TAQ:
                     return typeof(TAQMatterBaseMetaData);
-                case MatterTypes.SYSTEMID_EMPLOYEE:
+                case MatterTypeSystemIds.Employee:
                     // Employee files carry no type-specific metadata. Unknown types also return
                     // null.
                     return null;
-                case MatterTypes.SYSTEMID_MULTIPLE_SIGN:
-                case MatterTypes.SYSTEMID_RESERVATION_OFFICE:
-                case MatterTypes.SYSTEMID_ADMIN_UNAVAILABLE:
+                case MatterTypeSystemIds.FormDraft:
+                case MatterTypeSystemIds.FormApprove:
+                case MatterTypeSystemIds.JurisMandatLawyer:
                     return typeof(MatterMultipleFormsBaseMetaData);
                 default:
                     return null;
@@ -540,7 +536,7 @@ namespace OBVATO.Core.BusinessTools
         /// Collects the type ids the user may not see, plus hidden or deleted types on request.
         /// Returns null when there is nothing to exclude, so no criterion is added.
         /// </summary>
-        public static OBVATO.Core.Filter.ICriteria GetNotAllowedIndexedMatterTypeCriteria(Context context, bool excludeEmployee, bool excludeDeleted)
+        public static OBVATO.Core.Filter.ICriteria GetNotAllowedIndexedMatterTypeCriteria(Context context, bool excludeEmployee = false, bool excludeDeleted = false)
         {
             var systemIds = new List<int>();
 
@@ -551,15 +547,15 @@ namespace OBVATO.Core.BusinessTools
             }
 
             // Employee and client types are hidden only outside JurisZone.
-            if (excludeEmployee && !context.IsJurisZone)
+            if (excludeEmployee && !context.IsAlrodorZone)
             {
-                var tmp = GetMatterTypeClassificationItemIds(MatterTypes.SYSTEMID_EMPLOYEE, context, loadChildren: true);
+                var tmp = GetMatterTypeClassificationItemIds(MatterTypeSystemIds.Employee, context, loadChildren: true);
                 if (tmp != null && tmp.Any())
                 {
                     systemIds.AddRange(tmp);
                 }
 
-                tmp = GetMatterTypeClassificationItemIds(MatterTypes.SYSTEMID_CLIENT, context, loadChildren: true);
+                tmp = GetMatterTypeClassificationItemIds(MatterTypeSystemIds.Client, context, loadChildren: true);
                 if (tmp != null && tmp.Any())
                 {
                     systemIds.AddRange(tmp);
@@ -568,7 +564,7 @@ namespace OBVATO.Core.BusinessTools
 
             if (excludeDeleted)
             {
-                var tmp = GetMatterTypeClassificationItemIds(MatterTypes.SYSTEMID_DELETED, context, loadChildren: true);
+                var tmp = GetMatterTypeClassificationItemIds(MatterTypeSystemIds.Deleted, context, loadChildren: true);
                 if (tmp != null && tmp.Any())
                 {
                     systemIds.AddRange(tmp);
@@ -576,7 +572,7 @@ namespace OBVATO.Core.BusinessTools
 
                 // Repeats the deleted-type lookup, so those ids are added twice. Duplicates have
                 // no effect in an exclusion list.
-                tmp = GetMatterTypeClassificationItemIds(MatterTypes.SYSTEMID_DELETED, context, loadChildren: true);
+                tmp = GetMatterTypeClassificationItemIds(MatterTypeSystemIds.Deleted, context, loadChildren: true);
                 if (tmp != null && tmp.Any())
                 {
                     systemIds.AddRange(tmp);
@@ -610,7 +606,7 @@ namespace OBVATO.Core.BusinessTools
                         var permId = GetMatterTypePermissionId(item);
                         // A permission id of 0 means the type is not restricted. Otherwise the
                         // user needs read access to see it.
-                        if (permId != 0 && !Singleton<PermissionManager>.Instance.HasAccess(permId, (int)BinaryPermissions.Read, context))
+                        if (permId != 0 && !Singleton<PermissionManager>.Instance.HasAccess(permId, BTFeaturePermission.Actions.Read, context))
                         {
                             // Built-in types are reported by system id and custom types by
                             // classification id, so the resulting list mixes both kinds of id.

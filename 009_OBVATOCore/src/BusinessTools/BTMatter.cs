@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.SqlClient;
+using SortOrder = OBVATO.Core.DataObjects.SortOrder;
 
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
@@ -93,7 +94,7 @@ namespace OBVATO.Core.BusinessTools
         {
             // Without possible read access to IndexedMatter, nothing is synchronized and the
             // filters are left as they are.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedMatter), (uint)Permissions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedMatter), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccessBase dataAccessor = new DAIndexedMatter(context.Storage);
                 // When syncWithSearchWordsOnly is true, the filters are left out of the criteria.
@@ -614,7 +615,7 @@ namespace OBVATO.Core.BusinessTools
 
         public static void SyncMatterReportFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Matter), (uint)Permissions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Matter), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccessCollector dataAccessor = new DAMatterReport(context.Storage);
                 // When syncWithSearchWordsOnly is true, the filters are left out, so filter values
@@ -734,7 +735,7 @@ namespace OBVATO.Core.BusinessTools
 
         public static void SyncCorpoMatterReportFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Matter), (uint)Permissions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Matter), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccessCollector dataAccessor = new DACorpoMatterReport(context.Storage);
                 // When syncWithSearchWordsOnly is true, the filters are left out of the criteria

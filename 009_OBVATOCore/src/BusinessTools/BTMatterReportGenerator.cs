@@ -640,11 +640,11 @@ namespace OBVATO.Core.BusinessTools
         /// </summary>
         /// <param name="matter"></param>
         /// <returns></returns>
-        private static MetaData CreateMatterParameterMetaData(Matter matter)
+        private static DataObjects.MetaData CreateMatterParameterMetaData(Matter matter)
         {
             // The metadata is not saved here. It only links a fresh, empty parameter object to
             // this matter by class and id.
-            return new MetaData(matter.Context)
+            return new DataObjects.MetaData(matter.Context)
             {
                 ObjectClassId = ClassIds.Get(typeof(Matter)),
                 ObjectId = matter.Id,

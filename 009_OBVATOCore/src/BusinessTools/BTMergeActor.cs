@@ -468,7 +468,7 @@ namespace OBVATO.Core.BusinessTools {
 		/// so GetMergedId resolves them whichever subclass is asked for.
 		/// </summary>
 		private static void AddMergeMapping(MetaDataCollection mappings, BusinessObject oldObj, int newId) {
-			MetaData m = new MetaData(mappings.Context);
+			DataObjects.MetaData m = new DataObjects.MetaData(mappings.Context);
 			m.ObjectClassId = oldObj.ClassId;
 
 			int? parentClassId = GetMergeParentClassId(m.ObjectClassId);

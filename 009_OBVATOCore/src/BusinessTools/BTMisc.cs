@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Utils;

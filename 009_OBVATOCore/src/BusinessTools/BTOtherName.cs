@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using JCC = OBVATO.Classes.Clone;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.Corporate.BusinessTools;
 using OBVATO.Core.DataAccess;
-using SD = OBVATO.Core.DataObjects.SecurityDescriptor;
 using OBVATO.Utilities;
 using OBVATO.Core.BotInterface.Messages.Tasks;
 using ONA = OBVATO.Core.DataObjects.OtherNameAttributes;
@@ -101,7 +99,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null,
                                         ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(OtherName), (int)SD.SecurityPermissions.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(OtherName), BTFeaturePermission.Actions.Read, context))
             {
 
                 DAOtherNameReport report = new DAOtherNameReport(context.Storage, context.Culture.TwoLetterISOLanguageName);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Search;
 using OBVATO.Core.Types;
 using OBVATO.Utilities;
 
@@ -163,7 +162,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             // Filters are left untouched when the user could not read indexed plannings at all.
-            if (PermissionManager.Instance.CouldHaveAccess(typeof(IndexedPlanning), (int)ACTROL.AC_READ, context))
+            if (PermissionManager.Instance.CouldHaveAccess(typeof(IndexedPlanning), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccess.DataAccessBase da = new DataAccess.DAIndexedPlanning(context.Storage);
                 // By default the filter values are counted against the words and extra criteria

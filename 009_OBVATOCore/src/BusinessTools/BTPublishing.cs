@@ -5,7 +5,6 @@ using OBVATO.Core.Delegation;
 using OBVATO.Core.Delegation.UpdaterEntityTables;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Forms.Utils;
-using OBVATO.Core.Localization;
 using OBVATO.Core.Managers;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
@@ -450,10 +449,10 @@ namespace OBVATO.Core.BusinessTools
                 // Adding a subquery to find matching actors.
                 j.Add(
                     new Criterion(
-                        expression: null,
-                        attribut: null,
-                        value: GetPublishedToSearchStringLitteral(searchWords, context),
-                        comparisonOperator: Criterion.Operators.Literal
+                        null,
+                        null,
+                        GetPublishedToSearchStringLitteral(searchWords, context),
+                        Criterion.Operators.Literal
                         ), Criteria.LogicalOperartors.Or);
 
                 criteria.Add(j, Criteria.LogicalOperartors.And);
@@ -883,10 +882,10 @@ namespace OBVATO.Core.BusinessTools
             var criteria = new Criteria();
             criteria.Add(
                 new Criterion(
-                    expression: JaltetroEntity.JaltetroDoc,
-                    attribut: StandardAttributes.Id,
-                    value: jaltetroDocIds,
-                    comparisonOperator: Criterion.Operators.In)
+                    JaltetroEntity.JaltetroDoc,
+                    StandardAttributes.Id,
+                    jaltetroDocIds,
+                    Criterion.Operators.In)
             );
 
             JaltetroDocCollection docs = new JaltetroDocCollection(context);
@@ -900,7 +899,7 @@ namespace OBVATO.Core.BusinessTools
                 {
                     content.Add(new PublishingContent(doc, null)
                     {
-                        ContentType = doc.Name.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase) ? PublishingContent.PublishingContentType.PdfDocument : PublishingContent.PublishingContentType.WordDocument
+                        ContentType = doc.Name.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase) ? PublishingContent.PublishingContentType.PdfDocument : PublishingContent.PublishingContentType.OtherDocument
                     });
                 }
             }

@@ -74,7 +74,7 @@ namespace OBVATO.Core.BusinessTools
         /// </summary>
         public static void SyncFilters(Context context,  FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Activity), (int)PermissionType.Browse,  context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Activity), BTFeaturePermission.Actions.Read,  context))
             {
                 var dataAccessCollector = new DAPurchaseActivityReport(context.Storage);
                 var criteria = BuildCriteria(searchWords, syncWithSearchWordsOnly ? null : filters, additionalCriteria);

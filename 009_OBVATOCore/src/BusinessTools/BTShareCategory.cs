@@ -167,7 +167,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             // Without possible read access to indexed categories, the filters are left unchanged.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedShareCategory), (int)SecurityAccesses.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedShareCategory), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccessBase da = new DAIndexedShareCategory(context.Storage);
                 // By default the filter counts are computed from the search words and additional

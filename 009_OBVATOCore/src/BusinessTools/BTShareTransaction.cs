@@ -11,7 +11,6 @@ namespace OBVATO.Core.BusinessTools
     using JU = OBVATO.Utilities;
     using OBVATO.Core.Utils;
     using OBVATO.Utilities.Helpers;
-    using OBVATO.Core.BusinessTools.DataAccess;
 
     /// <summary>
     /// Static helpers for share transactions; they read and change the given transaction and its
@@ -1276,7 +1275,7 @@ namespace OBVATO.Core.BusinessTools
             ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             // Users who could never read indexed transactions get their filters left unchanged.
-            if (JU.Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedShareTransaction), (uint)UserPermissions.PermissionsEnum.Read, context))
+            if (JU.Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedShareTransaction), BTFeaturePermission.Actions.Read, context))
             {
                 // Creating the query that should contains only indexed attributes of the entity
                 DataAccessBase dao = new DAIndexedShareTransaction(context.Storage);
@@ -1348,7 +1347,7 @@ namespace OBVATO.Core.BusinessTools
             if (progress != null)
             {
                 progress.Reset(CoreStrings.StepAppOptimization);
-                progress.IncrementValue(invoker: null, message: "Mise à jour des transactions d'action indexés..");
+                progress.IncrementValue(null, "Mise à jour des transactions d'action indexés..");
             }
 
             // Get count.

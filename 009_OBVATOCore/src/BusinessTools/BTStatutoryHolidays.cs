@@ -38,7 +38,7 @@ namespace OBVATO.Core.BusinessTools
             // This applies the same product rule as
             // BTTimetableTemplate.GetDefaultStatutoryHolidays, but returns null instead of an
             // unloaded object.
-            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JC3)
+            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JCBeta)
             {
                 return BTStatutoryHolidays.GetBySystemId(StatutoryHolidaysSystemId.Quebec, context);
             }

@@ -159,7 +159,7 @@ namespace OBVATO.Core.BusinessTools
             Criteria criteria = BuildCriteria(searchWords, filters, additionalCriteria);
 
             suppliers.SortDescriptor = sortDescriptor;
-            return suppliers.GetIndex(id: id, idAttribute: idAttribute, criteria: criteria);
+            return suppliers.GetIndex(idValue: id, idAttribute: idAttribute, criteria: criteria);
         }
 
         public static List<int> SearchSupplierIds(Context context, SortDescriptor sortDescriptor = null, string[] searchWords = null, FilterCollection filters = null, ICriteria additionalCriteria = null, System.Enum idAttribute = null)
@@ -184,7 +184,7 @@ namespace OBVATO.Core.BusinessTools
         public static IndexedSupplierFilters CreateFilters(Context context)
         {
             IndexedSupplierFilters filters = new IndexedSupplierFilters(context);
-            filters.Initialize(setDefaultValue: true);
+            filters.Initialize(loadItems: true);
             return filters;
         }
 
@@ -194,7 +194,7 @@ namespace OBVATO.Core.BusinessTools
         public static void SyncFilters(Context context, FilterCollection filters, string[] searchWords = null, ICriteria additionalCriteria = null, bool syncWithSearchWordsOnly = true)
         {
             //required read permission to show the filters
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedSupplier), (int)CRUD.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedSupplier), BTFeaturePermission.Actions.Read, context))
             {
                 DataAccessBase indexedDa = new DAIndexedSupplier(context.Storage);
                 // Defaults to search words plus additionalCriteria only, leaving the selected

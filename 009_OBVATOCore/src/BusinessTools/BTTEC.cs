@@ -73,7 +73,7 @@ namespace OBVATO.Core.BusinessTools
             Criteria criteria = BuildAgingReportCriteria(type, searchWords, filters, additionalCriteria);
 
             report.SortDescriptor = sortDescriptor;
-            return report.GetIds(entity, idAttribute, alias, criteria, true, litteral);            
+            return litteral != null ? report.GetIds(litteral, alias, criteria, true) : report.GetIds(entity, idAttribute, alias, criteria, true);            
         }
 
         public static TECAgingReport GetTECAgingReport(TECAgingReportType type, DateTime? maxTECDate, Context context, SortDescriptor sortDescriptor = null, string[] searchWords = null, Filter.FilterCollection filters = null, Filter.ICriteria additionalCriteria = null, Enum[] attributes = null, uint limit = 0, uint offset = 0)
@@ -390,7 +390,7 @@ namespace OBVATO.Core.BusinessTools
         {
             // Filter sync is skipped entirely when the user could not select activities. In that
             // case the filters are left untouched.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Activity), DBCommandTypes.Select, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Activity), BTFeaturePermission.Actions.Read, context))
             {
                 DATECReport report = new DATECReport(context.Storage);
                 ICriteria criteria = BuildTECReportCriteria(searchWords, syncWithSearchWordsOnly ? null : filters, additionalCriteria);

@@ -452,7 +452,7 @@ namespace OBVATO.Core.BusinessTools
             // JC3 uses the Quebec calendar, and every other product uses the non-juridical-days
             // calendar.
             int defaultStatutoryHolidayId = StatutoryHolidaysSystemId.QuebecNonJuridicalDays;
-            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JC3)
+            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JCBeta)
             {
                 defaultStatutoryHolidayId = StatutoryHolidaysSystemId.Quebec;
             }
@@ -470,7 +470,7 @@ namespace OBVATO.Core.BusinessTools
             // JC3 moves dates to the previous business day, and every other product moves them to
             // the next one.
             DateCalculationMethods dateCalc = DateCalculationMethods.NextBusinessDay;
-            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JC3)
+            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JCBeta)
             {
                 dateCalc = DateCalculationMethods.PreviousBusinessDay;
             }

@@ -45,7 +45,7 @@ namespace OBVATO.Core.BusinessTools
         {
             // Filters are synced only when the user could read to-do tasks at all. Otherwise the
             // collection is left as it was.
-            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ToDoTask), GrantFlag.Read, context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ToDoTask), BTFeaturePermission.Actions.Read, context))
             {
                 DAToDoTaskReport dataAccess = new DAToDoTaskReport(context.Storage);
 

@@ -138,7 +138,7 @@ namespace OBVATO.Core.BusinessTools
 		{
 			// Nothing is synced when the context has no possible search access to indexed
 			// sessions.
-			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedUserSession), (int)AccessTypes.Search, context))
+			if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(IndexedUserSession), BTFeaturePermission.Actions.Read, context))
 			{
 				var dataAccess = new DAUserSessionReport(context.Storage);
 				// When syncing with search words only, the filters are left out of the criteria
@@ -241,7 +241,7 @@ namespace OBVATO.Core.BusinessTools
 					if (progress != null)
 					{
 						progress.Reset(CoreStrings.StepAppOptimization);
-						progress.IncrementValue(text: "Mise à jour des logs de sessions..");
+						progress.IncrementValue(null, "Mise à jour des logs de sessions..");
 					}
 
 					var userSessions = new UserSessionCollection(context);

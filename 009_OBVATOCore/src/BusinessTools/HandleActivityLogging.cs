@@ -1,6 +1,7 @@
 using OBVATO.Classes;
 using OBVATO.Core.Audit;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.MetaData;
 using OBVATO.Core.Utils;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;

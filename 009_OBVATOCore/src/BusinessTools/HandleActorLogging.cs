@@ -40,8 +40,8 @@ namespace OBVATO.Core.BusinessTools
             else
             {
                 m_Action = m_Actor.IsNew
-                    ? LoggingActions.GenericAdd
-                    : LoggingActions.GenericModify;
+                    ? LoggingActions.GenericCreate
+                    : LoggingActions.GenericUpdate;
             }
 
             DoAudit();

@@ -50,7 +50,7 @@ namespace OBVATO.Core.BusinessTools
 
             entityId = new int?(m_Fee.ObjectClassId);
             entityName = BTBusinessObjectLogging.GetEntityName(m_Fee.Context, entityId.Value);
-            int? entityObjectId = new int?(m_Fee.ObjectId);
+            int? entityObjectId = m_Fee.ObjectId;
 
             // m_Details is only set when CanHandle passed in StartAudit. If that check failed,
             // this line reads a null list.

@@ -106,7 +106,7 @@ namespace OBVATO.Core.BusinessTools
         private static ICriteria GetJurisMandatRestrictionCriteria(Context context)
         {
             //the right is choosen arbitrary :(
-            if (Singleton<PermissionManager>.Instance.HasAccess(-748, ReadWriteCreateDeleteRight.Read, context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-748, BTFeaturePermission.Actions.Read, context))
             {
                 //caller has zero restriction
                 return null;

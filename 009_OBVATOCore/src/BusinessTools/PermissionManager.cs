@@ -298,7 +298,7 @@ namespace OBVATO.Core.BusinessTools {
 				access
 			);
 		}
-		public void AddFeaturePermission(Role role, int featureId, int actionId, FeaturePermissionAccess access) {
+		public void AddFeaturePermission(Role role, int featureId, int actionId, FeaturePermissionAccess access = FeaturePermissionAccess.Allowed) {
 			FeaturePermission permission = role.Permissions.FirstOrDefault(x => x.FeatureId == featureId && x.ActionId == actionId);
 
 			if (null == permission) {

@@ -409,7 +409,7 @@ namespace OBVATO.Core.BusinessTools
 
                 // Only the plain shareholder title counts here, unlike the share report which also
                 // takes derivative titles.
-                criteria.Add(new Criterion(CorporateEntities.CorpoActor, CorpoActorAttributes.TitleId, BTCorpoActor.GetTitleId((int)ActorTypes.Shareholder, context), Criterion.Operators.Equal), Criteria.LogicalOperartors.And);//Business Object Type 3 corresponds to "actionnaire"
+                criteria.Add(new Criterion(CorporateEntities.CorpoActor, CorpoActorAttributes.TitleId, BTCorpoActor.GetTitleId(TitleAndFunctionSystemID.Shareholder, context), Criterion.Operators.Equal), Criteria.LogicalOperartors.And);//Business Object Type 3 corresponds to "actionnaire"
 
                 actors.Load(criteria);
 

@@ -15,6 +15,11 @@ namespace OBVATO.Core.DataAccess
     /// </summary>
     abstract class DAAccountAgingBaseAggregate : DataAccessAggregation
     {
+        // The aliases of the sub-query of AppendTransactionsWithCurrentBalanceSubQuery and of the
+        // client actor, as DAAccountAgingBaseReport names them.
+        public const string c_TransactionsWithCurrentBalance = "tr";
+        public const string c_ClientActorAlias = "cl";
+
         public DAAccountAgingBaseAggregate(DbStorage storage)
            : base(storage, c_Prefix, typeof(AccountAgingAggregateAttributes))
         {

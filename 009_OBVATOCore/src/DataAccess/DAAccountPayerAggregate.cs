@@ -19,6 +19,14 @@ namespace OBVATO.Core.DataAccess
 
 	class DAAccountPayerAggregate : DAAccountAgingBaseAggregate
 	{
+		// The names that more than one of the static imports above hold: the indexed transaction
+		// and matter (whose balance, provision and office columns the queries read), the business
+		// actor of the payer.
+		private static readonly IndexedDataEntity SubLedgerTransaction = IndexedDataEntity.SubLedgerTransaction;
+		private static readonly BusinessEntity Actor = BusinessEntity.Actor;
+		private static readonly IndexedSubLedgerTransactionAttributes Type = IndexedSubLedgerTransactionAttributes.Type;
+		private static readonly IndexedMatterAttributes InfoBureauId = IndexedMatterAttributes.InfoBureauId;
+
 		public DAAccountPayerAggregate(DbStorage storage) : base(storage)
 		{
 		}

@@ -208,22 +208,22 @@ namespace OBVATO.Core.DataAccess
             // Both format tables share the address Id as key. An address is expected to have a row
             // in at most one of them, and Format chooses which one is read.
             query += " LEFT JOIN " + TableName(BusinessEntity.NorthAmericaAddress);
-            query += " ON " + Column(BusinessEntity.NorthAmericaAddress, StandardAttributes.Id, escape:true);
-            query += " = " + Column(BusinessEntity.Address, StandardAttributes.Id, escape:true);
+            query += " ON " + Column(BusinessEntity.NorthAmericaAddress, StandardAttributes.Id, fullName: true);
+            query += " = " + Column(BusinessEntity.Address, StandardAttributes.Id, fullName: true);
             query += " LEFT JOIN " + TableName(BusinessEntity.InternationalAddress);
-            query += " ON " + Column(BusinessEntity.InternationalAddress, StandardAttributes.Id, escape:true);
-            query += " = " + Column(BusinessEntity.Address, StandardAttributes.Id, escape:true);
+            query += " ON " + Column(BusinessEntity.InternationalAddress, StandardAttributes.Id, fullName: true);
+            query += " = " + Column(BusinessEntity.Address, StandardAttributes.Id, fullName: true);
             query += " LEFT JOIN " + TableName(BusinessEntity.Division);            
-            query += " ON " + Column(BusinessEntity.Division, StandardAttributes.Id, escape:true);
+            query += " ON " + Column(BusinessEntity.Division, StandardAttributes.Id, fullName: true);
             // Division is reached through the North America row, so international addresses get no
             // division.
-            query += " = " + Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.DivisionId, escape:true);
+            query += " = " + Column(BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.DivisionId, fullName: true);
             query += " LEFT JOIN " + TableName(BusinessEntity.Country);
-            query += " ON " + Column(BusinessEntity.Country, StandardAttributes.Id, escape:true);
-            query += " = " + Column(BusinessEntity.Address, AddressAttributes.CountryId, escape:true);
+            query += " ON " + Column(BusinessEntity.Country, StandardAttributes.Id, fullName: true);
+            query += " = " + Column(BusinessEntity.Address, AddressAttributes.CountryId, fullName: true);
             query += " LEFT JOIN " + TableName(BusinessEntity.Actor);
-            query += " ON " + Column(BusinessEntity.Actor, StandardAttributes.Id, escape:true);
-            query += " = " + Column(BusinessEntity.Address, AddressAttributes.ActorId, escape:true);
+            query += " ON " + Column(BusinessEntity.Actor, StandardAttributes.Id, fullName: true);
+            query += " = " + Column(BusinessEntity.Address, AddressAttributes.ActorId, fullName: true);
 
             // A trailing ';' is stripped so the snippet can be embedded after FROM and followed by
             // WHERE.

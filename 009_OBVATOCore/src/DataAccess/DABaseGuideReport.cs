@@ -133,7 +133,7 @@ namespace OBVATO.Core.DataAccess
             qb += TableName(BusinessEntity.FormItem);
             qb += " WHERE ";
             // Only form items of the guide item type are listed.
-            qb += Column(BusinessEntity.FormItem, FormItemAttributes.ItemType, true) + " = " + qb.FormatParam((int)FormItem.ItemType.Guide, false);
+            qb += Column(BusinessEntity.FormItem, FormItemAttributes.ItemType, true) + " = " + qb.FormatParam((int)FormItemTypes.Guide, false);
             // Soft-deleted form items are excluded.
             qb += " AND NOT " + Column(BusinessEntity.FormItem, TrackingAttributes.Deleted, true);
             qb += ") sub ";

@@ -94,7 +94,7 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += "   " + Column(CorporateEntities.CorpoActor, CorpoActorAttributes.CorporationId, true);
             queryBuilder += "   = " + queryBuilder.FormatParam(m_corpoId);
             queryBuilder += "   AND " + Column("t", ListEntity.ClassificationItem, ClassificationItemAttributes.SystemId);
-            queryBuilder += "   = " + ((int)ClassificationItemSystem.Title).ToString();
+            queryBuilder += "   = " + ((int)TitleAndFunctionSystemID.Director).ToString();
 
             // Overlap test against the requested period: a term that is still open, with a NULL
             // end, always overlaps.

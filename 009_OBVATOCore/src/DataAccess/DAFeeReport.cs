@@ -94,7 +94,7 @@ namespace OBVATO.Core.DataAccess
                 queryBuilder += " WHERE ";
                 // The criteria is rendered through this object's mappings, so it refers to the
                 // report column names exposed by the virtual table.
-                queryBuilder += criteria.ToString(this as IMappings);
+                queryBuilder += criteria.ToString(this as IDataAccess);
             }
         }
 

@@ -201,9 +201,9 @@ namespace OBVATO.Core.DataAccess
             query += TableName(BusinessEntity.IdNumber);
 
             query += " LEFT JOIN " + TableName(BusinessEntity.IdNumberDescriptor);
-            query += " ON " + Column(BusinessEntity.IdNumberDescriptor, StandardAttributes.Id, escape:true);
+            query += " ON " + Column(BusinessEntity.IdNumberDescriptor, StandardAttributes.Id, fullName: true);
             // A LEFT JOIN keeps id numbers whose descriptor id has no matching descriptor row.
-            query += " = " + Column(BusinessEntity.IdNumber, IdNumberAttributes.DescriptorId, escape:true);
+            query += " = " + Column(BusinessEntity.IdNumber, IdNumberAttributes.DescriptorId, fullName: true);
 
             // A trailing ';' is stripped so the snippet can be embedded after FROM and followed by
             // a WHERE clause.

@@ -37,11 +37,11 @@ namespace OBVATO.Core.DataAccess
 
       sql += JaltetroSchemaRes_1_0.tables;
 
-      if (Singleton<ProductID>.Instance.ID() == ProductID.Product.OPERA)
+      if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JE)
       {
         sql += JaltetroSchemaRes_1_0.dataJE;
       }
-      else if (Singleton<ProductID>.Instance.ID() == ProductID.Product.CHRONO)
+      else if (Singleton<ProductID>.Instance.ID() == ProductID.Product.Chrono)
       {
         sql += JaltetroSchemaRes_1_0.dataCHRONO;
       }

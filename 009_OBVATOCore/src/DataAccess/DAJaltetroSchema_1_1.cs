@@ -30,7 +30,7 @@ namespace OBVATO.Core.DataAccess
 
             // Other editions get an empty builder, so no statements run for this version in those
             // editions.
-            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JusticeElite)
+            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JE)
             {
                 queryBuilder += JaltetroSchemaRes_1_1.dataJE;
             }

@@ -29,7 +29,7 @@ namespace OBVATO.Core.DataAccess
 
             // The product is read from a process-wide singleton, so the edition is decided at the
             // moment the query is built.
-            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JusticeElite)
+            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JE)
             {
                 queryBuilder += JaltetroSchemaRes_1_2.dataJE;
             }

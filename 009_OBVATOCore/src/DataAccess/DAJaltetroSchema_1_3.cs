@@ -29,7 +29,7 @@ namespace OBVATO.Core.DataAccess
 
             // For any other product the builder comes back empty, so this version creates nothing
             // for that edition.
-            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JusticeElite)
+            if (Singleton<ProductID>.Instance.ID() == ProductID.Product.JE)
             {
                 queryBuilder += JaltetroSchemaRes_1_3.dataJE;
             }

@@ -46,7 +46,7 @@ namespace OBVATO.Core.DataAccess
 
          // The edition rows are appended only when the running product is Jurinfo; other editions
          // get the common data only.
-         if (Singleton<ProductID>.Instance.ID(null) == ProductID.Product.Jurinfo)
+         if (Singleton<ProductID>.Instance.ID(null) == ProductID.Product.JE)
             query += JaltetroSchemaRes_1_5.dataJE;
 
          return query;

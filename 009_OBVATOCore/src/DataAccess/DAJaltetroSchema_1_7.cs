@@ -39,7 +39,7 @@ namespace OBVATO.Core.DataAccess
       {
          QueryBuilder query = Storage.CreateQueryBuilder();
 
-         if (Singleton<ProductID>.Instance.ID(null) == ProductID.Product.Jurinfo)
+         if (Singleton<ProductID>.Instance.ID(null) == ProductID.Product.JE)
             query += JaltetroSchemaRes_1_7.dataJE;
 
          return query;

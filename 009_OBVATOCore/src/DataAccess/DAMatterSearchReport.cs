@@ -328,7 +328,7 @@ namespace OBVATO.Core.DataAccess
 			queryBuilder += Column(IndexedDataEntity.MatterCustomData, StandardAttributes.Id, true) + " AS " + Column(MatterSearchReportAttributes.ObjectId) + ", ";
 			// Where is built in SQL from the row's section and label rather than a fixed label.
 			queryBuilder += GetCustomMetatdataLocation() + " AS " + Column(MatterSearchReportAttributes.Where) + ", ";
-			queryBuilder += ClassIds.Get(typeof(MetaData)) + " AS " + Column(MatterSearchReportAttributes.ObjectClassId) + ", ";
+			queryBuilder += ClassIds.Get(typeof(DataObjects.MetaData)) + " AS " + Column(MatterSearchReportAttributes.ObjectClassId) + ", ";
 			queryBuilder += Column(IndexedDataEntity.MatterCustomData, IndexedMatterCustomDataAttributes.CustomValue, true) + " AS " + Column(MatterSearchReportAttributes.Result);
 			queryBuilder += "FROM ";
 			queryBuilder += TableName(IndexedDataEntity.MatterCustomData);

@@ -181,8 +181,8 @@ namespace OBVATO.Core.DataObjects
         {
             if (((ReportType == AccountAgingReportType.Client) && (SupplierOnly == false)) || (ReportType == AccountAgingReportType.Matter))
             {
-                bool l_CanFilter = PermissionManager.Instance.HasAccess((int)AccountAgingReportPermissions.SearchERC,
-                    (int)OperationType.View, this.Context);
+                bool l_CanFilter = PermissionManager.Instance.HasAccess(FeatureIds.MatterClientResponsibleProperty,
+                    BTFeaturePermission.Actions.Read, this.Context);
 
                 if (l_CanFilter)
                 {
@@ -230,8 +230,8 @@ namespace OBVATO.Core.DataObjects
         {
             if ((ReportType == AccountAgingReportType.Matter) || (ReportType == AccountAgingReportType.PayerMatter))
             {
-                bool l_CanFilter = PermissionManager.Instance.HasAccess((int)AccountAgingReportPermissions.SearchERD,
-                    (int)OperationType.View, this.Context);
+                bool l_CanFilter = PermissionManager.Instance.HasAccess(FeatureIds.MatterResponsibleProperty,
+                    BTFeaturePermission.Actions.Read, this.Context);
 
                 if (l_CanFilter)
                 {
@@ -272,8 +272,8 @@ namespace OBVATO.Core.DataObjects
         {
             if ((ReportType == AccountAgingReportType.ERC) || (ReportType == AccountAgingReportType.ERD))
             {
-                bool l_CanFilter = PermissionManager.Instance.HasAccess((int)AccountAgingReportPermissions.SearchERD,
-                    (int)OperationType.View, this.Context);
+                bool l_CanFilter = PermissionManager.Instance.HasAccess(FeatureIds.MatterResponsibleProperty,
+                    BTFeaturePermission.Actions.Read, this.Context);
 
                 if (l_CanFilter)
                 {
@@ -383,8 +383,8 @@ namespace OBVATO.Core.DataObjects
             switch (ReportType)
             {
                 case AccountAgingReportType.Matter:
-                    bool l_CanFilter = PermissionManager.Instance.HasAccess((int)AccountAgingReportPermissions.SearchClassificationMatter,
-                    (int)OperationType.View, this.Context);
+                    bool l_CanFilter = PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty,
+                    BTFeaturePermission.Actions.Read, this.Context);
 
                     if (l_CanFilter)
                     {
@@ -470,8 +470,8 @@ namespace OBVATO.Core.DataObjects
             switch (l_ReportType)
             {
                 case AccountAgingReportType.Matter:
-                    bool l_CanFilter = PermissionManager.Instance.HasAccess((int)AccountAgingReportPermissions.SearchClassificationMatter,
-                  (int)OperationType.View, this.Context);
+                    bool l_CanFilter = PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty,
+                  BTFeaturePermission.Actions.Read, this.Context);
 
                     if (l_CanFilter)
                     {
@@ -539,8 +539,8 @@ namespace OBVATO.Core.DataObjects
                            IndexedActorAttributes.ClassificationItemIds,
                            IndexedActorAttributes.ClassificationDefIds, AccountAgingReportAttributes.ActorClassificationItemIds,
                            AccountAgingReportAttributes.ActorClassificationDefIds, tableAlias: "payer", loadItems: loadItems));
-                    if (PermissionManager.Instance.HasAccess((int)AccountAgingReportPermissions.SearchClassificationMatter,
-                        (int)OperationType.View, this.Context))
+                    if (PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty,
+                        BTFeaturePermission.Actions.Read, this.Context))
                     {
                         l_PayerMatterFilters.AddRange(GetAllClassificationsFilter(ClassIds.GetDerivedClassIds(typeof(Matter), true), IndexedDataEntity.Matter,
                             IndexedMatterAttributes.ClassificationItemIds,

@@ -370,6 +370,15 @@ namespace OBVATO.Core.DataObjects
             get { return PeriodicityId.HasValue || (!m_Periodicity.IsNull() && Periodicity != null); }
         }
 
+        /// <summary>
+        /// EventTemplateId as the old schema steps read and clear it (0 = none).
+        /// </summary>
+        public int EventTemplateId_Deprecated
+        {
+            get { return EventTemplateId ?? 0; }
+            set { EventTemplateId = value != 0 ? value : (int?)null; }
+        }
+
         public int? EventTemplateId
         {
             get { return Attributes[ActivityAttributes.EventTemplateId] as int?; }

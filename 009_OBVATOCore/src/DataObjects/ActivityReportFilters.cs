@@ -730,7 +730,7 @@ namespace OBVATO.Core.DataObjects
                     // keeps just the empty item.
                     if (iacs.Query(new Enum[] { StandardAttributes.Id, 
                                                   IndexedActorAttributes.Name }, 
-                                     new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == StandardErrors.NoError)
+                                     new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == Status.Success)
                     {
                         foreach (IndexedActor item in iacs.Cast<IndexedActor>())
                         {
@@ -777,7 +777,7 @@ namespace OBVATO.Core.DataObjects
                     // On a query error the filter keeps only the empty item.
                     if (iacs.Query(new Enum[] { StandardAttributes.Id, 
                                                   IndexedActorAttributes.Name }, 
-                                     new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == StandardErrors.NoError)
+                                     new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == Status.Success)
                     {
                         foreach (IndexedActor item in iacs.Cast<IndexedActor>())
                         {

@@ -81,6 +81,12 @@ namespace OBVATO.Core.DataObjects
             RelatedObjectsLoader.Assign(this, all, x => x.ObjectId, x => new IdNumberCollection(x, IdNumberAttributes.ObjectId, false, Context), (x, c) => x.SetLoadedIdNumbers(c));
         }
 
+        public void FetchProperties()
+        {
+            BusinessObjectPropertyCollection all = RelatedObjectsLoader.Load<BusinessObjectPropertyCollection, BusinessObjectProperty>(new BusinessObjectPropertyCollection(Context), BusinessEntity.BusinessObjectProperty, BusinessObjectPropertyAttributes.ObjectId, this.Select(x => x.Id), null, BusinessObjectPropertyAttributes.ObjectClassId, this.Select(x => x.ClassId));
+            RelatedObjectsLoader.Assign(this, all, x => x.ObjectId, x => new BusinessObjectPropertyCollection(x, BusinessObjectPropertyAttributes.ObjectId, false, Context), (x, c) => x.SetLoadedProperties(c));
+        }
+
         #endregion
 
         internal override DataAccessBase CreateDAInstance()

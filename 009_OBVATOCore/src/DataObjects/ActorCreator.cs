@@ -8,7 +8,7 @@ namespace OBVATO.Core.DataObjects
     /// Builds the actor of the kind its type names: a PhysicalActor for ActorType.Physical, a
     /// MoralActor for every other type.
     /// </summary>
-    public class ActorCreator : Singleton<ActorCreator>, IBusinessObjectCreator<Actor>
+    public class ActorCreator : Singleton<ActorCreator>, IBusinessObjectCreator<Actor>, IBusinessObjectCreator
     {
         /// <summary>
         /// The actor read by id; null when it cannot be read.
@@ -26,6 +26,16 @@ namespace OBVATO.Core.DataObjects
             if (Convert.ToInt32(attributes[ActorAttributes.Type]) == (int)ActorType.Physical)
                 return new PhysicalActor(attributes, context);
             return new MoralActor(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

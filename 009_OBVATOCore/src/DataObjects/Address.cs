@@ -38,6 +38,23 @@ namespace OBVATO.Core.DataObjects
             Actor = actor;
         }
 
+        /// <summary>
+        /// A new address of another format standing for the old one: same actor, context, type,
+        /// country, delivery information, parent, confidentiality, rank and lifetime (the lines of
+        /// the format are the caller's to fill).
+        /// </summary>
+        protected Address(Address old, AddressFormat format) : this(old.Actor, format, old.Context)
+        {
+            CountryId = old.CountryId;
+            SetAttribute(AddressAttributes.Type, old.Attributes[AddressAttributes.Type], nameof(Type));
+            AdditionalDeliveryInformation = old.AdditionalDeliveryInformation;
+            ParentId = old.ParentId;
+            IsConfidential = old.IsConfidential;
+            Rank = old.Rank;
+            Start = old.Start;
+            End = old.End;
+        }
+
         protected override void Initialize()
         {
             base.Initialize();

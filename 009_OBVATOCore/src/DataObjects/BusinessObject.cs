@@ -448,11 +448,25 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public virtual bool IsValid()
         {
+            return RunValidation(true);
+        }
+
+        /// <summary>
+        /// validateAll false stops at the first rule that fails (a quick check before an add);
+        /// true is IsValid().
+        /// </summary>
+        public bool IsValid(bool validateAll)
+        {
+            return validateAll ? IsValid() : RunValidation(false);
+        }
+
+        private bool RunValidation(bool validateAll)
+        {
             m_isValidating = true;
             bool isValid;
             try
             {
-                isValid = ValidationManager.Validate(true);
+                isValid = ValidationManager.Validate(validateAll);
             }
             finally
             {
@@ -529,6 +543,14 @@ namespace OBVATO.Core.DataObjects
             m_changeTracker.AddChange(attribute, oldValue, value);
             NotifyPropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>
+        /// Tells that the property (given as an expression: () => Name) changed.
+        /// </summary>
+        protected void NotifyPropertyChanged<TProperty>(Expression<Func<TProperty>> property)
+        {
+            NotifyPropertyChanged(GetPropertyName(property));
         }
 
         protected bool SetAttribute<TProperty>(Enum attribute, object value, Expression<Func<TProperty>> property)
@@ -751,6 +773,16 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Gives the object its properties read for a whole list at once (ActorCollection.FetchProperties).
+        /// </summary>
+        internal void SetLoadedProperties(BusinessObjectPropertyCollection collection)
+        {
+            if (m_properties == null)
+                m_properties = new LazyBusinessObjectCollection<BusinessObjectPropertyCollection>(Singleton<BusinessObjectPropertyCollectionCreator>.Instance, this, true, BusinessObjectPropertyAttributes.ObjectId, Context);
+            m_properties.Value = collection;
+        }
+
+        /// <summary>
         /// The notification, permission and property lists that were read: saved after the
         /// object (their changes only), deleted before it. Those never read are left alone.
         /// </summary>
@@ -945,6 +977,8 @@ namespace OBVATO.Core.DataObjects
         public bool IsNew
         {
             get { return m_isNew; }
+            // A copy (Clone) is marked new inside the assembly.
+            internal set { m_isNew = value; }
         }
 
         /// <summary>

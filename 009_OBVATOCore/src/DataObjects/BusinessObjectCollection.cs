@@ -564,6 +564,14 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Reads only the given attributes of every item (no criteria).
+        /// </summary>
+        public Status Query(params Enum[] attributes)
+        {
+            return Query((IEnumerable<Enum>)attributes);
+        }
+
+        /// <summary>
         /// Query the storage for the specified attributes and criteria.
         /// </summary>
         /// <param name="attributes">Which attributes to load</param>

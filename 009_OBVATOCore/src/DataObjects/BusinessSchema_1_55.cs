@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Dynamic;
+using OBVATO.Classes;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Permission;
 using OBVATO.Core.Storage;

@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class ClassificationItemCreator : Singleton<ClassificationItemCreator>, IBusinessObjectCreator<ClassificationItem>
+    public class ClassificationItemCreator : Singleton<ClassificationItemCreator>, IBusinessObjectCreator<ClassificationItem>, IBusinessObjectCreator
     {
         /// <summary>
         /// The classification item read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public ClassificationItem Create(JCAttributeCollection attributes, Context context)
         {
             return new ClassificationItem(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

@@ -99,6 +99,23 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Adds links to the items of the source's links (not deleted), with their ranks: the
+        /// owner of this collection then holds the same classifications.
+        /// </summary>
+        public void CopyFrom(ClassificationItemLinkCollection source)
+        {
+            foreach (ClassificationItemLink link in source.Where(x => !x.IsDeleted).ToList())
+            {
+                ClassificationItemLink copy = new ClassificationItemLink(Context);
+                copy.ClassificationItemId = link.ClassificationItemId;
+                copy.Rank = link.Rank;
+                if (Parent != null)
+                    copy.ObjectClassId = Parent.ClassId;
+                Add(copy);
+            }
+        }
+
+        /// <summary>
         /// Gives each link its classification item among those given, without reading it again.
         /// </summary>
         public void AssignClassificationItems(IEnumerable<ClassificationItem> items)

@@ -13,11 +13,13 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class ClientBO : LifetimeBusinessObject
     {
+        private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Actor> m_Actor;
         private LazyBusinessObject<Actor> m_Responsible;
         private LazyBusinessObject<Actor> m_Respondent;
         private LazyBusinessObjectCollection<ClassificationItemLinkCollection> m_Classifications;
         private LazyBusinessObjectCollection<MetaDataCollection> m_MetaDataCollection;
+        private LazyBusinessObjectCollection<ReferencementCollection> m_Referencements;
 
         public ClientBO(Context context = null) : base(context)
         {
@@ -39,6 +41,26 @@ namespace OBVATO.Core.DataObjects
             m_Respondent = new LazyBusinessObject<Actor>(Singleton<ActorCreator>.Instance, this, ClientBOAttributes.RespondantId, false, Context);
             m_Classifications = CreateLazyDependency(Singleton<ClassificationItemLinkCollectionCreator>.Instance, ClassificationItemLinkAttributes.ObjectId);
             m_MetaDataCollection = CreateLazyDependency(Singleton<MetaDataCollectionCreator>.Instance, MetaDataAttributes.ObjectId);
+            m_Referencements = CreateLazyDependency(Singleton<ReferencementCollectionCreator>.Instance, ReferencementAttributes.ObjectId);
+            m_Fees = CreateLazyDependency(Singleton<FeeCollectionCreator>.Instance, FeeAttributes.ObjectId);
+        }
+
+        /// <summary>
+        /// The fees (rates) given to it.
+        /// </summary>
+        public FeeCollection Fees
+        {
+            get { return m_Fees.Value; }
+        }
+
+        internal void SetLoadedClassifications(ClassificationItemLinkCollection classifications)
+        {
+            m_Classifications.Value = classifications;
+        }
+
+        internal void SetLoadedActor(Actor actor)
+        {
+            m_Actor.Value = actor;
         }
 
         internal override DataAccessBase GetDAInstance()
@@ -405,6 +427,14 @@ namespace OBVATO.Core.DataObjects
         }
 
         #endregion
+
+        /// <summary>
+        /// The referrals of the client (who referred it, for which period, with which incentive).
+        /// </summary>
+        public ReferencementCollection Referencements
+        {
+            get { return m_Referencements.Value; }
+        }
 
         public ClassificationItemLinkCollection Classifications
         {

@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class ClientBOCreator : Singleton<ClientBOCreator>, IBusinessObjectCreator<ClientBO>
+    public class ClientBOCreator : Singleton<ClientBOCreator>, IBusinessObjectCreator<ClientBO>, IBusinessObjectCreator
     {
         /// <summary>
         /// The client read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public ClientBO Create(JCAttributeCollection attributes, Context context)
         {
             return new ClientBO(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

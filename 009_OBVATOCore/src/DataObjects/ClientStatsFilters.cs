@@ -131,12 +131,12 @@ namespace OBVATO.Core.DataObjects
         private IEnumerable<IFilter> CreateDateFilter(bool loadItems = true)
         {
             var filters = new List<IFilter>();
-            if (PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Dates_OpenedAt, PermissionActivities.ReadOnly, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterStartProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 filters.Add(new DateRangeFilter(CoreStrings.OpenedAtFilter, c_MatterStartKey, IndexedDataEntity.Matter, IndexedMatterAttributes.Start));
             }
 
-            if (PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Dates_ClosedAt, PermissionActivities.ReadOnly, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterEndProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 filters.Add(new DateRangeFilter(CoreStrings.ClosedAtFilter, c_MatterEndKey, IndexedDataEntity.Matter, IndexedMatterAttributes.End));
             }
@@ -163,7 +163,7 @@ namespace OBVATO.Core.DataObjects
                     l.SortDescriptor.Add(IndexedDataEntity.Actor, IndexedActorAttributes.Name, SortOrder.Ascending);
                     // Items are added only when the query returns 0; any other result leaves just
                     // the empty entry.
-                    if (l.Query(new[] { StandardAttributes.Id, IndexedActorAttributes.Name }, new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == 0)
+                    if (l.Query(new Enum[] { StandardAttributes.Id, IndexedActorAttributes.Name }, new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == 0)
                     {
                         foreach (IndexedActor item in l)
                         {
@@ -191,7 +191,7 @@ namespace OBVATO.Core.DataObjects
                 {
                     var l = new IndexedActorCollection(Context);
                     l.SortDescriptor.Add(IndexedDataEntity.Actor, IndexedActorAttributes.Name, SortOrder.Ascending);
-                    if (l.Query(new[] { StandardAttributes.Id, IndexedActorAttributes.Name }, new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == 0)
+                    if (l.Query(new Enum[] { StandardAttributes.Id, IndexedActorAttributes.Name }, new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In)) == 0)
                     {
                         foreach (IndexedActor item in l)
                         {
@@ -235,7 +235,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         private ClassificationFilter CreateMatterClassificationFilter(string key, bool loadItems = true)
         {
-            if (PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Classifications, PermissionActivities.ReadOnly, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 return CreateClassifFilter(key, IndexedDataEntity.Matter, IndexedMatterAttributes.ClassificationItemIds, IndexedMatterAttributes.ClassificationDefIds, this.Context, loadItems, ClientStatsDetailedAttributes.MatterClassificationItemIds, ClientStatsDetailedAttributes.MatterClassificationDefIds, null, true, ClassIds.GetDerivedClassIds(ClassIds.Get(typeof(Matter)), true), c_MatterFilterGroup, c_ClassificationMatterFilterPrefix);
             }
@@ -271,7 +271,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         private ClassificationFilter CreateClientClassificationFilter(string key, bool loadItems = true)
         {
-            if (PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Classifications, PermissionActivities.ReadOnly, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 var classIds = new int[] { ClassIds.Get(typeof(MoralActor)), ClassIds.Get(typeof(PhysicalActor)) };
                 return CreateClassifFilter(key, IndexedDataEntity.Actor, IndexedActorAttributes.ClassificationItemIds, IndexedActorAttributes.ClassificationDefIds, this.Context, loadItems,
@@ -292,7 +292,7 @@ namespace OBVATO.Core.DataObjects
             if (loadItems)
             {
                 var c = new InfoBureauCollection(Context);
-                c.Query(new[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
+                c.Query(new Enum[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
                 foreach (InfoBureau item in c)
                 {
                     filter.Add(new FilterItem(item.Id, item.Identifiant));

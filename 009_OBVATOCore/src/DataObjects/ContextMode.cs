@@ -7,7 +7,16 @@ namespace OBVATO.Core.DataObjects
 	{
 		Application,
 		Import,
-		Migration
+		Migration,
+		/// <summary>A context whose objects are saved as they are: no status hooks run.</summary>
+		Immutable,
+		/// <summary>A context of the program's own internal work (no status hooks either).</summary>
+		Internal,
+		/// <summary>A context with the rights of the administrator (the schema migrations).</summary>
+		Admin,
+
+		// Other names callers give the same values.
+		Regular = Application,
 	}
 
 }

@@ -13,5 +13,12 @@ public enum CoreLoginEntity
 	FeaturePermission,
 	FeaturePermissionDefinition,
 	UserAlias,
-	AccessType
+	AccessType,
+
+	// Other names callers give the same tables.
+	UserAuth = UserLogin,
+
+	// Other names callers give the same values.
+	USER = UserLogin,
+	Login = UserLogin,
 }

@@ -229,8 +229,8 @@ namespace OBVATO.Core.DataObjects
             // The combined active-range filter needs both the opening-date and the closing-date
             // permission, since it reads both the Start and End attributes; losing either one
             // hides it.
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewOpeningDate, AccessMode.Read, Context)
-                || !PermissionManager.Instance.HasAccess(PermissionIds.ViewClosingDate, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterStartProperty, BTFeaturePermission.Actions.Read, Context)
+                || !PermissionManager.Instance.HasAccess(FeatureIds.MatterEndProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             return new MultiDateRangeFilter(CoreStrings.MatterActiveDateRange,
@@ -244,7 +244,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateStartTimeMatterFilter()
         {
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewOpeningDate, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterStartProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             return new DateRangeFilter(CoreStrings.OpenedAtFilter,
@@ -257,7 +257,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateEndTimeMatterFilter()
         {
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewClosingDate, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterEndProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             return new DateRangeFilter(CoreStrings.ClosedAtFilter,
@@ -299,7 +299,7 @@ namespace OBVATO.Core.DataObjects
 
         public IntArrayINFilter CreateMatterPriceModeFilter(bool loadItems = true)
         {
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ReadMatterPricingSection, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterTarificationProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             var pricingModeFilter = new IntArrayINFilter(CoreStrings.Tarification,
@@ -334,7 +334,7 @@ namespace OBVATO.Core.DataObjects
 
         public IntArrayINFilter CreateStatusFilter(bool loadItems = true)
         {
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewMatterState, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterStateProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             var stateFilter = new IntArrayINFilter(CoreStrings.TxtStatus,
@@ -357,7 +357,7 @@ namespace OBVATO.Core.DataObjects
 
         public IntArrayINFilter CreateResponsibleFilter(bool loadItems = true)
         {
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewResponsibleEmployee, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterResponsibleProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             var filter = new IntArrayINFilter(CoreStrings.Responsible,
@@ -401,7 +401,7 @@ namespace OBVATO.Core.DataObjects
 
         public ClassificationFilter CreateClassificationFilter(string key, bool loadItems = true)
         {
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewClassification, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             return CreateClassifFilter(key,IndexedDataEntity.Matter, IndexedMatterAttributes.ClassificationItemIds, 
@@ -414,8 +414,8 @@ namespace OBVATO.Core.DataObjects
         {
             // Assignees need both the billing and the assigned-employee permission; either one
             // missing removes the filter.
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewMatterBilling, AccessMode.Read, Context)
-                || !PermissionManager.Instance.HasAccess(PermissionIds.ViewAssignedEmployee, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterTarificationProperty, BTFeaturePermission.Actions.Read, Context)
+                || !PermissionManager.Instance.HasAccess(FeatureIds.MatterAssigneeProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             // OVERLAP rather than IN is used because a matter holds an array of assignee ids and
@@ -459,7 +459,7 @@ namespace OBVATO.Core.DataObjects
             // The office filter only exists in a multi-office setup and for users who may view
             // offices; a single office gives nothing to choose from.
             if (!BTInfoBureau.IsMultiBureau(Context)
-                || !PermissionManager.Instance.HasAccess(PermissionIds.ViewInfobureau, AccessMode.Read, Context))
+                || !PermissionManager.Instance.HasAccess(FeatureIds.MatterOfficeProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 return null;
             }
@@ -489,7 +489,7 @@ namespace OBVATO.Core.DataObjects
 
         public BooleanArrayINFilter CreateChinaWallFilter(bool loadItems = true)
         {
-            if (!PermissionManager.Instance.HasAccess(PermissionIds.ViewMatterRestricted, AccessMode.Read, Context))
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterChinaWallProperty, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             var filter = new BooleanArrayINFilter(CoreStrings.MatterChinaWall,
@@ -516,7 +516,7 @@ namespace OBVATO.Core.DataObjects
             var allClassificationsFilter = new List<ClassificationFilter>();
             // Without the classification permission an empty list is returned, not null, so
             // callers can add it directly.
-            if (PermissionManager.Instance.HasAccess(PermissionIds.ViewClassification, AccessMode.Read, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 return BTFilter.CreateAllClassificationFilters(
                     m_ObjectClassIds, 

@@ -438,7 +438,7 @@ namespace OBVATO.Core.DataObjects
             if (classificationDef == null)
                 return Status.UnknownError;
 
-            var directorTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Administrateur" }, { "en", "Director" }, { "sys", "Director" } }, context, null, (int?)CorpoStandardActorTitleId.Director);
+            var directorTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Administrateur" }, { "en", "Director" }, { "sys", "Director" } }, context, null, (int?)TitleAndFunctionSystemID.Director);
             var status = directorTitle.Save();
             if (status != Status.Success)
                 return status;
@@ -449,7 +449,7 @@ namespace OBVATO.Core.DataObjects
             if (status != Status.Success)
                 return status;
 
-            var officerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Dirigeant" }, { "en", "Officer" }, { "sys", "Officer" } }, context, null, (int?)CorpoStandardActorTitleId.Officer);
+            var officerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Dirigeant" }, { "en", "Officer" }, { "sys", "Officer" } }, context, null, (int?)TitleAndFunctionSystemID.Officer);
             status = officerTitle.Save();
             if (status != Status.Success)
                 return status;
@@ -460,13 +460,13 @@ namespace OBVATO.Core.DataObjects
             if (status != Status.Success)
                 return status;
 
-            var shareholderTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Actionnaire" }, { "en", "Shareholder" }, { "sys", "Shareholder" } }, context, null, (int?)CorpoStandardActorTitleId.Shareholder);
+            var shareholderTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Actionnaire" }, { "en", "Shareholder" }, { "sys", "Shareholder" } }, context, null, (int?)TitleAndFunctionSystemID.Shareholder);
             status = shareholderTitle.Save();
             if (status != Status.Success)
                 return status;
             m_ShareHolderTitleId = shareholderTitle.Id;
 
-            var memberTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Membre" }, { "en", "Member" }, { "sys", "Membre" } }, context, null, (int?)CorpoStandardActorTitleId.Member);
+            var memberTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Membre" }, { "en", "Member" }, { "sys", "Membre" } }, context, null, (int?)TitleAndFunctionSystemID.Member);
             status = memberTitle.Save();
             if (status != Status.Success)
                 return status;
@@ -474,7 +474,7 @@ namespace OBVATO.Core.DataObjects
             if (status != Status.Success)
                 return status;
 
-            var partnerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Associé" }, { "en", "Partner" }, { "sys", "Associé" } }, context, null, (int?)CorpoStandardActorTitleId.Partner);
+            var partnerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Associé" }, { "en", "Partner" }, { "sys", "Associé" } }, context, null, (int?)TitleAndFunctionSystemID.Partner);
             status = partnerTitle.Save();
             if (status != Status.Success)
                 return status;
@@ -482,7 +482,7 @@ namespace OBVATO.Core.DataObjects
             if (status != Status.Success)
                 return status;
 
-            var beneficiaryTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Bénéficiaire" }, { "en", "Beneficiary" }, { "sys", "Bénéficiaire" } }, context, null, (int?)CorpoStandardActorTitleId.Beneficiary);
+            var beneficiaryTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Bénéficiaire" }, { "en", "Beneficiary" }, { "sys", "Bénéficiaire" } }, context, null, (int?)TitleAndFunctionSystemID.Beneficiary);
             status = beneficiaryTitle.Save();
             if (status != Status.Success)
                 return status;
@@ -490,22 +490,22 @@ namespace OBVATO.Core.DataObjects
             if (status != Status.Success)
                 return status;
 
-            var generalPartnerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Commandité" }, { "en", "General Partner" }, { "sys", "General Partner" } }, context, null, (int?)CorpoStandardActorTitleId.GeneralPartner);
+            var generalPartnerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Commandité" }, { "en", "General Partner" }, { "sys", "General Partner" } }, context, null, (int?)TitleAndFunctionSystemID.GeneralPartner);
             status = generalPartnerTitle.Save();
             if (status != Status.Success)
                 return status;
 
-            var nonMemberTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Non-membre" }, { "en", "Non member" }, { "sys", "Non member" } }, context, null, (int?)CorpoStandardActorTitleId.NonMember);
+            var nonMemberTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Non-membre" }, { "en", "Non member" }, { "sys", "Non member" } }, context, null, (int?)TitleAndFunctionSystemID.NotPartner);
             status = nonMemberTitle.Save();
             if (status != Status.Success)
                 return status;
 
-            var specialPartnerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Commanditaire" }, { "en", "Special Partner" }, { "sys", "Special Partner" } }, context, null, (int?)CorpoStandardActorTitleId.SpecialPartner);
+            var specialPartnerTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Commanditaire" }, { "en", "Special Partner" }, { "sys", "Special Partner" } }, context, null, (int?)TitleAndFunctionSystemID.SpecialPartner);
             status = specialPartnerTitle.Save();
             if (status != Status.Success)
                 return status;
 
-            var trusteeTrustTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Fiduciaire" }, { "en", "Trustee" }, { "sys", "Trustee" } }, context, null, (int?)CorpoStandardActorTitleId.Trustee);
+            var trusteeTrustTitle = BTClassification.CreateClassificationItem(classificationDef, new Dictionary<string, string> { { "fr", "Fiduciaire" }, { "en", "Trustee" }, { "sys", "Trustee" } }, context, null, (int?)TitleAndFunctionSystemID.Trustee);
             status = trusteeTrustTitle.Save();
             if (status != Status.Success)
                 return status;

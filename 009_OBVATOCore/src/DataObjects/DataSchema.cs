@@ -180,7 +180,7 @@ namespace OBVATO.Core.DataObjects
             // points at it.
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeWriteOff.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeWriteOff.Value.Values["fr"]);
                 return status;
             }
             // This covers the write-off, write-up and residue system ids, their CF variants, and
@@ -287,7 +287,7 @@ namespace OBVATO.Core.DataObjects
             status = GeneralInvoice.Save();
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the MatterTypesClassification - " + GeneralInvoice.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the MatterTypesClassification - " + GeneralInvoice.Value.Values["fr"]);
                 return status;
             }
             NumberExpression BaseNE = new NumberExpression(context);
@@ -300,7 +300,7 @@ namespace OBVATO.Core.DataObjects
             {
                 // The log message includes the name of the new matter type, not the name of the
                 // missing rule.
-                Log.Error("Unable to find the Dossier NumberExpression - " + GeneralInvoice.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to find the Dossier NumberExpression - " + GeneralInvoice.Value.Values["fr"]);
                 return status;
             }
 
@@ -399,7 +399,7 @@ namespace OBVATO.Core.DataObjects
             // saved before it are not removed.
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeAdministrativeSupport.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeAdministrativeSupport.Value.Values["fr"]);
                 return status;
             }
 
@@ -410,7 +410,7 @@ namespace OBVATO.Core.DataObjects
             status = ClassificationTypeCollection.Save();
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeCollection.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeCollection.Value.Values["fr"]);
                 return status;
             }
             SystemId = 3;
@@ -419,7 +419,7 @@ namespace OBVATO.Core.DataObjects
             status = ClassificationTypeFormation.Save();
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeFormation.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeFormation.Value.Values["fr"]);
                 return status;
             }
             SystemId = 4;
@@ -428,7 +428,7 @@ namespace OBVATO.Core.DataObjects
             status = ClassificationTypeHoliday.Save();
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeHoliday.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeHoliday.Value.Values["fr"]);
                 return status;
             }
             SystemId = 5;
@@ -437,7 +437,7 @@ namespace OBVATO.Core.DataObjects
             status = ClassificationTypeIllness.Save();
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeIllness.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeIllness.Value.Values["fr"]);
                 return status;
             }
             SystemId = 6;
@@ -446,7 +446,7 @@ namespace OBVATO.Core.DataObjects
             status = ClassificationTypeOffice.Save();
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeOffice.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeOffice.Value.Values["fr"]);
                 return status;
             }
             SystemId = 7;
@@ -455,7 +455,7 @@ namespace OBVATO.Core.DataObjects
             status = ClassificationTypeVacation.Save();
             if (status != Status.Success)
             {
-                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeVacation.Value.Values[CultureInfoEx.LanguageCodeFrench]);
+                Log.Error("Unable to create the ActivityDefTypeClassification - " + ClassificationTypeVacation.Value.Values["fr"]);
                 return status;
             }
             int[] systemIds = new[]

@@ -669,19 +669,19 @@ namespace OBVATO.Core.DataObjects
             //Inc
             foreach (var item in new List<LocalizableString>()  {
             Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form",
-                                                new Dictionary<string, string> { { "fr", "Société par actions" }, { "en", "Business corporation" }, { "sys", "CORPORATION" } }, context, true, LegalFormIds.CORPORATION),
+                                                new Dictionary<string, string> { { "fr", "Société par actions" }, { "en", "Business corporation" }, { "sys", "CORPORATION" } }, context, true, CorporateLegalFormSystemIds.BusinessCorporation),
             Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form",
-                                                new Dictionary<string, string> { { "fr", "Organisme à but non lucratif (OBNL) / Organisme sans but lucratif (OSBL)" }, { "en", "Non-Profit legal person (NPO)" }, { "sys", "OSBL" } }, context, true, LegalFormIds.OSBL),
+                                                new Dictionary<string, string> { { "fr", "Organisme à but non lucratif (OBNL) / Organisme sans but lucratif (OSBL)" }, { "en", "Non-Profit legal person (NPO)" }, { "sys", "OSBL" } }, context, true, CorporateLegalFormSystemIds.NonProfit),
              Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form",
-                                                new Dictionary<string, string> { { "fr", "Coopérative" }, { "en", "Cooperative" },{ "sys", "COOP" } }, context, true, LegalFormIds.COOP),
+                                                new Dictionary<string, string> { { "fr", "Coopérative" }, { "en", "Cooperative" },{ "sys", "COOP" } }, context, true, CorporateLegalFormSystemIds.Coop),
                 Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form",
-                                                new Dictionary<string, string> { { "fr", "Fiducie" }, { "en", "Trust" },{ "sys", "TRUST" } }, context, true, LegalFormIds.TRUST),
+                                                new Dictionary<string, string> { { "fr", "Fiducie" }, { "en", "Trust" },{ "sys", "TRUST" } }, context, true, CorporateLegalFormSystemIds.Trust),
                 Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form",
-                                                new Dictionary<string, string> { { "fr", "Société en nom collectif (SENC)" }, { "en", "General Partnership" }, { "sys", "SENC" } }, context, true, LegalFormIds.SENC),
+                                                new Dictionary<string, string> { { "fr", "Société en nom collectif (SENC)" }, { "en", "General Partnership" }, { "sys", "SENC" } }, context, true, CorporateLegalFormSystemIds.SENC),
                 Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form",
-                                                new Dictionary<string, string> { { "fr", "Société en commandite (SEC)" }, { "en", "Limited Partnership" }, { "sys", "SEC" } }, context, true, LegalFormIds.SEC),
+                                                new Dictionary<string, string> { { "fr", "Société en commandite (SEC)" }, { "en", "Limited Partnership" }, { "sys", "SEC" } }, context, true, CorporateLegalFormSystemIds.SEC),
                 Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form",
-                                                new Dictionary<string, string> { { "fr", "Association" }, { "en", "Association" }, { "sys", "ASSOCIATION" } }, context, true, LegalFormIds.ASSOCIATION),
+                                                new Dictionary<string, string> { { "fr", "Association" }, { "en", "Association" }, { "sys", "ASSOCIATION" } }, context, true, CorporateLegalFormSystemIds.Association),
             })
             {
                 //company
@@ -716,7 +716,7 @@ namespace OBVATO.Core.DataObjects
         public static LegalFormTitles InitializeLinkedTitles(LocalizableString item, Context context)
         {
             var linkedTitles = new LegalFormTitles();
-            if (item.SystemId == LegalFormIds.CORPORATION)
+            if (item.SystemId == CorporateLegalFormSystemIds.BusinessCorporation)
             {
                 // For a business corporation, directors and officers must be natural persons,
                 // while a shareholder may be a legal person.
@@ -724,37 +724,37 @@ namespace OBVATO.Core.DataObjects
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Officer).Id, CanHaveFunction = true, CanBeAMoralActor = false });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Shareholder).Id, CanHaveShareTransaction = true, CanBeAMoralActor = true });
             }
-            else if (item.SystemId == LegalFormIds.OSBL)
+            else if (item.SystemId == CorporateLegalFormSystemIds.NonProfit)
             {
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Director).Id, CanHaveFunction = true, CanBeAMoralActor = true });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Officer).Id, CanHaveFunction = true, CanBeAMoralActor = true });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Member).Id, CanHaveFunction = true, CanHaveShareTransaction = true, CanBeAMoralActor = true });
 
             }
-            else if (item.SystemId == LegalFormIds.COOP)
+            else if (item.SystemId == CorporateLegalFormSystemIds.Coop)
             {
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Director).Id, CanHaveFunction = true, CanBeAMoralActor = true });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Member).Id, CanHaveFunction = true, CanHaveShareTransaction = true, CanBeAMoralActor = true });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.NotPartner).Id, CanHaveShareTransaction = true, CanBeAMoralActor = true });
             }
-            else if (item.SystemId == LegalFormIds.ASSOCIATION)
+            else if (item.SystemId == CorporateLegalFormSystemIds.Association)
             {
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Director).Id, CanHaveFunction = true, CanBeAMoralActor = true, });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Member).Id, CanHaveFunction = true, CanHaveShareTransaction = true, CanBeAMoralActor = true, });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Partner).Id, CanHaveFunction = true, CanHaveShareTransaction = true, CanBeAMoralActor = true });
             }
-            else if (item.SystemId == LegalFormIds.TRUST)
+            else if (item.SystemId == CorporateLegalFormSystemIds.Trust)
             {
                 // The trustee title gets no sub-function, while the beneficiary title does.
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Trustee).Id, CanBeAMoralActor = true });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Beneficiary).Id, CanHaveFunction = true, CanBeAMoralActor = true });
             }
-            else if (item.SystemId == LegalFormIds.SENC)
+            else if (item.SystemId == CorporateLegalFormSystemIds.SENC)
             {
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Director).Id, CanHaveFunction = true, CanBeAMoralActor = true });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.Partner).Id, CanHaveFunction = true, CanHaveShareTransaction = true, CanBeAMoralActor = true });
             }
-            else if (item.SystemId == LegalFormIds.SEC)
+            else if (item.SystemId == CorporateLegalFormSystemIds.SEC)
             {
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.SpecialPartner).Id, CanHaveShareTransaction = true, CanBeAMoralActor = true });
                 linkedTitles.Titles.Add(new LegalFormTitle { TitleId = BTClassification.GetClassification(context, ClassificationSystemIds.TitlesAndFunctions, TitleAndFunctionSystemID.GeneralPartner).Id, CanHaveShareTransaction = true, CanBeAMoralActor = true });
@@ -1091,7 +1091,7 @@ namespace OBVATO.Core.DataObjects
             };
             // First throws if no loaded form has the CORPORATION system id, so the legal forms
             // must already be saved.
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.CORPORATION).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.BusinessCorporation).Id;
             // The metadata comes from the string's SystemId (0 here), so it must be set after Name
             // is created.
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
@@ -1115,7 +1115,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = false
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.CORPORATION).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.BusinessCorporation).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1137,7 +1137,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.CORPORATION).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.BusinessCorporation).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1158,7 +1158,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = false
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.CORPORATION).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.BusinessCorporation).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1179,7 +1179,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = false
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.CORPORATION).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.BusinessCorporation).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1204,7 +1204,7 @@ namespace OBVATO.Core.DataObjects
             };
             // Part III of the Companies Act is linked to the non-profit form, not to the
             // corporation form.
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.OSBL).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.NonProfit).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1226,7 +1226,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.SENC).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.SENC).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1248,7 +1248,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.SEC).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.SEC).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1270,7 +1270,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.ASSOCIATION).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.Association).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1292,7 +1292,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.TRUST).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.Trust).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1316,7 +1316,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.CORPORATION).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.BusinessCorporation).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1341,7 +1341,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.TRUST).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.Trust).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1364,7 +1364,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.TRUST).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.Trust).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1387,7 +1387,7 @@ namespace OBVATO.Core.DataObjects
                 ReportPrefix = "",
                 IsCurrent = true
             };
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.OSBL).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.NonProfit).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();
@@ -1411,7 +1411,7 @@ namespace OBVATO.Core.DataObjects
             };
             // The last save's status is returned directly, so Success here means every statute was
             // saved.
-            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == LegalFormIds.COOP).Id;
+            corpoLegalSystem.LegalFormId = legalFormCollection.First(x => x.Name.SystemId == CorporateLegalFormSystemIds.Coop).Id;
             corpoLegalSystem.Metadata = BTCorpo.CreateDefaultLegalSystemMetadata(corpoLegalSystem.Name.SystemId);
 
             status = corpoLegalSystem.Save();

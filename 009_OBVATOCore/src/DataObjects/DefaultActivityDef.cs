@@ -16,6 +16,15 @@ namespace OBVATO.Core.DataObjects
             SetPropsFunc = setPropsFunc;
         }
 
+        /// <summary>
+        /// A definition that exists already (found by its code): only what setPropsFunc sets is
+        /// changed.
+        /// </summary>
+        public DefaultActivityDef(string code, Action<ActivityDefinition> setPropsFunc)
+            : this(code, null, null, setPropsFunc)
+        {
+        }
+
         public string Code { get; private set; }
 
         public string DescFR { get; private set; }

@@ -12,6 +12,7 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class Employee : LifetimeBusinessObject
     {
+        private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Actor> m_Actor;
         private LazyBusinessObject<InfoBureau> m_InfoBureauRef;
         private LazyBusinessObjectCollection<ClassificationItemLinkCollection> m_Classifications;
@@ -49,6 +50,15 @@ namespace OBVATO.Core.DataObjects
             m_MetaDataCollection = CreateLazyDependency(Singleton<MetaDataCollectionCreator>.Instance, MetaDataAttributes.ObjectId);
             m_Colleagues = CreateLazyDependency(Singleton<ColleagueCollectionCreator>.Instance, ColleagueAttributes.ColleagueOfId);
             m_IdNumbers = CreateLazyDependency(Singleton<IdNumberCollectionCreator>.Instance, IdNumberAttributes.ObjectId);
+            m_Fees = CreateLazyDependency(Singleton<FeeCollectionCreator>.Instance, FeeAttributes.ObjectId);
+        }
+
+        /// <summary>
+        /// The fees (rates) given to it.
+        /// </summary>
+        public FeeCollection Fees
+        {
+            get { return m_Fees.Value; }
         }
 
         internal override DataAccessBase GetDAInstance()

@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class EmployeeCreator : Singleton<EmployeeCreator>, IBusinessObjectCreator<Employee>
+    public class EmployeeCreator : Singleton<EmployeeCreator>, IBusinessObjectCreator<Employee>, IBusinessObjectCreator
     {
         /// <summary>
         /// The employee read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public Employee Create(JCAttributeCollection attributes, Context context)
         {
             return new Employee(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

@@ -103,7 +103,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         private IFilter CreateIsRestrictedFilter(bool loadItems = true)
         {
-            if (!Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(-1106, PermissionAccessMode.ReadOnly, Context))
+            if (!Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(-1106, BTFeaturePermission.Actions.Read, Context))
             {
                 return null;
             }

@@ -3,6 +3,7 @@ using System.Linq;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
+using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
 using OBVATO.Utilities;

@@ -85,6 +85,16 @@ namespace OBVATO.Core.DataObjects
             get { return Convert.ToInt32(Attributes[EventTAssigneeAttributes.AssigneeId]); }
             set { SetAttribute(EventTAssigneeAttributes.AssigneeId, value); }
         }
+
+        /// <summary>
+        /// The matter role of an assignee of Type MatterRelated (kept in AssigneeId).
+        /// </summary>
+        [Obsolete]
+        public MatterRole MatterRole
+        {
+            get { return (MatterRole)AssigneeId; }
+            set { AssigneeId = (int)value; }
+        }
 #pragma warning restore 612
     }
 }

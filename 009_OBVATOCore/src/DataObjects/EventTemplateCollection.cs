@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 
@@ -29,6 +30,14 @@ namespace OBVATO.Core.DataObjects
                 instance.Parent = (EventTemplate)Parent;
             else if (Parent is TimetableTemplate)
                 instance.Timetable = (TimetableTemplate)Parent;
+        }
+
+        /// <summary>
+        /// The rank that follows the highest one of the collection (1 when it is empty).
+        /// </summary>
+        public int NextRank()
+        {
+            return Count == 0 ? 1 : this.Max(x => x.Rank) + 1;
         }
 
         internal override DataAccessBase CreateDAInstance()

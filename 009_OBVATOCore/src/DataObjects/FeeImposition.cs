@@ -1,6 +1,7 @@
 using System;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -9,6 +10,7 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class FeeImposition : LifetimeBusinessObject
     {
+        private LazyBusinessObject<Fee> m_Fee;
         private LazyBusinessObject<Matter> m_Matter;
         private LazyBusinessObject<Employee> m_Employee;
 
@@ -29,6 +31,9 @@ namespace OBVATO.Core.DataObjects
             base.Initialize();
             m_Matter = new LazyBusinessObject<Matter>(Singleton<MatterCreator>.Instance, this, FeeImpositionAttributes.MatterId, false, Context);
             m_Employee = new LazyBusinessObject<Employee>(Singleton<EmployeeCreator>.Instance, this, FeeImpositionAttributes.EmployeeId, false, Context);
+#pragma warning disable 612
+            m_Fee = new LazyBusinessObject<Fee>(Singleton<FeeCreator>.Instance, this, FeeImpositionAttributes.FeeId, false, Context);
+#pragma warning restore 612
         }
 
         protected override void InitializeValidationManager()
@@ -98,6 +103,28 @@ namespace OBVATO.Core.DataObjects
             else if (End.HasValue && Start.Value > End.Value)
                 result.ErrorMessage = CoreStrings.ErrorStartDateGreaterThanEnd;
         }
+
+#pragma warning disable 612
+        /// <summary>
+        /// The fee of the imposition before FeeCode (the old fee_id column), which the migrations
+        /// read to fill FeeCode.
+        /// </summary>
+        [Obsolete]
+        public Fee Fee
+        {
+            get { return m_Fee.Value; }
+            set { SetObjectProperty(nameof(Fee), m_Fee, value); }
+        }
+
+        /// <summary>
+        /// The fee level of the imposition before FeeCode (the old fee_level_id column).
+        /// </summary>
+        [Obsolete]
+        public int? LegacyFeeLevelId
+        {
+            get { return Attributes[FeeImpositionAttributes.FeeLevelId].CastTo<int?>(); }
+        }
+#pragma warning restore 612
 
         public string FeeCode
         {

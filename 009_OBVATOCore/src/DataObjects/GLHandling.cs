@@ -57,7 +57,11 @@ namespace OBVATO.Core.DataObjects
         RefObjectId,
 
         /// <summary>Transaction has been archived</summary>
-        Archived
+        Archived,
+
+        // Other names callers give the same values.
+        Type = TransTypeId,
+        TransactionDate = TransDate,
     }
 
 }

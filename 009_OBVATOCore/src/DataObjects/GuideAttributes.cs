@@ -15,5 +15,8 @@ namespace OBVATO.Core.DataObjects
         IsUrl,
         /// <summary>Contient le link du guide ou text</summary>
         Url,
+
+        // Other names callers give the same columns.
+        BOInternalId = ObjectId,
     }
 }

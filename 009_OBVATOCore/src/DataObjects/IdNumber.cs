@@ -11,6 +11,7 @@ namespace OBVATO.Core.DataObjects
     public class IdNumber : BusinessObject
     {
         private LazyBusinessObject<IdNumberDescriptor> m_Descriptor;
+        private LazyBusinessObject<ClassificationItem> m_JurisdictionRef;
 
         public IdNumber(Context context = null) : base(context)
         {
@@ -36,6 +37,7 @@ namespace OBVATO.Core.DataObjects
         {
             base.Initialize();
             m_Descriptor = new LazyBusinessObject<IdNumberDescriptor>(Singleton<IdNumberDescriptorCreator>.Instance, this, IdNumberAttributes.DescriptorId, false, Context);
+            m_JurisdictionRef = new LazyBusinessObject<ClassificationItem>(Singleton<ClassificationItemCreator>.Instance, this, IdNumberAttributes.JurisdictionId, false, Context);
         }
 
         internal override DataAccessBase GetDAInstance()
@@ -92,6 +94,30 @@ namespace OBVATO.Core.DataObjects
         {
             get { return Attributes[IdNumberAttributes.JurisdictionId] as int?; }
             set { SetNullableAttribute(IdNumberAttributes.JurisdictionId, value); }
+        }
+
+        /// <summary>
+        /// The jurisdiction item (JurisdictionId).
+        /// </summary>
+        public ClassificationItem JurisdictionRef
+        {
+            get { return m_JurisdictionRef.Value; }
+            set { SetObjectProperty(nameof(JurisdictionRef), m_JurisdictionRef, value); }
+        }
+
+        /// <summary>
+        /// The number is valid from Start to End (either may be open).
+        /// </summary>
+        public DateTime? Start
+        {
+            get { return Attributes[IdNumberAttributes.Start] as DateTime?; }
+            set { SetNullableAttribute(IdNumberAttributes.Start, value); }
+        }
+
+        public DateTime? End
+        {
+            get { return Attributes[IdNumberAttributes.End] as DateTime?; }
+            set { SetNullableAttribute(IdNumberAttributes.End, value); }
         }
     }
 }

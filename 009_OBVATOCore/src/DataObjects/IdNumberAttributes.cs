@@ -25,6 +25,12 @@ namespace OBVATO.Core.DataObjects
         /// <remarks>
         /// Null: Aucun
         /// </remarks>
-        JurisdictionId
+        JurisdictionId,
+
+        /// <summary>Start of the validity of the number</summary>
+        Start,
+
+        /// <summary>End of the validity of the number</summary>
+        End
     }
 }

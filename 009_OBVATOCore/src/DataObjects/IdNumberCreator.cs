@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class IdNumberCreator : Singleton<IdNumberCreator>, IBusinessObjectCreator<IdNumber>
+    public class IdNumberCreator : Singleton<IdNumberCreator>, IBusinessObjectCreator<IdNumber>, IBusinessObjectCreator
     {
         /// <summary>
         /// The identification number read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public IdNumber Create(JCAttributeCollection attributes, Context context)
         {
             return new IdNumber(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

@@ -48,6 +48,9 @@ namespace OBVATO.Core.DataObjects
 
         LegalFormId,
 
-        IsRestricted
+        IsRestricted,
+
+        // Other names callers give the same values.
+        ActorType = Type,
     }
 }

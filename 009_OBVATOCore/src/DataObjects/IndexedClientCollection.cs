@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Localization = OBVATO.Core.CoreStrings;
-using OBVATO.Core.Attribute;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;

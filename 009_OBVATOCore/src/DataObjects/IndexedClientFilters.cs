@@ -1,5 +1,4 @@
 using OBVATO.Classes;
-using OBVATO.Core.Attribute;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;

@@ -73,5 +73,10 @@ namespace OBVATO.Core.DataObjects
 
         Box,
         Filling,
+
+        // Other names callers give the same values.
+        Status = MatterState,
+        MatterTypeClassificationId = Type,
+        MatterTypeClassificationID = Type,
     }
 }

@@ -146,8 +146,8 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         private IFilter CreateStartEndTimeMatterFilter()
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterStartTime, (int)DataStructs.AccessIntensities.Read, Context)
-                && Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterEndTime, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterStartProperty, (int)BTFeaturePermission.Actions.Read, Context)
+                && Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterEndProperty, (int)BTFeaturePermission.Actions.Read, Context))
                 return new MultiDateRangeFilter(CoreStrings.MatterActiveDateRange, c_StartEndTimeMatterKey, IndexedDataEntity.Matter, IndexedMatterAttributes.Start, IndexedMatterAttributes.End)
                            {
                                GroupKey = c_MatterFilterGroup,
@@ -158,7 +158,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateStartTimeMatterFilter()
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterStartTime, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterStartProperty, (int)BTFeaturePermission.Actions.Read, Context))
                 return new DateRangeFilter(CoreStrings.OpenedAtFilter, c_StartTimeMatterKey, IndexedDataEntity.Matter, IndexedMatterAttributes.Start)
                            {
                                GroupKey = c_MatterFilterGroup,
@@ -169,7 +169,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateEndTimeMatterFilter()
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterEndTime, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterEndProperty, (int)BTFeaturePermission.Actions.Read, Context))
                 return new DateRangeFilter(CoreStrings.ClosedAtFilter, c_EndTimeMatterKey, IndexedDataEntity.Matter, IndexedMatterAttributes.End)
                            {
                                GroupKey = c_MatterFilterGroup,
@@ -181,7 +181,7 @@ namespace OBVATO.Core.DataObjects
 
         public IntArrayINFilter CreateMatterTypeFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.Matter_MatterType, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterTypeProperty, (int)BTFeaturePermission.Actions.Read, Context))
             {
                 // Items come from the matter type classification system only when loadItems is
                 // set; otherwise the filter is returned empty for lazy loading.
@@ -199,7 +199,7 @@ namespace OBVATO.Core.DataObjects
 
         public IntArrayINFilter CreateStatusFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterState, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterStateProperty, (int)BTFeaturePermission.Actions.Read, Context))
             {
                 var filter = new IntArrayINFilter(CoreStrings.TxtStatus, c_MatterStateKey, IndexedDataEntity.Matter, IndexedMatterAttributes.MatterState)
                            {
@@ -216,7 +216,7 @@ namespace OBVATO.Core.DataObjects
 
         public IntArrayINFilter CreateResponsibleFilter(bool loadItems = true, string customName = null)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterResponsible, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterResponsibleProperty, (int)BTFeaturePermission.Actions.Read, Context))
             {
                 // An empty or null custom name falls back to the standard label.
                 var filter = new IntArrayINFilter(string.IsNullOrEmpty(customName) ? CoreStrings.Responsible : customName, c_ResponsibleKey, IndexedDataEntity.Matter, IndexedMatterAttributes.ResponsibleId)
@@ -230,7 +230,7 @@ namespace OBVATO.Core.DataObjects
                     // The actor list is limited to actors linked to employees; if the employee
                     // query fails or returns none, the filter is returned with no items rather
                     // than listing every actor.
-                    if (employees.Query(new Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == QueryResults.COK && employees.Count > 0)
+                    if (employees.Query(new Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == Status.Success && employees.Count > 0)
                     {
                         var actors = new ActorCollection(Context);
                         // Sorting is done by the query so items appear alphabetically by full name
@@ -239,7 +239,7 @@ namespace OBVATO.Core.DataObjects
                         // Name, first name, last name and type are all fetched because the display
                         // name may come from the moral or the physical actor fields depending on
                         // the actor type.
-                        if (actors.Query(new Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employees.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == QueryResults.COK)
+                        if (actors.Query(new Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employees.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == Status.Success)
                             foreach (var actor in actors)
                                 filter.Add(new FilterItem(actor.Id, actor.DisplayName));
                     }
@@ -253,7 +253,7 @@ namespace OBVATO.Core.DataObjects
         {
             // Permission is checked here as well as in GetAllClassificationsFilter because
             // CreateFilter can request a single classification key directly.
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterClassification, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterClassificationsProperty, (int)BTFeaturePermission.Actions.Read, Context))
                 return CreateClassifFilter(key, IndexedDataEntity.Matter, IndexedMatterAttributes.ClassificationItemIds, IndexedMatterAttributes.ClassificationDefIds, Context, loadItems, objectClassIds: m_ObjectClassIds);
 
             return null;
@@ -263,8 +263,8 @@ namespace OBVATO.Core.DataObjects
         {
             // Needs read access both to the assignee activity and to the matter assignee field;
             // either denial hides the filter.
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)BusinessTools.DataStructs.ActivityIds.Assignee, (int)DataStructs.AccessIntensities.Read, Context) 
-                && Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterAssignee, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterAssigneeProperty, (int)BTFeaturePermission.Actions.Read, Context) 
+                && Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterAssigneeProperty, (int)BTFeaturePermission.Actions.Read, Context))
             {
                 // An overlap filter matches a matter when any of its assignee ids is among the
                 // selected ones, since a matter can have several assignees.
@@ -276,11 +276,11 @@ namespace OBVATO.Core.DataObjects
                 if (loadItems)
                 {
                     var employees = new EmployeeCollection(Context);
-                    if (employees.Query(new Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == QueryResults.COK && employees.Count > 0)
+                    if (employees.Query(new Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == Status.Success && employees.Count > 0)
                     {
                         var actors = new ActorCollection(Context);
                         actors.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName, SortOrder.Ascending);
-                        if (actors.Query(new Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employees.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == QueryResults.COK)
+                        if (actors.Query(new Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employees.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == Status.Success)
                             foreach (var actor in actors)
                                 filter.Add(new FilterItem(actor.Id, actor.DisplayName));
                     }
@@ -295,7 +295,7 @@ namespace OBVATO.Core.DataObjects
         {
             // Shown only when more than one bureau exists, because a single bureau gives nothing
             // to choose between, and then only with read access.
-            if (BTInfoBureau.IsMultiBureau(Context) && Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterInfoBureau, (int)DataStructs.AccessIntensities.Read, Context))
+            if (BTInfoBureau.IsMultiBureau(Context) && Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterOfficeProperty, (int)BTFeaturePermission.Actions.Read, Context))
             {
                 var filter = new IntArrayINFilter(CoreStrings.BureauTitle, c_InfoBureauKey, IndexedDataEntity.Matter, IndexedMatterAttributes.InfoBureauId)
                     {
@@ -318,7 +318,7 @@ namespace OBVATO.Core.DataObjects
 
         public BooleanArrayINFilter CreateChinaWallFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MetterChinaWall, (int)DataStructs.AccessIntensities.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterChinaWallProperty, (int)BTFeaturePermission.Actions.Read, Context))
             {
                 // Items are always added regardless of loadItems, since the two choices are fixed
                 // and need no query.
@@ -334,7 +334,7 @@ namespace OBVATO.Core.DataObjects
         {
             // Returns an empty list instead of null when access is denied, so callers can add the
             // result without a null check.
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)DataStructs.AssistStandardActions.MatterClassification, (int)DataStructs.AccessIntensities.Read, Context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.MatterClassificationsProperty, (int)BTFeaturePermission.Actions.Read, Context))
                 return new List<ClassificationFilter>();
 
             return BTFilter.CreateAllClassificationFilters(m_ObjectClassIds, IndexedDataEntity.Matter, IndexedMatterAttributes.ClassificationItemIds, IndexedMatterAttributes.ClassificationDefIds, Context, loadItems);

@@ -11,6 +11,7 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class InfoBureau : BusinessObject
     {
+        private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Actor> m_ActorRef;
         private LazyBusinessObject<Address> m_AddressRef;
         private LazyBusinessObjectCollection<MetaDataCollection> m_MetaDataCollection;
@@ -37,7 +38,16 @@ namespace OBVATO.Core.DataObjects
             m_ActorRef = new LazyBusinessObject<Actor>(Singleton<ActorCreator>.Instance, this, InfoBureauAttributes.ActorId, false, Context);
             m_AddressRef = new LazyBusinessObject<Address>(Singleton<AddressCreator>.Instance, this, InfoBureauAttributes.AddressId, false, Context);
             m_MetaDataCollection = CreateLazyDependency(Singleton<MetaDataCollectionCreator>.Instance, MetaDataAttributes.ObjectId);
+            m_Fees = CreateLazyDependency(Singleton<FeeCollectionCreator>.Instance, FeeAttributes.ObjectId);
             m_CurrencyRef = new LazyBusinessObject<Currency>(Singleton<CurrencyCreator>.Instance, this, InfoBureauAttributes.CurrencyId, false, Context);
+        }
+
+        /// <summary>
+        /// The fees (rates) given to it.
+        /// </summary>
+        public FeeCollection Fees
+        {
+            get { return m_Fees.Value; }
         }
 
         internal override DataAccessBase GetDAInstance()

@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class InfoBureauCreator : Singleton<InfoBureauCreator>, IBusinessObjectCreator<InfoBureau>
+    public class InfoBureauCreator : Singleton<InfoBureauCreator>, IBusinessObjectCreator<InfoBureau>, IBusinessObjectCreator
     {
         /// <summary>
         /// The office read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public InfoBureau Create(JCAttributeCollection attributes, Context context)
         {
             return new InfoBureau(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

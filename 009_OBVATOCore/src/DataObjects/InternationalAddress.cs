@@ -20,6 +20,13 @@ namespace OBVATO.Core.DataObjects
         {
         }
 
+        /// <summary>
+        /// The address in this format standing for an address of the other format.
+        /// </summary>
+        public InternationalAddress(NorthAmericanAddress old) : base(old, AddressFormat.International)
+        {
+        }
+
         public InternationalAddress(Actor actor, Context context = null) : base(actor, AddressFormat.International, context)
         {
         }

@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class IntervenorCreator : Singleton<IntervenorCreator>, IBusinessObjectCreator<Intervenor>
+    public class IntervenorCreator : Singleton<IntervenorCreator>, IBusinessObjectCreator<Intervenor>, IBusinessObjectCreator
     {
         /// <summary>
         /// The intervenor read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public Intervenor Create(JCAttributeCollection attributes, Context context)
         {
             return new Intervenor(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class IntervenorRelationCreator : Singleton<IntervenorRelationCreator>, IBusinessObjectCreator<IntervenorRelation>
+    public class IntervenorRelationCreator : Singleton<IntervenorRelationCreator>, IBusinessObjectCreator<IntervenorRelation>, IBusinessObjectCreator
     {
         /// <summary>
         /// The intervenor relation read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public IntervenorRelation Create(JCAttributeCollection attributes, Context context)
         {
             return new IntervenorRelation(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

@@ -109,7 +109,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         private IntArrayINFilter GetMatterTypeFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)SecuredObjectIds.Matter, (int)PermissionType.ActorView, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterTypeProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 if (MatterIds == null || MatterIds.Count() == 0)
                 {
@@ -142,7 +142,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public IntArrayINFilter GetERDFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)SecuredObjectIds.MatterEmployeesInCharge, (int)PermissionType.ActorView, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterResponsibleProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 if (MatterIds == null || MatterIds.Count() == 0)
                 {
@@ -158,13 +158,13 @@ namespace OBVATO.Core.DataObjects
                         EmployeeCollection employeesCollection = new EmployeeCollection(Context);
                         // Query returns 0 on success. The count check also keeps an empty IN list
                         // out of the actor query, so with no employees the filter has no items.
-                        if (employeesCollection.Query(new AttributeIndex[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
+                        if (employeesCollection.Query(new System.Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
                         {
                             ActorCollection actors = new ActorCollection(Context);
                             actors.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName, SortOrder.Ascending);
                             // Only the id and name parts are loaded, which is enough for
                             // DisplayName on both moral and physical actors.
-                            if (actors.Query(new AttributeIndex[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
+                            if (actors.Query(new System.Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
                             {
                                 foreach (Actor actor in actors)
                                 {
@@ -187,7 +187,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public IntArrayINFilter GetERCFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)SecuredObjectIds.MatterClientEmployeesInCharge, (int)PermissionType.ActorView, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterClientResponsibleProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 if (MatterIds == null || MatterIds.Count() == 0)
                 {
@@ -200,11 +200,11 @@ namespace OBVATO.Core.DataObjects
                     if (loadItems)
                     {
                         EmployeeCollection employeesCollection = new EmployeeCollection(Context);
-                        if (employeesCollection.Query(new AttributeIndex[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
+                        if (employeesCollection.Query(new System.Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
                         {
                             ActorCollection actors = new ActorCollection(Context);
                             actors.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName, SortOrder.Ascending);
-                            if (actors.Query(new AttributeIndex[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
+                            if (actors.Query(new System.Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
                             {
                                 foreach (Actor actor in actors)
                                 {

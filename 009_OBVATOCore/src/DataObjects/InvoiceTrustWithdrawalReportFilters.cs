@@ -126,7 +126,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         private IntArrayINFilter GetMatterTypeFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)SecuredObjectIds.Matter, (int)PermissionType.ActorView, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterTypeProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 if (MatterIds == null || MatterIds.Count() == 0)
                 {
@@ -152,7 +152,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public IntArrayINFilter GetERDFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)SecuredObjectIds.MatterEmployeesInCharge, (int)PermissionType.ActorView, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterResponsibleProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 if (MatterIds == null || MatterIds.Count() == 0)
                 {
@@ -168,11 +168,11 @@ namespace OBVATO.Core.DataObjects
                         EmployeeCollection employeesCollection = new EmployeeCollection(Context);
                         // A return code of 0 means success. The count check keeps an empty id list
                         // out of the IN criterion.
-                        if (employeesCollection.Query(new AttributeIndex[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
+                        if (employeesCollection.Query(new System.Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
                         {
                             ActorCollection actors = new ActorCollection(Context);
                             actors.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName, SortOrder.Ascending);
-                            if (actors.Query(new AttributeIndex[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
+                            if (actors.Query(new System.Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
                             {
                                 foreach (Actor actor in actors)
                                 {
@@ -196,7 +196,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public IntArrayINFilter GetERCFilter(bool loadItems = true)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)SecuredObjectIds.MatterClientEmployeesInCharge, (int)PermissionType.ActorView, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterClientResponsibleProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 if (MatterIds == null || MatterIds.Count() == 0)
                 {
@@ -211,11 +211,11 @@ namespace OBVATO.Core.DataObjects
                         EmployeeCollection employeesCollection = new EmployeeCollection(Context);
                         // With no employees, or a failed query, the filter is returned with no
                         // items.
-                        if (employeesCollection.Query(new AttributeIndex[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
+                        if (employeesCollection.Query(new System.Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employeesCollection.Count > 0)
                         {
                             ActorCollection actors = new ActorCollection(Context);
                             actors.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName, SortOrder.Ascending);
-                            if (actors.Query(new AttributeIndex[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
+                            if (actors.Query(new System.Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeesCollection.Select(x => x.ActorId).ToArray(), Criterion.Operators.In)) == 0)
                             {
                                 foreach (Actor actor in actors)
                                 {
@@ -274,7 +274,7 @@ namespace OBVATO.Core.DataObjects
                 InfoBureauCollection infoBureauCollection = new InfoBureauCollection(Context);
                 // The query's return code is not checked. Whatever the collection holds afterwards
                 // becomes items, so on failure the list may be empty.
-                infoBureauCollection.Query(new AttributeIndex[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant});
+                infoBureauCollection.Query(new System.Enum[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant});
 
                 foreach (var infobureau in infoBureauCollection)
                 {

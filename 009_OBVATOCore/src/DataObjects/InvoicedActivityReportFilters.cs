@@ -222,7 +222,7 @@ namespace OBVATO.Core.DataObjects
             // the Default, Matters and EmployeeMatter views.
             if (BTInfoBureau.IsMultiBureau(this.Context))
             {
-                if (ReportType == InvoicedActivityViewType.Default
+                if (ReportType == InvoicedActivityViewType.Detailed
                     || ReportType == InvoicedActivityViewType.Matters || ReportType == InvoicedActivityViewType.EmployeeMatter)
                 {
                     IntArrayINFilter infoBureauFilter = new IntArrayINFilter(CoreStrings.BureauTitle, c_InfoBureauKey, IndexedDataEntity.Matter, IndexedMatterAttributes.InfoBureauId, false, null)
@@ -253,7 +253,7 @@ namespace OBVATO.Core.DataObjects
         private IFilter CreateActivityCodeFilter(bool loadItems = true)
         {
             // Shown in the Default, EmployeeCode and Code views.
-            if (ReportType == InvoicedActivityViewType.Default
+            if (ReportType == InvoicedActivityViewType.Detailed
                 || ReportType == InvoicedActivityViewType.EmployeeCode || ReportType == InvoicedActivityViewType.Code)
             {
                 IntArrayINFilter activityCodeFilter = new IntArrayINFilter(CoreStrings.Definitions, c_ActivityCodeKey, IndexedDataEntity.Activity, IndexedActivityAttributes.DefinitionId, false, null) 
@@ -287,7 +287,7 @@ namespace OBVATO.Core.DataObjects
         private IFilter CreateOutlayFilter(bool loadItems)
         {
             // Shown only in the Default view.
-            if (ReportType == InvoicedActivityViewType.Default)
+            if (ReportType == InvoicedActivityViewType.Detailed)
             {
                 var isOutlayFilter = new BooleanArrayINFilter(CoreStrings.ActivityOutlayOrFee, c_IsOutlayKey, EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsOutlay, false, null)
                 {
@@ -312,7 +312,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateJudiciaryFilter(bool loadItems)
         {
-            if (ReportType == InvoicedActivityViewType.Default)
+            if (ReportType == InvoicedActivityViewType.Detailed)
             {
                 var isJudiciaryFilter = new BooleanArrayINFilter(CoreStrings.ActivityJudiciaryOrExtrajudiciary, c_IsJudiciaryKey, EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsLegalFees, false, null)
                 {
@@ -336,7 +336,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateERCFilter(bool loadItems = true)
         {
-            if ((ReportType == InvoicedActivityViewType.Default)
+            if ((ReportType == InvoicedActivityViewType.Detailed)
              || (ReportType == InvoicedActivityViewType.Matters || ReportType == InvoicedActivityViewType.EmployeeMatter))
             {
                 var clerkFilter = new IntArrayINFilter(CoreStrings.MatterRoleClientResponsible, c_ERCKey, IndexedDataEntity.Matter, IndexedMatterAttributes.ERCActorId, true, null) 
@@ -379,7 +379,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateERDFilter(bool loadItems = true)
         {
-            if ((ReportType == InvoicedActivityViewType.Default)
+            if ((ReportType == InvoicedActivityViewType.Detailed)
              || (ReportType == InvoicedActivityViewType.Matters || ReportType == InvoicedActivityViewType.EmployeeMatter))
             {
                 var responsibleFilter = new IntArrayINFilter(CoreStrings.MatterRoleMatterResponsible, c_ERDKey, IndexedDataEntity.Matter, IndexedMatterAttributes.ResponsibleId, true, null) 
@@ -424,7 +424,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateMatterTypeFilter(bool loadItems = true)
         {
-            if (ReportType == InvoicedActivityViewType.Default
+            if (ReportType == InvoicedActivityViewType.Detailed
                   || ReportType == InvoicedActivityViewType.Matters || ReportType == InvoicedActivityViewType.EmployeeMatter)
             {
                 var matterTypeFilter = new IntArrayINFilter(CoreStrings.MatterTypes, c_MatterTypeKey, IndexedDataEntity.Matter, IndexedMatterAttributes.Type, false, null) 
@@ -449,7 +449,7 @@ namespace OBVATO.Core.DataObjects
         {
             // This filter is only shown in the Default view and only when the report is not
             // invoice-only.
-            if (ReportType == InvoicedActivityViewType.Default && !IsInvoiceOnlyReport)
+            if (ReportType == InvoicedActivityViewType.Detailed && !IsInvoiceOnlyReport)
             {
                 BooleanArrayINFilter invoiceFilter = new BooleanArrayINFilter(CoreStrings.ActivityInvoiced, c_IsInvoicedKey, IndexedDataEntity.Activity, IndexedActivityAttributes.InvoiceId, false, null) 
                 {
@@ -475,7 +475,7 @@ namespace OBVATO.Core.DataObjects
         {
             // Shown only in the Default view and only when the report is not invoice-only. The
             // date comes from the sub-ledger transaction.
-            if (ReportType == InvoicedActivityViewType.Default && !IsInvoiceOnlyReport)
+            if (ReportType == InvoicedActivityViewType.Detailed && !IsInvoiceOnlyReport)
             {
                 return new DateRangeFilter(CoreStrings.ActivityInvoicedOn, c_InvoicedOnKey, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date) 
                 {
@@ -489,7 +489,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateInvoiceTypeFilter(bool loadItems)
         {
-            if (ReportType == InvoicedActivityViewType.Default)
+            if (ReportType == InvoicedActivityViewType.Detailed)
             {
                 IntArrayINFilter invoiceTypeFilter = new IntArrayINFilter(CoreStrings.TxtTransactionTypeFilter, c_InvoiceTypeKey, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true, null)
                 {
@@ -517,7 +517,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateMatterPricingFilter(bool loadItems = true)
         {
-            if (ReportType == InvoicedActivityViewType.Default
+            if (ReportType == InvoicedActivityViewType.Detailed
                 || ReportType == InvoicedActivityViewType.Matters || ReportType == InvoicedActivityViewType.EmployeeMatter)
             {
                 var matterPriceFilter = new IntArrayINFilter(CoreStrings.Tarification, c_MatterPriceKey, IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, false, null) 
@@ -552,7 +552,7 @@ namespace OBVATO.Core.DataObjects
         private IFilter CreateInvoicableFilter(bool loadItems)
         {
             // Shown only in the Default view and only when the report is not invoice-only.
-            if (ReportType == InvoicedActivityViewType.Default && !IsInvoiceOnlyReport)
+            if (ReportType == InvoicedActivityViewType.Detailed && !IsInvoiceOnlyReport)
             {
                 BooleanArrayINFilter isInvoicableFilter = new BooleanArrayINFilter( CoreStrings.ActivityInvoicable, c_IsInvoiceableKey, EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsFacturable, false, null)
                 {
@@ -575,7 +575,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateActivityDefinitionTypeFilter(bool loadItems = true)
         {
-            if (ReportType == InvoicedActivityViewType.Default)
+            if (ReportType == InvoicedActivityViewType.Detailed)
             {
                 var definitionTypeFilter = new IntArrayINFilter(CoreStrings.ActivityDefinitionCodeType, c_ActivityDefinitionTypeKey, EventEntity.ActivityDefinition, ActivityDefinitionAttributes.CodeType, true, null) 
                 {
@@ -598,7 +598,7 @@ namespace OBVATO.Core.DataObjects
         private IFilter CreateEmployeeFilter(bool loadItems = true)
         {
             // Shown in the Default, Employee, EmployeeMatter and EmployeeCode views.
-            if (ReportType == InvoicedActivityViewType.Default
+            if (ReportType == InvoicedActivityViewType.Detailed
                 || ReportType == InvoicedActivityViewType.Employee || ReportType == InvoicedActivityViewType.EmployeeMatter || ReportType == InvoicedActivityViewType.EmployeeCode)
             {
                 DAInvoicedActivityBaseReport DAInvoicedActivity = new DAInvoicedActivityBaseReport(Context.Storage, false);
@@ -653,7 +653,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateActivityTaxGroupFilter(bool loadItems = true)
         {
-            if (ReportType == InvoicedActivityViewType.Default)
+            if (ReportType == InvoicedActivityViewType.Detailed)
             {
                 var activityTaxGroup = new IntArrayINFilter("Taxes", c_ActivityTaxGroupKey, EventEntity.ActivityDefinition, ActivityDefinitionAttributes.TaxGroupTypeId, true, null) 
                 { 
@@ -676,7 +676,7 @@ namespace OBVATO.Core.DataObjects
         private IFilter CreateStatusFilter(bool loadItems = true)
         {
             // Shown only in the Default view and only when the report is not invoice-only.
-            if ((ReportType == InvoicedActivityViewType.Default) && !IsInvoiceOnlyReport)
+            if ((ReportType == InvoicedActivityViewType.Detailed) && !IsInvoiceOnlyReport)
             {
                 IntArrayINFilter statusFilter = new IntArrayINFilter(CoreStrings.ActivityState, c_StatusActivityKey, IndexedDataEntity.Activity, IndexedActivityAttributes.State, true, null) 
                 {
@@ -697,7 +697,7 @@ namespace OBVATO.Core.DataObjects
 
         private IFilter CreateMatterStateFilter(bool loadItems = true)
         {
-            if (ReportType == InvoicedActivityViewType.Default
+            if (ReportType == InvoicedActivityViewType.Detailed
                 || ReportType == InvoicedActivityViewType.Matters || ReportType == InvoicedActivityViewType.EmployeeMatter)
             {
                 IntArrayINFilter mattterStatusFilter = new IntArrayINFilter(CoreStrings.MatterState, c_MatterStateKey, IndexedDataEntity.Matter, IndexedMatterAttributes.MatterState, false, null) 

@@ -299,7 +299,7 @@ namespace OBVATO.Core.DataObjects
 						Context);
 
 					infoBureaux.Query(
-						new[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
+						new Enum[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
 
 					foreach (InfoBureau infoBureau in infoBureaux)
 					{
@@ -370,7 +370,7 @@ namespace OBVATO.Core.DataObjects
 				if (loadItems)
 				{
 					JaltetroFileExtensionCollection extensions = new JaltetroFileExtensionCollection(Context);
-					extensions.Query(new[] { StandardAttributes.Id, JaltetroDocFileExtensionAttributes.DefaultFile });
+					extensions.Query(new Enum[] { StandardAttributes.Id, JaltetroDocFileExtensionAttributes.DefaultFile });
 
 					filter.Add(
 								new EmptyFilterItem
@@ -439,7 +439,7 @@ namespace OBVATO.Core.DataObjects
 							 Criterion.Operators.Equal
 							 ),Criteria.LogicalOperartors.And);
 
-						folders.Query(new[] { StandardAttributes.Id, JaltetroFolderAttributes.Name, HierarchicalAttributes.ParentId }, folderCriteria);
+						folders.Query(new Enum[] { StandardAttributes.Id, JaltetroFolderAttributes.Name, HierarchicalAttributes.ParentId }, folderCriteria);
 
 						if (folders.Count > 0)
 						{
@@ -759,7 +759,7 @@ namespace OBVATO.Core.DataObjects
 						SortOrder.Ascending,
 						SortNullOptions.Default);
 
-					actors.Query(new[]
+					actors.Query(new Enum[]
 					{
 						StandardAttributes.Id,
 						IndexedActorAttributes.Name

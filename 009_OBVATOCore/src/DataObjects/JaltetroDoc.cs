@@ -226,7 +226,10 @@ namespace OBVATO.Core.DataObjects
           /// <summary>Gestion des utilisateurs qui ont lu un document.</summary>
         JaltetroDocUser = 6,
 
-        JaltetroDocVersion =7
+        JaltetroDocVersion =7,
+
+        // Other names callers give the same values.
+        Document = JaltetroDoc,
     }
 
 

@@ -11,7 +11,7 @@ namespace OBVATO.Core.DataObjects
 	/// </summary>
 	public class JaltetroDocReportItem : BaseReportItem
 	{
-		public JaltetroDocReportItem(JCAttributeCollection attributes, OBVATO.Core.Context context) : base(attributes, context)
+		public JaltetroDocReportItem(JCAttributeCollection attributes, Context context) : base(attributes, context)
 		{
 		}
 

@@ -48,5 +48,14 @@ namespace OBVATO.Core.DataObjects
             get { return Attributes[JaltetroMappingAttributes.Path] as string; }
             set { SetAttribute(JaltetroMappingAttributes.Path, value); }
         }
+
+        /// <summary>
+        /// The name shown for the mapped folder.
+        /// </summary>
+        public string Name
+        {
+            get { return Attributes[JaltetroMappingAttributes.Name] as string; }
+            set { SetAttribute(JaltetroMappingAttributes.Name, value); }
+        }
     }
 }

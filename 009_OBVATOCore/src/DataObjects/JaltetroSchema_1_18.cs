@@ -50,7 +50,7 @@ namespace OBVATO.Core.DataObjects
 
             // Documents are read in pages of 1000, sorted by id so the pages stay stable. A new
             // collection is built for each page so earlier pages are not kept in memory.
-            foreach (var doc in jaltetroDocs.QueryCount(vdrCriteria).Paginate<JaltetroDoc>((offset, limit) =>
+            foreach (var doc in EnumerableHelper.Paginate<JaltetroDoc>(jaltetroDocs.QueryCount(vdrCriteria), (offset, limit) =>
             {
                 jaltetroDocs = new JaltetroDocCollection(context);
                 jaltetroDocs.SortDescriptor.Add(JaltetroEntity.JaltetroDoc, StandardAttributes.Id, SortOrder.Ascending, SortNullOptions.Default);

@@ -59,7 +59,7 @@ namespace OBVATO.Core.DataObjects
 
 
 			// Matters are read in pages of 1000 by offset.
-			foreach (IndexedMatter indMatter in indexedMatters.QueryCount(criterion).Paginate( (offset, limit) =>
+			foreach (IndexedMatter indMatter in EnumerableHelper.Paginate(indexedMatters.QueryCount(criterion), (offset, limit) =>
 			 {
 
 				 indexedMatters =  new IndexedMatterCollection(context, null);

@@ -60,7 +60,7 @@ namespace OBVATO.Core.DataObjects
             // Ids are read first and then loaded in groups of 1000, so no more than 1000
             // transactions are held in memory at once.
             foreach (var ids in subLedgerTransactionCollection.GetIds(
-                                            where: new Criterion(LedgerEntity.SubLedgerTransaction, 
+                                            criteria: new Criterion(LedgerEntity.SubLedgerTransaction, 
                                                                  SubLedgerTransactionAttributes.TransType,
                                                                  txTypes, Operators.In)).Partition(1000))
             {

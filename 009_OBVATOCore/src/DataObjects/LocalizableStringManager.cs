@@ -526,7 +526,7 @@ namespace OBVATO.Core.DataObjects
         {
             StringListDescriptors descriptorList = new StringListDescriptors(context);
             // Null is returned both when loading fails and when no descriptor has the type name.
-            if (descriptorList.Load(LocalizableStringList.LoadOption.Both) == ErrorCodes.NoError)
+            if (descriptorList.Load(LocalizableStringList.LoadOption.Both) == Status.Success)
             {
                 return descriptorList.FirstOrDefault(x => x.TypeName == typeName);
             }

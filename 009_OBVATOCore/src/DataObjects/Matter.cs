@@ -19,6 +19,7 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class Matter : LifetimeBusinessObject
     {
+        private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Matter> m_Parent;
         private LazyBusinessObject<Matter> m_PreviousInstance;
         private LazyBusinessObject<InfoBureau> m_InfoBureauRef;
@@ -30,6 +31,9 @@ namespace OBVATO.Core.DataObjects
         private LazyBusinessObjectCollection<NoteCollection> m_Notes;
         private LazyBusinessObjectCollection<MetaDataCollection> m_MetaDataCollection;
         private LazyBusinessObjectCollection<AuthorizedMatterActorCollection> m_AuthorizedPeople;
+        private LazyBusinessObjectCollection<MatterFormCollection> m_MatterForms;
+        private LazyBusinessObjectCollection<FeeImpositionCollection> m_FeeImpositions;
+        private LazyBusinessObjectCollection<ReferencementCollection> m_Referencements;
 
         public Matter(Context context = null) : this(0, context)
         {
@@ -59,6 +63,18 @@ namespace OBVATO.Core.DataObjects
             m_Notes = CreateLazyDependency(Singleton<NoteCollectionCreator>.Instance, NoteAttributes.ObjectId);
             m_MetaDataCollection = CreateLazyDependency(Singleton<MetaDataCollectionCreator>.Instance, MetaDataAttributes.ObjectId);
             m_AuthorizedPeople = CreateLazyDependency(Singleton<AuthorizedMatterActorCollectionCreator>.Instance, AuthorizedMatterUserAttributes.MatterId);
+            m_MatterForms = CreateLazyDependency(Singleton<MatterFormCollectionCreator>.Instance, MatterFormAttributes.MatterId);
+            m_FeeImpositions = CreateLazyDependency(Singleton<FeeImpositionCollectionCreator>.Instance, FeeImpositionAttributes.MatterId);
+            m_Referencements = CreateLazyDependency(Singleton<ReferencementCollectionCreator>.Instance, ReferencementAttributes.ObjectId);
+            m_Fees = CreateLazyDependency(Singleton<FeeCollectionCreator>.Instance, FeeAttributes.ObjectId);
+        }
+
+        /// <summary>
+        /// The fees (rates) given to it.
+        /// </summary>
+        public FeeCollection Fees
+        {
+            get { return m_Fees.Value; }
         }
 
         internal override DataAccessBase GetDAInstance()
@@ -492,6 +508,30 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The forms filled for the matter.
+        /// </summary>
+        public MatterFormCollection MatterForms
+        {
+            get { return m_MatterForms.Value; }
+        }
+
+        /// <summary>
+        /// The fees imposed on the matter (by employee).
+        /// </summary>
+        public FeeImpositionCollection FeeImpositions
+        {
+            get { return m_FeeImpositions.Value; }
+        }
+
+        /// <summary>
+        /// The referrals of the matter (copied from its client's by BTReferencement).
+        /// </summary>
+        public ReferencementCollection Referencements
+        {
+            get { return m_Referencements.Value; }
+        }
+
+        /// <summary>
         /// The meta data of the matter type's own data.
         /// </summary>
         public MetaData MatterTypeMetaData
@@ -579,6 +619,11 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// Gives the intervenors read at once for several objects (the collection's bulk load).
         /// </summary>
+        internal void SetLoadedFeeImpositions(FeeImpositionCollection collection)
+        {
+            m_FeeImpositions.Value = collection;
+        }
+
         internal void SetLoadedIntervenors(IntervenorCollection collection)
         {
             m_Intervenors.Value = collection;

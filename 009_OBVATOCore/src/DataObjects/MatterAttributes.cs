@@ -30,5 +30,8 @@ namespace OBVATO.Core.DataObjects
     PreviousInstanceId,
     PreviousTypeClassificationId,
     RestrictedFeatureSystemIds,
+
+    // Other names callers give the same columns.
+    MatterCode = Number,
   }
 }

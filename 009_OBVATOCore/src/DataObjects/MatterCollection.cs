@@ -57,6 +57,22 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The fee impositions of all the matters, read in one query.
+        /// </summary>
+        public FeeImpositionCollection LoadRelatedFeeImpositions(IEnumerable<Enum> attributes = null)
+        {
+            return RelatedObjectsLoader.Load<FeeImpositionCollection, FeeImposition>(new FeeImpositionCollection(Context), MatterEntity.FeeImposition, FeeImpositionAttributes.MatterId, this.Select(x => x.Id), attributes);
+        }
+
+        /// <summary>
+        /// Gives each matter its fee impositions among those given, without reading them again.
+        /// </summary>
+        public void AssignFeeImpositions(IEnumerable<FeeImposition> impositions)
+        {
+            RelatedObjectsLoader.Assign(this, impositions, x => x.MatterId, x => new FeeImpositionCollection(x, FeeImpositionAttributes.MatterId, false, Context), (x, c) => x.SetLoadedFeeImpositions(c));
+        }
+
+        /// <summary>
         /// The classification links of all the matters, read in one query.
         /// </summary>
         public ClassificationItemLinkCollection LoadRelatedClassifications(IEnumerable<Enum> attributes = null)

@@ -7,7 +7,7 @@ namespace OBVATO.Core.DataObjects
     /// Builds a matter of the class its type attribute names: the derived creators registered by
     /// the subclasses (CorporateBookMatterCreator...) are asked first, else a Matter is built.
     /// </summary>
-    public class MatterCreator : Singleton<MatterCreator>, IBusinessObjectCreator<Matter>, IInheritableBusinessObjectCreator<Matter>
+    public class MatterCreator : Singleton<MatterCreator>, IBusinessObjectCreator<Matter>, IBusinessObjectCreator, IInheritableBusinessObjectCreator<Matter>
     {
         private readonly DerivedBusinessObjectCreators<Matter> m_DerivedCreators = new DerivedBusinessObjectCreators<Matter>();
 
@@ -34,6 +34,16 @@ namespace OBVATO.Core.DataObjects
         public Matter Create(JCAttributeCollection attributes, Context context)
         {
             return DerivedCreators.Create(attributes, context) ?? new Matter(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

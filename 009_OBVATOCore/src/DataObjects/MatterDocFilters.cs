@@ -223,7 +223,7 @@ namespace OBVATO.Core.DataObjects
                 {
                     var employees = new EmployeeCollection(this.Context);
                     // Utilisation de Actor
-                    if (employees.Query(new[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employees.Count > 0)
+                    if (employees.Query(new Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employees.Count > 0)
                     {
                         var actors = new ActorCollection(this.Context);
                         actors.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName, SortOrder.Ascending);
@@ -232,7 +232,7 @@ namespace OBVATO.Core.DataObjects
                         int[] actorIds = employees.Select(x => { return x.ActorId; }).ToArray();
                         // The name fields for both moral and physical actors are loaded so
                         // DisplayName works for either type.
-                        if (actors.Query(new[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, actorIds, Criterion.Operators.In)) == 0)
+                        if (actors.Query(new Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, actorIds, Criterion.Operators.In)) == 0)
                         {
                             foreach (var actor in actors)
                             {
@@ -275,12 +275,12 @@ namespace OBVATO.Core.DataObjects
                 {
                     var employees = new EmployeeCollection(this.Context);
                     // Utilisation de Actor
-                    if (employees.Query(new[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employees.Count > 0)
+                    if (employees.Query(new Enum[] { StandardAttributes.Id, EmployeeAttributes.ActorId }) == 0 && employees.Count > 0)
                     {
                         var actors = new ActorCollection(this.Context);
                         actors.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName, SortOrder.Ascending);
                         int[] actorIds = employees.Select(x => { return x.ActorId; }).ToArray();
-                        if (actors.Query(new[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, actorIds, Criterion.Operators.In)) == 0)
+                        if (actors.Query(new Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type }, new Criterion(BusinessEntity.Actor, StandardAttributes.Id, actorIds, Criterion.Operators.In)) == 0)
                         {
                             foreach (var actor in actors)
                             {
@@ -316,7 +316,7 @@ namespace OBVATO.Core.DataObjects
                 {
                     var infoBureauxCollection = new InfoBureauCollection(this.Context);
                     // The query result is not checked; on failure the filter just gets no items.
-                    infoBureauxCollection.Query(new[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
+                    infoBureauxCollection.Query(new Enum[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
                     foreach (var infoBureau in infoBureauxCollection)
                     {
                         infobureauFilter.Add(new FilterItem(infoBureau.Id, infoBureau.Identifiant, false));

@@ -335,8 +335,8 @@ namespace OBVATO.Core.DataObjects
         {
             // The combined range needs read access to both the start date and the end date, while
             // each single-date filter below needs only its own permission.
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_START, (int)AccessConstants.READ, this.Context) &&
-                   PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_END, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterStartProperty, (int)BTFeaturePermission.Actions.Read, this.Context) &&
+                   PermissionManager.Instance.HasAccess(FeatureIds.MatterEndProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 return new MultiDateRangeFilter(CoreStrings.MatterActiveDateRange, c_StartEndTimeMatterKey, IndexedDataEntity.Matter, IndexedMatterAttributes.Start, IndexedMatterAttributes.End)
                 {
@@ -353,7 +353,7 @@ namespace OBVATO.Core.DataObjects
         /// <returns>Filtre date de début du dossier</returns>
         private IFilter CreateStartTimeMatterFilter()
         {
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_START, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterStartProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 return new DateRangeFilter(CoreStrings.OpenedAtFilter, c_StartTimeMatterKey, IndexedDataEntity.Matter, IndexedMatterAttributes.Start)
                 {
@@ -370,7 +370,7 @@ namespace OBVATO.Core.DataObjects
         /// <returns>Filtre date de fin du dossier</returns>
         private IFilter CreateEndTimeMatterFilter()
         {
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_END, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterEndProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 return new DateRangeFilter(CoreStrings.ClosedAtFilter, c_EndTimeMatterKey, IndexedDataEntity.Matter, IndexedMatterAttributes.End)
                 {
@@ -389,7 +389,7 @@ namespace OBVATO.Core.DataObjects
         /// <returns>Filtre sur le type des dossiers</returns>
         public IntArrayINFilter CreateMatterTypeFilter(bool loadItems = true)
         {
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_TYPE, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterTypeProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 var filter = new IntArrayINFilter(CoreStrings.MatterTypes, c_MatterTypeKey, IndexedDataEntity.Matter, IndexedMatterAttributes.Type)
                 {
@@ -415,7 +415,7 @@ namespace OBVATO.Core.DataObjects
         /// <returns>Filtre sur les modes de facturation des dossiers</returns>
         public IntArrayINFilter CreateMatterPriceModeFilter(bool loadItems = true)
         {
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_PRICING_MODE, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterTarificationProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 var filter = new IntArrayINFilter(CoreStrings.Tarification, c_MatterPriceModeKey, IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode)
                 {
@@ -453,7 +453,7 @@ namespace OBVATO.Core.DataObjects
         /// <returns>Filtre sur les structures des dossiers</returns>
         public IntArrayINFilter CreateStatusFilter(bool loadItems = true)
         {
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_STATUS, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterStateProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 var filter = new IntArrayINFilter(CoreStrings.TxtStatus, c_MatterStateKey, IndexedDataEntity.Matter, IndexedMatterAttributes.MatterState)
                 {
@@ -477,7 +477,7 @@ namespace OBVATO.Core.DataObjects
         /// <returns>Filtre sur les responsables</returns>
         public IntArrayINFilter CreateResponsibleFilter(bool loadItems = true)
         {
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_RESPONSIBLE, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterResponsibleProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 var filter = new IntArrayINFilter(CoreStrings.Responsible, c_ResponsibleKey, IndexedDataEntity.Matter, IndexedMatterAttributes.ResponsibleId)
                 {
@@ -491,7 +491,7 @@ namespace OBVATO.Core.DataObjects
                     var employeeCol = new EmployeeCollection(this.Context);
                     // Responsible candidates are limited to the actors linked to employees. When
                     // the employee query fails or returns no rows, the filter keeps no items.
-                    if (employeeCol.Query(StandardAttributes.Id, EmployeeAttributes.ActorId) == (int)ErrorCodes.NO_ERROR && employeeCol.Count > 0)
+                    if (employeeCol.Query(StandardAttributes.Id, EmployeeAttributes.ActorId) == (int)Status.Success && employeeCol.Count > 0)
                     {
                         var actorCol = new ActorCollection(this.Context);
                         // Items are sorted by actor full name, so they are added in that order.
@@ -499,7 +499,7 @@ namespace OBVATO.Core.DataObjects
 
                         // IMPORTANT : read query all rows as a public data (no permission filtering)
                         if (actorCol.Query(new System.Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type },
-                            new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeeCol.Select((x) => x.ActorId).ToArray())) == (int)ErrorCodes.NO_ERROR)
+                            new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeeCol.Select((x) => x.ActorId).ToArray())) == (int)Status.Success)
                         {
                             foreach (var item in actorCol)
                             {
@@ -521,7 +521,7 @@ namespace OBVATO.Core.DataObjects
         /// <returns>Filtre sur la classification</returns>
         public ClassificationFilter CreateClassificationFilter(string key, bool loadItems = true)
         {
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_INTERROGATION_MATTER_CLASSIF, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 // The same prefix is passed for both prefix arguments, and the matter class ids
                 // restrict which classifications apply.
@@ -540,8 +540,8 @@ namespace OBVATO.Core.DataObjects
         {
             // The assignee filter needs two permissions: one for assignees being enabled and one
             // for reading them.
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_ASSIGNEE_ENABLED, (int)AccessConstants.READ, this.Context) &&
-                PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_ASSIGNEE, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterAssigneeProperty, (int)BTFeaturePermission.Actions.Read, this.Context) &&
+                PermissionManager.Instance.HasAccess(FeatureIds.MatterAssigneeProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 var filter = new IntArrayOVERLAPFilter(CoreStrings.MatterAssignee, c_AssigneesKey, IndexedDataEntity.Matter, IndexedMatterAttributes.AssigneeIds)
                 {
@@ -555,14 +555,14 @@ namespace OBVATO.Core.DataObjects
                     var employeeCol = new EmployeeCollection(this.Context);
                     // The candidate list is built the same way as for responsibles: the actors of
                     // all employees, sorted by full name.
-                    if (employeeCol.Query(StandardAttributes.Id, EmployeeAttributes.ActorId) == (int)ErrorCodes.NO_ERROR && employeeCol.Count > 0)
+                    if (employeeCol.Query(StandardAttributes.Id, EmployeeAttributes.ActorId) == (int)Status.Success && employeeCol.Count > 0)
                     {
                         var actorCol = new ActorCollection(this.Context);
                         actorCol.SortDescriptor.Add(BusinessEntity.Actor, ActorAttributes.FullName);
 
                         // IMPORTANT : read query all rows as a public data (no permission filtering)
                         if (actorCol.Query(new System.Enum[] { StandardAttributes.Id, MoralActorAttributes.Name, PhysicalActorAttributes.FirstName, PhysicalActorAttributes.LastName, ActorAttributes.Type },
-                            new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeeCol.Select((x) => x.ActorId).ToArray())) == (int)ErrorCodes.NO_ERROR)
+                            new Criterion(BusinessEntity.Actor, StandardAttributes.Id, employeeCol.Select((x) => x.ActorId).ToArray())) == (int)Status.Success)
                         {
                             foreach (var item in actorCol)
                             {
@@ -587,7 +587,7 @@ namespace OBVATO.Core.DataObjects
         {
             // When there is only one information bureau this filter is not created, even if the
             // user has the permission.
-            if (BTInfoBureau.IsMultiBureau(this.Context) && PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_INFO_BUREAU, (int)AccessConstants.READ, this.Context))
+            if (BTInfoBureau.IsMultiBureau(this.Context) && PermissionManager.Instance.HasAccess(FeatureIds.MatterOfficeProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 var filter = new IntArrayINFilter(CoreStrings.BureauTitle, c_InfoBureauKey, IndexedDataEntity.Matter, IndexedMatterAttributes.InfoBureauId)
                 {
@@ -621,7 +621,7 @@ namespace OBVATO.Core.DataObjects
         public BooleanArrayINFilter CreateChinaWallFilter(bool loadItems = true)
         {
             // loadItems is ignored, because the two fixed items are always added.
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_MATTERS_CHINA_WALL, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterChinaWallProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 var filter = new BooleanArrayINFilter(CoreStrings.MatterChinaWall, c_ChinaWallKey, IndexedDataEntity.Matter, IndexedMatterAttributes.IsRestricted)
                 {
@@ -650,7 +650,7 @@ namespace OBVATO.Core.DataObjects
         {
             // The filter is offered only once the business schema at version "1.2" has been
             // created, since the expression refers to the conflict status table.
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_CONSIDERED_MATTERS, (int)AccessConstants.READ, this.Context)
+            if (PermissionManager.Instance.HasAccess(FeatureIds.ConflictOfInterest, (int)BTFeaturePermission.Actions.Read, this.Context)
                 && this.Context.Storage.IsSchemaCreated(DABusinessSchema2_1_0.c_name, "1.2"))
             {
                 // The data-access instance supplies the table and column names of the report
@@ -667,7 +667,7 @@ namespace OBVATO.Core.DataObjects
                     AttributeLitteral = new Litteral("(SELECT EXISTS ("+
                                                      "SELECT 1 " +
                                                      " FROM " + indexedMtrDA.TableName(BusinessEntity2.ConflictStatus) +
-                                                     " WHERE " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + " = " + Convert.ToInt32(ConflictStatusStates.DONE_HAS_CONFLICT) +
+                                                     " WHERE " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + " = " + Convert.ToInt32(ConflictStatusState.ConflictDetected) +
                                                      " AND " + indexedMtrDA.Column(IndexedDataEntity.Matter, StandardAttributes.Id, true) + " = " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.MatterId, true) +
                                                      " AND NOT " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, TrackingAttributes.Deleted, true) +
                                                      " LIMIT 1 ))")
@@ -690,7 +690,7 @@ namespace OBVATO.Core.DataObjects
         {
             // This uses the same permission and schema check as the boolean conflict filter,
             // because both expressions read the conflict status table.
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_CONSIDERED_MATTERS, (int)AccessConstants.READ, this.Context)
+            if (PermissionManager.Instance.HasAccess(FeatureIds.ConflictOfInterest, (int)BTFeaturePermission.Actions.Read, this.Context)
                 && this.Context.Storage.IsSchemaCreated(DABusinessSchema2_1_0.c_name, "1.2"))
             {
                 var indexedMtrDA = new MatterReport(this.Context).GetDAInstance() as DAMatterReport;
@@ -702,22 +702,22 @@ namespace OBVATO.Core.DataObjects
                     AttributeLitteral = new Litteral("(SELECT id FROM (" +
                                                      " (SELECT 1 AS id" +
                                                      "  FROM " + indexedMtrDA.TableName(BusinessEntity2.ConflictStatus) +
-                                                     "  WHERE coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) = " + Convert.ToInt32(ConflictStatusStates.VALIDATING) +
+                                                     "  WHERE coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) = " + Convert.ToInt32(ConflictStatusState.ConflictPending) +
                                                      "  AND " + indexedMtrDA.Column(IndexedDataEntity.Matter, StandardAttributes.Id, true) + " = " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.MatterId, true) +
                                                      "  AND NOT " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, TrackingAttributes.Deleted, true) +
                                                      "  LIMIT 1 )" +
                                                      " UNION " +
                                                      " (SELECT 2 AS id " +
                                                      "  FROM " + indexedMtrDA.TableName(BusinessEntity2.ConflictStatus) +
-                                                     "  WHERE coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) = " + Convert.ToInt32(ConflictStatusStates.VALIDATION_NOVIEW) +
+                                                     "  WHERE coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) = " + Convert.ToInt32(ConflictStatusState.ConflictUnknown) +
                                                      "  AND " + indexedMtrDA.Column(IndexedDataEntity.Matter, StandardAttributes.Id, true) + " = " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.MatterId, true) +
                                                      "  AND NOT " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, TrackingAttributes.Deleted, true) +
                                                      "  LIMIT 1 )" +
                                                      " UNION " +
                                                      " (SELECT 3 AS id " +
                                                      "  FROM " + indexedMtrDA.TableName(BusinessEntity2.ConflictStatus) +
-                                                     "  WHERE ( coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) != " + Convert.ToInt32(ConflictStatusStates.VALIDATING) +
-                                                     "          AND coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) != " + Convert.ToInt32(ConflictStatusStates.VALIDATION_NOVIEW) +
+                                                     "  WHERE ( coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) != " + Convert.ToInt32(ConflictStatusState.ConflictPending) +
+                                                     "          AND coalesce(" + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.State, true) + ",0) != " + Convert.ToInt32(ConflictStatusState.ConflictUnknown) +
                                                      "          AND " + indexedMtrDA.Column(IndexedDataEntity.Matter, StandardAttributes.Id, true) + " = " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, ConflictStatusAttributes.MatterId, true) +
                                                      "          AND NOT " + indexedMtrDA.Column(BusinessEntity2.ConflictStatus, TrackingAttributes.Deleted, true) + " ) " +
                                                      " OR ( NOT EXISTS ( SELECT id" +
@@ -749,7 +749,7 @@ namespace OBVATO.Core.DataObjects
             // callers can enumerate the result directly.
             List<ClassificationFilter> filters = new List<ClassificationFilter>();
 
-            if (PermissionManager.Instance.HasAccess(PermissionAccess.PER_INTERROGATION_MATTER_CLASSIF, (int)AccessConstants.READ, this.Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterClassificationsProperty, (int)BTFeaturePermission.Actions.Read, this.Context))
             {
                 // One filter is created for each classification that applies to the matter classes
                 // in m_ObjectClassIds.

@@ -4,7 +4,6 @@ namespace OBVATO.Core.DataObjects
     using System.Collections.Generic;
     using System.Linq;
 
-    using OBVATO.Backend.CommonEntities.Entities.references.reftypes;
     using OBVATO.Core.DataAccess;
     using OBVATO.Utilities.Extensions;
 

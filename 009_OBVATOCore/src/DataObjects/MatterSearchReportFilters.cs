@@ -1,3 +1,4 @@
+using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Utilities;
@@ -47,20 +48,20 @@ namespace OBVATO.Core.DataObjects
         {
             // The combined active-range filter needs both date permissions; with only one, just
             // that single date filter appears.
-            if (PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Dates_OpenedAt, PermissionActivities.ReadOnly, Context) &&
-                PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Dates_ClosedAt, PermissionActivities.ReadOnly, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterStartProperty, BTFeaturePermission.Actions.Read, Context) &&
+                PermissionManager.Instance.HasAccess(FeatureIds.MatterEndProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 Add(new MultiDateRangeFilter(CoreStrings.MatterActiveDateRange, "start_end_time_matter", IndexedDataEntity.Matter, IndexedMatterAttributes.Start, IndexedMatterAttributes.End));
 
 
             }
 
-            if (PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Dates_OpenedAt, PermissionActivities.ReadOnly, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterStartProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 Add(new DateRangeFilter(CoreStrings.OpenedAtFilter, "start_time_matter", IndexedDataEntity.Matter, IndexedMatterAttributes.Start));
             }
 
-            if (PermissionManager.Instance.HasAccess(IndexedMatterAttributes.Filter_Dates_ClosedAt, PermissionActivities.ReadOnly, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.MatterEndProperty, BTFeaturePermission.Actions.Read, Context))
             {
                 Add(new DateRangeFilter(CoreStrings.ClosedAtFilter, "end_time_matter", IndexedDataEntity.Matter, IndexedMatterAttributes.End));
             }            

@@ -25,6 +25,13 @@ namespace OBVATO.Core.DataObjects
         {
         }
 
+        /// <summary>
+        /// The address in this format standing for an address of the other format.
+        /// </summary>
+        public NorthAmericanAddress(InternationalAddress old) : base(old, AddressFormat.NorthAmerica)
+        {
+        }
+
         public NorthAmericanAddress(Actor actor, Context context = null) : base(actor, AddressFormat.NorthAmerica, context)
         {
         }

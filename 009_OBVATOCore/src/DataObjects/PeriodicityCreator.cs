@@ -3,7 +3,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
-    public class PeriodicityCreator : Singleton<PeriodicityCreator>, IBusinessObjectCreator<Periodicity>
+    public class PeriodicityCreator : Singleton<PeriodicityCreator>, IBusinessObjectCreator<Periodicity>, IBusinessObjectCreator
     {
         /// <summary>
         /// The object read by id; null when it cannot be read.
@@ -17,6 +17,16 @@ namespace OBVATO.Core.DataObjects
         public Periodicity Create(JCAttributeCollection attributes, Context context)
         {
             return new Periodicity(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

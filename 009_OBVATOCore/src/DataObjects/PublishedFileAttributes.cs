@@ -25,6 +25,13 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// File comment
     /// </summary>
-    Comments
+    Comments,
+
+    // Other names callers give the same values.
+    LinkTo = LinkToClassId,
+    PublishedClassId = LinkToClassId,
+    LinkToClassID = LinkToClassId,
+    ObjectId = LinkToObjectId,
+    LinkIdTo = LinkToObjectId,
   }
 }

@@ -10,5 +10,8 @@ namespace OBVATO.Core.DataObjects
 		PublishedFile,
 		FilePermission,
 		FileDefinition,
+
+		// Other names callers give the same values.
+		File = PublishedFile,
 	}
 }

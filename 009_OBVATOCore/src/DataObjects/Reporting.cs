@@ -2,8 +2,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Search;
-using OBVATO.Core.Search.Range;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using System;

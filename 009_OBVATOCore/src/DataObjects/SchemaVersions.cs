@@ -567,7 +567,7 @@ namespace OBVATO.Core.DataObjects
 
             // Only matters whose system type is corporate book are selected, both for the count
             // and for every page.
-            var criterion = new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, (int)SystemMatterType.CorporateBook, Criterion.Operators.Equal);
+            var criterion = new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, MatterTypeSystemIds.CorporateBook, Criterion.Operators.Equal);
             IndexedMatterCollection indexedMatters = new IndexedMatterCollection(context);
             foreach (IndexedMatter indexedMatter in EnumerableHelper.Paginate<IndexedObject<Matter>>(indexedMatters.QueryCount(criterion), (offset, limit) =>
             {

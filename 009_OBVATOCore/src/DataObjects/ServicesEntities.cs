@@ -11,5 +11,8 @@ namespace OBVATO.Core.DataObjects
 		JobLog,
 		ScheduledJobDef,
 		Alert,
+
+		// Other names callers give the same values.
+		JOB_DEF = JobDef,
 	}
 }

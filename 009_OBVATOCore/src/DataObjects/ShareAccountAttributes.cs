@@ -11,6 +11,9 @@ namespace OBVATO.Core.DataObjects
 		[Obsolete("Use CorpoActorId instead.")]
 		ShareholderId,
 		ShareCategoryId,
-		CorpoActorId
+		CorpoActorId,
+
+		// Other names callers give the same values.
+		CategoryId = ShareCategoryId,
 	}
 }

@@ -1,4 +1,5 @@
 using OBVATO.Core.DataAccess;
+using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;
 using System;
 

@@ -1,7 +1,6 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;
-using Status = OBVATO.Core.ErrorCodes;
 
 namespace OBVATO.Core.DataObjects
 {

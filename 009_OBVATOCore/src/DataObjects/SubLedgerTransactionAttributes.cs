@@ -54,6 +54,9 @@ namespace OBVATO.Core.DataObjects
 		PricingModeSystemId,	// toujours 0.00
 
 		// optional NULL
-		TypeId,             // non visible dans la grid (2018-10-08)
+		TypeId,             // non visible dans la grid (2018-10-08),
+
+		// Other names callers give the same values.
+		TransactionDate = TransDate,
 	}
 }

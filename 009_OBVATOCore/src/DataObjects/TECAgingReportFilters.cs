@@ -179,7 +179,7 @@ namespace OBVATO.Core.DataObjects
             
             // The filter is built for the Client, Default and EmployeeMatter views only. Any other
             // view gets null, which AddIfNotNull skips.
-            if (this.ReportType == TECAgingReportType.Client || this.ReportType == TECAgingReportType.Default || this.ReportType == TECAgingReportType.EmployeeMatter)
+            if (this.ReportType == TECAgingReportType.Client || this.ReportType == TECAgingReportType.Matter || this.ReportType == TECAgingReportType.EmployeeMatter)
             {
                 IntArrayINFilter filter = new IntArrayINFilter(
                 CoreStrings.MatterRoleClientResponsible,
@@ -229,7 +229,7 @@ namespace OBVATO.Core.DataObjects
             
             // The ERD filter is offered only in the Default and EmployeeMatter views. The ERC
             // filter also covers Client.
-            if (this.ReportType == TECAgingReportType.Default || this.ReportType == TECAgingReportType.EmployeeMatter)
+            if (this.ReportType == TECAgingReportType.Matter || this.ReportType == TECAgingReportType.EmployeeMatter)
             {
                 IntArrayINFilter filter = new IntArrayINFilter(
                 CoreStrings.MatterRoleMatterResponsible,
@@ -301,7 +301,7 @@ namespace OBVATO.Core.DataObjects
         }
         private IFilter CreateMatterTypeFilter(bool loadItems)
         {
-            if (this.ReportType == TECAgingReportType.Default || this.ReportType == TECAgingReportType.EmployeeMatter)
+            if (this.ReportType == TECAgingReportType.Matter || this.ReportType == TECAgingReportType.EmployeeMatter)
             {
                 IntArrayINFilter filter = new IntArrayINFilter(
                 CoreStrings.MatterTypes,
@@ -327,7 +327,7 @@ namespace OBVATO.Core.DataObjects
         }
         private IFilter CreateMatterPricingFilter(bool loadItems)
         {
-            if (this.ReportType == TECAgingReportType.Default || this.ReportType == TECAgingReportType.EmployeeMatter)
+            if (this.ReportType == TECAgingReportType.Matter || this.ReportType == TECAgingReportType.EmployeeMatter)
             {
                 IntArrayINFilter filter = new IntArrayINFilter(
                 CoreStrings.Tarification,

@@ -303,17 +303,17 @@ namespace OBVATO.Core.DataObjects
             {
                 // Item ids are the ActorType values, so they must stay in step with the relation
                 // types stored on the matter actor index.
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Intervenor, CoreStrings.IntervenorClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.IntervenorRelation, CoreStrings.IntervenorRelationClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Employee, CoreStrings.EmployeeClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Colleague, CoreStrings.ColleagueClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.CorporationInfo, CoreStrings.CorporationInfoClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Administrator, CoreStrings.AdministratorClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Director, CoreStrings.DirectorClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Shareholder, CoreStrings.ShareholderClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Accountant, CoreStrings.AccountantClassTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.AccountantFirmRelation, CoreStrings.AccountantFirmRelationTypeName, false));
-                relationTypeFilter.Add(new FilterItem((int)ActorType.Incorporator, CoreStrings.IncorporatorClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Intervenor, CoreStrings.IntervenorClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.IntervenorRelation, CoreStrings.IntervenorRelationClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Employee, CoreStrings.EmployeeClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Colleague, CoreStrings.ColleagueClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.CorporationInfo, CoreStrings.CorporationInfoClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Administrator, CoreStrings.AdministratorClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Director, CoreStrings.DirectorClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Shareholder, CoreStrings.ShareholderClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Accountant, CoreStrings.AccountantClassTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.AccountantFirmRelation, CoreStrings.AccountantFirmRelationTypeName, false));
+                relationTypeFilter.Add(new FilterItem((int)StandardClassTypes.Incorporator, CoreStrings.IncorporatorClassTypeName, false));
             }
             return relationTypeFilter;
         }
@@ -519,13 +519,13 @@ namespace OBVATO.Core.DataObjects
                     var relationName = new StringBuilder();
                     // Employee and corporation rows show only the type name; function and linked
                     // actor are ignored.
-                    if ((ActorType)type == ActorType.Employee)
+                    if ((StandardClassTypes)type == StandardClassTypes.Employee)
                     {
                         relationName.Append(CoreStrings.EmployeeClassTypeName);
                         list.Add(relationName.ToString());
                         continue;
                     }
-                    else if ((ActorType)type == ActorType.CorporationInfo)
+                    else if ((StandardClassTypes)type == StandardClassTypes.CorporationInfo)
                     {
                         relationName.Append(CoreStrings.CorporationInfoClassTypeName);
                         list.Add(relationName.ToString());
@@ -564,53 +564,53 @@ namespace OBVATO.Core.DataObjects
                     }
 
                     // Intervenor rows show only the function description.
-                    if ((ActorType)type == ActorType.Intervenor)
+                    if ((StandardClassTypes)type == StandardClassTypes.Intervenor)
                     {
                         relationName.Append(funcDesc);
                     }
-                    else if ((ActorType)type == ActorType.IntervenorRelation)
+                    else if ((StandardClassTypes)type == StandardClassTypes.IntervenorRelation)
                     {
                         relationName.Append(funcDesc);
                         relationName.Append(" -> ");
                         relationName.Append(actorName);
                     }
-                    else if ((ActorType)type == ActorType.Administrator)
+                    else if ((StandardClassTypes)type == StandardClassTypes.Administrator)
                     {
                         relationName.Append(CoreStrings.AdministratorClassTypeName);
                         relationName.Append(" -> ");
                         relationName.Append(actorName);
                     }
-                    else if ((ActorType)type == ActorType.Director)
+                    else if ((StandardClassTypes)type == StandardClassTypes.Director)
                     {
                         relationName.Append(CoreStrings.DirectorClassTypeName);
                         relationName.Append(" -> ");
                         relationName.Append(actorName);
                     }
-                    else if ((ActorType)type == ActorType.Shareholder)
+                    else if ((StandardClassTypes)type == StandardClassTypes.Shareholder)
                     {
                         relationName.Append(CoreStrings.ShareholderClassTypeName);
                         relationName.Append(" -> ");
                         relationName.Append(actorName);
                     }
-                    else if ((ActorType)type == ActorType.Accountant)
+                    else if ((StandardClassTypes)type == StandardClassTypes.Accountant)
                     {
                         relationName.Append(CoreStrings.AccountantClassTypeName);
                         relationName.Append(" -> ");
                         relationName.Append(actorName);
                     }
-                    else if ((ActorType)type == ActorType.AccountantFirmRelation)
+                    else if ((StandardClassTypes)type == StandardClassTypes.AccountantFirmRelation)
                     {
                         relationName.Append(CoreStrings.AccountantFirmRelationTypeName);
                         relationName.Append(" -> ");
                         relationName.Append(actorName);
                     }
-                    else if ((ActorType)type == ActorType.Incorporator)
+                    else if ((StandardClassTypes)type == StandardClassTypes.Incorporator)
                     {
                         relationName.Append(CoreStrings.IncorporatorClassTypeName);
                         relationName.Append(" -> ");
                         relationName.Append(actorName);
                     }
-                    else if ((ActorType)type == ActorType.Colleague)
+                    else if ((StandardClassTypes)type == StandardClassTypes.Colleague)
                     {
                         relationName.Append(CoreStrings.ColleagueClassTypeName);
                         if (!string.IsNullOrEmpty(funcDesc))

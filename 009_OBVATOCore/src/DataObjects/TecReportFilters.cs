@@ -1,7 +1,6 @@
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Filter;
-using OBVATO.Core.Settings;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using System;
@@ -225,7 +224,7 @@ namespace OBVATO.Core.DataObjects
 			if (loadItems)
 			{
 				ActivityAssigneeCollection collection = new ActivityAssigneeCollection(Context);
-				List<int> ids = collection.GetIds(ActivityAssigneeAttributes.ActorId, distinct: true);
+				List<int> ids = collection.GetIds(ActivityAssigneeAttributes.ActorId, selectDistinct: true);
 				// When no activity has an assignee, neither the empty item nor any actor item is
 				// added, so the filter ends up with no options.
 				if (ids.Count > 0)

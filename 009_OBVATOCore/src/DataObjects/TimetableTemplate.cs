@@ -114,12 +114,15 @@ namespace OBVATO.Core.DataObjects
             get { return DefaultDateCalculation == DateCalculationMethods.NextBusinessDay || DefaultDateCalculation == DateCalculationMethods.PreviousBusinessDay; }
         }
 
-        public int? DefaultStatutoryHolidaysId
+        /// <summary>
+        /// The id of the holidays calendar; 0 when there is none.
+        /// </summary>
+        public int DefaultStatutoryHolidaysId
         {
-            get { return Attributes[TimetableTemplateAttributes.DefaultStatutoryHolidaysId] as int?; }
+            get { return (Attributes[TimetableTemplateAttributes.DefaultStatutoryHolidaysId] as int?) ?? 0; }
             set
             {
-                if (SetNullableAttribute(TimetableTemplateAttributes.DefaultStatutoryHolidaysId, value))
+                if (SetNullableAttribute(TimetableTemplateAttributes.DefaultStatutoryHolidaysId, value != 0 ? value : (int?)null))
                 {
                     m_DefaultStatutoryHolidays.Reset();
                     NotifyPropertyChanged(nameof(DefaultStatutoryHolidays));

@@ -14,7 +14,7 @@ namespace OBVATO.Core.DataObjects
 		// The other names that callers give these attributes.
 		IsDeleted = Deleted, ToBeDeleted = Deleted, DeletedDate = Deleted, IsSystem = Deleted,
 		CreationDate = CreatedOn, CreationTime = CreatedOn, DateCreated = CreatedOn, CreatedDate = CreatedOn,
-		Created = CreatedOn, Id = CreatedOn,
+		Created = CreatedOn,
 		CreationUser = CreatedBy, CreationUserId = CreatedBy, CreatedUser = CreatedBy, UserCreated = CreatedBy,
 		ModificationDate = ModifiedOn, ModificationTime = ModifiedOn, DateModified = ModifiedOn,
 		ModifiedDate = ModifiedOn, Modified = ModifiedOn, RowVersion = ModifiedOn, Version = ModifiedOn,

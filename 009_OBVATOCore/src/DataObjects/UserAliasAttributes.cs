@@ -8,6 +8,9 @@ namespace OBVATO.Core.DataObjects
 	public enum UserAliasAttributes
 	{
 		UserName,
-		UserLoginId
+		UserLoginId,
+
+		// Other names callers give the same values.
+		AliasName = UserName,
 	}
 }

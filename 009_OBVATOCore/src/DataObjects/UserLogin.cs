@@ -4,6 +4,7 @@ using System.Linq;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Licensing.MetaData;
+using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
@@ -16,6 +17,8 @@ namespace OBVATO.Core.DataObjects
     {
         private LazyBusinessObject<Actor> m_Actor;
         private LazyBusinessObjectCollection<RoleLinkCollection> m_RoleLinks;
+        private LazyBusinessObjectCollection<UserAliasCollection> m_Aliases;
+        private LazyBusinessObjectCollection<MetaDataCollection> m_MetaDataCollection;
 
         public UserLogin(Context context = null) : base(context)
         {
@@ -34,6 +37,8 @@ namespace OBVATO.Core.DataObjects
             base.Initialize();
             m_Actor = new LazyBusinessObject<Actor>(Singleton<ActorCreator>.Instance, this, UserLoginAttributes.ActorId, false, Context);
             m_RoleLinks = CreateLazyDependency(Singleton<RoleLinkCollectionCreator>.Instance, RoleLinkAttributes.UserLoginId);
+            m_Aliases = CreateLazyDependency(Singleton<UserAliasCollectionCreator>.Instance, UserAliasAttributes.UserLoginId);
+            m_MetaDataCollection = CreateLazyDependency(Singleton<MetaDataCollectionCreator>.Instance, MetaDataAttributes.ObjectId);
         }
 
         internal override DataAccessBase GetDAInstance()
@@ -44,6 +49,68 @@ namespace OBVATO.Core.DataObjects
         public override string ToString()
         {
             return UserName ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The name of the database lock that serialises the saves (and registrations) of a user name.
+        /// </summary>
+        public static string GetDBLockName(string userName)
+        {
+            return "UserLoginLock_" + (userName ?? string.Empty).ToLowerInvariant();
+        }
+
+        private bool m_saveWithoutLock;
+
+        /// <summary>
+        /// Two saves of the same user name wait for each other: the lock of the name is held until
+        /// the end of the save's transaction (unless SaveWithtoutLock, for a caller that holds it).
+        /// </summary>
+        public override Status DoSave()
+        {
+            if (!m_saveWithoutLock && !IsDeleted && !string.IsNullOrEmpty(UserName))
+            {
+                Status status = Context.Storage.SetLock(GetDBLockName(UserName));
+                if (status != Status.Success)
+                    return status;
+            }
+            return base.DoSave();
+        }
+
+        /// <summary>
+        /// Saves without taking the lock of the user name.
+        /// </summary>
+        public Status SaveWithtoutLock()
+        {
+            m_saveWithoutLock = true;
+            try
+            {
+                return Save();
+            }
+            finally
+            {
+                m_saveWithoutLock = false;
+            }
+        }
+
+        /// <summary>
+        /// The user name may not be another login's (nor an alias of another login).
+        /// </summary>
+        public void ValidateUserName(ValidationResult result)
+        {
+            if (string.IsNullOrWhiteSpace(UserName))
+                return;
+            UserLogin other = BTUserLogin.FindByUserName(UserName, true, Context);
+            if (other != null && other.Id != Id)
+                result.ErrorMessage = CoreStrings.UserLoginUserNameAlreadyUsed;
+        }
+
+        /// <summary>
+        /// A login holds at least one profile.
+        /// </summary>
+        public void ValidateRoles(ValidationResult result)
+        {
+            if (!RoleLinks.Any(x => !x.IsDeleted))
+                result.ErrorMessage = CoreStrings.ProfilesRequired;
         }
 
         /// <summary>
@@ -142,6 +209,47 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// The login of that user name whose password is the one given; null when there is none.
         /// </summary>
+        public static UserLogin Load(string userName, Context context)
+        {
+            UserLogin login = new UserLogin(context);
+            if (login.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.UserName, userName, Criterion.Operators.EqualIgnoreCase)) != Status.Success)
+                return null;
+            return login;
+        }
+
+        /// <summary>
+        /// True when another login already has this user name (ignoring case), or, with
+        /// checkAliasToo, when it is the alias of a login.
+        /// </summary>
+        public bool Exists(bool checkAliasToo = true)
+        {
+            if (string.IsNullOrWhiteSpace(UserName))
+                return false;
+
+            Criteria criteria = new Criteria();
+            criteria.Add(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.UserName, UserName, Criterion.Operators.EqualIgnoreCase), Criteria.LogicalOperartors.And);
+            if (!IsNew)
+                criteria.Add(new Criterion(CoreLoginEntity.UserLogin, StandardAttributes.Id, Id, Criterion.Operators.NotEqual), Criteria.LogicalOperartors.And);
+            if (new UserLoginCollection(Context).QueryCount(criteria) > 0)
+                return true;
+            return checkAliasToo && new UserAlias(Context) { UserName = UserName }.Exists();
+        }
+
+        /// <summary>
+        /// The retries of the changes of password and user name the user started (kept as meta data
+        /// of the login); with create, made when there is none yet (saved with the login).
+        /// </summary>
+        public InitiatedUserChanges GetInitiatedUserChanges(bool create = false)
+        {
+            InitiatedUserChanges changes = m_MetaDataCollection.Value.Select(x => x.MetaDataObject).OfType<InitiatedUserChanges>().FirstOrDefault();
+            if (changes == null && create)
+            {
+                changes = new InitiatedUserChanges();
+                m_MetaDataCollection.Value.Add(new MetaData(Context) { ObjectClassId = ClassId, ObjectId = Id, MetaDataObject = changes });
+            }
+            return changes;
+        }
+
         public static UserLogin LoadWithUserNameAndPwd(string userName, string password, Context context)
         {
             UserLogin login = new UserLogin(context);
@@ -193,12 +301,32 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The login is checked by another system (single sign-on).
+        /// The class (IExternalUserValidation) of the other system that must also accept the
+        /// login; none when the login is checked here only.
         /// </summary>
-        public bool ExternalValidation
+        public string ExternalValidation
         {
-            get { return Convert.ToBoolean(Attributes[UserLoginAttributes.ExternalValidation]); }
+            get { return Attributes[UserLoginAttributes.ExternalValidation] as string; }
             set { SetAttribute(UserLoginAttributes.ExternalValidation, value); }
+        }
+
+        /// <summary>
+        /// Whether the other system the login is tied to (ExternalValidation) accepts it, with the
+        /// message to show when it refuses. A login tied to no other system is accepted; one tied
+        /// to a class that cannot be found or is no IExternalUserValidation is refused.
+        /// </summary>
+        public Tuple<bool, string> IsUserValidInOtherSystem()
+        {
+            if (string.IsNullOrWhiteSpace(ExternalValidation))
+                return Tuple.Create(true, (string)null);
+
+            Type validationType = Type.GetType(ExternalValidation, false)
+                ?? AppDomain.CurrentDomain.GetAssemblies().Select(x => x.GetType(ExternalValidation, false)).FirstOrDefault(x => x != null);
+            if (validationType == null || !typeof(IExternalUserValidation).IsAssignableFrom(validationType))
+                return Tuple.Create(false, string.Format(CoreStrings.Culture, "{0}: {1}", UserCode, ExternalValidation));
+
+            IExternalUserValidation validation = (IExternalUserValidation)Activator.CreateInstance(validationType);
+            return validation.IsUserValid(this);
         }
 
         /// <summary>
@@ -264,6 +392,14 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// The profiles (roles) of the login.
         /// </summary>
+        /// <summary>
+        /// The other user names the login can sign in with.
+        /// </summary>
+        public UserAliasCollection Aliases
+        {
+            get { return m_Aliases.Value; }
+        }
+
         public RoleLinkCollection RoleLinks
         {
             get { return m_RoleLinks.Value; }

@@ -40,6 +40,9 @@ namespace OBVATO.Core.DataObjects
 		RestrictionBureauIds,
 
 		Identifiant,
-		IsSupport
+		IsSupport,
+
+		// Other names callers give the same columns.
+		Login = UserName,
 	}
 }

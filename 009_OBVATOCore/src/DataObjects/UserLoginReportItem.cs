@@ -1,7 +1,6 @@
 using OBVATO.Classes;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
-using OBVATO.WebServices;
 using System;
 using System.Linq;
 

@@ -17,5 +17,8 @@ namespace OBVATO.Core.DataObjects
 		AppName,
 		DbName,
 		Closed,
+
+		// Other names callers give the same values.
+		SESSION_LASTTOUCH = LastTouch,
 	}
 }

@@ -12,5 +12,9 @@ namespace OBVATO.Core.DataObjects
 		StringId,
 		Value,
 		Language,
+
+		// Other names callers give the same columns: the list (type) of the string, its id in the
+		// list and its text.
+		Key = Type, Parent = Type, ParentId = Type, SystemId = StringId, Text = Value, Name = Value,
 	}
 }

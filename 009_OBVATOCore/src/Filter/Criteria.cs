@@ -31,6 +31,30 @@ namespace OBVATO.Core.Filter
             return this;
         }
 
+        /// <summary>
+        /// Adds one condition (callers name it c1).
+        /// </summary>
+        public Criteria Add(Criterion c1, LogicalOperartors logicalOperator = LogicalOperartors.And)
+        {
+            return Add((ICriteria)c1, logicalOperator);
+        }
+
+        /// <summary>
+        /// Adds a group of conditions, kept in parentheses (callers name it sc).
+        /// </summary>
+        public Criteria Add(Criteria sc, LogicalOperartors logicalOperator = LogicalOperartors.And)
+        {
+            return Add((ICriteria)sc, logicalOperator);
+        }
+
+        /// <summary>
+        /// Adds the condition "attribute of entity op value", joined with And.
+        /// </summary>
+        public Criteria Add(Enum entity, Enum attribute, object value, Criterion.Operators op = Criterion.Operators.Equal)
+        {
+            return Add(new Criterion(entity, attribute, value, op), LogicalOperartors.And);
+        }
+
         public int Count
         {
             get { return m_criterions.Count; }
@@ -83,7 +107,10 @@ namespace OBVATO.Core.Filter
             Or,
             // Other names that callers give the same operators.
             NA = And,
-            OR = Or
+            OR = Or,
+            AND = And,
+            // The operator of a group's first criterion, which is never written.
+            None = And
         }
 
         public List<Tuple<ICriteria, LogicalOperartors>> Criterions

@@ -17,13 +17,21 @@ namespace OBVATO.Core.Filter
         {
         }
 
-        public Criterion(Enum entity, Enum attribute, object value, Operators criterionOperator = Operators.Equal, string alias = null)
+        public Criterion(Enum entity, Enum field, object criteria, Operators @operator = Operators.Equal, string alias = null)
         {
             m_entity = entity;
-            m_attribute = attribute;
-            m_value = value;
-            m_operator = criterionOperator;
+            m_attribute = field;
+            m_value = criteria;
+            m_operator = @operator;
             m_alias = alias;
+        }
+
+        /// <summary>
+        /// A condition on a column of a report (no entity: the column is the report's own).
+        /// </summary>
+        public Criterion(Enum field, object criteria, Operators @operator = Operators.Equal)
+            : this(null, field, criteria, @operator)
+        {
         }
 
         /// <summary>
@@ -168,7 +176,10 @@ namespace OBVATO.Core.Filter
             CONTAINS = Contains,
             LikeAnywhere = Like,
             ENDWITH = EndsLike,
-            EqualNoCase = EqualIgnoreCase
+            EqualNoCase = EqualIgnoreCase,
+            Inlist = In, IsInArray = In, IsNotInArray = NotIn, NotOneOf = NotIn, IsEqualTo = Equal, EqualsTo = Equal,
+            EqualsToIgnoreCase = EqualIgnoreCase, IsNot = NotEqual, BeginsWith = StartsLike,
+            GreaterOrEqual = GreaterThanOrEqual, LessOrEqual = LessThanOrEqual, IncludedInValuesList = In
         }
     }
     /// <summary>

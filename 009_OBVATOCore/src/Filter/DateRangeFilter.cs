@@ -51,6 +51,10 @@ namespace OBVATO.Core.Filter
         public bool HasInput => Min.HasValue || Max.HasValue;
         public bool HasMatches => true;
         public bool CanExclude { get; set; }
+        /// <summary>
+        /// The bounds are days: the column's time of day is not compared.
+        /// </summary>
+        public bool DateOnly { get; set; }
         public Enum Entity => m_Entity;
         public Enum Attribute => m_Attribute;
         public Enum AsAlias { get; set; }
@@ -63,9 +67,9 @@ namespace OBVATO.Core.Filter
 
             Criteria criteria = new Criteria();
             if (Min.HasValue)
-                criteria.Add(new Criterion(Entity, Attribute, Min.Value, Criterion.Operators.GreaterThanOrEqual, TableAlias), Criteria.LogicalOperartors.And);
+                criteria.Add(new Criterion(Entity, Attribute, DateOnly ? Min.Value.Date : Min.Value, Criterion.Operators.GreaterThanOrEqual, TableAlias), Criteria.LogicalOperartors.And);
             if (Max.HasValue)
-                criteria.Add(UpperBound(Entity, Attribute, Max.Value, TableAlias), Criteria.LogicalOperartors.And);
+                criteria.Add(UpperBound(Entity, Attribute, DateOnly ? Max.Value.Date : Max.Value, TableAlias), Criteria.LogicalOperartors.And);
             return criteria;
         }
 

@@ -9,5 +9,10 @@ namespace OBVATO.Core.Filter
             : base(id, name, false)
         {
         }
+
+        public EmptyFilterItem(string name, int id = -1)
+            : this(id, name)
+        {
+        }
     }
 }

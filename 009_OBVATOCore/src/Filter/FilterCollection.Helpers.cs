@@ -21,10 +21,10 @@ namespace OBVATO.Core.Filter
         /// Adds the items of a system classification definition to a filter, after an empty item
         /// when the filter allows one and addEmptyItem is set.
         /// </summary>
-        public static void PopulateSystemClassDefFilter(MultiFilter filter, int classificationSystemId, Context context, bool addEmptyItem = true)
+        public void PopulateSystemClassDefFilter(MultiFilter filter, int classificationSystemId, Context context, bool addEmptyItem = true)
         {
             if (addEmptyItem && filter.AllowEmptyItem && !filter.Items.Any(x => x is EmptyFilterItem))
-                filter.Add(new EmptyFilterItem(-1, CoreStrings.EmptyFilterItemName));
+                filter.Add(new EmptyFilterItem(-1, filter.EmptyFilterName ?? CoreStrings.EmptyFilterItemName));
 
             ClassificationDef classificationDef = BTClassification.GetClassificationDef(context, classificationSystemId, true);
             if (classificationDef == null)
@@ -137,7 +137,7 @@ namespace OBVATO.Core.Filter
                 GroupName = groupName ?? CoreStrings.ReferenceRolesFilterGroup,
                 AsAlias = asAlias
             };
-            filter.Add(new EmptyFilterItem(-1, CoreStrings.EmptyFilterItemName));
+            filter.Add(new EmptyFilterItem(-1, filter.EmptyFilterName ?? CoreStrings.EmptyFilterItemName));
             return filter;
         }
 

@@ -37,7 +37,7 @@ namespace OBVATO.Core.Filter
             IndexedActorCollection collection = new IndexedActorCollection(context, null);
             collection.SortDescriptor.Add(IndexedDataEntity.Actor, IndexedActorAttributes.Name);
             collection.Query(
-                    new[] { StandardAttributes.Id, IndexedActorAttributes.Name },
+                    new System.Enum[] { StandardAttributes.Id, IndexedActorAttributes.Name },
                     new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In));
 
             foreach (IndexedActor actor in collection)
@@ -61,7 +61,7 @@ namespace OBVATO.Core.Filter
             ActivityDefinitionCollection collection = new ActivityDefinitionCollection(context);
             collection.SortDescriptor.Add(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Code);
             collection.Query(
-                    new[] { StandardAttributes.Id, ActivityDefinitionAttributes.Code },
+                    new System.Enum[] { StandardAttributes.Id, ActivityDefinitionAttributes.Code },
                     new Criterion(EventEntity.ActivityDefinition, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In));
 
             foreach (ActivityDefinition ad in collection)

@@ -14,6 +14,14 @@ namespace OBVATO.Core.Filter
         {
         }
 
+        /// <summary>
+        /// A filter on a column of a report (no entity): attributeRefField is the report's id column.
+        /// </summary>
+        public IntArrayINFilter(string name, string key, Enum attributeRefField)
+                : this(name, key, null, attributeRefField)
+        {
+        }
+
         public override ICriteria ToCriteria()
         {
             if (!HasInput)

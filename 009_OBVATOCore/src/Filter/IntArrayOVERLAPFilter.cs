@@ -9,7 +9,7 @@ namespace OBVATO.Core.Filter
     /// </summary>
     public class IntArrayOVERLAPFilter : MultiFilter
     {
-        public IntArrayOVERLAPFilter(string name, string key, Enum entity, Enum attribute, bool allowEmptyItem, Enum attributeOnEmpty = null)
+        public IntArrayOVERLAPFilter(string name, string key, Enum entity, Enum attribute, bool allowEmptyItem = false, Enum attributeOnEmpty = null)
                 : base(name, key, entity, attribute, allowEmptyItem, attributeOnEmpty)
         {
         }

@@ -136,6 +136,10 @@ namespace OBVATO.Core.Filter
         public string AttributeLitteralAlias { get; set; }
         public Enum AttributeOnEmpty => m_AttributeOnEmpty;
         public Enum AsAliasOnEmpty { get; set; }
+        /// <summary>
+        /// The name of the filter's empty item (the rows with no value); the common name when not set.
+        /// </summary>
+        public string EmptyFilterName { get; set; }
         public virtual bool HasInput => Items.Any(x => x.IsSelected);
         public bool CanExclude { get; set; }
 

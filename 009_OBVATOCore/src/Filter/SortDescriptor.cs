@@ -18,9 +18,9 @@ namespace OBVATO.Core.DataObjects
         {
         }
 
-        public void Add(Enum entity, Enum attribute, SortOrder order = SortOrder.Ascending, SortNullOptions nullOptions = SortNullOptions.Default)
+        public void Add(Enum entity, Enum attribute, SortOrder order = SortOrder.Ascending, SortNullOptions sortNullOptions = SortNullOptions.Default)
         {
-            Add(new Tuple<Enum, Enum, SortOrder, SortNullOptions>(entity, attribute, order, nullOptions));
+            Add(new Tuple<Enum, Enum, SortOrder, SortNullOptions>(entity, attribute, order, sortNullOptions));
         }
     }
 }

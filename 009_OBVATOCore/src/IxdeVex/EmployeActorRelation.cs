@@ -25,7 +25,7 @@ namespace OBVATO.Core.IxdeVex
                 // Loads by employee id first. When that finds a record, it loads again by actor
                 // id, which replaces the first result. The name is read from whichever load ran
                 // last.
-                if (userLogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.EmployeId, e.Id)) != FillResult.NoRecord)
+                if (userLogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.EmployeId, e.Id)) != Status.NotFound)
                 {
                     userLogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.ActorId, actor.Id));
                 }

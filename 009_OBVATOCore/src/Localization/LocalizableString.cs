@@ -191,6 +191,14 @@ namespace OBVATO.Core.DataObjects
             return matchBoth ? frenchEqual && englishEqual : frenchEqual || englishEqual;
         }
 
+        /// <summary>
+        /// Whether the French or the English text is the value.
+        /// </summary>
+        public bool IsEqual(string value, StringComparison comparison)
+        {
+            return IsEqual(value, value, false, comparison);
+        }
+
         public bool IsEqualSystem(string value, StringComparison comparison = StringComparison.InvariantCultureIgnoreCase)
         {
             return string.Equals(this[c_SystemKey], value, comparison);

@@ -1,6 +1,5 @@
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.EventManager;
 using OBVATO.Core.SearchProvider.Filter;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;

@@ -1,7 +1,6 @@
 using OBVATO.Core.MetaData;
 using OBVATO.Core.MetaData.Base;
 using OBVATO.Utilities;
-using OBVATO.WCF.DataObjects.MatterTable;
 
 namespace OBVATO.Core.MetaData
 {

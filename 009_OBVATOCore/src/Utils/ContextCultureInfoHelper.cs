@@ -32,5 +32,17 @@ namespace OBVATO.Core.Utils
                 culture.DateTimeFormat.ShortDatePattern = context.ApplicationSettings.GetCultureDateFormat(culture);
             return culture;
         }
+
+        /// <summary>
+        /// Makes the culture the UI culture of the current thread and of the threads started
+        /// from now on.
+        /// </summary>
+        public static void SetUICulture(CultureInfo cultureInfo)
+        {
+            if (cultureInfo == null)
+                return;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = cultureInfo;
+            CultureInfo.DefaultThreadCurrentUICulture = cultureInfo;
+        }
     }
 }

@@ -207,7 +207,7 @@ namespace OBVATO.Core.Utils
         public static string GetMajFileName()
         {
             // Every product other than the Evolution one gets the Chrono updater file name.
-            if (Singleton<ProductID>.Instance.ID() != ProductID.Product.IXDEVEX)
+            if (Singleton<ProductID>.Instance.ID() != ProductID.Product.JE)
             {
                 return c_ChronoMajFilename;
             }

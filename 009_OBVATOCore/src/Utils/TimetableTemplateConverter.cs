@@ -241,7 +241,7 @@ namespace OBVATO.Core.Utils
         {
             EventTAssignee_2_0 etaconverted = new EventTAssignee_2_0();
             etaconverted.Type = assignee.Type;
-            if(assignee.Type == EventTAssigneeTypes.MatterRole)
+            if(assignee.Type == EventTAssigneeTypes.MatterRelated)
             {
                 etaconverted.MatterRole = assignee.MatterRole;
             }
@@ -258,7 +258,7 @@ namespace OBVATO.Core.Utils
         {
             EventTAssignee eventTAssignee = new EventTAssignee(m_Context);
             eventTAssignee.Type = assignee.Type;
-            if(assignee.Type == EventTAssigneeTypes.MatterRole)
+            if(assignee.Type == EventTAssigneeTypes.MatterRelated)
             {
                 // .Value throws when a MatterRole assignee arrives without a role in the package.
                 eventTAssignee.MatterRole = assignee.MatterRole.Value;

@@ -421,7 +421,7 @@ namespace OBVATO.Core.Conflict
 
 		private int ImportClient(ConflictCSVRow conflictCSVRow, ConflictEntity entity, int actorId)
 		{
-			var client = new ConflictClient(entity.Context)
+			var client = new DataObjects.ConflictClient(entity.Context)
 			{
 				ActorId = actorId,
 				ClientNumber = conflictCSVRow.ClientNumber,

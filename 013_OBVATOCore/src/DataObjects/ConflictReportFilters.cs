@@ -3,7 +3,6 @@ using OBVATO.Core.Conflict;
 using OBVATO.Core.Conflict.BusinessTools;
 using OBVATO.Core.Conflict.DataObjects;
 using OBVATO.Core.Conflict.Filter;
-using OBVATO.Core.Conflict.Helpers;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Utilities.Extensions;
@@ -120,7 +119,7 @@ namespace OBVATO.Core.DataObjects
                 {
                     // This overload gets no exclusion lists, so ExcludeMatterIds and
                     // ExcludeClientIds play no part when syncing by actor.
-                    BTConflictSearch.SyncFiltersByActorId(context, ActorId, conflictRegistrationKey, searchWords, this, additionalCriteria, syncCriteriaWithSearchWordsOnly:true);
+                    BTConflictSearch.SyncFiltersByActorId(context, ActorId, conflictRegistrationKey, searchWords, this, additionalCriteria, syncWithSearchWordsOnly: true);
                 }
                 else
                 {

@@ -13,7 +13,7 @@ namespace OBVATO.Core.DataObjects
         /// Adds no state of its own; the attributes and context are passed unchanged to
         /// BaseReportItem.
         /// </summary>
-        public ConflictReportItem(DataAccess.JCAttributeCollection attributes, Context.Context context) : base(attributes, context)
+        public ConflictReportItem(DataAccess.JCAttributeCollection attributes, Context context) : base(attributes, context)
         {
         }
 

@@ -47,13 +47,13 @@ namespace OBVATO.Core.DataObjects
             Context,
             SearchNames,
             SearchString, 
-            GetSortDescriptor(sortDescriptions), 
+            GetSortDescriptor(sortDescriptions, true), 
             Filters,
             m_PresetCriteria,
-            count: count,
-            startRangeIndex: startIndex);
+            limit: count,
+            offset: startIndex);
             // A null result becomes an empty page so the grid never receives null.
-            return result ?? new List<ConflictReportItem>();
+            return (IList<ConflictReportItem>)result ?? new List<ConflictReportItem>();
         }
 
         /// <summary>

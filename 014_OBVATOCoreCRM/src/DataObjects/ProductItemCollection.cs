@@ -35,6 +35,14 @@ namespace OBVATO.Core.CRM.DataObjects
     }
 
     /// <summary>
+    /// The items of a product (not attached to its tracker), in the product's context.
+    /// </summary>
+    public ProductItemCollection(Product product) :
+      this(product, ProductItemAttributes.ProductId, false, product?.Context)
+    {
+    }
+
+    /// <summary>
     /// Only rows not flagged deleted are read; the parent type decides the extra filter.
     /// </summary>
     protected override QueryBuilder BuildDefaultLoadQuery()

@@ -20,7 +20,7 @@ namespace OBVATO.Core.DocGenerator
         /// Reads Library.json first and imports files only when its data import succeeded; a zip
         /// without that entry returns C_RETVAL_UNEXPECTED untouched.
         /// </summary>
-        public Status ImportLibrary(string zipname, Func<Library_2_0, Status> validation)
+        public Status ImportLibrary(string zipname, Func<Library_2_0, Status> validation = null)
         {
             var result = Status.C_RETVAL_UNEXPECTED;
             using (var zipFile = new Ionic.Zip.ZipFile(zipname, Encoding.UTF8))

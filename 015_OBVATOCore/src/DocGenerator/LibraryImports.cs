@@ -12,9 +12,12 @@ using OBVATO.Core.ModuleManagement;
 using OBVATO.Core.Serialization;
 using OBVATO.Core.Utils;
 using OBVATO.Utilities;
+using Logging = OBVATO.Utilities.Logging;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.DocGenerator
 {
+    using Licensing = OBVATO.Licensing;
 	 public class ReportLibraryImporter : LibraryImporter
 	 {
 		  ReportTemplateCollection m_ItemCollection = null;

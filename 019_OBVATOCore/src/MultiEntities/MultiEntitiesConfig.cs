@@ -36,6 +36,21 @@ namespace OBVATO.Core.MultiEntities
 
         public string CurrentInfraKey { get; set; }
 
+        /// <summary>
+        /// The folder of the entity templates' backups (one a template, by key).
+        /// </summary>
+        public string TemplateBackupDir { get; set; }
+
+        /// <summary>
+        /// The root folder of the entities' documents.
+        /// </summary>
+        public string DocumentsRoot { get; set; }
+
+        /// <summary>
+        /// The user name of the owner given to the JurisZone entities.
+        /// </summary>
+        public string JurisZoneOwnerUserName { get; set; }
+
         public List<EmailTemplate> EmailTemplates { get; set; } = new List<EmailTemplate>();
 
         /// <summary>

@@ -11,11 +11,11 @@ using OBVATO.Licensing;
 using System.Linq;
 using OBVATO.Utilities;
 using OBVATO.FileSharing.Client.WebFileSharing;
+using OBVATO.FileSharing.WebEntity;
 using System.ServiceModel.Channels;
 using System.Net;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
-using OBVATO.Core.Utilities;
 using System.Threading;
 
 namespace OBVATO.FileSharing.Client

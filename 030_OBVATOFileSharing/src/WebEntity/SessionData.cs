@@ -85,6 +85,16 @@ namespace OBVATO.FileSharing.WebEntity
         [System.Runtime.Serialization.DataMember(Name = "ShowTableOfContent")]
         public bool ShowTableOfContent { get; set; }
         /// <summary>
+        /// Login keys of the users allowed to see the file
+        /// </summary>
+        [System.Runtime.Serialization.DataMember(Name = "AllowedUsers")]
+        public string[] AllowedUsers { get; set; }
+        /// <summary>
+        /// Login keys of allowed users who are not notified of the upload
+        /// </summary>
+        [System.Runtime.Serialization.DataMember(Name = "ExcludedNotifyUsers")]
+        public string[] ExcludedNotifyUsers { get; set; }
+        /// <summary>
         /// Vdr files
         /// </summary>
         [System.Runtime.Serialization.DataMember(Name = "VDRContent")]

@@ -4,7 +4,6 @@ using OBVATO.Core;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataBinding;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.DataObjects.Filter;
 using OBVATO.Core.Hierarchy;
 using OBVATO.Core.Utils;
 using OBVATO.ImportExport.DataAccess;

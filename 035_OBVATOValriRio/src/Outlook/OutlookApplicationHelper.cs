@@ -290,7 +290,7 @@ namespace OBVATO.ValriRio.Outlook
         /// Exchange senders carry an internal address, so the primary SMTP address is looked up
         /// through the address book; other senders use the sender address with quotes removed.
         /// </summary>
-        public static String GetSenderSMTP(_MailItem mail)
+        public static String GetSenderSMTP(this _MailItem mail)
         {
             String emailAddress = "";
             try
@@ -335,7 +335,7 @@ namespace OBVATO.ValriRio.Outlook
         /// A recipient whose SMTP property cannot be read is left out, so the list may be shorter
         /// than Recipients.
         /// </summary>
-        public static List<String> GetRecipientsSMTP(_MailItem mail)
+        public static List<String> GetRecipientsSMTP(this _MailItem mail)
         {
             List<String> emailsAddress = new List<string>();
             try
@@ -361,7 +361,7 @@ namespace OBVATO.ValriRio.Outlook
         /// <summary>
         /// Returns the file names of real attachments and skips those embedded in the HTML body.
         /// </summary>
-        public static List<String> GetAttachementsName(_MailItem mail)
+        public static List<String> GetAttachementsName(this _MailItem mail)
         {
             var attachs = new List<String>();
             try

@@ -3,6 +3,7 @@ using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.ValriRio.Fields;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
+using OBVATO.Utilities.Logging;
 using Microsoft.Office.Interop.Word;
 using System;
 using System.Collections.Generic;

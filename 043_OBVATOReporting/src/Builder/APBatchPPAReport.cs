@@ -46,7 +46,7 @@ namespace OBVATO.Reporting.Builder
             crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransMode, SubLedgerTransactionMode.Undefined));
             crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Voided, null, Criterion.Operators.IsNotNull));
             // Sorting by id descending with MaxCount 1 selects only the newest matching batch.
-            ppaCol.SortDescriptor.Add(LedgerEntity.SubLedgerTransaction, TrackingAttributes.Id, SortOrder.Descending);
+            ppaCol.SortDescriptor.Add(LedgerEntity.SubLedgerTransaction, StandardAttributes.Id, SortOrder.Descending);
             ppaCol.MaxCount = 1;
             ppaCol.Load(crit);
 

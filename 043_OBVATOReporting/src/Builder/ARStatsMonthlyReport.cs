@@ -128,7 +128,7 @@ namespace OBVATO.Reporting.Builder
                 int count = 4995;
                 int offset = 0;
 
-                InvoicedActivityReport list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, Context, sortTimes, null, null, crit, null, count, offset);
+                Core.DataObjects.InvoicedActivityReport list = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, Context, sortTimes, null, null, crit, null, count, offset);
                 while (list.Count > 0)
                 {
                     foreach (InvoicedActivityReportItem time in list.Where(x => actorIds == null || actorIds.Contains(x.EmployeeId)))

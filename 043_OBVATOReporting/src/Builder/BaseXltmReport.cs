@@ -98,7 +98,7 @@ namespace OBVATO.Reporting.Builder
         }
         #endregion
 
-        protected string CopyExcelTemplateFile(IJCProgress progress)
+        protected string CopyExcelTemplateFile(IJCProgress progress = null)
         {
             if (progress != null)
             {

@@ -315,7 +315,7 @@ namespace OBVATO.Reporting.Builder
         /// Builds the matter detail sheet. The matter filter is built the same way as in
         /// PopulateF360MattersPreferencesSheet.
         /// </summary>
-        protected void PopulateF360MattersDetailSheet(ExcelFileCreator s, string sheetName, string tmpPath, bool? open)
+        protected void PopulateF360MattersDetailSheet(ExcelFileCreator s, string sheetName, string tmpPath, bool? open = null)
         {
             var crit = new OBVATO.Core.Filter.Criteria();
             AddMatterCriteria(crit, MatterEntity.Matter, OBVATO.Core.DataObjects.StandardAttributes.Matter_ClientId);

@@ -16,6 +16,7 @@ using OBVATO.SYRANOR.Access.Lists;
 using OBVATO.DataContracts;
 using OBVATO.MesuroMaitre.DataContracts;
 using OBVATO.Utilities;
+using OBVATO.Classes;
 using OBVATO.Utilities.Excel;
 using OBVATO.Utilities.Json;
 using OBVATO.Utilities.Logging;

@@ -65,7 +65,7 @@ namespace OBVATO.Reporting.Builder
 			// This is added with And last, so each row must meet the earlier conditions and also
 			// one of the two pricing branches.
 			crit.Add(compareExpression, Criteria.LogicalOperartors.And);
-			InvoicedActivityReport report = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, UnrestrictedContext, null, null, null, crit);
+			Core.DataObjects.InvoicedActivityReport report = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, UnrestrictedContext, null, null, null, crit);
 
 
 
@@ -204,7 +204,7 @@ namespace OBVATO.Reporting.Builder
 			excelCols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, (o) => o.OpenedByName);
 			excelCols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, (o) => o.ResponsibleName);
 			excelCols.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Normal, (o) => o.InvoiceNumber);
-			excelCols.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, (o) => o.InvoiceDate.ToLocalTime());
+			excelCols.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, (o) => o.InvoiceDate?.ToLocalTime());
 			excelCols.AddColumn(ColumnStrings.Col_MntInvoice, CellFormatting.Amount, (o) => o.InvoiceAmount);
 			excelCols.AddColumn(ColumnStrings.Col_PaiementDate, CellFormatting.Date, (o) => o.PaidDate?.ToLocalTime());
 			excelCols.AddColumn(ColumnStrings.Col_MntPaid, CellFormatting.Amount, (o) => o.PaidAmount);

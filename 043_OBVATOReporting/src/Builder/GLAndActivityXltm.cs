@@ -180,11 +180,11 @@ namespace OBVATO.Reporting.Builder
             sheetsAndPopulateFunc[c_Tab360DossierDetail] = (tab) => PopulateF360MattersDetailSheet(excelCreator, tab, tmpPath);
             // DetailO keeps only open matters and DetailF passes false. The bare Detail sheet uses
             // the method's default.
-            sheetsAndPopulateFunc[c_Tab360DossierDetailO] = (tab) => PopulateF360MattersDetailSheet(excelCreator, tab, tmpPath, onlyOpenMatters: true);
-            sheetsAndPopulateFunc[c_Tab360DossierDetailF] = (tab) => PopulateF360MattersDetailSheet(excelCreator, tab, tmpPath, onlyOpenMatters: false);
-            sheetsAndPopulateFunc[c_Tab360DossierPreferences] = (tab) => PopulateF360MattersPreferencesSheet(excelCreator, tab, tmpPath, onlyOpenMatters: true);
+            sheetsAndPopulateFunc[c_Tab360DossierDetailO] = (tab) => PopulateF360MattersDetailSheet(excelCreator, tab, tmpPath, open: true);
+            sheetsAndPopulateFunc[c_Tab360DossierDetailF] = (tab) => PopulateF360MattersDetailSheet(excelCreator, tab, tmpPath, open: false);
+            sheetsAndPopulateFunc[c_Tab360DossierPreferences] = (tab) => PopulateF360MattersPreferencesSheet(excelCreator, tab, tmpPath, open: true);
 
-            sheetsAndPopulateFunc[c_Tab360TECVariation] = (tab) => PopulateF360TECVariationSheet(excelCreator, tab, tmpPath, onlyOpenMatters: true);
+            sheetsAndPopulateFunc[c_Tab360TECVariation] = (tab) => PopulateF360TECVariationSheet(excelCreator, tab, tmpPath, open: true);
 
             sheetsAndPopulateFunc[c_Tab360Corpo] = (tab) => PopulateF360CorpoSheet(excelCreator, tab, tmpPath);
             sheetsAndPopulateFunc[c_Tab360Employee] = (tab) => PopulateF360EmployeesSheet(excelCreator, tab, tmpPath);

@@ -37,6 +37,29 @@ namespace OBVATO.Utilities.Excel
         }
 
         /// <summary>
+        /// The other names the report builders read the column's format under.
+        /// </summary>
+        public CellFormatting Formatting
+        {
+            get { return m_Format; }
+        }
+
+        public CellFormatting FormattingId
+        {
+            get { return m_Format; }
+        }
+
+        public CellFormatting Style
+        {
+            get { return m_Format; }
+        }
+
+        public CellFormatting DefaultCellFormatting
+        {
+            get { return m_Format; }
+        }
+
+        /// <summary>
         /// Null when the item has no value, or, with data conversion, when a text can't be read as
         /// the number the format asks for.
         /// </summary>

@@ -22,6 +22,11 @@ namespace OBVATO.Utilities.Extensions
         public static bool AmountIsZero(this decimal val1) => Math.Abs(val1) < c_ZeroLambda;
 
         public static bool AmountIsNotZero(this decimal val1) => !AmountIsZero(val1);
+
+        /// <summary>
+        /// A double amount (a price) is zero within the same half cent as a decimal one.
+        /// </summary>
+        public static bool AmountIsZero(this double val1) => Math.Abs(val1) < (double)c_ZeroLambda;
         
         /// <summary>
         /// The gap must exceed the tolerance, so this is never true for two amounts that

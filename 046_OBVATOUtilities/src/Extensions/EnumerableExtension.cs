@@ -62,5 +62,13 @@ namespace OBVATO.Utilities.Extensions
             return new ObservableItemCollection<T>(items);
         }
 
+        /// <summary>
+        /// True when the very instance item is in the list (reference identity, not Equals).
+        /// </summary>
+        public static bool ContainsReference<T>(this IEnumerable<T> source, object item)
+        {
+            return source.Any(x => ReferenceEquals(x, item));
+        }
+
     }
 }

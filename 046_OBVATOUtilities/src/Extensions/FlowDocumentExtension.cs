@@ -26,5 +26,13 @@ namespace OBVATO.Utilities.Extensions
             }
             return flow;
         }
+
+        /// <summary>
+        /// The XAML of the document (FlowDocumentHelper.GetXaml), the text ToFlowDocument reads back.
+        /// </summary>
+        public static string GetXaml(this FlowDocument flow)
+        {
+            return OBVATO.Utilities.Helpers.FlowDocumentHelper.GetXaml(flow);
+        }
     }
 }

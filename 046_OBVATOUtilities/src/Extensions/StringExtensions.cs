@@ -38,6 +38,43 @@ namespace OBVATO.Utilities.Extensions
         }
 
         /// <summary>
+        /// True when the text is a whole number (as int.TryParse reads it).
+        /// </summary>
+        public static bool IsInteger(this string value)
+        {
+            int result;
+            return int.TryParse(value, out result);
+        }
+
+        /// <summary>
+        /// The first of value and others that is neither null nor empty; when all are, the last one.
+        /// </summary>
+        public static string Coalesce(this string value, params string[] others)
+        {
+            if (!string.IsNullOrEmpty(value) || others == null || others.Length == 0)
+            {
+                return value;
+            }
+            return others.FirstOrDefault(x => !string.IsNullOrEmpty(x)) ?? others[others.Length - 1];
+        }
+
+        /// <summary>
+        /// The text with each of oldValues replaced by newValue, in their order.
+        /// </summary>
+        public static string Replace(this string text, string[] oldValues, string newValue)
+        {
+            if (text == null || oldValues == null)
+            {
+                return text;
+            }
+            foreach (string oldValue in oldValues.Where(x => !string.IsNullOrEmpty(x)))
+            {
+                text = text.Replace(oldValue, newValue);
+            }
+            return text;
+        }
+
+        /// <summary>
         /// The text without its accents: "Éléonore" gives "Eleonore".
         /// </summary>
         public static string RemoveDiatrics(this string value)
@@ -58,9 +95,10 @@ namespace OBVATO.Utilities.Extensions
         }
 
         /// <summary>
-        /// Each line break (CR LF, LF or CR) replaced by the given text.
+        /// Each line break (CR LF, LF or CR) replaced by the given text (a space by default, as
+        /// the callers that join lines pass).
         /// </summary>
-        public static string RemoveNewLine(this string value, string replacement)
+        public static string RemoveNewLine(this string value, string replacement = " ")
         {
             if (value == null)
             {

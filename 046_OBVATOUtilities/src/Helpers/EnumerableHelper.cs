@@ -29,7 +29,7 @@ namespace  OBVATO.Utilities.Helpers
             }
         }
 
-        public static IEnumerable<T> Paginate<T>(long count, Func<uint, uint, IEnumerable<T>> GetRange, uint pageSize = 1000)
+        public static IEnumerable<T> Paginate<T>(this long count, Func<uint, uint, IEnumerable<T>> GetRange, uint pageSize = 1000)
         {
             int pagingIteration = (int)(count / pageSize) + 1;
             for (uint i = 0; i < pagingIteration; i++)

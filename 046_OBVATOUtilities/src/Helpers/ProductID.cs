@@ -15,7 +15,7 @@ namespace OBVATO.Utilities.Helpers
         /// <summary>
         /// Product enumeration
         /// </summary>
-        public enum Product { JE = 0, Chrono = 1, JCBeta = 2, AlvoBex = 3, JE_9_0 = 4, undefined = 5 };
+        public enum Product { JE = 0, Chrono = 1, JCBeta = 2, AlvoBex = 3, JE_9_0 = 4, undefined = 5, JuriAgenda = 6, Bareau = 7, Quebec = 8 };
 
         /// <summary>
         /// Dictionnary holding products: Value =>  first: product resource name, second: product domain, third: product registry key name

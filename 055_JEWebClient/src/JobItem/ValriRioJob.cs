@@ -23,6 +23,7 @@ using OBVATO.Utilities.Helpers;
 using AlvoBex.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ExcelApplicationHelper = OBVATO.ValriRio.Excel.ExcelApplicationHelper;
 
 
 namespace JEWebClient.JobItem

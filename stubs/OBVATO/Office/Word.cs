@@ -86,6 +86,7 @@ namespace Microsoft.Office.Interop.Word
     {
         WdViewType Type { get; set; }
         WdSpecialPane SeekView { get; set; }
+        bool ShowAll { get; set; }
     }
 
     [ComImport, Guid("bbead949-5a12-55b5-85fe-94e60196fc2b"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
@@ -130,6 +131,13 @@ namespace Microsoft.Office.Interop.Word
         float SpaceAfter { get; set; }
         float SpaceBefore { get; set; }
         WdParagraphAlignment Alignment { get; set; }
+        TabStops TabStops { get; }
+    }
+
+    [ComImport, Guid("ecd969fd-d72e-429d-a39e-e2664146de65"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface TabStops
+    {
+        void ClearAll();
     }
 
     [ComImport, Guid("f72928c2-be74-56aa-9361-3c71fe2fab71"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
@@ -305,6 +313,7 @@ namespace Microsoft.Office.Interop.Word
         IEnumerator GetEnumerator();
         int Count { get; }
         Row this[int Index] { get; }
+        float LeftIndent { get; set; }
     }
 
     [ComImport, Guid("9a7d97c2-9b45-5392-9d5c-3a2767cbdfeb"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]

@@ -2,6 +2,7 @@ using System;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.Corporate.DataObjects
 {
@@ -22,7 +23,7 @@ namespace OBVATO.Core.Corporate.DataObjects
 
         protected override IBusinessObjectCreator<Administrator> InstanceCreator
         {
-            get { return AdministratorCreator.Instance; }
+            get { return Singleton<AdministratorCreator>.Instance; }
         }
 
         protected override void InitializeInstance(Administrator instance)
@@ -40,24 +41,6 @@ namespace OBVATO.Core.Corporate.DataObjects
         internal override DataAccessBase CreateDAInstance()
         {
             return new DADirector(Context.Storage);
-        }
-
-        private class AdministratorCreator : IBusinessObjectCreator<Administrator>
-        {
-            internal static readonly AdministratorCreator Instance = new AdministratorCreator();
-
-            public Administrator Create(int id, Context context)
-            {
-                JCAttributeCollection attributes = new JCAttributeCollection();
-                attributes[StandardAttributes.Id] = id;
-                Administrator item = new Administrator(attributes, context);
-                return item.Load() == Status.Success ? item : null;
-            }
-
-            public Administrator Create(JCAttributeCollection attributes, Context context)
-            {
-                return new Administrator(attributes, context);
-            }
         }
     }
 }

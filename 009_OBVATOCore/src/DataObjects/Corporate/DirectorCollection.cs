@@ -2,6 +2,7 @@ using System;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.Corporate.DataObjects
 {
@@ -22,7 +23,7 @@ namespace OBVATO.Core.Corporate.DataObjects
 
         protected override IBusinessObjectCreator<Director> InstanceCreator
         {
-            get { return DirectorCreator.Instance; }
+            get { return Singleton<DirectorCreator>.Instance; }
         }
 
         protected override void InitializeInstance(Director instance)
@@ -40,24 +41,6 @@ namespace OBVATO.Core.Corporate.DataObjects
         internal override DataAccessBase CreateDAInstance()
         {
             return new DADirector(Context.Storage);
-        }
-
-        private class DirectorCreator : IBusinessObjectCreator<Director>
-        {
-            internal static readonly DirectorCreator Instance = new DirectorCreator();
-
-            public Director Create(int id, Context context)
-            {
-                JCAttributeCollection attributes = new JCAttributeCollection();
-                attributes[StandardAttributes.Id] = id;
-                Director item = new Director(attributes, context);
-                return item.Load() == Status.Success ? item : null;
-            }
-
-            public Director Create(JCAttributeCollection attributes, Context context)
-            {
-                return new Director(attributes, context);
-            }
         }
     }
 }

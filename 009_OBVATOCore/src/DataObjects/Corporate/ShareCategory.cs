@@ -439,6 +439,11 @@ namespace OBVATO.Core.Corporate.DataObjects
         }
 
         /// <summary>
+        /// The totals read for the category (ShareCategoryCollection.AssignAggregates); null when not read.
+        /// </summary>
+        public ShareCategoryAggregate Aggregate { get; set; }
+
+        /// <summary>
         /// The number of shares that the shareholders hold.
         /// </summary>
         public decimal SharesIssued

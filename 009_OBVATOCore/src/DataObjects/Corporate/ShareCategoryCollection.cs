@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
@@ -33,6 +34,31 @@ namespace OBVATO.Core.Corporate.DataObjects
         internal override DataAccessBase CreateDAInstance()
         {
             return new DAShareCategory(Context.Storage);
+        }
+
+        /// <summary>
+        /// Reads the totals of each saved share category of the collection (one query a category);
+        /// a category whose totals cannot be read is left out.
+        /// </summary>
+        public ShareCategoryAggregateCollection LoadAggregates()
+        {
+            ShareCategoryAggregateCollection aggregates = new ShareCategoryAggregateCollection();
+            foreach (ShareCategory category in this.Where(x => !x.IsNew))
+            {
+                ShareCategoryAggregate aggregate = new ShareCategoryAggregate(Context);
+                if (aggregate.Load(category.Id) == Status.Success)
+                    aggregates.Add(aggregate);
+            }
+            return aggregates;
+        }
+
+        /// <summary>
+        /// Gives each share category its totals (null for one that has none in the list).
+        /// </summary>
+        public void AssignAggregates(ShareCategoryAggregateCollection aggregates)
+        {
+            foreach (ShareCategory category in this)
+                category.Aggregate = aggregates?.Get(category.Id);
         }
     }
 }

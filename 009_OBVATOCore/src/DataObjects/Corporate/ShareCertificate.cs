@@ -126,5 +126,20 @@ namespace OBVATO.Core.Corporate.DataObjects
                 return issued - CertificateOperationsFromCertificate.Where(x => !x.IsDeleted).Sum(x => x.Quantity);
             }
         }
+
+        /// <summary>
+        /// The shares of the certificate still held at that date: none before the transaction that
+        /// issued it, then the quantity issued less what the operations of the transactions up to
+        /// that date have taken.
+        /// </summary>
+        public decimal getBalanceByDate(DateTime date)
+        {
+            if (IssuedFrom == null || (IssuedFrom.Date.HasValue && IssuedFrom.Date.Value.Date > date.Date))
+                return 0;
+
+            return IssuedFrom.CreditedQuantity - CertificateOperationsFromCertificate
+                .Where(x => !x.IsDeleted && x.Transaction != null && (!x.Transaction.Date.HasValue || x.Transaction.Date.Value.Date <= date.Date))
+                .Sum(x => x.Quantity);
+        }
     }
 }

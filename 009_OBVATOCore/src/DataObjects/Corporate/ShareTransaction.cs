@@ -316,16 +316,45 @@ namespace OBVATO.Core.Corporate.DataObjects
             set { SetAttribute(ShareTransactionAttributes.DebitedQuantity, value); }
         }
 
-        public decimal ConsiderationPerShare
+        /// <summary>
+        /// Null when no consideration was given.
+        /// </summary>
+        public decimal? ConsiderationPerShare
         {
-            get { return ToDecimal(ShareTransactionAttributes.ConsiderationPerShare); }
+            get { return ToNullableDecimal(ShareTransactionAttributes.ConsiderationPerShare); }
             set { SetAttribute(ShareTransactionAttributes.ConsiderationPerShare, value); }
         }
 
-        public decimal TotalConsideration
+        /// <summary>
+        /// Null when no consideration was given.
+        /// </summary>
+        public decimal? TotalConsideration
         {
-            get { return ToDecimal(ShareTransactionAttributes.TotalConsideration); }
+            get { return ToNullableDecimal(ShareTransactionAttributes.TotalConsideration); }
             set { SetAttribute(ShareTransactionAttributes.TotalConsideration, value); }
+        }
+
+        /// <summary>
+        /// The ratio of a split or reverse split (new shares for old ones), kept as its decimal value
+        /// (the ratio column is numeric) and read back as a fraction (up to 9 decimals).
+        /// </summary>
+        public Fraction Ratio
+        {
+            get
+            {
+                object value = Attributes[ShareTransactionAttributes.Ratio];
+                if (value == null || value is DBNull)
+                    return null;
+                decimal ratio = Convert.ToDecimal(value);
+                long denominator = 1;
+                while (ratio != Math.Truncate(ratio) && denominator < 1000000000)
+                {
+                    ratio *= 10;
+                    denominator *= 10;
+                }
+                return new Fraction((long)Math.Round(ratio), denominator);
+            }
+            set { SetAttribute(ShareTransactionAttributes.Ratio, value == null ? (object)null : (decimal)value.Numerator / value.Denominator); }
         }
 
         public decimal TotalPaid
@@ -419,6 +448,14 @@ namespace OBVATO.Core.Corporate.DataObjects
                 details.Items = value;
                 WriteDetails(details);
             }
+        }
+
+        private decimal? ToNullableDecimal(Enum attribute)
+        {
+            object value = Attributes[attribute];
+            if (value == null || value is DBNull)
+                return null;
+            return Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private decimal ToDecimal(Enum attribute)

@@ -4,7 +4,7 @@ using OBVATO.Utilities;
 
 namespace OBVATO.Core.Corporate.DataObjects
 {
-    public class ShareTransactionCreator : Singleton<ShareTransactionCreator>, IBusinessObjectCreator<ShareTransaction>
+    public class ShareTransactionCreator : Singleton<ShareTransactionCreator>, IBusinessObjectCreator<ShareTransaction>, IBusinessObjectCreator
     {
         /// <summary>
         /// The object read by id; null when it cannot be read.
@@ -18,6 +18,16 @@ namespace OBVATO.Core.Corporate.DataObjects
         public ShareTransaction Create(JCAttributeCollection attributes, Context context)
         {
             return new ShareTransaction(attributes, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(int id, Context context)
+        {
+            return Create(id, context);
+        }
+
+        BusinessObject IBusinessObjectCreator.Create(JCAttributeCollection attributes, Context context)
+        {
+            return Create(attributes, context);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.Corporate.DataObjects
 {
@@ -18,7 +19,7 @@ namespace OBVATO.Core.Corporate.DataObjects
 
         protected override IBusinessObjectCreator<Shareholder> InstanceCreator
         {
-            get { return ShareholderCreator.Instance; }
+            get { return Singleton<ShareholderCreator>.Instance; }
         }
 
         protected override void InitializeInstance(Shareholder instance)
@@ -30,24 +31,6 @@ namespace OBVATO.Core.Corporate.DataObjects
         internal override DataAccessBase CreateDAInstance()
         {
             return new DAShareholder(Context.Storage);
-        }
-
-        private class ShareholderCreator : IBusinessObjectCreator<Shareholder>
-        {
-            internal static readonly ShareholderCreator Instance = new ShareholderCreator();
-
-            public Shareholder Create(int id, Context context)
-            {
-                JCAttributeCollection attributes = new JCAttributeCollection();
-                attributes[StandardAttributes.Id] = id;
-                Shareholder item = new Shareholder(attributes, context);
-                return item.Load() == Status.Success ? item : null;
-            }
-
-            public Shareholder Create(JCAttributeCollection attributes, Context context)
-            {
-                return new Shareholder(attributes, context);
-            }
         }
     }
 }

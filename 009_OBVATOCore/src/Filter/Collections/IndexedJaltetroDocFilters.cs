@@ -27,10 +27,10 @@ namespace OBVATO.Core.DataObjects
         public override IEnumerable<IFilter> GetAllFilters(bool loadItems = false)
         {
             var filters = new List<IFilter>();
-            filters.Add(new DateRangeFilter("Date", c_FileDateKey, IndexedJaltetroEntity.IndexedJaltetroDoc, IndexedJaltetroDocAttributes.FileDate));
-            filters.Add(new DateRangeFilter(CoreStrings.TxtEventDate, c_UserDateKey, IndexedJaltetroEntity.IndexedJaltetroDoc, IndexedJaltetroDocAttributes.UserDefinedDate));
-            filters.Add(CreateYesNoFilter(CoreStrings.LockedByTitle, c_CheckedOutKey, IndexedJaltetroEntity.IndexedJaltetroDoc, IndexedJaltetroDocAttributes.IsCheckedout, loadItems));
-            filters.AddRange(BTFilter.CreateAllClassificationFilters(new[] { ClassIds.Get(typeof(JaltetroDoc)) }, IndexedJaltetroEntity.IndexedJaltetroDoc, IndexedJaltetroDocAttributes.ClassificationItemIds, IndexedJaltetroDocAttributes.ClassificationDefIds, Context, loadItems));
+            filters.Add(new DateRangeFilter("Date", c_FileDateKey, IndexedJaltetroEntity.Doc, IndexedJaltetroDocAttributes.FileDate));
+            filters.Add(new DateRangeFilter(CoreStrings.TxtEventDate, c_UserDateKey, IndexedJaltetroEntity.Doc, IndexedJaltetroDocAttributes.UserDefinedDate));
+            filters.Add(CreateYesNoFilter(CoreStrings.LockedByTitle, c_CheckedOutKey, IndexedJaltetroEntity.Doc, IndexedJaltetroDocAttributes.IsCheckedout, loadItems));
+            filters.AddRange(BTFilter.CreateAllClassificationFilters(new[] { ClassIds.Get(typeof(JaltetroDoc)) }, IndexedJaltetroEntity.Doc, IndexedJaltetroDocAttributes.ClassificationItemIds, IndexedJaltetroDocAttributes.ClassificationDefIds, Context, loadItems));
             return filters;
         }
     }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
+using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.Filter;
 
 namespace OBVATO.Core.DataObjects

@@ -48,15 +48,15 @@ namespace OBVATO.JaltetroBucket
             {
                 if (bucketDef == null) return null;
 
-                if (!m_Creators.ContainsKey(bucketDef.TypeName))
+                if (!m_Creators.ContainsKey(bucketDef.MetaDataType))
                 {
-                    methodLogger.Error("There is no bucket factory that matches definition of type {0}!", bucketDef.TypeName);
+                    methodLogger.Error("There is no bucket factory that matches definition of type {0}!", bucketDef.MetaDataType);
                     return null;
                 }
             }
             // The factory runs after the method logger has been disposed, so its work falls
             // outside the logged scope.
-            return m_Creators[bucketDef.TypeName](bucketDef);
+            return m_Creators[bucketDef.MetaDataType](bucketDef);
         }
         #endregion
 

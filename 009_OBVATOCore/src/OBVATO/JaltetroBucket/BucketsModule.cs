@@ -2,7 +2,6 @@ using Alphaleonis.Win32.Filesystem;
 using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.EventManager;
 using OBVATO.Core.Interface;
 using OBVATO.Core.SearchProvider.Filter;
 using OBVATO.Core.SearchProvider.ResultHandler;
@@ -208,7 +207,7 @@ namespace OBVATO.JaltetroBucket
             if (jaltetroDocVersion != null)
             {
                 jaltetroDocVersion.BucketKey = destinationBucket.Key;
-                if (jaltetroDocVersion.Save() != Result.OK)
+                if (jaltetroDocVersion.Save() != Status.Success)
                 {
                     Log.Error("Unable to save JaltetroDocVersion {0} after transfer from bucket {1} to {2}.", relativeFileName, sourceBucket.Key, destinationBucket.Key);
                     destinationBucket.Delete(relativeFileName);
@@ -218,7 +217,7 @@ namespace OBVATO.JaltetroBucket
             else
             {
                 jaltetroDoc.BucketKey = destinationBucket.Key;
-                if (jaltetroDoc.Save() != Result.OK)
+                if (jaltetroDoc.Save() != Status.Success)
                 {
                     Log.Error("Unable to save JaltetroDoc {0} after transfer from bucket {1} to {2}.", relativeFileName, sourceBucket.Key, destinationBucket.Key);
                     destinationBucket.Delete(relativeFileName);
@@ -270,7 +269,7 @@ namespace OBVATO.JaltetroBucket
         {
             string jcDocumentPath = JCPathHelper.GetJcDocumentPathFromContext(Context);
             // Only the last folder name of the document path is kept as the relative root.
-            return Path.GetRelativePath(Path.GetDirectoryName(jcDocumentPath), jcDocumentPath);
+            return Path.GetFileName(jcDocumentPath);
         }
 
         public IBucket GetBucket(JaltetroDoc jaltetroDoc, JaltetroDocVersion version = null)

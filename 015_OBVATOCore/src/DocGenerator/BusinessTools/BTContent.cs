@@ -19,10 +19,8 @@ using OBVATO.Core.DocGenerator.DataAccess;
 
 using OBVATO.Core.Export;
 using OBVATO.Core.Step;
-using OBVATO.Core.Predicate;
 using OBVATO.Core.Evaluation;
 using OBVATO.Core.Sequence;
-using OBVATO.Core.Logger;
 using OBVATO.Core.DataInterfaces;
 using OBVATO.Core.DocGenerator.DataInterfaces;
 

@@ -11,14 +11,11 @@ using ezLivre.DataAccess;
 using OBVATO.Core.Report;
 using Ionic.Zip;
 using OBVATO.Core.DocGenerator.Classes;
-using OBVATO.Core.Classes;
-using OBVATO.Core.Logger;
     
     
     
 using OBVATO.Core.Export;
 using OBVATO.Core.Step;
-using OBVATO.Core.Predicate;
 using OBVATO.Core.Evaluation;
 using OBVATO.Core.Sequence;
 

@@ -8,6 +8,7 @@ using OBVATO.Core.Types;
 using OBVATO.Core.Utils;
 using OBVATO.Utilities;
 using OBVATO.Core.DocGenerator.DataAccess;
+using OBVATO.Core.DataAccess;
 using System;
 using System.IO;
 

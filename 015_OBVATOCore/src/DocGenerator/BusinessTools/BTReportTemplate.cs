@@ -1,7 +1,6 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataAccess;
 using OBVATO.Core.DocGenerator.DataObjects;
-using OBVATO.Core.Logging;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Utils;
 using OBVATO.Utilities;
@@ -204,11 +203,11 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
             return filter;
         }
 
-        public static DataObjects.Status CreateReport(out ReportTemplate reportTemplate, Context context, string fileName, Stream stream)
+        public static Core.DataObjects.Status CreateReport(out ReportTemplate reportTemplate, Context context, string fileName, Stream stream)
         {
             reportTemplate = null;
             ReportTemplate template = null;
-            DataObjects.Status status = DataObjects.Status.Ok;
+            Core.DataObjects.Status status = Core.DataObjects.Status.Ok;
             ReportTemplateCollection templates = new ReportTemplateCollection(context);
 
             string fileExt = Path.GetExtension(fileName);
@@ -241,13 +240,13 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
                 {
                     // A failed load is treated the same as no match, so a new record is created in
                     // both cases.
-                    if (templates.Load(filter) != DataObjects.Status.Ok || templates.Count == 0)
+                    if (templates.Load(filter) != Core.DataObjects.Status.Ok || templates.Count == 0)
                     {
                         template = new ReportTemplate(context);
                         template.Filename = fileName;
                         template.LibraryName = "";
                         template.Version = new System.Version(1, 0);
-                        template.Name = Singleton<DataObjects.LocalizableStringManager>.Instance.CreateLocalisableString("report_template_name", fileName, null, context, false);
+                        template.Name = Singleton<Core.DataObjects.LocalizableStringManager>.Instance.CreateLocalisableString("report_template_name", fileName, null, context, false);
                         template.SystemId = systemId;
                         status = template.Save();
                     }
@@ -260,7 +259,7 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
                     }
                 }
 
-                if (status == DataObjects.Status.Ok)
+                if (status == Core.DataObjects.Status.Ok)
                 {
                     string jcSrvPathFromContext = JCPathHelper.GetJcSrvPathFromContext(context, JCPathHelper.c_ReportModele);
                     string reportTemplatePath = Path.Combine(jcSrvPathFromContext, fileName);
@@ -347,7 +346,7 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
             return sections;
         }
 
-        public static ReportTemplate GetReportTemplate(DataObjects.LocalizableString legalSystem, DataObjects.LocalizableString legalForm, int systemId, DataObjects.Context context, string titleSystemText = null)
+        public static ReportTemplate GetReportTemplate(Core.DataObjects.LocalizableString legalSystem, Core.DataObjects.LocalizableString legalForm, int systemId, Core.DataObjects.Context context, string titleSystemText = null)
         {
             if (legalSystem == null)
             {
@@ -372,7 +371,7 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
             return GetReportTemplate(legalSystemBo, legalForm, systemId, templates, titleSystemText);
         }
 
-        public static ReportTemplate GetReportTemplate(CorpoLegalSystem legalSystem, DataObjects.LocalizableString legalForm, int systemId, ReportTemplateCollection existingTemplates, string titleSystemText = null)
+        public static ReportTemplate GetReportTemplate(CorpoLegalSystem legalSystem, Core.DataObjects.LocalizableString legalForm, int systemId, ReportTemplateCollection existingTemplates, string titleSystemText = null)
         {
             var templates = GetReportTemplates(legalSystem, legalForm, systemId, existingTemplates);
 
@@ -386,7 +385,7 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
         /// ("CODE_PAYS") and division ("CODE_PROVINCE") custom params. Steps run from most to least
         /// specific, and the first non-empty step wins. Returns null when no template has systemId.
         /// </summary>
-        public static IEnumerable<ReportTemplate> GetReportTemplates(CorpoLegalSystem legalSystem, DataObjects.LocalizableString legalForm, int systemId, ReportTemplateCollection existingTemplates)
+        public static IEnumerable<ReportTemplate> GetReportTemplates(CorpoLegalSystem legalSystem, Core.DataObjects.LocalizableString legalForm, int systemId, ReportTemplateCollection existingTemplates)
         {
             var matches = new List<ReportTemplate>();
             // The legal form is compared by its "sys" value. With no legal form, the empty string

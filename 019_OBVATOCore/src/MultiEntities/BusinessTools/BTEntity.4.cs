@@ -625,7 +625,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
             {
                 ScheduledUpdateCollection updates = new ScheduledUpdateCollection(context);
                 Criteria filter = new Criteria();
-                filter.Add(new Criterion(MultiEntitiesEnum.ScheduledUpdate, ScheduledUpdateAttributes.UpdateState, new int[] { (int)UpdateState.NotStarted, (int)UpdateState.Ready, (int)UpdateState.Launched }, Criterion.Operators.In));
+                filter.Add(new Criterion(MultiEntitiesEnum.ScheduledUpdate, ScheduledUpdateAttributes.UpdateState, new int[] { (int)UpdateStates.Scheduled, (int)UpdateStates.JobAdded, (int)UpdateStates.Updating }, Criterion.Operators.In));
                 filter.Add(new Criterion(MultiEntitiesEnum.ScheduledUpdate, ScheduledUpdateAttributes.EntityKey, entityKey));
                 updates.SortDescriptor.Add(MultiEntitiesEnum.ScheduledUpdate, StandardAttributes.Id);
                 Status stat = updates.Load(filter, 0, 0);

@@ -52,11 +52,6 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 		private static Logger m_logger;
 		#endregion
         #region accessors
-		/// <summary>
-		/// The logger is created lazily. Two threads may both create one, and the last assignment
-		/// wins.
-		/// </summary>
-		private static Logger Log => BusinessTools.BTEntity.m_logger ?? (BusinessTools.BTEntity.m_logger = LogManager.GetLoggerFor(MethodBase.GetCurrentMethod().DeclaringType));
 		#endregion
         #region methods
 

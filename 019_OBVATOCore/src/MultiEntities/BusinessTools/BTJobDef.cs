@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Activity = OBVATO.Core.DataObjects.Activity;
 using System.Linq;
 using System.Text;
 

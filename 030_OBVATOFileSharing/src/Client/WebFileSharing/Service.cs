@@ -1,3 +1,5 @@
+using OBVATO.FileSharing.WebEntity;
+
 namespace OBVATO.FileSharing.Client.WebFileSharing
 {
     using System;

@@ -46,7 +46,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
 
         public AddinWebSession GetOutlookExplorerSession()
         {
-            using (new LoggerHelper.CreateMethodLogger(Log, "GetOutlookExplorerSession"))
+            using (LoggerHelper.CreateMethodLogger(Log, "GetOutlookExplorerSession"))
             {
                 if (m_ExplorerSession == null)
                     m_ExplorerSession = WebOutlookAddinHelper.CreateExplorerSource();
@@ -56,7 +56,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
 
         public bool TryAutoLogin()
         {
-            using (new LoggerHelper.CreateMethodLogger(Log, "TryAutoLogin"))
+            using (LoggerHelper.CreateMethodLogger(Log, "TryAutoLogin"))
             {
                 var session = WebOutlookAddinHelper.GetOutlookExplorerSession();
                 // Without a stored explorer session a new, unconnected one is used only to try
@@ -78,7 +78,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
 
         public override void SelectEntity()
         {
-            using (var log = new LoggerHelper.CreateMethodLogger(Log, "SelectEntity"))
+            using (var log = LoggerHelper.CreateMethodLogger(Log, "SelectEntity"))
             {
                 AddinWebSession session = null;
                 MailItem mail = null;
@@ -120,7 +120,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
 
         public override void SelectMatter()
         {
-            using (new LoggerHelper.CreateMethodLogger(Log, "SelectMatter"))
+            using (LoggerHelper.CreateMethodLogger(Log, "SelectMatter"))
             {
                 AddinWebSession session = null;
                 MailItem mail = null;
@@ -200,7 +200,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
 
         public void SaveAs(MailItem mail, ReportItem report)
         {
-            using (var log = new LoggerHelper.CreateMethodLogger(Log, "SaveAs"))
+            using (var log = LoggerHelper.CreateMethodLogger(Log, "SaveAs"))
             {
 
                 AddinWebSession session = GetOutlookEmailModel(mail, report, true, true);
@@ -365,7 +365,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
             }
 
 
-            using (var log = new LoggerHelper.CreateMethodLogger(Log, "SaveAs"))
+            using (var log = LoggerHelper.CreateMethodLogger(Log, "SaveAs"))
             {
                 AddinWebSession session = GetOutlookExplorerModel(true, true);
 
@@ -456,7 +456,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
         public void SendAndSave(bool notify = false)
         {
 
-            using (var log = new LoggerHelper.CreateMethodLogger(Log, "SaveAs"))
+            using (var log = LoggerHelper.CreateMethodLogger(Log, "SaveAs"))
             {
                 var mail = Globals.ThisAddIn.Application.ActiveInspector().CurrentItem as MailItem;
                 var report = Globals.ThisAddIn.Application.ActiveInspector().CurrentItem as ReportItem;
@@ -588,7 +588,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
 
         public void AttachFiles()
         {
-            using (var log = new LoggerHelper.CreateMethodLogger(Log, "AttachFiles"))
+            using (var log = LoggerHelper.CreateMethodLogger(Log, "AttachFiles"))
             {
                 var mail = Globals.ThisAddIn.Application.ActiveInspector().CurrentItem as MailItem;
                 var anItem = Globals.ThisAddIn.Application.ActiveInspector().CurrentItem;
@@ -827,7 +827,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
         public AddinWebSession GetOutlookExplorerModel(bool needconnected = false, bool needMatter = false)
         {
             AddinWebSession model = null;
-            using (new LoggerHelper.CreateMethodLogger(Log, "GetOutlookEmailModel"))
+            using (LoggerHelper.CreateMethodLogger(Log, "GetOutlookEmailModel"))
             {
                 try
                 {
@@ -849,7 +849,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
         {
 
             AddinWebSession model = null;
-            using (new LoggerHelper.CreateMethodLogger(Log, "GetOutlookEmailModel"))
+            using (LoggerHelper.CreateMethodLogger(Log, "GetOutlookEmailModel"))
             {
                 try
                 {
@@ -878,7 +878,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
 
         private AddinWebSession GetOutlookModel(AddinWebSession model, MailItem mail = null, bool needconnected = false, bool needMatter = false)
         {
-            using (new LoggerHelper.CreateMethodLogger(Log, "GetOutlookModel"))
+            using (LoggerHelper.CreateMethodLogger(Log, "GetOutlookModel"))
             {
                 try
                 {
@@ -951,7 +951,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
         public void CompleteDoc()
         {
 
-            using (new LoggerHelper.CreateMethodLogger(Log, "CompleteDoc"))
+            using (LoggerHelper.CreateMethodLogger(Log, "CompleteDoc"))
             {
                 var mail = Globals.ThisAddIn.Application.ActiveInspector().CurrentItem as MailItem;
                 var session = GetOutlookEmailModel(mail, null, true);
@@ -982,7 +982,7 @@ namespace OBVATO.Office.AddIn.Outlook.Web
         public void CancelDoc()
         {
 
-            using (new LoggerHelper.CreateMethodLogger(Log, "CancelDoc"))
+            using (LoggerHelper.CreateMethodLogger(Log, "CancelDoc"))
             {
                 var mail = Globals.ThisAddIn.Application.ActiveInspector().CurrentItem as MailItem;
                 try

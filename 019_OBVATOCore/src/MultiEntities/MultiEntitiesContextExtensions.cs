@@ -3,7 +3,7 @@ using OBVATO.Core.Filter;
 
 namespace OBVATO.Core.MultiEntities
 {
-    public static class MultiEntitiesConfigExtensions
+    public static class MultiEntitiesContextExtensions
     {
         /// <summary>
         /// The multi-entities configuration the context carries; null outside a multi-entities

@@ -1,0 +1,15 @@
+using OBVATO.Core.UI;
+
+namespace OBVATO.Business.UI
+{
+	/// <summary>
+	/// The fields of JCESCOntarioIncoWizardModel (its DataContext), one a line.
+	/// </summary>
+	public partial class JCNUANSReportsControl : JCCoreControl
+	{
+		public JCNUANSReportsControl()
+		{
+			InitializeComponent();
+		}
+	}
+}

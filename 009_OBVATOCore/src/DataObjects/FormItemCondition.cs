@@ -1,0 +1,66 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// A condition of a question (FormItemId): it is asked when the question ParentFormItemId was
+    /// given the answer Answer.
+    /// </summary>
+    public class FormItemCondition : BusinessObject
+    {
+        private LazyBusinessObject<FormItem> m_FormItem;
+
+        public FormItemCondition(Context context = null) : base(context)
+        {
+        }
+
+        public FormItemCondition(int internalId, Context context = null) : base(internalId, context)
+        {
+        }
+
+        public FormItemCondition(JCAttributeCollection attributes, Context context = null) : base(attributes, context)
+        {
+        }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+            m_FormItem = new LazyBusinessObject<FormItem>(Singleton<FormItemCreator>.Instance, this, FormItemConditionAttributes.FormItemId, false, Context);
+        }
+
+        internal override DataAccessBase GetDAInstance()
+        {
+            return new DAFormItemCondition(Context.Storage);
+        }
+
+        #region Properties
+
+        public int FormItemId
+        {
+            get { return Attributes[FormItemConditionAttributes.FormItemId].CastTo<int>(); }
+            set { SetAttribute(FormItemConditionAttributes.FormItemId, value); }
+        }
+
+        public FormItem FormItem
+        {
+            get { return m_FormItem.Value; }
+            set { SetObjectProperty(nameof(FormItem), m_FormItem, value); }
+        }
+
+        public int ParentFormItemId
+        {
+            get { return Attributes[FormItemConditionAttributes.ParentFormItemId].CastTo<int>(); }
+            set { SetAttribute(FormItemConditionAttributes.ParentFormItemId, value); }
+        }
+
+        public string Answer
+        {
+            get { return Attributes[FormItemConditionAttributes.Answer] as string; }
+            set { SetAttribute(FormItemConditionAttributes.Answer, value); }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,22 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+
+namespace OBVATO.Core.DocGenerator.DataAccess
+{
+    /// <summary>
+    /// Data access for the plural forms; it adds no conversions to the base class.
+    /// </summary>
+    internal class DAPluralForm : DataAccessBase
+    {
+        private Logger m_logger;
+
+        public DAPluralForm(DbStorage storage)
+            : base(DocGeneratorEntity.PluralForm, storage)
+        {
+        }
+
+        private Logger Log { get { return m_logger ?? (m_logger = Logger.GetLogger("OBVATO.Core.DocGenerator.DataAccess.DAPluralForm")); } }
+    }
+}

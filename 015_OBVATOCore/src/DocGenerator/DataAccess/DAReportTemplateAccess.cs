@@ -1,0 +1,22 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+
+namespace OBVATO.Core.DocGenerator.DataAccess
+{
+    /// <summary>
+    /// Data access for the accesses to report templates; it adds no conversions to the base class.
+    /// </summary>
+    internal class DAReportTemplateAccess : DataAccessBase
+    {
+        private Logger m_logger;
+
+        public DAReportTemplateAccess(DbStorage storage)
+            : base(DocGeneratorEntity2.ReportTemplateAccess, storage)
+        {
+        }
+
+        private Logger Log { get { return m_logger ?? (m_logger = Logger.GetLogger("OBVATO.Core.DocGenerator.DataAccess.DAReportTemplateAccess")); } }
+    }
+}

@@ -1,0 +1,30 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+
+namespace OBVATO.Core.DocGenerator.DataObjects
+{
+    /// <summary>
+    /// The search index of the document generator, version 1.1: no change of tables.
+    /// </summary>
+    public sealed class DocGeneratorIndexedSchema_1_1 : OBVATO.Core.DataObjects.Schema
+    {
+        public DocGeneratorIndexedSchema_1_1() : base("DocGeneratorIndexed")
+        {
+            AddParent("DocGeneratorIndexedSchema_1_0");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DataAccess.DADocGeneratorIndexedSchema_1_1(storage);
+        }
+
+        private Logger Log
+        {
+            get => m_logger ?? (m_logger = Logger.GetLogger("OBVATO.Core.DocGenerator.DataObjects.DocGeneratorIndexedSchema_1_1"));
+        }
+
+        private Logger m_logger = null;
+    }
+}

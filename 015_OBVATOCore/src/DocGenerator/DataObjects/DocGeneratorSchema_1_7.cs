@@ -1,0 +1,30 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Utilities.Logging;
+
+namespace OBVATO.Core.DocGenerator.DataObjects
+{
+    /// <summary>
+    /// The document generator with the report and Excel templates (version 1.7).
+    /// </summary>
+    public sealed class DocGeneratorSchema_1_7 : OBVATO.Core.DataObjects.Schema
+    {
+        public DocGeneratorSchema_1_7() : base("DocGenerator")
+        {
+            AddParent("DocGeneratorSchema_1_0");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DataAccess.DADocGeneratorSchema_1_7(storage);
+        }
+
+        private Logger Log
+        {
+            get => m_logger ?? (m_logger = Logger.GetLogger("OBVATO.Core.DocGenerator.DataObjects.DocGeneratorSchema_1_7"));
+        }
+
+        private Logger m_logger = null;
+    }
+}

@@ -1,0 +1,46 @@
+namespace OBVATO.ImportExport.DataAccess.Schemas {
+    /// <summary>
+    ///   A strongly-typed resource class for the SQL scripts of import_export schema step 1.4.
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class ImportExportSchemaRes_1_4 {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal ImportExportSchemaRes_1_4() {
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("OBVATO.ImportExport.DataAccess.Schemas.ImportExportSchemaRes_1_4", typeof(ImportExportSchemaRes_1_4).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        /// <summary>
+        ///   The SQL script "tables" of schema step 1.4.
+        /// </summary>
+        internal static string tables {
+            get {
+                return ResourceManager.GetString("tables", resourceCulture);
+            }
+        }
+    }
+}

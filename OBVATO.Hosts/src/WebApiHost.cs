@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Newtonsoft.Json;
+using OBVATO.Core;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.WebAPI.Core;
+
+namespace OBVATO.Hosts
+{
+    /// <summary>
+    /// The web API of part 049 (an ASP.NET service, not in this source) receives a CreateAccountInfo as
+    /// JSON, checks it, creates the login of the account in the database of its settings file and answers
+    /// the account as it is stored. This example reads the request from a file and writes the answer out.
+    /// </summary>
+    public static class WebApiHost
+    {
+        public static int Run(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: OBVATO.Hosts webapi settings-file request.json");
+                return 2;
+            }
+            CreateAccountInfo request = JsonConvert.DeserializeObject<CreateAccountInfo>(File.ReadAllText(args[1]));
+            if (request == null || request.Account == null || !request.Account.IsValid())
+            {
+                Console.Error.WriteLine("Invalid account request.");
+                return 1;
+            }
+            Context context = ContextHelper.CreateContext(args[0], x => new JCDb(x, true), null, false);
+            if (context == null)
+            {
+                Console.Error.WriteLine("No database with " + args[0] + ".");
+                return 1;
+            }
+            UserLogin login = request.Account.ToUserLogin(new Role[0], context, true);
+            Status status = login.Save();
+            if (status != Status.Success)
+            {
+                Console.Error.WriteLine("The account was not created: " + status);
+                return 1;
+            }
+            AccountInfo answer = new AccountInfo();
+            answer.FromUserLogin(login);
+            Console.WriteLine(JsonConvert.SerializeObject(answer));
+            return 0;
+        }
+    }
+}

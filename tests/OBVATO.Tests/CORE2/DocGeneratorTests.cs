@@ -1,0 +1,53 @@
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator;
+using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Tests.Support;
+using OBVATO.Utilities;
+using Xunit;
+
+namespace OBVATO.Tests.CORE2
+{
+    /// <summary>
+    /// The document generator of part 015 (the plural forms that texts agree through) on a fresh
+    /// database with the program's DocGenerator schema.
+    /// </summary>
+    public class DocGeneratorTests : IClassFixture<DatabaseFixture>
+    {
+        private sealed class DocGeneratorDb : DatabaseDescriptor
+        {
+            public DocGeneratorDb(string name) : base(name, true) { }
+
+            protected override void BuildSchemasList()
+            {
+                AddSchema("BaseSchema_1_13");
+                AddSchema("DocGeneratorSchema_1_13");
+            }
+        }
+
+        private readonly Context m_context;
+
+        public DocGeneratorTests(DatabaseFixture db)
+        {
+            PostgresDbStorage storage = db.CreateStorage(new DocGeneratorDb(db.DatabaseName));
+            Assert.True(storage.Initialize(null, true));
+            m_context = new Context { Storage = storage, CurrentUserCode = "tester" };
+            Contexts.Instance.CurrentContext = m_context;
+        }
+
+        [Fact]
+        public void ATextAgreesInGenderAndNumberThroughTheStoredPluralForms()
+        {
+            var form = Singleton<PluralFormCreator>.Instance.Create(0, m_context);
+            form.MasculineSingular = "le client";
+            form.FeminineSingular = "la cliente";
+            form.MasculinePlural = "les clients";
+            form.FemininePlural = "les clientes";
+            Assert.Equal(Status.Success, form.Save());
+
+            string result;
+            Assert.True(new TextAccord(m_context).AccordText("Le client", TextAccord.c_FemininPlurielCode, out result));
+            Assert.Equal("Les clientes", result);
+        }
+    }
+}
