@@ -3547,6 +3547,11 @@ namespace OBVATO.Core
             get { return ResourceManager.GetString("TxtNo", resourceCulture); }
         }
 
+        public static string TxtNoMatter
+        {
+            get { return ResourceManager.GetString("TxtNoMatter", resourceCulture); }
+        }
+
         public static string TxtOther
         {
             get { return ResourceManager.GetString("TxtOther", resourceCulture); }

@@ -798,6 +798,9 @@ namespace OBVATO.Core.DataObjects
         
         [LocalizableDescription("CourthouseActorDesc", typeof(CoreStrings))]
         Courthouse = 3,
+
+        // An actor kept for an employee: hidden from the actor searches (BTActor.GetHiddenActorType).
+        Employee = 4,
     }
     
     public enum AddressAttributes

@@ -1366,7 +1366,7 @@ namespace OBVATO.Core.BusinessTools
             int employeeId = BTEmployee.GetEmployeeIdFromActorId(actorId, context);
 
             // The activity is dereferenced here, before the null check on the next line.
-            var availableFees = BTFee.GetCalculatedFees(context, employeeId: employeeId, matterId: activity.MatterId, inEffectOn: forDate, excludeOutlay: true);
+            var availableFees = BTFee.GetCalculatedFees(context, null, employeeId, activity.MatterId, forDate);
             if (activity != null && activity.Definition != null && activity.Definition.FeeLevelId != null)
             {
                 var feeLevel = availableFees.FirstOrDefault(x => x.LevelId == activity.Definition.FeeLevelId.Value && (x.End == null || x.End.Value > System.DateTime.Now));

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Filter;
 using OBVATO.Classes;

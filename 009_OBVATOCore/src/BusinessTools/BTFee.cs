@@ -683,7 +683,7 @@ namespace OBVATO.Core.BusinessTools
                 var comparer = new BTFee.FeeOperationSequenceComparer();
 
                 var medianLevelFees = fees
-                    .Where(x => x.Level != null && x.Level.SystemId == (int)Classifications.FeeClassification)
+                    .Where(x => x.Level != null && x.Level.SystemId == (int)ClassificationSystemIds.FeeClassification)
                     .GroupBy(x => x.ObjectClassId)
                     .OrderByDescending(x => x.First(), comparer)
                     .ToList();

@@ -158,9 +158,7 @@ namespace OBVATO.Core.BusinessTools
             return BTRoleObjectLink.GetRoleObjectLinkPermissionCriteria(
                       context
                     , ClassIds.Get(typeof(JaltetroFolder))
-                    , JaltetroEntity.JaltetroFolder
-                    , includeDefaults: false
-                    , excludeRoles: false);
+                    , JaltetroEntity.JaltetroFolder);
             
         }
 

@@ -139,7 +139,7 @@ namespace OBVATO.Core.BusinessTools
                 // deletion.
                 if (!string.IsNullOrEmpty(path))
                 {
-                    if (System.IO.Directory.Exists(path) && FileHelper.DirectoryContainFile(path))
+                    if (System.IO.Directory.Exists(path) && FileHelper.DirectoryContainFile(path, "*.*", true, false, (x) => { return BTJaltetro.IsValidPhysicalFile(x); }))
                     {
                         // Files found on disk report the same reason as indexed documents, so the
                         // user sees a single documents message.
@@ -425,7 +425,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 crit.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.DefinitionId, fileDef.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
             }
-            if (mb.Load(crit)== DataObject.LoadResult.Successful)
+            if (mb.Load(crit)== Status.Success)
             {
                 return mb;
             }
@@ -444,7 +444,7 @@ namespace OBVATO.Core.BusinessTools
             crit.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.LinkToObjectId, matter.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
             crit.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.FileType, PublishedFileType.Briefcase, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
             crit.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.DefinitionId, fileDef.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
-            if (mb.Load(crit) == DataObject.LoadResult.Successful)
+            if (mb.Load(crit) == Status.Success)
             {
                 return mb;
             }

@@ -586,9 +586,9 @@ namespace OBVATO.Core.BusinessTools
             // Deposit cheques are looked up by the matter's own id only, not by the child ids
             // gathered above, and the cheque numbers are joined with ", " into one message.
             var checksResult = BTSubLedgerTransaction.MatterContainsAvailableDepositChecks(matter.Id, context);
-                    if (checksResult.hasAvailableChecks)
+                    if (checksResult.Item1)
                     {
-                        var checkNumbers = string.Join(", ", checksResult.availableCheckNumbers);
+                        var checkNumbers = string.Join(", ", checksResult.Item2);
                         msgList.Add(string.Format(CoreStrings.MatterDeleteContainsAvailableDepositChecks, checkNumbers));
                     }
 

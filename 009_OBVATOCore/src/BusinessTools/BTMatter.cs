@@ -497,7 +497,7 @@ namespace OBVATO.Core.BusinessTools
                     var lastTransaction = clientAsset.Transactions.OrderByDescending(x => x.Date).FirstOrDefault();
                     // The method returns true on the first asset whose most recent transaction by
                     // date is of type Out. Assets with no transactions never count.
-                    if (lastTransaction != null && lastTransaction.Type == ClientAssetTransaction.Types.Out)
+                    if (lastTransaction != null && lastTransaction.Type == ClientAssetTransactionType.RemissionOfPossesion)
                     {
                         return true;
                     }

@@ -471,9 +471,9 @@ namespace OBVATO.Core.BusinessTools
                                     // Unlike the share report this is else-if, so an account that
                                     // is both credit and debit side is reversed only as credit.
                                     if (st.CreditAccount.Id == sa.Id)
-                                        AddVotes(sa.Category, -st.CreditedQuantity * sa.Category.VotePerShare.Value);
+                                        AddVotes(sa.Category, -st.CreditedQuantity * sa.Category.VotePerShare);
                                     else if (st.DebitAccount.Id == sa.Id)
-                                        AddVotes(sa.Category, st.DebitedQuantity * sa.Category.VotePerShare.Value);
+                                        AddVotes(sa.Category, st.DebitedQuantity * sa.Category.VotePerShare);
                                 }
                             }
                         }
@@ -594,7 +594,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 if (sta.CertificateIssued != null)
                 {
-                    var balance = sta.CertificateIssued.getBalanceByDate(date);
+                    var balance = sta.CertificateIssued.getBalanceByDate(date.Value);
                     if (balance > 0 && sta.Date <= date)
                     {
                         certificates.Add(sta.CertificateIssued);

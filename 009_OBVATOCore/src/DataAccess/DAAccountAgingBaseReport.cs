@@ -282,9 +282,9 @@ namespace OBVATO.Core.DataAccess
         {
             queryBuilder += "((";
             if (!SupplierOnly) queryBuilder += " NOT ";
-            queryBuilder += "(" + Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, true) + " = " + queryBuilder.FormatParam((int)MatterType.Supplier) + " OR (";
-            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, true) + " = " + queryBuilder.FormatParam((int)MatterType.ClientMatter) + " AND ";
-            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.PreviousTypeSystemId, true) + " = " + queryBuilder.FormatParam((int)MatterType.Supplier) + ")))";
+            queryBuilder += "(" + Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, true) + " = " + queryBuilder.FormatParam((int)MatterTypeSystemIds.Supplier) + " OR (";
+            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, true) + " = " + queryBuilder.FormatParam((int)MatterTypeSystemIds.Deleted) + " AND ";
+            queryBuilder += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.PreviousTypeSystemId, true) + " = " + queryBuilder.FormatParam((int)MatterTypeSystemIds.Supplier) + ")))";
 
             if (!IncludeZero)
                 queryBuilder += "AND " + c_TransactionsWithCurrentBalance + "." + c_CurrentBalance + " <> 0";
@@ -333,7 +333,7 @@ namespace OBVATO.Core.DataAccess
         {
             // add Aging  
             queryBuilder += "SUM(CASE WHEN ";
-            queryBuilder += Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " <> " + queryBuilder.FormatParam(((int)SubLedgerTransactionType.ProvisionAdjustment));
+            queryBuilder += Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " <> " + queryBuilder.FormatParam(((int)SubLedgerTransactionType.Provision));
             if (end != null) queryBuilder += " AND " + Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date) + " < " + queryBuilder.FormatParam(end.Value.AddDays(1));
             if (start != null) queryBuilder += " AND " + Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date) + " >= " + queryBuilder.FormatParam(start.Value);
             queryBuilder += " THEN ( ";
@@ -348,7 +348,7 @@ namespace OBVATO.Core.DataAccess
         protected virtual void AppendProvisionSum(QueryBuilder queryBuilder, AccountAgingReportAttributes asAttribute)
         {
             queryBuilder += "SUM(CASE WHEN ";
-            queryBuilder += Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " = " + queryBuilder.FormatParam(((int)SubLedgerTransactionType.ProvisionAdjustment));
+            queryBuilder += Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " = " + queryBuilder.FormatParam(((int)SubLedgerTransactionType.Provision));
             queryBuilder += " THEN ( ";
             queryBuilder += " COALESCE(" + Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision) + ")";
             queryBuilder += ") ELSE 0 END) AS " + Column(asAttribute);
@@ -373,7 +373,7 @@ namespace OBVATO.Core.DataAccess
         protected virtual void AppendCurrentBalanceCount(QueryBuilder queryBuilder, AccountAgingReportAttributes asAttribute)
         {
             queryBuilder += "COUNT(CASE WHEN ";
-            queryBuilder += Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " <> " + queryBuilder.FormatParam(((int)SubLedgerTransactionType.ProvisionAdjustment));
+            queryBuilder += Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " <> " + queryBuilder.FormatParam(((int)SubLedgerTransactionType.Provision));
             queryBuilder += " AND ";
             queryBuilder += c_TransactionsWithCurrentBalance + "." + c_CurrentBalance + " <> 0";
             queryBuilder += " THEN 1 ELSE NULL END) AS " + Column(asAttribute);

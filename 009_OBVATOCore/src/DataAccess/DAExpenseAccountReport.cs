@@ -37,7 +37,7 @@ namespace OBVATO.Core.DataAccess
             // Only the draft type is labelled 'Draft'; any other type becomes 'Submitted', which
             // is correct only because the WHERE clause allows just these two types.
             queryBuilder += "CASE WHEN " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) +
-                " = " + (int)SubLedgerTransaction.ExpenseAccountDraft + " THEN 'Draft' ELSE 'Submitted' END  AS " + Column(ExpenseAccountReportAttributes.TypeText) + ", ";
+                " = " + (int)SubLedgerTransactionType.ExpenseAccountDraft + " THEN 'Draft' ELSE 'Submitted' END  AS " + Column(ExpenseAccountReportAttributes.TypeText) + ", ";
             queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date, true) + " AS " + Column(ExpenseAccountReportAttributes.TransactionDate) + ", ";
             queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.IsPaid, true) + " AS " + Column(ExpenseAccountReportAttributes.IsPaid);
             queryBuilder += " FROM ";
@@ -119,7 +119,7 @@ namespace OBVATO.Core.DataAccess
         {
             queryBuilder += " WHERE ";
             queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) +
-                " IN (" + (int)SubLedgerTransaction.ExpenseAccountSubmitted + "," + (int)SubLedgerTransaction.ExpenseAccountDraft + ") ";
+                " IN (" + (int)SubLedgerTransactionType.ExpenseAccount + "," + (int)SubLedgerTransactionType.ExpenseAccountDraft + ") ";
             if (criteria != null && !criteria.IsEmpty)
             {
                 // The separator is left to the builder's AppendWhereOrAnd because the WHERE is

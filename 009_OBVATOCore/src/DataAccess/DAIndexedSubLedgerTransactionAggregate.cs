@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataTransfer;
 using OBVATO.Core.Filter;
@@ -21,13 +23,11 @@ namespace OBVATO.Core.DataAccess
         public DAIndexedSubLedgerTransactionAggregate(DbStorage storage)
             : base(storage, "islt", typeof(IndexedSubLedgerTransactionAggregateAttributes))
         {
-            // These type codes mix values from several enums, so entries from different enums can
-            // coincide numerically. Grant is included here but not in the client aggregate's list.
-            m_TransationTypes = new int[] { (int)NomenActivityType.OpenTaxee, (int)NomenActivityType.OpenFee, (int)NomenActivityType.Credits, (int)NomenActivityType.DividendsInc, (int)NomenActivityType.Interests, (int)NomenActivityType.ResistFee, (int)NomenActivityType.AssumFee, (int)NomenActivityType.ReversedReceipt, (int)NomenActivityType.Grant, (int)CorporateOperation.LegalExpenses };
-            // The literal 12 is matched as a raw type code. ReversedReceipt and LegalExpenses also
-            // appear in the billing list, so those rows count toward both sums.
-            m_EncaissementTypes = new int[] { (int)NomenActivityType.Payments, (int)IndexedSubLedgerTransactionAttributes.CashedEntry, (int)IndexedSubLedgerTransactionAttributes.CashedOut, (int)IndexedSubLedgerTransactionAttributes.CashedMiscellaneous, (int)CorporateOperation.DividendsDecl, (int)CorporateOperation.CapReimb, 12, (int)GlobalEntriesOperation.InterConversion, (int)NomenActivityType.ReversedPayment, (int)NomenActivityType.ReversedReceipt, (int)CorporateOperation.LegalExpenses };
-            m_ProvisionTypes = new int[] { (int)NomenActivityType.Provisions };
+            // The types of each column, as IndexedSubLedgerTransaction.SetAmounts fills the columns:
+            // billing kinds (neither trust, provision nor payment), payment kinds, and provisions.
+            m_TransationTypes = Enum.GetValues(typeof(SubLedgerTransactionType)).Cast<SubLedgerTransactionType>().Where(t => t != SubLedgerTransactionType.Provision && !BTSubLedgerTransaction.IsTrustTransaction(t) && !BTSubLedgerTransaction.TransactionTypeIsPayment(t)).Select(t => (int)t).ToArray();
+            m_EncaissementTypes = Enum.GetValues(typeof(SubLedgerTransactionType)).Cast<SubLedgerTransactionType>().Where(t => !BTSubLedgerTransaction.IsTrustTransaction(t) && BTSubLedgerTransaction.TransactionTypeIsPayment(t)).Select(t => (int)t).ToArray();
+            m_ProvisionTypes = new int[] { (int)SubLedgerTransactionType.Provision };
         }
 
         protected override QueryBuilder BuildLoadQuery(ICriteria criteria)

@@ -13,6 +13,7 @@ namespace OBVATO.Core.DataObjects
     {
         private LazyBusinessObjectCollection<ChatParticipantCollection> m_Participants;
         private LazyBusinessObjectCollection<ChatMessageCollection> m_Messages;
+        private LazyBusinessObject<Matter> m_MatterRef;
 
         public Chat(Context context = null) : base(context)
         {
@@ -31,6 +32,7 @@ namespace OBVATO.Core.DataObjects
             base.Initialize();
             m_Participants = CreateLazyDependency(Singleton<ChatParticipantCollectionCreator>.Instance, ChatParticipantAttributes.ChatId);
             m_Messages = CreateLazyDependency(Singleton<ChatMessageCollectionCreator>.Instance, ChatMessageAttributes.ChatId);
+            m_MatterRef = new LazyBusinessObject<Matter>(Singleton<MatterCreator>.Instance, this, ChatAttributes.MatterId, false, Context);
         }
 
         internal override DataAccessBase GetDAInstance()
@@ -43,12 +45,31 @@ namespace OBVATO.Core.DataObjects
             return TitleObject ?? string.Empty;
         }
 
+        /// <summary>
+        /// The participants read in bulk (ChatCollection.AssignParticipants) stand for those the
+        /// chat would read itself.
+        /// </summary>
+        internal void AssignParticipants(ChatParticipantCollection participants)
+        {
+            m_Participants.Value = participants;
+            NotifyPropertyChanged(nameof(Participants));
+        }
+
         #region Properties
 
         public int MatterId
         {
             get { return Attributes[ChatAttributes.MatterId].CastTo<int>(); }
             set { SetAttribute(ChatAttributes.MatterId, value); }
+        }
+
+        /// <summary>
+        /// The matter of the chat, loaded on first use.
+        /// </summary>
+        public Matter MatterRef
+        {
+            get { return m_MatterRef.Value; }
+            set { SetObjectProperty(nameof(MatterRef), m_MatterRef, value); }
         }
 
         /// <summary>

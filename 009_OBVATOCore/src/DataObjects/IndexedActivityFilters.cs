@@ -174,7 +174,7 @@ namespace OBVATO.Core.DataObjects
 
             // Classification filtering is restricted to the class id of Activity, and it matches
             // against the activity's stored item ids and definition ids.
-            AddClassificationsFilter(new int[] {ClassIds.Get(typeof(Activity))}, IndexedDataEntity.Activity, IndexedActivityAttributes.ClassificationItemIds, IndexedActivityAttributes.ClassificationDefIds, loadItems, loadAllEvent: true, raiseSearchEvent: true);
+            AddClassificationsFilter(new int[] {ClassIds.Get(typeof(Activity))}, IndexedDataEntity.Activity, IndexedActivityAttributes.ClassificationItemIds, IndexedActivityAttributes.ClassificationDefIds, loadItems);
 
             base.Initialize(loadItems);
         }

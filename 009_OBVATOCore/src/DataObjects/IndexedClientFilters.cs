@@ -50,7 +50,7 @@ namespace OBVATO.Core.DataObjects
 		private BooleanArrayINFilter CreateIsRestrictedFilter(bool loadItems = true)
 		{
 			// Users without read access to confidential persons get no confidentiality filter.
-			if (!Singleton<PermissionManager>.Instance.HasAccess((int)SecuritySystemIds.ConfidentialActor, (int)AccessRights.Read, Context))
+			if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.SeeRestrictedPerson, BTFeaturePermission.Actions.Read, Context))
 				return null;
 
 			var filter = new BooleanArrayINFilter(Localization.TxtConfidentialActor, "isrestricted", IndexedDataEntity.Actor, IndexedActorAttributes.IsRestricted);
@@ -78,7 +78,7 @@ namespace OBVATO.Core.DataObjects
 
 			// The query text is generated once here and stored in the filter, so it is fixed when
 			// Initialize runs.
-			dacollection.BuildHasExistingMatterQuery(query);
+			dacollection.BuildHasExistingMatterQuery(query, null);
 
 			// No table entity is given because the value comes from the literal subquery rather
 			// than a column.

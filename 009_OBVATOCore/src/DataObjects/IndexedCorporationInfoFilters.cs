@@ -50,7 +50,7 @@ namespace OBVATO.Core.DataObjects
         {
             // Permission is checked against the fixed id -1106 in read mode; without it no
             // confidential filter is built.
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1106, PermissionManager.PermissionMode.Read, Context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1106, BTFeaturePermission.Actions.Read, Context))
                 return null;
 
             var filter = new BooleanArrayINFilter(CoreStrings.TxtConfidentialActor, "isrestricted", IndexedDataEntity.Actor,

@@ -472,22 +472,22 @@ namespace OBVATO.Core.DataObjects
 				};
 
 				bool hasMatterAccess = PermissionManager.Instance.HasAccess(
-					PermissionCatalog.MatterRead, AccessType.All, this.Context);
+					FeatureIds.MainMatterTab, (int)BTFeaturePermission.Actions.Read, this.Context);
 
 				bool hasActivityAccess = PermissionManager.Instance.HasAccess(
-					PermissionCatalog.ActivityRead, AccessType.All, this.Context);
+					FeatureIds.ActivitiesCRUDFeature, (int)BTFeaturePermission.Actions.Read, this.Context);
 
 				bool hasChatAccess = PermissionManager.Instance.HasAccess(
-					PermissionCatalog.ChatRead, AccessType.All, this.Context);
+					FeatureIds.ChatCRUDFeature, (int)BTFeaturePermission.Actions.Read, this.Context);
 
 				bool hasWorkingFileAccess = PermissionManager.Instance.HasAccess(
-						PermissionCatalog.WorkingFileRead,
-						AccessType.All,
+						FeatureIds.MatterEmployeeFeature,
+						(int)BTFeaturePermission.Actions.Read,
 						this.Context);
 
 				bool hasCorpoFileAccess = PermissionManager.Instance.HasAccess(
-						PermissionCatalog.BoardMemberRead,
-						AccessType.All,
+						FeatureIds.MatterCorporateBookFeature,
+						(int)BTFeaturePermission.Actions.Read,
 						this.Context);
 
 				List<int> objectClassIds = new List<int>();
@@ -640,7 +640,7 @@ namespace OBVATO.Core.DataObjects
 			public ClassificationFilter CreateClassificationFilter(string key, bool loadItems = true)
 			{
 				PermissionManager perMngr = PermissionManager.Instance;
-				if (perMngr.HasAccess(PermissionCatalog.ClassificationAccess, AccessType.All, Context))
+				if (perMngr.HasAccess(FeatureIds.MatterClassificationsProperty, (int)BTFeaturePermission.Actions.Read, Context))
 				{
 					int classificationDefId;
 					// The text after the prefix must parse as an integer definition id; a key that
@@ -685,10 +685,25 @@ namespace OBVATO.Core.DataObjects
 				return null;
 			}
 
+			/// <summary>
+			/// Adds the items of the definition to the filter as a tree, in the order the other
+			/// classification filters use (alphabetical for a default-rank definition).
+			/// </summary>
+			private static void GetOrderedClassifItemFromDef(ClassificationDef classificationDef, ClassificationFilter classificationFilter)
+			{
+				classificationDef.LoadCustomSorted = true;
+				classificationDef.LoadAllItems = true;
+				IEnumerable<ClassificationItem> items = classificationDef.IsDefaultRank ? classificationDef.Items.OrderBy(x => x.StringValue) : classificationDef.Items.Cast<ClassificationItem>();
+				foreach (ClassificationItem item in items)
+				{
+					BTFilter.AddClassificationChildFilterItem(classificationFilter, item, null);
+				}
+			}
+
 			public IEnumerable<ClassificationFilter> GetAllClassificationsFilter(bool loadItems = false)
 			{
 				PermissionManager permissionManager = PermissionManager.Instance;
-				if (permissionManager.HasAccess(PermissionCatalog.ClassificationAccess, AccessType.All, Context))
+				if (permissionManager.HasAccess(FeatureIds.MatterClassificationsProperty, (int)BTFeaturePermission.Actions.Read, Context))
 				{
 					return BTFilter.CreateAllClassificationFilters(m_ObjectClassIds, IndexedJaltetroEntity.Doc, IndexedJaltetroDocAttributes.ClassificationItemIds, IndexedJaltetroDocAttributes.ClassificationDefIds, Context, loadItems, JaltetroDocReportAttributes.ClassificationItems, JaltetroDocReportAttributes.ClassificationDefs, null, true);
 				}
@@ -702,7 +717,7 @@ namespace OBVATO.Core.DataObjects
 			{
 				QueryBuilder qBuilder = Context.Storage.CreateQueryBuilder();
 				DAJaltetroDocReport jaltetroReportDa = new DAJaltetroDocReport(Context.Storage, Context.Culture.TwoLetterISOLanguageName);
-				jaltetroReportDa.BuildHasVersionQuery(qBuilder);
+				jaltetroReportDa.BuildHasVersionQuery(qBuilder, null);
 
 				BooleanArrayINFilter filter = new BooleanArrayINFilter(
 					 "Versions",

@@ -2,6 +2,7 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Logging;
+using OBVATO.Classes;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -24,7 +25,7 @@ namespace OBVATO.Core.DataObjects
                 // Both the actual-work access and the activities access are required. The result
                 // is passed to the data access layer, which can use it to restrict what the report
                 // returns.
-                return Singleton<PermissionManager>.Instance.HasAccess((int)ActualWorkAction.AcessToActualWork, (int)ActualWorkActions.Access, Context) && Singleton<PermissionManager>.Instance.HasAccess((int)ActivitiesActions.Prestations, (int)ActivitiesActions.Access, Context);
+                return Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.DocumentInActivityFeature, (int)FeaturePermission.ACCESSIBLE, Context) && Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.ActivitiesCRUDFeature, (int)FeaturePermission.ACCESSIBLE, Context);
             }
         }
 
@@ -34,7 +35,7 @@ namespace OBVATO.Core.DataObjects
             get
             {
                 // Same role as HasActivityAccess, for the chat permission.
-                return Singleton<PermissionManager>.Instance.HasAccess((int)ClavardageAction.TchatSysteme, (int)ClavardageActions.Access, Context);
+                return Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.ChatCRUDFeature, (int)FeaturePermission.ACCESSIBLE, Context);
             }
         }
 

@@ -162,6 +162,18 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Gives the matter another type and saves it. Unless its number is kept, the matter takes
+        /// the next number of its new type.
+        /// </summary>
+        public Status ChangeType(ClassificationItem newType, bool keepMatterNumber = false)
+        {
+            MatterTypeRef = newType;
+            if (!keepMatterNumber)
+                SetNextNumber();
+            return Save();
+        }
+
+        /// <summary>
         /// The client record of the matter's client.
         /// </summary>
         public ClientBO GetClientMetaData()

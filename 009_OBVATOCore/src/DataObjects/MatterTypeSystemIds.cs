@@ -30,7 +30,7 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public const int Supplier = 14;
     /// <summary>
-    /// The ids run 1 to 24 with no gaps; the next free id is 25.
+    /// The ids run 1 to 25 with no gaps; the next free id is 26.
     /// </summary>
     public const int Migration815 = 15;
     public const int FormDraft = 16;
@@ -51,5 +51,9 @@ namespace OBVATO.Core.DataObjects
     /// Dossier supprimé
     /// </summary>
     public const int Deleted = 24;
+    /// <summary>
+    /// Dossier d'équipe
+    /// </summary>
+    public const int TeamMatter = 25;
   }
 }

@@ -33,6 +33,22 @@ namespace OBVATO.Core.DataObjects
         {
         }
 
+        /// <summary>
+        /// The same actor converted from a PhysicalActor (BTActor.ConvertToMoralActor): it keeps the id, the
+        /// new/saved state and the values common to every actor, not those of the PhysicalActor, and
+        /// is of type Moral.
+        /// </summary>
+        public MoralActor(PhysicalActor actor) : this(actor.Context)
+        {
+            foreach (var attribute in actor.Attributes)
+            {
+                if (!(attribute.Key is PhysicalActorAttributes) && !ActorAttributes.Type.Equals(attribute.Key))
+                    Attributes[attribute.Key] = attribute.Value;
+            }
+            IsNew = actor.IsNew;
+            Name = actor.DisplayName;
+        }
+
         protected override void Initialize()
         {
             base.Initialize();

@@ -27,6 +27,21 @@ namespace OBVATO.Core.DataObjects
         {
         }
 
+        /// <summary>
+        /// The same actor converted from a MoralActor (BTActor.ConvertToPhysicalActor): it keeps the id, the
+        /// new/saved state and the values common to every actor, not those of the MoralActor, and
+        /// is of type Physical.
+        /// </summary>
+        public PhysicalActor(MoralActor actor) : this(actor.Context)
+        {
+            foreach (var attribute in actor.Attributes)
+            {
+                if (!(attribute.Key is MoralActorAttributes) && !ActorAttributes.Type.Equals(attribute.Key))
+                    Attributes[attribute.Key] = attribute.Value;
+            }
+            IsNew = actor.IsNew;
+        }
+
         protected override void Initialize()
         {
             base.Initialize();

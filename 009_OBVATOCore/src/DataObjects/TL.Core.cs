@@ -284,7 +284,8 @@ namespace OBVATO.Core.DataObjects
                 CoreStrings.TxtJuridiction2,
                 c_Jurisdiction,
                 BusinessEntity.IdNumber,
-                IdNumberAttributes.JurisdictionId)
+                IdNumberAttributes.JurisdictionId,
+                false)
             {
                 AsAlias = IdNumberReportAttributes.JurisdictionId,
                 GroupKey = c_IdNumberFilterGroup,

@@ -105,6 +105,36 @@ namespace OBVATO.Core.Types
         }
 
         /// <summary>
+        /// The number written through masks, one a part, put together as country code, area code,
+        /// number (exchange and line) and extension: each '#' of a mask takes the next digit of its
+        /// part, other characters are kept, and an empty mask leaves its part out. A number that is
+        /// not valid is given as entered.
+        /// </summary>
+        public string Format(string numberMask, string extensionMask, string countryCodeMask, string areaCodeMask)
+        {
+            if (!IsValid)
+                return m_RawInput;
+            return ApplyMask(countryCodeMask, "1") + ApplyMask(areaCodeMask, AreaCode)
+                + ApplyMask(numberMask, Exchange + Line) + ApplyMask(extensionMask, Extension);
+        }
+
+        private static string ApplyMask(string mask, string digits)
+        {
+            if (string.IsNullOrEmpty(mask) || string.IsNullOrEmpty(digits))
+                return string.Empty;
+            var result = new System.Text.StringBuilder();
+            int next = 0;
+            foreach (char c in mask)
+            {
+                if (c != '#')
+                    result.Append(c);
+                else if (next < digits.Length)
+                    result.Append(digits[next++]);
+            }
+            return result.ToString();
+        }
+
+        /// <summary>
         /// The number in the international E.164 form, e.g. +15145551234; empty when not valid.
         /// </summary>
         public string ToE164()
