@@ -53,7 +53,7 @@ namespace OBVATO.AuthenticationApi.Client
             return DoLogin(body, OnApiError);
         }
 
-        public ApiResponse LoginAPIKey(string apiKey, string entityKey, string partnerEntityID, EventHandler<ApiEventArgs> OnApiError)
+        public ApiResponse LoginAPIKey(string apiKey, string entityKey, string partnerEntityID = "", EventHandler<ApiEventArgs> OnApiError = null)
         {
             var body = new Dictionary<string, string>() { { "entity_key", entityKey }, { "api_key", apiKey }, { "partner_entity_id", partnerEntityID }, { "grant_type", "api_key" } };
 

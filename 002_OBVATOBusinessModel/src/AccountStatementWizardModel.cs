@@ -368,7 +368,7 @@ namespace OBVATO.Business.Model
                     matter.LastAccountStatementNotice = ParametersData.StatementDate;
 
                     //* Enregistrement *
-                    if (matter.Save() != ResultStatusIds.OK) logger.Error("Unable to save the last account statement notice in the matter with id " + matter.Id);
+                    if (matter.Save() != Status.OK) logger.Error("Unable to save the last account statement notice in the matter with id " + matter.Id);
                 }
             }
         }
@@ -392,7 +392,7 @@ namespace OBVATO.Business.Model
                         if (intervenorList.Count != 1) logger.Error("The matter with id " + trans.MatterRef.Id + "  doesnt have a client");
 
                         trans.ActorRef = intervenorList.First().Actor;
-                        trans.TransType = SubLedgerTransactionType.Invoice;
+                        trans.TransType = SubLedgerTransactionType.Interest;
                         trans.TransDate = ParametersData.StatementDate;
 
                         //Facture
@@ -404,7 +404,7 @@ namespace OBVATO.Business.Model
                         model.Description = ModelStrings.AccStatementInterestsGenerated;
 
                         var status = model.Save();
-                        if (status != ResultStatusIds.OK) logger.Error("Unable to save the interest invoice from the wizard");
+                        if (status != Status.OK) logger.Error("Unable to save the interest invoice from the wizard");
                     }
                 }
             }

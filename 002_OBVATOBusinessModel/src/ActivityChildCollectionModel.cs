@@ -225,7 +225,7 @@ namespace OBVATO.Business.Model
 			{
 				// Worked out on every read; the error message is discarded.
 				string errorMsg = "";
-				return Core.BusinessTools.BTActivity.CanEditActivity(Activity, ref errorMsg);
+				return Core.BusinessTools.BTActivity.CanEditActivity(Activity, out errorMsg);
 			}
 		}
 		protected override void InitializeValidationManager()

@@ -1,4 +1,6 @@
+using OBVATO.CAIJ.BusinessTools;
 using OBVATO.Core.CAIJ;
+using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 using OBVATO.Web.CoreContext;
 using System;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataObjects;

@@ -4,6 +4,8 @@ using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
+using OBVATO.Classes;
 using System;
 using System.Collections;
 using System.Collections.Generic;

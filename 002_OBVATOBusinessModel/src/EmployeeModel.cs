@@ -5,6 +5,7 @@ using System.Linq;
 using System.Diagnostics;
 
 using OBVATO.Core.DataObjects;
+using AccessType = OBVATO.Core.DataObjects.AccessType;
 using OBVATO.Core.Filter;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core;
@@ -163,7 +164,7 @@ namespace OBVATO.Business.Model
                 // The status returned by the creation or lookup of the employee case file becomes
                 // the status of the whole transaction, so this step runs on every save, whether or
                 // not the employee has a user account.
-                status = BTMatter.CreateOrGetEmployeeMatter(Employee, ref employeeMatter);
+                status = BTMatter.CreateOrGetEmployeeMatter(Employee, out employeeMatter);
                 // The settings are keyed by the login id. The id is assigned here, after
                 // userLogin.Save(), because a login created in this save has no id before it.
                 ConsignoSettings.UserLoginId = userLogin.Id;
@@ -584,7 +585,7 @@ namespace OBVATO.Business.Model
                 String errorMsg = "";
                 // The error message from CanDeleteMatter is not passed back. The caller sees only
                 // IntegrityConflict.
-                if (!BTMatter.CanDeleteMatter(employeeMatter, ref errorMsg))
+                if (!BTMatter.CanDeleteMatter(employeeMatter, out errorMsg))
                 {
                     return Status.IntegrityConflict;
                 }

@@ -1,3 +1,4 @@
+using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;

@@ -5,6 +5,7 @@ using OBVATO.SYRANOR;
 using OBVATO.SYRANOR.BusinessTool;
 using OBVATO.SYRANOR.DataObjects;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.ThirdParty.BusinessTool;
 using OBVATO.Core.ThirdParty.DataObjects;
 using OBVATO.Core;
 using OBVATO.Utilities;

@@ -1348,7 +1348,7 @@ namespace OBVATO.Business.Model
                 List<int> indexedRequestId = requestCollection.GetIds(StandardAttributes.Id, criteria);
                 if (indexedRequestId.Count() > 0)
                 {
-                    result.ErrorLevel = Rule.ErrorLevel.Warning;
+                    result.ErrorLevel = (int)ValidationErrorLevel.Warning;
                     result.ErrorMessage = ModelStrings.ConsignoAccountChangeWarning;
                 }
             }

@@ -325,7 +325,7 @@ namespace OBVATO.Business.Model
                         // saving can still go ahead.
                         if (Intervenor.Actor != null && !Intervenor.Actor.AuthorizedActors.Any())
                         {
-                            result.ErrorLevel = (int)ValidationRuleRole.Warning;
+                            result.ErrorLevel = (int)ValidationErrorLevel.Warning;
                             result.ErrorMessage = CoreStrings.IntervenorActorIsNotConfidentialWarning;
                         }
                     }

@@ -13,16 +13,16 @@ namespace OBVATO.Business.Model
     public class JCESCInitialReturnHelper
     {
         /// <summary>
-        /// Returns null when the lookup failed, the data is not a BTInitialReturn, or the data
+        /// Returns null when the lookup failed, the data is not a JCESCInitialReturn, or the data
         /// extract or its matter cannot be loaded.
         /// </summary>
         public static JCESCInitialReturnGroup GetGroupedInitialReturn (JCESCDataExtractResult result, int DataExtractId, OBVATO.RENBEDOR.RENBEDOR RENBEDORClient, OBVATO.Core.DataObjects.Context context)
         {
             if (result != null && !result.HasError)
             {
-                if (result.Data != null && result.Data is BTInitialReturn)
+                if (result.Data != null && result.Data is JCESCInitialReturn)
                 {
-                    BTInitialReturn data = result.Data as BTInitialReturn;
+                    JCESCInitialReturn data = result.Data as JCESCInitialReturn;
 
                     DataExtractData dataExtract = Singleton<ThirdPartyDataCreator>.Instance.Create(DataExtractId, context) as DataExtractData;                                      
 

@@ -266,7 +266,7 @@ namespace OBVATO.Business.Model
 				{
 					result.ErrorMessage = string.Join(Environment.NewLine + CoreStringsHelper.GetErrorSeparator(1), warningMessages.ToArray());
 					// Lowered to a warning level so the user is warned but can still save.
-					result.ErrorLevel = (int)ValidationRuleRole.Warning;
+					result.ErrorLevel = (int)ValidationErrorLevel.Warning;
 				}
 			}
 		}

@@ -7,6 +7,7 @@ using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
+using Activity = OBVATO.Core.DataObjects.Activity;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MultiEntities.BusinessTools;
 using OBVATO.Core.Types;

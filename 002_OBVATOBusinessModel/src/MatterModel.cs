@@ -56,7 +56,7 @@ namespace OBVATO.Business.Model
         /// employee, development, client and form matters), then by the system id of its type.
         /// With preloadData, the objects the edit window shows are loaded at once.
         /// </summary>
-        public static MatterModel Create(Matter matter, bool preloadData)
+        public static MatterModel Create(Matter matter, bool preloadData = false)
         {
             MatterModel model;
             if (matter is CorporateBookMatter)
@@ -602,6 +602,20 @@ namespace OBVATO.Business.Model
             {
                 Number = nextNumber;
             }
+        }
+
+        /// <summary>
+        /// Back to automatic numbering: a new matter loses the number it was given, so the save
+        /// gives it the next number of its expression, made again from the current client.
+        /// </summary>
+        public void ResetNumber()
+        {
+            if (!IsNew)
+                return;
+            Number = null;
+            m_NumberParts = null;
+            NotifyPropertyChanged("NumberParts");
+            NotifyPropertyChanged("FormattedPeekedNumber");
         }
 
         private NumberExpression GetNumberExpression()

@@ -343,7 +343,7 @@ namespace OBVATO.Business.Model
             else if (!BTGL.GetAllowedTransactionDate(Context).Include(ReturnDate, true, true))
             {
                 result.ErrorMessage = CoreStrings.WarningTransClosedPeriod;
-                result.ErrorLevel = OBVATO.Core.DataObjects.Validation.ValidationResult.ValidationErrorLevel.Warning;
+                result.ErrorLevel = (int)ValidationErrorLevel.Warning;
             }
         }
         private void ValidateCheckNumber(ValidationResult result)
@@ -359,7 +359,7 @@ namespace OBVATO.Business.Model
                 if (paymentTransactions.Count() > 1)
                 {
                     result.ErrorMessage = ModelStrings.WarningNSFMultiPayment;
-                    result.ErrorLevel = OBVATO.Core.DataObjects.Validation.ValidationResult.ValidationErrorLevel.Warning;
+                    result.ErrorLevel = (int)ValidationErrorLevel.Warning;
                 }
             }
 

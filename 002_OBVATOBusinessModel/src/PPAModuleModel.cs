@@ -211,7 +211,7 @@ namespace OBVATO.Business.Model
             if (string.IsNullOrEmpty(data))
             {
                 result.ErrorMessage = string.Format("Le champs '{0}' est vide, le fichier ne pourra pas etre creee", field);
-                result.ErrorLevel = ErrorLevel.Warning;
+                result.ErrorLevel = (int)ValidationErrorLevel.Warning;
             }
             else if (data.Length > maxLen)
             {
@@ -403,7 +403,7 @@ namespace OBVATO.Business.Model
             if (m_LedgerAccountRef == null)
             {
                 result.ErrorMessage = "Le compte est vide";
-                result.ErrorLevel = ErrorLevel.Warning;
+                result.ErrorLevel = (int)ValidationErrorLevel.Warning;
             }
         }
 
@@ -434,7 +434,7 @@ namespace OBVATO.Business.Model
             if (m_MatterRef == null)
             {
                 result.ErrorMessage = "Le dossier est vide";
-                result.ErrorLevel = ErrorLevel.Warning;
+                result.ErrorLevel = (int)ValidationErrorLevel.Warning;
             }
         }
 

@@ -977,7 +977,7 @@ namespace OBVATO.Business.Model
             {
                 if (BTLedgerSupplier.IsUsedInvoiceNumber(InvoiceNumber, MatterId, Id, Context))
                 {
-                    result.ErrorLevel = ErrorLevel.Warning;
+                    result.ErrorLevel = (int)ValidationErrorLevel.Warning;
                     result.ErrorMessage = ModelStrings.TxtSupplierInvoiceNumberIsUsed;
                 }
             }

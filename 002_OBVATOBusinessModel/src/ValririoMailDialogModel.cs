@@ -483,7 +483,7 @@ namespace OBVATO.Business.Model
             string bodyContent = contentEmail.Text;
             // Templates not already stored as HTML are treated as XAML and converted first.
             if (!bodyContent.StartsWith("<html")) {
-                bodyContent = OBVATO.Utilities.XamlToHtmlConverter.ConvertXamlToHtml(bodyContent);
+                bodyContent = OBVATO.Core.UI.XamlToHtmlConverter.ConvertXamlToHtml(bodyContent);
             }
             // Everything before "<Body" is kept out of the merge and prepended unchanged; a match
             // at index 0 or none merges the whole text.

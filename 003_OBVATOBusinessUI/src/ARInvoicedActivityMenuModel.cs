@@ -34,7 +34,7 @@ namespace OBVATO.Business.UI
                     // confirm the parameters first; cancelling the dialog opens nothing.
                     if (m_MatterIds == null || !m_MatterIds.Any())
                     {
-                        ReportParamsModel model = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.MonthlyRow, (int)ReportType.InvoicedActivity), true);
+                        ReportParamsModel model = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.DateRange, OBVATO.Classes.ReportSystemIds.ARInvoicedActivities), true);
                         var dates = Core.BusinessTools.Ledger.BTGL.CurrentFiscalYear(Context);
                         // The dialog starts at the beginning of the current fiscal year; the end
                         // date is left as the report parameters give it.

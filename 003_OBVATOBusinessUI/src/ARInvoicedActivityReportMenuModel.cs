@@ -36,12 +36,12 @@ namespace OBVATO.Business.UI
             Icon = new JCIcon("InvoicedActivityIcon");
             InvoicedActivityViewType[] viewTypes = new InvoicedActivityViewType[]
             {
-                InvoicedActivityViewType.AllSimple, 
-                InvoicedActivityViewType.AllCollective, 
-                InvoicedActivityViewType.Timespent,
-                InvoicedActivityViewType.Hearing,
-                InvoicedActivityViewType.Expenses,
-                InvoicedActivityViewType.NonBillable
+                InvoicedActivityViewType.Detailed, 
+                InvoicedActivityViewType.Matters, 
+                InvoicedActivityViewType.Employee,
+                InvoicedActivityViewType.EmployeeMatter,
+                InvoicedActivityViewType.EmployeeCode,
+                InvoicedActivityViewType.Code
             };
             DoCommand = new RelayCommand((x) =>
             {

@@ -34,7 +34,7 @@ namespace OBVATO.Business.UI
                     // must be confirmed; cancel leaves the current content in place.
                     if (m_MatterIds == null || !m_MatterIds.Any())
                     {
-                        ReportParamsModel model = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.MonthlyRow, (int)ReportType.RecordedActivity), true);
+                        ReportParamsModel model = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.DateRange, OBVATO.Classes.ReportSystemIds.ARMatterRecordedActivities), true);
                         var dates = Core.BusinessTools.Ledger.BTGL.CurrentFiscalYear(Context);
                         model.StartDate = dates.Start;
                         ReportParamsView view = new ReportParamsView(model);
@@ -43,7 +43,7 @@ namespace OBVATO.Business.UI
                     }
                     // Same view as the invoiced report, switched to recorded activity by the
                     // report type passed last.
-                    m_tecView = new InvoicedActivityMainView(new InvoicedActivityMainModel(m_MatterIds, dateRange, Context, (int)ReportType.RecordedActivity), ContainerManager);
+                    m_tecView = new InvoicedActivityMainView(new InvoicedActivityMainModel(m_MatterIds, dateRange, Context, OBVATO.Classes.ReportSystemIds.ARMatterRecordedActivities), ContainerManager);
                     // The title carries the date range text; dateRange is null when matters were
                     // given.
                     m_tecView.Title = Name + BTRpData.GetDateRangeString(dateRange);

@@ -38,12 +38,12 @@ namespace OBVATO.Business.UI
             // view.
             InvoicedActivityViewType[] viewTypes = new InvoicedActivityViewType[]
             {
-                InvoicedActivityViewType.AllSimple,
-                InvoicedActivityViewType.AllCollective,
-                InvoicedActivityViewType.Timespent,
-                InvoicedActivityViewType.Hearing,
-                InvoicedActivityViewType.Expenses,
-                InvoicedActivityViewType.NonBillable
+                InvoicedActivityViewType.Detailed,
+                InvoicedActivityViewType.Matters,
+                InvoicedActivityViewType.Employee,
+                InvoicedActivityViewType.EmployeeMatter,
+                InvoicedActivityViewType.EmployeeCode,
+                InvoicedActivityViewType.Code
             };
             DoCommand = new RelayCommand((x) =>
             {

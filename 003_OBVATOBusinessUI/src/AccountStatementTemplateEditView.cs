@@ -114,7 +114,7 @@ namespace OBVATO.Business.UI
         /// Checked on every call, so a change in permissions shows up the next time a command's
         /// availability is evaluated.
         /// </summary>
-        public bool IsModeConsultationOnly => !Singleton<PermissionManager>.Instance.HasAccess(-1323, (int)SecureAccessRight.Modify, Context);
+        public bool IsModeConsultationOnly => !Singleton<PermissionManager>.Instance.HasAccess(-1323, 2, Context);
 
         public ICSRHandler CSRHandler
         {
@@ -183,7 +183,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteCommand(object parameter)
         {
-            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)SecureAccessRight.Delete, Context);
+            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, 4, Context);
         }
 
         protected override bool CanExecuteSaveAndCreateCommand(object parameter)

@@ -82,7 +82,7 @@ namespace OBVATO.Business.UI
                 {
                     // Checked once per instance and cached; later permission changes are not
                     // picked up.
-                    m_IsModeConsultationOnly = !Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(ObjectDbType.ActivityDefinition, Core.BusinessTools.PermissionMode.Modification, Context);
+                    m_IsModeConsultationOnly = !Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(-211 /* FeatureIds.AdminGestionActivityCodes */, 2, Context);
                 }
                 return m_IsModeConsultationOnly.GetValueOrDefault();
             }

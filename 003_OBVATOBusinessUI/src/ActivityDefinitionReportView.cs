@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using OBVATO.Business.Model;
 using OBVATO.CRM.UI;
+using UIStrings = OBVATO.Core.UI.UIStrings;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
@@ -283,7 +284,7 @@ namespace OBVATO.Business.UI
 
             // The inverse converter is used on IsSystem, so the cell text is the inverse of the
             // flag.
-            ColumnDefinitions.Add(new JCTextColumnDefinition("Systeme", "Data.IsSystem") { IsReadOnly = true, IsSortable = true, Converter = new JCInverseBooleanToStringConverter(), UniqueTag = ModelUniqueTag + ".SystemId" });
+            ColumnDefinitions.Add(new JCTextColumnDefinition("Systeme", "Data.IsSystem") { IsReadOnly = true, IsSortable = true, Converter = new JCBooleanToStringConverter(true), UniqueTag = ModelUniqueTag + ".SystemId" });
 
             ColumnDefinitions.Add(new JCTextColumnDefinition("Active", "Data.IsActive") { IsReadOnly = true, IsSortable = true, Converter = new JCBooleanToStringConverter(), UniqueTag = ModelUniqueTag + ".IsActive" });
 

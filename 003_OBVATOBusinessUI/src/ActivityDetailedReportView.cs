@@ -20,7 +20,7 @@ using System.Windows;
 
 namespace OBVATO.Business.UI
 {
-    using Model;
+    using OBVATO.Business.Model;
     using Properties;
 
     public class ActivityDetailedReportView : JCCollectionView

@@ -57,7 +57,7 @@ namespace OBVATO.Business.UI
 
         #region Constructors
 
-        public ActivityEditView(OBVATO.Business.Model.ActivityModel activity, Matter[] matters, OBVATO.Core.DataObjects.Context context = null, OBVATO.Core.UI.JCContainerManager containerManager = null, bool showFeeAmount = false)
+        public ActivityEditView(OBVATO.Business.Model.ActivityModel activity, Matter[] matters = null, OBVATO.Core.DataObjects.Context context = null, OBVATO.Core.UI.JCContainerManager containerManager = null, bool showFeeAmount = false)
             : base(activity, context, containerManager)
         {
             base.ModelUniqueTag = "ActivityEditView";
@@ -155,8 +155,8 @@ namespace OBVATO.Business.UI
         {
             get
             {
-                return Singleton<PermissionManager>.Instance.HasAccess((int)ObjectEnum.JaltetroDocument, (int)PermissionRight.Read, Context)
-                       && Singleton<PermissionManager>.Instance.HasAccess((int)ObjectEnum.ActivityAssociationRight, (int)PermissionRight.Read, Context);
+                return Singleton<PermissionManager>.Instance.HasAccess(-1201 /* FeatureIds.DocumentCRUDFeature */, 1, Context)
+                       && Singleton<PermissionManager>.Instance.HasAccess(-1207 /* FeatureIds.DocumentInActivityFeature */, 1, Context);
             }
         }
 
@@ -517,7 +517,7 @@ namespace OBVATO.Business.UI
             // written.
             if (Model.IsValid())
             {
-                string sMessage = Model.GetErrorMsg((int)OperationEnum.Add, null);
+                string sMessage = Model.GetErrorMsg(ValidationManager.c_WarningErrorLevel, null);
                 if (!string.IsNullOrEmpty(sMessage))
                 {
                     FinancialStatusHelper.ValidateCreditLimit(new OBVATO.Core.DataObjects.ValidationResult(), Activity.Data as OBVATO.Core.DataObjects.Activity, true);
@@ -563,7 +563,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteCommand(object parameter)
         {
-            return base.CanExecuteDeleteCommand(parameter) && HasLicensingRights && !IsSigned && Activity.CanEdit && Singleton<PermissionManager>.Instance.HasAccess((int)ObjectEnum.Activity, (int)PermissionRight.Delete, Context);
+            return base.CanExecuteDeleteCommand(parameter) && HasLicensingRights && !IsSigned && Activity.CanEdit && Singleton<PermissionManager>.Instance.HasAccess(-1001 /* FeatureIds.ActivitiesCRUDFeature */, 4, Context);
         }
 
         #region Model Access Properties
@@ -611,7 +611,7 @@ namespace OBVATO.Business.UI
                     {
                         ChangeStateCommands.Add(new NamedRelayCommand(item.Value.Value, x => { ExecuteChangeActivityStateCommand(item); }, x => { return true; }));
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)ObjectEnum.PlanningEvent, (int)PermissionRight.Write, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context))
                         m_RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["AddReminderButton"] as Style, this.CreateplanningFromActivityCommand, BUIStrings.AddReminder));
                     m_RightToolbarItems.Add(new JCStandardToolbarItemModel(GetChangeActivityStateButton(), null));
                     m_RightToolbarItems.Add(new JCStandardToolbarItemModel(GetToggleAllDayButton(), null));
@@ -897,7 +897,7 @@ namespace OBVATO.Business.UI
             // yet, and with write access to planning events.
             if (Activity != null && !IsModeConsultationOnly && (Activity.PlanningId == null || Activity.PlanningId == 0) && !Activity.IsNew && !Activity.IsDirty)
             {
-                return Singleton<PermissionManager>.Instance.HasAccess((int)ObjectEnum.PlanningEvent, (int)PermissionRight.Write, Context);
+                return Singleton<PermissionManager>.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context);
             }
 
             return false;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using Activity = OBVATO.Core.DataObjects.Activity;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;

@@ -347,7 +347,7 @@ namespace OBVATO.Business.UI
                 // A separate, full ActivityCollection is loaded for the assignee dialog, not the
                 // indexed one shown here.
                 ActivityCollection activities = new ActivityCollection(Context);
-                activities.Load(new Criterion(EventEntity.ACTIVITY, StandardAttributes.ID, ActivityIds, Criterion.Operators.In));
+                activities.Load(new Criterion(EventEntity.Activity, StandardAttributes.ID, ActivityIds, Criterion.Operators.In));
                 ActivityMultiEditAssigneeView view = new ActivityMultiEditAssigneeView(activities, Context);
                 view.ShowDialog();
                 // Reloaded whatever the dialog result was.
@@ -402,7 +402,7 @@ namespace OBVATO.Business.UI
             bool mustWarnTec = false;
             string msg = "";
             ActivityCollection actCol = new ActivityCollection(Context);
-            actCol.Load(new Criterion(EventEntity.ACTIVITY, StandardAttributes.ID, m_ActivityIds, Criterion.Operators.In));
+            actCol.Load(new Criterion(EventEntity.Activity, StandardAttributes.ID, m_ActivityIds, Criterion.Operators.In));
             foreach (Activity act in actCol)
             {
                 if (!BTActivity.CanEditActivity(act, out msg, true, true))
@@ -436,7 +436,7 @@ namespace OBVATO.Business.UI
             m_Activities = new IndexedActivityCollection(Context);
             // Always loads by the ids given at construction, so changes never add or drop
             // activities here.
-            m_Activities.Load(new Criterion(IndexedDataEntity.ACTIVITY, StandardAttributes.ID, m_ActivityIds, Criterion.Operators.In));
+            m_Activities.Load(new Criterion(IndexedDataEntity.Activity, StandardAttributes.ID, m_ActivityIds, Criterion.Operators.In));
             
             NotifyPropertyChanged("Activities");
         }

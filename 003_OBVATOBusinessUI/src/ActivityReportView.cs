@@ -17,8 +17,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.DataEditing;
 using OBVATO.Core.UI.Plugin;
-using OBVATO.Core.Helpers;
-using OBVATO.Core.Factory.Export;
 using OBVATO.Core.ExporterFiles;
 using static OBVATO.Core.Storage.DbStorage;
 using OBVATO.Core.Utils;
@@ -26,10 +24,10 @@ using OBVATO.Licensing;
 using OBVATO.Reporting.Builder;
 using OBVATO.Business.UI;
 using OBVATO.Business.Model;
-using OBVATO.Core.Logging;
 using OBVATO.Reporting.UI;
 using OBVATO.Jaltetro.Common;
 using System.Threading.Tasks;
+using OBVATO.Core;
 
 namespace OBVATO.Business.UI
 {
@@ -134,7 +132,7 @@ namespace OBVATO.Business.UI
         public ActivityCollection GetAllActivities()
         {
             ActivityCollection activityCollection = new ActivityCollection(Context);
-            activityCollection.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.TecDateTime, SortOrder.Ascending);
+            activityCollection.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.TecDate, SortOrder.Ascending);
             if (ActivityReport != null)
             {
                 // The ids cover every row the current filter matches, not just the loaded pages.
@@ -153,7 +151,7 @@ namespace OBVATO.Business.UI
         public ActivityCollection GetSelectedActivities()
         {
             ActivityCollection activityCollection = new ActivityCollection(Context);
-            activityCollection.SortDescriptor.Add(EventEntity.Activity, (Enum)ActivityAttributes.TecDateTime, SortOrder.Ascending);
+            activityCollection.SortDescriptor.Add(EventEntity.Activity, (Enum)ActivityAttributes.TecDate, SortOrder.Ascending);
             var activityIds = GetSelectedIds();
             if (activityIds.Length != 0)
             {
@@ -524,7 +522,7 @@ namespace OBVATO.Business.UI
 
             // The planning toggle is added only for callers that allow it and when planning read
             // rights are held.
-            if (CanShowPlaficiations && PermissionManager.Instance.HasAccess(SecurityCodeStatics.PlanningControl, PermissionMask.Read, Context))
+            if (CanShowPlaficiations && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["PlanificationActivityButton"] as Style, new RelayCommand(x => ToggleToPlanningView(), x => CanTogglePlanningView()), BUIStrings.PlanningManagementTitle));
             }
@@ -536,7 +534,7 @@ namespace OBVATO.Business.UI
 
             // The two planning entries are added to the add drop-down only with level-3 planning
             // rights. Their CanExecute checks these rights again.
-            if (PermissionManager.Instance.HasAccess(SecurityCodeStatics.PlanningControl, 3, Context))
+            if (PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context))
             {
                 AddCommands.Add(new NamedRelayCommand(BUIStrings.AddNewPlanning, x => ExecuteAddEventPlanningCommand(x), x => CanExecuteAddEventPlanningCommand(x)));
                 AddCommands.Add(new NamedRelayCommand(BUIStrings.AddNewPlanningFromTemplate, x => ExecuteReminderFromTemplateCommand(x), x => CanExecuteReminderFromTemplateCommand(x)));
@@ -546,27 +544,27 @@ namespace OBVATO.Business.UI
             RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["EditButton"] as Style, OpenItemCommand, UIStrings.ToolTipEdit));
             RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["PlanificationActivityButton"] as Style, ChangePlanningCommand, BUIStrings.TxtChangeActivityPlanning));
 
-            if (PermissionManager.Instance.HasAccess(SecurityCodeStatics.ActivityEditEventMatter, PermissionMask.Read, Context))
+            if (PermissionManager.Instance.HasAccess(-1012 /* FeatureIds.ActivitiesCanTransferMatter */, 1, Context))
             {
                 RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["ChangeMatterButton"] as Style, ChangeMatterCommand, BUIStrings.TxtChangeActivityMatter));
             }
             // The assignee button is shown if any of three permission levels on the collaborator
             // code is held.
-            if (PermissionManager.Instance.HasAccess(SecurityCodeStatics.ActivityEditEventCollaborator, PermissionMask.Read, Context) ||
-                PermissionManager.Instance.HasAccess(SecurityCodeStatics.ActivityEditEventCollaborator, 2, Context) ||
-                PermissionManager.Instance.HasAccess(SecurityCodeStatics.ActivityEditEventCollaborator, 3, Context)
+            if (PermissionManager.Instance.HasAccess(-1013 /* FeatureIds.ActivitiesCanTransferRecipient */, 1, Context) ||
+                PermissionManager.Instance.HasAccess(-1013 /* FeatureIds.ActivitiesCanTransferRecipient */, 2, Context) ||
+                PermissionManager.Instance.HasAccess(-1013 /* FeatureIds.ActivitiesCanTransferRecipient */, 3, Context)
                 )
             {
                 RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["ChangeDestIconButton"] as Style, TransferAssigneeCommand, BUIStrings.TxtChangeActivityRecipient));
             }
             RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["DeleteButton"] as Style, DeleteItemCommand, UIStrings.ToolTipDelete));
 
-            if (PermissionManager.Instance.HasAccess(SecurityCodeStatics.ReportControl, PermissionMask.Read, Context))
+            if (PermissionManager.Instance.HasAccess(-106 /* FeatureIds.GeneralViewPrint */, 1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["PrintPreviewButton"] as Style, SendToReportCommand, BUIStrings.ReportConsultList));
             }
 
-            if (PermissionManager.Instance.HasAccess(SecurityCodeStatics.ExportDataControl, PermissionMask.Read, Context))
+            if (PermissionManager.Instance.HasAccess(-104 /* FeatureIds.GeneralTransfertExcel */, 1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(GetExportToExcelCommandButton(), null));
             }
@@ -664,7 +662,7 @@ namespace OBVATO.Business.UI
                 ids = GetAllIds();
             }
 
-            var report = new ActivityReport(Context, ids);
+            var report = new OBVATO.Reporting.Builder.ActivityReport(Context, ids);
 
             // The subtitle is built under the report's language culture, so the localised strings
             // match the language of the report rather than the language of the UI.
@@ -782,12 +780,12 @@ namespace OBVATO.Business.UI
         {
             // CanAddItems carries the single-matter alive check from the constructor, so template
             // plannings cannot be created on a matter that is no longer alive.
-            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(SecurityCodeStatics.PlanningControl, 3, Context) && PermissionManager.Instance.HasAccess(SecurityCodeStatics.TimetableTemplateControl, PermissionMask.Read, Context);
+            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context) && PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context);
         }
 
         private void ExecuteReminderFromTemplateCommand(object parameter)
         {
-            if (!PermissionManager.Instance.HasAccess(SecurityCodeStatics.TimetableTemplateControl, PermissionMask.Read, Context)) return;
+            if (!PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context)) return;
 
             // Template-based planning is limited to a single matter.
             var matters = GetMatters(single: true);
@@ -832,7 +830,7 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteAddEventPlanningCommand(object x)
         {
-            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(SecurityCodeStatics.PlanningControl, 3, Context);
+            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context);
         }
         private void ExecuteAddEventPlanningCommand(object x)
         {
@@ -873,7 +871,7 @@ namespace OBVATO.Business.UI
             // With one matter id, that matter is returned directly without a read-rights check.
             if (m_MatterIds == null || m_MatterIds.Length != 1)
             {
-                if (!PermissionManager.Instance.HasAccess(SecurityCodeStatics.ControlMatter, PermissionMask.Read, Context))
+                if (!PermissionManager.Instance.HasAccess(-717 /* FeatureIds.MatterCRUDFeature */, 1, Context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     // On missing read rights an empty list is returned after the error message,
@@ -918,7 +916,7 @@ namespace OBVATO.Business.UI
 
         private void ToggleToPlanningView()
         {
-            bool hasPlanningReadAccess = PermissionManager.Instance.HasAccess(SecurityCodeStatics.PlanningControl, PermissionMask.Read, Context);
+            bool hasPlanningReadAccess = PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 1, Context);
 
             if (!hasPlanningReadAccess)
             {
@@ -939,7 +937,7 @@ namespace OBVATO.Business.UI
         {
             // The list cannot be swapped for the planning view while it is acting as a selection
             // dialog or while loading is in progress.
-            return !CloseOnSelect && IsLoading == 0 && PermissionManager.Instance.HasAccess(SecurityCodeStatics.PlanningControl, PermissionMask.Read, Context);
+            return !CloseOnSelect && IsLoading == 0 && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 1, Context);
         }
 
         #region Archivage des activités

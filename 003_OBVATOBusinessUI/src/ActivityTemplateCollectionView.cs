@@ -58,7 +58,7 @@ namespace OBVATO.Business.UI
                 TimetableTemplate timetableTemplate = Singleton<TimetableTemplateCreator>.Instance.Create(template.Id, Context);
                 if (m_Admin)
                 {
-                    var editModel = new JCTimetableModel(timetableTemplate, Collection, m_Admin);
+                    var editModel = new JCTimetableModel(timetableTemplate, Collection as ObservableCollection<TimetableTemplate>, m_Admin);
                     editModel.ContainerManager.CanCloseParentWindow = true;
                     editModel.ShowDialog();
                 }

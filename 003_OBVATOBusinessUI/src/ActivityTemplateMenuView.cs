@@ -16,8 +16,8 @@ namespace OBVATO.Business.UI
          // The tile requires the timetable-template permission, and its action delegates to
          // EventTemplateCommand.
          this.DoCommand = new NamedRelayCommand(BUIStrings.ManagePlanningTemplates, (x) => { EventTemplateCommand.Execute(null); },
-             null, (int)BUSINESSEntries.CanAccessTimetableTemplate,
-             (int)StandardPermissionEntries.CanAccess);
+             null, -1002 /* FeatureIds.ActivitiesTemplateFeature */,
+             1);
       }
 
       public ICommand EventTemplateCommand
@@ -26,8 +26,8 @@ namespace OBVATO.Business.UI
          {
             if (m_eventTemplate == null)
             {
-               m_eventTemplate = new NamedRelayCommand("Event Template", ExecuteEventTemplateCommand, CanExecuteEventTemplateCommand, LockType.None,
-                   (int)StandardPermissionEntries.CanAccess);
+               m_eventTemplate = new NamedRelayCommand("Event Template", ExecuteEventTemplateCommand, CanExecuteEventTemplateCommand, 0 /* FeatureIds.None */,
+                   1);
             }
             return m_eventTemplate;
          }
@@ -37,7 +37,7 @@ namespace OBVATO.Business.UI
       {
          // The permission is checked again at execution, because EventTemplateCommand itself only
          // requires the general access entry.
-         if (Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess((int)BUSINESSEntries.CanAccessTimetableTemplate, (int)StandardPermissionEntries.CanAccess, Context))
+         if (Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context))
          {
             var timetables = new TimetableTemplateCollection(Context);
             // The manager opens only when the timetables load successfully; on a failed load

@@ -34,6 +34,7 @@ using OBVATO.Core.SOQUIJ;
 using OBVATO.Core.UI.ActorDirectory;
 using OBVATO.Classes;
 using OBVATO.Business.UI;
+using OBVATO.Business.Model;
 
 namespace OBVATO.Business.UI
 {
@@ -73,7 +74,7 @@ namespace OBVATO.Business.UI
         public static void EditActor(int actorId, Context context)
         {
             // Verify rights
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorContactRead, (int)SecurityRightsValue.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
@@ -86,9 +87,9 @@ namespace OBVATO.Business.UI
             if (actor != null)
             {
                 // Verify rights
-                if (((actor.Type == ActorType.PhysicalActor) && !Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorLawyerRead, (int)SecurityRightsValue.Read, context)) ||
-                    ((actor.Type == ActorType.MoralActor) && !Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorMoralActorRead, (int)SecurityRightsValue.Read, context)) ||
-                    ((actor.Type == ActorType.MoralActorEmployee) && !Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorEmployeeRead, (int)SecurityRightsValue.Read, context)))
+                if (((actor.Type == ActorType.Physical) && !Singleton<PermissionManager>.Instance.HasAccess(-1102 /* FeatureIds.PhysicalPeopleFeature */, 1, context)) ||
+                    ((actor.Type == ActorType.Moral) && !Singleton<PermissionManager>.Instance.HasAccess(-1103 /* FeatureIds.MoralPeopleFeature */, 1, context)) ||
+                    ((actor.Type == ActorType.Employee) && !Singleton<PermissionManager>.Instance.HasAccess(-209 /* FeatureIds.AdminGestionEmployeeFeature */, 1, context)))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return;
@@ -134,7 +135,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         public static Actor LookForSimilarActor(Context context, Actor actor, CorporationInfo corpo, string windowTitle = null)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorContactRead, (int)SecurityRightsValue.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
@@ -182,14 +183,14 @@ namespace OBVATO.Business.UI
         {
             Actor selectedActor = null;
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorContactRead, (int)SecurityRightsValue.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
             }
 
             Criteria criteria = new Criteria();
-            criteria.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.ActorStatus, null, Criterion.Operators.IsNull, null), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.End, null, Criterion.Operators.IsNull, null), Criteria.LogicalOperartors.And);
             if (actorType.HasValue)
             {
                 criteria.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.ActorType, actorType.Value, Criterion.Operators.EqualTo, null), Criteria.LogicalOperartors.And);
@@ -210,7 +211,7 @@ namespace OBVATO.Business.UI
                 {
                     var actors2 = new IndexedActorCollection(context);
                     actors2.SortDescriptor.Add(IndexedDataEntity.Actor, StandardAttributes.Name, SortOrder.ASC);
-                    actors2.Load(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.ActorTagWordsEn, searchText, Criterion.Operators.Contains));
+                    actors2.Load(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Name, searchText, Criterion.Operators.Contains));
                     if (actors2.Count == 1)
                     {
                         return ActorCreator.Instance.Create(actors2[0].Id, context);
@@ -250,7 +251,7 @@ namespace OBVATO.Business.UI
             }
 
             // Verify rights
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorLawyerAdd, (int)SecurityRightsValue.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1102 /* FeatureIds.PhysicalPeopleFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
@@ -342,7 +343,7 @@ namespace OBVATO.Business.UI
             {
                 // The probe company gets the same name in both languages so that the similarity
                 // search can match on either.
-                MoralActor company = LookForSimilarActor(actor.Context, new MoralActor(actor.Context, ActorType.MoralActor) { Name = companyName, NameEn = companyName }, null, UIStrings.SimilarCompanies) as MoralActor;
+                MoralActor company = LookForSimilarActor(actor.Context, new MoralActor(actor.Context, ActorType.Moral) { Name = companyName, NameEn = companyName }, null, UIStrings.SimilarCompanies) as MoralActor;
 
                 if (company != null)
                 {
@@ -356,7 +357,7 @@ namespace OBVATO.Business.UI
             ActorCollection items = new ActorCollection(context);
 
             // Verify rights
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)SecurityRightsId.ActorContactRead, (int)SecurityRightsValue.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return items;

@@ -306,7 +306,7 @@ namespace OBVATO.Business.UI
 			if(Model.ActiveCall.To.ActorRef != null)
 			{
 				var matterActors = new IndexedMatterActorCollection(Context);
-				matterActors.Load(new Criterion(IndexedDataEntity.MatterActors, IndexedMatterActorAttributes.ActorId, Model.ActiveCall.To.ActorRef.Id));
+				matterActors.Load(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.ActorId, Model.ActiveCall.To.ActorRef.Id));
 				var matterIds = matterActors.Select((x) => x.MatterId).ToArray();
 				// An empty In list is avoided by leaving the criteria null.
 				if(matterIds.Length > 0)

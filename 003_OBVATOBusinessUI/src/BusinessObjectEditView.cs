@@ -195,7 +195,7 @@ namespace OBVATO.Business.UI
 		/// Tells the user why the object was not saved: its messages when it is not valid, else the
 		/// status.
 		/// </summary>
-		protected virtual void ShowSaveErrorMsg(Status status)
+		protected virtual void ShowSaveErrorMsg(Status status = Status.UnknownError)
 		{
 			string errors = m_Model != null ? m_Model.GetErrorMsg() : null;
 			if (!string.IsNullOrEmpty(errors))

@@ -63,7 +63,7 @@ namespace OBVATO.Business.UI
             // Set before closing so that cancelling does not raise a dirty-data notification.
             m_SupressDirtyNotification = true;
 
-            ContainerManager.CloseContainer(withSave: false);
+            ContainerManager.CloseContainer(false);
         }
 
         public CheckModel Check

@@ -75,7 +75,7 @@ namespace OBVATO.Business.UI
                 // Read-only whenever the user lacks modify access on resource -1340; this flag
                 // gates Cancel, Save and Save-and-create below, so a read-only user can only close
                 // the view.
-                return (!Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)CoreInteractions.CanModify, Context));
+                return (!Singleton<PermissionManager>.Instance.HasAccess(-1340, 2, Context));
             }
         }
 
@@ -166,7 +166,7 @@ namespace OBVATO.Business.UI
         {
             // Delete needs the separate remove permission on -1340, not only the modify access
             // that drives the consultation mode.
-            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)CoreInteractions.CanRemove, Context);
+            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, 4, Context);
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace OBVATO.Business.UI
                     return false;
                 }
 
-                if (!BTSubLedgerTransaction.ValidSystemAccounts(base.Context, SubLedgerTransactionType.ClientCreditNote))
+                if (!BTSubLedgerTransaction.ValidSystemAccounts(base.Context, SubLedgerTransactionType.Credit))
                 {
                     JCMsgBox.ShowError(ModelStrings.ErrNeedConfigSystemAccount);
                     return false;
@@ -118,8 +118,8 @@ namespace OBVATO.Business.UI
         {
             ClientTransaction data = new ClientTransaction(Context);
             data.MatterRef = CreditNote.MatterRef;
-            data.TransType = SubLedgerTransactionType.ClientCreditNote;
-            data.TransMode = SubLedgerTransactionMode.Credit;
+            data.TransType = SubLedgerTransactionType.Credit;
+            data.TransMode = SubLedgerTransactionMode.Later;
             Model = new ClientCreditNoteModel(data);
         }
 
@@ -197,7 +197,7 @@ namespace OBVATO.Business.UI
 
         public bool IsModeConsultationOnly
         {
-            get { return !Singleton<PermissionManager>.Instance.HasAccess((int)BusinessMenuId.Month, (int)JCAccessRight.Create, Context); }
+            get { return !Singleton<PermissionManager>.Instance.HasAccess(-1306 /* FeatureIds.LedgerTransactionTypeARCredit */, 3, Context); }
         }
 
         public ICommand SendToReportCommand
@@ -206,7 +206,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_SendToReportCommand == null)
                 {
-                    m_SendToReportCommand = new NamedRelayCommand(String.Empty, ExecuteSendToReportCommand, CanExecuteSendToReportCommand,(int)AccessRight.Report,(int)BusinessMenuId.Contact);
+                    m_SendToReportCommand = new NamedRelayCommand(String.Empty, ExecuteSendToReportCommand, CanExecuteSendToReportCommand,-106 /* FeatureIds.GeneralViewPrint */, 1);
                 }
                 return m_SendToReportCommand;
             }

@@ -72,7 +72,7 @@ namespace OBVATO.Business.UI
             if (this.Model.IsNew)
             {
                 // if we are in the 'other criteria' as location - i.e. and not from anybody else, we should control we have the, client and sales tax setting.
-                if (!BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.ClientInvoice))
+                if (!BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.InvoiceAccounting))
                 {
                     JCMsgBox.ShowError(ModelStrings.ErrNeedConfigSystemAccount);
                     return false;
@@ -297,7 +297,7 @@ namespace OBVATO.Business.UI
                 // Suppresses the dirty prompt that closing would otherwise raise after a
                 // successful save.
                 m_SupressDirtyNotification = true; // as we manually reset the isdirty
-                ContainerManager.CloseContainer(isSuccess: true);
+                ContainerManager.CloseContainer(true);
             }
 
             return true;
@@ -374,8 +374,8 @@ namespace OBVATO.Business.UI
             {
                 ClientTransaction transaction = new ClientTransaction(Context);
                 transaction.MatterRef = Invoice.MatterRef;
-                transaction.TransType = SubLedgerTransactionType.ClientInvoice;
-                transaction.TransMode = SubLedgerTransactionMode.Standard;
+                transaction.TransType = SubLedgerTransactionType.InvoiceAccounting;
+                transaction.TransMode = SubLedgerTransactionMode.Later;
                 // the tracking of the transaction is replaced by the CreateInvoice ModelData so we can detect dirtyness appropriately 
                 transaction.Tracker.Clear();
 

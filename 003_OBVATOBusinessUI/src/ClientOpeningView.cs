@@ -67,7 +67,7 @@ namespace OBVATO.Business.UI
                 {
                     // View-only when the user lacks data-modification rights on the accounting
                     // initialisation action.
-                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess((int)SecurityAction.COMPTABILITE_INITIALISATION_DOSSIERS, (int)AccessRight.ModifierDonnees, this.Context);
+                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(-1301 /* FeatureIds.LedgerTransactionTypeGLOpeningBalance */, 2, this.Context);
                 }
                 return m_IsModeConsultationOnly.Value;
             }

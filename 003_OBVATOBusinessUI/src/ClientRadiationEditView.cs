@@ -24,7 +24,7 @@ namespace OBVATO.Business.UI
         {
             // A new write-off needs its system accounts configured first. Without them the dialog
             // is never shown and false is returned.
-            if (Model.IsNew && !BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.ClientRadiation))
+            if (Model.IsNew && !BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.Radiation))
             {
                 JCMsgBox.ShowError(ModelStrings.ErrNeedConfigSystemAccount);
                 return false;
@@ -66,7 +66,7 @@ namespace OBVATO.Business.UI
         {
             ClientTransaction data = new ClientTransaction(Context);
             data.MatterRef = Radiation.MatterRef;
-            data.TransType = SubLedgerTransactionType.ClientRadiation;
+            data.TransType = SubLedgerTransactionType.Radiation;
 
             Model = new ClientRadiationModel(data);
         }

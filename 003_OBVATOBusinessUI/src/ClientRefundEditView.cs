@@ -38,7 +38,7 @@ namespace OBVATO.Business.UI
         {
             // A new refund needs the system accounts for the refund-client type to be configured;
             // otherwise an error is shown and the dialog never opens.
-            if (Model.IsNew && !OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.RefundClient))
+            if (Model.IsNew && !OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.Refund))
             {
                 JCMsgBox.ShowError(ModelStrings.ErrNeedConfigSystemAccount);
                 return false;
@@ -76,7 +76,7 @@ namespace OBVATO.Business.UI
 
             trans.MatterRef = ClientRefund.MatterRef;
 
-            trans.TransType = SubLedgerTransactionType.RefundClient;
+            trans.TransType = SubLedgerTransactionType.Refund;
 
             // Replaces the model with a new refund on the same matter.
             Model = new ClientRefundModel(trans);
@@ -174,8 +174,7 @@ namespace OBVATO.Business.UI
             // stays.
             if (!string.IsNullOrEmpty(compteBanqueNo) || !removeRefOnEmpty)
             {
-                // Only accounts that have no child accounts are accepted.
-                GLAccount compteRetenu = LedgerHelper.LookForSimilarGLAccountNumber(Context, compteBanqueNo, null, null, onlyWithoutDescendant: true);
+                GLAccount compteRetenu = LedgerHelper.LookForSimilarGLAccountNumber(Context, compteBanqueNo, null, null);
                 if (compteRetenu != null)
                 {
                     ClientRefund.GLAccountName = compteRetenu.Number;

@@ -2,8 +2,6 @@ using OBVATO.Business.Model;
 using OBVATO.Business.Model.Lookups;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
-using OBVATO.Jaltetro.Common.Bocks;
-using Juris;
 using System.Windows;
 using System.Windows.Input;
 

@@ -56,7 +56,7 @@ namespace OBVATO.Business.UI
                 // whole collection is loaded.
                 if (UniqueReportId != null)
                 {
-                    reportCollection.Load(new Criterion(DocGeneratorEntity.ReportTemplate, ReportTemplateAttributes.ReportId, UniqueReportId));
+                    reportCollection.Load(new Criterion(DocGeneratorEntity.ReportTemplate, ReportTemplateAttributes.SystemId, UniqueReportId));
                 }
                 else
                 {

@@ -88,7 +88,7 @@ namespace OBVATO.Business.UI
                 // Computed once and cached; a change in permissions while the card is open is not
                 // picked up until a new view is created.
                 if (!this.m_IsModeConsultationOnly.HasValue)
-                    this.m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess((long)Permission.kPermLEProfilsUtilisateursModification, (long)PermissionLevel.ACCESS_WRITE_ONLY, this.Context);
+                    this.m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(-205 /* FeatureIds.AdminManageProfilFeature */, 2, this.Context);
                 return this.m_IsModeConsultationOnly.Value;
             }
         }
@@ -105,7 +105,7 @@ namespace OBVATO.Business.UI
                 if (this.m_Bureaux == null)
                 {
                     this.m_Bureaux = new InfoBureauCollection(Context);
-                    this.m_Bureaux.Query(new Enum[] { StandardAttributes.Id, InfoBureauAttributes.OfficeName });
+                    this.m_Bureaux.Query(new Enum[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
                 }
 
                 return this.m_Bureaux;
@@ -215,7 +215,7 @@ namespace OBVATO.Business.UI
             {
                 // Not cached, unlike IsModeConsultationOnly, so every binding read asks the
                 // permission manager again.
-                return Singleton<PermissionManager>.Instance.HasAccess((long)Permission.kPermLEProfilsUtilisateursModificationAcces, (long)PermissionLevel.ACCESS_WRITE_ONLY, this.Context);
+                return Singleton<PermissionManager>.Instance.HasAccess(-205 /* FeatureIds.AdminManageProfilFeature */, 2, this.Context);
             }
         }
         /// <summary>
@@ -338,8 +338,8 @@ namespace OBVATO.Business.UI
         {
             // Deleting needs delete rights both on user profiles and on employee management, on
             // top of the base rules.
-            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess((long) Permission.kPermLEProfilsUtilisateursModification, (long)PermissionLevel.ACCESS_DELETE, this.Context) &&
-                                                              Singleton<PermissionManager>.Instance.HasAccess((long) Permission.kPermACTEmployesGestion, (long)PermissionLevel.ACCESS_DELETE, this.Context);        
+            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-205 /* FeatureIds.AdminManageProfilFeature */, 4, this.Context) &&
+                                                              Singleton<PermissionManager>.Instance.HasAccess(-209 /* FeatureIds.AdminGestionEmployeeFeature */, 4, this.Context);        
         }
 
         #endregion

@@ -81,7 +81,7 @@ namespace OBVATO.Business.UI
         {
             // The current user is returned without a permission check or dialog, and searchedName
             // is ignored.
-            if (viewType == EmployeeViewType.Current)
+            if (viewType == EmployeeViewType.CurrentUser)
                 return context.GetCurrentUserActorId();
 
             // Team and office lookups need permission -209 at level 1. Without it the method
@@ -98,7 +98,7 @@ namespace OBVATO.Business.UI
                 // load fails, or the employee has no colleagues, the method returns null without
                 // showing any dialog.
                 Employee employee = new Employee(0, context);
-                Status status = employee.Load(new Criterion(BusinessEntity.Employee, EmployeeAttributes.Actor,
+                Status status = employee.Load(new Criterion(BusinessEntity.Employee, EmployeeAttributes.ActorId,
                     context.GetCurrentUserActorId()));
                 if (status == Status.Ok)
                 {
@@ -134,11 +134,11 @@ namespace OBVATO.Business.UI
 
                 // For Office, the list is limited to the current office when one is set. For any
                 // other non-Team view, the criteria stay empty and all employees are loaded.
-                if (viewType == EmployeeViewType.Office)
+                if (viewType == EmployeeViewType.InfoBureau)
                 {
                     InfoBureau infoBureau = context.GetCurrentInfoBureau();
                     if (infoBureau != null)
-                        criteria.Add(new Criterion(BusinessEntity.Employee, EmployeeAttributes.InfoBureau, infoBureau.Id));
+                        criteria.Add(new Criterion(BusinessEntity.Employee, EmployeeAttributes.InfoBureauId, infoBureau.Id));
                 }
 
                 var employees = new EmployeeCollection(context);
@@ -154,8 +154,8 @@ namespace OBVATO.Business.UI
                     int[] actorsId = employees.Select(x => x.ActorId).ToArray();
                     var indexer = new IndexedActorCollection();
                     var indexerCriteria = new Criteria();
-                    indexerCriteria.Add(new Criterion(IndexedDataEntity.IndexedActor, StandardAttributes.Id, actorsId, Criterion.Operators.In));
-                    indexerCriteria.Add(new Criterion(IndexedDataEntity.IndexedActor, IndexedActorAttributes.Name, searchedName, Criterion.Operators.Contains));
+                    indexerCriteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, actorsId, Criterion.Operators.In));
+                    indexerCriteria.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Name, searchedName, Criterion.Operators.Contains));
                     indexer.Load(indexerCriteria);
 
                     if (indexer.Count() == 1)
@@ -188,7 +188,7 @@ namespace OBVATO.Business.UI
             if (restriction != RestrictionLevel.None)
             {
                 IEnumerable<int> ids = PermissionManager.Instance.GetActorIdsFromRestriction(restriction, context);
-                criteria.Add(new Criterion(BusinessEntity.Employee, EmployeeAttributes.Actor, ids.ToArray(), Criterion.Operators.In));
+                criteria.Add(new Criterion(BusinessEntity.Employee, EmployeeAttributes.ActorId, ids.ToArray(), Criterion.Operators.In));
             }
 
             var employees = new EmployeeCollection(context);
@@ -244,7 +244,7 @@ namespace OBVATO.Business.UI
             // Both null and 0 mean no employee filter, so every fee is loaded.
             if (employeeId.GetValueOrDefault() != 0)
             {
-                fees.Load(new Criterion(BusinessEntity.Fee, FeeAttributes.Employee, employeeId.Value));
+                fees.Load(new Criterion(BusinessEntity.Fee, FeeAttributes.EmployeeId, employeeId.Value));
             }
             else
                 fees.Load();

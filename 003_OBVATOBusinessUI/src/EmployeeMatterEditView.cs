@@ -132,7 +132,7 @@ namespace OBVATO.Business.UI
                     List<ClassificationItem> vItemSet = new List<ClassificationItem>();
 
                     ClassificationDef vClassificationDef = new ClassificationDef(this.Context);
-                    vClassificationDef.Load(new Criterion(ListEntity.EquivalenceCodes, ClassificationDefAttributes.Id, ClassificationSystemIds.IntervenorRole));
+                    vClassificationDef.Load(new Criterion(ListEntity.EquivalenceCodes, ClassificationDefAttributes.SystemId, ClassificationSystemIds.IntervenorRole));
 
                     if (vClassificationDef.Items.Count > 0)
                     {
@@ -158,7 +158,7 @@ namespace OBVATO.Business.UI
                     List<ClassificationItem> vItemSet = new List<ClassificationItem>();
 
                     ClassificationDef vClassificationDef = new ClassificationDef(this.Context);
-                    vClassificationDef.Load(new Criterion(ListEntity.EquivalenceCodes, ClassificationDefAttributes.Id, ClassificationSystemIds.ColleagueRole));
+                    vClassificationDef.Load(new Criterion(ListEntity.EquivalenceCodes, ClassificationDefAttributes.SystemId, ClassificationSystemIds.ColleagueRole));
 
                     if (vClassificationDef.Items.Count > 0)
                     {

@@ -72,7 +72,7 @@ namespace OBVATO.Business.UI
                 // Consultation-only means the user lacks Read access on the employee entity; the
                 // check runs once and is cached.
                 if (!m_IsModeConsultationOnly.HasValue)
-                    m_IsModeConsultationOnly = !((PermissionManager.Instance.HasAccess(EmployeeSecurityEntity, (int)AuthorizationAction.Read, Context)));
+                    m_IsModeConsultationOnly = !((PermissionManager.Instance.HasAccess(EmployeeSecurityEntity, 1, Context)));
                 return m_IsModeConsultationOnly.GetValueOrDefault();
             }
         }
@@ -231,7 +231,7 @@ namespace OBVATO.Business.UI
         {
             // Delete needs the base rule, Delete permission on the employee entity and exactly one
             // selected row.
-            return base.CanExecuteDeleteItem(parameter) && PermissionManager.Instance.HasAccess(EmployeeSecurityEntity, (int)AuthorizationAction.Delete, Context) && this.SelectedItems.Count() == 1;
+            return base.CanExecuteDeleteItem(parameter) && PermissionManager.Instance.HasAccess(EmployeeSecurityEntity, 4, Context) && this.SelectedItems.Count() == 1;
         }
 
         protected override void ExecuteOpenItem(object parameter)
@@ -294,7 +294,7 @@ namespace OBVATO.Business.UI
 
             // Excel export is tied to Update rights on the business-metrics entity, not on
             // employees.
-            if (PermissionManager.Instance.HasAccess(BusinessMetricsSecurityEntity, (int)AuthorizationAction.Update, Context))
+            if (PermissionManager.Instance.HasAccess(BusinessMetricsSecurityEntity, 2, Context))
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["ExportToExcelButton"] as Style, ExportToExcelCommand, UIStrings.TxtExportToExcelCommand));
 
             // The report list must be set before the drop-down button is created, because the
@@ -308,13 +308,13 @@ namespace OBVATO.Business.UI
             // The base right-hand toolbar is cleared so this screen fully controls the order: add,
             // legal-database settings, edit, delete.
             this.RightToolbarItems.Clear();
-            this.RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["AddButton"] as Style, AddItemCommand, ToolTip: UIStrings.ToolTipEdit));
+            this.RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["AddButton"] as Style, AddItemCommand, tooltip: UIStrings.ToolTipEdit));
 
-            if (PermissionManager.Instance.HasAccess(JGESettingsSecurityEntity, (int)AuthorizationAction.Update, Context))
-                this.RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["EmployeeSoquijParamsButton"] as Style, EditSoquijSettingsCommand, ToolTip: BUIStrings.EditSoquijSettings));
+            if (PermissionManager.Instance.HasAccess(JGESettingsSecurityEntity, 2, Context))
+                this.RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["EmployeeSoquijParamsButton"] as Style, EditSoquijSettingsCommand, tooltip: BUIStrings.EditSoquijSettings));
 
-            RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["EditButton"] as Style, OpenItemCommand, ToolTip: UIStrings.EditItemCommand));
-            this.RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["DeleteButton"] as Style, DeleteItemCommand, ToolTip: UIStrings.ToolTipDelete));
+            RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["EditButton"] as Style, OpenItemCommand, tooltip: UIStrings.EditItemCommand));
+            this.RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["DeleteButton"] as Style, DeleteItemCommand, tooltip: UIStrings.ToolTipDelete));
         }
 
         protected override void SyncFilters(OBVATO.Core.Filter.FilterCollection filters)
@@ -366,7 +366,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteAddItem(object parameter) 
         {
-            return CanAddItems && PermissionManager.Instance.HasAccess(EmployeeSecurityEntity, (int)AuthorizationAction.Create, Context);
+            return CanAddItems && PermissionManager.Instance.HasAccess(EmployeeSecurityEntity, 3, Context);
         }
 
         protected override bool CanExecuteDataObjectNotifier(DataObjectChangedEventArgs e)
@@ -615,7 +615,7 @@ namespace OBVATO.Business.UI
                 if (reportItem.IsLawyer)
                 {
                     // Any gender other than m falls into the female icon branch.
-                    if (reportItem.Gender == Gender.m)
+                    if (reportItem.Gender == Gender.Male)
                     {
                         if (isInactive)
                             return JCCoreResource.Instance.Dictionary["MaleLawyerInactiveIcon"] as Style;
@@ -630,7 +630,7 @@ namespace OBVATO.Business.UI
                 }
                 else
                 {
-                    if (reportItem.Gender == Gender.m)
+                    if (reportItem.Gender == Gender.Male)
                     {
                         if (isInactive)
                             return JCCoreResource.Instance.Dictionary["MaleActorInactiveIcon"] as Style;

@@ -8,6 +8,7 @@ using OBVATO.Core.UI;
 using OBVATO.Utilities;
 using System.Collections.Generic;
 using System.Linq;
+using OBVATO.Core;
 
 namespace OBVATO.Business.UI
 {
@@ -20,7 +21,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         public static ActivityDefinition LookForSimilarActivityCode(Context context, string searchString, bool returnSingleResult = true)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-211, (int)ActivityDefinitionRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-211, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
@@ -34,7 +35,7 @@ namespace OBVATO.Business.UI
                 var acts = new ActivityDefinitionCollection(context);
 
                 var crit = new Criteria();
-                crit.Add(new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.Active, true));
+                crit.Add(new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.IsActive, true));
                 // Always true here for a non-empty string unless it is only whitespace; whitespace
                 // then loads every active definition.
                 if (!string.IsNullOrWhiteSpace(searchString))
@@ -75,7 +76,7 @@ namespace OBVATO.Business.UI
             code = string.IsNullOrEmpty(code) ? string.Empty : code.ToUpper();
             var activityCodeMappingCol = new ActivityCodeMappingCollection(context);
             if (mappingType != null)
-                activityCodeMappingCol.Load(new Criterion(EventEntity.ActivityCodeMapping, ActivityCodeMappingAttributes.Type, (int)mappingType.Value));
+                activityCodeMappingCol.Load(new Criterion(EventEntity.ActivityCodeMapping, ActivityCodeMappingAttributes.RelationType, (int)mappingType.Value));
             else
                 activityCodeMappingCol.Load();
 
@@ -91,7 +92,7 @@ namespace OBVATO.Business.UI
 
         public static void EditActivity(int activityId, Context context, bool showFeeAmount = false)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, (int)ActivityRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
@@ -117,7 +118,7 @@ namespace OBVATO.Business.UI
         {
             if (activity != null)
             {
-                if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, (int)ActivityRights.Read, context))
+                if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, 1, context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return;
@@ -137,7 +138,7 @@ namespace OBVATO.Business.UI
         {
             if (planningId != null)
             {
-                if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Planning, (int)PlanningRights.Read, context))
+                if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Planning, 1, context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return;
@@ -194,14 +195,14 @@ namespace OBVATO.Business.UI
 
         public static Planning SelectPlanning(Context context, int[] matterIds)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Planning, (int)ActivityRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Planning, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
             }
 
             Planning selectedPlanning = null;
-            var view = new PlanningIndexedCollectionView(matterIds, context, afterInitialLoad: true);
+            var view = new PlanningIndexedCollectionView(matterIds, context, closeOnSelect: true);
             view.AllowSelectionMultiple = false;
             view.InitializeAsync();
             if (view.ShowDialog())
@@ -217,14 +218,14 @@ namespace OBVATO.Business.UI
 
         public static Activity SelectActivity(Criteria criteria, Context context)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, (int)ActivityRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
             }
 
             Activity selectedActivity = null;
-            var view = new ActivityReportView(null, context, extraCriteria: criteria);
+            var view = new ActivityReportView(null, context, presetCriteria: criteria);
             view.InitializeAsync();
             view.InitializeFind();
             view.AllowSelectionMultiple = false;
@@ -298,14 +299,14 @@ namespace OBVATO.Business.UI
         {
             if(externalOutlays != null && externalOutlays.Any())
             {
-                if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, (int)ActivityRights.Update, context))
+                if (!Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.Activity, 2, context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return;
                 }
 
                 var codeMappingCol = new ActivityCodeMappingCollection(context);
-                codeMappingCol.Load(new Criterion(EventEntity.ActivityCodeMapping, ActivityCodeMappingAttributes.Type, (int)ActivityCodeMappingType.ExternalOutlays));
+                codeMappingCol.Load(new Criterion(EventEntity.ActivityCodeMapping, ActivityCodeMappingAttributes.RelationType, (int)ActivityCodeMappingType.EXT_OUTLAYS));
 
                 ActivityCodeMapping selectedCodeMapping;
                 // A single ExternalOutlays mapping is used without asking; with none or several
@@ -317,7 +318,7 @@ namespace OBVATO.Business.UI
                 }
                 else
                 {
-                    selectedCodeMapping = LookForSimilarActivityCodeMapping(context, null, ActivityCodeMappingType.ExternalOutlays, BUIStrings.SelectOutlayCodeMapping);
+                    selectedCodeMapping = LookForSimilarActivityCodeMapping(context, null, ActivityCodeMappingType.EXT_OUTLAYS, BUIStrings.SelectOutlayCodeMapping);
                 }
 
                 if (selectedCodeMapping != null)

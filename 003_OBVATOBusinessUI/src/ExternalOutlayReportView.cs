@@ -1,7 +1,6 @@
 using OBVATO.Business.Model;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
-using OBVATO.Core.Controls;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
@@ -60,8 +59,8 @@ namespace OBVATO.Business.UI
             CanEditPivotColumn = true;
             // Permissions are read once, at construction. Changes made while the view is open are
             // not picked up by the delete and edit checks.
-            m_CanDeleteExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(BusinessObjectConstants.MODULE_EXTERNALOUTLAY, (int)BusinessDBOperations.DELETE, Context);
-            m_CanEditExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(BusinessObjectConstants.MODULE_EXTERNALOUTLAY, (int)BusinessDBOperations.EDIT, Context);
+            m_CanDeleteExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(-1015 /* FeatureIds.ExternalOutlaysFeature */, 4, Context);
+            m_CanEditExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(-1015 /* FeatureIds.ExternalOutlaysFeature */, 2, Context);
         }
 
         #endregion Constructor
@@ -136,7 +135,7 @@ namespace OBVATO.Business.UI
             var externalOutlays = new ExternalOutlayCollection(Context);
 
             // Initialize sort descriptor
-            externalOutlays.SortDescriptor.Add(EventEntity.ExternalOutlay, ExternalOutlayAttributes.OccurredOn, SortOrder.Descending, SortNullOptions.First);
+            externalOutlays.SortDescriptor.Add(EventEntity.ExternalOutlay, ExternalOutlayAttributes.OccurredOn, SortOrder.Descending, SortNullOptions.NullsFirst);
 
             if (IndexedExternalOutlays != null)
             {
@@ -158,7 +157,7 @@ namespace OBVATO.Business.UI
         public ExternalOutlayCollection GetSelectedExternalOutlays()
         {
             var externalOutlays = new ExternalOutlayCollection(Context);
-            externalOutlays.SortDescriptor.Add(EventEntity.ExternalOutlay, ExternalOutlayAttributes.OccurredOn, SortOrder.Descending, SortNullOptions.First);
+            externalOutlays.SortDescriptor.Add(EventEntity.ExternalOutlay, ExternalOutlayAttributes.OccurredOn, SortOrder.Descending, SortNullOptions.NullsFirst);
 
             var ids = GetSelectedIds();
 
@@ -470,7 +469,7 @@ namespace OBVATO.Business.UI
 
             // The import button is added only for users with create access on the import module.
             // The command itself does not check this again.
-            if (Singleton<PermissionManager>.Instance.HasAccess(BusinessObjectConstants.MODULE_EXTERNALOUTLAYSOQUIJ, (int)BusinessDBOperations.CREATE, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-1017 /* FeatureIds.ImportSoquijOutlays */, 3, Context))
             {
                 RightToolbarItems.Add(new JCStandardToolbarItemModel(
                       Singleton<JCCoreResource>.Instance.Dictionary["ImportSoquijOutlayButton"] as Style,
@@ -527,7 +526,7 @@ namespace OBVATO.Business.UI
         {
             // The command is enabled only with a selection, so the fallback to all rows in
             // ConvertOutlays is not reached through this command.
-            return Singleton<PermissionManager>.Instance.HasAccess(BusinessObjectConstants.MODULE_ACTIVITY, 3, Context) && SelectedItems.Any();
+            return Singleton<PermissionManager>.Instance.HasAccess(-1001 /* FeatureIds.ActivitiesCRUDFeature */, 3, Context) && SelectedItems.Any();
         }
 
         #endregion ConvertOutlaysCommand

@@ -75,7 +75,7 @@ namespace OBVATO.Business.UI
                             // The empty-string and existence checks keep Excel from being started
                             // when the fetch produced no file.
                             if (!string.IsNullOrEmpty(tempFile) && System.IO.File.Exists(tempFile))
-                                ExcelApplicationHelper.OpenDocument(tempFile, readOnly: true);
+                                ExcelApplicationHelper.OpenDocument(tempFile);
 
                             m_Progress.End();
                         });

@@ -8,6 +8,7 @@ using System.Windows.Data;
 using OBVATO.Core.UI;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Utilities;
+using OBVATO.Business.Model;
 
 namespace OBVATO.Business.UI
 {
@@ -28,7 +29,7 @@ namespace OBVATO.Business.UI
         /// <param name="collection">La liste de modèles</param>
         /// <param name="context">Le contexte</param>
         /// <param name="containerManager">Le gestionnaire de conteneur transmis</param>
-        public FinancialTemplateCollectionView(ObservableCollection<FinancialTemplate> collection, Context context, JCContainerManager containerManager, bool showTransactionTemplateCols = false)
+        public FinancialTemplateCollectionView(ObservableCollection<FinancialTemplate> collection, Context context, JCContainerManager containerManager = null, bool showTransactionTemplateCols = false)
             : base(collection, false, context, containerManager, false)
         {
             ModelUniqueTag = "FinancialTemplateCollectionView";
@@ -152,7 +153,7 @@ namespace OBVATO.Business.UI
                             EditStatementTemplate(template);
                             break;
 
-                        case FinancialTemplateType.BusinessPurchase:
+                        case FinancialTemplateType.SupplierPurchase:
                             EditSupplierPurchaseTemplate(template);
                             break;
 
@@ -197,7 +198,7 @@ namespace OBVATO.Business.UI
         protected override bool CanExecuteAddItem(object parameter)
         {
             // Invoice template creation uses permission -1322, unlike the other template types.
-            return Singleton<PermissionManager>.Instance.HasAccess(-1322, (int)CoreInteractions.CanAdd, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(-1322, 3, Context);
         }
 
         /// <summary>
@@ -206,7 +207,7 @@ namespace OBVATO.Business.UI
         protected override bool CanExecuteDeleteItem(object parameter)
         {
             // Delete also requires remove access on -1340, on top of the base condition.
-            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)CoreInteractions.CanRemove, Context);
+            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, 4, Context);
         }
 
         /// <summary>
@@ -341,7 +342,7 @@ namespace OBVATO.Business.UI
 
         private bool CanAddGLTransactionTemplate()
         {
-            return Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)CoreInteractions.CanAdd, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(-1340, 3, Context);
         }
 
         private void AddGLTransactionTemplate()
@@ -363,12 +364,12 @@ namespace OBVATO.Business.UI
 
         private bool CanAddSupplierPurchaseTemplate()
         {
-            return Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)CoreInteractions.CanAdd, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(-1340, 3, Context);
         }
 
         private void AddSupplierPurchaseTemplate()
         {
-            FinancialTemplate newTemplate = new FinancialTemplate(FinancialTemplateType.BusinessPurchase, this.Context);
+            FinancialTemplate newTemplate = new FinancialTemplate(FinancialTemplateType.SupplierPurchase, this.Context);
 
             SupplierPurchaseTemplateEditView dlg = new SupplierPurchaseTemplateEditView(new SupplierPurchaseTemplateModel(newTemplate), this.Context);
 
@@ -387,7 +388,7 @@ namespace OBVATO.Business.UI
 
         private bool CanAddAccountStatementTemplate()
         {
-            return Singleton<PermissionManager>.Instance.HasAccess(-1323, (int)CoreInteractions.CanAdd, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(-1323, 3, Context);
         }
 
         private void AddAccountStatementTemplate()
@@ -415,7 +416,7 @@ namespace OBVATO.Business.UI
             // serve as the source of a new template.
             Core.Filter.Criteria crit = new Core.Filter.Criteria();
 
-            crit.Add(new Core.Filter.Criterion(IndexedDataEntity.GLTransactions, IndexedGLTransactionAttributes.Status, 2), Core.Filter.Criteria.LogicalOperartors.And);
+            crit.Add(new Core.Filter.Criterion(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.TransType, 2), Core.Filter.Criteria.LogicalOperartors.And);
             IndexedGLTransactionCollectionView view = new IndexedGLTransactionCollectionView(crit, this.Context, null);
             view.CloseOnSelect = true;
             view.ContainerManager.CanCloseParentWindow = true;
@@ -463,7 +464,7 @@ namespace OBVATO.Business.UI
 
         private void CreateSupplierPurchaseTemplateFromTransaction(GLTransaction transaction)
         {
-            FinancialTemplate newTemplate = new FinancialTemplate(FinancialTemplateType.BusinessPurchase, this.Context);
+            FinancialTemplate newTemplate = new FinancialTemplate(FinancialTemplateType.SupplierPurchase, this.Context);
             SupplierPurchaseTemplateModel tmpl = new SupplierPurchaseTemplateModel(newTemplate);
             tmpl.TransactionDescription = transaction.Description;
             // Same copying as for ledger transaction templates, but the result is a supplier
@@ -494,7 +495,7 @@ namespace OBVATO.Business.UI
 
         private bool CanAddCheckPrintTemplate()
         {
-            return Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)CoreInteractions.CanAdd, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(-1340, 3, Context);
         }
 
         private void AddCheckPrintTemplate()

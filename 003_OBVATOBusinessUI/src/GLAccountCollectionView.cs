@@ -72,7 +72,7 @@ namespace OBVATO.Business.UI
 			// Starts the list filtered on the availability filter with the value for false.
 			// Filter3 keys on "true" when an account is inactive, so this opens on active accounts
 			// only. cumulateFilters keeps any other initial filters in place.
-			InitSelection(string.Format("{0}:{1}", ModelStrings.GLAccountDisponibilityFilterName, (new JCInverseBooleanToStringConverter().Convert(false, typeof(bool), null, Context.Culture))), cumulateFilters: true);
+			InitSelection(string.Format("{0}:{1}", ModelStrings.GLAccountDisponibilityFilterName, (new JCBooleanToStringConverter(true).Convert(false, typeof(bool), null, Context.Culture))), cumulateFilters: true);
 
 			IsFooterVisible = true;
 			AllowSelectionMultiple = true;
@@ -216,8 +216,8 @@ namespace OBVATO.Business.UI
 
 			// Trust accounts start as Passif with FonduRoulement and regular accounts as Actif
 			// with Aucune; the user can change both in the dialog.
-			GLAccountCategory category = ForTrustAccounts ? GLAccountCategory.Passif : GLAccountCategory.Actif;
-			GLAccountSubCategory subCategory = ForTrustAccounts ? GLAccountSubCategory.FonduRoulement : GLAccountSubCategory.Aucune;
+			GLAccountCategory category = ForTrustAccounts ? GLAccountCategory.Liability : GLAccountCategory.Asset;
+			GLAccountSubCategory subCategory = ForTrustAccounts ? GLAccountSubCategory.Bank : GLAccountSubCategory.NotDefined;
 
 			var view = new GLAccountEditView(new GLAccountModel(glAccount) { Category = category, SubCategory = subCategory }, Context);
 			// Clears what the tracker recorded while the category and subcategory defaults were
@@ -246,8 +246,8 @@ namespace OBVATO.Business.UI
 			{
 				// Add needs both the base rule and the Add privilege on the trust or the
 				// general-ledger privilege, depending on ForTrustAccounts.
-				return (ForTrustAccounts  ? PermissionManager.Instance.HasAccess(BusinessAccessPrivilege.TrustAccountsManagement, Core.DataObjects.SecurityPrivilege.Add, Context)
-										: PermissionManager.Instance.HasAccess(BusinessAccessPrivilege.GLAccountManagement, Core.DataObjects.SecurityPrivilege.Add, Context));
+				return (ForTrustAccounts  ? PermissionManager.Instance.HasAccess(-1330 /* FeatureIds.LedgerTrustAccount */, 3, Context)
+										: PermissionManager.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 3, Context));
 				
 			}
 			return false;
@@ -259,7 +259,7 @@ namespace OBVATO.Business.UI
 			// instead of editing.
 			if (CloseOnSelect)
 			{
-				ContainerManager.CloseContainer(success: true);
+				ContainerManager.CloseContainer(true);
 			}
 			else
 			{
@@ -292,8 +292,8 @@ namespace OBVATO.Business.UI
 			// trust or the general-ledger privilege depending on ForTrustAccounts.
 			if (SelectedItem != null && SelectedItem is GLAccount)
 			{
-				return (ForTrustAccounts ? PermissionManager.Instance.HasAccess(BusinessAccessPrivilege.TrustAccountsManagement, Core.DataObjects.SecurityPrivilege.Remove, Context)
-										: PermissionManager.Instance.HasAccess(BusinessAccessPrivilege.GLAccountManagement, Core.DataObjects.SecurityPrivilege.Remove, Context));
+				return (ForTrustAccounts ? PermissionManager.Instance.HasAccess(-1330 /* FeatureIds.LedgerTrustAccount */, 4, Context)
+										: PermissionManager.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 4, Context));
 			}
 			return false;
 		}
@@ -415,7 +415,7 @@ namespace OBVATO.Business.UI
 			if (reportView.ShowDialog()==false)
 				return;
 
-			if (parameters.HasFlag(ReportBuilderParams.StartAndEndDate))
+			if (parameters.HasFlag(ReportBuilderParams.DateRange))
 				report.SetDatesParams(reportView.Model.StartDate, reportView.Model.EndDate);
 
 			JCBusinessReportingHelper.ShowReport(report);

@@ -225,7 +225,7 @@ namespace OBVATO.Business.UI
             {
                 // The trailing true is passed through to LookForSimilarActor. Its meaning is
                 // defined by ActorHelper.
-                Actor actor = ActorHelper.LookForSimilarActor(Context, sName, ActorType.Organization, m_SetBankSelectedFilter, true);
+                Actor actor = ActorHelper.LookForSimilarActor(Context, sName, ActorType.Moral, m_SetBankSelectedFilter, true);
                 if (actor != null)
                 {
                     if (Account.SubCategory == GLAccountSubCategory.Bank)
@@ -295,7 +295,7 @@ namespace OBVATO.Business.UI
         protected virtual void ShowAccountListDetailedReport(object parameter)
         {
             GLAccountDetailsReport report = new GLAccountDetailsReport(Context, new[] { Model.Id });
-            ReportParamsModel reportParamModel = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.ShowForms, report.GetReportSystemId()), true);
+            ReportParamsModel reportParamModel = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.DateRange, report.GetReportSystemId()), true);
             DateRange fiscalYear = BTGL.CurrentFiscalYear(Context);
             reportParamModel.StartDate = fiscalYear.Start;
             ReportParamsView reportParamView = new ReportParamsView(reportParamModel);
@@ -323,7 +323,7 @@ namespace OBVATO.Business.UI
         {
             TrustAnnualAccountingReport report = new TrustAnnualAccountingReport(Context, Model.Id);
             // Unlike the detailed report, no default start date is set here.
-            ReportParamsModel reportParamModel = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.ShowForms, report.GetReportSystemId()), true);
+            ReportParamsModel reportParamModel = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.DateRange, report.GetReportSystemId()), true);
 
             ReportParamsView reportParamView = new ReportParamsView(reportParamModel);
             if (!reportParamView.ShowDialog())

@@ -15,6 +15,8 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using OBVATO.Business.UI;
+using OBVATO.Utilities.Extensions;
+using JetBrains.Annotations;
 namespace OBVATO.Business.UI
 {
     /// <summary>
@@ -278,15 +280,15 @@ namespace OBVATO.Business.UI
         /// </summary>
         private void ExecuteAddInterestCommand(object parameter)
         {
-            if (!BTGL.ValidSystemAccounts(this.Context, AccountSystemCodesEnum.To_Interest_Income))
+            if (!BTGL.ValidSystemAccounts(this.Context, new[] { LedgerSystemAccountIds.ClientInterest }))
             {
                 JCMsgBox.ShowError(FinanceStrings.IntegrationAccountConfigErr);
                 return;
             }
-            decimal Amount;
+            decimal Amount = 0;
             // A cancelled amount dialog does nothing. A null result from AddInterest means the
             // transaction was not saved.
-            if (JCAmountDialog.AskAmount(out Amount, BUIStrings.ConciliationAddInterest, BUIStrings.EnterAmountInterestRevenu))
+            if (JCAmountDialog.AskAmount(ref Amount, BUIStrings.ConciliationAddInterest, BUIStrings.EnterAmountInterestRevenu))
             {
                 if (this.Conciliation.AddInterest(Amount) == null)
                 {
@@ -319,13 +321,13 @@ namespace OBVATO.Business.UI
         /// </summary>
         private void ExecuteAddChargeCommand(object parameter)
         {
-            if (!BTGL.ValidSystemAccounts(this.Context, AccountSystemCodesEnum.To_Charges))
+            if (!BTGL.ValidSystemAccounts(this.Context, new[] { LedgerSystemAccountIds.BankCharges }))
             {
                 JCMsgBox.ShowError(FinanceStrings.IntegrationAccountConfigErr);
                 return;
             }
-            decimal Amount;
-            if (JCAmountDialog.AskAmount(out Amount, FinanceStrings.AddChargesTitle, FinanceStrings.StatementChargesAmount))
+            decimal Amount = 0;
+            if (JCAmountDialog.AskAmount(ref Amount, FinanceStrings.AddChargesTitle, FinanceStrings.StatementChargesAmount))
             {
                 if (this.Conciliation.AddCharge(Amount) == null)
                 {

@@ -46,7 +46,7 @@ namespace OBVATO.Business.UI
             {
                 if (!m_IsModeConsultationOnly.HasValue)
                 {
-                    m_IsModeConsultationOnly = !Transaction.CanEdit || !Singleton<PermissionManager>.Instance.HasAccess((int)AppIdentifiers.Ledger, (int)AccessKind.Write,Context);
+                    m_IsModeConsultationOnly = !Transaction.CanEdit || !Singleton<PermissionManager>.Instance.HasAccess(-1301 /* FeatureIds.LedgerTransactionTypeGLOpeningBalance */, 2,Context);
 				}
                 return m_IsModeConsultationOnly.Value;
             }

@@ -97,7 +97,7 @@ namespace OBVATO.Business.UI
 
 			// Only amount edits change the totals; other property changes skip the two
 			// notifications.
-			if (e.PropertyName == nameof(PostingModel.Debit) || e.PropertyName == nameof(PostingModel.Credit))
+			if (e.PropertyName == nameof(PostingTemplateCollectionItemModel.Debit) || e.PropertyName == nameof(PostingTemplateCollectionItemModel.Credit))
 			{
 				
 					NotifyPropertyChanged("CreditAmount");

@@ -9,7 +9,6 @@ using OBVATO.Core.Security.UI.DataSourceProvider.Implementations.GroupLevel2;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Query;
 using OBVATO.Core.UI.Security.DataSourceProvider.MenuItems;
-using OBVATO.Opera.UI.Security.DataSourceProvider.Implementations.GroupLevel2;
 using OBVATO.Utilities;
 using Microsoft.Win32;
 using System.Security.AccessControl;

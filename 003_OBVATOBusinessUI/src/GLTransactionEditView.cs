@@ -139,8 +139,8 @@ namespace OBVATO.Business.UI
 			if (Transaction != null && Transaction.GetTransaction() != null)
 			{
 				//Inicializar ExtraReportCommands solo si la transaccion es Deposito.
-				if (Transaction.GetTransaction().TransType == GLTransactionType.Deposit
-					|| (int)Transaction.GetTransaction().TransType == (int)AccountingTransactionType.Depot)
+				if (Transaction.GetTransaction().TransType == GLTransactionType.GL_Deposit
+					|| (int)Transaction.GetTransaction().TransType == (int)GLTransactionType.Trust_Deposit)
 				{
 					// The extra report commands exist only for deposit entries, under either
 					// transaction type enum. For any other entry ExtraReportCommands stays null
@@ -286,7 +286,7 @@ namespace OBVATO.Business.UI
 					m_LeftToolbarItems = new ObservableCollection<IJCExecutableItem>();
 					// Only regular entries offer the template buttons; every entry gets the report
 					// and source buttons.
-					if (Transaction.Type == GLTransactionType.Regular)
+					if (Transaction.Type == GLTransactionType.GL_Journal)
 					{
 						//Template de transaction
 						m_LeftToolbarItems.Add(new JCStandardToolbarItemModel(OBVATO.Utilities.Singleton<JCCoreResource>.Instance.Dictionary["TransactionTemplateButton"] as Style, InitializeTransactionFromTemplateCommand, BUIStrings.InitializeTransactionFromTemplate));
@@ -336,7 +336,7 @@ namespace OBVATO.Business.UI
 			var transTypeIdFilter = 4;
 
 			var collection = new FinancialTemplateCollection(Context);
-			collection.Load(new Criterion(LedgerEntity.Template, FinancialTemplateAttributes.TransactionTypeId, transTypeIdFilter), 0, 0);
+			collection.Load(new Criterion(LedgerEntity.FinancialTemplate, FinancialTemplateAttributes.Type, transTypeIdFilter), 0, 0);
 			FinancialTemplateCollectionView view = new FinancialTemplateCollectionView(collection, Context);
 			view.CloseOnSelect = true;
 			view.ContainerManager.CanCloseParentWindow = true;
@@ -542,7 +542,7 @@ namespace OBVATO.Business.UI
 				transDate = Transaction.Date;
 			// The new entry is always regular and keeps the previous entry's date, which speeds up
 			// entering several entries in a row.
-			Model = new TransactionModel(new GLTransaction(Context) { TransType = GLTransactionType.Regular, TransDate = transDate });
+			Model = new TransactionModel(new GLTransaction(Context) { TransType = GLTransactionType.GL_Journal, TransDate = transDate });
 		}
 	}
 }

@@ -255,7 +255,7 @@ namespace OBVATO.Business.UI
         {
             GLTransaction Trans = new GLTransaction(Context);
 
-            Trans.TransType = GLTransactionType.CORE_TRANS_TYPE_INTRANSIT123;
+            Trans.TransType = GLTransactionType.OpeningInTransit;
             // Opening items are dated the day before the opening date. For example, an opening
             // date on the 1st of a month gives the last day of the previous month.
             Trans.TransDate = Model.OpeningDate.AddDays(-1);

@@ -18,9 +18,7 @@ using System.Windows.Input;
 using OBVATO.Utilities.Extensions;
 using OBVATO.RENBEDOR.Extensions;
 
-using RD = OBVATO.Reporting.Defs;
 
-using TaskWithLogging;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Security;
@@ -33,6 +31,9 @@ using OBVATO.Business.Model;
 using OBVATO.Business.UI.ValriRio;
 using OBVATO.Core.Benchmark;
 using OBVATO.DataImporter;
+using OBVATO.Core;
+using OBVATO.Core.Utils;
+using OBVATO.Core.Types;
 
 namespace OBVATO.Business.UI
 {
@@ -111,7 +112,7 @@ namespace OBVATO.Business.UI
         public MatterCollection GetAllMatter()
         {
             MatterCollection matters = new MatterCollection(Context);
-            matters.SortDescriptor.Add(MatterEntity.Id, MatterAttributes.Number, SortOrder.Ascendant, SortNullOptions.Last);
+            matters.SortDescriptor.Add(MatterEntity.Id, MatterAttributes.Number, SortOrder.Ascendant, SortNullOptions.NullsLast);
             if (IndexedMatters != null)
             {
                 var allIds = GetAllIds();
@@ -131,7 +132,7 @@ namespace OBVATO.Business.UI
         {
             MatterCollection matters = new MatterCollection(Context);
 
-            matters.SortDescriptor.Add(MatterEntity.Id, MatterAttributes.Number, SortOrder.Ascendant, SortNullOptions.Last);
+            matters.SortDescriptor.Add(MatterEntity.Id, MatterAttributes.Number, SortOrder.Ascendant, SortNullOptions.NullsLast);
             var selected = GetSelectedIds();
             if (selected.Length > 0)
             {
@@ -252,7 +253,7 @@ namespace OBVATO.Business.UI
             if (selectedId > 0)
             {
                 string reason = "";
-                if (!BTMatter.CanDeleteMatter(selectedId, Context, ref reason))
+                if (!BTMatter.CanDeleteMatter(selectedId, Context, out reason))
                 {
                     JCMsgBox.ShowError(string.Format(UIStrings.ErrDeleteStatus, reason));
                     return;
@@ -727,7 +728,7 @@ namespace OBVATO.Business.UI
         {
             var matterIds = GetAllIds();
 
-            matterIds = WarnIfTooMuchMatters(matterIds);
+            matterIds = WarnIfTooMuchMatters(matterIds).ToArray();
 
             var report = new ActiveMatterListReport(Context, matterIds);
             var startDateFilter = CustomFilters.FirstOrDefault(x => x.Name == OBVATO.Core.CoreStrings.MatterActiveDateRange);
@@ -736,7 +737,7 @@ namespace OBVATO.Business.UI
             if (!report.Dates.Start.HasValue && !report.Dates.End.HasValue)
             {
                 ReportParamsModel model = new OBVATO.Business.Model.ReportParamsModel(Context
-                   , BTBuilder.CreateReportParams(Context, OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.MatterInformation, report.GetReportSystemId()));
+                   , BTBuilder.CreateReportParams(Context, OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.MatterChoice, report.GetReportSystemId()));
                 ReportParamsView view = new ReportParamsView(model);
                 if (view.ShowDialog())
                 {
@@ -761,12 +762,12 @@ namespace OBVATO.Business.UI
         {
             var matterIds = GetAllIds();
 
-            matterIds = WarnIfTooMuchMatters(matterIds);
+            matterIds = WarnIfTooMuchMatters(matterIds).ToArray();
 
             var report = new OpenOrCloseMatterReport(Context, matterIds);
 
             OBVATO.Business.Model.ReportParamsModel model = new OBVATO.Business.Model.ReportParamsModel(Context
-               , BTBuilder.CreateReportParams(Context, OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.MatterInformation, report.GetReportSystemId()));
+               , BTBuilder.CreateReportParams(Context, OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.MatterChoice, report.GetReportSystemId()));
             ReportParamsView view = new ReportParamsView(model);
             if (view.ShowDialog())
             {

@@ -10,7 +10,6 @@ using OBVATO.Core.Utils;
 using OBVATO.Reporting;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.Builder;
-using OBVATO.Reporting.Builder.General.ColParameters;
 using OBVATO.Reporting.UI;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;

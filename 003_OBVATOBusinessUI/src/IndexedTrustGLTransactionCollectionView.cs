@@ -67,7 +67,7 @@ namespace OBVATO.Business.UI
 
                     // Deposit-received entries, including invalidated ones, open their source
                     // entry through the edit view's GoTo Source command instead of the report.
-                    if (transaction.TransType == TransactionType.DepositReceived || transaction.TransType == TransactionType.DepositReceivedInvalidated)
+                    if (transaction.TransType == GLTransactionType.Trust_Deposit || transaction.TransType == GLTransactionType.AR_NSF)
                     {
                         GLTransactionEditView glTransactionEditView = new GLTransactionEditView(new TransactionModel(transaction), Context);
                         glTransactionEditView.GoToSourceCommand.Execute(null);

@@ -213,8 +213,8 @@ namespace OBVATO.Business.UI
                 // rights is not seen until a new view is created.
                 if (!m_HasEditAccess.HasValue)
                 {
-                    m_HasEditAccess = Singleton<PermissionManager>.Instance.HasAccess((int)UserGroupRessourceEnum.USER_GROUP,
-                                                                                       (int)AccessLevelEnum.EDIT_ACCESS_LEVEL, Context);
+                    m_HasEditAccess = Singleton<PermissionManager>.Instance.HasAccess(-224 /* FeatureIds.AdminUserSessionsManagement */,
+                                                                                       2, Context);
 
                 }
                 return m_HasEditAccess.Value;

@@ -5,6 +5,7 @@ using OBVATO.Business.Model;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
+using OBVATO.Core;
 
 namespace OBVATO.Business.UI
 {

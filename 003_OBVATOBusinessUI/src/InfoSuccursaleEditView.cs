@@ -62,7 +62,7 @@ namespace OBVATO.Business.UI
                     // Only CAD and USD are loaded; a branch whose currency is anything else will
                     // not find it in this list. The list is loaded once and kept for the life of
                     // the view.
-                    m_Currencies.Load(new Criterion(BusinessEntity.Currency, CurrencyAttributes.ISO_CODE, new[] { "CAD", "USD" }, Criterion.Operators.OP_IN));
+                    m_Currencies.Load(new Criterion(BusinessEntity.Currency, CurrencyAttributes.IsoCode, new[] { "CAD", "USD" }, Criterion.Operators.OP_IN));
                 }
                 return m_Currencies;
             }

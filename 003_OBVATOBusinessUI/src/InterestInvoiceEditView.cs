@@ -32,7 +32,7 @@ namespace OBVATO.Business.UI
         public bool ShowDialog()
         {
             //facture pour intérêt, vérifier le paramètre
-            if (this.Model.IsNew && !OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.InterestInvoice))
+            if (this.Model.IsNew && !OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.Interest))
             {
                 JCMsgBox.ShowError(OBVATO.Business.Model.ModelStrings.ErrNeedConfigSystemAccount);
                 // Returns false as if cancelled, without opening the window.
@@ -72,7 +72,7 @@ namespace OBVATO.Business.UI
             // The new transaction keeps the matter of the current model, so entering several
             // invoices in a row stays on the same matter; InvoiceModel must not be null here.
             transac.MatterRef = InvoiceModel.MatterRef;
-            transac.TransType = SubLedgerTransactionType.InterestInvoice;
+            transac.TransType = SubLedgerTransactionType.Interest;
 
             // Assigning Model replaces the current data with the new interest invoice transaction.
             Model = new InterestInvoiceModel(transac);

@@ -14,7 +14,6 @@ using OBVATO.Core.UI.Behaviors;
 using OBVATO.Core.UI.Behaviors.JCObjectDependancySelection;
 using OBVATO.Core.UI.Behaviors.JCObjectDependancySelector;
 using OBVATO.Core.UI.ParameterImport;
-using OBVATO.Jaltetro.Common.Common;
 using OBVATO.Utilities;
 using OBVATO.Core;
 using OBVATO.Core.UI.PredefinedTextBehaviorManager;
@@ -164,7 +163,7 @@ namespace OBVATO.Business.UI
         /// Checked on every call, so a change in permissions shows up the next time a command's
         /// availability is evaluated.
         /// </summary>
-        public bool IsModeConsultationOnly => !Singleton<PermissionManager>.Instance.HasAccess(-1322, (int)SecureAccessRight.Modify, Context);
+        public bool IsModeConsultationOnly => !Singleton<PermissionManager>.Instance.HasAccess(-1322, 2, Context);
 
         /// <summary>
         /// Created on first read for this view's context unless one was assigned beforehand.
@@ -251,7 +250,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteCommand(object parameter)
         {
-            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, (int)SecureAccessRight.Delete, Context);
+            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340, 4, Context);
         }
 
         protected override bool CanExecuteSaveAndCreateCommand(object parameter)

@@ -51,7 +51,7 @@ namespace OBVATO.Business.UI
 
         public override InvoicedActivityMainModel.InvoicedActivityViewType View
         {
-            get { return InvoicedActivityMainModel.InvoicedActivityViewType.Employe; }
+            get { return InvoicedActivityMainModel.InvoicedActivityViewType.Employee; }
         }
 
     }

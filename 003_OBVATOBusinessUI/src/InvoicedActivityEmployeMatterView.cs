@@ -98,7 +98,7 @@ namespace OBVATO.Business.UI
     {
       get
       {
-        return OBVATO.Reporting.Model.InvoicedActivityMainModel.InvoicedActivityViewType.VMatterEmploye;
+        return OBVATO.Reporting.Model.InvoicedActivityMainModel.InvoicedActivityViewType.EmployeeMatter;
       }
     }
   }

@@ -128,19 +128,19 @@ namespace OBVATO.Business.UI
                             m_SelectedView = new InvoicedActivityDetailedView(MainModel.GetData(), MainModel.GetDateRange(), ContainerManager, MainModel.ReportSystemId);
                             break;
 
-                        case InvoicedActivityMainModel.InvoicedActivityViewType.ByMatter:
+                        case InvoicedActivityMainModel.InvoicedActivityViewType.Matters:
                             m_SelectedView = new InvoicedActivityMatterView(MainModel.GetData(), MainModel.GetDateRange(), ContainerManager, MainModel.ReportSystemId);
                             break;
 
-                        case InvoicedActivityMainModel.InvoicedActivityViewType.Employe:
+                        case InvoicedActivityMainModel.InvoicedActivityViewType.Employee:
                             m_SelectedView = new InvoicedActivityEmployeView(MainModel.GetData(), MainModel.GetDateRange(), ContainerManager, MainModel.ReportSystemId);
                             break;
 
-                        case InvoicedActivityMainModel.InvoicedActivityViewType.EmployeMatter:
+                        case InvoicedActivityMainModel.InvoicedActivityViewType.EmployeeMatter:
                             m_SelectedView = new InvoicedActivityEmployeMatterView(MainModel.GetData(), MainModel.GetDateRange(), ContainerManager, MainModel.ReportSystemId);
                             break;
 
-                        case InvoicedActivityMainModel.InvoicedActivityViewType.EmployeCode:
+                        case InvoicedActivityMainModel.InvoicedActivityViewType.EmployeeCode:
                             m_SelectedView = new InvoicedActivityEmployeCodeView(MainModel.GetData(), MainModel.GetDateRange(), ContainerManager,MainModel.ReportSystemId);
                             break;
 

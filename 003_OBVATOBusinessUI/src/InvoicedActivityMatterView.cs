@@ -132,7 +132,7 @@ namespace OBVATO.Business.UI
 
         public override InvoicedActivityMainModel.InvoicedActivityViewType View
         {
-            get { return InvoicedActivityMainModel.InvoicedActivityViewType.Matter; }
+            get { return InvoicedActivityMainModel.InvoicedActivityViewType.Matters; }
         }
 
         #endregion // IInvoicedActivityModel

@@ -44,8 +44,8 @@ namespace OBVATO.Business.UI
                 using (CollectionView.DeferRefresh())
                 {
                     CollectionView.GroupDescriptions.Add(new PropertyGroupDescription("AccountantFirm.DisplayName"));
-                    ((ListCollectionView)CollectionView).CustomSort = new ComparerWithMultipleComparers(new ComparerWithConverter(null, ListSortDirection.Ascending, "AccountantFirm.DisplayName", true),
-                        new ComparerWithConverter(null, ListSortDirection.Ascending, "Contact.DisplayName"));
+                    ((ListCollectionView)CollectionView).CustomSort = new ComparerWithMultipleComparers(new System.Collections.IComparer[] { new ComparerWithConverter(null, ListSortDirection.Ascending, "AccountantFirm.DisplayName", true),
+                        new ComparerWithConverter(null, ListSortDirection.Ascending, "Contact.DisplayName") });
                 }
             }
             // Subscribes to actor changes; DetachCollection removes it so the model can be

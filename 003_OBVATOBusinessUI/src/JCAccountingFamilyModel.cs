@@ -6,7 +6,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
-using SOQUIJ.Core.Common;
 using System;
 using System.Windows;
 
@@ -72,7 +71,7 @@ namespace OBVATO.Business.UI
             GLAccountCollection glAccounts = new GLAccountCollection(Context);
             // Excludes trust accounts, which the trust tile lists on their own with the opposite
             // criterion.
-            Criterion category = new Criterion(LedgerEntity.GeneralLedger, GLAccountAttributes.Category, GLAccountCategory.Trust, Criterion.Operators.NotEqual);
+            Criterion category = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Trust, Criterion.Operators.NotEqual);
             glAccounts.Load(category, 0, 0);
             GLAccountCollectionView glAccountsView = new GLAccountCollectionView(glAccounts, Context, false, true);
             glAccountsView.ShowDialog();

@@ -42,7 +42,7 @@ namespace OBVATO.Business.UI
         protected override FrameworkElement GetDefaultControl()
         {
             JCEditActorModel model = new JCEditActorModel(m_Actor, false, ContainerManager);
-            model.ControlView.IsReadOnly = true;
+            model.IsReadOnly = true;
 
             model.RightToolbarItems.Add(new JCStandardToolbarItemModel(Singleton<JCCoreResource>.Instance.Dictionary["EditButton"] as Style,
             new RelayCommand(x =>
@@ -77,7 +77,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         protected override FrameworkElement GetDefaultControl()
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)EventEntity.JaltetroDocument, (int)JaltetroDocumentRights.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.DocumentCRUDFeature, BTFeaturePermission.Actions.Read, Context))
             {
                 JaltetroDocumentCollectionView view = new JaltetroDocumentCollectionView(m_Actor, Context, ContainerManager);
                 return view.ControlView;

@@ -19,7 +19,6 @@ using OBVATO.Utilities;
 using OBVATO.Licensing;
 using Microsoft.Win32;
 using System.Threading.Tasks;
-using OBVATO.Core.BusinessTools.Types;
 using System.Globalization;
 
 
@@ -439,8 +438,8 @@ namespace OBVATO.Business.UI
                         // Dates must be exactly yyyyMMdd, for example 20240131. Any other format
                         // throws and aborts the whole batch.
                         transaction.TransDate = DateTime.ParseExact(row["Date"], "yyyyMMdd", CultureInfo.InvariantCulture);
-                        transaction.TransMode = Core.DataObjects.SubLedgerTransactionMode.Bank;
-                        transaction.TransType = Core.DataObjects.SubLedgerTransactionType.Retrait;
+                        transaction.TransMode = Core.DataObjects.SubLedgerTransactionMode.DirectDeposit;
+                        transaction.TransType = Core.DataObjects.SubLedgerTransactionType.Payment;
                         string montant = row["Montant"];
                         // The invariant culture means the decimal separator is a period: "125.50"
                         // parses, "125,50" throws.
@@ -481,7 +480,7 @@ namespace OBVATO.Business.UI
                         }
 
                         // The bank account is fixed by account number for every row.
-                        transaction.MainAccountRef = BTGL.GetAccount("1010");
+                        transaction.MainAccountRef = BTGL.GetAccount("1010", Context);
 
                         IEnumerable<SubLedgerTransaction> facture = BTSubLedgerTransaction.GetNotPaid(
                             BTSubLedgerTransaction.InvoiceTransactionTypes,
@@ -547,7 +546,7 @@ namespace OBVATO.Business.UI
 
                     //Ecriture de virement
                     GLTransaction gl = new GLTransaction(Context);
-                    gl.TransType = GLTransactionType.Virement;
+                    gl.TransType = GLTransactionType.GL_Journal;
                     gl.TransDate = t.TransDate;
                     gl.Description = lotNumber + " - Retraits préautorisés par retraits directs";
                     gl.Notes.Add(new Note(Context) { Value = lotNumber + " / " + trans.Count.ToString() + " trx / total " + totaux.ToString("0.00"), Date = DateTime.Today });
@@ -558,12 +557,12 @@ namespace OBVATO.Business.UI
                     foreach (var item in trans.OfType<SubLedgerTransaction>().GroupBy(x => x.MatterRef.InfoBureauId))
                     {
                         decimal balance = item.Sum(x => x.TotalPayAmount);
-                        gl.ApplyAmount((int)BookAccounts.InfobureauPaidRemittance, item.Key, Math.Abs(balance), OBVATO.Core.DataObjects.GLBalanceKind.Credit);
+                        gl.ApplyAmount(SystemAccounts.PaymentGateWayTransfer, item.Key, Math.Abs(balance), OBVATO.Core.DataObjects.GLBalanceKind.Credit);
                     }
 
                     // The debit equals the absolute total of all rows, which matches the sum of
                     // the per-bureau credits only when amounts are all the same sign.
-                    gl.ApplyAmount(t.MainAccountRef, Math.Abs(totaux), Core.DataObjects.GLBalanceKind.Débit);
+                    gl.ApplyAmount(t.MainAccountRef, Math.Abs(totaux), Core.DataObjects.GLBalanceKind.Debit);
 
                     if (!gl.IsValid())
                     {

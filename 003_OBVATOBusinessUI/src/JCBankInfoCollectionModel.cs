@@ -75,7 +75,7 @@ namespace OBVATO.Business.UI
                     {
                         // A branch address that no longer belongs to the refreshed bank is cleared
                         // instead of refreshed, so no stale branch stays selected.
-                        if (bankInfo.Bank.Addresses.Any(x => x.Id == bankInfo.SucursalId))
+                        if (bankInfo.Bank.Addresses.Any(x => x.Id == bankInfo.Sucursal.Id))
                         {
                             bankInfo.Sucursal.Refresh();
                         }

@@ -47,7 +47,7 @@ namespace OBVATO.Business.UI
             {
                 // The permission is checked once for the whole batch and only when there is
                 // something to import. An empty or null collection shows no message.
-                if (!Singleton<PermissionManager>.Instance.HasAccess(PermissionIds.JaltetroAddDocument, (ulong)(PermissionLevels.ReadAccess | PermissionLevels.WriteAccess), context))
+                if (!Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.DocumentCRUDFeature, BTFeaturePermission.Actions.Write, context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return;

@@ -21,7 +21,7 @@ namespace OBVATO.Business.UI
         {
             Matter selectedMatter = null;
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess(PermissionIds.MatterAccess, (ulong)PermissionLevels.ReadAccess, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterCRUDFeature, BTFeaturePermission.Actions.Read, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return selectedMatter;
@@ -55,7 +55,7 @@ namespace OBVATO.Business.UI
         {
             MatterCollection selectedMatters = null;
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess(PermissionIds.MatterAccess, (ulong)PermissionLevels.ReadAccess, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterCRUDFeature, BTFeaturePermission.Actions.Read, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return selectedMatters;
@@ -108,25 +108,25 @@ namespace OBVATO.Business.UI
             // model to be an EmployeeMatterModel. If the cast fails, the view receives null.
             switch (matter.MatterTypeSystemId)
             {
-                case MatterTypeSystemIds.DossierCorporatif:
+                case MatterTypeSystemIds.BusinessLaw:
                     {
                         ManageMatterView vCorp = new ManageMatterView(matterModel, context, containerManager);
                         vCorp.ShowDialog();
                     }
                     break;
-                case MatterTypeSystemIds.LivreCorporatif:
+                case MatterTypeSystemIds.CorporateBook:
                     {
                         CorporateBookMatterView view = new CorporateBookMatterView(matterModel, containerManager);
                         view.ShowDialog();
                     }
                     break;
-                case MatterTypeSystemIds.LivreEmployeur:
+                case MatterTypeSystemIds.Employee:
                     {
                         var view = new EmployeeMatterView(matterModel as EmployeeMatterModel, containerManager);
                         view.ShowDialog();
                     }
                     break;
-                case MatterTypeSystemIds.Judiciaire:
+                case MatterTypeSystemIds.Civil:
                     {
                         ManageMatterView vCorp = new ManageMatterView(matterModel, context, containerManager);
                         vCorp.ShowDialog();
@@ -199,10 +199,10 @@ namespace OBVATO.Business.UI
 
             // The supplier type item is read before the permission check. It is used only when
             // supplierMatterOnly is set.
-            ClassificationItem matterTypeItemSupplier = BTClassification.GetClassificationItemBySystemId((int)BTClassification.DefaultMatterTypeclassificationItemSystemIds.MattterTypeSupplier, ClassificationSystemIds.MatterTypes, context);
+            ClassificationItem matterTypeItemSupplier = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Supplier, ClassificationSystemIds.MatterTypes, context);
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess(PermissionIds.MatterAccess,
-                (ulong)PermissionLevels.ReadAccess, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterCRUDFeature,
+                BTFeaturePermission.Actions.Read, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return result;
@@ -231,9 +231,9 @@ namespace OBVATO.Business.UI
                     // A second, Like-based search on the matter number. Again, only a single hit
                     // is returned directly. Anything else falls through to the picker, pre-filled
                     // with searchText.
-                    criteria1.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.MatterNoSearch, searchText, Criterion.Operators.Like));
+                    criteria1.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Number, searchText, Criterion.Operators.Like));
                     if (supplierMatterOnly)
-                        criteria1.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.MatterType, matterTypeItemSupplier.Id));
+                        criteria1.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Type, matterTypeItemSupplier.Id));
                     matters2.Load(criteria1);
                     if (matters2.Count == 1)
                         return Singleton<MatterCreator>.Instance.Create(matters2[0].Id, context);
@@ -244,7 +244,7 @@ namespace OBVATO.Business.UI
             MatterReportView matterReportView;
             if (supplierMatterOnly)
             {
-                matterReportView = new MatterReportView(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.MatterType, matterTypeItemSupplier.Id, Criterion.Operators.Equal), true, context);
+                matterReportView = new MatterReportView(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Type, matterTypeItemSupplier.Id, Criterion.Operators.Equal), true, context);
             }
             else
             {

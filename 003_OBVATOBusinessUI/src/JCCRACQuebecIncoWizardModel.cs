@@ -13,7 +13,6 @@ using OBVATO.Core.Types;
 using OBVATO.Utilities.Logging;
 using OBVATO.Core.Reporting.DataObjects;
 using OBVATO.ESCCRAC.UI;
-using OBVATO.Jaltetro.Common.DataObjects;
 
 namespace OBVATO.Business.UI
 {

@@ -31,13 +31,13 @@ namespace OBVATO.Business.UI
         {
             // Without display rights on case files, the user sees an error and the picker is never
             // opened.
-            if (!Singleton<PermissionManager>.Instance.HasAccess(CoreConstants.CLASS_MATTER, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (!Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Matter), OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
             }
             //filter criterion
-            Criterion crit = BTMatter.BuildIndexedMatterExcludeTypeCriteria(null, Context, new int[] { 14, 18 });
+            ICriteria crit = BTMatter.BuildIndexedMatterExcludeTypeCriteria(null, Context, new int[] { 14, 18 });
 
             // The true argument lets the user pick several case files. Each selected case file is
             // added in the order returned.

@@ -20,7 +20,7 @@ namespace OBVATO.Business.UI
                     x => this.ExecuteEditChinaWall(),
                     x => true,
                     -718,
-                    (int)EnumMenuItemGroup.ChinaWall);
+                    OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Read);
         }
 
         private void ExecuteEditChinaWall()

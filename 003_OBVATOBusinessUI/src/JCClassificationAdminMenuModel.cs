@@ -27,7 +27,7 @@ namespace OBVATO.Business.UI
                 // roots may show up after the dialog is displayed.
                 classifications.CreateRootsAsync();
                 classifications.ShowDialog();
-            }, null, PrivilegePermIds.ADMIN_CLASSIF);
+            }, null, OBVATO.Classes.FeatureIds.AdminManageClassificationFeature);
         }
 
         #endregion .ctor

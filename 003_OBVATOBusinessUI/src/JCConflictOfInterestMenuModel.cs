@@ -52,7 +52,7 @@ namespace OBVATO.Business.UI
                 IsDirty = false;
             }
 
-            TileControl = new JCConflictOfInterestTileControl().SetDataContext(this);
+            TileControl = new JCConflictOfInterestTileControl { DataContext = this };
         }
 
         #endregion .ctor
@@ -68,7 +68,7 @@ namespace OBVATO.Business.UI
             get
             {
                 // Read-only unless the user may modify the conflict module in this context.
-                return !Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(OBVATO.Core.UI.PermissionIds.Commun.CONFLICT_MODULE, OBVATO.Core.DataObjects.BusinessObjectAccessType.MODIFY, Context);
+                return !Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ConflictOfInterest, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Write, Context);
             }
         }
 

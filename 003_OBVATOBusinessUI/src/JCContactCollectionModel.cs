@@ -163,7 +163,7 @@ namespace OBVATO.Business.UI
 
             // The dialog edits data.Actor in place, so the copy must be taken first; it is what a
             // cancelled new actor is restored from.
-            Actor actorCopy = BusinessTools.BTActor.CopyActor(Context, data.Actor);
+            Actor actorCopy = OBVATO.Core.BusinessTools.BTActor.CopyActor(Context, data.Actor);
 
             JCEditActorModel actorModel = new JCEditActorModel(data.Actor, false, null, false) { OnlyValidateOnSave = oldActor.IsNew, DisableLookForActorCommand = true };
 
@@ -185,11 +185,11 @@ namespace OBVATO.Business.UI
                 {
                     // A matched existing actor replaces the new one without showing the dialog,
                     // and the user is asked before AssignAddress runs on the two actors.
-                    if (BusinessTools.BTActor.CompareAddress(oldActor, actorModel.Data))
+                    if (OBVATO.Core.BusinessTools.BTActor.CompareAddress(oldActor, actorModel.Data))
                     {
                         if(JCMsgBox.ShowYesNo(UIStrings.TxtPhysicalActorDiffExistingActor, MessageBoxYesNoAction.Update) == MessageBoxResult.Yes)
                         {
-                            BusinessTools.BTActor.AssignAddress(oldActor, actorModel.Data);
+                            OBVATO.Core.BusinessTools.BTActor.AssignAddress(oldActor, actorModel.Data);
                         }
                     }
 

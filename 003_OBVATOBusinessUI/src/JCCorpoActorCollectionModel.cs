@@ -53,7 +53,7 @@ namespace OBVATO.Business.UI
             // Rows that are not CorpoActor are ignored.
             if ((parameter != null) && parameter is CorpoActor)
             {
-                var cam = new JCEditActorModel((parameter as CorpoActor).Actor, false,showAsDialogMode: true);
+                var cam = new JCEditActorModel((parameter as CorpoActor).Actor, false);
 
                 cam.ShowDialog();
                 // Data is cleared once the modal dialog returns, so the edit model no longer holds

@@ -273,7 +273,7 @@ namespace OBVATO.Business.UI
                 // even if rights change during the session.
                 if (m_IsModeConsultationOnly == null)
                 {
-                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(JCEnumCorpoAction.WRITE_INFO_CORPO, JCEnumAccessType.BY_AUTHOR, Context);
+                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.CorporationInfoFeature, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Write, Context);
                  }
                 return (bool)m_IsModeConsultationOnly;
             }
@@ -497,7 +497,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_SendToReportCommand == null)
-                    m_SendToReportCommand = new NamedRelayCommand(UIStrings.RptCorpoCardTitle, ExecuteSendToReportCommand, CanExecuteSendToReportCommand, JCEnumIcon.NONE, JCEnumIconSize.SMALL);
+                    m_SendToReportCommand = new NamedRelayCommand(UIStrings.RptCorpoCardTitle, ExecuteSendToReportCommand, CanExecuteSendToReportCommand, OBVATO.Classes.FeatureIds.None, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Read);
                 return m_SendToReportCommand;
             }
         }
@@ -516,7 +516,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_GenerateDocCertificatItemCommand == null)
-                    m_GenerateDocCertificatItemCommand = new NamedRelayCommand(UIStrings.ToolTipGenerateDocActors, ExecuteGenerateDocCertificatItemCommand, CanExecuteGenerateDocCertificatItemCommand, JCEnumIcon.NONE, JCEnumIconSize.SMALL);
+                    m_GenerateDocCertificatItemCommand = new NamedRelayCommand(UIStrings.ToolTipGenerateDocActors, ExecuteGenerateDocCertificatItemCommand, CanExecuteGenerateDocCertificatItemCommand, OBVATO.Classes.FeatureIds.None, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Read);
                 return m_GenerateDocCertificatItemCommand;
             }
         }

@@ -18,10 +18,8 @@ using OBVATO.Core.Conflict;
 using OBVATO.ESCCRAC.UI;
 using System.IO;
 using Microsoft.Win32;
-using OBVATO.ConflictApp;
 using OBVATO.DataContracts;
 using OBVATO.Core.Incorporation;
-using OBVATO.ContactApp;
 using OBVATO.ValriRio.Word;
 
 namespace OBVATO.Business.UI
@@ -60,7 +58,7 @@ namespace OBVATO.Business.UI
             this.CreatedObjects = null;
 
             // Without display rights on actors no tile is built and the call returns false.
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)ObjectRightTypes.ActorGestion, (int)RightTypeIds.Display, this.Context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, BTFeaturePermission.Actions.Read, this.Context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return false;
@@ -90,7 +88,7 @@ namespace OBVATO.Business.UI
                 this.TilesViewItems.Add(actorExistant);
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)ObjectRightTypes.MoralActorGestion, (int)RightTypeIds.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MoralPeopleFeature, BTFeaturePermission.Actions.Read, Context))
             {
                 if (m_ActorMenuType == ActorMenuType.All || m_ActorMenuType == ActorMenuType.MoralActor)
                 {
@@ -98,7 +96,7 @@ namespace OBVATO.Business.UI
                     newMoralActor.TileControl = new JCMoralActorTileControl();
                     newMoralActor.DoCommand = new RelayCommand((rc) =>
                     {
-                        MoralActor moralActor = new MoralActor(this.Context, ActorType.MoralActor);
+                        MoralActor moralActor = new MoralActor(this.Context, ActorType.Moral);
                         // Clears change tracking on the new actor so its initial state does not
                         // count as an edit.
                         moralActor.Tracker.Clear();
@@ -119,7 +117,7 @@ namespace OBVATO.Business.UI
                 }
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)ObjectRightTypes.PhysicalActorGestion, (int)RightTypeIds.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PhysicalPeopleFeature, BTFeaturePermission.Actions.Read, Context))
             {
                 if (m_ActorMenuType == ActorMenuType.All || m_ActorMenuType == ActorMenuType.PhysicalActor)
                 {
@@ -147,7 +145,7 @@ namespace OBVATO.Business.UI
 
                     // The lawyer tile checks a create right with a raw id instead of an
                     // ObjectRightTypes value.
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-901, (int)RightTypeIds.Create, this.Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-901, BTFeaturePermission.Actions.Write, this.Context))
                     {
                         JCTileItemModel physicalActorLawyer = new JCTileItemModel();
                         physicalActorLawyer.TileControl = new JCExistingLawyerTileControl();
@@ -190,7 +188,7 @@ namespace OBVATO.Business.UI
                 }
              }
             
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)ObjectRightTypes.ActorGroupGestion, (int)RightTypeIds.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.GroupPeopleFeature, BTFeaturePermission.Actions.Read, Context))
             {
                 if (m_ActorMenuType == ActorMenuType.All || m_ActorMenuType == ActorMenuType.Group)
                 {
@@ -215,7 +213,7 @@ namespace OBVATO.Business.UI
                 }
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)RightNumbers.Incorporation, (int)RightTypeIds.Create, this.Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.CorpoIncorporationFeature, BTFeaturePermission.Actions.Write, this.Context))
             {
                 if (m_ActorMenuType == ActorMenuType.All || m_ActorMenuType == ActorMenuType.MoralActor)
                 {
@@ -223,7 +221,7 @@ namespace OBVATO.Business.UI
                 }
             }
 
-           if (Singleton<PermissionManager>.Instance.HasAccess((int)RightNumbers.RechercheEntreprise, (int)RightTypeIds.Create, this.Context))
+           if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.CorpoSearchFeature, BTFeaturePermission.Actions.Write, this.Context))
             {
                 // Business search is offered only for a menu limited to moral actors, not for All.
                 if (m_ActorMenuType == ActorMenuType.MoralActor)

@@ -329,7 +329,7 @@ namespace OBVATO.Business.UI
                 matters.Load(new Criterion(MatterEntity.Matter, StandardAttributes.Id, m_MatterIds,
                                            Criterion.Operators.InArray));
                 transaction.MatterRef = matters.FirstOrDefault();
-                transaction.TransType = SubLedgerTransactionType.Acquitted;
+                transaction.TransType = SubLedgerTransactionType.Payment;
                 // Clears the change tracker so the defaults set above do not count as user edits.
                 transaction.Tracker.Clear();
 
@@ -349,7 +349,7 @@ namespace OBVATO.Business.UI
             var list = new GLAccountCollection(Context);
             // Loads every account except equity accounts. The trust accounts screen below loads
             // only the equity ones.
-            var criteria = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.ClassificationOption,
+            var criteria = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category,
                                      GLAccountCategory.Equity, Criterion.Operators.Different);
             list.Load(criteria);
 
@@ -360,7 +360,7 @@ namespace OBVATO.Business.UI
         private void DoFideicommisAccount()
         {
             var list = new GLAccountCollection(Context);
-            var criteria = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.ClassificationOption,
+            var criteria = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category,
                                      GLAccountCategory.Equity, Criterion.Operators.Equal);
             // The trust account list is the equity accounts. The extra true flag is passed to the
             // same collection view used for the general ledger.
@@ -390,7 +390,7 @@ namespace OBVATO.Business.UI
         private void DoDeposit()
         {
             var transaction = new GLTransaction(Context);
-            transaction.TransType = GLTransactionType.Deposit;
+            transaction.TransType = GLTransactionType.GL_Deposit;
             // New deposits and trust transactions default to today's date.
             transaction.TransDate = DateTime.Today;
             transaction.Tracker.Clear();
@@ -407,7 +407,7 @@ namespace OBVATO.Business.UI
             if (GetClientMatterIdIfNotSet())
             {
                 var transaction = new TrustTransaction(Context);
-                transaction.TransType = SubLedgerTransactionType.Deposit;
+                transaction.TransType = SubLedgerTransactionType.TrustAdvance;
                 transaction.TransDate = DateTime.Today;
                 transaction.MatterRef = MatterCreator.Instance.Create(m_MatterIds.First(), Context);
                 // This takes the first client intervenor without a count check, so a matter with
@@ -431,7 +431,7 @@ namespace OBVATO.Business.UI
         private void DoTrustWithdraw()
         {
             var transaction = new TrustTransaction(Context);
-            transaction.TransType = SubLedgerTransactionType.Withdraw;
+            transaction.TransType = SubLedgerTransactionType.TrustWithdraw;
             transaction.TransDate = DateTime.Today;
             transaction.Tracker.Clear();
 
@@ -493,7 +493,7 @@ namespace OBVATO.Business.UI
                 matters.Load(new Criterion(MatterEntity.Matter, StandardAttributes.Id, m_MatterIds,
                                            Criterion.Operators.InArray));
                 transaction.MatterRef = matters.FirstOrDefault();
-                transaction.TransType = SubLedgerTransactionType.BadCredit;
+                transaction.TransType = SubLedgerTransactionType.Radiation;
                 transaction.Tracker.Clear();
 
                 var view = new ClientRadiationEditView(new ClientRadiationModel(transaction), matters.ToArray(), false,
@@ -544,10 +544,10 @@ namespace OBVATO.Business.UI
                 matters.Load(new Criterion(MatterEntity.Matter, StandardAttributes.Id, m_MatterIds,
                                            Criterion.Operators.InArray));
                 transaction.MatterRef = matters.FirstOrDefault();
-                transaction.TransType = SubLedgerTransactionType.CreditNote;
+                transaction.TransType = SubLedgerTransactionType.Credit;
                 // Credit notes and invoice accounting use AmountOnly mode, and the other client
                 // transactions keep their default mode.
-                transaction.TransMode = SubLedgerTransactionMode.AmountOnly;
+                transaction.TransMode = SubLedgerTransactionMode.Later;
                 transaction.Tracker.Clear();
 
                 var view = new ClientCreditNoteEditView(new ClientCreditNoteModel(transaction), matters.ToArray(), false,
@@ -594,7 +594,7 @@ namespace OBVATO.Business.UI
                 if (intervenors.Count == 1)
                 {
                     transaction.ActorRef = intervenors.First().Actor;
-                    transaction.TransType = SubLedgerTransactionType.CheckSansProvision;
+                    transaction.TransType = SubLedgerTransactionType.NSF;
                     transaction.Tracker.Clear();
 
                     var view = new NSFCheckView(new NSFCheckModel(transaction), Context);
@@ -619,7 +619,7 @@ namespace OBVATO.Business.UI
                 if (intervenors.Count == 1)
                 {
                     transaction.ActorRef = intervenors.First().Actor;
-                    transaction.TransType = SubLedgerTransactionType.InterestsInvoice;
+                    transaction.TransType = SubLedgerTransactionType.Interest;
                     transaction.Tracker.Clear();
 
                     var view = new InterestInvoiceEditView(new InterestInvoiceModel(transaction), false, Context);
@@ -640,7 +640,7 @@ namespace OBVATO.Business.UI
                                            Criterion.Operators.InArray));
                 transaction.MatterRef = matters.FirstOrDefault();
                 transaction.TransType = SubLedgerTransactionType.InvoiceAccounting;
-                transaction.TransMode = SubLedgerTransactionMode.AmountOnly;
+                transaction.TransMode = SubLedgerTransactionMode.Later;
                 transaction.Tracker.Clear();
 
                 var view = new ClientInvoiceAccountingView(new ClientInvoiceAccountingModel(transaction), false, Context);
@@ -669,7 +669,7 @@ namespace OBVATO.Business.UI
             {
                 // Supplier matters are left out, so invoices and account statements are only made
                 // for non-supplier matters.
-                var matters = MatterHelper.SelectMatters(Context, new Criterion(IndexedDataEntity.ClassificationIndex,
+                var matters = MatterHelper.SelectMatters(Context, new Criterion(IndexedDataEntity.Matter,
                                                     IndexedMatterAttributes.MatterTypeClassificationId, SupplierMatterTypeClassificationId,Criterion.Operators.Different));
 
                 if (matters != null)
@@ -713,7 +713,7 @@ namespace OBVATO.Business.UI
                 return true;
             }
 
-            var matter = MatterHelper.SelectMatter(Context, new Criterion(IndexedDataEntity.ClassificationIndex,
+            var matter = MatterHelper.SelectMatter(Context, new Criterion(IndexedDataEntity.Matter,
                                                     IndexedMatterAttributes.MatterTypeClassificationId, SupplierMatterTypeClassificationId,Criterion.Operators.Equal));
 
             if (matter != null)
@@ -740,7 +740,7 @@ namespace OBVATO.Business.UI
 
             // Supplier matters are left out here because the client screens opened after this
             // method need a client matter.
-            var matter = MatterHelper.SelectMatter(Context, new Criterion(IndexedDataEntity.ClassificationIndex,
+            var matter = MatterHelper.SelectMatter(Context, new Criterion(IndexedDataEntity.Matter,
                                                     IndexedMatterAttributes.MatterTypeClassificationId, SupplierMatterTypeClassificationId,Criterion.Operators.Different));
 
             if (matter != null)

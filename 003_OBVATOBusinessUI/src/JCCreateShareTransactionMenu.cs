@@ -9,7 +9,6 @@ using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
 using JCBC = OBVATO.Core.BusinessConnect;
 using BT = OBVATO.Core.BusinessTools;
-using CASE = OBVATO.Core.Cases;
 using CORP = OBVATO.Core.Corporate.DataObjects;
 using CLA = OBVATO.Core.BusinessTools.BTClassification;
 using JCCUtil = OBVATO.Utilities;
@@ -84,7 +83,7 @@ namespace OBVATO.Business.UI
             var consolidation = new JCCreateShareTransactionTile(CORP.ShareOperations.Consolidation, m_Corporation, Context) { CSRHandler = CSRHandler };
             consolidation.DoCommand = new RelayCommand(x => { if (consolidation.CreateNewTransaction(x as CORP.ShareOperations?, out newTransaction)) { this.ContainerManager.CloseContainer(true); } });
 
-            var shareCapital = new JCCreateShareTransactionTile(CORP.ShareOperations.ShareCapitalModification, m_Corporation, Context) { CSRHandler = CSRHandler };
+            var shareCapital = new JCCreateShareTransactionTile(CORP.ShareOperations.Modification, m_Corporation, Context) { CSRHandler = CSRHandler };
             shareCapital.DoCommand = new RelayCommand(x => { if (shareCapital.CreateNewTransaction(x as CORP.ShareOperations?, out newTransaction)) { this.ContainerManager.CloseContainer(true); } });
 
             var note = new JCCreateShareTransactionTile(CORP.ShareOperations.Note, m_Corporation, Context) { CSRHandler = CSRHandler };

@@ -19,7 +19,6 @@ using OBVATO.Utilities.Logging;
 using OBVATO.Core.UI.Behaviors;
 using OBVATO.Core.ArchivingTools;
 
-using OBVATO.Core.Utilities;
 using OBVATO.Core.Users;
 using OBVATO.Core.Licensing;
 using OBVATO.Utilities;
@@ -107,11 +106,11 @@ namespace OBVATO.Business.UI
                 // A new control is built on every read, so callers should not expect the same
                 // instance twice. Any operation not listed here, including ones added later to
                 // ShareOperations, gets the note control.
-                if (Operation == ShareOperations.NewEmission)
+                if (Operation == ShareOperations.Emission)
                 {
                     return new JCNewEmissionTileControl();
                 }
-                else if (Operation == ShareOperations.Transfers)
+                else if (Operation == ShareOperations.Transfert)
                 {
                     return new JCNewTransfertTileControl();
                 }
@@ -131,7 +130,7 @@ namespace OBVATO.Business.UI
                 {
                     return new JCNewConsolidationTileControl();
                 }
-                else if (Operation == ShareOperations.ShareTransferWithoutShareMouvement)
+                else if (Operation == ShareOperations.Modification)
                 {
                     return new JCNewShareCapitalTileControl();
                 }

@@ -2,7 +2,6 @@ using OBVATO.Business.Model;
 using OBVATO.Business.UI;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
-using SOQUIJ.Core.Common;
 using System;
 using System.Windows;
 
@@ -59,7 +58,7 @@ namespace OBVATO.Business.UI
             // The deposit is a plain GL transaction of type Deposit dated today. It takes no
             // matter, so the tile's matter plays no part in it.
             GLTransaction transaction = new GLTransaction(Context);
-            transaction.TransType = GLTransactionType.Deposit;
+            transaction.TransType = GLTransactionType.GL_Deposit;
             transaction.TransDate = DateTime.Today;
             // Cleared after the type and date are set, and before the model and dialog are built.
             transaction.Tracker.Clear();

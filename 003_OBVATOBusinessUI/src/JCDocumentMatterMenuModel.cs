@@ -1,7 +1,6 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using System.Windows;
-using OBVATO.Core.JaltetroFolder;
 using OBVATO.Core.JaltetroDocument;
 using OBVATO.Core.JaltetroCommon;
 using OBVATO.Core.BusinessTools;
@@ -27,8 +26,8 @@ namespace OBVATO.Business.UI
         {
             // Read access to the document folder node decides between the document list and a
             // no-rights control; it is checked each time the control is built.
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)PermissionManager.SpecialNodes.JCDocumentsJaltetroFolder,
-                (int)ActionRight.Read, this.Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.MatterDocumentsTab,
+                BTFeaturePermission.Actions.Read, this.Context))
                 return DocumentCollectionModel.ControlView;
 
             return new JCInvalidReadRightsControl();

@@ -479,8 +479,8 @@ namespace OBVATO.Business.UI
 
                         long totalCounts = 0;
                         var listeActorMatter =
-                            BTMatterActor.GetPreviewActorMatterReport(Data.Id, 5, Context, ref totalCounts);
-                        // The total comes back through the ref argument and can exceed the preview
+                            BTMatterActor.GetPreviewActorMatterReport(Data.Id, 5, Context, out totalCounts);
+                        // The total comes back through the out argument and can exceed the preview
                         // list. MattersCount and the title use this total.
                         m_MatterCounts = totalCounts;
 
@@ -491,7 +491,7 @@ namespace OBVATO.Business.UI
                     {
                         long totalCounts = 0;
                         var listeActorMatter =
-                            BTMatterActor.GetPreviewActorMatterReport(Data.Id, 5, Context, ref totalCounts);
+                            BTMatterActor.GetPreviewActorMatterReport(Data.Id, 5, Context, out totalCounts);
                         m_MatterCounts = totalCounts;
 
                         m_ActorMatterCollectionModel.Collection = listeActorMatter;
@@ -682,7 +682,7 @@ namespace OBVATO.Business.UI
                 if (m_CorpoInfo == null && Data != null && Data is MoralActor)
                 {
                     m_CorpoInfo = new CorporationInfo(Data as MoralActor, null);
-                    m_CorpoInfo.Load(new Criterion(CorporateEntities.Actor, CorporationInfoAttributes.ActorId, Data.Id));
+                    m_CorpoInfo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, Data.Id));
 
                     m_CorpoInfo.PropertyChanged += m_CorpoInfo_PropertyChanged;
                 }
@@ -1177,7 +1177,7 @@ namespace OBVATO.Business.UI
                     corpInfo = new CorporationInfo(0, Context);
                     // A company whose corporation record has share categories is refused. When no
                     // record loads, only the actor is deleted.
-                    if (corpInfo.Load(new Criterion(CorporateEntities.Actor, CorporationInfoAttributes.ActorId, Data.Id)) != Status.Ok)
+                    if (corpInfo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, Data.Id)) != Status.Ok)
                     {
                         corpInfo = null;
                     }
@@ -1568,7 +1568,7 @@ namespace OBVATO.Business.UI
         private void ConvertToPhysicalActor()
         {
             var corpInfoList = new CorporationInfoCollection(Context);
-            corpInfoList.Load(new Criterion(CorporateEntities.Actor, CorporationInfoAttributes.ActorId, Data.Id));
+            corpInfoList.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, Data.Id));
             if (corpInfoList.Count > 0)
             {
                 // A company is refused when any of its corporation records still has corporate

@@ -64,7 +64,7 @@ namespace OBVATO.Business.UI
             System.Windows.Style managerpict = Singleton<JCCoreResource>.Instance.Dictionary["MatterIcon"] as System.Windows.Style;
             // Corporate book and corporate registry matters get the matter-type icon instead of
             // the generic matter icon.
-            if (Data.MatterTypeSystemId == MatterTypeSystemIds.CorporateBook || Data.MatterTypeSystemId == MatterTypeSystemIds.CorporateRegistry)
+            if (Data.MatterTypeSystemId == MatterTypeSystemIds.CorporateBook || Data.MatterTypeSystemId == MatterTypeSystemIds.Incorporation)
             {
                 managerpict = Singleton<JCCoreResource>.Instance.Dictionary["ManageMatterTypeIcon"] as System.Windows.Style;
             }
@@ -140,7 +140,7 @@ namespace OBVATO.Business.UI
                 if (m_Bureaux == null)
                 {
                     m_Bureaux = new InfoBureauCollection(Context);
-                    m_Bureaux.Query(new System.Enum[] { StandardAttributes.Default, InfoBureauAttributes.ObjetSocial});
+                    m_Bureaux.Query(new System.Enum[] { StandardAttributes.Default, InfoBureauAttributes.Identifiant});
                 }
                 return m_Bureaux;
             }

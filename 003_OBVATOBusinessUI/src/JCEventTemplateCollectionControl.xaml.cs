@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using OBVATO.Core.Search;
 using OBVATO.Core.UI;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.BusinessTools;

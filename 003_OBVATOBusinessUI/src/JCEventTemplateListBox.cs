@@ -49,7 +49,7 @@ namespace OBVATO.Business.UI
             {
                List<OBVATO.Core.DataObjects.ClassificationItem> roles = new List<OBVATO.Core.DataObjects.ClassificationItem>();
                OBVATO.Core.DataObjects.ClassificationDef _tmpDef = new OBVATO.Core.DataObjects.ClassificationDef(Context);
-               _tmpDef.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.ListEntity.ClassificationDefs, (int)OBVATO.Core.DataObjects.ClassificationDefAttributes.Externalsystemid
+               _tmpDef.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.ListEntity.ClassificationDefs, OBVATO.Core.DataObjects.ClassificationDefAttributes.SystemId
                   , OBVATO.Classes.ClassificationSystemIds.IntervenorRole, OBVATO.Core.Filter.Criterion.Operators.Equal, null));
                if (_tmpDef.Items.Count > 0)
                {
@@ -71,7 +71,7 @@ namespace OBVATO.Business.UI
             {
                List<OBVATO.Core.DataObjects.ClassificationItem> roles = new List<OBVATO.Core.DataObjects.ClassificationItem>();
                OBVATO.Core.DataObjects.ClassificationDef _tmpDef = new OBVATO.Core.DataObjects.ClassificationDef(Context);
-               _tmpDef.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.ListEntity.ClassificationDefs, (int)OBVATO.Core.DataObjects.ClassificationDefAttributes.Externalsystemid
+               _tmpDef.Load(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.ListEntity.ClassificationDefs, OBVATO.Core.DataObjects.ClassificationDefAttributes.SystemId
                   , OBVATO.Classes.ClassificationSystemIds.ColleagueRole, OBVATO.Core.Filter.Criterion.Operators.Equal, null));
                if (_tmpDef.Items.Count > 0)
                {
@@ -162,9 +162,9 @@ namespace OBVATO.Business.UI
                // same external system id, so their items are loaded with an In filter on all the
                // matching definition ids.
                List<int> defIds = defs.GetIds(StandardAttributes.Id, new OBVATO.Core.Filter.Criterion(ListEntity.ClassificationDefs,
-                  (int)ClassificationDefAttributes.Externalsystemid, OBVATO.Classes.ClassificationSystemIds.ActivityStatus, OBVATO.Core.Filter.Criterion.Operators.Equal, null));
+                  ClassificationDefAttributes.SystemId, OBVATO.Classes.ClassificationSystemIds.ActivityStatus, OBVATO.Core.Filter.Criterion.Operators.Equal, null));
 
-               m_ActivityStates.Load(new OBVATO.Core.Filter.Criterion(ListEntity.ClassificationItems, (int)ClassificationItemAttributes.Classificationdefid,
+               m_ActivityStates.Load(new OBVATO.Core.Filter.Criterion(ListEntity.ClassificationItems, ClassificationItemAttributes.ClassificationDefId,
                   defIds.ToArray(), OBVATO.Core.Filter.Criterion.Operators.In, null));
             }
             return m_ActivityStates;
@@ -206,7 +206,7 @@ namespace OBVATO.Business.UI
          {
             if (this.m_OrderByDelayCommand == null)
             {
-               m_OrderByDelayCommand = new NamedRelayCommand("Add Event Template", ExecuteOrderByDelayCommand, CanExecuteOrderByDelayCommand, LockType.None, (int)OBVATO.Core.DataObjects.StandardPermissionEntries.CanAccess);
+               m_OrderByDelayCommand = new NamedRelayCommand("Add Event Template", ExecuteOrderByDelayCommand, CanExecuteOrderByDelayCommand, 0, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Read);
             }
             return m_OrderByDelayCommand;
          }
@@ -214,7 +214,7 @@ namespace OBVATO.Business.UI
 
       private void ExecuteOrderByDelayCommand(object parameter)
       {
-         ((ListCollectionView)this.CollectionView).CustomSort = new ComparerWithConverter(new EventTemplateSortingValueConverter(), ListSortDirection.Ascending); // the convert already translate the delay value to minute -> no need for custom direction
+         ((ListCollectionView)this.CollectionView).CustomSort = new ComparerWithConverter(new EventTemplateSortingValueConverter(), ListSortDirection.Ascending, null); // the convert already translate the delay value to minute -> no need for custom direction
       }
 
       private bool CanExecuteOrderByDelayCommand(object parameter)

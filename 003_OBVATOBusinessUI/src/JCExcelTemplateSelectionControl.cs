@@ -1,7 +1,7 @@
 using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Core.UI;
 using System.Windows;
-using static OBVATO.Core.DocGenerator.ReportTemplateHelper;
+using static OBVATO.Business.UI.ReportTemplateHelper;
 
 namespace OBVATO.Business.UI
 {

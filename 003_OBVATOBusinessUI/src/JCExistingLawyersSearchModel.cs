@@ -115,17 +115,17 @@ namespace OBVATO.Business.UI
                 // Asks for at most 100 lawyers matching the search string.
                 OBVATO.Core.LawyerInfoWebAccess.LawyerList result = client.GetLawyersByName("YOUR-LAWYER-SERVICE-KEY", SearchString, null, 100, true);
 
-                // Passed and MoreInfoAvailable are the only statuses treated as success; anything
+                // Success and MoreObjectAvailable are the only statuses treated as success; anything
                 // else reports the status name and closes with false.
-                if (result.Status != OBVATO.Core.LawyerInfoWebAccess.Status.Passed && result.Status != OBVATO.Core.LawyerInfoWebAccess.Status.MoreInfoAvailable)
+                if (result.Status != OBVATO.Core.LawyerInfoWebAccess.Status.Success && result.Status != OBVATO.Core.LawyerInfoWebAccess.Status.MoreObjectAvailable)
                 {
                     JCMsgBox.ShowError(string.Format(UIStrings.LawyerServiceWebInfoErrorMsg, result.Status.ToString()));
                     if (ContainerManager.CanCloseContainer()) ContainerManager.CloseContainer(false);
                     return;
                 }
-                else if (result.Status == OBVATO.Core.LawyerInfoWebAccess.Status.MoreInfoAvailable)
+                else if (result.Status == OBVATO.Core.LawyerInfoWebAccess.Status.MoreObjectAvailable)
                 {
-                    // MoreInfoAvailable still shows the returned results, with a notice that the
+                    // MoreObjectAvailable still shows the returned results, with a notice that the
                     // list is not complete.
                     JCMsgBox.ShowInfo(UIStrings.LawyerServiceWebInfoMoreAvailableMsg);
                 }

@@ -156,8 +156,8 @@ namespace OBVATO.Business.UI
                 var transaction = new ClientTransaction(Context)
                 {
                     MatterRef = MatterCreator.Instance.Create(MatterIds.First(), Context),
-                    TransType = SubLedgerTransactionType.CREDIT_NOTE,
-                    TransMode = SubLedgerTransactionMode.CREDIT
+                    TransType = SubLedgerTransactionType.Credit,
+                    TransMode = SubLedgerTransactionMode.Later
                 };
                 // Cleared after the initializer has set the matter, type and mode.
                 transaction.Tracker.Clear();
@@ -179,8 +179,8 @@ namespace OBVATO.Business.UI
                 if (actors.Count == 1)
                 {
                     transaction.ActorRef = actors.First().Actor;
-                    transaction.TransMode = SubLedgerTransactionMode.CREDIT;
-                    transaction.TransType = SubLedgerTransactionType.INTERESTINVOICEMENT;
+                    transaction.TransMode = SubLedgerTransactionMode.Later;
+                    transaction.TransType = SubLedgerTransactionType.Interest;
                     // Cleared only after the preset fields are assigned, so those assignments are
                     // not left in the tracker.
                     transaction.Tracker.Clear();
@@ -201,7 +201,7 @@ namespace OBVATO.Business.UI
                 var transaction = new ClientTransaction(Context)
                 {
                     MatterRef = MatterCreator.Instance.Create(MatterIds.First(), Context),
-                    TransType = SubLedgerTransactionType.BADDEBTOFF
+                    TransType = SubLedgerTransactionType.Radiation
                 };
                 transaction.Tracker.Clear();
 
@@ -217,7 +217,7 @@ namespace OBVATO.Business.UI
                 var transaction = new ClientTransaction(Context)
                 {
                     MatterRef = MatterCreator.Instance.Create(MatterIds.First(), Context),
-                    TransType = SubLedgerTransactionType.DOUTFULINT
+                    TransType = SubLedgerTransactionType.Provision
                 };
                 transaction.Tracker.Clear();
                 var view = new ProvisionEditView(new ProvisionModel(transaction), null, false, Context);
@@ -252,8 +252,8 @@ namespace OBVATO.Business.UI
                 var transaction = new ClientTransaction(Context)
                 {
                     MatterRef = MatterCreator.Instance.Create(MatterIds.First(), Context),
-                    TransType = SubLedgerTransactionType.CLIENT_INVOICE_ACCOUNTING,
-                    TransMode = SubLedgerTransactionMode.CREDIT
+                    TransType = SubLedgerTransactionType.InvoiceAccounting,
+                    TransMode = SubLedgerTransactionMode.Later
                 };
                 transaction.Tracker.Clear();
                 var view = new ClientInvoiceAccountingView(new ClientInvoiceAccountingModel(transaction), false, Context);

@@ -83,7 +83,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         private void UpdateSummary()
         {
-            if(Summary != null && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(Summary.PermissionId, (int)AccessType.MODIFY, Context))
+            if(Summary != null && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(Summary.PermissionId, BTFeaturePermission.Actions.Modify, Context))
             {
                 Summary.UpdateAmount();
             }
@@ -164,7 +164,7 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteUpdateFinanceAmountCommand(object parameter)
         {
-            return Summary != null && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(Summary.PermissionId, (int)AccessType.MODIFY, Context);
+            return Summary != null && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(Summary.PermissionId, BTFeaturePermission.Actions.Modify, Context);
         }
 
         #endregion

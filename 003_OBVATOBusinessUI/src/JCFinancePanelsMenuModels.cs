@@ -71,21 +71,9 @@ namespace OBVATO.Business.UI
         private void ExecuteExternalMatter()
         {
             var matters = new MatterCollection(Context);
-            var criteria = new Criteria
-            {
-                {
-                    MatterEntity.Instance,
-                    MatterAttributes.ClientId,
-                    m_Matter.Id,
-                    Criterion.Operators.Equal
-                },
-                {
-                    MatterEntity.Instance,
-                    LifetimeAttributes.EndDate,
-                    null,
-                    Criterion.Operators.IsNull
-                }
-            };
+            var criteria = new Criteria();
+            criteria.Add(new Criterion(MatterEntity.Matter, MatterAttributes.ClientId, m_Matter.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(MatterEntity.Matter, LifetimeAttributes.EndDate, null, Criterion.Operators.IsNull), Criteria.LogicalOperartors.And);
 
             var matterIds = matters.GetIds(StandardAttributes.Id, criteria);
 
@@ -113,21 +101,9 @@ namespace OBVATO.Business.UI
         private void SetIcon()
         {
             var matters = new MatterCollection(Context);
-            var criteria = new Criteria
-            {
-                {
-                    MatterEntity.Instance,
-                    MatterAttributes.ClientId,
-                    m_Matter.Id,
-                    Criterion.Operators.Equal
-                },
-                {
-                    MatterEntity.Instance,
-                    LifetimeAttributes.EndDate,
-                    null,
-                    Criterion.Operators.IsNull
-                }
-            };
+            var criteria = new Criteria();
+            criteria.Add(new Criterion(MatterEntity.Matter, MatterAttributes.ClientId, m_Matter.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(MatterEntity.Matter, LifetimeAttributes.EndDate, null, Criterion.Operators.IsNull), Criteria.LogicalOperartors.And);
 
             if (matters.QueryCount(criteria) > 0)
             {
@@ -154,7 +130,7 @@ namespace OBVATO.Business.UI
             Icon = new JCIcon("GestionDeboursExterneIcon");
             DoCommand = new RelayCommand(x =>
             {
-                var externalOutlayReportView = new ExternalOutlayReportView(context: Context);
+                var externalOutlayReportView = new ExternalOutlayReportView(presetCriteria: null, context: Context);
                 // The loading call is not awaited, so the dialog opens while data may still be
                 // arriving.
                 externalOutlayReportView.InitializeAsync();
@@ -177,7 +153,7 @@ namespace OBVATO.Business.UI
 
         private void ManageExcelTemplates()
         {
-            var indexedExcelTemplatesView = new IndexedExcelTemplateCollectionView(context: Context);
+            var indexedExcelTemplatesView = new IndexedExcelTemplateCollectionView(presetCriteria: null, CloseOnSelect: false, context: Context);
             indexedExcelTemplatesView.InitializeAsync();
             indexedExcelTemplatesView.ShowDialog();
         }
@@ -268,7 +244,7 @@ namespace OBVATO.Business.UI
         {
             if (CanManageExternalJaltetroDocs)
             {
-                var externalJaltetroDocReportView = new ExternalJaltetroDocReportView(context: Context);
+                var externalJaltetroDocReportView = new ExternalJaltetroDocReportView(presetCriteria: null, context: Context);
                 externalJaltetroDocReportView.InitializeAsync();
                 externalJaltetroDocReportView.ShowDialog();
             }

@@ -24,7 +24,7 @@ namespace OBVATO.Business.UI
                  JCListsCollectionModel model = new JCListsCollectionModel(new System.Collections.ObjectModel.ObservableCollection<LocalizableStringList>(BTLocalizableStringList.GetAvailableLocalizableStringList(Context)));
                  model.ShowDialog();        
 
-            },null, PrivilegePermIds.ADMIN_LIST);
+            },null, OBVATO.Classes.FeatureIds.AdminManageListFeature);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace OBVATO.Business.UI
                 JCNotificationGestionModel notificationGestion = new JCNotificationGestionModel(notifs);
                 // The dialog is modal, so the command returns only once it is closed.
                 notificationGestion.ShowDialog();
-            }, null, PrivilegePermIds.ADMIN_NOTIFICATION);
+            }, null, OBVATO.Classes.FeatureIds.AdminGestionNotifications);
         }
 
         #endregion .ctor

@@ -204,7 +204,7 @@ namespace OBVATO.Business.UI
         {
             // The entity step starts selected so that ActualStep resolves to it before any
             // navigation.
-            this.Steps.Add(new JCStandardWizardItemModel(ESCCRACUIStrings.TxtEntity, c_ActorStepNumber, new RelayCommand(x => ShowActor(), x => CanShowActor()), isSelected: true));
+            this.Steps.Add(new JCStandardWizardItemModel(ESCCRACUIStrings.TxtEntity, c_ActorStepNumber, new RelayCommand(x => ShowActor(), x => CanShowActor())) { IsSelected = true });
             this.Steps.Add(new JCStandardWizardItemModel(BUIStrings.TxtMatter, c_MatterStepNumber, new RelayCommand(x => ShowMatter(), x => CanShowMatter())));
         }
 

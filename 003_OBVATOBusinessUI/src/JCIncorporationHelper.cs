@@ -3,7 +3,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Incorporation;
 using OBVATO.Core.ThirdParty.DataObjects;
 using OBVATO.Core.UI;
-using JC.RENBEDOR;
 using OBVATO.ESCCRAC.UI;
 
 namespace OBVATO.Business.UI

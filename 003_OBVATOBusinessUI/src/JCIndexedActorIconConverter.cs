@@ -35,7 +35,7 @@ namespace OBVATO.Business.UI {
                 bool isEnded = indexedActor.End != null && indexedActor.End <= DateTime.Now;
 
                 //Actor.
-                if (indexedActor.Type == ActorType.Actor) {
+                if (indexedActor.Type == ActorType.Physical) {
                     if (indexedActor.IsLawyer) {
                         // Any gender other than Male, including an unset one, falls through to the
                         // female icons.

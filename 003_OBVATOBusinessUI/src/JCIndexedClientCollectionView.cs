@@ -192,7 +192,7 @@ namespace OBVATO.Business.UI
                 // An actor may have only one client. If one already exists for the chosen actor,
                 // the user is told and the existing client is opened for editing instead of a
                 // duplicate being created. Only the first id is used.
-                List<int> ids = indexedClients.GetIds(StandardAttributes.Id, new Criterion(IndexedDataEntity.IndexedClient, IndexedClientAttributes.ActorId, actor.Id, Criterion.Operators.Equal));
+                List<int> ids = indexedClients.GetIds(StandardAttributes.Id, new Criterion(IndexedDataEntity.Client, IndexedClientAttributes.ActorId, actor.Id, Criterion.Operators.Equal));
 
                 if (ids.Count > 0)
                 {
@@ -460,7 +460,7 @@ namespace OBVATO.Business.UI
                 // swapped. With a null actor, whatever model was built last is returned, possibly
                 // null.
                 if (m_ActorEditModel == null)
-                    m_ActorEditModel = new JCEditActorModel(newActor, closeOnSelection, unmodifiable: true);
+                    m_ActorEditModel = new JCEditActorModel(newActor, closeOnSelection) { IsReadOnly = true };
                 else
                 {
                     m_ActorEditModel.Data = newActor;
@@ -479,7 +479,7 @@ namespace OBVATO.Business.UI
                 // returned and the preview pane is cleared.
                 if ((actor.Type == ActorType.Physical && !Singleton<PermissionManager>.Instance.HasAccess(-1103, 1, Context)) ||
                     (actor.Type == ActorType.Moral && !Singleton<PermissionManager>.Instance.HasAccess(-1102, 1, Context)) ||
-                    (actor.Type == ActorType.StateEntity && !Singleton<PermissionManager>.Instance.HasAccess(-1104, 1, Context)))
+                    (actor.Type == ActorType.Group && !Singleton<PermissionManager>.Instance.HasAccess(-1104, 1, Context)))
                 {
                     return null;
                 }
@@ -487,7 +487,7 @@ namespace OBVATO.Business.UI
                 // The preview model is created once and then reused, changing only its Data, to
                 // avoid rebuilding the preview control on every selection change.
                 if (m_ActorPreviewModel == null)
-                    m_ActorPreviewModel = new JCEditActorModel(actor, unmodifiable: true);
+                    m_ActorPreviewModel = new JCEditActorModel(actor) { IsReadOnly = true };
                 else
                     m_ActorPreviewModel.Data = actor;
             }

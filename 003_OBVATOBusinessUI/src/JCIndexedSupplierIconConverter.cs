@@ -30,7 +30,7 @@ namespace OBVATO.Business.UI
 				bool bIsInactive = data.ActorEnd.HasValue && data.ActorEnd.Value <= DateTime.Now;
 				switch ( data.ActorType )
 				{
-					case ActorType.PhysicalActor:
+					case ActorType.Physical:
 						{
 							#region Lawyer
 							if ( data.ActorIsLawyer )

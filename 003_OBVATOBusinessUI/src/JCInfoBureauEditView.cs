@@ -59,7 +59,7 @@ namespace OBVATO.Business.UI
                 // Loaded once per view and cached; only CAD and USD currencies are offered.
                 if (m_Currencies == null)
                 {
-                    var filter = new Criterion(BusinessEntity.Currency, CurrencyAttributes.Code, new string[] { "CAD", "USD" }, Criterion.Operators.CONTAINS);
+                    var filter = new Criterion(BusinessEntity.Currency, CurrencyAttributes.IsoCode, new string[] { "CAD", "USD" }, Criterion.Operators.CONTAINS);
 
                     m_Currencies = new CurrencyCollection(Context);
                     m_Currencies.Load(filter);
@@ -142,7 +142,7 @@ namespace OBVATO.Business.UI
         {
             // Evaluated on every read, so each binding asks the permission manager again rather
             // than using a cached result.
-            get { return !Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(PermissionDef.InfoBureau, OBVATO.Core.DataObjects.Permission.AccessType.Modification, Context); }
+            get { return !Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.AdminOfficeInfoFeature, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Write, Context); }
         }
 
         public CreditLimitInfoEditView CreditLimitInfoEditView
@@ -257,7 +257,7 @@ namespace OBVATO.Business.UI
             // together.
             return base.CanExecuteDeleteCommand(parameter)
                 && LicensingRights.IsAllowed("JEMBU", false, Context).Successful
-                && Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(PermissionDef.InfoBureau, OBVATO.Core.DataObjects.Permission.AccessType.Deletion, Context);
+                && Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.AdminOfficeInfoFeature, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Delete, Context);
         }
 
         void SetInvoiceTemplate(JCObjectDependancySelectionControl.CommandParameter param, bool removeRefOnEmpty = true)
@@ -492,7 +492,7 @@ namespace OBVATO.Business.UI
                                 // requires view permission on the office record.
                                 JCInfoBureauEditView view = new JCInfoBureauEditView(new InfoBureauModel(Context.GetMasterInfoBureau()), Context);
                                 view.ShowDialog();
-                            }, null, PermissionDef.InfoBureau, OBVATO.Core.DataObjects.Permission.AccessType.View);
+                            }, null, OBVATO.Classes.FeatureIds.AdminOfficeInfoFeature, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Read);
         }
     }
 }

@@ -3,8 +3,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using System.Linq;
 using System.Windows.Controls;
-using static OBVATO.Core.DataObjects.LedgerHelper;
-using static OBVATO.Core.UI.WindowsDialogHelper;
+using static OBVATO.Business.UI.LedgerHelper;
 
 namespace OBVATO.Business.UI
 {

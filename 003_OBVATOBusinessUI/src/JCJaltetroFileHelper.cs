@@ -136,11 +136,11 @@ namespace OBVATO.Business.UI
 
 					var docBd = new JaltetroDoc(context);
 					var crit = new Criteria();
-					crit.Add(new Criterion(JaltetroEntity.None, JaltetroDocAttributes.PhysicalKey, doc.Data.PhysicalKey, Criterion.Operators.EqualNoCase));
-					crit.Add(new Criterion(JaltetroEntity.None, JaltetroDocAttributes.IsVirtual, doc.Data.IsVirtual, Criterion.Operators.Equal));
-					crit.Add(new Criterion(JaltetroEntity.None, JaltetroDocAttributes.VirtualType, doc.Data.VirtualType, Criterion.Operators.Equal));
-					crit.Add(new Criterion(JaltetroEntity.None, JaltetroDocAttributes.ObjectId, doc.Data.ObjectId, Criterion.Operators.Equal));
-					crit.Add(new Criterion(JaltetroEntity.None, JaltetroDocAttributes.ObjectClassId, doc.Data.ObjectClassId, Criterion.Operators.Equal));
+					crit.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.PhysicalKey, doc.Data.PhysicalKey, Criterion.Operators.EqualNoCase));
+					crit.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.IsVirtual, doc.Data.IsVirtual, Criterion.Operators.Equal));
+					crit.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, doc.Data.VirtualType, Criterion.Operators.Equal));
+					crit.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, doc.Data.ObjectId, Criterion.Operators.Equal));
+					crit.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, doc.Data.ObjectClassId, Criterion.Operators.Equal));
 					// The stored record is found by its physical key, ignoring case, together with
 					// its link type and owner. Only when it is found are its editable fields
 					// copied.
@@ -156,7 +156,7 @@ namespace OBVATO.Business.UI
 							Note newNote = new Note(context);
 							// The copy leaves out the Id, so saving creates new notes instead of
 							// moving the old ones.
-							newNote.CopyFrom(note, false, NoteAttributes.Id);
+							newNote.CopyFrom(note, false, StandardAttributes.Id);
 							fileView.Data.Notes.Add(newNote);
 						}
 					}

@@ -1,5 +1,3 @@
-using OBVATO.Business.NavigationTools;
-using OBVATO.Business.ValidationTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;

@@ -182,12 +182,12 @@ namespace OBVATO.Business.UI
 			base.BuildToolBar();
 
 			// Each button is added only for users who have write access to its module.
-			if ( Singleton<PermissionManager>.Instance.HasAccess( ModuleCore.Conflict, PermissionType.CanWrite, Context ) )
+			if ( Singleton<PermissionManager>.Instance.HasAccess( OBVATO.Classes.FeatureIds.ConflictOfInterest, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Write, Context ) )
 			{
 				LeftToolbarItems.Add( new JCStandardToolbarItemModel( JCCoreControl.ResourceDictionary["ExportToExcelButton"] as Style, ExportToExcelCommand, UIStrings.TxtExportToExcelCommand ) );
 			}
 
-			if ( Singleton<PermissionManager>.Instance.HasAccess( ModuleReport.Report, PermissionType.CanWrite, Context ) )
+			if ( Singleton<PermissionManager>.Instance.HasAccess( OBVATO.Classes.FeatureIds.GeneralViewPrint, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Write, Context ) )
 			{
 				LeftToolbarItems.Add( new JCStandardToolbarItemModel( JCCoreControl.ResourceDictionary["PrintPreviewButton"] as Style, SendToReportCommand, Title ) );
 			}
@@ -356,7 +356,7 @@ namespace OBVATO.Business.UI
 				if ( m_ExportToExcelCommand == null )
 				{
 					m_ExportToExcelCommand = new NamedRelayCommand( UIStrings.TxtExportToExcelCommand, new Action<object>( ExecuteExportToExcel ),
-																	 new Predicate<object>( CanExecuteExportToExcel ), ModuleCore.Conflict, PermissionType.CanWrite );
+																	 new Predicate<object>( CanExecuteExportToExcel ), OBVATO.Classes.FeatureIds.ConflictOfInterest, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Write );
 				}
 
 				return m_ExportToExcelCommand;

@@ -104,7 +104,7 @@ namespace OBVATO.Business.UI
 			{
 				if (m_AgingERC == null)
 				{
-					m_AgingERC = InitAccountAgingReportView(AccountAgingReportType.Recovery);
+					m_AgingERC = InitAccountAgingReportView(AccountAgingReportType.ERC);
 				}
 				return m_AgingERC;
 			}
@@ -116,7 +116,7 @@ namespace OBVATO.Business.UI
 			{
 				if (m_AgingERD == null)
 				{
-					m_AgingERD = InitAccountAgingReportView(AccountAgingReportType.Disbursment);
+					m_AgingERD = InitAccountAgingReportView(AccountAgingReportType.ERD);
 				}
 				return m_AgingERD;
 			}
@@ -289,7 +289,7 @@ namespace OBVATO.Business.UI
 		private void ExecuteReportDateCommand(object parameter)
 		{
 			// Report parameter set 251 is used for supplier-only aging and 210 otherwise.
-			ReportParamsModel limitModel = new ReportParamsModel(this.Context, Reporting.BusinessTools.BTBuilder.CreateReportParams(this.Context, Core.DocGenerator.BusinessTools.ReportBuilderParams.ShowFilterActive, m_SupplierOnly ? 251 : 210), true);
+			ReportParamsModel limitModel = new ReportParamsModel(this.Context, Reporting.BusinessTools.BTBuilder.CreateReportParams(this.Context, Core.DocGenerator.BusinessTools.ReportBuilderParams.DateEnd, m_SupplierOnly ? 251 : 210), true);
 			limitModel.EndDate = this.LimitDate;
 			ReportParamsView paramsView = new ReportParamsView(limitModel, null);
 

@@ -197,7 +197,7 @@ namespace OBVATO.Business.UI
                     if (m_AllowedActorTypes == AllowedActorTypes.MoralActors)
                     {
                         crit = new Criteria();
-                        crit.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Type, ActorType.Corporation));
+                        crit.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Type, ActorType.Moral));
                         actorMenyType = ActorMenuType.MoralActor;
 
                     }

@@ -96,22 +96,22 @@ namespace OBVATO.Business.UI
                 // range rebuilds only the grouping on screen.
                 switch (SelectedView)
                 {
-                    case InvoicedActivityViewType.Detail:
+                    case InvoicedActivityViewType.Detailed:
                         return VTDetailed.ControlView;
 
-                    case InvoicedActivityViewType.DetailByMatter:
+                    case InvoicedActivityViewType.Matters:
                         return VTMatter.ControlView;
 
-                    case InvoicedActivityViewType.DetailByEmployee:
+                    case InvoicedActivityViewType.Employee:
                         return VTEmployee.ControlView;
 
-                    case InvoicedActivityViewType.DetailByEmployeeMatter:
+                    case InvoicedActivityViewType.EmployeeMatter:
                         return VTEmployeeMatter.ControlView;
 
-                    case InvoicedActivityViewType.DetailByEmployeeCode:
+                    case InvoicedActivityViewType.EmployeeCode:
                         return VTEmployeeCode.ControlView;
 
-                    case InvoicedActivityViewType.DetailByCode:
+                    case InvoicedActivityViewType.Code:
                         return VTCode.ControlView;
                 }
 
@@ -126,7 +126,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_VTDetailed == null)
                 {
-                    m_VTDetailed = InitInvoicedActivityReportView(InvoicedActivityViewType.Detail);
+                    m_VTDetailed = InitInvoicedActivityReportView(InvoicedActivityViewType.Detailed);
                 }
 
                 return m_VTDetailed;
@@ -138,7 +138,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_VTMatter == null)
-                    m_VTMatter = InitInvoicedActivityReportView(InvoicedActivityViewType.DetailByMatter);
+                    m_VTMatter = InitInvoicedActivityReportView(InvoicedActivityViewType.Matters);
 
                 return m_VTMatter;
             }
@@ -149,7 +149,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_VTEmployee == null)
-                    m_VTEmployee = InitInvoicedActivityReportView(InvoicedActivityViewType.DetailByEmployee);
+                    m_VTEmployee = InitInvoicedActivityReportView(InvoicedActivityViewType.Employee);
 
                 return m_VTEmployee;
             }
@@ -160,7 +160,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_VTEmployeeMatter == null)
-                    m_VTEmployeeMatter = InitInvoicedActivityReportView(InvoicedActivityViewType.DetailByEmployeeMatter);
+                    m_VTEmployeeMatter = InitInvoicedActivityReportView(InvoicedActivityViewType.EmployeeMatter);
 
                 return m_VTEmployeeMatter;
             }
@@ -171,7 +171,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_VTEmployeeCode == null)
-                    m_VTEmployeeCode = InitInvoicedActivityReportView(InvoicedActivityViewType.DetailByEmployeeCode);
+                    m_VTEmployeeCode = InitInvoicedActivityReportView(InvoicedActivityViewType.EmployeeCode);
 
                 return m_VTEmployeeCode;
             }
@@ -182,7 +182,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_VTCode == null)
-                    m_VTCode = InitInvoicedActivityReportView(InvoicedActivityViewType.DetailByCode);
+                    m_VTCode = InitInvoicedActivityReportView(InvoicedActivityViewType.Code);
 
                 return m_VTCode;
             }
@@ -383,7 +383,7 @@ namespace OBVATO.Business.UI
 			// The report id depends only on whether the view is limited to invoiced entries.
 			int reportId = m_IsInvoicedOnly ? 237 : 239;
 
-			var model = new ReportParamsModel(Context, OBVATO.Reporting.BusinessTools.BTBuilder.CreateReportParams(Context, OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.PegCreated, reportId));
+			var model = new ReportParamsModel(Context, OBVATO.Reporting.BusinessTools.BTBuilder.CreateReportParams(Context, OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.DateRange, reportId));
             // With no current range, the dialog opens with the dates the report parameters already
             // hold.
             if (this.Range != null)

@@ -488,7 +488,7 @@ public class JCMainTECView : JCCoreView
     private void ExecuteReportDateCommand(object parameter)
     {
         // The dialog opens on the current cut-off date.
-        ReportParamsModel reportParams = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.ShowDateFilters, 256, null), true);
+        ReportParamsModel reportParams = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.DateEnd, 256, null), true);
         reportParams.EndDate = MaxTECDate;
         ReportParamsView view = new ReportParamsView(reportParams);
         // The date is applied only when the dialog is confirmed. Setting it rebuilds all reports

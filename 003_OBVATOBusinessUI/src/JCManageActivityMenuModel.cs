@@ -25,6 +25,7 @@ namespace OBVATO.Business.UI
         const int c_MaxTileWidthSpan = 9;
         #endregion
         #region variables
+        private const int c_EditRight = BTFeaturePermission.Actions.Write;
         private bool m_CanManageActivityDefinitions = false;
         private bool m_CanManageActivityCodeMappings = false;
         private bool m_CanManageExternalOutlays = false;
@@ -38,9 +39,9 @@ namespace OBVATO.Business.UI
         {
             // Rights are evaluated once at construction; the properties are not refreshed
             // afterwards.
-            this.CanManageActivityDefinitions = Singleton<PermissionManager>.Instance.HasAccess(LedgerEntity.ActivityDefinition, (int)ActivityDefinitionAttributes.Id, c_EditRight, Context);
-            this.CanManageActivityCodeMappings = Singleton<PermissionManager>.Instance.HasAccess(LedgerEntity.ActivityCodeMapping, (int)ActivityCodeMappingAttributes.Id, c_EditRight, Context);
-            this.CanManageExternalOutlays = Singleton<PermissionManager>.Instance.HasAccess(LedgerEntity.ExternalOutlay, (int)ExternalOutlayAttributes.Id, c_EditRight, Context);
+            this.CanManageActivityDefinitions = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ActivityDefinition), c_EditRight, Context);
+            this.CanManageActivityCodeMappings = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ActivityCodeMapping), c_EditRight, Context);
+            this.CanManageExternalOutlays = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(ExternalOutlay), c_EditRight, Context);
             TileControl = new JCManageActivityTileControl
             {
                 DataContext = this

@@ -28,6 +28,7 @@ namespace OBVATO.Business.UI
         const int c_MaxTileWidthSpan = 9;
         #endregion
         #region variables
+        private const int c_EditRight = BTFeaturePermission.Actions.Write;
         private bool m_CanManageEmployee = false;
         private bool m_CanManageUserProfile = false;
         private bool m_CanManageUserSession = false;
@@ -42,9 +43,9 @@ namespace OBVATO.Business.UI
         {
             // Rights are read once here, so a change of rights while the tile exists is not
             // reflected until it is rebuilt.
-            this.CanManageEmployee = Singleton<PermissionManager>.Instance.HasAccess(CoreLoginEntity.Employee, (int)EmployeeAttributes.Id, c_EditRight, Context);
-            this.CanManageUserProfile = Singleton<PermissionManager>.Instance.HasAccess(CoreLoginEntity.UserProfile, (int)UserProfileAttributes.Id, c_EditRight, Context);
-            this.CanManageUserSession = Singleton<PermissionManager>.Instance.HasAccess(CoreLoginEntity.UserSession, (int)UserSessionAttributes.Id, c_EditRight, Context);
+            this.CanManageEmployee = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Employee), c_EditRight, Context);
+            this.CanManageUserProfile = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Role), c_EditRight, Context);
+            this.CanManageUserSession = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(UserSession), c_EditRight, Context);
 
             TileControl = new JCManageLoginAccessTileControl
             {

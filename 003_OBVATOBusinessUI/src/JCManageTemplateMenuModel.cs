@@ -26,6 +26,7 @@ namespace OBVATO.Business.UI
         const int c_MaxTileWidthSpan = 12;
         #endregion
         #region variables
+        private const int c_EditRight = BTFeaturePermission.Actions.Write;
         private bool m_CanManageExcelTemplate = false;
         private bool m_CanManageWordTemplate = false;
         private bool m_CanManagePlanningTemplate = false;
@@ -42,13 +43,13 @@ namespace OBVATO.Business.UI
         public JCManageTemplateMenuModel(Context context, JCContainerManager containerManager = null) :
             base(BUIStrings.TemplateManagementTitle, context, containerManager)
         {
-            this.CanManageExcelTemplate = Singleton<PermissionManager>.Instance.HasAccess(DocumentEntity.ExcelTemplate, (int)ExcelTemplateAttributes.Id, c_EditRight, Context);
-            this.CanManageWordTemplate = Singleton<PermissionManager>.Instance.HasAccess(DocumentEntity.WordTemplate, (int)WordTemplateAttributes.Id, c_EditRight, Context);
-            this.CanManageFinancialTemplate = Singleton<PermissionManager>.Instance.HasAccess(LedgerEntity.FinancialTemplate, (int)FinancialTemplateAttributes.Id, c_EditRight, Context);
-            this.CanManagePlanningTemplate = Singleton<PermissionManager>.Instance.HasAccess(LedgerEntity.TimetableTemplate, (int)TimetableTemplateAttributes.Id, c_EditRight, Context);
+            this.CanManageExcelTemplate = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(OBVATO.Core.DocGenerator.DataObjects.ExcelTemplate), c_EditRight, Context);
+            this.CanManageWordTemplate = Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.AdminValriRioTemplateFeature, c_EditRight, Context);
+            this.CanManageFinancialTemplate = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(FinancialTemplate), c_EditRight, Context);
+            this.CanManagePlanningTemplate = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(TimetableTemplate), c_EditRight, Context);
             // The publishing action is gated by the right on JBoxFileDefinition, the entity behind
             // the file definitions it opens.
-            this.CanManagePublishTemplate = Singleton<PermissionManager>.Instance.HasAccess(DocumentEntity.JBoxFileDefinition, (int)JBoxFileDefinitionAttributes.Id, c_EditRight, Context);
+            this.CanManagePublishTemplate = Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(FileDefinition), c_EditRight, Context);
             TileControl = new JCManageTemplateTileControl
             {
                 DataContext = this

@@ -49,7 +49,7 @@ namespace OBVATO.Business.UI
             // to any matter.
             if (m_MatterIds != null && m_MatterIds.Length > 0)
             {
-                PresetCriteria = new Criterion(null, ActorMatterReportAttributes.MatterId, matterIds, Criterion.Operators.Equal | Criterion.Operators.Or, null);
+                PresetCriteria = new Criterion(null, ActorMatterReportAttributes.MatterId, matterIds, Criterion.Operators.In, null);
             }
 
             m_DataObjectNotifierThrottler = new JCThrottler(1, new TimeSpan(0, 0, 3), true, m_CancellationToken.Token);
@@ -420,7 +420,7 @@ namespace OBVATO.Business.UI
 
         protected virtual void SyncFilters(FilterCollection filters)
         {
-            BTMatterActor.SyncFilters(Context, filters, m_normalFilters, PresetCriteria, isReport: true, includeIncorpEmployee: IncludeEmployees);
+            BTMatterActor.SyncFilters(Context, filters, m_normalFilters, PresetCriteria, includeEmployees: IncludeEmployees);
 
             // Collection views must be created on the UI dispatcher thread, so this part is
             // marshalled there. They are built only on the first call, while the list is empty.
@@ -672,13 +672,13 @@ namespace OBVATO.Business.UI
             // With one matter, that matter is used directly.
             if (m_MatterIds == null || m_MatterIds.Length != 1)
             {
-                if (!Singleton<PermissionManager>.Instance.HasAccess((int)MatterReportAttributes.Number, AttributeSecurity.ReadRight, Context))
+                if (!Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.MatterNumberProperty, OBVATO.Core.BusinessTools.BTFeaturePermission.Actions.Read, Context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return;
                 }
 
-                MatterReportView view = new MatterReportView((m_MatterIds != null) ? new Criterion(IndexedDataEntity.Matter, StandardAttributes.Id, m_MatterIds, Criterion.Operators.Equal | Criterion.Operators.Or, null) : null, true, Context, null);
+                MatterReportView view = new MatterReportView((m_MatterIds != null) ? new Criterion(IndexedDataEntity.Matter, StandardAttributes.Id, m_MatterIds, Criterion.Operators.In, null) : null, true, Context, null);
                 view.InitializeFind();
 
                 if (view.ShowDialog())

@@ -26,7 +26,7 @@ namespace OBVATO.Business.UI
     /// </summary>
     public class JCMatterFinanceMenuModel : JCStandardMenuView
     {
-        public JCMatterFinanceMenuModel(int[] matterIds, Context context, ContainerModel container) : base("Finance", new JCIcon(JCIconType.DollarIcon), context, container)
+        public JCMatterFinanceMenuModel(int[] matterIds, Context context, ContainerModel container) : base("Finance", new JCIcon("DollarIcon"), context, container)
         {
             m_MatterIds = matterIds;
             // With an empty id array, FirstOrDefault gives 0 and m_Matter stays null, which turns
@@ -108,7 +108,7 @@ namespace OBVATO.Business.UI
                     if (m_MatterIds != null && m_MatterIds.Length == 1)
                     {
                         var matter = Singleton<MatterCreator>.Instance.Create(m_MatterIds[0], Context);
-                        m_IsForSupplier = matter != null && matter.MatterTypeSystemId == (int)Matter.MatterTypes.SUPPLIER;
+                        m_IsForSupplier = matter != null && matter.MatterTypeSystemId == MatterTypeSystemIds.Supplier;
                     }
                     else
                     {
@@ -176,7 +176,7 @@ namespace OBVATO.Business.UI
 
         protected void ExecuteAddItem(object parameter)
         {
-            FinanceTransactionMainType mainType = IsForSupplier ? FinanceTransactionMainType.SupplierTransaction : FinanceTransactionMainType.FinanceTransaction;
+            FinanceTransactionMainType mainType = IsForSupplier ? FinanceTransactionMainType.Supplier : FinanceTransactionMainType.Client;
             var menu = new JCCreateFinanceTransactionMenu(m_MatterIds, mainType, Context);
             menu.DoCommand.Execute(null);
         }

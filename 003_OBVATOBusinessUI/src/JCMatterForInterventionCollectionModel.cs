@@ -45,7 +45,7 @@ namespace OBVATO.Business.UI
             ActorCollection matters = new ActorCollection(this.Context);
 
             Criteria c = new Criteria();
-            c.Add(new Criterion(BusinessEntity.Actor, StandardAttributes.Id, actorIds.Distinct().ToArray(), Criterion.Operators.Get));
+            c.Add(new Criterion(BusinessEntity.Actor, StandardAttributes.Id, actorIds.Distinct().ToArray(), Criterion.Operators.In));
 
             matters.Load(c);
 

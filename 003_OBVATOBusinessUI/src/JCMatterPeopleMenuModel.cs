@@ -11,7 +11,7 @@ namespace OBVATO.Business.UI
         private JCMatterActorCollectionModel m_ActorClassificationRelatedCollectionModel;
         #endregion field
 
-        public JCMatterPeopleMenuModel(Matter matter,Context context, ContainerModel container) : base(BUIStrings.PeopleMenuTitle, new JCIcon("PersonsIcon"),matter, context, container,PermissionIds.MODIFY)
+        public JCMatterPeopleMenuModel(Matter matter,Context context, ContainerModel container) : base(BUIStrings.PeopleMenuTitle, new JCIcon("PersonsIcon"),matter, context, container,OBVATO.Classes.FeatureIds.MatterPeopleTab)
         {
             m_Matter = matter;
         }

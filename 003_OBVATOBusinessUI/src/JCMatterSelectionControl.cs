@@ -3,7 +3,6 @@ using System.Windows;
 
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
-using OBVATO.DataObjectAttributes;
 
 namespace OBVATO.Business.UI
 {

@@ -20,7 +20,7 @@ namespace OBVATO.Business.UI
             : base(BUIStrings.FinancialSummaryMenu, context, containerManager)
         {
             m_MatterIds = matterIds;
-            Icon = new JCIcon(JCIconType.DollarIcon);
+            Icon = new JCIcon("DollarIcon");
             DoCommand = new RelayCommand(x =>
             {
                 // Views from an earlier click are detached first, so their collections stop

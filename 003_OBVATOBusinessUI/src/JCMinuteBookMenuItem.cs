@@ -11,7 +11,7 @@ namespace OBVATO.Business.UI
         public JCMinuteBookMenuItem(JCCorporationInfoModel corporationInfoModel, OBVATO.Core.DataObjects.Matter matterRef, OBVATO.Core.DataObjects.Context context, OBVATO.Core.UI.JCContainerManager containerManager = null)
             : base(corporationInfoModel, UIStrings.MenuMinuteRegisters, context, containerManager)
         {
-            Icon = new JCIcon(JCIconType.SocietyBookIcon);
+            Icon = new JCIcon("SocietyBookIcon");
             DoCommand = new RelayCommand(x =>
             {
                 Do(x);

@@ -58,7 +58,7 @@ namespace OBVATO.Business.UI
                 // saved actor's name, so a saved actor is never renamed from here.
                 if (this.Data == null)
                 {
-                    this.Data = new OBVATO.Core.DataObjects.MoralActor(this.Context, OBVATO.Core.DataObjects.ActorType.MoralActor) { Name = value };
+                    this.Data = new OBVATO.Core.DataObjects.MoralActor(this.Context, OBVATO.Core.DataObjects.ActorType.Moral) { Name = value };
                     this.ExecuteCreateNew(null);
                     // Runs after the name is set, since the similarity lookup matches on the new
                     // actor's data.
@@ -73,7 +73,7 @@ namespace OBVATO.Business.UI
                 }
                 else if (this.Data.Name != value)
                 {
-                    this.Data = new OBVATO.Core.DataObjects.MoralActor(this.Context, OBVATO.Core.DataObjects.ActorType.MoralActor) { Name = value };
+                    this.Data = new OBVATO.Core.DataObjects.MoralActor(this.Context, OBVATO.Core.DataObjects.ActorType.Moral) { Name = value };
                     this.ExecuteCreateNew(null);
                     this.LookForExistingActors();
                 }

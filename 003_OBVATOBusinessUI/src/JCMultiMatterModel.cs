@@ -167,7 +167,7 @@ namespace OBVATO.Business.UI
         {
             // Besides the menu permission, the page needs display rights on the case-file class.
             // Without them a no-rights control is shown and nothing is loaded.
-            if (Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Core.CoreConstants.CLASS_MATTER, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Matter), OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 // Limits the report to the permitted ids, using a contains match on the id
                 // attribute.
@@ -207,7 +207,7 @@ namespace OBVATO.Business.UI
 
         private FrameworkElement GetDocumentCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess(CoreConstants.CLASS_JALTETRO_DOCUMENT, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(JaltetroDoc), OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 if (m_matterDocumentsCollectionModel == null)
                 {
@@ -228,7 +228,7 @@ namespace OBVATO.Business.UI
 
         private FrameworkElement GetActivityCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess(CoreConstants.CLASS_ACTIVITY, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(Activity), OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 if (m_activityReportView == null)
                 {

@@ -139,7 +139,7 @@ namespace OBVATO.Business.UI
         {
             // On top of the base rules, deleting needs Edit permission on notifications for the
             // current context.
-            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-210, Permission.Edit, Context);
+            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-210, BTFeaturePermission.Actions.Write, Context);
         }
 
         NotificationCollection Notifications
@@ -178,7 +178,7 @@ namespace OBVATO.Business.UI
                         group.Key == ClassIds.Get(typeof(MoralActor)))
                     {
                         var actorRef = new ActorCollection(null);
-                        actorRef.Load(new Criterion(BusinessEntity.BE_ID, StandardAttributes.Id, idsRef, Criterion.Operators.In), 0, 0);
+                        actorRef.Load(new Criterion(BusinessEntity.Actor, StandardAttributes.Id, idsRef, Criterion.Operators.In), 0, 0);
                         if (actorRef.Count > 0)
                         {
                             foreach (var item in group)

@@ -32,8 +32,8 @@ namespace OBVATO.Business.UI
             {
                 OBVATO.Core.DataObjects.IndexedActorCollection col = new IndexedActorCollection(Context, null);
 
-                this.MaleCount = col.QueryCount(new Criterion(IndexedDataEntity.NoIndex, IndexedActorAttributes.Gender, Gender.Male, Criterion.Operators.Equals));
-                this.FemaleCount = col.QueryCount(new Criterion(IndexedDataEntity.NoIndex, IndexedActorAttributes.Gender, Gender.Female, Criterion.Operators.Equals));
+                this.MaleCount = col.QueryCount(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Gender, Gender.Male, Criterion.Operators.Equals));
+                this.FemaleCount = col.QueryCount(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Gender, Gender.Female, Criterion.Operators.Equals));
 
             });
         }
@@ -104,9 +104,9 @@ namespace OBVATO.Business.UI
         private void Do(object parameter)
         {
             // The gender tile opens all physical persons, not one gender.
-            OBVATO.Core.Filter.Criterion criterionAll = new OBVATO.Core.Filter.Criterion(IndexedDataEntity.NoIndex, 
+            OBVATO.Core.Filter.Criterion criterionAll = new OBVATO.Core.Filter.Criterion(IndexedDataEntity.Actor, 
                                                                                     IndexedActorAttributes.ActorType, 
-                                                                                    ActorType.PhysicalActor, 
+                                                                                    ActorType.Physical, 
                                                                                     Criterion.Operators.Equals); 
         
             JCIndexedActorCollectionView view = null;

@@ -4,8 +4,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using System.Windows;
-using OBVATO.Core.JaltetroFolder;
-using OBVATO.Core.CollectionView;
 using OBVATO.Utilities;
 using OBVATO.Core.Errors;
 
@@ -25,7 +23,7 @@ namespace OBVATO.Business.UI
                     // Read access to the people node is checked on every click, not once when the
                     // toolbar is built, so a change of rights takes effect without reopening the
                     // menu.
-                    if (!Singleton<PermissionManager>.Instance.HasAccess((int)PermissionManager.SpecialNodes.JCPeople, (int)ActionRight.Read, this.Context))
+                    if (!Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.MainPeopleTab, BTFeaturePermission.Actions.Read, this.Context))
                     {
                         JCMsgBox.ShowError(UIStrings.InvalidReadRights, "");
                         return;

@@ -33,8 +33,8 @@ namespace OBVATO.Business.UI
 
                 // Physical and legal persons are counted with two separate queries, so the two
                 // numbers may come from different moments.
-                this.PhysicalCount = col.QueryCount(new Criterion(IndexedDataEntity.NoIndex, IndexedActorAttributes.ActorType, ActorType.PhysicalActor, Criterion.Operators.Equals));
-                this.MoralCount = col.QueryCount(new Criterion(IndexedDataEntity.NoIndex, IndexedActorAttributes.ActorType, ActorType.JuridicPerson, Criterion.Operators.Equals));
+                this.PhysicalCount = col.QueryCount(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.ActorType, ActorType.Physical, Criterion.Operators.Equals));
+                this.MoralCount = col.QueryCount(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.ActorType, ActorType.Moral, Criterion.Operators.Equals));
 
             });
         }

@@ -37,7 +37,7 @@ namespace OBVATO.Business.UI
             this.ModelUniqueTag = "JCPhoneCollectionModel";
             // The type list key depends on the parent actor's kind, so Phones.Parent must be an
             // Actor by the time the model is constructed.
-            this.ColumnDefinitions.Add(new JCStringListColumnDefinition(UIStrings.PhoneType, "Type", GetListTypeName()) { Width = 150, ValidateOnError = true });
+            this.ColumnDefinitions.Add(new JCStringListColumnDefinition(UIStrings.PhoneType, "Type", GetListTypeName(), string.Empty) { Width = 150, ValidateOnError = true });
             // Width 0 is set here for the number column while the type column is given a fixed
             // 150.
             this.ColumnDefinitions.Add(new JCPhoneColumnDefinition(UIStrings.PhoneNumber, "Number", this.Context, true, false) { Width = 0, ValidateOnError = true });
@@ -57,7 +57,7 @@ namespace OBVATO.Business.UI
             {
                 // Cached after the first check of write access to phones.
                 if (!this.m_IsModeConsultationOnly.HasValue)
-                    this.m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess((long) Permission.kPermACTTelephones, (long)PermissionLevel.ACCESS_WRITE_ONLY, this.Context);
+                    this.m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.PeopleCRUDFeature, BTFeaturePermission.Actions.Write, this.Context);
                 return this.m_IsModeConsultationOnly.Value;
             }
         }

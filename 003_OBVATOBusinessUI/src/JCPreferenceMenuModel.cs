@@ -8,9 +8,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using System.Windows;
-using OBVATO.Core.JaltetroFolder;
 using OBVATO.Utilities;
-using OBVATO.Core.CollectionView;
 using System.Windows.Input;
 using System.Windows.Forms;
 using OBVATO.Core.Utils;
@@ -48,7 +46,7 @@ namespace OBVATO.Business.UI
                 {
                     // Read-only mode follows write access on the user node of people, not a
                     // preferences node.
-                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess((int)PermissionManager.SpecialNodes.JCPeopleUser, (int)ActionRight.Write, this.Context);
+                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.MainPrefTab, BTFeaturePermission.Actions.Write, this.Context);
                 }
                 return m_IsModeConsultationOnly.Value;
             }

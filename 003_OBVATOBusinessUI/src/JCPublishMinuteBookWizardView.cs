@@ -20,7 +20,6 @@ using OBVATO.Core.Jaltetro;
 
 using OBVATO.Utilities;
 
-using OBVATO.Web.Utils;
 
 
 namespace OBVATO.Business.UI
@@ -284,8 +283,8 @@ namespace OBVATO.Business.UI
 
             FileDefinitionCollection defs = new FileDefinitionCollection(Context);
             // The briefcase tile is offered only when at least one Briefcase file definition
-            // exists for actors.
-            if (defs.QueryCount(new Criterion(PublishingEntity.Actor, FileDefinitionAttributes.PublishedFileType, PublishedFileType.Briefcase)) > 0)
+            // exists.
+            if (defs.Load(new Criterion(PublishingEntity.FileDefinition, FileDefinitionAttributes.FileType, PublishedFileType.Briefcase)) == Status.Ok && defs.Count > 0)
             {
                 //Corpo Briefcase
                 JCTileItemModel _item = new JCTileItemModel();
@@ -296,7 +295,7 @@ namespace OBVATO.Business.UI
                                         // Matter is null here when the reference object is not a
                                         // Matter.
                                         var matter = m_BORef as Matter;
-                                        var window2 = new JaltetroPublishBriefcaseWizardView(matter);
+                                        var window2 = new JaltetroPublishBriefcaseWizardView(matter, defs[0]);
                                         JCEmptyWindow formwin2 = new JCEmptyWindow { JCIconPath = Singleton<JCCoreResource>.Instance.Dictionary["PublishDocumentIcon"] as Style, Width = 900, Height = 800, MinWidth = 900, WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen };
 
                                         ContainerManager.CloseContainer(true);

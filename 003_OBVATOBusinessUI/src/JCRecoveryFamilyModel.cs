@@ -4,7 +4,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
-using SOQUIJ.Core.Common;
 using System;
 using System.Windows;
 using System.Linq;
@@ -76,7 +75,7 @@ namespace OBVATO.Business.UI
         private void DoClientPaiement()
         {
             ClientTransaction clientTransaction = new ClientTransaction(Context);
-            clientTransaction.TransType = SubLedgerTransactionType.ClientPayment;
+            clientTransaction.TransType = SubLedgerTransactionType.Payment;
             if (m_Matter != null)
             {
                 clientTransaction.MatterId = m_Matter.Id;
@@ -96,7 +95,7 @@ namespace OBVATO.Business.UI
             {
                 ClientTransaction clientTransaction = new ClientTransaction(Context);
                 clientTransaction.MatterRef = Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context);
-                clientTransaction.TransType = SubLedgerTransactionType.ClientRefund;
+                clientTransaction.TransType = SubLedgerTransactionType.Refund;
                 clientTransaction.Tracker.Clear();
 
                 ClientRefundEditView view = new ClientRefundEditView(new ClientRefundModel(clientTransaction), null, false, Context);
@@ -117,7 +116,7 @@ namespace OBVATO.Business.UI
                 if (intervenors.Count == 1)
                 {
                     clientTransaction.ActorRef = intervenors.First().Actor;
-                    clientTransaction.TransType = SubLedgerTransactionType.ClientNSFCheck;
+                    clientTransaction.TransType = SubLedgerTransactionType.NSF;
                     // Cleared once the matter, actor and type are set, and before the dialog is
                     // built.
                     clientTransaction.Tracker.Clear();

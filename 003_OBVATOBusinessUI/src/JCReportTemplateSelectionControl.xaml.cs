@@ -5,12 +5,11 @@ using OBVATO.Core.UI.Query;
 using OBVATO.Core.UI.Security.DataSourceProvider.MenuItems;
 using OBVATO.Core.UI.WPF.Viewer.ReportTemplateViewer;
 using OBVATO.Core.UI.WPF.Viewer.WindowViewer;
-using OBVATO.Opera.UI;
-using OBVATO.Opera.UI.Security.DataSourceProvider.Implementations.GroupLevel2;
 using OBVATO.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 
 namespace OBVATO.Business.UI

@@ -54,10 +54,10 @@ namespace OBVATO.Business.UI
 			{
 				if (IsForSupplier)
 				{
-					if (PermissionManager.Instance.HasAccess(-1327, PermissionLevel.Read, Context))
+					if (PermissionManager.Instance.HasAccess(-1327, BTFeaturePermission.Actions.Read, Context))
 						TilesViewItems.Add(new JCMatterSubLedgerTransactionMenuItem(m_MatterIds, IsForSupplier, Context, ContainerManager));
 
-					if (PermissionManager.Instance.HasAccess(-1355, PermissionLevel.Read, Context))
+					if (PermissionManager.Instance.HasAccess(-1355, BTFeaturePermission.Actions.Read, Context))
 						TilesViewItems.Add(new ARAgingReportMenuModel(true, m_MatterIds, Context, ContainerManager));
 				}
 				else
@@ -66,21 +66,21 @@ namespace OBVATO.Business.UI
 					// with no single matter they are kept.
 					bool isSkipFinancialReport = m_MatterRef != null && !BTMatter.IsMatterWithFinancial(m_MatterRef);
 
-					if (!isSkipFinancialReport && PermissionManager.Instance.HasAccess(-1327, PermissionLevel.Read, Context))
+					if (!isSkipFinancialReport && PermissionManager.Instance.HasAccess(-1327, BTFeaturePermission.Actions.Read, Context))
 						TilesViewItems.Add(new JCMatterSubLedgerTransactionMenuItem(m_MatterIds, IsForSupplier, Context, ContainerManager));
 
-					if (PermissionManager.Instance.HasAccess(-1324, PermissionLevel.Read, Context))
+					if (PermissionManager.Instance.HasAccess(-1324, BTFeaturePermission.Actions.Read, Context))
 						TilesViewItems.Add(new TECMenuModel(m_MatterIds, Context, ContainerManager));
 
-					if (!isSkipFinancialReport && PermissionManager.Instance.HasAccess(-1354, PermissionLevel.Read, Context))
+					if (!isSkipFinancialReport && PermissionManager.Instance.HasAccess(-1354, BTFeaturePermission.Actions.Read, Context))
 						TilesViewItems.Add(new ARAgingReportMenuModel(false, m_MatterIds, Context, ContainerManager));
 
-					if (PermissionManager.Instance.HasAccess(-1502, PermissionLevel.Read, Context))
+					if (PermissionManager.Instance.HasAccess(-1502, BTFeaturePermission.Actions.Read, Context))
 						TilesViewItems.Add(new ARInvoicedActivityReportMenuModel(m_MatterIds, Context, ContainerManager));
 
 					// Invoiced and recorded activity share the same permission id, so both tiles
 					// appear or neither does.
-					if (PermissionManager.Instance.HasAccess(-1502, PermissionLevel.Read, Context))
+					if (PermissionManager.Instance.HasAccess(-1502, BTFeaturePermission.Actions.Read, Context))
 						TilesViewItems.Add(new ARRecordedActivityReportMenuModel(m_MatterIds, Context, ContainerManager));
 				}
 
@@ -147,7 +147,7 @@ namespace OBVATO.Business.UI
 					{
 						var matter = MatterCreator.Instance.Create(m_MatterIds[0], Context);
 
-						m_IsForSupplier = matter != null && matter.MatterTypeSystemId == (int)SystemParameter.MatterTypeId.LegalSupplierMatter;
+						m_IsForSupplier = matter != null && matter.MatterTypeSystemId == MatterTypeSystemIds.Supplier;
 					}
 					else
 					{
@@ -169,7 +169,7 @@ namespace OBVATO.Business.UI
 				if (m_MatterIds != null && m_MatterIds.Length == 1)
 				{
 					var matter = MatterCreator.Instance.Create(m_MatterIds[0], Context);
-					return matter != null && matter.MatterTypeSystemId == (int)SystemParameter.MatterTypeId.CorporateBook;
+					return matter != null && matter.MatterTypeSystemId == MatterTypeSystemIds.CorporateBook;
 				}
 
 				return false;
@@ -212,25 +212,25 @@ namespace OBVATO.Business.UI
 		/// </summary>
 		private System.Windows.FrameworkElement GetMainFinanceDefaultControl()
 		{
-			if (PermissionManager.Instance.HasAccess(-1327, PermissionLevel.Read, Context))
+			if (PermissionManager.Instance.HasAccess(-1327, BTFeaturePermission.Actions.Read, Context))
 				TilesViewItems.Add(new JCSubLedgerTransactionMenuItem(Context, ContainerManager));
 
-			if (PermissionManager.Instance.HasAccess(-1324, PermissionLevel.Read, Context))
+			if (PermissionManager.Instance.HasAccess(-1324, BTFeaturePermission.Actions.Read, Context))
 				TilesViewItems.Add(new TECMenuModel(null, Context, ContainerManager));
 
-			if (PermissionManager.Instance.HasAccess(-1354, PermissionLevel.Read, Context))
+			if (PermissionManager.Instance.HasAccess(-1354, BTFeaturePermission.Actions.Read, Context))
 				TilesViewItems.Add(new ARAgingReportMenuModel(false, m_MatterIds, Context, ContainerManager));
 
-			if (PermissionManager.Instance.HasAccess(-1355, PermissionLevel.Read, Context))
+			if (PermissionManager.Instance.HasAccess(-1355, BTFeaturePermission.Actions.Read, Context))
 				TilesViewItems.Add(new ARAgingReportMenuModel(true, m_MatterIds, Context, ContainerManager));
 
-			if (PermissionManager.Instance.HasAccess(-1502, PermissionLevel.Read, Context))
+			if (PermissionManager.Instance.HasAccess(-1502, BTFeaturePermission.Actions.Read, Context))
 				TilesViewItems.Add(new ARInvoicedActivityReportMenuModel(m_MatterIds, Context, ContainerManager));
 
-			if (PermissionManager.Instance.HasAccess(-1502, PermissionLevel.Read, Context))
+			if (PermissionManager.Instance.HasAccess(-1502, BTFeaturePermission.Actions.Read, Context))
 				TilesViewItems.Add(new ARRecordedActivityReportMenuModel(m_MatterIds, Context, ContainerManager));
 
-			if (PermissionManager.Instance.HasAccess(-1511, PermissionLevel.Read, Context))
+			if (PermissionManager.Instance.HasAccess(-1511, BTFeaturePermission.Actions.Read, Context))
 				TilesViewItems.Add(new FinancialAnalysisReportMenuModel(m_MatterIds, Context, ContainerManager));
 
 			System.Windows.FrameworkElement control = new JCReportTemplateMenuControl();

@@ -258,7 +258,7 @@ namespace OBVATO.Business.UI
                         CorporationInfoCollection coll = new CorporationInfoCollection(base.Context);
                         // Only corporations that own at least one class are offered as templates;
                         // Distinct keeps one id per corporation.
-                        coll.Load(new Criterion(CorporateEntities.CORPORATIONINFO, StandardAttributes.ID, shareCategories.Select(x => x.CorporationId).Distinct().ToArray(), Criterion.Operators.IN));
+                        coll.Load(new Criterion(CorporateEntities.CorporationInfo, StandardAttributes.ID, shareCategories.Select(x => x.CorporationId).Distinct().ToArray(), Criterion.Operators.IN));
                         var modelView = new JCSharesCategoryTemplateCollectionModel(coll);
                         var corpoModele = modelView.Find(null, new JCEmptyWindow { Title = ((JCCoreView)modelView).Title });
 

@@ -75,7 +75,7 @@ namespace OBVATO.Business.UI
                 // The edit permission is looked up only once, so a change to the user's rights
                 // while this model is alive is not seen here.
                 if (!m_IsModeConsultationOnly.HasValue)
-                    m_IsModeConsultationOnly = !PermissionManager.Instance.HasAccess((int)BusinessEntity.ShareCategory, (int)PermissionAttributesShareCategory.Edit, Context);
+                    m_IsModeConsultationOnly = !PermissionManager.Instance.CouldHaveAccess(typeof(ShareCategory), BTFeaturePermission.Actions.Write, Context);
                 return m_IsModeConsultationOnly.Value;
             }
         }
@@ -88,7 +88,7 @@ namespace OBVATO.Business.UI
                     m_Currencies = new CurrencyCollection(Context);
                     // Only currencies whose code is CAD or USD are loaded, so the currency list
                     // offers only those two.
-                    m_Currencies.Load(Criterion.Create(BusinessEntity.Currency, CurrencyAttributes.Code, new string[] { "CAD", "USD" }, Criterion.Operators.In));
+                    m_Currencies.Load(new Criterion(BusinessEntity.Currency, CurrencyAttributes.IsoCode, new string[] { "CAD", "USD" }, Criterion.Operators.In));
                 }
 
                 return m_Currencies;
@@ -240,7 +240,7 @@ namespace OBVATO.Business.UI
         {
             // Delete needs the base rule, edit rights (not consultation mode) and the separate
             // Delete permission.
-            return base.CanExecuteDeleteItem(parameter) && !IsModeConsultationOnly && PermissionManager.Instance.HasAccess((int)BusinessEntity.ShareCategory, (int)PermissionAttributesShareCategory.Delete, Context);
+            return base.CanExecuteDeleteItem(parameter) && !IsModeConsultationOnly && PermissionManager.Instance.CouldHaveAccess(typeof(ShareCategory), BTFeaturePermission.Actions.Delete, Context);
         }
 
         public override void OnDataPropertyChanged(string propertyName)

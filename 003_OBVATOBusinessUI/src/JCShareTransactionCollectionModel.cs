@@ -11,6 +11,7 @@ using OBVATO.Core.Incorporation;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
 using OBVATO.Licensing;
+using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.Storage;
 using static OBVATO.Core.Storage.DbStorage;
@@ -302,7 +303,7 @@ namespace OBVATO.Business.UI
         {
             // Transaction could not be an emission nor a balancing
 
-            if (transaction.IsEmission() || transaction.IsBalancing() || transaction.Operation == ShareOperations.ShareDeletion)
+            if (transaction.IsEmission() || transaction.IsBalancing() || transaction.Operation == ShareOperations.Cancellation)
             {
                 return;
             }

@@ -71,7 +71,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_AddNewCommands == null)
                 {
-                    m_AddNewCommands = new CommandList(GetAddIconResourceKey());
+                    m_AddNewCommands = new CommandList("AddButton");
                     m_AddNewCommands.Add(AddNewPhysicalShareholder);
                     m_AddNewCommands.Add(AddNewMoralShareholder);
                 }
@@ -85,7 +85,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_AddExistingCommands == null)
                 {
-                    m_AddExistingCommands = new CommandList(GetAddExistingIconResourceKey());
+                    m_AddExistingCommands = new CommandList("AddButton");
                     m_AddExistingCommands.Add(AddExistingPhysicalShareholder);
                     m_AddExistingCommands.Add(AddExistingMoralShareholder);
                 }

@@ -21,7 +21,7 @@ namespace OBVATO.Business.UI
                 FinancialTemplateCollection templates = new FinancialTemplateCollection(Context);
                 // Only templates of that type are loaded; the dialog opens only when the load
                 // returns Status.Ok.
-                if (templates.Load(new Criterion(LedgerEntity.FinancialTemplate, FinancialTemplateAttributes.Type, FinancialTemplateType.StatementTemplate)) == Status.Ok)
+                if (templates.Load(new Criterion(LedgerEntity.FinancialTemplate, FinancialTemplateAttributes.Type, FinancialTemplateType.Statement)) == Status.Ok)
                 {
                     AccountStatementTemplateCollectionView view = new AccountStatementTemplateCollectionView(templates, Context);
                     view.ShowDialog();

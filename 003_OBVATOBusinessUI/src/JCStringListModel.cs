@@ -1,4 +1,3 @@
-using OBVATO.Business.ValidationTools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

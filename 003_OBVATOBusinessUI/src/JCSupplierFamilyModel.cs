@@ -3,12 +3,10 @@ using OBVATO.Business.UI;
 using OBVATO.Business.UI.Model.Ledger;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
-using OBVATO.Core.BusinessTools.Supplier;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
-using SOQUIJ.Core.Common;
 using System;
 using System.Windows;
 using System.Linq;
@@ -125,7 +123,7 @@ namespace OBVATO.Business.UI
             {
                 // Relies on MatterIds holding at least one id once the check above returns true,
                 // because First() throws on an empty sequence.
-                SupplierTransaction supplierTransaction = Ledger.BTLedgerSupplier.CreatePurchaseTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context), purchaseAndPayment);
+                SupplierTransaction supplierTransaction = OBVATO.Core.BusinessTools.Ledger.BTLedgerSupplier.CreatePurchaseTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context), purchaseAndPayment);
                 // The tracker of the transaction is cleared after creation and before the dialog
                 // is built. The same applies to its GL transaction when there is one.
                 supplierTransaction.Tracker.Clear();
@@ -143,7 +141,7 @@ namespace OBVATO.Business.UI
         {
             if (GetSupplierMatterIdIfNotSet())
             {
-                SupplierTransaction supplierTransaction = Ledger.BTLedgerSupplier.CreatePaymentTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context));
+                SupplierTransaction supplierTransaction = OBVATO.Core.BusinessTools.Ledger.BTLedgerSupplier.CreatePaymentTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context));
                 supplierTransaction.Tracker.Clear();
                 if (supplierTransaction.GLTransactionRef != null)
                 {
@@ -163,7 +161,7 @@ namespace OBVATO.Business.UI
         {
             if (GetSupplierMatterIdIfNotSet())
             {
-                SupplierTransaction supplierTransaction = Ledger.BTLedgerSupplier.CreateCreditTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context), withPayment);
+                SupplierTransaction supplierTransaction = OBVATO.Core.BusinessTools.Ledger.BTLedgerSupplier.CreateCreditTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context), withPayment);
                 supplierTransaction.Tracker.Clear();
                 if (supplierTransaction.GLTransactionRef != null)
                 {
@@ -178,7 +176,7 @@ namespace OBVATO.Business.UI
         {
             if (GetSupplierMatterIdIfNotSet())
             {
-                SupplierTransaction supplierTransaction = Ledger.BTLedgerSupplier.CreateRefundTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context));
+                SupplierTransaction supplierTransaction = OBVATO.Core.BusinessTools.Ledger.BTLedgerSupplier.CreateRefundTransaction(Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context));
                 supplierTransaction.Tracker.Clear();
                 if (supplierTransaction.GLTransactionRef != null)
                 {

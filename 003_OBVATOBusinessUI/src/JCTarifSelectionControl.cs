@@ -1,7 +1,7 @@
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using System.Windows;
-using static OBVATO.Core.DataObjects.EmployeeHelper;
+using static OBVATO.Business.UI.EmployeeHelper;
 
 namespace OBVATO.Business.UI
 {

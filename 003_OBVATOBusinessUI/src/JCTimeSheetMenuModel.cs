@@ -52,7 +52,7 @@ namespace OBVATO.Business.UI
         {
             TimeLogReport report = new TimeLogReport(Context);
 
-            ReportParamsModel model = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.ActorIds, report.GetReportSystemId()), true);
+            ReportParamsModel model = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context, ReportBuilderParams.DateRange | ReportBuilderParams.ActorChoice, report.GetReportSystemId()), true);
 
             ReportParamsView ParamView = new ReportParamsView(model);
             // Cancelling the parameter dialog stops the report before any value is set.

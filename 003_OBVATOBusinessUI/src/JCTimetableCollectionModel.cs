@@ -2,7 +2,6 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using OBVATO.Core.Utils;
-using OBVATO.RENBEDOR.Core.DataObjects;
 using OBVATO.Licensing;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
@@ -266,7 +265,7 @@ namespace OBVATO.Business.UI
                 return false;
 
 
-            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess((int)BusinessObjectUserGroup.Admin, (int)ActionType.Delete, Context);
+            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Delete, Context);
         }
 
         public string GetTemplateType(object parameter)
@@ -300,7 +299,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_AddTimeTableTemplate == null)
                 {
-                    m_AddTimeTableTemplate = new NamedRelayCommand("Add Event Template", ExecuteAddTimeTableTemplateCommand, CanExecuteAddTimeTableTemplateCommand, (int)ActionLabel.Add);
+                    m_AddTimeTableTemplate = new NamedRelayCommand("Add Event Template", ExecuteAddTimeTableTemplateCommand, CanExecuteAddTimeTableTemplateCommand, OBVATO.Classes.FeatureIds.None);
                 }
                 return m_AddTimeTableTemplate;
             }
@@ -316,7 +315,7 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteAddTimeTableTemplateCommand(object parameter)
         {
-            return Singleton<PermissionManager>.Instance.HasAccess((int)BusinessObjectUserGroup.Admin, (int)ActionType.Create, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Write, Context);
         }
 
         public ICommand ReminderStateChange
@@ -325,7 +324,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_ReminderStateChange == null)
                 {
-                    m_ReminderStateChange = new NamedRelayCommand("Reminder Desactivate", ExecuteReminderStateChange, CanExecuteReminderStateChange, (int)ActionLabel.Add);
+                    m_ReminderStateChange = new NamedRelayCommand("Reminder Desactivate", ExecuteReminderStateChange, CanExecuteReminderStateChange, OBVATO.Classes.FeatureIds.None);
                 }
                 return m_ReminderStateChange;
             }
@@ -389,7 +388,7 @@ namespace OBVATO.Business.UI
                 }
                 NotifyPropertyChanged(nameof(IsActive));
                 NotifyPropertyChanged(nameof(ToggleActiveButtonToolTip));
-                return Singleton<PermissionManager>.Instance.HasAccess((int)BusinessObjectUserGroup.Admin, (int)ActionType.Modify, Context);
+                return Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Modify, Context);
             }
 
             return false;
@@ -401,7 +400,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_CloneTemplate == null)
                 {
-                    m_CloneTemplate = new NamedRelayCommand("Clone Event Template", ExecuteCloneTemplateCommand, CanExecuteCloneTemplateCommand, (int)ActionLabel.Add);
+                    m_CloneTemplate = new NamedRelayCommand("Clone Event Template", ExecuteCloneTemplateCommand, CanExecuteCloneTemplateCommand, OBVATO.Classes.FeatureIds.None);
                 }
                 return m_CloneTemplate;
             }
@@ -427,7 +426,7 @@ namespace OBVATO.Business.UI
                 TimetableTemplate item = (TimetableTemplate)SelectedItem;
                 if (SelectedItem is TimetableTemplate)
                 {
-                    return Singleton<PermissionManager>.Instance.HasAccess((int)BusinessObjectUserGroup.Admin, (int)ActionType.Create, Context);
+                    return Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Write, Context);
                 }
             }
 
@@ -440,7 +439,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_UpdateSysTemplatesCmd == null)
                 {
-                    m_UpdateSysTemplatesCmd = new NamedRelayCommand(BUIStrings.UpdateSysTemplatesCmd, ExecuteUpdateSysTemplatesCmd, CanExecuteUpdateSysTemplatesCmd, (int)ActionLabel.Add);
+                    m_UpdateSysTemplatesCmd = new NamedRelayCommand(BUIStrings.UpdateSysTemplatesCmd, ExecuteUpdateSysTemplatesCmd, CanExecuteUpdateSysTemplatesCmd, OBVATO.Classes.FeatureIds.None);
                 }
                 return m_UpdateSysTemplatesCmd;
             }
@@ -448,7 +447,7 @@ namespace OBVATO.Business.UI
 
         private void ExecuteUpdateSysTemplatesCmd(object parameter)
         {
-            if (!(LicensingRights.IsAllowed(nameof(AccessRight.JECS), false, Context)).Successful)
+            if (!(LicensingRights.IsAllowed("JECS", false, Context)).Successful)
             {
                 JCMsgBox.ShowError(BUIStrings.Txt_CSExpired);
                 return;
@@ -517,7 +516,7 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteUpdateSysTemplatesCmd(object parameter)
         {
-            return Singleton<PermissionManager>.Instance.HasAccess((int)BusinessObjectUserGroup.Admin, (int)ActionType.Modify, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Modify, Context);
         }
 
         private void CheckForLocalUpdates()
@@ -530,7 +529,7 @@ namespace OBVATO.Business.UI
         protected override FrameworkElement GetDefaultControl()
         {
             var row = base.GetDefaultControl();
-            row.AllowDrop = Singleton<PermissionManager>.Instance.HasAccess((int)BusinessObjectUserGroup.Admin, (int)ActionType.Modify, Context);
+            row.AllowDrop = Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Modify, Context);
             row.Drop += pivot_Drop;
 
             return row;
@@ -538,7 +537,7 @@ namespace OBVATO.Business.UI
 
         private void pivot_Drop(object sender, DragEventArgs e)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)BusinessObjectUserGroup.Admin, (int)ActionType.Modify, Context) == false)
+            if (Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Modify, Context) == false)
                 return;
 
             bool isOutlookDrop = false;

@@ -87,17 +87,17 @@ namespace OBVATO.Business.UI
                 StatutoryHolidays holidays = new StatutoryHolidays();
 
                 int defSystemZone = StatutoryHolidaysSystemId.QuebecNonJuridicalDays;
-                DateCalculationMethods userDefDateCalcMethod = DateCalculationMethods.CountWorkingHoursOrDays;
+                DateCalculationMethods userDefDateCalcMethod = DateCalculationMethods.NextBusinessDay;
                 // Outside the Quebec product the default zone is Quebec non-juridical days counted
-                // in working hours or days; the Quebec product uses the Quebec zone counted in
-                // plain days.
+                // with the date moved to the next business day; the Quebec product uses the Quebec zone
+                // with plain (absolute) days.
                 if (Singleton<ProductID>.Instance.ID(null) == ProductID.Product.Quebec)
                 {
                     defSystemZone = StatutoryHolidaysSystemId.Quebec;
-                    userDefDateCalcMethod = DateCalculationMethods.CountDays;
+                    userDefDateCalcMethod = DateCalculationMethods.Absolute;
                 }
 
-                holidays.Load(new Criterion(EventEntity.StatutoryHolidays, StatutoryHolidaysAttributes.SystemZoneId, defSystemZone));
+                holidays.Load(new Criterion(EventEntity.StatutoryHolidays, StatutoryHolidaysAttributes.SystemId, defSystemZone));
 
                 // Tracking is paused so that assigning the defaults to a new, empty template does
                 // not mark it dirty or record changes.
@@ -123,7 +123,7 @@ namespace OBVATO.Business.UI
         {
             get
             {
-                if (IsSystem || !Singleton<PermissionManager>.Instance.HasAccess((int)JuristrackerEntityTypes.TIMETABLE_TEMPLATE, (int)AccessTypes.WRITE_ACCESS, Context))
+                if (IsSystem || !Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(TimetableTemplate), BTFeaturePermission.Actions.Write, Context))
                     return true;
 
                 return false;
@@ -520,7 +520,7 @@ namespace OBVATO.Business.UI
             if (Data != null && Data.SystemId > 0)
                 return false;
 
-            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess((int)JuristrackerEntityTypes.TIMETABLE_TEMPLATE, (int)AccessTypes.DELETE_ACCESS, Context);
+            return base.CanExecuteDeleteItem(parameter) && Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(TimetableTemplate), BTFeaturePermission.Actions.Delete, Context);
         }
 
         #endregion
@@ -680,7 +680,7 @@ namespace OBVATO.Business.UI
 
             bool CanExecuteCloneTemplateCommand(object parameter)
             {
-                return Singleton<PermissionManager>.Instance.HasAccess((int)JuristrackerEntityTypes.TIMETABLE_TEMPLATE, (int)AccessTypes.CLONE_ACCESS, Context);
+                return Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(TimetableTemplate), BTFeaturePermission.Actions.Write, Context);
             }
 
             public ICommand m_CloneTemplate = null;
@@ -718,7 +718,7 @@ namespace OBVATO.Business.UI
                 if (Data == null || Data.SystemId > 0)
                     return false;
 
-                return m_IsAdmin && Singleton<PermissionManager>.Instance.HasAccess((int)JuristrackerEntityTypes.TIMETABLE_TEMPLATE, (int)AccessTypes.WRITE_ACCESS, Context);
+                return m_IsAdmin && Singleton<PermissionManager>.Instance.CouldHaveAccess(typeof(TimetableTemplate), BTFeaturePermission.Actions.Write, Context);
             }
 
             public ICommand m_TemplateStateChange = null;

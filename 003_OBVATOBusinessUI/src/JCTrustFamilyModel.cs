@@ -6,7 +6,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
-using SOQUIJ.Core.Common;
 using System;
 using System.Windows;
 using System.Linq;
@@ -81,7 +80,7 @@ namespace OBVATO.Business.UI
             GLAccountCollection glAccounts = new GLAccountCollection(Context);
             // Loads only accounts whose category is Trust. The accounting tile loads the
             // complement with NotEqual.
-            Criterion criterion = new Criterion(LedgerEntity.GeneralLedger, GLAccountAttributes.Category, GLAccountCategory.Trust);
+            Criterion criterion = new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Trust);
             glAccounts.Load(criterion, 0, 0);
             GLAccountCollectionView glAccountsView = new GLAccountCollectionView(glAccounts, Context, true, true);
             glAccountsView.ShowDialog();
@@ -92,7 +91,7 @@ namespace OBVATO.Business.UI
             if (GetClientMatterIdIfNotSet())
             {
                 TrustTransaction trust = new TrustTransaction(Context);
-                trust.TransType = SubLedgerTransactionType.TrustDeposit;
+                trust.TransType = SubLedgerTransactionType.TrustAdvance;
                 trust.TransDate = DateTime.Today;
                 trust.MatterRef = Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context);
                 // Takes the first intervenor that holds a client role. First() throws when the
@@ -145,9 +144,9 @@ namespace OBVATO.Business.UI
         {
             var criteria = new Criteria();
             IEnumerable<int> generalIds = new int[] { 601, 603, 602 };
-            // Restricts the journal to GL transactions whose GeneralId is one of the listed
-            // values.
-            criteria.Add(new Criterion(IndexedDataEntity.IndexedGLTransaction, IndexedGLTransactionAttributes.GeneralId, generalIds.ToArray(), Criterion.Operators.MemberOf), Criteria.LogicalOperartors.AND);
+            // Restricts the journal to GL transactions whose type is one of the trust types
+            // (advance, withdrawal, deposit).
+            criteria.Add(new Criterion(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.TransType, generalIds.ToArray(), Criterion.Operators.MemberOf), Criteria.LogicalOperartors.AND);
       
             IndexedTrustGLTransactionCollectionView trustGLtransactionsViews = new IndexedTrustGLTransactionCollectionView(criteria, Context, null, false);
             // Loading is started before the title is set and before the dialog is shown modally.

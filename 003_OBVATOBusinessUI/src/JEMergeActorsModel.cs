@@ -34,7 +34,7 @@ namespace OBVATO.Business.UI
         {
             Title = BUIStrings.TxtMergeActor;
             ContainerManager.CanCloseParentWindow = true;
-            ColumnDefinitions.Add(new JCTextColumnDefinition(UIStrings.ActorName, "DisplayName", canSort: true) { Width = 200, IsReadOnly = true, IsSortable = true });
+            ColumnDefinitions.Add(new JCTextColumnDefinition(UIStrings.ActorName, "DisplayName") { Width = 200, IsReadOnly = true, IsSortable = true });
             ColumnDefinitions.Add(new JCArrayColumnDefinition(UIStrings.AddressAddress,"Addresses") { Width = 300, IsReadOnly = true});
 
             // The first actor is preselected, so saving without changing the selection makes it
@@ -111,7 +111,7 @@ namespace OBVATO.Business.UI
 
                 // Anything other than Yes, including Cancel, aborts the save and leaves the window
                 // open.
-                if (JCMsgBox.ShowYesNoCancel(BUIStrings.TxtMergeActorConfirm.Format(Collection.Count)) != MessageBoxResult.Yes)
+                if (JCMsgBox.ShowYesNoCancel(string.Format(BUIStrings.TxtMergeActorConfirm, Collection.Count)) != MessageBoxResult.Yes)
                 {
                     return false;
                 };
@@ -121,7 +121,7 @@ namespace OBVATO.Business.UI
                 Slaves = Collection.OfType<Actor>().Where(x => x != SelectedItem).ToArray();
                 if (BTMergeActor.MergeActor(Master, Slaves) != Status.Succeed)
                 {
-                    message = BUIStrings.TxtMergeActorImpossible.Format("");
+                    message = string.Format(BUIStrings.TxtMergeActorImpossible, "");
                 }
             }
             else

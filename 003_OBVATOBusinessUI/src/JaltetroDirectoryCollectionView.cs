@@ -23,7 +23,6 @@ using OBVATO.Core.TransferData;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Licensing;
-using OBVATO.CRM.ThirdParty;
 using OBVATO.Utilities.Web;
 
 namespace OBVATO.Business.UI
@@ -249,7 +248,7 @@ namespace OBVATO.Business.UI
 			{
 				if (m_CreateDefaultFoldersCommand == null)
 				{
-					m_CreateDefaultFoldersCommand = new RelayCommand(x => GenerateDefaultFoldersAsync(), x => !IsComputingFilter && Singleton<PermissionManager>.Instance.HasAccess((int)JaltetroManager.AccessCode.SECURITY_ENTITY_CODE, (int)JaltetroManager.JaltetroAccesCode.ADD_DOCUMENTS, Singleton<Contexts>.Instance.CurrentContext));
+					m_CreateDefaultFoldersCommand = new RelayCommand(x => GenerateDefaultFoldersAsync(), x => !IsComputingFilter && Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 3, Singleton<Contexts>.Instance.CurrentContext));
 				}
 				return m_CreateDefaultFoldersCommand;
 			}
@@ -320,7 +319,7 @@ namespace OBVATO.Business.UI
 			return SelectedItem != null
 				&& SelectedItem is JaltetroDirectoryView
 				&& !((JaltetroDirectoryView)SelectedItem).IsDirty
-				&& Singleton<PermissionManager>.Instance.HasAccess((int)JaltetroManager.AccessCode.SECURITY_ENTITY_CODE, (int)JaltetroManager.JaltetroAccesCode.ADD_DOCUMENTS, Context);
+				&& Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 3, Context);
 		}
 
 		protected override void ExecuteAddItemCommand(object parameter)
@@ -423,7 +422,7 @@ namespace OBVATO.Business.UI
 				return !model.IsDirty
 					&& !(model.IsRoot && !model.CanEditName)
 					&& (model.FileCount == 0L || model.Parent == null)
-					&& Singleton<PermissionManager>.Instance.HasAccess((int)JaltetroManager.AccessCode.SECURITY_ENTITY_CODE, (int)JaltetroManager.JaltetroAccesCode.DELETE_DOCUMENTS, Context);
+					&& Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 4, Context);
 			}
 
 			return false;
@@ -660,7 +659,7 @@ namespace OBVATO.Business.UI
 			return SelectedItem != null
 				&& SelectedItem is JaltetroDirectoryView
 				&& ((JaltetroDirectoryView)SelectedItem).IsDirty
-				&& Singleton<PermissionManager>.Instance.HasAccess((int)JaltetroManager.AccessCode.SECURITY_ENTITY_CODE, (int)JaltetroManager.JaltetroAccesCode.MODIFY_DOCUMENTS, Context);
+				&& Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 2, Context);
 		}
 
 		/// <summary>
@@ -675,8 +674,8 @@ namespace OBVATO.Business.UI
 			{
 				physicalDocs = new JaltetroDocCollection(storage.Parent, StandardAttributes.None, false, Context);
 				Criteria criteria = new Criteria();
-				criteria.Add(new Criterion(JaltetroEntity.This, JaltetroDocAttributes.IsDeleted, false, Criterion.Operators.Equals), Criteria.LogicalOperartors.And);
-				criteria.Add(new Criterion(JaltetroEntity.This, JaltetroDocAttributes.Directory, oldDirectory, Criterion.Operators.Same), Criteria.LogicalOperartors.And);
+				criteria.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.DeletedDate, null, Criterion.Operators.IsNull), Criteria.LogicalOperartors.And);
+				criteria.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.PhysicalKey, oldDirectory, Criterion.Operators.StartsLike), Criteria.LogicalOperartors.And);
 				physicalDocs.Load(criteria, 0, 0);
 				foreach (JaltetroDoc doc in physicalDocs)
 				{

@@ -17,9 +17,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Core.UI;
 using OBVATO.DataContracts;
-using OBVATO.Reporting.Model.Classes;
 using OBVATO.Reporting.UI;
-using OBVATO.Reporting.UI.Utility;
 using OBVATO.Utilities;
 
 namespace OBVATO.Business.UI

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using OBVATO.Core.Model.Jaltetro;
 using OBVATO.Core.UI;
 using OBVATO.Core.UI.ViewModel;
 

@@ -15,9 +15,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Core.UI;
 using OBVATO.DataContracts;
-using OBVATO.Reporting.Model.Classes;
 using OBVATO.Reporting.UI;
-using OBVATO.Reporting.UI.Utility;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 

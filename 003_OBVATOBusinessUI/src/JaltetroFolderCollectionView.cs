@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using OBVATO.Core;
 
 namespace OBVATO.Business.UI
 {
@@ -107,7 +108,7 @@ namespace OBVATO.Business.UI
         {
             get
             {
-                return !Singleton<PermissionManager>.Instance.HasAccess((int)BusinessModuleID.JaltetroDirectories, PermissionAccess.Read, Context);
+                return !Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 1, Context);
             }
         }
 
@@ -158,7 +159,7 @@ namespace OBVATO.Business.UI
         {
             // Adding needs the Add right. Beyond that, either nothing is selected, or the
             // selection is a folder view with no unsaved edits.
-            return Singleton<PermissionManager>.Instance.HasAccess((int)BusinessModuleID.JaltetroDirectories, PermissionAccess.Add, Context) && ((SelectedItem == null)
+            return Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 3, Context) && ((SelectedItem == null)
                 || (SelectedItem is JaltetroFolderView
                 && !(SelectedItem as JaltetroFolderView).IsDirty));
         }
@@ -255,7 +256,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteItemCommand(object parameter)
         {
-            return base.CanExecuteDeleteItemCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess((int)BusinessModuleID.JaltetroDirectories, PermissionAccess.Write, Context);
+            return base.CanExecuteDeleteItemCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 2, Context);
         }
 
         public ICommand SaveCommand
@@ -313,7 +314,7 @@ namespace OBVATO.Business.UI
         private bool CanExecuteSaveCancelCommands()
         {
             // Save and cancel need a selected folder view with unsaved edits, plus the Read right.
-            return (SelectedItem != null) && (SelectedItem is JaltetroFolderView) && Singleton<PermissionManager>.Instance.HasAccess((int)BusinessModuleID.JaltetroDirectories, PermissionAccess.Read, Context) && (SelectedItem as JaltetroFolderView).IsDirty;
+            return (SelectedItem != null) && (SelectedItem is JaltetroFolderView) && Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 1, Context) && (SelectedItem as JaltetroFolderView).IsDirty;
         }
 
         private void BuildCustomFilters()

@@ -48,7 +48,7 @@ namespace OBVATO.Business.UI
                 {
                     // Built on first access and dropped by Refresh, so it always reflects the
                     // folder as last loaded.
-                    m_Classifications = new ClassificationItemLinkCollectionView(new Model.ClassificationItemLinkCollectionModel(Folder.Classifications), Folder.Context, null);
+                    m_Classifications = new ClassificationItemLinkCollectionView(new Business.Model.ClassificationItemLinkCollectionModel(Folder.Classifications), Folder.Context, null);
                 }
                 return m_Classifications;
             }

@@ -88,7 +88,7 @@ namespace OBVATO.Business.UI
                    }
 
                    // Any failure rolls back the record together with the file operation.
-                   return ok ? Status.OK : Status.ERR_SAVE_ROLLBACKED;
+                   return ok ? Status.OK : Status.UnknownError;
                }, false, false);
 
             if (err != Status.OK)

@@ -18,7 +18,6 @@ using Microsoft.VisualBasic.FileIO;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities;
 using static OBVATO.Core.Storage.DbStorage;
-using static OBVATO.Core.Storage.IDataStorage;
 
 namespace OBVATO.Business.UI
 {
@@ -289,8 +288,8 @@ namespace OBVATO.Business.UI
 
             JaltetroDocCollection docCollection = new JaltetroDocCollection(Mapping != null ? Mapping : (BusinessObject)Parent, (Enum)StandardAttributes.None, false, Parent.Context);
             Criteria criteriaFile = new Criteria();
-            criteriaFile.Add(new Criterion((Enum)JaltetroEntity.JALTETRO_DK_GED, (Enum)JaltetroDocAttributes.JALTETRO_IS_DELETED, false, Criterion.Operators.EqualTo, null), Criteria.LogicalOperartors.And);
-            criteriaFile.Add(new Criterion((Enum)JaltetroEntity.JALTETRO_DK_GED, (Enum)JaltetroDocAttributes.JALTETRO_SOURCE, JaltetroDoc.SourceEnum.PHYSICAL.ToString(), Criterion.Operators.EqualTo, null), Criteria.LogicalOperartors.And);
+            criteriaFile.Add(new Criterion((Enum)JaltetroEntity.JaltetroDoc, (Enum)JaltetroDocAttributes.DeletedDate, null, Criterion.Operators.IsNull, null), Criteria.LogicalOperartors.And);
+            criteriaFile.Add(new Criterion((Enum)JaltetroEntity.JaltetroDoc, (Enum)JaltetroDocAttributes.IsVirtual, false, Criterion.Operators.EqualTo, null), Criteria.LogicalOperartors.And);
             docCollection.Load(criteriaFile, 0, 0);
 
             List<JaltetroDocumentView> views = new List<JaltetroDocumentView>();

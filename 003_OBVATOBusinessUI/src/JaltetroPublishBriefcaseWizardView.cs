@@ -40,7 +40,7 @@ namespace OBVATO.Business.UI
 			}
 			// Falls back to the default briefcase ordering when there is no definition or its JSON
 			// content deserializes to null.
-			if( defData == null ) defData = OBVATO.Core.DataObjects.FileDefinitonData.GetDefaultBriefCaseOrderingData(Context);
+			if( defData == null ) defData = FileDefinitonData.GetDefaultBriefCaseOrderingData(Context);
 
 			if (defData != null)
 			{

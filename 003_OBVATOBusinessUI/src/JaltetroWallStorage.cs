@@ -162,8 +162,8 @@ namespace OBVATO.Business.UI
 				Criteria criteria = new Criteria();
 				// Only virtual links of type "WALL" are loaded, which excludes physical files in
 				// the case folder.
-				criteria.Add(new Criterion(JaltetroEntity.None, JaltetroDocAttributes.IsVirtual, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And); // Lien lié au dossier
-				criteria.Add(new Criterion(JaltetroEntity.None, JaltetroDocAttributes.VirtualType, "WALL", Criterion.Operators.Equal), Criteria.LogicalOperartors.And); // Lien Wall
+				criteria.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.IsVirtual, true, Criterion.Operators.Equal), Criteria.LogicalOperartors.And); // Lien lié au dossier
+				criteria.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, "WALL", Criterion.Operators.Equal), Criteria.LogicalOperartors.And); // Lien Wall
 				docs.Load(criteria);
 
 				foreach (var d in docs)

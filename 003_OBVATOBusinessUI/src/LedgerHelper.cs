@@ -23,17 +23,12 @@ using OBVATO.Core.Controller.Ledger.Reports;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.UI;
-using OBVATO.Reporting.DataObjects;
-using JCServices.Exception;
 using OBVATO.Core.ErrorCategory;
-using OBVATO.Core.BusinessTools.Authentication;
-using OBVATO.DataImporter.Rules;
 using OBVATO.Core.Extensions;
 using OBVATO.Core.DataImporter;
 using OBVATO.Core.DataObjects.Ledger.Trust;
 using OBVATO.SYRANOR;
 using OBVATO.SYRANOR.BusinessTools;
-using static OBVATO.ConflictModule.ConflictGraph;
 using OBVATO.Licensing;
 using OBVATO.Core.UI.Controls;
 using OBVATO.Core.BusinessTools.DataConverter;
@@ -66,11 +61,9 @@ using Application = System.Windows.Application;
 using Bitmap = System.Drawing.Bitmap;
 using OBVATO.Core.MetaData.Forms.Metro;
 using OBVATO.Core.Sage;
-using OBVATO.Core.BusinessConnect.Client.Ledger;
 using OBVATO.Core.UI.Controls.FilterBuilder.ViewModel;
 using OBVATO.Business.Retriever.Criteria;
 using OBVATO.Core.Extensions.DataObjects;
-using static OBVATO.Core.Incorporation.Incorp;
 using OBVATO.Business.Model.Forms.Metro;
 using OBVATO.Core.DataObjects.Script;
 using OBVATO.Business.Model.Timesheet;
@@ -78,15 +71,12 @@ using OBVATO.Business.Model.FirmAccounting;
 using OBVATO.Business.Model.Pdf;
 using OBVATO.ValriRio.Pdf;
 using OBVATO.ValriRio;
-using static OBVATO.Core.Ontario.Litigation.LitigationAction;
 using OBVATO.Utilities.RegularExpressions;
 using OBVATO.FileSharing.Client;
 using OBVATO.Core.UI.ViewModelControl;
 using OBVATO.Business.Retriever;
 using OBVATO.Core.DataObjects.AccountingRules;
 using OBVATO.Core.UI.AccountingRule;
-using OBVATO.Core.DataObjects.String;
-using OBVATO.Core.DataObjects.String.General;
 using OBVATO.Core.Ontario.Litigation;
 using System.Windows.Interop;
 using System.Windows.Shell;
@@ -96,13 +86,14 @@ using System.ServiceModel;
 using OBVATO.ConflictClient;
 using OBVATO.Core.Remote.WebRtc;
 using OBVATO.Core.UI.MessageView;
-using OBVATO.ValriRio.Util;
 using OBVATO.Core.MetaData.MatterFields.AutoFillImport;
 using OBVATO.Core.SOQUIJ;
 using OBVATO.Core.Ontario.SCJ;
 using OBVATO.Core.CourtDates;
 using OBVATO.Core.DataObjects.Code.ScanProject;
 using OBVATO.CRM.UI;
+using UIStrings = OBVATO.Core.UI.UIStrings;
+using SortOrder = OBVATO.Core.DataObjects.SortOrder;
 using System.IO;
 using OBVATO.Core.Utils;
 using OBVATO.Core.DocGenerator.DataObjects;
@@ -122,10 +113,10 @@ namespace OBVATO.Business.UI
         /// Returns the single matching account, the one picked in the dialog, or null when access
         /// is denied or the dialog is cancelled.
         /// </summary>
-        public static GLAccount LookForSimilarGLAccountNumber(Context context, string searchString, GLAccountCategory[] categories, GLAccountSubCategory[] subCategories, bool returnSingleResult = true, bool displayDebitCredit = true)
+        public static GLAccount LookForSimilarGLAccountNumber(Context context, string searchString, GLAccountCategory[] categories = null, GLAccountSubCategory[] subCategories = null, bool returnSingleResult = true, bool displayDebitCredit = true)
         {
             GLAccount glAccount = null;
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)Operations.ManageGLAccounting, (int)AccessRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return glAccount;
@@ -139,7 +130,7 @@ namespace OBVATO.Business.UI
                 subCriteria.Add(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.SubCategory, subCategories, Criterion.Operators.IsIn), Criteria.LogicalOperartors.And);
             // With no category filter, accounts of category NONE are still excluded.
             if (subCriteria.Count == 0)
-                subCriteria.Add(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.NONE, Criterion.Operators.Different));
+                subCriteria.Add(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.NotDefined, Criterion.Operators.Different));
 
             if (subCriteria.Count > 0)
                 accounts.Load(subCriteria);
@@ -194,7 +185,7 @@ namespace OBVATO.Business.UI
         public static FinancialTemplate LookForSimilarTemplateName(Context context, FinancialTemplateType? type, string searchString, bool returnSingleResult = true)
         {
             FinancialTemplate template = null;
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)Operations.FinancialTab, (int)AccessRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-159 /* FeatureIds.MainFinanceTab */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return template;
@@ -257,7 +248,7 @@ namespace OBVATO.Business.UI
             SubLedgerTransaction transaction = null;
 
             var subCriter = new Criteria();
-            subCriter.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.TransType, types, Criterion.Operators.IsIn));
+            subCriter.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, types, Criterion.Operators.IsIn));
 
             // Shortcut: one search hit, or one number match, is returned without opening the
             // dialog.
@@ -294,7 +285,7 @@ namespace OBVATO.Business.UI
             // The criteria are rebuilt here because the exact-number branch above replaced them
             // with a number filter; the dialog must be restricted by transaction type only.
             subCriter = new Criteria();
-            subCriter.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.TransType, types, Criterion.Operators.IsIn));
+            subCriter.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, types, Criterion.Operators.IsIn));
 
             var transView = new IndexedSubLedgerTransactionCollectionView(subCriter, null, context);
             transView.AllowSelectionMultiple = false;
@@ -316,7 +307,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         public static void EditSubLedgerTransaction(int clTransId, Context context)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)Operations.FinancialTab, (int)AccessRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-159 /* FeatureIds.MainFinanceTab */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
@@ -329,7 +320,7 @@ namespace OBVATO.Business.UI
             var error = string.Empty;
             // Immutable transactions are refused before any editor opens; the helper fills error
             // with the message shown.
-            if (BTSubLedgerTransaction.TransactionIsImmutable(subTrans, ref error))
+            if (BTSubLedgerTransaction.TransactionIsImmutable(subTrans, out error))
             {
                 JCMsgBox.ShowError(error);
                 return;
@@ -337,15 +328,15 @@ namespace OBVATO.Business.UI
 
             switch (subTrans.TransType)
             {
-                case SubLedgerTransactionType.ClientInvoice:
-                case SubLedgerTransactionType.MatterInvoice:
-                case SubLedgerTransactionType.CancelWIPInvoice:
+                case SubLedgerTransactionType.Invoice:
+                case SubLedgerTransactionType.ProvisionalInvoice:
+                case SubLedgerTransactionType.CancelWIP:
                     var clTrans = subTrans as ClientTransaction;
                     // An invoice is shown as its stored report; without stored report data the
                     // report cannot be rebuilt here and only an error is shown.
                     if (clTrans != null && clTrans.Invoice != null && !string.IsNullOrEmpty(clTrans.Invoice.ReportData))
                     {
-                        var report = clTrans.TransType == SubLedgerTransactionType.CancelWIPInvoice ?
+                        var report = clTrans.TransType == SubLedgerTransactionType.CancelWIP ?
                             new ClientCancelWIPReport(context, clTrans.Invoice.ReportData) :
                             new ClientInvoiceReport(context, clTrans.Invoice.ReportData);
 
@@ -362,9 +353,9 @@ namespace OBVATO.Business.UI
                             view.LeftToolbarItems.Add(new JCStandardToolbarItemModel(Application.Current.FindResource("ReminderButton") as Style, new RelayCommand(x =>
                             {
                                 var criteria = new Criteria();
-                                criteria.Add(new Criterion(IndexedDataEntity.Activitys, IndexedActivityAttributes.InvoiceId, clTrans.Id, Criterion.Operators.Equal));
+                                criteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.InvoiceId, clTrans.Id, Criterion.Operators.Equal));
 
-                                var reportView = new ActivityReportView(new[] { clTrans.MatterId }, clTrans.Context, null, filterCriteria: criteria);
+                                var reportView = new ActivityReportView(new[] { clTrans.MatterId }, clTrans.Context, null, presetCriteria: criteria);
                                 reportView.Title = reportView.GetDefaultTitle();
                                 reportView.InitializeAsync();
                                 reportView.ExecuteToggleFilterActiveCommand(null);
@@ -383,7 +374,7 @@ namespace OBVATO.Business.UI
                                 {
                                     if (Singleton<JCServices.Preferences>.Instance.ExpertMode)
                                     {
-                                        var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCApplication.Version);
+                                        var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCVersionHelper.GetExeVersion());
                                         JCMsgBox.ShowError(mes);
                                     }
                                     else
@@ -393,7 +384,7 @@ namespace OBVATO.Business.UI
                                 {
                                     if (Singleton<JCServices.Preferences>.Instance.ExpertMode)
                                     {
-                                        var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCApplication.Version);
+                                        var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCVersionHelper.GetExeVersion());
                                         JCMsgBox.ShowError(mes);
                                     }
                                     else
@@ -405,7 +396,7 @@ namespace OBVATO.Business.UI
 
                                 if (Singleton<JCServices.Preferences>.Instance.ExpertMode)
                                 {
-                                    var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCApplication.Version);
+                                    var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCVersionHelper.GetExeVersion());
                                     JCMsgBox.ShowError(mes);
                                 }
                                 else
@@ -415,11 +406,11 @@ namespace OBVATO.Business.UI
 
                     }
                     break;
-                case SubLedgerTransactionType.ClientCreditNote:
+                case SubLedgerTransactionType.Credit:
                     var creditNoteView = new ClientCreditNoteEditView(new ClientCreditNoteModel(subTrans), null, true, context);
                     creditNoteView.ShowDialog();
                     break;
-                case SubLedgerTransactionType.InterestInvoice:
+                case SubLedgerTransactionType.Interest:
                     var interestEdit = new InterestInvoiceEditView(new InterestInvoiceModel(subTrans as ClientTransaction), true, context);
                     interestEdit.ShowDialog();
                     break;
@@ -431,11 +422,11 @@ namespace OBVATO.Business.UI
                     var radiation = new ClientRadiationEditView(new ClientRadiationModel(subTrans), null, true, context);
                     radiation.ShowDialog();
                     break;
-                case SubLedgerTransactionType.ClientPayment:
+                case SubLedgerTransactionType.Payment:
                     var payment = new ClientPaymentEditView(new ClientPaymentModel(subTrans), null, true, context);
                     payment.ShowDialog();
                     break;
-                case SubLedgerTransactionType.ClientRefund:
+                case SubLedgerTransactionType.Refund:
                     var refund = new ClientRefundEditView(new ClientRefundModel(subTrans), null, true, context);
                     refund.ShowDialog();
                     break;
@@ -443,15 +434,15 @@ namespace OBVATO.Business.UI
                     var provision = new ProvisionEditView(new ProvisionModel(subTrans), null, true, context);
                     provision.ShowDialog();
                     break;
-                case SubLedgerTransactionType.WIPTransfertInvoice:
+                case SubLedgerTransactionType.InvoiceAccounting:
                     var invoiceAccounting = new ClientInvoiceAccountingView(new ClientInvoiceAccountingModel(subTrans), true, context);
                     invoiceAccounting.ShowDialog();
                     break;
-                case SubLedgerTransactionType.TrustDeposit:
+                case SubLedgerTransactionType.TrustAdvance:
                     var deposit = new TrustDepositEditView(new TrustDepositModel(subTrans as TrustTransaction), context);
                     deposit.ShowDialog();
                     break;
-                case SubLedgerTransactionType.TrustWithdrawal:
+                case SubLedgerTransactionType.TrustWithdraw:
                     if (subTrans is TrustTransaction)
                     {
                         var main = subTrans as TrustTransaction;
@@ -499,7 +490,7 @@ namespace OBVATO.Business.UI
                         {
                             if (Singleton<JCServices.Preferences>.Instance.ExpertMode)
                             {
-                                var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCApplication.Version);
+                                var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCVersionHelper.GetExeVersion());
                                 JCMsgBox.ShowError(mes);
                             }
                             else
@@ -526,7 +517,7 @@ namespace OBVATO.Business.UI
                         {
                             if (Singleton<JCServices.Preferences>.Instance.ExpertMode)
                             {
-                                var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCApplication.Version);
+                                var mes = string.Format(BUIStrings.ErrTransactionUnavailableForException, subTrans.Id, JCVersionHelper.GetExeVersion());
                                 JCMsgBox.ShowError(mes);
                             }
                             else
@@ -538,7 +529,7 @@ namespace OBVATO.Business.UI
 
             // Reloads the transaction after the editor closes so callers holding it see the saved
             // changes.
-            subTrans.Refresh(true);
+            subTrans.Refresh();
         }
         
 
@@ -547,7 +538,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         public static void EditGLAccount(int accountId, Context context)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)Operations.ManageGLAccounting, (int)AccessRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
@@ -618,7 +609,7 @@ namespace OBVATO.Business.UI
             if (transactionId <= 0 || context == null)
                 return;
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)Operations.AccountingTab, (int)AccessRights.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-159 /* FeatureIds.MainFinanceTab */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;

@@ -107,36 +107,36 @@ namespace OBVATO.Business.UI
                     // Each entry is added only when the user holds read rights for it, so the list
                     // can be anywhere from empty to six items, and index 0 is whichever entry
                     // passes first.
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadMatterSummary, (int)RightTypes.Read, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-801 /* FeatureIds.MatterSummaryTab */, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new SummaryMatterMenuView(Matter, Context, MenuContainerModel));
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadMatterActors, (int)RightTypes.Read, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-802 /* FeatureIds.MatterPeopleTab */, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.IntervenorsTitle, new JCIcon("PersonsIcon"), Context, MenuContainerModel, 0)
                         {
                             DefaultControlView = GetActorCollectionControlView
                         });
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadMatterActivities, (int)RightTypes.Read, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-804 /* FeatureIds.MatterActivitiesTab */, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.ActivityManagementTitle, new JCIcon("ReminderIcon"), Context, MenuContainerModel, 0)
                         {
                             DefaultControlView = GetActivityCollectionControlView
                         });
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadMatterDocuments, (int)RightTypes.Read, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-805 /* FeatureIds.MatterDocumentsTab */, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.DocumentsMenuTitle, new JCIcon("DocumentsIcon"), Context, MenuContainerModel, 0)
                         {
                             DefaultControlView = GetDocumentCollectionControlView
                         });
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadMatterFunctions, (int)RightTypes.Read, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-806 /* FeatureIds.MatterFunctionTab */, 1, Context))
                     {
                         TopTreeViewItems.Add(new MatterFunctionsMenuView(Matter, Context, MenuContainerModel));
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadMatterReports, (int)RightTypes.Read, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-807 /* FeatureIds.MatterReportTab */, 1, Context))
                     {
                         // The reports menu gets the id array as it stands now, so it must be
                         // rebuilt after m_MatterIds changes, which the reset in DetachModel
@@ -152,7 +152,7 @@ namespace OBVATO.Business.UI
         {
             // The menu-level check only controls whether the entry shows; the view itself checks a
             // second, broader permission and shows a no-rights control if it is missing.
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadAllMatters, (int)RightTypes.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-153 /* FeatureIds.MainMatterTab */, 1, Context))
             {
                 if (m_mattersCollectionModel == null)
                 {
@@ -183,7 +183,7 @@ namespace OBVATO.Business.UI
             {
                 // Unlike documents and activities, actors have no second permission check; the
                 // menu-level ReadMatterActors check is the only gate.
-                m_matterActorsCollectionModel = new JCMatterActorCollectionModel(m_MatterIds, Context, null, dispoBTypeFilter: false);
+                m_matterActorsCollectionModel = new JCMatterActorCollectionModel(m_MatterIds, Context, null, closeOnSelect: false);
                 m_matterActorsCollectionModel.CanAddItems = false;
                 m_matterActorsCollectionModel.CanRemoveItems = false;
                 m_matterActorsCollectionModel.Initialize();
@@ -194,7 +194,7 @@ namespace OBVATO.Business.UI
 
         private FrameworkElement GetDocumentCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadDocuments, (int)RightTypes.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-155 /* FeatureIds.MainDocumentsTab */, 1, Context))
             {
                 if (m_matterDocumentsCollectionModel == null)
                 {
@@ -210,7 +210,7 @@ namespace OBVATO.Business.UI
 
         private FrameworkElement GetActivityCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadActivities, (int)RightTypes.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-154 /* FeatureIds.MainActivitiesTab */, 1, Context))
             {
                 if (m_activityReportView == null)
                 {
@@ -258,7 +258,7 @@ namespace OBVATO.Business.UI
                     // A finance entry appears only for matters that carry financial data and only
                     // when the user may read consolidated accounting data.
                     var matter = Matter.GetMatter();
-                    if (BTMatter.IsMatterWithFinancial(matter) && Singleton<PermissionManager>.Instance.HasAccess((int)Permissions.ReadAccountingConsolidatedData, (int)RightTypes.Read, Context))
+                    if (BTMatter.IsMatterWithFinancial(matter) && Singleton<PermissionManager>.Instance.HasAccess(-812 /* FeatureIds.MatterFinanceTab */, 1, Context))
                     {
                         m_BottomTreeViewItems.Add(new JCStandardMenuView("Finance", new JCIcon("DollarIcon"), Context, MenuContainerModel, 0)
                         {

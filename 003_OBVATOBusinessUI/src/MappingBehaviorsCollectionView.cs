@@ -45,7 +45,7 @@ namespace OBVATO.Business.UI
                     if (behavior == null)
                     {
                         // New behaviours default to grouping by transaction date.
-                        MappingBehaviorCollectionItemModel item = new MappingBehaviorCollectionItemModel(new MappingBehavior { ActivityCodeId = output.CodeId, DateOption = OBVATO.Core.MetaData.GroupingDateOption.TransDate }, this.Context);
+                        MappingBehaviorCollectionItemModel item = new MappingBehaviorCollectionItemModel(new MappingBehavior { ActivityCodeId = output.CodeId, DateOption = OBVATO.Core.MetaData.GroupingDateOption.InvoiceDate }, this.Context);
                         this.AddItem(item);
                     }
                 }

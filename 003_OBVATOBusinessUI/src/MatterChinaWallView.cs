@@ -32,7 +32,7 @@ namespace OBVATO.Business.UI
         {
           // Without modify permission on the China wall, the screen is read-only. Lists are not
           // editable and the toggle command cannot execute.
-          m_IsConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(ObjectType.ChinaWall, SecureMask.PermSMModify, Context);
+          m_IsConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(-718 /* FeatureIds.MatterSetChinaWallFeature */, 2, Context);
         }
         return m_IsConsultationOnly.Value;
       }

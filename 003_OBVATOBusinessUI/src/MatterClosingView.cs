@@ -6,7 +6,6 @@ using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
 using OBVATO.RENBEDOR;
 using OBVATO.Jaltetro.Common;
-using OBVATO.Jaltetro.Common.Bocks.Message;
 using OBVATO.Reporting;
 using OBVATO.Utilities;
 using System;
@@ -170,7 +169,7 @@ namespace OBVATO.Business.UI
 					List<string> infos = new List<string>();
 					// A non-null list means closing is blocked and nothing is saved. The infos
 					// filled here are only warnings, shown later in the confirmation prompt.
-					if (OBVATO.Core.BusinessTools.BTMatter.CannotCloseMatterReasons(MatterClosingModel.Data as Matter, ref infos) is List<string> reasons)
+					if (OBVATO.Core.BusinessTools.BTMatter.CannotCloseMatterReasons(MatterClosingModel.Data as Matter, out infos) is List<string> reasons)
 					{
 						string errorSeparator = Environment.NewLine + OBVATO.Core.CoreStringsHelper.GetErrorSeparator();
 						JCMsgBox.ShowError(OBVATO.Core.CoreStrings.CannotCloseMatterMain + Environment.NewLine + errorSeparator + string.Join(errorSeparator, reasons));
@@ -194,20 +193,20 @@ namespace OBVATO.Business.UI
                         msg += string.Join(errorSeparator, infos.ToArray());
                         msg += Environment.NewLine;
                         msg += BUIStrings.ClosingMatterWarning;
-                        var result = JCMsgBox.ShowYesNo(msg, question: MessageBoxImage.Question);
+                        var result = JCMsgBox.ShowYesNo(msg, image: MessageBoxImage.Question);
                         if (result != MessageBoxResult.Yes)
                             return false;
                     }
                     else
                     {
-                        var result = JCMsgBox.ShowYesNo(BUIStrings.ClosingMatterWarning, question: MessageBoxImage.Question);
+                        var result = JCMsgBox.ShowYesNo(BUIStrings.ClosingMatterWarning, image: MessageBoxImage.Question);
                         if (result != MessageBoxResult.Yes)
                             return false;
                     }
 				}
 				else
 				{
-					var result = JCMsgBox.ShowYesNo(BUIStrings.OpeningMatterWarning, question: MessageBoxImage.Question);
+					var result = JCMsgBox.ShowYesNo(BUIStrings.OpeningMatterWarning, image: MessageBoxImage.Question);
 					if (result != MessageBoxResult.Yes)
 						return false;
 				}

@@ -50,9 +50,9 @@ namespace OBVATO.Business.UI
         {
             switch (model.TypeSystemId)
             {
-                case MatterTypeData.CorporateBook:
+                case MatterTypeSystemIds.CorporateBook:
                     return new CorporateBookMatterEditView((model as CorporateBookMatterModel), context, container);
-                case MatterTypeData.Employee:
+                case MatterTypeSystemIds.Employee:
                     return new EmployeeMatterEditView((model as EmployeeMatterModel), context, container);
                 default:
                     return new MatterEditView(model, context, container);
@@ -191,12 +191,12 @@ namespace OBVATO.Business.UI
 
         private bool HasSOQUIJAccess()
         {
-            return PermissionManager.Instance.HasAccess(AccessRightsData.SOQUIJ_OperationID, AccessRightsData.AccessRightValues.ACCESS_READ, Context);
+            return PermissionManager.Instance.HasAccess(-715 /* FeatureIds.MatterFuncSoquij */, 1, Context);
         }
 
         private bool HasCAIJAccess()
         {
-            return PermissionManager.Instance.HasAccess(AccessRightsData.CAIJ_OperationID, AccessRightsData.AccessRightValues.ACCESS_READ, Context);
+            return PermissionManager.Instance.HasAccess(-716 /* FeatureIds.MatterFuncCaij */, 1, Context);
         }
 
         /// <summary>
@@ -302,7 +302,7 @@ namespace OBVATO.Business.UI
                 {
                     m_Bureaux = new InfoBureauCollection(Context);
                     // Loads only Id and Name, and only once per view.
-                    m_Bureaux.Query(new Enum[] { StandardAttributes.Id, InfoBureauAttributes.Name });
+                    m_Bureaux.Query(new Enum[] { StandardAttributes.Id, InfoBureauAttributes.Identifiant });
                 }
                 return m_Bureaux;
             }
@@ -472,7 +472,7 @@ namespace OBVATO.Business.UI
         {
             get
             {
-                return MatterModel.TypeSystemId != FutureMatterTypeSystemId && MatterModel.TypeSystemId != MatterTypeData.Employee;
+                return MatterModel.TypeSystemId != FutureMatterTypeSystemId && MatterModel.TypeSystemId != MatterTypeSystemIds.Employee;
             }
         }
 
@@ -482,7 +482,7 @@ namespace OBVATO.Business.UI
             {
                 // General matters and pleas never show instances. Other types need at least two,
                 // so one instance hides the section.
-                return MatterModel.TypeSystemId != MatterTypeData.General_Matter && MatterModel.TypeSystemId != MatterTypeData.Plea && MatterModel.MatterInstances.Count > 1;
+                return MatterModel.TypeSystemId != MatterTypeSystemIds.Other && MatterModel.TypeSystemId != MatterTypeSystemIds.Administrative && MatterModel.MatterInstances.Count > 1;
             }
         }
 
@@ -490,7 +490,7 @@ namespace OBVATO.Business.UI
         {
             get
             {
-                return MatterModel.TypeSystemId != MatterTypeData.Employee;
+                return MatterModel.TypeSystemId != MatterTypeSystemIds.Employee;
             }
         }
 
@@ -539,7 +539,7 @@ namespace OBVATO.Business.UI
                     m_LeftToolbarItems = new ObservableCollection<IJCExecutableItem>();
 
                     /* JD - Document Sommaire */
-                    if (PermissionManager.Instance.HasAccess(ValriRioumentData.JD_OperationID, AccessRightsData.AccessRightValues.ACCESS_READ, this.Context))
+                    if (PermissionManager.Instance.HasAccess(-105 /* FeatureIds.GeneralProductionValriRio */, 1, this.Context))
                     {
                         m_LeftToolbarItems.Add(new JCStandardToolbarItemModel(JDocGenerateCommand.JDocCommandIcon, this.GenerateDocCertificatItemCommand, JDUIStrings.SelectProdContentTitle, null));
                     }
@@ -597,7 +597,7 @@ namespace OBVATO.Business.UI
                 {
                     m_RightToolbarItems = new ObservableCollection<IJCExecutableItem>();
                     m_RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["AddTimeEntryButton"] as Style, this.CreateNewTimeEntryCommand, BUIStrings.TxtAddTimeEntry));
-                    if (!MatterModel.IsExternal && BTMatter.IsMatterTypeWithCourtNumber(MatterModel.GetMatter()) && PermissionManager.Instance.HasAccess(AccessRightsData.Matter_ChangeInstancier_OperationID, AccessRightsData.AccessRightValues.ACCESS_READ, this.Context))
+                    if (!MatterModel.IsExternal && BTMatter.IsMatterTypeWithCourtNumber(MatterModel.GetMatter()) && PermissionManager.Instance.HasAccess(-728 /* FeatureIds.MatterInstanceFeature */, 1, this.Context))
                     {
                         m_RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["NewMatterButton"] as Style, this.ChangeMatterInstance, BUIStrings.ChangeMatterInstanceTitle));
                     }
@@ -1031,35 +1031,35 @@ namespace OBVATO.Business.UI
                         // back to the civil summary.
                         switch (MatterModel.TypeSystemId)
                         {
-                            case MatterTypeData.Civil:
+                            case MatterTypeSystemIds.Civil:
                                 report = new OBVATO.Reporting.Builder.CivilMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.Criminal:
+                            case MatterTypeSystemIds.Criminal:
                                 report = new OBVATO.Reporting.Builder.CriminalMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.Family:
+                            case MatterTypeSystemIds.Familial:
                                 report = new OBVATO.Reporting.Builder.FamilyMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.BusinessLaw:
+                            case MatterTypeSystemIds.BusinessLaw:
                                 report = new OBVATO.Reporting.Builder.BusinessLawMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.CorporateBook:
+                            case MatterTypeSystemIds.CorporateBook:
                                 report = new OBVATO.Reporting.Builder.CorporateBookMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.Consultation:
+                            case MatterTypeSystemIds.LegalOpinion:
                                 report = new OBVATO.Reporting.Builder.ConsultationMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.Labor:
+                            case MatterTypeSystemIds.Labor:
                                 report = new OBVATO.Reporting.Builder.LaborMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.Employee:
+                            case MatterTypeSystemIds.Employee:
                                 report = new OBVATO.Reporting.Builder.EmployeeMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.General_Matter:
-                            case MatterTypeData.Plea:
+                            case MatterTypeSystemIds.Other:
+                            case MatterTypeSystemIds.Administrative:
                                 report = new OBVATO.Reporting.Builder.GeneralMatterSummaryReport(Context, MatterModel);
                                 break;
-                            case MatterTypeData.TAQ:
+                            case MatterTypeSystemIds.TAQ:
                                 report = new OBVATO.Reporting.Builder.TAQMatterSummaryReport(Context, MatterModel);
                                 break;
                             default:
@@ -1168,8 +1168,8 @@ namespace OBVATO.Business.UI
         {
             // Both rights are needed: write on time operations and read on the time tracker.
             return MatterModel is not null &&
-                   PermissionManager.Instance.HasAccess(AccessRightsData.OperationTime_OperationID, AccessRightsData.AccessRightValues.ACCESS_WRITE, this.Context) &&
-                   PermissionManager.Instance.HasAccess(JCCore.Definitions.DataObjects.AccessRightsData.TimeTracker_OperationID, JCCore.Definitions.DataObjects.AccessRightsData.AccessRightValues.ACCESS_READ, this.Context);
+                   PermissionManager.Instance.HasAccess(-1007 /* FeatureIds.ActivitiesTimeSheetFeature */, 2, this.Context) &&
+                   PermissionManager.Instance.HasAccess(-158 /* FeatureIds.MainTimeSheetTab */, 1, this.Context);
         }
         
         public ICommand ChangeMatterInstance

@@ -31,7 +31,6 @@ using OBVATO.Licensing;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.UI;
-using OBVATO.Services.Models.Client;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 
@@ -263,8 +262,8 @@ namespace OBVATO.Business.UI
             // not enough.
             return base.CanExecuteDeleteItem(parameter) &&
                 OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                                               (int)OBVATO.Core.DataObjects.SecurityDefinitionId.AlterMatter,
-                                               OBVATO.Core.DataObjects.SecurityLevel.Delete, Context);
+                                               -717 /* FeatureIds.MatterCRUDFeature */,
+                                               4, Context);
 
         }
 
@@ -378,8 +377,8 @@ namespace OBVATO.Business.UI
             }
             
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                           (int)OBVATO.Core.DataObjects.SecurityDefinitionId.ExportXMLProsoft,
-                           OBVATO.Core.DataObjects.SecurityLevel.ByDefinition, Context))
+                           -107 /* FeatureIds.GeneralImportExportXML */,
+                           1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(
                          OBVATO.Utilities.Singleton<OBVATO.Core.UI.JCCoreResource>.Instance.Dictionary["ExportXMLButton"] as System.Windows.Style,
@@ -387,8 +386,8 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                            (int)OBVATO.Core.DataObjects.SecurityDefinitionId.ValriRio,
-                            OBVATO.Core.DataObjects.SecurityLevel.ByDefinition, Context))
+                            -105 /* FeatureIds.GeneralProductionValriRio */,
+                            1, Context))
            
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(
@@ -397,8 +396,8 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                           (int)OBVATO.Core.DataObjects.SecurityDefinitionId.ListsReportingMatters,
-                           OBVATO.Core.DataObjects.SecurityLevel.ByDefinition, Context))
+                           -153 /* FeatureIds.MainMatterTab */,
+                           1, Context))
             {
 
                 // The report menu is created only with report permission. Without it,
@@ -421,8 +420,8 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                           (int)OBVATO.Core.DataObjects.SecurityDefinitionId.ExcelExport,
-                           OBVATO.Core.DataObjects.SecurityLevel.ByDefinition, Context))
+                           -104 /* FeatureIds.GeneralTransfertExcel */,
+                           1, Context))
             {
                 ExportToExcelCommands = new ObservableCollection<NamedRelayCommand>();
                 ExportToExcelCommands.Add(new NamedRelayCommand(
@@ -434,8 +433,8 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                (int)OBVATO.Core.DataObjects.SecurityDefinitionId.MatterSearch,
-                OBVATO.Core.DataObjects.SecurityLevel.ByDefinition, Context))
+                -153 /* FeatureIds.MainMatterTab */,
+                1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(
                 JCCoreControl.ResourceDictionary["SearchButton"] as System.Windows.Style,
@@ -750,7 +749,7 @@ namespace OBVATO.Business.UI
             // All ids are taken here, whatever is selected. That is why this command is only
             // enabled with at most one row selected.
             var reportMatterIds = GetAllIds();
-            reportMatterIds = WarnIfTooMuchMatters(reportMatterIds);
+            reportMatterIds = WarnIfTooMuchMatters(reportMatterIds).ToArray();
             ActiveMatterListReport activeMatterListReport = new ActiveMatterListReport(Context, reportMatterIds);
             var dateRangeFilter = CustomFilters.FirstOrDefault(x => x.Name == OBVATO.Core.CoreStrings.MatterActiveDateRange);
             // Dates are taken from the custom filters first. The parameters dialog is shown only
@@ -760,7 +759,7 @@ namespace OBVATO.Business.UI
             if (activeMatterListReport.Dates.Start == null && activeMatterListReport.Dates.End == null)
             {
                 var pdata = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context,
-                    OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.Predefined,
+                    OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.DateRange,
                     activeMatterListReport.GetReportSystemId()), true);
                 var rpViewType = new ReportParamsView(pdata);
                 if (rpViewType.ShowDialog())
@@ -779,13 +778,13 @@ namespace OBVATO.Business.UI
         private void OpenOrCloseMatterListCommand()
         {
             var reportMatterIds = GetAllIds();
-            reportMatterIds = WarnIfTooMuchMatters(reportMatterIds);
+            reportMatterIds = WarnIfTooMuchMatters(reportMatterIds).ToArray();
             OpenOrCloseMatterReport openOrCloseMatterReport = new OpenOrCloseMatterReport(Context, reportMatterIds);
 
             // This report always asks for its date range. If the dialog is cancelled, it keeps
             // whatever Dates the report object starts with.
             var pdata = new ReportParamsModel(Context, BTBuilder.CreateReportParams(Context,
-                OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.Predefined,
+                OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.DateRange,
                 openOrCloseMatterReport.GetReportSystemId()), true);
             var rpViewType = new ReportParamsView(pdata);
             if (rpViewType.ShowDialog())

@@ -280,9 +280,9 @@ namespace OBVATO.Business.UI
         if (BTMatter.HasReadAccessToMatter(matter))
         {
           if (this.m_MatterPreviewModel == null)
-            this.m_MatterPreviewModel = new JCEditMatterModel(matter, this.Context, (ICriteria) null);
+            this.m_MatterPreviewModel = new JCEditMatterModel(matter, this.Context, (JCContainerManager) null);
           else
-            ((JCDataItemModel<Matter>) this.m_MatterPreviewModel).Data = matter;
+            ((JCBusinessObjectModel<Matter>) this.m_MatterPreviewModel).Data = matter;
         }
         else
           return (JCEditMatterModel) null;

@@ -259,12 +259,12 @@ namespace OBVATO.Business.UI
         /// </summary>
         protected virtual void SetTreeViewItems()
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess(-801, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-801, 1, Context))
             {
                 TopTreeViewItems.Add(new SummaryMatterMenuView(m_Matter, Context, MenuContainerModel));
             } 
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(-802, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-802, 1, Context))
             {
                 TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.IntervenorsTitle,
                                                             new JCIcon("PersonsIcon"),
@@ -275,7 +275,7 @@ namespace OBVATO.Business.UI
                 });
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(-804, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-804, 1, Context))
             {
                 TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.ActivityManagementTitle,
                                                             new JCIcon("ReminderIcon"),
@@ -286,7 +286,7 @@ namespace OBVATO.Business.UI
                 });
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(-805, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-805, 1, Context))
             {
                 TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.DocumentsMenuTitle,
                                                             new JCIcon("DocumentsIcon"),
@@ -297,32 +297,32 @@ namespace OBVATO.Business.UI
                 });
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(-806, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-806, 1, Context))
             {
                 TopTreeViewItems.Add(new MatterFunctionsMenuView(m_Matter, Context, MenuContainerModel));
             }
 
             // Besides the permission, a matter whose type id is 18 gets no reports section.
-            if (Singleton<PermissionManager>.Instance.HasAccess(-807, (int)AccessRightsEnum.Read, Context) && m_Matter.GetMatter().MatterTypeSystemId != 18)
+            if (Singleton<PermissionManager>.Instance.HasAccess(-807, 1, Context) && m_Matter.GetMatter().MatterTypeSystemId != 18)
             {
                 TopTreeViewItems.Add(new JCReportsMenuModel(new int[] { m_Matter.Id }, Context, MenuContainerModel));
             }
 
             // Forfaits
-            if (Singleton<PermissionManager>.Instance.HasAccess(-197, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-197, 1, Context))
             {
                 BottomTreeViewItems.Add(new OBVATO.CRM.UI.JCForfaitMatterMenuModel(m_Matter, Context, MenuContainerModel));
             }
 
             // Services aux sociétés
-            if (Singleton<PermissionManager>.Instance.HasAccess(-196, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-196, 1, Context))
             {
                 // The wrapper adds its items directly to the bottom list.
                 OBVATO.CRM.UI.InHouseWrapper.InitMatterModel(BottomTreeViewItems, m_Matter.Id, Context, MenuContainerModel);
             }
             
             if (BTMatter.IsMatterWithFinancial(m_Matter.GetMatter()) == true
-                && Singleton<PermissionManager>.Instance.HasAccess(-812, (int)AccessRightsEnum.Read, Context))
+                && Singleton<PermissionManager>.Instance.HasAccess(-812, 1, Context))
             {
                 BottomTreeViewItems.Add(new JCStandardMenuView("Finance",
                                                             new JCIcon("DollarIcon"),
@@ -361,7 +361,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         private FrameworkElement GetActivityCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess(-1001, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-1001, 1, Context))
             { 
                 if (m_matterActivityReportView == null)
                 {
@@ -383,7 +383,7 @@ namespace OBVATO.Business.UI
 
         private FrameworkElement GetDocumentCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess(-1201, (int)AccessRightsEnum.Read, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-1201, 1, Context))
             {
                 if (m_matterDocumentsCollectionModel == null)
                 {

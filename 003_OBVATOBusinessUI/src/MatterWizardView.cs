@@ -417,7 +417,7 @@ namespace OBVATO.Business.UI
             else
             {
                 // Falls back to a generic invalid-data message when the model gives no error text.
-                string msg = MatterWizardModel.GetErrorMsg((int)eLvlErrors.eError);
+                string msg = MatterWizardModel.GetErrorMsg(0);
                 JCMsgBox.ShowError(string.IsNullOrEmpty(msg) ? UIStrings.ErrInvalidData : msg);
             }
         }
@@ -434,7 +434,7 @@ namespace OBVATO.Business.UI
 
             if (matter != null && matter.IsValid())
             {
-                var warn = matter.GetErrorMsg((int)OBVATO.eLvlErrors.eWarning, null);
+                var warn = matter.GetErrorMsg(ValidationManager.c_WarningErrorLevel, null);
                 if (!string.IsNullOrEmpty(warn))
                 {
                     warn += Environment.NewLine + Environment.NewLine + ModelStrings.TxtAskContinue;

@@ -73,7 +73,7 @@ namespace OBVATO.Business.UI
         {
             // Only a new record checks the system accounts for NSF booking; an existing one opens
             // even if they are not set up.
-            if (Model.IsNew && !OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.GLCheckNSFBookingTrans))
+            if (Model.IsNew && !OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.NSF))
             {
                 JCMsgBox.ShowError(OBVATO.Business.Model.ModelStrings.ErrNeedConfigSystemAccount);
                 return false;

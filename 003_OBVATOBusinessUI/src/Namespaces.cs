@@ -5,3 +5,7 @@ namespace OBVATO.Business.UI.BTonline { }
 namespace OBVATO.Business.UI.BusinessReport.ES { }
 namespace OBVATO.Business.UI.Converters { }
 namespace OBVATO.Business.UI.FinanceEdit { }
+// Imported by LedgerHelper beside OBVATO.Business.UI; no type of the program is in them.
+namespace OBVATO.Business.Retriever { }
+namespace OBVATO.Business.Retriever.Criteria { }
+namespace JCBusinessClientUI.Strings { }

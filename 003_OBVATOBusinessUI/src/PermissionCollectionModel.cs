@@ -13,6 +13,7 @@ using OBVATO.Core.Types;
 using OBVATO.Core.UI;
 using OBVATO.Licensing;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Business.UI
 {
@@ -119,7 +120,7 @@ namespace OBVATO.Business.UI
                 if (!m_IsModeConsultationOnly.HasValue)
                 {
                     // 20060510 La modification du super-administrateur est interdite
-                    m_IsModeConsultationOnly = Role.SystemId != 0 || !PermissionManager.Instance.HasAccess(-205, FeaturePermissionAction.WRITE, Context);
+                    m_IsModeConsultationOnly = Role.SystemId != 0 || !PermissionManager.Instance.HasAccess(-205, 2, Context);
                 }
                 return m_IsModeConsultationOnly.GetValueOrDefault();
             }
@@ -253,7 +254,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyReadAllowedCommand == null)
-                    m_ApplyReadAllowedCommand = new NamedRelayCommand("", ExecuteApplyReadAllowedCommand, CanExecuteApplyReadAllowedCommand, IsDialogUpdateCommand);
+                    m_ApplyReadAllowedCommand = new NamedRelayCommand("", ExecuteApplyReadAllowedCommand, CanExecuteApplyReadAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
                 return m_ApplyReadAllowedCommand;
             }
         }
@@ -283,7 +284,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyWriteAllowedCommand == null)
-                    m_ApplyWriteAllowedCommand = new NamedRelayCommand("", ExecuteApplyWriteAllowedCommand, CanExecuteApplyWriteAllowedCommand, IsDialogUpdateCommand);
+                    m_ApplyWriteAllowedCommand = new NamedRelayCommand("", ExecuteApplyWriteAllowedCommand, CanExecuteApplyWriteAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
                 return m_ApplyWriteAllowedCommand;
             }
         }
@@ -311,7 +312,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyAddAllowedCommand == null)
-                    m_ApplyAddAllowedCommand = new NamedRelayCommand("", ExecuteApplyAddAllowedCommand, CanExecuteApplyAddAllowedCommand, IsDialogUpdateCommand);
+                    m_ApplyAddAllowedCommand = new NamedRelayCommand("", ExecuteApplyAddAllowedCommand, CanExecuteApplyAddAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
                 return m_ApplyAddAllowedCommand;
             }
         }
@@ -339,7 +340,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyDeleteAllowedCommand == null)
-                    m_ApplyDeleteAllowedCommand = new NamedRelayCommand("", ExecuteApplyDeleteAllowedCommand, CanExecuteApplyDeleteAllowedCommand, IsDialogUpdateCommand);
+                    m_ApplyDeleteAllowedCommand = new NamedRelayCommand("", ExecuteApplyDeleteAllowedCommand, CanExecuteApplyDeleteAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
                 return m_ApplyDeleteAllowedCommand;
             }
         }
@@ -367,7 +368,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_SaveCommand == null)
-                    m_SaveCommand = new NamedRelayCommand(UIStrings.ToolTipSaveRecord, ExecuteSaveCommand, CanExecuteSaveCommand, IsDialogUpdateCommand);
+                    m_SaveCommand = new NamedRelayCommand(UIStrings.ToolTipSaveRecord, ExecuteSaveCommand, CanExecuteSaveCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
                 return m_SaveCommand;
             }
         }
@@ -402,7 +403,7 @@ namespace OBVATO.Business.UI
                 if (ContainerManager.CanCloseContainer())
                 {
                     Role.Refresh();
-                    ContainerManager.CloseContainer();
+                    ContainerManager.CloseContainer(true);
                 }
                 else
                 {
@@ -427,7 +428,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_CancelCommand == null)
-                    m_CancelCommand = new NamedRelayCommand("", ExecuteCancelCommand, CanExecuteCancelCommand, IsDialogUpdateCommand);
+                    m_CancelCommand = new NamedRelayCommand("", ExecuteCancelCommand, CanExecuteCancelCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
                 return m_CancelCommand;
             }
         }
@@ -450,7 +451,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_SendToReportCommand == null)
-                    m_SendToReportCommand = new NamedRelayCommand("", ExecuteSendToReportCommand, CanExecuteSendToReportCommand, IsDialogUpdateCommand);
+                    m_SendToReportCommand = new NamedRelayCommand("", ExecuteSendToReportCommand, CanExecuteSendToReportCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
                 return m_SendToReportCommand;
             }
         }

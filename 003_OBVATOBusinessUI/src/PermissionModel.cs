@@ -45,13 +45,13 @@ namespace OBVATO.Business.UI
             // A flag is true only if the action is available and a GRANTED row exists for it. Any
             // other Access value leaves the flag false.
             if (ReadAvailable)
-                ReadAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == FeaturePermissionAction.READ);
+                ReadAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == 1);
             if (WriteAvailable)
-                WriteAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == FeaturePermissionAction.WRITE);
+                WriteAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == 2);
             if (AddAvailable)
-                AddAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == FeaturePermissionAction.ADD);
+                AddAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == 3);
             if (DeleteAvailable)
-                DeleteAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == FeaturePermissionAction.DELETE);
+                DeleteAllowed = Permissions.Any(x => x.Access == FeaturePermissionAccess.GRANTED && x.ActionId == 4);
         }
         #endregion
 
@@ -147,13 +147,13 @@ namespace OBVATO.Business.UI
             FeaturePermission fp = null;
 
             if (WriteAvailable)
-                status = SavePermission(fp, roleId, WriteAllowed, FeaturePermissionAction.WRITE, status);
+                status = SavePermission(fp, roleId, WriteAllowed, 2, status);
             if (ReadAvailable)
-                status = SavePermission(fp, roleId, ReadAllowed, FeaturePermissionAction.READ, status);
+                status = SavePermission(fp, roleId, ReadAllowed, 1, status);
             if (DeleteAvailable)
-                status = SavePermission(fp, roleId, DeleteAllowed, FeaturePermissionAction.DELETE, status);
+                status = SavePermission(fp, roleId, DeleteAllowed, 4, status);
             if (AddAvailable)
-                status = SavePermission(fp, roleId, AddAllowed, FeaturePermissionAction.ADD, status);
+                status = SavePermission(fp, roleId, AddAllowed, 3, status);
 
             // After this call the row can no longer be saved or queried; the owner must build new
             // rows before any further save.

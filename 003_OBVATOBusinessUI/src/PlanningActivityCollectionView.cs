@@ -96,7 +96,7 @@ namespace OBVATO.Business.UI
                 {
                     if (m_IsModeConsultationOnly == null)
                     {
-                        m_IsModeConsultationOnly = !PermissionManager.Instance.HasAccess(PermissionResources.EventManagement, PermissionRoles.Validate, Context);
+                        m_IsModeConsultationOnly = !PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context);
                     }
                     return (bool)m_IsModeConsultationOnly;
                 }
@@ -143,7 +143,7 @@ namespace OBVATO.Business.UI
             {
                 //* Il faut avoir accès à l'agenda et il faut être en création
                 return m_Matters != null && m_Matters.Length > 0 &&
-                       PermissionManager.Instance.HasAccess(Core.UI.JCCoreClientResource.EventsResource.ResourceId, PermissionRoles.Insert, Context);
+                       PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context);
             }
 
             /// <summary>
@@ -228,8 +228,8 @@ namespace OBVATO.Business.UI
                     if (m_AddTemplateCommand == null)
                     {
                         m_AddTemplateCommand = new RelayCommand(x => ExecuteAddTemplateCommand(),
-                                                             x => PermissionManager.Instance.HasAccess(JCCoreClientResource.TimetableTemplatesResource.ResourceId, PermissionRoles.View, Context) &&
-                                                                  PermissionManager.Instance.HasAccess(Core.UI.JCCoreClientResource.EventsResource.ResourceId, PermissionRoles.Insert, Context));
+                                                             x => PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context) &&
+                                                                  PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context));
                     }
                     return m_AddTemplateCommand;
                 }
@@ -242,7 +242,7 @@ namespace OBVATO.Business.UI
             /// </summary>
             private void ExecuteAddTemplateCommand()
             {
-                if (!PermissionManager.Instance.HasAccess(JCCoreClientResource.TimetableTemplatesResource.ResourceId, PermissionRoles.View, Context))
+                if (!PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context))
                 {
                     return;
                 }
@@ -273,7 +273,7 @@ namespace OBVATO.Business.UI
                 if (parameter != null && parameter is ActivityModel)
                 {
                     var activity = parameter as ActivityModel;
-                    return base.CanExecuteRemoveItem(parameter) && (activity.IsNew || PermissionManager.Instance.HasAccess(JCCoreClientResource.EventsResource.ResourceId, PermissionRoles.Delete, Context));
+                    return base.CanExecuteRemoveItem(parameter) && (activity.IsNew || PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 4, Context));
                 }
                 return false;
             }

@@ -120,7 +120,7 @@ namespace OBVATO.Business.UI
                         {
                             // Any() on an empty activity list is false, so a planning with no
                             // activities stays editable when licence and permission allow it.
-                            m_IsModeConsultationOnly = !HasLicensingRights || !PermissionManager.Instance.HasAccess(PermissionResources.EventManagement, PermissionRoles.Validate, Context) ||
+                            m_IsModeConsultationOnly = !HasLicensingRights || !PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context) ||
                                                         Planning.Activities.Any(x => !x.CanEdit);
                         }
                     }
@@ -162,7 +162,7 @@ namespace OBVATO.Business.UI
                         {
                             var eventTemplate = EventTemplateCreator.Instance.Create(Planning.TemplateId, Context);
 
-                            if (eventTemplate != null && eventTemplate.DateCalculation != DateCalculationMethods.Calendar && !BTEventTemplate.IsBusinessDay(value, eventTemplate.StatutoryHolidays, true))
+                            if (eventTemplate != null && eventTemplate.DateCalculation != DateCalculationMethods.Absolute && !BTEventTemplate.IsBusinessDay(value, eventTemplate.StatutoryHolidays, true))
                             {
                                 // An offset of zero days only moves the given date onto a valid
                                 // day under the template's calculation method and holidays.
@@ -260,7 +260,7 @@ namespace OBVATO.Business.UI
 
             protected override bool CanExecuteDeleteCommand(object parameter)
             {
-                return PermissionManager.Instance.HasAccess(JCCoreClientResource.EventManagementRes.ResourceId, PermissionRoles.Delete, Context);
+                return PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 4, Context);
             }
 
             /// <summary>
@@ -339,7 +339,7 @@ namespace OBVATO.Business.UI
 
                         m_LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["RefreshButton"] as Style, OrderRemindersCommand, UIStrings.RemindersTemplateRefresh));
 
-                        if (PermissionManager.Instance.HasAccess(Common.Constants.JDocumentsCertificatesResources.ResourceId, PermissionRoles.View, Context))
+                        if (PermissionManager.Instance.HasAccess(-105 /* FeatureIds.GeneralProductionValriRio */, 1, Context))
                         {
                             LeftToolbarItems.Add(new JCStandardToolbarItemModel(Business.UI.ValriRio.JDocGenerateCommand.JDocCommandIcon, GenerateDocItemCommand, JDUIStrings.SelectProdContentTitle));
                         }

@@ -8,7 +8,6 @@ using OBVATO.Core.UI;
 using OBVATO.Core.UI.Behaviors;
 using OBVATO.Core.UI.Toolkit.Extensibility;
 using OBVATO.Reporting;
-using OBVATO.Reporting.PluginFileInformation;
 using OBVATO.Utilities;
 using System;
 

@@ -3,7 +3,6 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessLogic;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Entity;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Core.UI;
@@ -581,8 +580,8 @@ namespace OBVATO.Business.UI
 
                 var feeImpoCollection = new FeeImpositionCollection(Context);
                 var crit = new Criteria();
-                crit.Add(new Criterion(MatterEntity.FeeImposition, FeeImpositionAttributes.MATTER_ID, matterId), Criteria.LogicalOperartors.AND);
-                crit.Add(new Criterion(MatterEntity.FeeImposition, FeeImpositionAttributes.ACTOR_ID, employeeId), Criteria.LogicalOperartors.AND);
+                crit.Add(new Criterion(MatterEntity.FeeImposition, FeeImpositionAttributes.MatterId, matterId), Criteria.LogicalOperartors.AND);
+                crit.Add(new Criterion(MatterEntity.FeeImposition, FeeImpositionAttributes.EmployeeId, employeeId), Criteria.LogicalOperartors.AND);
                 var dateFilter = new MultiDateRangeFilter("", "", MatterEntity.FeeImposition, LifetimeAttributes.START_DATE, LifetimeAttributes.END_DATE);
                 dateFilter.Min = min;
                 dateFilter.Max = max;

@@ -42,6 +42,25 @@ namespace OBVATO.Business.UI
 			base.ExecuteRemoveItem(parameter);
 		}
 
+		/// <summary>
+		/// Brings the client's row (the client role's intervenor, null when the matter has none)
+		/// forward: the matter wizard shows it once the matter is created.
+		/// </summary>
+		public void SetClientCard(IntervenorCollectionItemModel clientCard)
+		{
+			if (clientCard != null)
+				SelectedItem = clientCard;
+		}
+
+		/// <summary>
+		/// The same for the supplier's row of a supplier matter.
+		/// </summary>
+		public void SetSupplierCard(IntervenorCollectionItemModel supplierCard)
+		{
+			if (supplierCard != null)
+				SelectedItem = supplierCard;
+		}
+
 		protected override string GetCollectionErrorMsg(int errorLvl = 0)
 		{
 			return ReferencePeople != null ? ReferencePeople.GetCollectionErrorMsg("  • ", errorLvl) : null;

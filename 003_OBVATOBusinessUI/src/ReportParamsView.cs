@@ -8,7 +8,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 using OBVATO.Core.Filter;
 using OBVATO.Utilities.Collections;
-using OBVATO.Core.Settings;
 using System.Windows;
 
 namespace OBVATO.Business.UI
@@ -64,7 +63,7 @@ namespace OBVATO.Business.UI
             {
                 // With SelectFromCurrentRestriction the picker lists employees, so the section
                 // title says Employees instead of the actors title.
-                if (Model.BuilderParams.HasFlag(OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.SelectFromCurrentRestriction))
+                if (Model.BuilderParams.HasFlag(OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.EmployeeChoice))
                 {
                     return UIStrings.Employees;
                 }
@@ -262,12 +261,12 @@ namespace OBVATO.Business.UI
         {
             ActorCollection actors = null;
 
-            if (this.Model.BuilderParams.HasFlag(OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.SelectFromCurrentRestriction))
+            if (this.Model.BuilderParams.HasFlag(OBVATO.Core.DocGenerator.BusinessTools.ReportBuilderParams.EmployeeChoice))
             {
                 // The restriction level depends on the report family: statistics and productivity
                 // reports use the stats restriction, all others the timesheet restriction.
                 RestrictionLevel restrictLevel = 0;
-                if(OBVATO.Core.DocGenerator.BusinessTools.BTReportTemplate.GetFamily(this.Model.ReportSystemId) == OBVATO.Core.DocGenerator.BusinessTools.ReportFamily.StatisticsAndProductivity)
+                if(OBVATO.Core.DocGenerator.BusinessTools.BTReportTemplate.GetFamily(this.Model.ReportSystemId) == OBVATO.Core.DocGenerator.BusinessTools.ReportFamily.Stats)
                 {
                     restrictLevel = Context.GetCurrentRestrictionStats();
                 }

@@ -10,6 +10,7 @@ using OBVATO.Core.UI;
 using OBVATO.DataContracts;
 using OBVATO.Reporting;
 using OBVATO.Utilities;
+using OBVATO.Business.UI.Model.Ledger;
 
 namespace OBVATO.Business.UI
 {
@@ -50,12 +51,12 @@ namespace OBVATO.Business.UI
         public static bool SetReportParams(Context context, IReportBuilder builder, int[] matterIds = null)
         {
             ReportBuilderParams flags = builder.GetAvailableParams();
-            // With explicit matters the report is already scoped, so the sub-file and ordering
+            // With explicit matters the report is already scoped, so the matter and actor choice
             // parameters are removed from the prompt.
             if (matterIds != null && matterIds.Any())
             {
-                flags &= ~ReportBuilderParams.SubFileCode;
-                flags &= ~ReportBuilderParams.OrderBy;
+                flags &= ~ReportBuilderParams.MatterChoice;
+                flags &= ~ReportBuilderParams.ActorChoice;
                 builder.MatterIds = matterIds;
             }
 
@@ -78,13 +79,13 @@ namespace OBVATO.Business.UI
         public static ExcelTemplate SelectExcelTemplate(Context context, int? dataType, string searchText, bool returnSingleResult)
         {
             ExcelTemplate template = null;
-            if (!Singleton<PermissionManager>.Instance.HasAccess((int)DataContractEntries.ExcelTemplate, (int)ReadAccess.Read, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(-607 /* FeatureIds.ExcelTemplateCRUDFeature */, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return template;
             }
 
-            Criterion typeCriteria = dataType != null ? new Criterion(DocGeneratorIndexedEntity.ExcelTemplate, IndexedExcelTemplateAttributes.TargetDataType, dataType) : null;
+            Criterion typeCriteria = dataType != null ? new Criterion(DocGeneratorIndexedEntity.ExcelTemplate, IndexedExcelTemplateAttributes.DataType, dataType) : null;
 
             if (returnSingleResult)
             {

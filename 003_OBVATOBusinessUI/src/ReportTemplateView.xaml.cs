@@ -189,7 +189,7 @@ namespace OBVATO.Business.UI
             ReportTemplate newTemplate = new ReportTemplate(Context);
 
             // Ne copie pas l'ID
-            newTemplate.CopyFrom(Template.Data, false, ReportTemplateAttributes.Id);
+            newTemplate.CopyFrom(Template.Data, false, StandardAttributes.Id);
             // copie des catégories
             newTemplate.Classifications.CopyFrom((Template.Data as ReportTemplate).Classifications);
             // Builds a new localizable name from the source's values instead of keeping the copied

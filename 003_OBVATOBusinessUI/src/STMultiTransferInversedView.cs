@@ -16,12 +16,9 @@ using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Business.UI.ValriRio;
 
 using OBVATO.Core.DataContracts.Corporate;
-using OBVATO.DataManager;
 using OBVATO.Core;
 using OBVATO.Core.Data;
 
-using OBVATO.CRM.DataContracts;
-using OBVATO.CRM.DataObjects;
 
 namespace OBVATO.Business.UI
 {

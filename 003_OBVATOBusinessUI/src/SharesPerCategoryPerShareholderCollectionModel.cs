@@ -1,4 +1,4 @@
-using OBVATO.Core.BusinessTools.ShareholderReportGenerator.SharePerCategoryPerShareholderReport;
+using static OBVATO.Core.BusinessTools.ShareholderReportGenerator.SharePerCategoryPerShareholderReport;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;

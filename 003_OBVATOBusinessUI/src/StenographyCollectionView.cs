@@ -5,7 +5,7 @@ namespace OBVATO.Business.UI
     using System.Windows.Input;
     using OBVATO.Core.Filter;
     using OBVATO.Core.DataObjects;
-    using Model;
+    using OBVATO.Business.Model;
     using OBVATO.Core.UI;
     using OBVATO.Core.BusinessTools;
     using OBVATO.Utilities;

@@ -52,7 +52,7 @@ namespace OBVATO.Business.UI
         /// <summary>
         /// Evaluated on every read, with no cached result.
         /// </summary>
-        public bool IsModeConsultationOnly => !Singleton<PermissionManager>.Instance.HasAccess(-214, AccessLevel.Update, Context);
+        public bool IsModeConsultationOnly => !Singleton<PermissionManager>.Instance.HasAccess(-214, 2, Context);
 
         #endregion Properties
 

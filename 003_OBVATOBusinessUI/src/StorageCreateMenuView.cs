@@ -35,7 +35,7 @@ namespace OBVATO.Business.UI
             TilesViewItems.Clear();
             
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(BusinessConstants.CLASS_ACTER, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 var tileItem = new JCTileItemModel();
                 tileItem.TileControl = new JCPhysicalActorTileControl();
@@ -56,7 +56,7 @@ namespace OBVATO.Business.UI
                 TilesViewItems.Add(tileItem);
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(CoreConstants.CLASS_MATTER, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-717 /* FeatureIds.MatterCRUDFeature */, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 var tileItem = new JCTileItemModel();
                 tileItem.TileControl = new JCMatterTileControl();
@@ -75,7 +75,7 @@ namespace OBVATO.Business.UI
                 TilesViewItems.Add(tileItem);
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(CoreConstants.CLASS_ACTIVITY, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(-1001 /* FeatureIds.ActivitiesCRUDFeature */, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 var tileItem = new JCTileItemModel();
                 tileItem.Name = OBVATO.Core.CoreStrings.ActivityClassTypeName;

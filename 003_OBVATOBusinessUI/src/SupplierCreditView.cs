@@ -44,7 +44,7 @@ namespace OBVATO.Business.UI
             {
                 // Checked against the SupplierInvoice account set, not a credit-specific one, so
                 // an invoice configuration gap also blocks credits.
-                if (!BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.SupplierInvoice))
+                if (!BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.SupplierCredit))
                 {
                     JCMsgBox.ShowError(ModelStrings.ErrNeedConfigSystemAccount, "", (string[])null);
                     return false;
@@ -60,7 +60,7 @@ namespace OBVATO.Business.UI
             }
 
             // Any mode other than Regular is titled as a refund.
-            Title = Purchase.TransMode == SubLedgerTransactionMode.Regular ? BUIStrings.SupplierCredit : BUIStrings.SupplierCreditRefund;
+            Title = Purchase.TransMode == SubLedgerTransactionMode.Later ? BUIStrings.SupplierCredit : BUIStrings.SupplierCreditRefund;
             JCEmptyWindow window = new JCEmptyWindow()
             {
                 JCIconPath = Singleton<OBVATO.Core.UI.JCCoreResource>.Instance.Dictionary["FournisseurIcon"] as Style
@@ -336,8 +336,8 @@ namespace OBVATO.Business.UI
         {
             OBVATO.Core.DataObjects.FinancialTemplateCollection templates = new OBVATO.Core.DataObjects.FinancialTemplateCollection(Context);
             templates.Load(new OBVATO.Core.Filter.Criterion(
-                OBVATO.Core.DataObjects.LedgerEntity.FinancialTemplateCollection,
-                OBVATO.Core.DataObjects.FinancialTemplateAttributes.SubLedgerTransactionType,
+                OBVATO.Core.DataObjects.LedgerEntity.FinancialTemplate,
+                OBVATO.Core.DataObjects.FinancialTemplateAttributes.Type,
                 3), 0, 0);
 
             FinancialTemplateCollectionView view = new FinancialTemplateCollectionView(templates, Context, null, false);

@@ -189,7 +189,7 @@ namespace OBVATO.Business.UI
 				// A new supplier has nothing saved, so the window just closes, with the
 				// dirty-changes prompt turned off.
 				m_SupressDirtyNotification = true;
-				ContainerManager.CloseContainer();
+				ContainerManager.CloseContainer(false);
 			}
 			else
 			{
@@ -212,7 +212,7 @@ namespace OBVATO.Business.UI
 
 		private void ExecuteSetResponsibleCommand()
 		{
-			Actor employee = ActorHelper.LookForSimilarActor(Context, string.Empty, ActorType.Physical, "systemroles:" + ActorPropIds.Employee, true);
+			Actor employee = ActorHelper.LookForSimilarActor(Context, string.Empty, ActorType.Physical, "systemroles:" + OBVATO.Classes.ActorPropIds.Employee, true);
 
 			if (employee != null)
 			{

@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-using static OBVATO.Core.DataObjects.Entities.IndexedDataEntity;
+using static OBVATO.Core.DataObjects.IndexedDataEntity;
 
 namespace OBVATO.Business.UI
 {
@@ -78,7 +78,7 @@ namespace OBVATO.Business.UI
 		{
 			get
 			{
-				return !Singleton<PermissionManager>.Instance.HasAccess((int)AppIdentifiers.Accounting, (int)AccessKind.Write,Context);
+				return !Singleton<PermissionManager>.Instance.HasAccess(-1340 /* FeatureIds.LedgerManageFinanceTemplate */, 2,Context);
 			}
 		}
 		public ICSRHandler CSRHandler
@@ -142,7 +142,7 @@ namespace OBVATO.Business.UI
 		}
 		protected override bool CanExecuteDeleteCommand(object parameter)
 		{
-			return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess((int)AppIdentifiers.Accounting, (int)AccessKind.Delete, Context);
+			return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340 /* FeatureIds.LedgerManageFinanceTemplate */, 4, Context);
 		}
 		protected override bool CanExecuteSaveAndCreateCommand(object parameter)
 		{
@@ -212,7 +212,7 @@ namespace OBVATO.Business.UI
 			var criteria = new Criteria();
 			// The picker lists only transactions whose type is 20; the general-ledger template
 			// editor uses 2 instead.
-			criteria.Add(new Criterion(IndexedDataEntity.Transaction, IndexedGLTransactionAttributes.TransactionType, 20));
+			criteria.Add(new Criterion(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.TransType, 20));
 
 			var view = new IndexedGLTransactionCollectionView(criteria, Context, null, false);
 

@@ -51,7 +51,7 @@ namespace OBVATO.Business.UI
             {
                 // The ledger and tax setup is only checked for new purchases. If the setup is
                 // incomplete, the dialog does not open and false is returned.
-                if (!BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.Purchase))
+                if (!BTSubLedgerTransaction.ValidSystemAccounts(Context, SubLedgerTransactionType.SupplierPurchase))
                 {
                     JCMsgBox.ShowError(ModelStrings.ErrNeedConfigSystemAccount);
                     return false;
@@ -66,7 +66,7 @@ namespace OBVATO.Business.UI
 
             // The title depends on the mode: Write mode shows a plain purchase, and any other mode
             // shows a purchase with payment.
-            Title = Purchase.TransMode == SubLedgerTransactionMode.Write ? BUIStrings.SupplierPurchase : BUIStrings.SupplierPurchasePayment;
+            Title = Purchase.TransMode == SubLedgerTransactionMode.Later ? BUIStrings.SupplierPurchase : BUIStrings.SupplierPurchasePayment;
 
             JCEmptyWindow wnd = new JCEmptyWindow() { JCIconPath = Singleton<JCCoreResource>.Instance.Dictionary["FournisseurIcon"] as Style };
             ContainerManager.CanCloseParentWindow = true;
@@ -414,7 +414,7 @@ namespace OBVATO.Business.UI
         private void InitializeTransactionFromTemplate()
         {
             FinancialTemplateCollection templates = new FinancialTemplateCollection(Context);
-            templates.Load(new Criterion(LedgerEntity.FinancialTemplate, (Enum)FinancialTemplateAttributes.TransactionTypeId, (int)SubLedgerTransactionType.Purchase));
+            templates.Load(new Criterion(LedgerEntity.FinancialTemplate, (Enum)FinancialTemplateAttributes.Type, (int)FinancialTemplateType.SupplierPurchase));
 
             FinancialTemplateCollectionView view = new FinancialTemplateCollectionView(templates, Context, null, true);
             view.CloseOnSelect = true;

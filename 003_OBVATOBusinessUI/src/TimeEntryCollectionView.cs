@@ -36,22 +36,17 @@ using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.UI;
 using OBVATO.Core.BusinessConnect;
 using OBVATO.Core.DocGenerator.Cpi;
-using OBVATO.DataImporter.UI;
 using OBVATO.DataImporter;
-using OBVATO.Core.RENBEDOR;
 using OBVATO.Core.SOQUIJ;
 using OBVATO.Licensing;
 using OBVATO.Core.GoogleCalendar;
 using OBVATO.DataContracts;
 using OBVATO.Core.DocGenerator.Intl;
 using OBVATO.Core.Conflict;
-using OBVATO.ConflictGlobalSystem;
 using OBVATO.ConflictModule;
-using OBVATO.ConflictClient.QueueService;
 using OBVATO.Core.Licensing;
 using OBVATO.ConflictClient;
 using OBVATO.Core.Incorporation;
-using OBVATO.WebApi.Client.CSR;
 using OBVATO.Licensing.UI;
 using OBVATO.SYRANOR;
 using OBVATO.ImportExport;
@@ -518,6 +513,13 @@ namespace OBVATO.Business.UI
         /// Id. The H_ and D_ prefixes keep the two from colliding when the numbers match. The item
         /// must be a TimeEntryModel, and an outlay must have an ActivityRef.
         /// </summary>
+        protected override FrameworkElement GetDefaultControl()
+        {
+            TimeEntryCollectionControl control = new TimeEntryCollectionControl { DataContext = this };
+            control.Loaded += control_Loaded;
+            return control;
+        }
+
         protected override object GetId(object item)
         {
             TimeEntryModel timeEntry = item as TimeEntryModel;
@@ -616,7 +618,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteItem(object parameter)
         {
-            return SelectedItem != null && SelectedItem is TimeEntryModel && Singleton<PermissionManager>.Instance.HasAccess(PermissionCodes.TIME, PermissionCodes.Data.DELETE, Context);
+            return SelectedItem != null && SelectedItem is TimeEntryModel && Singleton<PermissionManager>.Instance.HasAccess(-1007 /* FeatureIds.ActivitiesTimeSheetFeature */, 4, Context);
         }
 
         /// <summary>
@@ -684,7 +686,7 @@ namespace OBVATO.Business.UI
 
                     // Rapports
                     m_LeftToolbarItems.Add(new JCReportsItemModel(SendToReportCommand, ActivityListReportCommand));
-                    if (Singleton<PermissionManager>.Instance.HasAccess(PermissionCodes.TIME, PermissionCodes.Data.CREATE, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(-1007 /* FeatureIds.ActivitiesTimeSheetFeature */, 3, Context))
                     {
                         m_LeftToolbarItems.Add(Chronometer);
                     }

@@ -290,15 +290,15 @@ namespace OBVATO.Business.UI
             Criteria criteria = new Criteria();
             if (Withdraw.Details.Count > 0)
             {
-                criteria.Add(new OBVATO.Core.Filter.Criterion(IndexedDataEntity.MATTERID, StandardAttributes.NONE,
+                criteria.Add(new OBVATO.Core.Filter.Criterion(IndexedDataEntity.Matter, StandardAttributes.NONE,
                                           Withdraw.Details.Select(x=>x.MatterId).ToArray(),
-                                          Criterion.Operators.OP_EQUAL_NOT), Criteria.LogicalOperartors.OP_AND);
+                                          Criterion.Operators.OP_EQUAL_NOT), Criteria.LogicalOperartors.And);
             }
             BTClassification.GetClassificationDef(null, ClassificationSystemIds.MatterTypes);
             int nSupplierId = BTMatter.GetSupplierTypeId(Context);
             if (nSupplierId != 0)
             {
-                criteria.Add(new Criterion(IndexedDataEntity.MATTERID, IndexedMatterAttributes.MATTERTYPES, nSupplierId, Criterion.Operators.OP_EQUAL));
+                criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Type, nSupplierId, Criterion.Operators.OP_EQUAL));
             }
 
 

@@ -1,4 +1,4 @@
-using OBVATO.Core.BusinessTools.ShareholderReportGenerator.VotesPerCategoryPerShareholderReport;
+using static OBVATO.Core.BusinessTools.ShareholderReportGenerator.VotesPerCategoryPerShareholderReport;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
 using System;

@@ -155,7 +155,7 @@ namespace OBVATO.Business.UI
             // A copy of the form is sent, so forcing the active mode and clearing filters here
             // leaves the real form as the user set it.
             var listFormObject = JObject.FromObject(this.MatterListForm);
-            listFormObject["ActiveViewType"] = ActiveViewType.active.ToString();
+            listFormObject["ActiveViewType"] = ActiveViewType.Active.ToString();
             listFormObject["Filter"] = null;
             listFormObject["Filters"] = null;
             

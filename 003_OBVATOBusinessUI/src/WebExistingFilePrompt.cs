@@ -22,7 +22,7 @@ namespace OBVATO.Business.UI
 		/// <summary>
 		/// Default constructor.
 		/// </summary>
-		public WebExistingFilePrompt(int fileCount, string fileName, string fileDirectory) : base()
+		public WebExistingFilePrompt(int fileCount, string fileName, string fileDirectory) : base(null)
 		{
 			this.FileCount = fileCount;
 			this.FileName = fileName;

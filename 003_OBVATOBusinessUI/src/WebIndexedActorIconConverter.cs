@@ -40,7 +40,7 @@ namespace OBVATO.Business.UI
 				// date in the future still shows the active icon.
 				bool bInactive = actor.End != null && actor.End <= DateTime.Now;
 
-				if (actor.Type == ActorType.Individual)
+				if (actor.Type == ActorType.Physical)
 				{
 					if (actor.IsLawyer)
 					{

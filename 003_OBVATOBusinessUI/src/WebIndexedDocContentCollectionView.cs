@@ -43,9 +43,9 @@ namespace OBVATO.Business.UI
         public WebIndexedDocContentCollectionView(AlvoBexClient api, DocContentListForm listForm, JCContainerManager containerManager = null)
             : base(api, listForm, containerManager)
         {
-            // The list starts in the view without the delete filter; DoToggleFilterActive copies
+            // The list starts in the active view; DoToggleFilterActive copies
             // the chosen view type into the list form for later queries.
-            ActiveViewType = ActiveViewType.WithoutDeleteFilter;
+            ActiveViewType = ActiveViewType.Active;
         }
 
         public bool ShowDialog()
@@ -129,12 +129,12 @@ namespace OBVATO.Business.UI
             if (userInfo != null && userInfo.Rights != null)
             {
                 RightsViewModel rights = userInfo.Rights;
-                // Each right needs its section present and the Templates flag set; when user info
+                // Each right needs its section present and the CRUD flag set; when user info
                 // or rights are missing, all four stay false and the screen closes as not allowed.
-                m_CanRead = rights.ReadRights != null && rights.ReadRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.Templates);
-                m_CanEdit = rights.WriteRights != null && rights.WriteRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.Templates);
-                m_CanAdd = rights.AddRights != null && rights.AddRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.Templates);
-                m_CanDelete = rights.DeleteRights != null && rights.DeleteRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.Templates);
+                m_CanRead = rights.ReadRights != null && rights.ReadRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.ValriRioCRUDFeature);
+                m_CanEdit = rights.WriteRights != null && rights.WriteRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.ValriRioCRUDFeature);
+                m_CanAdd = rights.AddRights != null && rights.AddRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.ValriRioCRUDFeature);
+                m_CanDelete = rights.DeleteRights != null && rights.DeleteRights.ValriRioFeatureRights.HasFlag(ValriRioFeatureRights.ValriRioCRUDFeature);
             }
             // Config is loaded before the base initialization because the edit views created later
             // are built with m_Config.
@@ -225,12 +225,12 @@ namespace OBVATO.Business.UI
                 // ExtraNewCommands feeds the drop-down of the add button through its binding, so
                 // it must be set before that button is used.
                 ExtraNewCommands = new ObservableCollection<NamedRelayCommand>();
-                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewBloc, (x) => ExecuteAddItem(ContentType.BLOC), (x) => CanExecuteAddItem(ContentType.BLOC)));
-                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewText, (x) => ExecuteAddItem(ContentType.STACK), (x) => CanExecuteAddItem(ContentType.STACK)));
-                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewPaper, (x) => ExecuteAddItem(ContentType.PAPER), (x) => CanExecuteAddItem(ContentType.PAPER)));
-                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewTemplate, (x) => ExecuteAddItem(ContentType.TEMPLATE), (x) => CanExecuteAddItem(ContentType.TEMPLATE)));
-                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewEmail, (x) => ExecuteAddItem(ContentType.EMAIL), (x) => CanExecuteAddItem(ContentType.EMAIL)));
-                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewChain, (x) => ExecuteAddItem(ContentType.CHAIN), (x) => CanExecuteAddItem(ContentType.CHAIN)));
+                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewBloc, (x) => ExecuteAddItem(ContentType.Doc), (x) => CanExecuteAddItem(ContentType.Doc)));
+                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewText, (x) => ExecuteAddItem(ContentType.Text), (x) => CanExecuteAddItem(ContentType.Text)));
+                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewPaper, (x) => ExecuteAddItem(ContentType.Paper), (x) => CanExecuteAddItem(ContentType.Paper)));
+                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewTemplate, (x) => ExecuteAddItem(ContentType.Template), (x) => CanExecuteAddItem(ContentType.Template)));
+                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewEmail, (x) => ExecuteAddItem(ContentType.Email), (x) => CanExecuteAddItem(ContentType.Email)));
+                ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuNewChain, (x) => ExecuteAddItem(ContentType.Chain), (x) => CanExecuteAddItem(ContentType.Chain)));
                 ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuImportTemplate, this.ImportCommand));
                 ExtraNewCommands.Add(new NamedRelayCommand(JDUIStrings.MenuClone, this.CreateCopyCommand));
                 RightToolbarItems.Add(new JCStandardToolbarItemModel(GetAddCommandButton(), null));
@@ -273,7 +273,7 @@ namespace OBVATO.Business.UI
                 // Copy is allowed only while no new item is pending and a non-CHAIN template is
                 // selected; the flag is recomputed here because both SelectedItem and NewItem
                 // changes arrive through this method before the base notifies bindings.
-                m_CanExecuteCreateCopy = NewItem == null && selectedTemplate != null && selectedTemplate.ElemType != ContentType.CHAIN;
+                m_CanExecuteCreateCopy = NewItem == null && selectedTemplate != null && selectedTemplate.ElemType != ContentType.Chain;
             }
             base.NotifyPropertyChanged(propertyName);
         }
@@ -282,10 +282,10 @@ namespace OBVATO.Business.UI
 
         private void UpdateShowFilterActiveButton()
         {
-            // Counts the list with the delete filter and with no text or column filters, so the
+            // Counts the whole list (active and inactive) with no text or column filters, so the
             // toggle button shows only when that wider view has any templates at all.
             JObject obj = JObject.FromObject(DocContentListForm);
-            obj["activeViewType"] = ActiveViewType.WithDeleteFilter.ToString();
+            obj["activeViewType"] = ActiveViewType.All.ToString();
             obj["filter"] = null;
             obj["filters"] = null;
             var count = ATList.GetListCount(API, "api/templates/list", obj);
@@ -403,19 +403,19 @@ namespace OBVATO.Business.UI
             var alvoBex = API as AlvoBexClient;
             switch (type)
             {
-                case ContentType.CHAIN:
+                case ContentType.Chain:
                     return new ValriRio.WebDocChainEditView(alvoBex, m_Config);
-                case ContentType.BLOC:
+                case ContentType.Doc:
                     return new ValriRio.WebDocDocEditView(alvoBex, m_Config);
-                case ContentType.EMAIL:
+                case ContentType.Email:
                     return new ValriRio.WebDocEmailEditView(alvoBex, m_Config);
-                case ContentType.GROUP:
+                case ContentType.Group:
                     return new ValriRio.WebDocGroupEditView(alvoBex, m_Config);
-                case ContentType.PAPER:
+                case ContentType.Paper:
                     return new ValriRio.WebDocPaperEditView(alvoBex, m_Config);
-                case ContentType.TEMPLATE:
+                case ContentType.Template:
                     return new ValriRio.WebDocTemplateEditView(alvoBex, m_Config);
-                case ContentType.STACK:
+                case ContentType.Text:
                     return new ValriRio.WebDocTextEditView(alvoBex, m_Config);
                 default:
                     return null;

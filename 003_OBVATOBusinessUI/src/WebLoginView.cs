@@ -6,6 +6,7 @@ using System.Security;
 using System.Windows;
 using System.Windows.Input;
 using OBVATO.Core.UI;
+using OBVATO.Licensing.UI;
 using OBVATO.Core.Utils;
 using AlvoBex.Client;
 using OBVATO.Utilities;

@@ -10,7 +10,9 @@ using OBVATO.WebApi.Client;
 using OBVATO.Utilities.Logging;
 using OBVATO.Utilities;
 using OBVATO.Core.UI;
+using OBVATO.Licensing.UI;
 using OBVATO.AuthenticationApi.Client;
+using PingID = OBVATO.AuthenticationApi.Client.PingID;
 
 namespace OBVATO.Business.UI
 {

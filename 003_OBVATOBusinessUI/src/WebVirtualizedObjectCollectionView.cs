@@ -118,7 +118,7 @@ namespace OBVATO.Business.UI
             CustomFilters = filters;
             ListForm.Filters = filters.Where(x => x.HasValues()).Select(x => x.GetFilterForm()).ToList();
 
-            virtualizedObjects.Load();
+            virtualizedObjects.Load(0);
             OnCollectionRefreshed();
         }
 
@@ -437,8 +437,8 @@ namespace OBVATO.Business.UI
                 {
                     m_ToggleFilterActiveCommands = new ObservableCollection<NamedRelayCommand>();
                     // The drop-down entries set a view type directly instead of cycling.
-                    m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterActive, x => ExecuteToggleFilterActiveCommand(ActiveViewType.IsActive), x => CanExecuteToggleFilterActiveCommand(null)));
-                    m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterInactive, x => ExecuteToggleFilterActiveCommand(ActiveViewType.IsInactive), x => CanExecuteToggleFilterActiveCommand(null)));
+                    m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterActive, x => ExecuteToggleFilterActiveCommand(ActiveViewType.Active), x => CanExecuteToggleFilterActiveCommand(null)));
+                    m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterInactive, x => ExecuteToggleFilterActiveCommand(ActiveViewType.Inactive), x => CanExecuteToggleFilterActiveCommand(null)));
                     m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterAll, x => ExecuteToggleFilterActiveCommand(ActiveViewType.All), x => CanExecuteToggleFilterActiveCommand(null)));
                 }
 
@@ -454,10 +454,10 @@ namespace OBVATO.Business.UI
                 // Any value other than active or inactive, including All, shows the "all" style.
                 switch (ActiveViewType)
                 {
-                    case ActiveViewType.IsActive:
+                    case ActiveViewType.Active:
                         return JCCoreResource.Instance.Dictionary["FilterActiveButton"] as Style;
 
-                    case ActiveViewType.IsInactive:
+                    case ActiveViewType.Inactive:
                         return JCCoreResource.Instance.Dictionary["FilterInactiveButton"] as Style;
 
                     default:
@@ -472,10 +472,10 @@ namespace OBVATO.Business.UI
             {
                 switch (ActiveViewType)
                 {
-                    case AlvoBex.Client.ActiveViewType.IsActive:
+                    case AlvoBex.Client.ActiveViewType.Active:
                         return UIStrings.FilterActive;
 
-                    case AlvoBex.Client.ActiveViewType.IsInactive:
+                    case AlvoBex.Client.ActiveViewType.Inactive:
                         return UIStrings.FilterInactive;
 
                     default:
@@ -574,14 +574,14 @@ namespace OBVATO.Business.UI
                 // Cycles active, inactive, all and back to active; any other state goes to active.
                 switch (ActiveViewType)
                 {
-                    case AlvoBex.Client.ActiveViewType.IsActive:
-                        ActiveViewType = AlvoBex.Client.ActiveViewType.IsInactive;
+                    case AlvoBex.Client.ActiveViewType.Active:
+                        ActiveViewType = AlvoBex.Client.ActiveViewType.Inactive;
                         break;
-                    case AlvoBex.Client.ActiveViewType.IsInactive:
+                    case AlvoBex.Client.ActiveViewType.Inactive:
                         ActiveViewType = AlvoBex.Client.ActiveViewType.All;
                         break;
                     default:
-                        ActiveViewType = AlvoBex.Client.ActiveViewType.IsActive;
+                        ActiveViewType = AlvoBex.Client.ActiveViewType.Active;
                         break;
                 }
             }

@@ -18,6 +18,8 @@ namespace OBVATO.Consigno
     {
         SMS,
         Call,
-        SecretQuestion
+        SecretQuestion,
+        // No second authentication chosen yet.
+        None
     }
 }

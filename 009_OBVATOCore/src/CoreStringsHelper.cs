@@ -11,7 +11,7 @@ namespace OBVATO.Core
         /// The mark put before each message of a list: a bullet for errors (level 0), a dash for
         /// warnings (ValidationManager.c_WarningErrorLevel) and other levels.
         /// </summary>
-        public static string GetErrorSeparator(int errorLevel)
+        public static string GetErrorSeparator(int errorLevel = 0)
         {
             return errorLevel == 0 ? " • " : " - ";
         }

@@ -1037,6 +1037,11 @@ namespace OBVATO.Core.DataObjects
         LastActivation = 3,
         
         ActivityId = 4,
+
+        // The names the appointment forms give: an open chrono is an active one, started at its last activation.
+        IsOpened = Active,
+
+        StartDate = LastActivation,
     }
     
     public enum ActivityCodeAttributes

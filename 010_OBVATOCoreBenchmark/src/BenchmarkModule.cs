@@ -665,7 +665,7 @@ namespace OBVATO.Core.Benchmark
                             // Outlays are credited to the matter's ERD, or lawyer 0 when the
                             // matter has none. They are summed from the activity's own amount and
                             // quantity.
-                            string key = ComputeActivityId(activity.InvoiceId, erd?.ActorId ?? 0, activity.DefinitionId, true, out code);
+                            string key = ComputeActivityId(activity.InvoiceId.GetValueOrDefault(), erd?.ActorId ?? 0, activity.DefinitionId, true, out code);
 
                             if (this.m_Activities.TryGetValue(key, out BenchmarkActivity benchmarkActivity))
                             {
@@ -686,7 +686,7 @@ namespace OBVATO.Core.Benchmark
                                 // Only a newly created entry is added to the invoice; later
                                 // matches just grow the amounts of the object already listed
                                 // there.
-                                if (this.m_Invoices.TryGetValue(activity.InvoiceId, out BenchmarkInvoice benchmarkInvoice))
+                                if (this.m_Invoices.TryGetValue(activity.InvoiceId.GetValueOrDefault(), out BenchmarkInvoice benchmarkInvoice))
                                 {
                                     if (benchmarkInvoice.Activities is null)
                                     {
@@ -703,7 +703,7 @@ namespace OBVATO.Core.Benchmark
                                 // Fees are split per time-entry actor. Amount is elapsed time ×
                                 // fee rate; example: 1.5 h at 200 adds 300 to Amount and 1.5 to
                                 // Unit.
-                                var key = ComputeActivityId(activity.InvoiceId, timeEntry.ActorId, activity.DefinitionId, false, out code);
+                                var key = ComputeActivityId(activity.InvoiceId.GetValueOrDefault(), timeEntry.ActorId, activity.DefinitionId, false, out code);
 
                                 if (this.m_Activities.TryGetValue(key, out BenchmarkActivity benchmarkActivity))
                                 {
@@ -721,7 +721,7 @@ namespace OBVATO.Core.Benchmark
                                     };
 
                                     this.m_Activities[key] = benchmarkActivity;
-                                    if (this.m_Invoices.TryGetValue(activity.InvoiceId, out BenchmarkInvoice benchmarkInvoice))
+                                    if (this.m_Invoices.TryGetValue(activity.InvoiceId.GetValueOrDefault(), out BenchmarkInvoice benchmarkInvoice))
                                     {
                                         if (benchmarkInvoice.Activities is null)
                                         {
@@ -999,9 +999,9 @@ namespace OBVATO.Core.Benchmark
         DateTime? GetStartDate()
         {
             DateTime limitStart = new DateTime(2010, 1, 1);
-            MatterCollection matters = new MatterCollection(conxt: this.Context);
+            MatterCollection matters = new MatterCollection(this.Context);
             matters.SortDescriptor.Add(MatterEntity.All, LifetimeAttributes.Start);
-            Status status = matters.Load(pageIndex: 0, pageSize: 1);
+            Status status = matters.Load(0, 1);
             if (status != Status.NoError)
             {
                 throw new Exception("Unable to load matters");

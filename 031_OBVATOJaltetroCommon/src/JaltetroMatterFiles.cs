@@ -105,8 +105,8 @@ namespace OBVATO.Jaltetro.Common {
                 criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, m_matter.Id));
                 criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, m_matter.ClassId));
                 criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, "WALL"));
-                criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.Name, file.FileName, OBVATO.Core.Filter.Criterion.Operators.opEq));
-                criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.FolderPath, file.SubFolder, OBVATO.Core.Filter.Criterion.Operators.opEq));
+                criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.Name, file.FileName, OBVATO.Core.Filter.Criterion.Operators.Equal));
+                criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.FolderPath, file.SubFolder, OBVATO.Core.Filter.Criterion.Operators.Equal));
 
                 if (result.Load(criteria) == Status.Success) {
                     return result;
@@ -502,7 +502,7 @@ namespace OBVATO.Jaltetro.Common {
                     criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, wall.ObjectId));
                     criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, wall.ObjectClassId));
                     criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, "PHYSICAL"));
-                    criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.PhysicalKey, rest, OBVATO.Core.Filter.Criterion.Operators.opEq));
+                    criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.PhysicalKey, rest, OBVATO.Core.Filter.Criterion.Operators.Equal));
 
                     if (doc.Load(criteria) == Status.Success) {
                         result = doc;
@@ -560,7 +560,7 @@ namespace OBVATO.Jaltetro.Common {
                     criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, wall.ObjectId));
                     criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, wall.ObjectClassId));
                     criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, "PHYSICAL"));
-                    criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.PhysicalKey, rest, OBVATO.Core.Filter.Criterion.Operators.opEq));
+                    criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.PhysicalKey, rest, OBVATO.Core.Filter.Criterion.Operators.Equal));
 
                     if (doc.Load(criteria) == Status.Success) {
                         result = doc;

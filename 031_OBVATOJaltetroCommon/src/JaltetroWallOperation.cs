@@ -635,11 +635,11 @@ namespace OBVATO.Jaltetro.Common
                 OBVATO.Core.DataObjects.JaltetroDoc doc = new OBVATO.Core.DataObjects.JaltetroDoc(matter.Context);
                 //1 - Look if there is a file already existing with same path and name
                 OBVATO.Core.Filter.Criteria criteria = new OBVATO.Core.Filter.Criteria();
-                criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectID, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
-                criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjetClassID, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
+                criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectId, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
+                criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectClassId, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
                 criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.Name, filename, OBVATO.Core.Filter.Criterion.Operators.EqualIgnoreCase));
-                if(folder != null ) criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.FolderID, folder.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
-                else criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.FolderID, null, OBVATO.Core.Filter.Criterion.Operators.IsNull));
+                if(folder != null ) criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.FolderId, folder.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
+                else criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.FolderId, null, OBVATO.Core.Filter.Criterion.Operators.IsNull));
                 criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.VirtualType, "WALL", OBVATO.Core.Filter.Criterion.Operators.Equal));
                 if (doc.Load(criteria) != OBVATO.Core.DataObjects.Status.LoadOK) doc = null;
                 if (doc != null)
@@ -719,8 +719,8 @@ namespace OBVATO.Jaltetro.Common
             System.Collections.Generic.List<OBVATO.Core.DataObjects.BusinessObject> resultList = new System.Collections.Generic.List<OBVATO.Core.DataObjects.BusinessObject>();
             OBVATO.Core.DataObjects.JaltetroDocCollection existingDocs = new OBVATO.Core.DataObjects.JaltetroDocCollection(this.Context);
             OBVATO.Core.Filter.Criteria crit = new OBVATO.Core.Filter.Criteria();
-            crit.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectID, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
-            crit.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjetClassID, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
+            crit.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectId, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
+            crit.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectClassId, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
             crit.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.VirtualType, "WALL", OBVATO.Core.Filter.Criterion.Operators.Equal));
             existingDocs.Load(crit);
             if (matter != null)
@@ -982,8 +982,8 @@ namespace OBVATO.Jaltetro.Common
             int ignoredFile = 0;
             OBVATO.Core.DataObjects.JaltetroDocCollection oldDocs = new OBVATO.Core.DataObjects.JaltetroDocCollection(this.Context);
             OBVATO.Core.Filter.Criteria criteria = new OBVATO.Core.Filter.Criteria();
-            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectID, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
-            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjetClassID, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
+            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectId, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
+            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectClassId, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
             criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.VirtualType, "WALL", OBVATO.Core.Filter.Criterion.Operators.Equal));
             oldDocs.Load(criteria);
             OBVATO.Core.Utils.JCJaltetroPathBuilder builder = new OBVATO.Core.Utils.JCJaltetroPathBuilder(this.Context);
@@ -1131,8 +1131,8 @@ namespace OBVATO.Jaltetro.Common
             bool status = true;
             OBVATO.Core.DataObjects.JaltetroDocCollection virtualDocs = new OBVATO.Core.DataObjects.JaltetroDocCollection(this.Context);
             OBVATO.Core.Filter.Criteria criteria = new OBVATO.Core.Filter.Criteria();
-            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectID, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
-            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjetClassID, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
+            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectId, matter.Id, OBVATO.Core.Filter.Criterion.Operators.Equal));
+            criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.ObjectClassId, matter.ClassId, OBVATO.Core.Filter.Criterion.Operators.Equal));
             criteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.JaltetroEntity.JaltetroDoc, OBVATO.Core.DataObjects.JaltetroDocAttributes.VirtualType, "WALL", OBVATO.Core.Filter.Criterion.Operators.Equal));
             virtualDocs.Load(criteria);
             OBVATO.Core.Utils.JCJaltetroPathBuilder builder = new OBVATO.Core.Utils.JCJaltetroPathBuilder(this.Context);

@@ -2,3 +2,4 @@
 // types: each is declared here, empty, so that those using directives resolve.
 namespace OBVATO.Enums { }
 namespace OBVATO.Enums.DataObjects { }
+namespace OBVATO.Jaltetro.JuridocCatalog { }

@@ -30,7 +30,7 @@ namespace OBVATO.ImportExport
                        {
                            var rv = new ActivityDefinitionCollection(x);
                            rv.SortDescriptor.Add(ActivityDefinition.Entity, StandardAttributes.Id, SortOrder.Ascending,
-                               SortNullOptions.FirstOnNull);
+                               SortNullOptions.NullsFirst);
                            return rv;
                        }, null, true)
         {

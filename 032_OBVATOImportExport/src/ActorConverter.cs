@@ -163,7 +163,7 @@ namespace OBVATO.ImportExport
             actor.FirstName = dcActor.FirstName;
             actor.LastName = dcActor.LastName;
             // Any gender other than Male imports as Female.
-            actor.Gender = dcActor.Gender == DataContracts.Gender.Male ? Core.DataObjects.Gender.Male : Core.DataObjects.Gender.Female;
+            actor.Gender = dcActor.Gender == DataContracts.Gender_1.Male ? Core.DataObjects.Gender.Male : Core.DataObjects.Gender.Female;
             actor.Title = ConvertHelpers.ConvertLocalizableString(dcActor.TitleSystemId, "physical_actor_title", Context);
 
             // The company id is resolved as an actor id. Zero or a negative result clears the
@@ -191,7 +191,7 @@ namespace OBVATO.ImportExport
             dcActor.FirstName = actor.FirstName;
             // Gender None exports as Male, so None does not survive a round trip.
             dcActor.Gender = (actor.Gender == Core.DataObjects.Gender.Male || 
-                actor.Gender == Core.DataObjects.Gender.None ? DataContracts.Gender.Male : DataContracts.Gender.Female);
+                actor.Gender == Core.DataObjects.Gender.None ? DataContracts.Gender_1.Male : DataContracts.Gender_1.Female);
             // A missing title exports as system id 0.
             dcActor.TitleSystemId = actor.Title != null ? actor.Title.SystemId : 0;
 

@@ -243,7 +243,7 @@ namespace OBVATO.ImportExport
 					if (origDoc.VirtualType.Equals("WEB"))
 					{
 						JaltetroDoc copyDoc = null;
-						status = BTJaltetro.CopyJALTETRODoc(ref copyDoc, origDoc, objectId, objectClassId, true, savingMethod);
+						status = BTJaltetro.CopyJALTETRODoc(out copyDoc, origDoc, objectId, objectClassId, true, savingMethod);
 						if (status == Status.LockConflict)
 						{
 							// On a lock conflict the import is neither repointed nor saved, and

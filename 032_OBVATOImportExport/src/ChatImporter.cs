@@ -27,7 +27,7 @@ namespace OBVATO.ImportExport
             if (this.Context.MatterIds != null && this.Context.MatterIds.Length > 0)
             {
                 Criteria = new Criteria();
-                this.Criteria.CastTo<Criteria>().Add(new Criterion(BusinessEntity.Chat, ChatAttributes.MatterId, this.Context.MatterIds, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+                this.Criteria.CastTo<Criteria>().Add(new Criterion(BusinessEntity.Chat, ChatAttributes.MatterId, this.Context.MatterIds, Criterion.Operators.In), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
             }
 
             return base.Initialize();

@@ -28,7 +28,7 @@ namespace OBVATO.ImportExport
                        {
                            ClientBOCollection rv = new ClientBOCollection(x);
                            rv.SortDescriptor.Add(ClientBO.Entity, StandardAttributes.Id, SortOrder.Ascending,
-                               SortNullOptions.FirstOnNull);
+                               SortNullOptions.NullsFirst);
                            return rv;
                        })
         {

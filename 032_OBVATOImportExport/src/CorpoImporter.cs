@@ -18,7 +18,7 @@ namespace OBVATO.ImportExport
             // Sorted by actor id ascending, with null ids placed low, so the import runs in a
             // fixed order.
             var collection = new CorporationInfoCollection(ctx);
-            collection.SortDescriptor.Add(CorporateEntities.Actor, StandardAttributes.Id, OBVATO.Core.DataObjects.SortOrder.Ascending, SortNullOptions.Low);
+            collection.SortDescriptor.Add(CorporateEntities.Actor, StandardAttributes.Id, OBVATO.Core.DataObjects.SortOrder.Ascending, SortNullOptions.NullsFirst);
             return collection;
         })
         { }
@@ -79,7 +79,7 @@ namespace OBVATO.ImportExport
             // The corporation is saved before its children so they can point at a persisted
             // record; Import saves it again at the end.
             var status = corpoInfoTo.Save();
-            if (!status.Success)
+            if (status != Status.Success)
             {
                 this.Log.Error("Unable to import CorpoInfo for {0} - {1}", corpoInfoTo.Actor.DisplayName, status);
                 return status;
@@ -111,7 +111,7 @@ namespace OBVATO.ImportExport
 
         private void TransfertOtherName(CorporationInfo corpoInfoFrom, CorporationInfo corpoInfoTo)
         {
-            corpoInfoFrom.OtherNames.ForEach(otherFrom =>
+            corpoInfoFrom.OtherNames.ToList().ForEach(otherFrom =>
             {
                 var otherTo = new OtherName(this.Context.ContextTo);
                 otherTo.CopyFrom(otherFrom);
@@ -142,7 +142,7 @@ namespace OBVATO.ImportExport
                 MigrationUtils.TransfertClassificationItemLink(shareCategoryTo, shareCategoryFrom.Classifications, this.Context);
 
                 var status = shareCategoryTo.Save();
-                if (!status.Success)
+                if (status != Status.Success)
                 {
                     Log.Error("Unable to import share category {0} for {1}", shareCategoryFrom.Name, corpoInfoFrom.Actor.DisplayName);
                     return false;
@@ -209,7 +209,7 @@ namespace OBVATO.ImportExport
                 this.TransfertCorpoActor(shareholderFrom, shareholderTo, corpoInfoTo);
 
                 var status = shareholderTo.Save();
-                if (!status.Success)
+                if (status != Status.Success)
                 {
                     Log.Error("Unable to import shareholder {0} for {1}", shareholderFrom.Actor.DisplayName, corpoInfoFrom.Actor.DisplayName);
                     return false;
@@ -244,7 +244,7 @@ namespace OBVATO.ImportExport
             }
 
             var status = accountTo.Save();
-            if (!status.Success)
+            if (status != Status.Success)
             {
                 Log.Error("Unable to transfert share accounts {0}", shareAccountFrom.Id);
                 return false;
@@ -325,7 +325,7 @@ namespace OBVATO.ImportExport
                     trxTo.DebitAccountId = this.Context.Mappings.ShareAccountMapping.Get(trxFrom.DebitAccountId);
 
                 var status = trxTo.Save();
-                if (!status.Success)
+                if (status != Status.Success)
                 {
                     Log.Error("Unable to transfert share transaction {0}", trxFrom.Id);
                     return false;
@@ -352,7 +352,7 @@ namespace OBVATO.ImportExport
 
                 trxTo.LinkedTransactionId = this.Context.Mappings.ShareTrxMapping.Get(trxFrom.LinkedTransactionId);
                 var status = trxTo.Save();
-                if (!status.Success)
+                if (status != Status.Success)
                 {
                     Log.Error("Unable to transfert share transaction {0}", trxTo.Id);
                     return false;
@@ -379,7 +379,7 @@ namespace OBVATO.ImportExport
                     certTo.CanceledFromId = this.Context.Mappings.ShareTrxMapping.Get(certFrom.CanceledFromId);
 
                 var status = certTo.Save();
-                if (!status.Success)
+                if (status != Status.Success)
                 {
                     Log.Error("Unable to transfert share certificate {0}", certFrom.Id);
                     return false;
@@ -392,7 +392,7 @@ namespace OBVATO.ImportExport
                     operationTo.Certificate = certTo;
                     operationTo.Quantity = operationFrom.Quantity;
                     status = operationTo.Save();
-                    if (!status.Success)
+                    if (status != Status.Success)
                     {
                         Log.Error("Unable to transfert share certificate operation {0}", operationFrom.Id);
                         return false;

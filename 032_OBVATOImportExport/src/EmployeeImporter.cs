@@ -26,7 +26,7 @@ namespace OBVATO.ImportExport
                        {
                            EmployeeCollection rv = new EmployeeCollection(x);
                            rv.SortDescriptor.Add(Employee.Entity, StandardAttributes.Id, SortOrder.Ascending,
-                               SortNullOptions.FirstOnNull);
+                               SortNullOptions.NullsFirst);
                            return rv;
                        })
         {

@@ -468,7 +468,7 @@ namespace OBVATO.ImportExport
       // Addresses, classifications, contacts, e-mails, phones and properties are fetched in bulk
       // for the whole set so the converters do not load them one actor at a time.
       result.FetchAddresses();
-      result.FetchClassifications(null);
+      result.FetchClassifications();
       result.FetchContacts();
       result.FetchEmails();
       result.FetchPhones();

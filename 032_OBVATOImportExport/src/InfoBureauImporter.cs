@@ -42,7 +42,7 @@ namespace OBVATO.ImportExport
                        {
                            var rv = new InfoBureauCollection(x);
                            rv.SortDescriptor.Add(InfoBureau.Entity, StandardAttributes.Id, SortOrder.Ascending,
-                               SortNullOptions.FirstOnNull);
+                               SortNullOptions.NullsFirst);
                            return rv;
                        })
         {

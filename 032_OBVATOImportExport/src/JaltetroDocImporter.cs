@@ -61,10 +61,10 @@ namespace OBVATO.ImportExport
             {
                 var critMatter = new Criteria();
                 critMatter.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, OBVATO.Classes.ClassIds.GetDerivedClassIds(typeof(Matter), true), Criterion.Operators.In));
-                critMatter.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, Context.MatterIds, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+                critMatter.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, Context.MatterIds, Criterion.Operators.In), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
 
-                Criteria.CastTo<Criteria>().Add(critMatter, Criteria.LogicalOperartors.And);
-                Criteria.CastTo<Criteria>().Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, OBVATO.Classes.ClassIds.GetDerivedClassIds(typeof(Matter), true), Criterion.Operators.NotIn), Criteria.LogicalOperartors.Or);
+                Criteria.CastTo<Criteria>().Add(critMatter, OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
+                Criteria.CastTo<Criteria>().Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, OBVATO.Classes.ClassIds.GetDerivedClassIds(typeof(Matter), true), Criterion.Operators.NotIn), OBVATO.Core.Filter.Criteria.LogicalOperartors.Or);
             }
 
             return base.Initialize();

@@ -38,15 +38,15 @@ namespace OBVATO.ImportExport
             {
                 var critMatter = new Criteria();
                 critMatter.Add(new Criterion(JaltetroEntity.JaltetroFolder, JaltetroFolderAttributes.ObjectClassId, OBVATO.Classes.ClassIds.GetDerivedClassIds(typeof(Matter), true), Criterion.Operators.In));
-                critMatter.Add(new Criterion(JaltetroEntity.JaltetroFolder, JaltetroFolderAttributes.ObjectId, Context.MatterIds, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+                critMatter.Add(new Criterion(JaltetroEntity.JaltetroFolder, JaltetroFolderAttributes.ObjectId, Context.MatterIds, Criterion.Operators.In), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
 
                 var critFolder = new Criteria();
                 critFolder.Add(new Criterion(JaltetroEntity.JaltetroFolder, JaltetroFolderAttributes.ObjectClassId, null, Criterion.Operators.IsNull));
-                critFolder.Add(new Criterion(JaltetroEntity.JaltetroFolder, JaltetroFolderAttributes.ObjectId, null, Criterion.Operators.IsNull), Criteria.LogicalOperartors.And);
+                critFolder.Add(new Criterion(JaltetroEntity.JaltetroFolder, JaltetroFolderAttributes.ObjectId, null, Criterion.Operators.IsNull), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
 
                 Criteria = new Criteria();
-                Criteria.CastTo<Criteria>().Add(critMatter, Criteria.LogicalOperartors.And);
-                Criteria.CastTo<Criteria>().Add(critFolder, Criteria.LogicalOperartors.Or);
+                Criteria.CastTo<Criteria>().Add(critMatter, OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
+                Criteria.CastTo<Criteria>().Add(critFolder, OBVATO.Core.Filter.Criteria.LogicalOperartors.Or);
             }
 
             return base.Initialize();

@@ -33,7 +33,7 @@ namespace OBVATO.ImportExport
             {
                 var critMapping = new Criteria();
                 critMapping.Add(new Criterion(JaltetroEntity.JaltetroMapping, JaltetroMappingAttributes.ObjectClassId, OBVATO.Classes.ClassIds.GetDerivedClassIds(typeof(Matter), true), Criterion.Operators.In));
-                critMapping.Add(new Criterion(JaltetroEntity.JaltetroMapping, JaltetroMappingAttributes.ObjectId, Context.MatterIds, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+                critMapping.Add(new Criterion(JaltetroEntity.JaltetroMapping, JaltetroMappingAttributes.ObjectId, Context.MatterIds, Criterion.Operators.In), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
 
                 Criteria = critMapping;
             }

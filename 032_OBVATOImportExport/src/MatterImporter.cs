@@ -23,8 +23,8 @@ namespace OBVATO.ImportExport
         public MatterImporter(MigrationContext context) : base(context, "matter", 
             x => { 
                 MatterCollection matters = new MatterCollection(x);
-                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.MatterTypeSystemId, SortOrder.Ascending, SortNullOptions.ShowFirst);
-                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.AccountingOfficeRef, SortOrder.Ascending, SortNullOptions.ShowFirst);
+                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.MatterTypeSystemId, SortOrder.Ascending, SortNullOptions.NullsFirst);
+                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.AccountingOfficeRef, SortOrder.Ascending, SortNullOptions.NullsFirst);
                 matters.SortDescriptor.Add(MatterEntity.Instance, StandardAttributes.Id, SortOrder.Ascending);
                 return matters;}
         , null, false)
@@ -65,14 +65,14 @@ namespace OBVATO.ImportExport
             // An empty or null id list means every matter is imported.
             if (Context.MatterIds != null && Context.MatterIds.Length > 0) 
             {
-                criteria.Add(new Criterion(MatterEntity.Instance, StandardAttributes.Id, Context.MatterIds, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+                criteria.Add(new Criterion(MatterEntity.Instance, StandardAttributes.Id, Context.MatterIds, Criterion.Operators.In), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
             }
             // When suppliers are not migrated, supplier matters are excluded at load time.
             if (!Context.MigrateSuppliers)
             {
                 int supplierMatterTypeId = BTClassification.GetClassificationItemBySystemId(SystemClassificationItemIds.SupplierMatter,
                        ClassificationSystemIds.MatterTypes, Context.ContextFrom).Id;
-                criteria.Add(new Criterion(MatterEntity.Instance, MatterAttributes.MatterTypeRef, supplierMatterTypeId, Criterion.Operators.Different), Criteria.LogicalOperartors.And);
+                criteria.Add(new Criterion(MatterEntity.Instance, MatterAttributes.MatterTypeRef, supplierMatterTypeId, Criterion.Operators.Different), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
             }
             // Criteria is left unset when nothing was added, so the base loader applies no filter.
             if (criteria.IsEmpty == false) Criteria = criteria;

@@ -32,7 +32,7 @@ namespace OBVATO.ImportExport
         public Context ContextTo { get; set; }
 
         /// <summary>
-        /// Puts the destination context into edit mode as a side effect; the parameterless
+        /// Puts the destination context into migration mode as a side effect; the parameterless
         /// constructor does not, so callers using it must set the mode themselves.
         /// </summary>
         public MigrationContext(Context from, Context to, uint maxItemsPerIterations = 999, bool keepIdMappings = false, bool continueOnError = false)
@@ -40,7 +40,7 @@ namespace OBVATO.ImportExport
             ContextFrom = from;
             ContextTo = to;
 
-            to.Mode = ContextMode.Edit;
+            to.Mode = ContextMode.Migration;
 
             // set defaults
             ContinueOnError = continueOnError;

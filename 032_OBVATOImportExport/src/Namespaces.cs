@@ -6,3 +6,4 @@ namespace OBVATO.BusinessEntities.Ledger { }
 namespace OBVATO.BusinessEntities.Management { }
 namespace OBVATO.DataContracts.DataObjects { }
 namespace OBVATO.DataContracts.Errors { }
+namespace OBVATO.ImportExport.Interop { }

@@ -10,7 +10,7 @@ namespace OBVATO.ImportExport
                 var collection = new NumberExpressionCollection(x);
                 // Rank ascending with nulls first, then id, so a parent is normally imported
                 // before children that refer to it through the mapping.
-                collection.SortDescriptor.Add(BaseEntity.NumberExpression, NumberExpressionAttributes.Rank, SortOrder.Ascending, SortNullOptions.First);
+                collection.SortDescriptor.Add(BaseEntity.NumberExpression, NumberExpressionAttributes.Rank, SortOrder.Ascending, SortNullOptions.NullsFirst);
                 collection.SortDescriptor.Add(BaseEntity.NumberExpression, StandardAttributes.ID, SortOrder.Ascending);
                 return collection;
             }, null, false)

@@ -27,7 +27,7 @@ namespace OBVATO.ImportExport
                        {
                            var rv = new PeriodicityCollection(x);
                            rv.SortDescriptor.Add(Periodicity.Entity, StandardAttributes.Id, SortOrder.Ascending,
-                               SortNullOptions.FirstOnNull);
+                               SortNullOptions.NullsFirst);
                            return rv;
                        }, null, true)
         {

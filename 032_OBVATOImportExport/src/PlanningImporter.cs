@@ -26,7 +26,7 @@ namespace OBVATO.ImportExport
                        {
                            var rv = new PlanningCollection(x);
                            rv.SortDescriptor.Add(Planning.Entity, StandardAttributes.Id, SortOrder.Ascending,
-                               SortNullOptions.FirstOnNull);
+                               SortNullOptions.NullsFirst);
                            return rv;
                        }, null, true)
         {

@@ -28,7 +28,7 @@ namespace OBVATO.ImportExport
                         Criteria = new Criteria();
                         // Selects roles whose type is 0 or null.
                         Criteria.CastTo<Criteria>().Add(CoreLoginEntity.Role, RoleAttributes.Type, 0, Criterion.Operators.EqualTo)
-                                .Add(CoreLoginEntity.Role, RoleAttributes.Type, null, Criterion.Operators.Is, logicalOperator: Criteria.LogicalOperartors.Or);
+                                .Add(CoreLoginEntity.Role, RoleAttributes.Type, null, Criterion.Operators.Is, logicalOperator: OBVATO.Core.Filter.Criteria.LogicalOperartors.Or);
 
                         return base.Initialize();
                 }

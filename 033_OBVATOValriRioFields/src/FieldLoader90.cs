@@ -98,7 +98,7 @@ namespace OBVATO.ValriRio.Fields
 
                         CorporationInfo corpo = new CorporationInfo(0, Context);
 
-                        if(corpo.Load(new Criterion(CorporateEntities.Corporation, CorporationInfoAttributes.ActorId, actorId)) == Status.OK)
+                        if(corpo.Load(new Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ActorId, actorId)) == Status.OK)
                         {
                             // The CorpoRef setter clears the corporate groups so that they reload
                             // for this corporation.
@@ -142,9 +142,9 @@ namespace OBVATO.ValriRio.Fields
                 if(m_FieldCulture == null)
                 {
                     if(IsFrench)
-                        m_FieldCulture = Context.CreateCulture("fr");
+                        m_FieldCulture = ContextCultureInfoHelper.CreateCulture(Context, "fr");
                     else
-                        m_FieldCulture = Context.CreateCulture("en");
+                        m_FieldCulture = ContextCultureInfoHelper.CreateCulture(Context, "en");
                     
                     // The application's date format for the language becomes the short pattern,
                     // and "-" becomes the date separator.
@@ -259,7 +259,7 @@ namespace OBVATO.ValriRio.Fields
 
                     }
                     else
-                        m_BureauActorRef = new MoralActor(Context, ActorType.Client);
+                        m_BureauActorRef = new MoralActor(Context, ActorType.Moral);
                 }
 
                 return m_BureauActorRef;
@@ -986,16 +986,16 @@ namespace OBVATO.ValriRio.Fields
 
         public void EnumerateBlocField()
         {
-            var cb = ContentBaseCollection.GetContentOfTypes(Context, ContentType.Header, ContentType.Final, ContentType.Footer);
+            var cb = ContentBaseCollection.GetContentOfTypes(Context, ContentType.Doc, ContentType.Text, ContentType.Group);
             foreach(ContentBase item in cb)
             {
                 JDField field = null;
 
                 switch(item.ElemType)
                 {
-                    case ContentType.Header:
-                    case ContentType.Final:
-                    case ContentType.Footer:
+                    case ContentType.Doc:
+                    case ContentType.Text:
+                    case ContentType.Group:
                         field = new JDField();
                         field.Code = item.FieldCode;
                         field.Description = item.Description;
@@ -1288,9 +1288,9 @@ namespace OBVATO.ValriRio.Fields
         private void LoadValueOFF()
         {
             Actor bureau = BureauActorRef;
-            // Only an office actor of client type is formatted as a person by the office
+            // Only an office actor of physical type is formatted as a person by the office
             // formatters below.
-            bool isPersonnne_OFF = bureau != null && bureau.Type == ActorType.Client;
+            bool isPersonnne_OFF = bureau != null && bureau.Type == ActorType.Physical;
             LoadValueActor(bureau, "OFF_");
 
             InfoBureau infoBureauRef = null;
@@ -1313,7 +1313,7 @@ namespace OBVATO.ValriRio.Fields
                     if(!string.IsNullOrEmpty(meta.JudicialDistrictCode))
                     {
                         JudicialDistrictCollection col = new JudicialDistrictCollection(Context);
-                        if(col.Load(new Criterion(MatterEntity.JudicialDistrict, JudicialDistrictAttributes.Code, meta.JudicialDistrictCode, Criterion.Operators.ILike)) == Status.OK)
+                        if(col.Load(new Criterion(MatterEntity.JudicialDistrict, JudicialDistrictAttributes.JudicialDistrictCode, meta.JudicialDistrictCode, Criterion.Operators.EqualIgnoreCase)) == Status.OK)
                         {
                             string sLang = IsFrench ? "fr" : "en";
                             var jd = col.First();
@@ -1397,7 +1397,7 @@ namespace OBVATO.ValriRio.Fields
                 ClientBO client = BTActor.GetClientBO(interv.Actor);
                 if(client != null)
                 {
-                    bool isPersonnne_CLI = interv.Actor.Type == ActorType.Client;
+                    bool isPersonnne_CLI = interv.Actor.Type == ActorType.Physical;
                     SetValue("CLI_Number", client.Number);
                     SetObjectValue("CLI_CorrespondingAddressRef", new AddressFormatter(client.CorrespondingAddressRef, isPersonnne_CLI));
                     SetObjectValue("CLI_EmailsRef", new EmailFormatter(client.EmailIds != null ? interv.Actor.Emails.Where(x => client.EmailIds.Contains(x.Id)) : null,isPersonnne_CLI));
@@ -1416,7 +1416,7 @@ namespace OBVATO.ValriRio.Fields
         {
             if(client != null)
             {
-                bool isPersonnne_CLI = client.Actor.Type == ActorType.Client;
+                bool isPersonnne_CLI = client.Actor.Type == ActorType.Physical;
                 LoadValueActor(client.Actor, "CLI_");
                 SetValue("CLI_Number", client.Number);
                 SetObjectValue("CLI_CorrespondingAddressRef", new AddressFormatter(client.CorrespondingAddressRef, isPersonnne_CLI));
@@ -1520,7 +1520,7 @@ namespace OBVATO.ValriRio.Fields
 
                     CourthouseCollection ch = new CourthouseCollection(Context);
                     // The first courthouse of the district supplies the registry name and address.
-                    ch.Load(new Criterion(MatterEntity.Courthouse, CourthouseAttributes.JudicialDistrictId, districtRef.Id, Criterion.Operators.Equal));
+                    ch.Load(new Criterion(MatterEntity.Courthouse, CourthouseAttributes.DistrictId, districtRef.Id, Criterion.Operators.Equal));
                     var c = ch.FirstOrDefault();
                     if(c != null)
                     {
@@ -2469,7 +2469,7 @@ namespace OBVATO.ValriRio.Fields
                         }
 
                         ShareCertificateCollection scc = new ShareCertificateCollection(Context);
-                        Criterion crit = new Criterion(CorporateEntities.ShareCertificate, ShareCertificateAttributes.IssuedFromTransactionId, trans.Id);
+                        Criterion crit = new Criterion(CorporateEntities.ShareCertificate, ShareCertificateAttributes.IssuedFromId, trans.Id);
                         scc.Load(crit);
 
                         // Certificates issued from this transaction are listed by id, and those
@@ -2574,7 +2574,7 @@ namespace OBVATO.ValriRio.Fields
                             SetValue("SHL_TransfertNum", trf.Transaction.TransfertNumber);
                         }
 
-                        var bal = trans.CertificateIssued.CertificateOperationsFromCertificate.FirstOrDefault(x => x.Transaction.Operation == ShareOperations.InitialBalance);
+                        var bal = trans.CertificateIssued.CertificateOperationsFromCertificate.FirstOrDefault(x => x.Transaction.Operation == ShareOperations.BalanceInitialization);
                         if(bal != null && bal.Transaction != null && bal.Transaction.CertificateIssued != null)
                             SetValue("SHL_TransfertBalance", bal.Transaction.CertificateIssued.Number);
 
@@ -3134,7 +3134,7 @@ namespace OBVATO.ValriRio.Fields
                         //Add Employee
                         EmployeeCollection empCol = new EmployeeCollection(Context);
                         // Matter actors that are also employees are added a second time as
-                        // "Related" choices.
+                        // "Employee" choices.
                         Criterion crit = new Criterion(BusinessEntity.Employee, EmployeeAttributes.ActorId, res.Select(x => x.ActorId).ToArray(), Criterion.Operators.In);
                         empCol.Load(crit);
 
@@ -3144,8 +3144,8 @@ namespace OBVATO.ValriRio.Fields
                             {
                                 AnswerRefId = string.Format("[{0}:{1}:{2}]", fldPrefixRef, emp.Actor.ClassId, emp.ActorId),
                                 Value = emp.Actor.DisplayName,
-                                Description = MatterActorRelationType.Related.GetEnumDescription(),
-                                Filters = new string[] { MatterActorRelationType.Related.GetEnumDescription() }
+                                Description = MatterActorRelationType.Employee.GetEnumDescription(),
+                                Filters = new string[] { MatterActorRelationType.Employee.GetEnumDescription() }
                             };
 
                             options.Add(choice);

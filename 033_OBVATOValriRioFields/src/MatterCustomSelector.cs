@@ -46,7 +46,6 @@ namespace OBVATO.ValriRio.Fields
                             }
                             break;
                         case CustomMatterMetaDataType.Date:
-                        case CustomMatterMetaDataType.SignatureDate:
                             if (xMetaValue?.DateValue != null)
                             {
                                 DateTime xDate = (DateTime)xMetaValue.DateValue;
@@ -54,7 +53,6 @@ namespace OBVATO.ValriRio.Fields
                             }
                             break;
                         case CustomMatterMetaDataType.Decimal:
-                        case CustomMatterMetaDataType.PositiveDecimal:
                             // A missing decimal is printed as zero, not left empty, unlike
                             // booleans and dates.
                             decimal xDecimal = xMetaValue?.DecimalValue ?? 0;
@@ -63,8 +61,8 @@ namespace OBVATO.ValriRio.Fields
                         case CustomMatterMetaDataType.Integer:
                             xResult = GetValueInteger(info, xMetaValue);
                             break;
-                        case CustomMatterMetaDataType.Phone:
-                        case CustomMatterMetaDataType.Email:
+                        case CustomMatterMetaDataType.Text:
+                        case CustomMatterMetaDataType.Hyperlink:
                             xResult = xMetaValue != null ? xMetaValue.StringValue : "";
                             break;
                         case CustomMatterMetaDataType.Classification:
@@ -80,7 +78,7 @@ namespace OBVATO.ValriRio.Fields
                                 }
                             }
                             break;
-                        case CustomMatterMetaDataType.MatterNumber:
+                        case CustomMatterMetaDataType.MatterLink:
                             // The matter id is read back from the formatted integer text, so it
                             // depends on that text parsing as a plain integer; a missing value
                             // becomes id 0.

@@ -49,7 +49,7 @@ namespace OBVATO.ValriRio.Pdf
 
                         // Page n (from 1) is a right-hand page when n is odd.
                         int next = output.PageCount + 1;
-                        if ((part.Side == PdfMergeSide.Right && next % 2 == 0) || (part.Side == PdfMergeSide.Left && next % 2 == 1))
+                        if (((part.Side == PdfMergeSide.Right || part.Side == PdfMergeSide.FirstPage) && next % 2 == 0) || (part.Side == PdfMergeSide.Left && next % 2 == 1))
                         {
                             PdfPage blank = output.AddPage();
                             blank.Width = input.Pages[0].Width;

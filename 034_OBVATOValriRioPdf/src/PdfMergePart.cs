@@ -10,7 +10,9 @@ namespace OBVATO.ValriRio.Pdf
         /// <summary>A right-hand (odd) page: a blank page is put before it when needed.</summary>
         Right = 1,
         /// <summary>A left-hand (even) page.</summary>
-        Left = 2
+        Left = 2,
+        /// <summary>The cover, put first by its caller: it starts on a right-hand page like Right.</summary>
+        FirstPage = 3
     }
 
     /// <summary>

@@ -256,7 +256,7 @@ namespace OBVATO.ValriRio.Pdf
                         // The text after the first space is fused first and then passed to
                         // AccordTo together with the fused agreement field. With no space, the
                         // block is left in place.
-                        AccordTo.AccordText(fusionedText, FusionText("{" + subTxt + "}"), ref fusionedText);
+                        AccordTo.AccordText(fusionedText, FusionText("{" + subTxt + "}"), out fusionedText);
                         txt = txt.ReplaceFirst(txt.Substring(index, endIndex - index + 1), fusionedText);
                     }
                 }
@@ -400,7 +400,7 @@ namespace OBVATO.ValriRio.Pdf
                         string originalTxt = subTxt.Substring(j + 1);
                         subTxt = subTxt.Substring(0, j).Substring(7).Replace("-si-", " \\si ").Replace("-sr-", " \\sr ");
                         string fusionedText = FusionText(originalTxt);
-                        AccordTo.AccordText(fusionedText, FusionText("{" + subTxt + "}"), ref fusionedText);
+                        AccordTo.AccordText(fusionedText, FusionText("{" + subTxt + "}"), out fusionedText);
                         string searchTxt = allText.Substring(index, endIndex - index + 1);
                         allText =  allText.ReplaceFirst(searchTxt, fusionedText);
                         FlowDocumentHelper.ReplaceText(cloneFlowDoc, searchTxt, fusionedText);

@@ -173,7 +173,7 @@ namespace OBVATO.ValriRio.Pdf
             // check is case-sensitive.
             if(!body.StartsWith("<html"))
             {
-                body = XamlToHtmlConverter.ConvertXamlToHtml(body);
+                body = OBVATO.Core.UI.XamlToHtmlConverter.ConvertXamlToHtml(body);
             }
 
             var bodyBegin = body.IndexOf("<Body", StringComparison.OrdinalIgnoreCase);

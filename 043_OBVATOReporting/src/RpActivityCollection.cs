@@ -45,7 +45,7 @@ namespace OBVATO.Reporting
             coll.AssignActivityDefinitions(defs);
             var assignees = coll.LoadAssignees();
             coll.AssignAssignees(assignees);
-            var notes = coll.LoadNotes();
+            var notes = coll.LoadNotes(null);
             coll.AssignNotes(notes);
 
             foreach (var a in coll)
@@ -138,8 +138,8 @@ namespace OBVATO.Reporting
                     {
                         // The same address is formatted twice, once on a single line and once over
                         // several lines, for different report layouts.
-                        r.LocationAddress = BusinessTools.BTRpData.FormatAddress(address, concatLine: true);
-                        r.LocationAddressMulti = BusinessTools.BTRpData.FormatAddress(address, concatLine: false);
+                        r.LocationAddress = BusinessTools.BTRpData.FormatAddress(address, oneLine: true);
+                        r.LocationAddressMulti = BusinessTools.BTRpData.FormatAddress(address, oneLine: false);
 
                         if (address.Actor != null)
                         {
@@ -274,8 +274,8 @@ namespace OBVATO.Reporting
 
                     if (address != null)
                     {
-                        r.LocationAddress = BusinessTools.BTRpData.FormatAddress(address, concatLine: true);
-                        r.LocationAddressMulti = BusinessTools.BTRpData.FormatAddress(address, concatLine: false);
+                        r.LocationAddress = BusinessTools.BTRpData.FormatAddress(address, oneLine: true);
+                        r.LocationAddressMulti = BusinessTools.BTRpData.FormatAddress(address, oneLine: false);
 
                         if (address.Actor != null)
                         {

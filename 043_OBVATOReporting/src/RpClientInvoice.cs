@@ -378,7 +378,7 @@ namespace OBVATO.Reporting
 
             if (officeAddress != null)
             {
-                OfficeAdd1Line = officeAddress.FormatAddress(true);
+                OfficeAdd1Line = BTRpData.FormatAddress(officeAddress, true);
             }
 
             Description = invoice.Description;
@@ -426,7 +426,7 @@ namespace OBVATO.Reporting
                 Address intAddress = clientIntervenor.GetIntervenorBillingAddress();
                 if (intAddress != null)
                 {
-                    InvoicedToFirstAddress = intAddress.FormatAddress(false);
+                    InvoicedToFirstAddress = BTRpData.FormatAddress(intAddress, false);
                 }
                 Email email = clientIntervenor.GetIntervenorBillingEmail();
                 if (email != null)
@@ -516,7 +516,7 @@ namespace OBVATO.Reporting
                     // The percent is filled only when the rate in force on the invoice date is a
                     // percentage. Otherwise it keeps its default.
                     var rate = td.GetTax(context).Rates.Get(InvoiceDate);
-                    if (rate != null && rate.Type == (int)TaxRateTypeConverter.Enum.Percent) taxLine.Percent = rate.Value;
+                    if (rate != null && rate.Type == TaxRateType.Variable) taxLine.Percent = rate.Value;
                     taxLine.CalculatedTax = td.ComputedTax;
 
                     // Only an adjustment posting on the tax's received account counts. A credit is

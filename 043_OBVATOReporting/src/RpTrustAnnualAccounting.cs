@@ -49,10 +49,10 @@ namespace OBVATO.Reporting
 
             // Section Record of transactions entered in the books
 
-            this.BookInitialBalance = glaccount.GetBalance(new DateRange(Entitled: null, End: this.StartDate.AddDays(-1)));
+            this.BookInitialBalance = glaccount.GetBalance(new DateRange(start: null, end: this.StartDate.AddDays(-1)));
             this.BookPeriodCredit = 0;
             this.BookPeriodDebit = 0;
-            this.BookFinalBalance = glaccount.GetBalance(new DateRange(Entitled: null, End: this.EndDate));
+            this.BookFinalBalance = glaccount.GetBalance(new DateRange(start: null, end: this.EndDate));
 
             this.CirculatingCredit = 0;
             this.CirculatingDebit = 0;
@@ -64,7 +64,7 @@ namespace OBVATO.Reporting
 
             // Every posting up to the end date is loaded, not just those in the period, so that
             // items from earlier years that never cleared the bank still count as outstanding.
-            GLPostingCollection postings = BTGL.GetAcountPostingForDates(new DateRange(Entitled: null, End: this.EndDate), glaccount.Id, conciliation.Context);
+            GLPostingCollection postings = BTGL.GetAcountPostingForDates(new DateRange(start: null, end: this.EndDate), glaccount.Id, conciliation.Context);
             if (postings.Any())
             {
                 GLConciliationCollection conciliations = new GLConciliationCollection(conciliation.Context);
@@ -244,7 +244,7 @@ namespace OBVATO.Reporting
             {
                 DateTime str = new DateTime(current.Year, current.Month, 1);
                 if (str < start)  str = start; 
-                DateRange currentdt = new DateRange(Entitled: str, End: current);
+                DateRange currentdt = new DateRange(start: str, end: current);
                 RpTrustMonthly trustMonthly = new RpTrustMonthly();
                 trustMonthly.FirstDay = currentdt.Start.GetValueOrDefault();
                 trustMonthly.Month = currentdt.End.Value.ToString("MM-yyyy");
@@ -260,13 +260,13 @@ namespace OBVATO.Reporting
             {
                 // Both range ends are inclusive; slices don't overlap, so each posting lands in at
                 // most one month.
-                var row = montlyPeriods.FirstOrDefault(x => x.Item1.Include(posting.TransDate, include0: true, include1: true));
+                var row = montlyPeriods.FirstOrDefault(x => x.Item1.Include(posting.TransDate, endInclusive: true, startInclusive: true));
                 if (row != null) row.Item2.Credit += posting.Credit;
             }
 
             foreach (var posting in this.PeriodDebitRows)
             {
-                var row = montlyPeriods.FirstOrDefault(x => x.Item1.Include(posting.TransDate, include0: true, include1: true));
+                var row = montlyPeriods.FirstOrDefault(x => x.Item1.Include(posting.TransDate, endInclusive: true, startInclusive: true));
                 if (row != null) row.Item2.Debit += posting.Debit;
             }
 

@@ -505,7 +505,7 @@ namespace OBVATO.Reporting
                 Category = data.Category.GetEnumDescription();
                 // SubCategory stays null for None, so the report prints nothing rather than a
                 // "None" description.
-                if (data.SubCategory != OBVATO.Core.Structs.GLAccountSubCategory.None) SubCategory = data.SubCategory.GetEnumDescription();
+                if (data.SubCategory != GLAccountSubCategory.NotDefined) SubCategory = data.SubCategory.GetEnumDescription();
                 IsInactive = data.IsInactive;
                 // A single signed balance is split into two columns, and only one side is
                 // non-zero. For example, -250 gives Debit 0 and Credit 250. Whether zero counts as

@@ -46,7 +46,7 @@ namespace OBVATO.Reporting.UI
 		/// Modeless preview; returns the view while rendering is still in progress, or null when
 		/// the designer or a spreadsheet was opened instead.
 		/// </summary>
-		public static JCReportingView Show(IReportBuilder builder, DrillDownHandler handler)
+		public static JCReportingView Show(IReportBuilder builder, DrillDownHandler handler = null)
 		{
 			var mrtFileName = builder.TemplateFileName;
 			// A missing or empty template path falls back to the builder's "unavailable" template.

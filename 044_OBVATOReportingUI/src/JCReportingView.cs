@@ -146,7 +146,7 @@ namespace OBVATO.Reporting.UI
 
                 ReportBuilder.CreateReportVariables();
                 Report.Pages.Clear();
-                var t_CurrentViewerControl = Report.ViewerControl;
+                var t_CurrentViewerControl = Report.ViewerControl as StiWpfViewerControl;
                 // Loading a new compiled report replaces the StiReport instance, so the existing
                 // viewer control is captured first and then rewired both ways (report to viewer,
                 // viewer to report); otherwise the viewer would keep showing the old report.
@@ -162,7 +162,7 @@ namespace OBVATO.Reporting.UI
                 // report language; the previous UI culture is restored on dispose.
                 using (new OverrideCurrentUICulture(ContextCultureInfoHelper.CreateCulture(Singleton<Contexts>.Instance.CurrentContext, ReportBuilder.LanguageCode)))
                 {
-                    ReportBuilder.AssignReportData(Report, reload: reload);
+                    ReportBuilder.AssignReportData(Report, forced: reload);
                     // important: at this stage, report variables, parameters and data are assigned
                     ReportBuilder.InitCompiledReport(Report);
                     // Rendering comes last because it depends on the data and variables set by the

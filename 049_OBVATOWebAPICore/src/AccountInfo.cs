@@ -68,7 +68,7 @@ namespace OBVATO.WebAPI.Core
                                   .Check();
 
             // Any actor type other than PhysicalActor is read as an organisation.
-            this.IsMoralActor = userLogin.Actor.Type != ActorType.PhysicalActor;
+            this.IsMoralActor = userLogin.Actor.Type != ActorType.Physical;
 
             if(this.IsMoralActor)
                 this.FirstName = userLogin.Actor.CastTo<MoralActor>().Name;
@@ -102,7 +102,7 @@ namespace OBVATO.WebAPI.Core
             Actor actor = null;
             if (IsMoralActor)
             {
-                MoralActor moralActor = new MoralActor(context, ActorType.MoralActor);
+                MoralActor moralActor = new MoralActor(context, ActorType.Moral);
                 moralActor.Name = this.FirstName;
                 actor = moralActor;
             }

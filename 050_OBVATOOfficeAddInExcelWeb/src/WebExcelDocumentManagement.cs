@@ -513,7 +513,7 @@ namespace OBVATO.Office.AddIn.Excel.Web
                                                 // carrying the comment. The PDF upload above may
                                                 // instead create a new document.
                                                 uresult = ATJaltetro.UploadJaltetroDoc(wc.Api, gv.Name, gv.ObjectClassId, gv.ObjectId,
-                                                                                         fs, gv.FolderName, JaltetroDocSavingMethod.CreateNewVersion, comment: comment);
+                                                                                         fs, gv.FolderName, JaltetroDocSavingMethod.CreateNewVersion, comments: comment);
                                             }
                                             workbook.Saved = true;
                                         }

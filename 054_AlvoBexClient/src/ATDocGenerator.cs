@@ -16,7 +16,7 @@ namespace AlvoBex.Client
     /// endpoints. Every call first checks api.IsConnected() and returns a default (null, false,
     /// empty string or empty list) when disconnected.
     /// </summary>
-    public class ATDocGenerator
+    public static class ATDocGenerator
     {
         #region URLs
 
@@ -155,7 +155,7 @@ namespace AlvoBex.Client
         /// <summary>
         /// API Post
         /// </summary>
-        public static ContentBaseViewModel GetTemplate(AlvoBexClient api, int templateId)
+        public static ContentBaseViewModel GetTemplate(this AlvoBexClient api, int templateId)
         {
             ContentBaseViewModel aResponse = null;
 
@@ -331,7 +331,7 @@ namespace AlvoBex.Client
 
             // Only PAPER contents are listed. The false flag is passed straight to ATList.GetList.
             // A null result yields an empty list, not null.
-            var aContents = ATList.GetList<IndexedDocContentViewModel>(api, c_IndexedDocContentListURL, new DocContentListForm { ContentTypeId = (int)ContentType.PAPER }, false);
+            var aContents = ATList.GetList<IndexedDocContentViewModel>(api, c_IndexedDocContentListURL, new DocContentListForm { ContentTypeId = (int)ContentType.Paper }, false);
 
             if (aContents != null)
             {
@@ -353,19 +353,19 @@ namespace AlvoBex.Client
             {
                 switch (aBloc.ElemType)
                 {
-                    case ContentType.CHAIN:
+                    case ContentType.Chain:
                         aResult.AddRange(ParseBlocFiles(((ContentChainViewModel)aBloc).Parts));
                         break;
-                    case ContentType.DOCX_FILE:
+                    case ContentType.Doc:
                         aResult.Add(((ContentDocViewModel)aBloc).Path);
                         break;
-                    case ContentType.GROUP:
+                    case ContentType.Group:
                         aResult.AddRange(ParseBlocFiles(((ContentGroupViewModel)aBloc).Parts));
                         break;
-                    case ContentType.PAPER:
+                    case ContentType.Paper:
                         aResult.Add(((ContentPaperViewModel)aBloc).Path);
                         break;
-                    case ContentType.TEMPLATE:
+                    case ContentType.Template:
                         aResult.Add(((ContentTemplateViewModel)aBloc).Path);
                         break;
                 }
@@ -383,19 +383,19 @@ namespace AlvoBex.Client
 
             switch (bloc.ElemType)
             {
-                case ContentType.CHAIN:
+                case ContentType.Chain:
                     aResult.AddRange(ParseBlocFiles(((ContentChainViewModel)bloc).Parts));
                     break;
-                case ContentType.DOCX_FILE:
+                case ContentType.Doc:
                     aResult.Add(((ContentDocViewModel)bloc).Path);
                     break;
-                case ContentType.GROUP:
+                case ContentType.Group:
                     aResult.AddRange(ParseBlocFiles(((ContentGroupViewModel)bloc).Parts));
                     break;
-                case ContentType.PAPER:
+                case ContentType.Paper:
                     aResult.Add(((ContentPaperViewModel)bloc).Path);
                     break;
-                case ContentType.TEMPLATE:
+                case ContentType.Template:
                     aResult.Add(((ContentTemplateViewModel)bloc).Path);
                     break;
             }

@@ -13,7 +13,7 @@ namespace AlvoBex.Client
     /// API access for Excel templates: settings, file download and upload, and deletion. One URL
     /// pattern serves get, save and delete, told apart by the HTTP verb.
     /// </summary>
-    public class ATExcelTemplate
+    public static class ATExcelTemplate
     {
         #region URLs constants
 
@@ -144,7 +144,7 @@ namespace AlvoBex.Client
         /// <param name="api"></param>
         /// <param name="templateId"></param>
         /// <param name="fileStream"></param>
-        public static bool SaveExcelTemplateFile(AlvoBexClient api, int templateId, Stream fileStream)
+        public static bool SaveExcelTemplateFile(this AlvoBexClient api, int templateId, Stream fileStream)
         {
             bool result = false;
             if (api.IsConnected())

@@ -12,7 +12,7 @@ namespace AlvoBex.Client
     /// Static helpers for the document endpoints. Each call checks the connection first, logs any
     /// exception, and returns null or false instead of throwing.
     /// </summary>
-    public class ATJaltetro
+    public static class ATJaltetro
     {
         public const string c_JaltetroDocListURL = "api/documents/indexed";
         public const string c_JaltetroDocFiltersURL = "api/documents/indexed/filters";
@@ -49,7 +49,7 @@ namespace AlvoBex.Client
         /// Returns null when not connected or when the request or deserialization throws; the
         /// exception is logged.
         /// </summary>
-        public static JaltetroDocViewModel GetJaltetroDoc(AlvoBexClient api, int docId)
+        public static JaltetroDocViewModel GetJaltetroDoc(this AlvoBexClient api, int docId)
         {
             JaltetroDocViewModel doc = null;
             if (api.IsConnected())
@@ -73,7 +73,7 @@ namespace AlvoBex.Client
         /// Posts the whole form to the address built from form.Id. Returns the server's view of the
         /// document, or null on no connection or failure.
         /// </summary>
-        public static JaltetroDocViewModel UpdateJaltetroDoc(AlvoBexClient api, JaltetroDocForm form)
+        public static JaltetroDocViewModel UpdateJaltetroDoc(this AlvoBexClient api, JaltetroDocForm form)
         {
             JaltetroDocViewModel doc = null;
             if (api.IsConnected())
@@ -101,7 +101,7 @@ namespace AlvoBex.Client
         /// <param name="objectId">Object Id the file must be link to</param>
         /// <param name="fileStream">Content of the file to upload</param>
         /// <param name="savingMethod">How should the uploaded file be saved (new step or new version)</param>
-        public static UploadResultViewModel UploadJaltetroDoc(AlvoBexClient api, string fileName, int objectClassId, int objectId, Stream fileStream,
+        public static UploadResultViewModel UploadJaltetroDoc(this AlvoBexClient api, string fileName, int objectClassId, int objectId, Stream fileStream,
             string folder, JaltetroDocSavingMethod savingMethod = default(JaltetroDocSavingMethod), string jaltetroImportPath = null,
             DateTime? fileDate = default, string fakeFileName = null,
             bool doNotCheckObjectId = false, string comments = null)
@@ -116,7 +116,7 @@ namespace AlvoBex.Client
         /// This overload sends content for a document identified by id and key, using the same 8
         /// MiB chunk size.
         /// </summary>
-        public static UploadResultViewModel UploadJaltetroDoc(AlvoBexClient api, string jaltetroDocId, string jaltetroKey,
+        public static UploadResultViewModel UploadJaltetroDoc(this AlvoBexClient api, string jaltetroDocId, string jaltetroKey,
             Stream fileStream)
         {
             var uploader = new DocumentUploader(1024 * 1024 * 8);
@@ -127,7 +127,7 @@ namespace AlvoBex.Client
         /// The result is File.Exists on the destination, so a file already at that path also yields
         /// true.
         /// </summary>
-        public static bool DownloadJaltetroDoc(AlvoBexClient api, int jaltetroDocId, string destinationPath)
+        public static bool DownloadJaltetroDoc(this AlvoBexClient api, int jaltetroDocId, string destinationPath)
         {
             if (api.IsConnected())
             {

@@ -3,3 +3,4 @@
 namespace JC { }
 namespace AlvoBex.Business { }
 namespace AlvoBex.Utilities { }
+namespace AlvoBex.Client.Security { }

@@ -63,16 +63,16 @@ namespace OBVATO.Business.UI.ValriRio
             // Selon le type et le pluriel on retourne la valeur du texte
             if (type.HasValue)
             {
-                // Each case picks the singular or plural label from m_Plural; BaseHTML and Group
+                // Each case picks the singular or plural label from m_Plural; Text and Group
                 // return the same label in both forms.
                 switch (type.Value)
                 {
-                    case ContentType.Document:
+                    case ContentType.Doc:
                         if (!m_Plural)
                             return JDUIStrings.TxtContentDoc;
                         else
                             return JDUIStrings.TxtContentDocPlur;
-                    case ContentType.BaseHTML:
+                    case ContentType.Text:
                         if (!m_Plural)
                             return JDUIStrings.TxtContentText;
                         else
@@ -92,12 +92,12 @@ namespace OBVATO.Business.UI.ValriRio
                             return JDUIStrings.TxtContentTemplate;
                         else
                             return JDUIStrings.TxtContentTemplatePlur;
-                    case ContentType.Chaine:
+                    case ContentType.Chain:
                         if (!m_Plural)
                             return JDUIStrings.TxtContentChain;
                         else
                             return JDUIStrings.TxtContentChainPlur;
-                    case ContentType.Message:
+                    case ContentType.Email:
                         if (!m_Plural)
                             return JDUIStrings.TxtContentEmail;
                         else

@@ -11,10 +11,8 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataObjects.Delegations;
 using OBVATO.Core.Security;
 using OBVATO.Core.TransactionControl;
-using OBVATO.Exceptions;
 using OBVATO.Core.BusinessTools.ActorTrees;
 using OBVATO.Core.BusinessTools.ActiveDirectory;
-using OBVATO.Core.Configuration;
 using OBVATO.Core.DataObjects.Properties;
 using OBVATO.Core.DataObjects.Users;
 using OBVATO.Core.UI.SpecificForms.AD;
@@ -28,7 +26,6 @@ using OBVATO.Core.UI.Counsel;
 using OBVATO.Core.BusinessProcess;
 using OBVATO.Core.BusinessProcess.Missions;
 using OBVATO.Core.UI.RegistreNotaire;
-using OBVATO.AbstractObjects.Reports;
 
 namespace OBVATO.Business.UI.ValriRio
 {

@@ -183,7 +183,7 @@ namespace OBVATO.Business.UI.ValriRio
             menu.TileControl = new JDocBlocksTileControl();
             menu.DoCommand = new RelayCommand((rc) =>
             {
-                var blocs = ContentBaseCollection.GetContentOfTypes(Context, ContentType.SimpleText, ContentType.Paragraph);
+                var blocs = ContentBaseCollection.GetContentOfTypes(Context, ContentType.Doc, ContentType.Text);
 
                 var document = Document;
                 

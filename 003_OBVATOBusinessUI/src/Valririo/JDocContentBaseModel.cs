@@ -282,7 +282,7 @@ namespace OBVATO.Business.UI.ValriRio
                             DocGeneratorEntity.ContentBase,
                             StandardAttributes.Id,
                             SortOrder.Ascending,
-                            SortNullOptions.NoSort));
+                            SortNullOptions.Default));
                         contents.Load(criteria, 0, 1);
                         if (contents.Any())
                         {
@@ -486,7 +486,7 @@ namespace OBVATO.Business.UI.ValriRio
             {
                 if (m_ContentPartsModel == null)
                 {
-                    m_ContentPartsModel = new JDocContentPartsCollectionModel(JDUIStrings.CtrlContentTemplatesList, Data.Parts, Data.Id, ContentType.BuildingBlock);
+                    m_ContentPartsModel = new JDocContentPartsCollectionModel(JDUIStrings.CtrlContentTemplatesList, Data.Parts, Data.Id, ContentType.Template);
                 }
                 return m_ContentPartsModel;
             }

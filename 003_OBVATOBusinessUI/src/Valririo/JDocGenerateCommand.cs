@@ -11,11 +11,13 @@ using OBVATO.Utilities;
 using OBVATO.Core.DocGenerator.LibraryUI;
 using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Utilities.Extensions;
+using OBVATO.Utilities.Helpers;
 using OBVATO.Core.DocGenerator;
 using OBVATO.Core.Filter;
 using OBVATO.Classes;
 using OBVATO.ValriRio;
 using OBVATO.Core.BusinessTools;
+using OBVATO.Core.Types;
 
 using OBVATO.ValriRio.Word;
 using OBVATO.ValriRio.Fields;
@@ -32,7 +34,7 @@ namespace OBVATO.Business.UI.ValriRio
         {
             ValriRioWordHelper.CheckDocGeneratorContext(context);
             JCUndetermintateWizardModel wizardUI;
-            var model = new JDocContentCollectionModel(new ObservableItemCollection<ContentBase>(ContentBaseCollection.GetContentOfTypes(context, new ContentType[] { ContentType.Doc, ContentType.Chain, }))) { ModelUniqueTag = "ValriRioUse" };
+            var model = new JDocContentCollectionModel(new ObservableItemCollection<ContentBase>(ContentBaseCollection.GetContentOfTypes(context, new ContentType[] { ContentType.Template, ContentType.Chain, }))) { ModelUniqueTag = "ValriRioUse" };
             var selection = model.Find(null, new JCEmptyWindow() { Title = JDUIStrings.SelectProdContentTitle, JCIconPath = JDocWindowIcon });
             if (selection != null)
             {
@@ -71,7 +73,7 @@ namespace OBVATO.Business.UI.ValriRio
 
             JCUndetermintateWizardModel wizardUI;
             // Mail merge offers only single document templates, not chains.
-            var model = new JDocContentCollectionModel(new ObservableItemCollection<ContentBase>(ContentBaseCollection.GetContentOfTypes(context, new ContentType[] { ContentType.Doc}))) { ModelUniqueTag = "ValriRioUse" };
+            var model = new JDocContentCollectionModel(new ObservableItemCollection<ContentBase>(ContentBaseCollection.GetContentOfTypes(context, new ContentType[] { ContentType.Template}))) { ModelUniqueTag = "ValriRioUse" };
             var selection = model.Find(null, new JCEmptyWindow() { Title = JDUIStrings.SelectProdContentTitle, JCIconPath = JDocWindowIcon });
             if(selection is ContentTemplate doc)
             {
@@ -91,7 +93,7 @@ namespace OBVATO.Business.UI.ValriRio
             bool fpceRights = planningModel.HasFPCERights;
             ValriRioWordHelper.CheckDocGeneratorContext(context);
             JCUndetermintateWizardModel wizardUI;
-            var model = new JDocContentCollectionModel(new ObservableItemCollection<ContentBase>(ContentBaseCollection.GetContentOfTypes(context, new ContentType[] { ContentType.Doc, ContentType.Chain, }))) { };
+            var model = new JDocContentCollectionModel(new ObservableItemCollection<ContentBase>(ContentBaseCollection.GetContentOfTypes(context, new ContentType[] { ContentType.Template, ContentType.Chain, }))) { };
             // The protocol document-type filter is applied only when the user has the FPCE rights.
             if (fpceRights)
             {
@@ -440,7 +442,7 @@ namespace OBVATO.Business.UI.ValriRio
                 {
                     // The rich text entered by the user is converted from XAML before being
                     // returned as the field value.
-                    answer = model.TextValue.ConvertXamlToJEW();
+                    answer = XamlToJEWConverter.ConvertXamlToJEW(model.TextValue);
                     ui.ContinueNextStep();
                 }), qGeneral.Question);
                 ui.WaitForNextStep();

@@ -335,7 +335,7 @@ namespace OBVATO.Business.UI.ValriRio
 
     public bool IsIntervenorSelectionAvailableVisible
     {
-      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.ListOptionShowIntervenors); }
+      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.IntervenorSelection); }
     }
 
     public List<Tuple<string, string>> IntervenorRepSelectionAvailable
@@ -366,7 +366,7 @@ namespace OBVATO.Business.UI.ValriRio
 
     public bool IsIntervenorRepSelectionAvailableVisible
     {
-      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.ListOptionShowIntervenorReps); }
+      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.IntervenorRepSelection); }
     }
 
     public List<Tuple<string, string>> CorpoTitleSelectionAvailable
@@ -401,7 +401,7 @@ namespace OBVATO.Business.UI.ValriRio
 
     public bool IsCorpoTitleSelectionAvailableVisible
     {
-      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.ListOptionShowCorpoActors); }
+      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.CorpoTitleSelection); }
     }
 
     public List<Tuple<string, string>> CorpoFunctionSelectionAvailable
@@ -436,7 +436,7 @@ namespace OBVATO.Business.UI.ValriRio
     /// </summary>
     public bool IsCorpoFunctionSelectionAvailableVisible
     {
-      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.ListOptionShowCorpoActors); }
+      get { return this.OptionsAvailable.Any(x => x == JDPERLstOptions.CorpoTitleSelection); }
     }
 
     public ICommand EditCommand
@@ -454,7 +454,7 @@ namespace OBVATO.Business.UI.ValriRio
     {
       JDocBlockCollectionModel config = new JDocBlockCollectionModel(
         OBVATO.Core.DocGenerator.DataObjects.ContentBaseCollection.GetContentOfTypes(this.Context, 
-                          ContentType.Bloc, ContentType.Instruction), this.Context);
+                          ContentType.Doc, ContentType.Text), this.Context);
 
       if (config.ShowDialog())
       {

@@ -14,8 +14,8 @@ namespace OBVATO.Business.UI.ValriRio
             ModelUniqueTag = "JDocSelectChoicesModel";
             // Single or multiple selection follows the question's own setting.
             this.AllowSelectionMultiple = question.AllowMultipleAnswer;
-            ColumnDefinitions.Add(new JCTextColumnDefinition("Nom", "Value", sorting: true) { IsReadOnly = true, IsSortable = true });
-            ColumnDefinitions.Add(new JCTextColumnDefinition("Rôle", "Description", sorting: true) { IsReadOnly = true, IsSortable = true });
+            ColumnDefinitions.Add(new JCTextColumnDefinition("Nom", "Value") { IsReadOnly = true, IsSortable = true });
+            ColumnDefinitions.Add(new JCTextColumnDefinition("Rôle", "Description") { IsReadOnly = true, IsSortable = true });
 
             this.RightToolbarItems.Clear();
 

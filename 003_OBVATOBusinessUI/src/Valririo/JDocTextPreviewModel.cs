@@ -204,10 +204,10 @@ namespace OBVATO.Business.UI.ValriRio
 
             var otv = new ObjectTextValue(Context);
             var filterOfValue = new Criteria();
-            filterOfValue.Add(new Criterion(DocGeneratorEntity.OBJECT_TEXT_VALUE, ObjectTextValueAttributes.OBJECT_CLASS_ID, parent.ClassId));
-            filterOfValue.Add(new Criterion(DocGeneratorEntity.OBJECT_TEXT_VALUE, ObjectTextValueAttributes.OBJECT_ID, parent.Id));
+            filterOfValue.Add(new Criterion(DocGeneratorEntity.ObjectTextValue, ObjectTextValueAttributes.ObjectClassId, parent.ClassId));
+            filterOfValue.Add(new Criterion(DocGeneratorEntity.ObjectTextValue, ObjectTextValueAttributes.ObjectId, parent.Id));
             // An override is unique per case object (class id and id) and per content block.
-            filterOfValue.Add(new Criterion(DocGeneratorEntity.OBJECT_TEXT_VALUE, ObjectTextValueAttributes.CONTENT_ID, Content.Id));
+            filterOfValue.Add(new Criterion(DocGeneratorEntity.ObjectTextValue, ObjectTextValueAttributes.ContentId, Content.Id));
 
             // Any load status other than Ok is treated as "no override yet": a fresh unsaved
             // record keyed on the case and content is returned, so callers test IsNew rather than

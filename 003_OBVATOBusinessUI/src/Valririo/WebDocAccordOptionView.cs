@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using OBVATO.ValriRio.Fields;
+using BusinessTools = OBVATO.ValriRio.Fields.BusinessTools;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
 using AlvoBex.Client;

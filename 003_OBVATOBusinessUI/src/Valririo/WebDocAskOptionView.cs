@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
 using OBVATO.ValriRio.Fields;
+using BusinessTools = OBVATO.ValriRio.Fields.BusinessTools;
 using OBVATO.Core.UI;
 using OBVATO.Utilities;
 using AlvoBex.Client;
@@ -325,7 +326,7 @@ namespace OBVATO.Business.UI.ValriRio {
     private void EditCommandCommand(object parameter) {      
       AlvoBexClient client = API as AlvoBexClient;
       DocContentListForm form = new DocContentListForm {
-        ContentTypeIds = new int[] { (int)OBVATO.Core.UI.EnumContentType.TEMPLATE, (int)OBVATO.Core.UI.EnumContentType.BLOC }
+        ContentTypeIds = new int[] { (int)OBVATO.Core.BusinessTools.DocContentBaseType.Template, (int)OBVATO.Core.BusinessTools.DocContentBaseType.Bloc }
       };
 
       WebIndexedDocContentCollectionView view = new WebIndexedDocContentCollectionView(client, form);

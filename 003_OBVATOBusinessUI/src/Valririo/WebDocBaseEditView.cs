@@ -382,7 +382,7 @@ namespace OBVATO.Business.UI.ValriRio
 
 		public ContentType ElemType
 		{
-			get { return Data != null ? Data.ElemType : ContentType.ctNone; }
+			get { return Data != null ? Data.ElemType : default(ContentType); }
 		}
 
 		public int Id

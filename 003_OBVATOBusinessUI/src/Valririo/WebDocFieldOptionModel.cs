@@ -243,7 +243,7 @@ namespace OBVATO.Business.UI.ValriRio
 		{
 			get
 			{
-				return OptionsAvailable.Any(x => x == JDOptions.AdressFormat);
+				return OptionsAvailable.Any(x => x == JDOptions.AddressFormat);
 			}
 		}
 
@@ -494,7 +494,7 @@ namespace OBVATO.Business.UI.ValriRio
 		{
 			get
 			{
-				return OptionsAvailable.Any(x => x == JDOptions.AdressSelection);
+				return OptionsAvailable.Any(x => x == JDOptions.AddressSelection);
 			}
 		}
 
@@ -577,7 +577,7 @@ namespace OBVATO.Business.UI.ValriRio
 		{
 			get
 			{
-				return OptionsAvailable.Any(x => x == JDOptions.IdSelection);
+				return OptionsAvailable.Any(x => x == JDOptions.IDSelection);
 			}
 		}
 

@@ -12,7 +12,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using static OBVATO.ValriRio.Fields.JDFieldBaseOption;
+using static OBVATO.ValriRio.Fields.JDFieldOption;
 
 
 namespace OBVATO.Business.UI.ValriRio
@@ -59,7 +59,7 @@ namespace OBVATO.Business.UI.ValriRio
 		/// The base receives no data; the option is attached through PopulateModel, which also
 		/// derives the initial selections and BlocName.
 		/// </summary>
-		public WebDocListOptionView(AlvoBexClient api, JDLstOption data) : base(api: api, data: null)
+		public WebDocListOptionView(AlvoBexClient api, JDLstOption data) : base(api, null)
 		{
 			PopulateModel(option: data);
 		}
@@ -68,7 +68,7 @@ namespace OBVATO.Business.UI.ValriRio
 		/// A new option is built from the bloc code, so only the bloc name can be resolved. The
 		/// other selections start empty unless the new option carries default keys.
 		/// </summary>
-		public WebDocListOptionView(AlvoBexClient api, String code) : base(api: api, data: null)
+		public WebDocListOptionView(AlvoBexClient api, String code) : base(api, null)
 		{
 			PopulateModel(option: new JDLstOption(blocTag: code));
 		}
@@ -139,7 +139,7 @@ namespace OBVATO.Business.UI.ValriRio
 				{
 					tag = "MERGEFIELD " + tag;
 				}
-				loader.LoadBlocs(fieldCodes: new String[] { tag });
+				loader.LoadBlocs(new String[] { tag });
 				// The lookup key is the prefixed tag in upper case, so a code "abc" becomes
 				// "MERGEFIELD abc" and is looked up as "MERGEFIELD ABC". If no bloc matches,
 				// BlocName stays unchanged.
@@ -215,7 +215,7 @@ namespace OBVATO.Business.UI.ValriRio
 				{
 					// The value is assigned through the property, not the field, so the first lazy
 					// load also raises every Is...Visible notification.
-					OptionsAvailable = BTPERLstOption.GetAvailableOptions(data: Data);
+					OptionsAvailable = BTPERLstOption.GetAvailableOptions(Data);
 				}
 				return m_OptionsAvailable;
 			}
@@ -253,27 +253,27 @@ namespace OBVATO.Business.UI.ValriRio
 			// hidden or empty section leaves the stored value in Data untouched.
 			if (IsIntervenorSelectionAvailableVisible && !String.IsNullOrEmpty(IntervenorSelection))
 			{
-				BTPERLstOption.FillFieldOptionIntervenorSelection(intervenorSelection: IntervenorSelection, intervenorSelectionAvailable: IntervenorSelectionAvailable, field: Data);
+				BTPERLstOption.FillFieldOptionIntervenorSelection(IntervenorSelection, IntervenorSelectionAvailable, Data);
 			}
 
 			if (IsIntervenorRepSelectionAvailableVisible && !String.IsNullOrEmpty(IntervenorRepSelection))
 			{
-				BTPERLstOption.FillFielOptionIntervenorRepSelection(intervenorRepSelection: IntervenorRepSelection, intervenorRepSelectionAvailable: IntervenorRepSelectionAvailable, field: Data);
+				BTPERLstOption.FillFielOptionIntervenorRepSelection(IntervenorRepSelection, IntervenorRepSelectionAvailable, Data);
 			}
 
 			if (IsCorpoTitleSelectionAvailableVisible && !String.IsNullOrEmpty(CorpoTitleSelection))
 			{
-				BTPERLstOption.FillFieldOptionCorpoTitleSelection(titleSelection: CorpoTitleSelection, titleSelectionAvailable: CorpoTitleSelectionAvailable, field: Data);
+				BTPERLstOption.FillFieldOptionCorpoTitleSelection(CorpoTitleSelection, CorpoTitleSelectionAvailable, Data);
 			}
 
 			if (IsCorpoFunctionSelectionAvailableVisible && !String.IsNullOrEmpty(CorpoFunctionSelection))
 			{
-				BTPERLstOption.FillFieldOptionCorpoFunctionSelection(functionSelection: CorpoFunctionSelection, functionSelectionAvailable: CorpoFunctionSelectionAvailable, field: Data);
+				BTPERLstOption.FillFieldOptionCorpoFunctionSelection(CorpoFunctionSelection, CorpoFunctionSelectionAvailable, Data);
 			}
 
 			if (IsMatterCustomTableSelectionAvailableVisible && !String.IsNullOrEmpty(MatterCustomTableSelection))
 			{
-				BTPERLstOption.FillFieldOptionMatterCustomTableSelection(matterCustomTableSelection: MatterCustomTableSelection, matterCustomTableSelectionAvailable: MatterCustomTableSelectionAvailable, field: Data);
+				BTPERLstOption.FillFieldOptionMatterCustomTableSelection(MatterCustomTableSelection, MatterCustomTableSelectionAvailable, Data);
 			}
 
 			return Data;
@@ -568,7 +568,7 @@ namespace OBVATO.Business.UI.ValriRio
 			{
 				if (m_EditCommand == null)
 				{
-					m_EditCommand = new NamedRelayCommand(commandName: "EditCommand", execute: EditCommandCommand, canExecute: CanEditCommand);
+					m_EditCommand = new NamedRelayCommand("EditCommand", EditCommandCommand, CanEditCommand);
 				}
 
 				return m_EditCommand;
@@ -615,7 +615,7 @@ namespace OBVATO.Business.UI.ValriRio
 			{
 				if (m_ConfirmCommand == null)
 				{
-					m_ConfirmCommand = new NamedRelayCommand(commandName: "ConfirmCommand", execute: ConfirmCommandCommand, canExecute: CanConfirmCommand);
+					m_ConfirmCommand = new NamedRelayCommand("ConfirmCommand", ConfirmCommandCommand, CanConfirmCommand);
 				}
 				return m_ConfirmCommand;
 			}
@@ -624,7 +624,7 @@ namespace OBVATO.Business.UI.ValriRio
 		private void ConfirmCommandCommand(Object parameter)
 		{
 			// Closing with true makes ShowDialog return true. Data is not changed here.
-			ContainerManager.CloseContainer(defaultResult: true);
+			ContainerManager.CloseContainer(true);
 		}
 		private Boolean CanConfirmCommand(Object parameter)
 		{

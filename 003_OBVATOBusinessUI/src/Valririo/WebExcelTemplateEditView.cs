@@ -274,7 +274,7 @@ namespace OBVATO.Business.UI.ValriRio
                 }
                 catch (Exception ex)
                 {
-                    JCMsgBox.ShowError(ex.Message, UIStrings.ErrorCaption);
+                    JCMsgBox.ShowError(ex.Message, OBVATO.Core.UI.UIStrings.ErrorCaption);
                 }
 
             });

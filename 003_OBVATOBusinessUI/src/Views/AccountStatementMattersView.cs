@@ -7,7 +7,7 @@ namespace OBVATO.Business.UI.Views
 
     using Core;
     using Core.UI;
-    using Model;
+    using OBVATO.Business.Model;
     using Core.DataObjects;
     using Core.Filter;
     using Utilities.Extensions;

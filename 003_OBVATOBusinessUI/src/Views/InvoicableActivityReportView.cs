@@ -10,7 +10,7 @@ namespace OBVATO.Business.UI.Views
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
 
-    using Model;
+    using OBVATO.Business.Model;
     using Licensing;
     using Utilities;
     using Utilities.Extensions;
@@ -71,7 +71,7 @@ namespace OBVATO.Business.UI.Views
         public ActivityCollection GetAllActivities()
         {
             ActivityCollection act_col = new ActivityCollection(Context);
-            act_col.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.Name, SortOrder.Ascending);
+            act_col.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.Description, SortOrder.Ascending);
 
             if (InvoicableActivityReport != null)
             {
@@ -85,7 +85,7 @@ namespace OBVATO.Business.UI.Views
         public ActivityCollection GetSelectedActivities()
         {
             ActivityCollection act_col = new ActivityCollection(Context);
-            act_col.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.Name, SortOrder.Ascending);
+            act_col.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.Description, SortOrder.Ascending);
 
             int[] activityIds = base.GetSelectedIds();
             if (activityIds.Length > 0)
@@ -401,10 +401,10 @@ namespace OBVATO.Business.UI.Views
                     return matters;
                 }
                 var filters = new Criteria();
-                filters.Add(new Criterion(IndexedDataEntity.IndexedMatter, IndexedMatterAttributes.DateClosed, null, Criterion.Operators.Is));
+                filters.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.End, null, Criterion.Operators.Is));
                 if (m_MatterIds != null)
                 {
-                    filters.Add(new Criterion(IndexedDataEntity.IndexedMatter, StandardAttributes.OccIdentifier, m_MatterIds, Criterion.Operators.In));
+                    filters.Add(new Criterion(IndexedDataEntity.Matter, StandardAttributes.OccIdentifier, m_MatterIds, Criterion.Operators.In));
                 }
                 MatterReportView m = new MatterReportView(filters, true, Context);
                 m.AllowSelectionMultiple = !single;

@@ -370,7 +370,7 @@ namespace OBVATO.Core.BusinessTools
         /// Loads either the folders of one owner or those with no ObjectId, and returns them
         /// flattened from the tree and ordered by path.
         /// </summary>
-        public static IEnumerable<JaltetroFolder> GetAvailableFolders(Context context, int? objectClassId, int? objectId)
+        public static IEnumerable<JaltetroFolder> GetAvailableFolders(Context context, int? objectClassId, int? objectId = null)
         {
             JaltetroFolderCollection folders = new JaltetroFolderCollection(context);
             Criteria criteria = new Criteria();

@@ -82,7 +82,7 @@ namespace OBVATO.Core.BusinessTools
             try
             {
 
-                using (CsvReader csv = new CsvReader(stream, true, encoding: encoding, fieldSeparator: ';'))
+                using (CsvReader csv = new CsvReader(stream, true, encoding: encoding, delimiter: ';'))
                 {
                     var districts = new JudicialDistrictCollection(context);
 

@@ -6,7 +6,7 @@ using OBVATO.Core.DataAccess.Schema.Matter;
 namespace OBVATO.Core.DataAccess
 {
     /// <summary>
-    /// Step 1.23 of the "matter" schema: the jurisdictions and the judicial districts, which the
+    /// Step 1.23 of the "matter" schema: the jurisdictions, the judicial districts and their courthouses, which the
     /// migration of MatterSchema_1_23 fills from its data resources. Each name is the id of a
     /// localizable string ("judicial_district_name"...).
     /// </summary>
@@ -22,6 +22,7 @@ namespace OBVATO.Core.DataAccess
         {
             RegisterTable(MatterEntity.Jurisdiction, "business.jurisdiction", BuildJurisdictionMapping);
             RegisterTable(MatterEntity.JudicialDistrict, "business.judicial_district", BuildJudicialDistrictMapping);
+            RegisterTable(MatterEntity.Courthouse, "business.courthouse", BuildCourthouseMapping);
         }
 
         protected override QueryBuilder BuildCreateQuery()
@@ -44,6 +45,15 @@ namespace OBVATO.Core.DataAccess
             AddTrackingMappings(mapper);
             mapper.AddMapping(JudicialDistrictAttributes.JudicialDistrictCode, "code");
             mapper.AddMapping(JudicialDistrictAttributes.JudicialDistrictName, "name");
+        }
+
+        protected virtual void BuildCourthouseMapping(StorageAttributesMapper mapper)
+        {
+            mapper.AddMapping(StandardAttributes.Id, "id");
+            AddTrackingMappings(mapper);
+            mapper.AddMapping(CourthouseAttributes.DistrictId, "district_id");
+            mapper.AddMapping(CourthouseAttributes.JurisdictionId, "jurisdiction_id");
+            mapper.AddMapping(CourthouseAttributes.ActorId, "actor_id");
         }
     }
 }

@@ -50,6 +50,22 @@ namespace OBVATO.Core.DataObjects
             }
         }
 
+        /// <summary>
+        /// A concrete schema class; a type whose base cannot be loaded (a screen class where the
+        /// user interface library is absent) is none.
+        /// </summary>
+        private static bool IsSchema(Type type)
+        {
+            try
+            {
+                return !type.IsAbstract && typeof(Schema).IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         private Dictionary<string, Type> Types
         {
             get
@@ -71,7 +87,7 @@ namespace OBVATO.Core.DataObjects
                                 types = e.Types.Where(x => x != null).ToArray();
                             }
 
-                            foreach (Type type in types.Where(x => !x.IsAbstract && typeof(Schema).IsAssignableFrom(x)))
+                            foreach (Type type in types.Where(IsSchema))
                             {
                                 m_types[type.Name] = type;
                             }

@@ -39,7 +39,7 @@ namespace OBVATO.Core.DataObjects
                     types = e.Types.Where(t => t != null).ToArray();
                 }
 
-                foreach (Type type in types.Where(t => typeof(IRegister).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters))
+                foreach (Type type in types.Where(IsRegisterClass))
                 {
                     try
                     {
@@ -52,6 +52,19 @@ namespace OBVATO.Core.DataObjects
                         log.Error(e);
                     }
                 }
+            }
+        }
+
+        private static bool IsRegisterClass(Type type)
+        {
+            try
+            {
+                return typeof(IRegister).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters;
+            }
+            catch (TypeLoadException)
+            {
+                // A type whose base class can't be loaded on this machine (a WPF control under Mono) is no register.
+                return false;
             }
         }
     }

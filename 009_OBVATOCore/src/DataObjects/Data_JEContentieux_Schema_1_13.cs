@@ -1,3 +1,4 @@
+using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Storage;

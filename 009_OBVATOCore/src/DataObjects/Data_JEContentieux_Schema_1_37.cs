@@ -53,7 +53,7 @@ public sealed class Data_JEContentieux_Schema_1_37 : Schema
         item.Value.SetValuesFrom(label);
         // Only the first matching item is changed. On success the loop stops, so any later
         // duplicate is left as it is.
-        result = item.Value.Save(context);
+        result = item.Value.Save(context, ListTypeNames.ClassificationItemValue);
         if (result == Status.Success)
         {
           break;

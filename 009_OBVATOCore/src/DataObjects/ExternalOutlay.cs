@@ -115,12 +115,12 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The matter found for MatterNumber.
+        /// The matter found for MatterNumber; 0 (stored as no value) while none is found.
         /// </summary>
-        public int? MatterId
+        public int MatterId
         {
-            get { return Attributes[ExternalOutlayAttributes.MatterId].CastTo<int?>(); }
-            set { SetNullableAttribute(ExternalOutlayAttributes.MatterId, value); }
+            get { return Attributes[ExternalOutlayAttributes.MatterId].CastTo<int?>() ?? 0; }
+            set { SetNullableAttribute(ExternalOutlayAttributes.MatterId, value == 0 ? (int?)null : value); }
         }
 
         /// <summary>

@@ -71,12 +71,12 @@ namespace OBVATO.Core.DataObjects
             set { SetObjectProperty(nameof(Matter), m_Matter, value); }
         }
 
-        public int EmployeeId
+        public int? EmployeeId
         {
-            get { return Convert.ToInt32(Attributes[FeeImpositionAttributes.EmployeeId]); }
+            get { return Attributes[FeeImpositionAttributes.EmployeeId].CastTo<int?>(); }
             set
             {
-                if (SetAttribute(FeeImpositionAttributes.EmployeeId, value))
+                if (SetNullableAttribute(FeeImpositionAttributes.EmployeeId, value))
                 {
                     m_Employee.Reset();
                     NotifyPropertyChanged(nameof(Employee));

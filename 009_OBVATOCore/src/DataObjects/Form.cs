@@ -150,10 +150,13 @@ namespace OBVATO.Core.DataObjects
             set { SetAttribute(FormAttributes.DisplayMatterNumber, value); }
         }
 
-        public int? FormGroupId
+        /// <summary>
+        /// The group of the form; 0 (stored as no value) when it has none.
+        /// </summary>
+        public int FormGroupId
         {
-            get { return Attributes[FormAttributes.FormGroupId].CastTo<int?>(); }
-            set { SetNullableAttribute(FormAttributes.FormGroupId, value); }
+            get { return Attributes[FormAttributes.FormGroupId].CastTo<int?>() ?? 0; }
+            set { SetNullableAttribute(FormAttributes.FormGroupId, value == 0 ? (int?)null : value); }
         }
 
         public FormGroup FormGroup

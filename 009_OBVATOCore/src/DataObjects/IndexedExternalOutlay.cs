@@ -63,7 +63,7 @@ namespace OBVATO.Core.DataObjects
             Amount = outlay.Amount;
             Note = outlay.Note;
             Source = outlay.Source;
-            MatterId = outlay.MatterId;
+            MatterId = outlay.MatterId == 0 ? (int?)null : outlay.MatterId;
             Inactive = outlay.Inactive;
             ActorId = outlay.ActorId;
 

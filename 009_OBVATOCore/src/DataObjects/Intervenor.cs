@@ -69,6 +69,7 @@ namespace OBVATO.Core.DataObjects
         public ClassificationItem Role
         {
             get { return Classifications.FirstOrDefault()?.ClassificationItem; }
+            set { RoleId = value?.Id ?? 0; }
         }
 
         /// <summary>

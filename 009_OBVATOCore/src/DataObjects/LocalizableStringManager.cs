@@ -64,6 +64,14 @@ namespace OBVATO.Core.DataObjects
             return CreateLocalisableString(stringType, values,context,isSystem,systemId,rank);
         }
 
+        /// <summary>
+        /// A new entry whose text is given in the current UI culture.
+        /// </summary>
+        public LocalizableString CreateLocalisableString(string stringType, string value)
+        {
+            return CreateLocalisableString(stringType, value, System.Threading.Thread.CurrentThread.CurrentUICulture);
+        }
+
         // Create
         public LocalizableString CreateLocalisableString(string stringType, Dictionary<string,string> values, Context context = null, bool isSystem = false, int systemId = 0, int rank = 0)
         {

@@ -179,7 +179,9 @@ namespace OBVATO.Core.Filter
             EqualNoCase = EqualIgnoreCase,
             Inlist = In, IsInArray = In, IsNotInArray = NotIn, NotOneOf = NotIn, IsEqualTo = Equal, EqualsTo = Equal,
             EqualsToIgnoreCase = EqualIgnoreCase, IsNot = NotEqual, BeginsWith = StartsLike,
-            GreaterOrEqual = GreaterThanOrEqual, LessOrEqual = LessThanOrEqual, IncludedInValuesList = In
+            GreaterOrEqual = GreaterThanOrEqual, LessOrEqual = LessThanOrEqual, IncludedInValuesList = In,
+            IsEqual = Equal, opEq = Equal, EQ = Equal, GreaterThanOrEqualTo = GreaterThanOrEqual, BeingOneOf = In, DIFFERENT_NULL = IsNotNull,
+            IsEqualTo_IgnoreCase = EqualIgnoreCase, EqualsIgnoreCase = EqualIgnoreCase, IsCaseInsensitive = EqualIgnoreCase, Ilike = Like
         }
     }
     /// <summary>

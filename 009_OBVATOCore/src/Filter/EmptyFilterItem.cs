@@ -14,5 +14,13 @@ namespace OBVATO.Core.Filter
             : this(id, name)
         {
         }
+
+        /// <summary>
+        /// The usual entry: id -1 and the name shown for an empty value.
+        /// </summary>
+        public EmptyFilterItem()
+            : this(-1, CoreStrings.EmptyFilterItemName)
+        {
+        }
     }
 }

@@ -22,5 +22,13 @@ namespace OBVATO.Core.DataObjects
         {
             Add(new Tuple<Enum, Enum, SortOrder, SortNullOptions>(entity, attribute, order, sortNullOptions));
         }
+
+        /// <summary>
+        /// Sorts by the id of the entity, ascending.
+        /// </summary>
+        public void Add(Enum entity)
+        {
+            Add(entity, StandardAttributes.Id);
+        }
     }
 }

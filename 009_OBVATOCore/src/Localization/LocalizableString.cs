@@ -207,6 +207,28 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// Whether one of the texts (any language, or the system text) is the value.
         /// </summary>
+        /// <summary>
+        /// Takes the texts of the given languages (the system text too when includeSystemValue);
+        /// true when one of them changed.
+        /// </summary>
+        public bool SetValuesFrom(Dictionary<string, string> values, bool includeSystemValue = false)
+        {
+            bool changed = false;
+            foreach (KeyValuePair<string, string> text in values ?? new Dictionary<string, string>())
+            {
+                if ((text.Key == c_SystemKey && !includeSystemValue) || this[text.Key] == text.Value)
+                    continue;
+                this[text.Key] = text.Value;
+                changed = true;
+            }
+            return changed;
+        }
+
+        public bool SetValuesFrom(LocalizableString other, bool includeSystemValue = false)
+        {
+            return other != null && SetValuesFrom(other.Values, includeSystemValue);
+        }
+
         public bool ContainsValue(string value, bool caseSensitive = true)
         {
             StringComparison comparison = caseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;

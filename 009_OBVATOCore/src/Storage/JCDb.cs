@@ -24,10 +24,12 @@ namespace OBVATO.Core.Storage
 
         /// <summary>
         /// The base schema comes first: every other one records its version in base.schema_version.
+        /// Its last step (1.18) comes after the lists and the matters, whose matter types its
+        /// migration numbers.
         /// </summary>
         protected override void BuildSchemasList()
         {
-            AddSchema("BaseSchema_1_18");
+            AddSchema("BaseSchema_1_17");
             AddSchema("ListSchema_1_12");
             AddSchema("IntegritySchema_1_5");
             AddSchema("CoreLoginSchema_1_50");
@@ -37,6 +39,7 @@ namespace OBVATO.Core.Storage
             AddSchema("BusinessSchema3_1_0");
             AddSchema("MatterSchema_1_33");
             AddSchema("MatterSchema2_1_0");
+            AddSchema("BaseSchema_1_18");
             AddSchema("EventSchema_1_35");
             AddSchema("IndexedDataSchema_1_69");
             AddSchema("IndexedDataSchema2_1_1");

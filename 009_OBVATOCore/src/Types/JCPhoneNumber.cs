@@ -19,6 +19,14 @@ namespace OBVATO.Core.Types
         private readonly string m_Digits;
         private readonly string m_Extension;
 
+        /// <summary>
+        /// An empty number.
+        /// </summary>
+        public JCPhoneNumber()
+            : this(string.Empty, string.Empty)
+        {
+        }
+
         public JCPhoneNumber(string rawInput)
             : this(rawInput, string.Empty)
         {

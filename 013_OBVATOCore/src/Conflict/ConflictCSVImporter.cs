@@ -658,14 +658,14 @@ namespace OBVATO.Core.Conflict
 			switch (conflictCSVRow.PersonType)
 			{
 				case "m":
-					return ActorType.Legal;
+					return ActorType.Moral;
 				case "p":
-					return ActorType.Natural;
+					return ActorType.Physical;
 				case "g":
 					return ActorType.Group;
 			}
 
-			return ActorType.Natural;
+			return ActorType.Physical;
 		}
 
 		/// <summary>

@@ -112,8 +112,8 @@ namespace OBVATO.Core.DataObjects
 
             // Name gets a blank check and a uniqueness check. The rule on Id refuses to create
             // editions on a remote infrastructure.
-            ValidationManager.Register(()=> Name, ValidateName);
-            ValidationManager.Register(() => Id, ValidateNew);
+            ValidationManager.Register(nameof(Name), ValidateName);
+            ValidationManager.Register(nameof(Id), ValidateNew);
         }
 
         /// <summary>

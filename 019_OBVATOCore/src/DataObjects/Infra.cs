@@ -124,7 +124,7 @@ namespace OBVATO.Core.DataObjects
             base.InitializeValidationManager();
 
             // The rule on Id refuses to create infra records on a remote infrastructure.
-            ValidationManager.Register(() => Id, ValidateNew);
+            ValidationManager.Register(nameof(Id), ValidateNew);
 
         }
         /// <summary>

@@ -70,7 +70,7 @@ namespace OBVATO.Core.DataObjects
 
 			using (MethodLogger logger = LoggerHelper.CreateMethodLogger(Log, nameof(CreateInfoBureau)))
 			{
-				var moralActor = new MoralActor(context, ActorType.Organization)
+				var moralActor = new MoralActor(context, ActorType.Moral)
 				{
 					Name = "Bluefield Legal inc.",
 					Language = new JCLanguage("fr")

@@ -24,6 +24,7 @@ namespace OBVATO.Core.MultiEntities
                 NumberOfHosts = GetNumberOfHosts(module.Context),
                 MaxEntitiesPerHost = module.Settings.GetSettingValue("MaxEntitiesPerHost", 0, 0).CastTo<int>(),
                 MinAvailableEntities = module.Settings.GetSettingValue("MinAvailableEntities", 0, 0).CastTo<int>(),
+                AlertThreshold = module.Settings.GetSettingValue("AlertThreshold", 0, 0).CastTo<double>(),
             };
         }
 
@@ -74,6 +75,8 @@ namespace OBVATO.Core.MultiEntities
         }
         public int MaxEntitiesPerHost { get; private set; }
         public int MinAvailableEntities { get; private set; }
+        /// <summary>Percentage of the maximum number of entities from which an alert is sent.</summary>
+        public double AlertThreshold { get; private set; }
 
         private static int GetNumberOfEntities(Context context)
         {

@@ -51,6 +51,36 @@ namespace OBVATO.Core.MultiEntities
         /// </summary>
         public string JurisZoneOwnerUserName { get; set; }
 
+        /// <summary>
+        /// The host of the JurisZone entities' databases; 0 or less places them on the main entity's host.
+        /// </summary>
+        public int JurisZoneHostId { get; set; }
+
+        /// <summary>
+        /// The backup the JurisZone databases are made from: a file name in TemplateBackupDir or a full path.
+        /// </summary>
+        public string JurisZoneTemplate { get; set; }
+
+        /// <summary>
+        /// The key of the parent given to the JurisZone entities; empty for the main entity's parent.
+        /// </summary>
+        public string JurisZoneParentKey { get; set; }
+
+        /// <summary>
+        /// The root folder of the JurisZone entities' documents.
+        /// </summary>
+        public string JurisZoneJaltetroRootPath { get; set; }
+
+        /// <summary>
+        /// The licence external id read for the JurisZone entities; 0 for the main entity's one.
+        /// </summary>
+        public int JurisZoneLicenceExternalId { get; set; }
+
+        /// <summary>
+        /// The host of the report results' database.
+        /// </summary>
+        public int ReportResultDBHostId { get; set; }
+
         public List<EmailTemplate> EmailTemplates { get; set; } = new List<EmailTemplate>();
 
         /// <summary>

@@ -3,8 +3,10 @@ using OBVATO.Core.Filter;
 
 namespace OBVATO.Core.MultiEntities
 {
-    public static class MultiEntitiesContextExtensions
+    public static partial class MultiEntitiesContextExtensions
     {
+        public const string c_IsEnvServiceContext = "IsEnvServiceContext";
+
         /// <summary>
         /// The multi-entities configuration the context carries; null outside a multi-entities
         /// context.
@@ -12,6 +14,20 @@ namespace OBVATO.Core.MultiEntities
         public static MultiEntitiesConfig GetMultiEntitiesConfig(this Context context)
         {
             return context?[Context.c_MultiEntitiesConfig] as MultiEntitiesConfig;
+        }
+
+        public static void SetMultiEntitiesConfig(this Context context, MultiEntitiesConfig config)
+        {
+            context[Context.c_MultiEntitiesConfig] = config;
+        }
+
+        /// <summary>
+        /// Whether the context is the one of an environment service (flag "IsEnvServiceContext"):
+        /// its multi-entities data is then reached through a context of the configuration.
+        /// </summary>
+        public static bool GetIsEnvServiceContext(this Context context)
+        {
+            return context?[c_IsEnvServiceContext] is bool isEnvService && isEnvService;
         }
 
         /// <summary>

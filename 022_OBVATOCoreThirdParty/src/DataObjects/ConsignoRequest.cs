@@ -1,5 +1,6 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.ThirdParty.DataObjects
 {
@@ -20,6 +21,15 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 
 		public ConsignoRequest(JCAttributeCollection attributes, Context context = null) : base(attributes, context)
 		{
+		}
+
+		/// <summary>
+		/// The matter whose documents are signed; null when none.
+		/// </summary>
+		public int? MatterId
+		{
+			get { return Attributes[ThirdPartyDataAttributes.MatterId].CastTo<int?>(); }
+			set { SetNullableAttribute(ThirdPartyDataAttributes.MatterId, value, nameof(MatterId)); }
 		}
 	}
 }

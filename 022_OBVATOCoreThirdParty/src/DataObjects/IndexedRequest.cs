@@ -113,6 +113,15 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 			{
 				OrderType = GetRequestType(request);
 				MatterId = request.Attributes[ThirdPartyDataAttributes.MatterId].CastTo<int?>();
+				// A request that follows an order (a signature...) shows where its order stands.
+				RequestBaseMetaData order = request.ObjectData as RequestBaseMetaData;
+				if (order != null)
+				{
+					OrderStatus = (JCRequestStatus)order.OrderStatus;
+					OrderNumber = order.OrderNumber;
+					OrderDate = order.OrderDate;
+					OrderByActorId = order.OrderByActorId;
+				}
 			}
 
 			AddToSearchParts(OrderNumber, true);

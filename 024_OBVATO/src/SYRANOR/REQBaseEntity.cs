@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using OBVATO.Core.DataObjects;
@@ -206,6 +207,13 @@ namespace OBVATO.SYRANOR
                     NotifyPropertyChanged("LastNameSignature");
                 }
             }
+        }
+        /// <summary>
+        /// The signer's name as the forms and reports write it: first name, then last name.
+        /// </summary>
+        public string Signature
+        {
+            get { return string.Join(" ", new[] { FirstNameSignature, LastNameSignature }.Where(x => !string.IsNullOrEmpty(x))); }
         }
         /// <summary>
         /// Code of the act under which a company was incorporated (see IncorporationActList; 300 for another act).

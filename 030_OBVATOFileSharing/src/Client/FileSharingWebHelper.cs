@@ -1046,7 +1046,7 @@ namespace OBVATO.FileSharing.Client
                 var user = new UserLogin(context);
 
                 var criterion = new Criterion(
-                     CoreLoginEntity.UserLogin, UserLoginAttributes.UserName, email, Criterion.Operators.IsEqualTo_IgnoreCase);
+                     CoreLoginEntity.UserLogin, UserLoginAttributes.UserName, email, Criterion.Operators.EqualIgnoreCase);
 
                 if (user.Load(criterion) == Status.NoError)
                 {
@@ -1057,7 +1057,7 @@ namespace OBVATO.FileSharing.Client
                     var alias = new UserAlias(context);
                     criterion = new Criterion
                         (
-                         CoreLoginEntity.UserAlias, UserAliasAttributes.AliasName, email, Criterion.Operators.IsEqualTo_IgnoreCase);
+                         CoreLoginEntity.UserAlias, UserAliasAttributes.AliasName, email, Criterion.Operators.EqualIgnoreCase);
 
                     if (alias.Load(criterion) == Status.NoError)
                     {
@@ -1072,7 +1072,7 @@ namespace OBVATO.FileSharing.Client
                         alias = new UserAlias(publicContext);
                         criterion = new Criterion
                         (
-                         CoreLoginEntity.UserAlias, UserAliasAttributes.AliasName, email, Criterion.Operators.IsEqualTo_IgnoreCase);
+                         CoreLoginEntity.UserAlias, UserAliasAttributes.AliasName, email, Criterion.Operators.EqualIgnoreCase);
 
                         if (alias.Load(criterion) == Status.NoError)
                         {

@@ -17,7 +17,7 @@ namespace OBVATO.ImportExport.DataObjects
             // Zero or less gives a new, unsaved mapping.
             if (id > 0)
             {
-                if (instance.Load() != BusinessObject.LoadResult.Ok)
+                if (instance.Load() != Status.Success)
                 {
                     return null;
                 }

@@ -19,7 +19,7 @@ namespace OBVATO.ImportExport.DataObjects
             {
                 // A failed load yields null rather than an empty object, so callers must check for
                 // null.
-                if (instance.Load() != BusinessObject.LoadResult.Ok)
+                if (instance.Load() != Status.Success)
                 {
                     return null;
                 }

@@ -48,9 +48,9 @@ namespace OBVATO.ValriRio.Fields.BusinessTools
         public static ContentBase GetBlockNameFromTag(string code, Context context)
         {
             if (string.IsNullOrEmpty(code)) return null;
-            // Only repeat containers and clone container nodes can own a bloc tag; the code is
+            // Only blocs (documents and texts) can own a bloc tag; the code is
             // matched case-insensitively.
-            var blocks = ContentBaseCollection.GetContentOfTypes(context, ContentType.ContainerRepeat, ContentType.CloneContainerNode);
+            var blocks = ContentBaseCollection.GetContentOfTypes(context, ContentType.Doc, ContentType.Text);
             return blocks.FirstOrDefault(x => x.FieldCode.ToLower() == code.ToLower());
         }
 

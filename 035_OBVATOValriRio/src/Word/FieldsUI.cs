@@ -123,7 +123,7 @@ namespace OBVATO.ValriRio.Word
         {
             CheckDocGeneratorContext();
             var context = Singleton<Contexts>.Instance.CurrentContext;
-            var pieces = ContentBaseCollection.GetContentOfTypes(null, ContentType.Piece).ToList();
+            var pieces = ContentBaseCollection.GetContentOfTypes(null, ContentType.Doc).ToList();
 
             var destPath = JCPathHelper.GetJcDocumentPathFromContext(context);
             destPath = Path.Combine(destPath, "_NCPC");

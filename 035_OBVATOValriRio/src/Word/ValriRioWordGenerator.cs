@@ -255,6 +255,251 @@ namespace OBVATO.ValriRio.Word
             }
         }
 
+        /// <summary>
+        /// Merges the fields of one range in document order: MERGEFIELD values and blocs (a field
+        /// met again inside the bloc it inserts is marked red instead of being merged again),
+        /// ACCORD agreement, JASK questions, JLST lists and NEXT records. A bloc inserted by a
+        /// field is merged as the enumeration reaches its fields.
+        /// </summary>
+        public void FusionRange(Range range)
+        {
+            try
+            {
+                m_CircularRef.Clear();
+
+                foreach (Field field in range.Fields)
+                {
+                    try
+                    {
+                        Range rngFieldCode = field.Code;
+                        int nFieldCodeStart = rngFieldCode.Start;
+                        int nFieldCodeLength = rngFieldCode.StoryLength;
+                        m_CircularRef.MoveTo(nFieldCodeStart);
+
+                        String fieldText = rngFieldCode.Text.TrimStart();
+                        if (fieldText.StartsWith("MERGEFIELD "))
+                        {
+                            Int32 fieldEnd = Math.Max(field.Result.End, rngFieldCode.End);
+                            if (m_CircularRef.CanMerge(fieldText))
+                            {
+                                FusionField(field, new JDFieldOption(fieldText));
+
+                                // The story length change moves the end of what this field
+                                // inserted, as in the web generator.
+                                int nFieldCodeEndNow = rngFieldCode.StoryLength;
+                                m_CircularRef.AddField(fieldText, nFieldCodeStart, fieldEnd + nFieldCodeEndNow - nFieldCodeLength, nFieldCodeEndNow - nFieldCodeLength);
+                            }
+                            else
+                            {
+                                rngFieldCode.HighlightColorIndex = WdColorIndex.wdRed;
+                                field.Result.HighlightColorIndex = WdColorIndex.wdRed;
+                            }
+                        }
+                        else if (fieldText.StartsWith("ACCORD "))
+                        {
+                            if (!this.OptMergeBlocOnly)
+                            {
+                                string text = field.Result.Text;
+                                if (!this.OptDisableAccord)
+                                {
+                                    // "ACCORD X \si Y" agrees with the value of "MERGEFIELD X \si Y".
+                                    FusionSPField(field, "MERGEFIELD " + fieldText.Substring("ACCORD ".Length), text);
+                                }
+                                else
+                                {
+                                    field.Select();
+                                    Range rangeField = this.Doc.ActiveWindow.Selection.Range;
+                                    rangeField.Text = text;
+                                    if (text.Contains("</"))
+                                        ProcessFormatTags(rangeField);
+                                }
+                                m_CircularRef.MoveBy(rngFieldCode.StoryLength - nFieldCodeLength);
+                            }
+                        }
+                        else if (fieldText.StartsWith("JASK "))
+                        {
+                            if (!this.OptMergeBlocOnly)
+                                FusionAskField(field, fieldText);
+                        }
+                        else if (fieldText.StartsWith("JLST "))
+                        {
+                            if (!this.OptMergeBlocOnly)
+                                FusionListField(field, fieldText);
+                        }
+                        else if (fieldText.StartsWith("NEXT"))
+                        {
+                            // The NEXT field is removed before moving to the next record, so the
+                            // range merged again does not meet it.
+                            field.Select();
+                            this.Doc.ActiveWindow.Selection.Text = "";
+                            if (DoNext != null)
+                            {
+                                DoNext();
+                                FusionRange(range);
+                                return;
+                            }
+                        }
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        throw;
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggerHelper.Exception(Log, ex, Logger.Level.METHOD_ERROR);
+                    }
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                LoggerHelper.Exception(Log, ex, Logger.Level.METHOD_ERROR);
+            }
+        }
+
+        /// <summary>
+        /// The answer to a JASK question: asked through DoQuestion once per question text, then
+        /// reused. An answer starting with "*" holds for this merge only (a mail merge answers
+        /// the repeater's question once per record): it is returned without the "*" and not kept.
+        /// </summary>
+        string GetQuestionAnswer(string code, JDAskOption option)
+        {
+            IJDFieldQuestion question;
+            if (m_QuestionAndAnswer.TryGetValue(option.Question, out question))
+                return question.Anwser;
+
+            question = OBVATO.ValriRio.Fields.BusinessTools.BTAskOption.GetQuestionsFromCodes(new[] { code }, FieldLoader as FieldLoader90, new WordFusionHelper(FieldLoader, m_Context)).Values.FirstOrDefault();
+            if (question == null)
+                return null;
+
+            string answer = DoQuestion != null ? DoQuestion(question) : question.Anwser;
+            if (answer != null && answer.StartsWith("*"))
+                return answer.Substring(1);
+
+            question.Anwser = answer;
+            m_QuestionAndAnswer[option.Question] = question;
+            return answer;
+        }
+
+        /// <summary>
+        /// Puts the answer in place of a JASK field. A choice answer ("[GROUP:classId:id]", several
+        /// joined by "&amp;") moves the loader onto the chosen object and shows no text; with a
+        /// bloc tag, the bloc is inserted once for each chosen object, separated by the question's
+        /// separator (a new line by default). Any other answer is written as text.
+        /// </summary>
+        void FusionAskField(Field field, string code)
+        {
+            JDAskOption option = new JDAskOption(code);
+            string answer = GetQuestionAnswer(code, option);
+
+            field.Select();
+            Range range = this.Doc.ActiveWindow.Selection.Range;
+            if (string.IsNullOrEmpty(answer))
+            {
+                range.Text = "";
+                return;
+            }
+
+            if (answer.StartsWith("[") && answer.EndsWith("]"))
+            {
+                FieldLoader90 loader = FieldLoader as FieldLoader90;
+                string[] choices = answer.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
+                range.Text = "";
+                if (string.IsNullOrEmpty(option.BlocTag))
+                {
+                    loader?.ApplyChoiceAnswer(choices[0]);
+                    return;
+                }
+
+                string separator = option.MultipleSeparator ?? Environment.NewLine;
+                bool first = true;
+                foreach (string choice in choices)
+                {
+                    if (!first)
+                        InsertAtSelection(separator);
+                    first = false;
+                    loader?.ApplyChoiceAnswer(choice);
+                    FusionBloc(option.BlocTag);
+                }
+            }
+            else
+            {
+                range.Text = answer;
+                if (answer.Contains("</"))
+                    ProcessFormatTags(range);
+            }
+        }
+
+        /// <summary>
+        /// Puts a JLST list in place of its field: the bloc once for each record of the list's
+        /// repeater, separated by the list's separator (a new line by default), or in a table of
+        /// NbrColumn columns when no separator is given. An empty list removes the field.
+        /// </summary>
+        void FusionListField(Field field, string code)
+        {
+            JDLstOption option = new JDLstOption(code);
+            int count;
+            IFieldRepeater repeater = new WordFusionHelper(FieldLoader, m_Context).GetRepeater(code, out count);
+
+            field.Select();
+            this.Doc.ActiveWindow.Selection.Range.Text = "";
+            if (repeater == null || count <= 0)
+                return;
+
+            bool useTable = option.MultipleSeparator == null && option.NbrColumn > 0;
+            int nCol = useTable ? option.NbrColumn : 1;
+            Word.Table table = useTable
+                ? this.Doc.Tables.Add(this.Doc.ActiveWindow.Selection.Range, (int)Math.Ceiling((double)count / nCol), nCol)
+                : null;
+            string separator = option.MultipleSeparator ?? Environment.NewLine;
+
+            int index = 0;
+            while (repeater.NextRepeatRecord(false))
+            {
+                if (useTable)
+                {
+                    table.Cell(index / nCol + 1, index % nCol + 1).Range.Select();
+                    this.Doc.ActiveWindow.Selection.Collapse(WdCollapseDirection.wdCollapseStart);
+                }
+                else if (index > 0)
+                {
+                    InsertAtSelection(separator);
+                }
+                index++;
+                FusionBloc(option.BlocTag);
+            }
+        }
+
+        /// <summary>
+        /// Inserts the bloc whose field code is given (with or without "MERGEFIELD") at the
+        /// selection.
+        /// </summary>
+        void FusionBloc(string blocTag)
+        {
+            if (string.IsNullOrEmpty(blocTag))
+                return;
+            if (!blocTag.TrimStart().StartsWith("MERGEFIELD ", StringComparison.OrdinalIgnoreCase))
+                blocTag = "MERGEFIELD " + blocTag;
+            ContentBase bloc = GetReplaceWith(new JDFieldOption(blocTag)) as ContentBase;
+            if (bloc != null)
+                FusionElem(bloc);
+        }
+
+        /// <summary>
+        /// Writes the text at the selection and leaves the cursor after it.
+        /// </summary>
+        void InsertAtSelection(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+                return;
+            Range range = this.Doc.ActiveWindow.Selection.Range;
+            range.Text = text;
+            this.Doc.Range(range.End, range.End).Select();
+        }
+
         public void FusionSPField(Microsoft.Office.Interop.Word.Field field, string Tag, String text)
         {
             object r = GetReplaceWith(Tag);
@@ -491,7 +736,7 @@ namespace OBVATO.ValriRio.Word
             // not modified.
             var stringTest = new TextRange(flow.ContentStart, flow.ContentEnd).Text;
 
-            FlowDocument result = flow.Copy();
+            FlowDocument result = FlowDocumentHelper.Copy(flow);
 
             int posOpenTag = stringTest.IndexOf('{');
             int posCloseTag = posOpenTag < 0 ? -1 : stringTest.IndexOf('}', posOpenTag);
@@ -520,7 +765,7 @@ namespace OBVATO.ValriRio.Word
 
                         stringTest = stringTest.ReplaceFirst(toreplace, altxt);
 
-                        result.ReplaceText(toreplace, altxt);
+                        FlowDocumentHelper.ReplaceText(result, toreplace, altxt);
                     }
                 }
                 else if (fldtext.TrimStart().StartsWith("SLS_", StringComparison.OrdinalIgnoreCase))
@@ -543,8 +788,8 @@ namespace OBVATO.ValriRio.Word
                     // The content between them is repeated once for each record returned by
                     // WorkerRepeater. The options text is the separator placed between
                     // repetitions, and "^p" in it stands for a new line.
-                    var startRange = result.FindText(toreplaceSLS);
-                    var endRange = result.FindText("{" + strSLS.Replace("SLS_", "ELS_") + "}");
+                    var startRange = FlowDocumentHelper.FindText(result, toreplaceSLS);
+                    var endRange = FlowDocumentHelper.FindText(result, "{" + strSLS.Replace("SLS_", "ELS_") + "}");
                     var repeateRange = new TextRange(startRange.End, endRange.Start);
 
                     var toRepeate = repeateRange.Text;
@@ -571,7 +816,7 @@ namespace OBVATO.ValriRio.Word
                             first = false;
                             var previous = new TextRange(rebuild.ContentStart, rebuild.ContentEnd).Text;
                             //Repete everything
-                            var docRep = repeateRange.RangeToFlowDocument();
+                            var docRep = FlowDocumentHelper.RangeToFlowDocument(repeateRange);
 
                             repeatMode = new TextRange(docRep.ContentStart, docRep.ContentEnd).Text;
                             // Each repetition is a new copy of the block range, merged recursively
@@ -581,13 +826,13 @@ namespace OBVATO.ValriRio.Word
                             repeatMode = new TextRange(docRep.ContentStart, docRep.ContentEnd).Text;
 
                             //Add after previous
-                            new TextRange(rebuild.ContentEnd, rebuild.ContentEnd).ReplaceText(docRep);
+                            FlowDocumentHelper.ReplaceText(new TextRange(rebuild.ContentEnd, rebuild.ContentEnd), docRep);
 
                             previous = new TextRange(rebuild.ContentStart, rebuild.ContentEnd).Text;
                         }
 
                         //Replace range 
-                        new TextRange(startRange.Start, endRange.End).ReplaceText(rebuild);
+                        FlowDocumentHelper.ReplaceText(new TextRange(startRange.Start, endRange.End), rebuild);
 
                         //Replace local source
                         string toSkip = "{" + strSLS.Replace("SLS_", "ELS_") + "}";
@@ -632,7 +877,7 @@ namespace OBVATO.ValriRio.Word
                             string toreplace = stringTest.Substring(posOpenTag, posCloseTag - posOpenTag + 1);
 
                             stringTest = stringTest.ReplaceFirst(toreplace, (string)r);
-                            result.ReplaceText(toreplace, (string)r);
+                            FlowDocumentHelper.ReplaceText(result, toreplace, (string)r);
 
 
                             // The same move back as in FusionText, so a field right after an empty
@@ -649,7 +894,7 @@ namespace OBVATO.ValriRio.Word
                             text = FusionFlowDocument(text);
                             string toreplace = stringTest.Substring(posOpenTag, posCloseTag - posOpenTag + 1);
 
-                            result.ReplaceText(toreplace, text);
+                            FlowDocumentHelper.ReplaceText(result, toreplace, text);
                         }
                     }
                 }

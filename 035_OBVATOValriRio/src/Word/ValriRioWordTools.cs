@@ -142,7 +142,7 @@ namespace OBVATO.ValriRio.Word
         public static void UpgradeAllContentTo90(bool toHtml = true, string library = null)
         {
             var listof = ContentBaseCollection.GetContentOfTypes(Singleton<Contexts>.Instance.CurrentContext,
-                                                                ContentType.ContentDoc, ContentType.ContentPaper, ContentType.ContentTemplate);
+                                                                ContentType.Doc, ContentType.Paper, ContentType.Template);
             if (library != null)
             {
                 // A library filter still includes content that has no library.
@@ -175,7 +175,7 @@ namespace OBVATO.ValriRio.Word
             }
 
             listof = ContentBaseCollection.GetContentOfTypes(Singleton<Contexts>.Instance.CurrentContext,
-                                                                ContentType.ContentText, ContentType.ContentEmail);
+                                                                ContentType.Text, ContentType.Email);
             if (library != null)
             {
                 listof = listof.Where(x => x.Library == library || string.IsNullOrEmpty(x.Library)).ToList();
@@ -203,7 +203,7 @@ namespace OBVATO.ValriRio.Word
             if (toHtml)
             {
                 listof = ContentBaseCollection.GetContentOfTypes(Singleton<Contexts>.Instance.CurrentContext,
-                                                                ContentType.ContentTemplate);
+                                                                ContentType.Template);
                 if (library != null)
                 {
                     listof = listof.Where(x => x.Library == library || string.IsNullOrEmpty(x.Library)).ToList();
@@ -618,7 +618,7 @@ namespace OBVATO.ValriRio.Word
                 m_BlocMappings90 = new Dictionary<string, string>();
 
                 var listof = ContentBaseCollection.GetContentOfTypes(Singleton<Contexts>.Instance.CurrentContext,
-                                                                ContentType.ContentBloc).OfType<ContentDoc>().ToList();
+                                                                ContentType.Doc).OfType<ContentDoc>().ToList();
                 foreach (ContentDoc cd in listof)
                 {
                     // Repeating blocs become a multi-answer ask field tagged by repeat type. PERCC

@@ -761,6 +761,89 @@ namespace OBVATO.ValriRio.Word
             }
         }
 
+        /// <summary>
+        /// Puts the answers of the loaded questions in place of their JASK fields (after
+        /// FusionRangeFields, which applies single choice answers to the fields). A choice answer
+        /// with a bloc tag inserts the bloc once for each chosen object, separated by the
+        /// question's separator (a new line by default); a choice without a bloc shows no text; a
+        /// general answer is written as text. A question left without an answer is marked red, or
+        /// removed with removeUnanswered.
+        /// </summary>
+        private void FusionRangeQuestions(Range range, bool removeUnanswered)
+        {
+            try
+            {
+                foreach (Field myField in range.Fields)
+                {
+                    try
+                    {
+                        String FieldText = myField.Code.Text.TrimStart();
+                        if (!FieldText.StartsWith("JASK "))
+                            continue;
+
+                        QuestionViewModel question;
+                        if (!FieldLoader.Questions.TryGetValue(FieldText.ToUpper(), out question) || question == null || string.IsNullOrEmpty(question.Answer))
+                        {
+                            if (removeUnanswered)
+                                myField.Delete();
+                            else if (!OptMergeBlocOnly)
+                                myField.Result.HighlightColorIndex = WdColorIndex.wdRed;
+                            continue;
+                        }
+
+                        JDAskOption askOption = new JDAskOption(FieldText);
+                        if (OptMergeBlocOnly && string.IsNullOrEmpty(askOption.BlocTag))
+                            continue;
+
+                        myField.Select();
+                        Range rangeField = Doc.ActiveWindow.Selection.Range;
+                        if (question.Type == QuestionType.Choice)
+                        {
+                            rangeField.Text = "";
+                            if (string.IsNullOrEmpty(askOption.BlocTag))
+                                continue;
+
+                            var answers = question.Answer.Split(Environment.NewLine.ToArray(), StringSplitOptions.RemoveEmptyEntries);
+                            string separator = askOption.MultipleSeparator ?? Environment.NewLine;
+                            bool first = true;
+                            foreach (string answer in answers)
+                            {
+                                if (!first && !string.IsNullOrEmpty(separator))
+                                {
+                                    Range adP = Doc.ActiveWindow.Selection.Range;
+                                    adP.Text = separator;
+                                    Doc.Range(adP.End, adP.End).Select();
+                                }
+                                first = false;
+                                FieldLoader.ApplyChoiceAnswer(answer);
+                                SetBloc(askOption.BlocTag);
+                            }
+                        }
+                        else
+                        {
+                            rangeField.Text = question.Answer;
+                            if (question.Answer.Contains("</"))
+                                ProcessFormatTags(rangeField);
+                        }
+                    }
+                    catch (OperationCanceledException ex)
+                    {
+                        throw ex;
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+            catch (OperationCanceledException ex)
+            {
+                throw ex;
+            }
+            catch
+            {
+            }
+        }
+
         void ClearCodesToLoad()
         {
             m_FieldsToLoad.Clear();

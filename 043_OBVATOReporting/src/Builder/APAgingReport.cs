@@ -96,11 +96,11 @@ namespace OBVATO.Reporting.Builder
             // Fetches the aging rows in pages of 10000 until the count taken before the loop is
             // reached.
             int limit =10000;
-            long count = BTAccountAging.GetAccountAgingReportCount(true, AccountAgingReportType.Report, Dates.End, Context,  PresetCriteria:PresetCriteria);
+            long count = BTAccountAging.GetAccountAgingReportCount(true, AccountAgingReportType.Report, Dates.End, Context,  additionalCritria:PresetCriteria);
 
             while (offset < count)
             {
-                var tempItems = BTAccountAging.GetAccountAgingReport(true, AccountAgingReportType.Report, Dates.End, Context, PresetCriteria: PresetCriteria, Limit: (uint)limit, Offset: (uint)offset);
+                var tempItems = BTAccountAging.GetAccountAgingReport(true, AccountAgingReportType.Report, Dates.End, Context, additionalCriteria: PresetCriteria, limit: (uint)limit, offset: (uint)offset);
                 var mc = new MatterCollection(Context);
                 var matterIds = tempItems.Select(x => x.MatterId).Distinct().ToArray();
                 // Matters are loaded only when the page has rows, so that no In criterion is built

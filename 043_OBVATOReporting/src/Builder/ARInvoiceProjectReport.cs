@@ -7,6 +7,7 @@ using OBVATO.Core.Types;
 using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Threading;
 

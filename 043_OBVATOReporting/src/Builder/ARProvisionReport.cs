@@ -136,7 +136,7 @@ namespace OBVATO.Reporting.Builder
             // For each file with provision lines the billed summary is recomputed over the date
             // range; a file whose net provision is zero goes to remainingIds, which nothing later
             // reads, and does not appear in the report.
-            foreach (var provLine in subLedger.GroupBy((x) => x.CastTo<IndexedSubLedgerTransaction>().MatterId))
+            foreach (var provLine in subLedger.GroupBy((x) => x.CastTo<IndexedSubLedgerTransaction>().MatterId.GetValueOrDefault()))
             {
                 var matterId = provLine.Key;
                 var summary = BTFinancial.ComputeClientBilledSummary(new List<int> { matterId }, Context, Dates);

@@ -60,7 +60,7 @@ namespace OBVATO.Reporting.Builder
             foreach (var item in list)
             {
                 List<RpInvoicedActivity> _item = item.ToList();
-                rpiaSummaryActorActivityCodes.Add(new RPIASummaryActorActivityCode(_item, editableAttribute: false, hasMatterRef: true)
+                rpiaSummaryActorActivityCodes.Add(new RPIASummaryActorActivityCode(_item, hasActorRef: false, hasCodeRef: true)
                 {
                     ReportSumActivity = reportSumActivity,
                     ReportSumInvoicableTime = reportSumTimeInvoicableOnly,

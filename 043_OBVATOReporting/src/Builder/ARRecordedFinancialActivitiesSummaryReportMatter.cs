@@ -56,7 +56,7 @@ namespace OBVATO.Reporting.Builder
             foreach (var item in list)
             {
                 List<RpInvoicedActivity> _item = item.ToList();
-                rpiaSummaryActorMatters.Add(new RPIASummaryActorMatter(_item, editableAttribute: false, hasMatterRef: true)
+                rpiaSummaryActorMatters.Add(new RPIASummaryActorMatter(_item, hasActorRef: false, hasMatterRef: true)
                 {
                     ReportSumActivity = reportSumActivity,
                     ReportSumInvoicableTime = reportSumTimeInvoicableOnly,

@@ -57,7 +57,7 @@ namespace OBVATO.Reporting.Builder
             {
                 List<RpInvoicedActivity> _item = item.ToList();
 
-                rpiaVariationActorMatter.Add(new RPIAVariationActorMatter(_item.First().ActorFullName, _item, editableAttribute: false)
+                rpiaVariationActorMatter.Add(new RPIAVariationActorMatter(_item.First().ActorFullName, _item, hasMatterRef: false)
                 {
                     ////////////////////////////////
                     //On passe les Totaux des Variations et Ajustements

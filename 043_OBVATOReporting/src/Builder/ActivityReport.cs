@@ -189,7 +189,7 @@ namespace OBVATO.Reporting.Builder
 
                 // Progress and cancellation are passed to AddMany, which enumerates the pages as
                 // it adds them.
-                data.AddMany<Activity>(activityItems, progress, cancellationToken);
+                data.AddMany(activityItems, progress, cancellationToken);
             }
             return data;
         }

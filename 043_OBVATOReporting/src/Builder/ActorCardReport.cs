@@ -59,7 +59,7 @@ namespace OBVATO.Reporting.Builder
                 // A stable sort by Id keeps the pages from overlapping or skipping people between
                 // queries.
                 actors.SortDescriptor.Add(BusinessEntity.Actor, StandardAttributes.Id);
-                actors.Load(criterion: criterion, offset: offset, limit: limit);
+                actors.Load(criteria: criterion, offset: offset, limit: limit);
                 // Related data is fetched once per page, so each page loads it in bulk.
                 actors.FetchAddresses();
                 actors.FetchClassifications();

@@ -6,6 +6,7 @@ using OBVATO.Core.Interfaces;
 using OBVATO.Core.Types;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -45,7 +45,7 @@ namespace OBVATO.Reporting.Builder
         {
             // Only progress is forwarded; the cancellation token given here does not reach the
             // base fetch.
-            var rp = base.FetchData(progress) as OBVATO.Reporting.RpModel.RpClientInvoice;
+            var rp = base.FetchData(progress) as OBVATO.Reporting.RpClientInvoice;
 
             return rp;
         }

@@ -10,6 +10,7 @@ using OBVATO.Business.Model;
 using System.Collections.Generic;
 using OBVATO.Business;
 using System.Data;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Reporting.Builder
 {
@@ -29,7 +30,7 @@ namespace OBVATO.Reporting.Builder
         /// invoice's fee plus outlay amount, and the matter's income total becomes the previous
         /// balance.
         /// </summary>
-        public ClientRadiationReport(ClientRadiationModel radiation) : base(radiation.Context, radiation.GetData() as ClientTransaction)
+        public ClientRadiationReport(ClientRadiationModel radiation) : base(radiation.Context, radiation.GetData() as ClientTransaction, null)
         {
             Title = "Radiation";
             SubTitle = "";

@@ -107,7 +107,7 @@ namespace OBVATO.Reporting.Builder
             criteria.AddMultiDateRangeCriteria(IndexedDataEntity.Matter,
                                                IndexedMatterAttributes.Start,
                                                IndexedMatterAttributes.End,
-                                               Dates, containsStart: true, containsEnd: true);
+                                               Dates, startInclusive: true, endInclusive: true);
             // Matters in these three states are left out of the statistics.
             criteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.MatterState, new int[]
                                                                                                         {

@@ -116,7 +116,7 @@ namespace OBVATO.Reporting.Builder
             using (OverrideCurrentUICulture cultureOverride = new OverrideCurrentUICulture(cultureInfo))
             {
                 //Trouver la classification catégorie
-                ClassificationDef classificationDef = BTClassification.GetClassificationDef(m_Context, ClassificationSystemIds.MinuteBookSection, throwError: false);
+                ClassificationDef classificationDef = BTClassification.GetClassificationDef(m_Context, ClassificationSystemIds.MinuteBookSection);
                 // -1 is used when no definition exists, so no classification item falls into the
                 // first branch.
                 int synopsisClassificationDefId = classificationDef != null ? classificationDef.Id : -1;

@@ -115,7 +115,7 @@ namespace OBVATO.Reporting.Builder
             // is ignored and trust transactions are included, so the chosen entries always appear.
             if (ObjectIds == null)
             {
-                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.GLTransaction, (int)GLTransactionAttributes.TransDate, Dates);
+                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.GLTransaction, GLTransactionAttributes.TransDate, Dates);
             }
             else
             {
@@ -243,7 +243,7 @@ namespace OBVATO.Reporting.Builder
                 GLPostingCollection postings = new GLPostingCollection(Context);
                 criteria = new Criteria();
                 criteria.Add(new Criterion(LedgerEntity.GLPosting, GLPostingAttributes.AccountId, account.Id, Criterion.Operators.Equal));
-                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.GLPosting, (int)GLPostingAttributes.TransactionDate, Dates);
+                BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.GLPosting, GLPostingAttributes.TransactionDate, Dates);
                 postings.Load(criteria, 0, 0);
                 
                 // Id breaks ties between postings on the same date, which keeps the row order

@@ -63,7 +63,7 @@ namespace OBVATO.Reporting.Builder
             // passed on unchanged.
             deps.Load(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.DepositId, this.DepositId), 0, 0);
 
-            var n = new OBVATO.Reporting.Builder.RpGLDeposit(glDeposit, deps);
+            var n = new OBVATO.Reporting.RpGLDeposit(glDeposit, deps);
 
             return n;
         } // FetchData

@@ -90,7 +90,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     for (int period = 11; period >= 0; period--)
                     {
-                        newInfo.MonthlyValue[year, period] = account.GetBalance(rp.Periods.EndOfMonth[year, period]); ;
+                        newInfo.MonthlyValue[year, period] = account.GetBalance(new OBVATO.Utilities.Helpers.DateRange(null, rp.Periods.EndOfMonth[year, period])); ;
                     }
 
 
@@ -112,7 +112,7 @@ namespace OBVATO.Reporting.Builder
                     {
                         for (int period = 11; period >= 0; period--)
                         {
-                            newInfo.MonthlyValue[year, period] = account.GetBalance(rp.Periods.EndOfMonth[year, period], officeid:office.Id);
+                            newInfo.MonthlyValue[year, period] = account.GetBalance(new OBVATO.Utilities.Helpers.DateRange(null, rp.Periods.EndOfMonth[year, period]), infoBureauId:office.Id);
                         }
 
 

@@ -57,7 +57,7 @@ public class InvoiceTrustWithdrawalReport : BaseReport, IReportBuilder
         }
         // An empty criteria set is passed as null rather than as an empty filter.
         if (globalCriteria.IsEmpty) globalCriteria = null;
-        var report = BTInvoiceTrustWithdrawal.GetInvoiceTrustWithdrawalReport(Context, criteria: globalCriteria);
+        var report = BTInvoiceTrustWithdrawal.GetInvoiceTrustWithdrawalReport(Context, additionalCriteria: globalCriteria);
         foreach (var it in report)
         {
             var rpItw = new RpInvoiceTrustWithdrawal()

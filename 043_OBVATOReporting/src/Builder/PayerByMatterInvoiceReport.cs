@@ -5,6 +5,7 @@ using Stimulsoft.Report.Wpf;
 using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Filter;
 using OBVATO.Reporting.BusinessTools;
+using OBVATO.Utilities.Extensions;
 using System.Collections.Generic;
 using System;
 

@@ -224,7 +224,7 @@ namespace OBVATO.Reporting.Builder
                             var iact = Singleton<SubLedgerTransactionCreator>.Instance.Create(firstact.InvoiceId ?? 0, Context);
                             // A missing transaction falls back to plain adjustments. This includes
                             // InvoiceId null, which is passed to Create as 0.
-                            if (iact == null || !PricingModeIds.IsFlatRate(iact.PricingModeSystemId))
+                            if (iact == null || !PricingModeIds.IsFlatRate(iact.PricingModeSystemId.GetValueOrDefault()))
                             {
                                 // Not a flat rate invoice, the write-offs are taken as adjustments
                                 foreach (var act in acts)

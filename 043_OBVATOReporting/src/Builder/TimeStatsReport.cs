@@ -74,7 +74,7 @@ namespace OBVATO.Reporting.Builder
             var res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Matters, false, this.Context, sorts, null, null, criteria, null, limit, i);
             while(res.Count > 0)
                 {
-                res.ForEach(x=>AddData(x, invoicedActivities));
+                res.ToList().ForEach(x=>AddData(x, invoicedActivities));
                 i += limit;
                 res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Matters, false, this.Context, sorts, null, null, criteria, null, limit, i);
                 }

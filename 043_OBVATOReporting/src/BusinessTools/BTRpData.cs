@@ -5,6 +5,7 @@ using System.Globalization;
 
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.BusinessTools;
+using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Helpers;
 using OBVATO.ValriRio.Fields;

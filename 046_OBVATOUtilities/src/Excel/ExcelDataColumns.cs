@@ -21,6 +21,12 @@ namespace OBVATO.Utilities.Excel
             get { return m_UseDataConversion; }
         }
 
+        /// <summary>A column without a particular format (CellFormatting.Normal).</summary>
+        public ExcelDataColumn<T> AddColumn(string caption, Func<T, object> value)
+        {
+            return AddColumn(caption, CellFormatting.Normal, value);
+        }
+
         public ExcelDataColumn<T> AddColumn(string caption, CellFormatting format, Func<T, object> value)
         {
             return AddColumn(caption, format, new FuncExcelColumnValue<T>(value));

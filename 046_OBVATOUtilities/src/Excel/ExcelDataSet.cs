@@ -8,11 +8,11 @@ namespace OBVATO.Utilities.Excel
     /// Builds the data sets that the file creators export: one table of the given name whose
     /// columns are those of the ExcelDataColumns, and one row an item.
     /// </summary>
-    public static class ExcelDataSet
+    public class ExcelDataSet : DataSet
     {
-        public static DataSet CreateDataSet<T>(ExcelDataColumns<T> columns, IEnumerable<T> items, string tableName)
+        public static ExcelDataSet CreateDataSet<T>(ExcelDataColumns<T> columns, IEnumerable<T> items, string tableName)
         {
-            DataSet dataSet = new DataSet();
+            ExcelDataSet dataSet = new ExcelDataSet();
             DataTable table = dataSet.Tables.Add(tableName);
             foreach (ExcelDataColumn<T> column in columns)
             {

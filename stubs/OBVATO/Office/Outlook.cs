@@ -114,7 +114,7 @@ namespace Microsoft.Office.Interop.Outlook
     [ComImport, Guid("dd2f8513-2bb5-584b-9365-a0d554237eeb"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface PropertyAccessor
     {
-        object GetProperty(string SchemaName);
+        dynamic GetProperty(string SchemaName);
         void SetProperty(string SchemaName, object Value);
         void DeleteProperty(string SchemaName);
     }

@@ -86,6 +86,7 @@ namespace Microsoft.Office.Interop.Word
     {
         WdViewType Type { get; set; }
         WdSpecialPane SeekView { get; set; }
+        WdSpecialPane SplitSpecial { get; set; }
         bool ShowAll { get; set; }
     }
 
@@ -162,6 +163,7 @@ namespace Microsoft.Office.Interop.Word
         int Start { get; set; }
         int End { get; set; }
         string Text { get; set; }
+        Fields Fields { get; }
         FormFields FormFields { get; }
         Font Font { get; }
         void Collapse([Optional] ref object Direction);
@@ -175,9 +177,9 @@ namespace Microsoft.Office.Interop.Word
     }
 
     [ComImport, Guid("4d74bf34-8cc8-5a23-951b-83d27e11a063"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-    public interface Fields
+    public interface Fields : IEnumerable
     {
-        IEnumerator GetEnumerator();
+        new IEnumerator GetEnumerator();
         int Count { get; }
         Field this[int Index] { get; }
         int Update();
@@ -217,7 +219,7 @@ namespace Microsoft.Office.Interop.Word
     [ComImport, Guid("f081a02d-26d4-522b-b3e3-d698907f5b1f"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface TextInput
     {
-        string Default { get; }
+        string Default { get; set; }
         void EditType(WdTextFormFieldType Type, [Optional] ref object Default, [Optional] ref object Format, [Optional] ref object Enabled);
     }
 

@@ -19,6 +19,9 @@ namespace OBVATO.Tests.CORE2
         {
             public DocGeneratorDb(string name) : base(name, true) { }
 
+            public override bool IsKindOf(DbStorage storage) { return storage is PostgresDbStorage; }
+
+
             protected override void BuildSchemasList()
             {
                 AddSchema("BaseSchema_1_13");

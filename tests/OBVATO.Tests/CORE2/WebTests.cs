@@ -20,6 +20,9 @@ namespace OBVATO.Tests.CORE2
         {
             public WebDb(string name) : base(name, true) { }
 
+            public override bool IsKindOf(DbStorage storage) { return storage is PostgresDbStorage; }
+
+
             protected override void BuildSchemasList()
             {
                 AddSchema("BaseSchema_1_13");

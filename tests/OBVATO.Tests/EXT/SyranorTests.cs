@@ -22,8 +22,8 @@ namespace OBVATO.Tests.EXT
     ""AdresseDomicile"": { ""NoApp"": ""12"", ""NoCiviq"": ""450"", ""CodTypRue"": ""boul."", ""NomRue"": ""Saint-Laurent"", ""Ville"": ""Montréal"", ""ProvEtat"": ""QC"", ""CodePostal"": ""H2Y 2Y5"", ""Pays"": ""CA"" },
     ""IndFaillite"": false,
     ""ListeActivitesEconomiques"": [
-      { ""CodeSecteurActiviteEconomique"": ""5416"", ""DescriptionCodeSecteurActiviteEconomique"": ""Conseil"" },
-      { ""CodeSecteurActiviteEconomique"": ""7211"", ""DescriptionCodeSecteurActiviteEconomique"": ""Hébergement"" }
+      { ""CodActEcon"": ""5416"", ""DescCodActEcon"": ""Conseil"" },
+      { ""CodActEcon"": ""7211"", ""DescCodActEcon"": ""Hébergement"" }
     ],
     ""NombreSalaries"": { ""CodNombreSalaries"": ""B"" }
   }

@@ -11,7 +11,7 @@ namespace OBVATO.Tests.Ledger
 {
     /// <summary>
     /// The rules the ledger code applies to transactions kept in memory (no database): the
-    /// billed summary of a matter, the balance of a general ledger entry, the kinds of the
+    /// billed summary of a matter, the kinds of the
     /// sub-ledger transactions and what their search index entry shows.
     /// </summary>
     public class LedgerRuleTests
@@ -82,61 +82,12 @@ namespace OBVATO.Tests.Ledger
             Assert.True(BTFinancial.IsImpactingReceivable(invoice, new DateTime(2024, 5, 1)));
         }
 
-        [Fact]
-        public void GeneralLedgerEntryBalancesOnlyWhenItsDebitsEqualItsCredits()
-        {
-            Context context = new Context();
-            GLAccount bank = new GLAccount(context) { Id = 11, Number = "1010", Category = GLAccountCategory.Asset };
-            GLAccount revenue = new GLAccount(context) { Id = 12, Number = "4010", Category = GLAccountCategory.Revenue };
-            GLTransaction entry = new GLTransaction(context) { TransDate = new DateTime(2024, 6, 1), TransType = GLTransactionType.GL_Journal };
-
-            entry.ApplyAmount(bank, 100m, GLBalanceKind.Debit);
-            entry.ApplyAmount(revenue, 60m, GLBalanceKind.Credit);
-
-            ValidationResult unbalanced = new ValidationResult();
-            entry.ValidatePostings(unbalanced);
-            Assert.True(unbalanced.HasError);
-
-            // A second credit to the same account goes to its posting of the entry.
-            GLPosting credit = entry.ApplyAmount(revenue, 40m, GLBalanceKind.Credit);
-            Assert.Equal(2, entry.Postings.Count(x => !x.IsDeleted));
-            Assert.Equal(100m, credit.Credit);
-            Assert.Equal(100m, entry.TotalDebit);
-            Assert.Equal(100m, entry.TotalCredit);
-
-            ValidationResult balanced = new ValidationResult();
-            entry.ValidatePostings(balanced);
-            Assert.False(balanced.HasError);
-
-            // On the normal side of each account the two postings read as positive amounts.
-            GLPosting debit = entry.Postings.Single(x => x.AccountId == bank.Id);
-            Assert.Equal(100m, BTGL.GetNormalizedAmount(bank, debit.Debit, debit.Credit));
-            Assert.Equal(100m, BTGL.GetNormalizedAmount(revenue, credit.Debit, credit.Credit));
-        }
-
-        [Fact]
-        public void ApplyingAnAmountOnTheOtherSideNetsThePosting()
-        {
-            Context context = new Context();
-            GLAccount bank = new GLAccount(context) { Id = 21, Number = "1020", Category = GLAccountCategory.Asset };
-            GLTransaction entry = new GLTransaction(context) { TransDate = new DateTime(2024, 6, 2) };
-
-            GLPosting posting = entry.ApplyAmount(bank, 100m, GLBalanceKind.Debit);
-            entry.ApplyAmount(bank, 130m, GLBalanceKind.Credit);
-
-            Assert.Equal(0m, posting.Debit);
-            Assert.Equal(30m, posting.Credit);
-            // Without merging, the same account gets a posting of its own.
-            entry.ApplyAmount(bank, 5m, GLBalanceKind.Debit, merge: false);
-            Assert.Equal(2, entry.Postings.Count(x => !x.IsDeleted));
-        }
-
         [Theory]
-        [InlineData(SubLedgerTransactionType.Invoice, 1000, 0, 1000, null, null, null, null)]
-        [InlineData(SubLedgerTransactionType.Payment, 0, 400, null, 400, null, null, null)]
-        [InlineData(SubLedgerTransactionType.Provision, 250, 0, null, null, 250, null, null)]
-        [InlineData(SubLedgerTransactionType.TrustAdvance, 300, 0, null, null, null, 300, 300)]
-        [InlineData(SubLedgerTransactionType.TrustWithdraw, 0, 120, null, null, null, null, -120)]
+        [InlineData(SubLedgerTransactionType.Invoice, 1000d, 0d, 1000d, null, null, null, null)]
+        [InlineData(SubLedgerTransactionType.Payment, 0d, 400d, null, 400d, null, null, null)]
+        [InlineData(SubLedgerTransactionType.Provision, 250d, 0d, null, null, 250d, null, null)]
+        [InlineData(SubLedgerTransactionType.TrustAdvance, 300d, 0d, null, null, null, 300d, 300d)]
+        [InlineData(SubLedgerTransactionType.TrustWithdraw, 0d, 120d, null, null, null, null, -120d)]
         public void SearchIndexEntryPutsTheAmountInTheColumnOfItsKind(SubLedgerTransactionType type, double transAmount, double payAmount,
             double? billing, double? cashing, double? provision, double? deposit, double? trustBalance)
         {

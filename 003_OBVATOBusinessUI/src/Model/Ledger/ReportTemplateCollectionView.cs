@@ -376,7 +376,7 @@ namespace OBVATO.Business.UI.Model.Ledger
       // Export needs the library name, source folder, export folder and version from
       // configuration; the zip is named from library name and version, so library "A" version 1.0
       // gives "A1.0.zip".
-      if (!LibraryHelper.GetReportTemplatesConfigParams(Context, ref MOD_RAP, ref DIR_RAP, ref REP_FICHIER_EXPORT, ref vers))
+      if (!LibraryHelper.GetReportTemplatesConfigParams(Context, out MOD_RAP, out DIR_RAP, out REP_FICHIER_EXPORT, out vers))
       {
         JCMsgBox.ShowInfo(JDUIStrings.WarnMajContentInvalidFile, "");
         return;

@@ -290,7 +290,7 @@ namespace OBVATO.Business.UI.Model.ValriRio
         /// <param name="context"></param>
         public static void InsertBlocInDoc(Microsoft.Office.Interop.Word.Document doc, Context context, Core.DataObjects.Matter matter)
         {
-            var model = new JDocBlockCollectionModel(ContentBaseCollection.GetContentOfTypes(context, ContentType.Folder, ContentType.Block), context);
+            var model = new JDocBlockCollectionModel(ContentBaseCollection.GetContentOfTypes(context, ContentType.Doc, ContentType.Text), context);
             if (model.ShowDialog() && (model.SelectedItem != null) && (model.SelectedItem is ContentBase))
             {
                 var Block = (model.SelectedItem as ContentBase);
@@ -354,7 +354,7 @@ namespace OBVATO.Business.UI.Model.ValriRio
         /// <param name="context"></param>
         public static void InsertBlocInTemplate(Microsoft.Office.Interop.Word.Document doc, Context context)
         {
-            var content = ContentBaseCollection.GetContentOfTypes(context, ContentType.Folder, ContentType.Block);
+            var content = ContentBaseCollection.GetContentOfTypes(context, ContentType.Doc, ContentType.Text);
             if(doc != null)
             {
                 var Block = WordApplicationHelper.GetSelectedBlock(doc, context);

@@ -453,7 +453,7 @@ namespace OBVATO.Business.UI.Views.Ledger
                     ContentBaseCollection contentBaseList = new ContentBaseCollection(this.Context);
                     // Loads all linked content in one query; Word templates are generated first,
                     // then email templates, each with the statement's field values applied.
-                    contentBaseList.Load(new Criterion(DocGeneratorEntity.DocGenerator, StandardAttributes.ID, contentBaseDoc.Select(x => x.DocumentId).ToArray(), Criterion.Operators.In));
+                    contentBaseList.Load(new Criterion(DocGeneratorEntity.ContentBase, StandardAttributes.ID, contentBaseDoc.Select(x => x.DocumentId).ToArray(), Criterion.Operators.In));
                     foreach (ContentTemplate contentBaseDoc1 in contentBaseList.OfType<ContentTemplate>())
                     {
                         ValriRioWordHelper.Generate(contentBaseDoc1, (x => builder.ApplyFieldValue(x.FieldLoader as FieldLoader90)), matter);
@@ -537,7 +537,7 @@ namespace OBVATO.Business.UI.Views.Ledger
                 if (result == MessageBoxResult.No)
                 {
                     m_IgnoreClosingWarning = true;
-                    ContainerManager.CloseContainer();
+                    ContainerManager.CloseContainer(false);
                     return;
                 }
                 else if (result != MessageBoxResult.Yes)
@@ -560,7 +560,7 @@ namespace OBVATO.Business.UI.Views.Ledger
                     }
 
                     m_IgnoreClosingWarning = true;
-                    this.ContainerManager.CloseContainer();
+                    this.ContainerManager.CloseContainer(true);
                 }
                 else
                 {
@@ -682,7 +682,7 @@ namespace OBVATO.Business.UI.Views.Ledger
             // empty text clears the template instead.
             if (!string.IsNullOrEmpty(searchString) || !removeRefOnEmpty)
             {
-                FinancialTemplate template = LedgerHelper.LookForSimilarTemplateName(this.Context, FinancialTemplateType.AccountStatement, searchString, true);
+                FinancialTemplate template = LedgerHelper.LookForSimilarTemplateName(this.Context, FinancialTemplateType.Statement, searchString, true);
                 // TemplateId is only assigned when it changes, which avoids needless change
                 // notifications.
                 if (template != null && WizardModel.ParametersData.TemplateId != template.Id)

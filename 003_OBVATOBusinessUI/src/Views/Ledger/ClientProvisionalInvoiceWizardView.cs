@@ -11,8 +11,6 @@ using OBVATO.Core.Utils;
 using OBVATO.ValriRio.Fields;
 using OBVATO.ValriRio.Pdf;
 using OBVATO.ValriRio.Word;
-using OBVATO.NG.Core.DataObjects;
-using OBVATO.NG.Core.UI;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.UI;
 using OBVATO.Utilities;
@@ -531,7 +529,7 @@ namespace OBVATO.Business.UI.Views.Ledger
                     // The wizard closes as confirmed before the final report view is shown.
                     ContainerManager.CloseContainer(true);
 
-                    builder.ShowJCReportingView();
+                    OBVATO.Reporting.UI.JCReportingHelper.Show(builder);
                 }
                 else
                 {
@@ -611,7 +609,7 @@ namespace OBVATO.Business.UI.Views.Ledger
             }
 
             OBVATO.ValriRio.Outlook.OutlookApplicationHelper.CreateHtmlEmail(destinations, copies,
-                subject, body, files);
+                subject, body, files, Context, (invoice as SubLedgerTransaction).MatterRef?.Id ?? 0);
         }
         #endregion
         public ICommand SearchTemplateCommand
@@ -645,7 +643,7 @@ namespace OBVATO.Business.UI.Views.Ledger
             // still looks one up, even with an empty search.
             if (!string.IsNullOrEmpty(sSearch) || !removeRefOnEmpty)
             {
-                FinancialTemplate template = LedgerHelper.LookForSimilarTemplateName(Context, FinancialTemplateType.InvoiceTemplate, sSearch, true);
+                FinancialTemplate template = LedgerHelper.LookForSimilarTemplateName(Context, FinancialTemplateType.Invoice, sSearch, true);
                 // The template id is assigned only when a template was found and it differs from
                 // the current one. A failed lookup leaves the current template in place.
                 if (template != null && this.WizardModel.HeaderData.TemplateId != template.Id)

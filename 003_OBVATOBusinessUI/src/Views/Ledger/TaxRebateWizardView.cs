@@ -16,7 +16,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.UI;
 using OBVATO.Core.Utils;
 using OBVATO.Reporting;
-using OBVATO.Reporting.Reports;
 using OBVATO.Reporting.UI;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;

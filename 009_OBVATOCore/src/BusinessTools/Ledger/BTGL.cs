@@ -188,7 +188,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         /// Returns the earliest date a transaction may be posted, with no upper bound; an empty
         /// range when no ledger module exists.
         /// </summary>
-        public static DateRange GetAllowedTransactionDate(Context context, bool useExtendedPermission)
+        public static DateRange GetAllowedTransactionDate(Context context, bool useExtendedPermission = false)
         {
             LedgerModule ledgerModule = LedgerModule.GetLedgerModule(context);
             if (ledgerModule == null)
@@ -314,7 +314,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             return accountCollection;
         }
 
-        public static int GetSystemAccountId(Context context, int systemId, int? infoBureauId)
+        public static int GetSystemAccountId(Context context, int systemId, int? infoBureauId = null)
         {
             // The cache key includes the info bureau id, with null keyed as 0, so each bureau
             // keeps its own cached list of system accounts.
@@ -349,7 +349,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             return glAccountCollection.ToList();
         }
 
-        public static GLAccount GetSystemAccount(Context context, int systemId, int? infoBureauId)
+        public static GLAccount GetSystemAccount(Context context, int systemId, int? infoBureauId = null)
         {
             int systemAccountId = GetSystemAccountId(context, systemId, infoBureauId);
             if (systemAccountId > 0)
@@ -1013,7 +1013,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         /// defaultId is always included, even if inactive or not a trust account, so a current
         /// selection stays listed.
         /// </summary>
-        public static Dictionary<int, string> GetTrustAccounts(Context context, int defaultId)
+        public static Dictionary<int, string> GetTrustAccounts(Context context, int defaultId = 0)
         {
             Dictionary<int, string> trustAccounts = new Dictionary<int, string>();
             GLAccountCollection loadTrustAccounts = BTGL.LoadTrustAccounts(context, new int?(defaultId));

@@ -21,7 +21,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 		/// With purchaseAndPayment the transaction is flagged paid and gets the system main
 		/// account. Without it, only the supplier's AP posting and reference are attached.
 		/// </summary>
-		public static SupplierTransaction CreatePurchaseTransaction(Matter matter, bool purchaseAndPayment)
+		public static SupplierTransaction CreatePurchaseTransaction(Matter matter, bool purchaseAndPayment = false)
 		{
 			SupplierTransaction supPurchase = new SupplierTransaction(matter.Context);
 			supPurchase.IsPaid = true;

@@ -117,6 +117,44 @@ namespace OBVATO.Core.DocGenerator.DataObjects
                 System.Version version;
                 return System.Version.TryParse(Version, out version) ? version : new System.Version(1, 0);
             }
+            set { Version = value == null ? null : value.ToString(); }
+        }
+
+        /// <summary>
+        /// The name shown for this content in lists and fields.
+        /// </summary>
+        public string DisplayName
+        {
+            get { return Name; }
+        }
+
+        /// <summary>
+        /// The bloc tag by which a Word field names this content: a prefix of its kind and its name
+        /// without accents, spaces as underscores; for example, a text named "Final notice" gives
+        /// "BTX_Final_notice".
+        /// </summary>
+        public string FieldCode
+        {
+            get
+            {
+                string prefix;
+                switch (ElemType)
+                {
+                    case ContentType.Doc:
+                        prefix = "BDO";
+                        break;
+                    case ContentType.Text:
+                        prefix = "BTX";
+                        break;
+                    case ContentType.Group:
+                        prefix = "BGR";
+                        break;
+                    default:
+                        prefix = string.Empty;
+                        break;
+                }
+                return prefix + "_" + (Name ?? string.Empty).RemoveDiatrics().Replace(" ", "_");
+            }
         }
 
         public string TutorialHelpId
@@ -188,6 +226,14 @@ namespace OBVATO.Core.DocGenerator.DataObjects
         {
             get { return Attributes[ContentDocAttributes.DocPath].CastTo<string>(); }
             set { SetAttribute(ContentDocAttributes.DocPath, value, "Path"); }
+        }
+
+        /// <summary>
+        /// The document's path made absolute under the models' base folder.
+        /// </summary>
+        public string GetFullPath(string modelBasePath)
+        {
+            return System.IO.Path.Combine(modelBasePath ?? string.Empty, Path ?? string.Empty);
         }
 
         public bool IsRepeat
@@ -318,6 +364,14 @@ namespace OBVATO.Core.DocGenerator.DataObjects
         {
             get { return Attributes[ContentTemplateAttributes.TemplatePath].CastTo<string>(); }
             set { SetAttribute(ContentTemplateAttributes.TemplatePath, value, "Path"); }
+        }
+
+        /// <summary>
+        /// The template's path made absolute under the models' base folder.
+        /// </summary>
+        public string GetFullPath(string modelBasePath)
+        {
+            return System.IO.Path.Combine(modelBasePath ?? string.Empty, Path ?? string.Empty);
         }
 
         public bool IsUserImported

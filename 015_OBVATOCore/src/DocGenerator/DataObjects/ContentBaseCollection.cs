@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataAccess;
+using OBVATO.Core.Filter;
 using OBVATO.Utilities;
 
 namespace OBVATO.Core.DocGenerator.DataObjects
@@ -35,6 +38,17 @@ namespace OBVATO.Core.DocGenerator.DataObjects
         internal override DataAccessBase CreateDAInstance()
         {
             return new DAContentBase(Context.Storage);
+        }
+
+        /// <summary>
+        /// Every content of these kinds, each as the class of its kind; a null context is the
+        /// current one.
+        /// </summary>
+        public static List<ContentBase> GetContentOfTypes(Context context, params ContentType[] types)
+        {
+            var contents = new ContentBaseCollection(context ?? Singleton<Contexts>.Instance.CurrentContext);
+            contents.Load(new Criterion(DocGeneratorEntity.ContentBase, ContentBaseAttributes.ContentType, types.Select(x => (int)x).ToArray(), Criterion.Operators.In));
+            return contents.ToList();
         }
     }
 

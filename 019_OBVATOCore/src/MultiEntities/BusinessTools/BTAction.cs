@@ -96,7 +96,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                     // the same input for both cases.
                     key = null;
 
-                    status = BTKeyValueStore.Add(jsonText, context, ref key);
+                    status = BTKeyValueStore.Add(jsonText, context, out key);
                 }
                 else
                 {

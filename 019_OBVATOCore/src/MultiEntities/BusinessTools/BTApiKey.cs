@@ -99,7 +99,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         {
             var status = Status.NA;
 
-            var user = BusinessTools.BTUserLogin.FindByUserName(userName, false, context);
+            var user = Core.BusinessTools.BTUserLogin.FindByUserName(userName, false, context);
 
             if (user == null)
             {

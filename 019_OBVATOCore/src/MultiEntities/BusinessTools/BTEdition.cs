@@ -136,7 +136,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                 if (appEnvMgr.Load(new Filter.Criterion(MultiEntitiesEnum.Entity, EntityAttributes.LicenceExternalId, edition.LicenceExternalId.Value)) == Status.OK
                     && appEnvMgr.Count() > 0)
                 {
-                    return BTEntity.GetLicensingData(appEnvMgr.First().Key, multidbcontext: multidbcontext);
+                    return BTEntity.GetLicensingData(appEnvMgr.First().Key, false, multidbcontext);
                 }
             }
 

@@ -51,7 +51,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
             Actor actor = null;
             if (remoteUser.IsMoralActor)
             {
-                actor = new MoralActor(context, ActorType.Client)
+                actor = new MoralActor(context, ActorType.Moral)
                 {
                     Name = remoteUser.FirstName,
                 };
@@ -223,7 +223,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                     }
                     else
                     {
-                        newActor = new MoralActor(context, ActorType.Client)
+                        newActor = new MoralActor(context, ActorType.Moral)
                         {
                             Name = actor.CastTo<MoralActor>().Name,
                             NameEn = actor.CastTo<MoralActor>().NameEn,

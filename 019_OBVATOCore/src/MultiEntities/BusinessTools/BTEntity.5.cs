@@ -133,7 +133,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         /// <param name="multiDBcontext"></param>
         /// <param name="checkIfEntityIsActive"></param>
         /// <returns></returns>
-        public static Entity Get(string entityKey, Context multiDBcontext, bool checkIfEntityIsActive)
+        public static Entity Get(string entityKey, Context multiDBcontext, bool checkIfEntityIsActive = true)
         {
             // The passed context is replaced by the hub context before the lookup.
             multiDBcontext = GetHubContext(multiDBcontext);
@@ -610,7 +610,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         {
             Status status = Status.NoError;
 
-            using (MethodLogger methodLogger = LoggerHelper.CreateMethodLogger(Log, nameof(CopyJaltetroDocs)))
+            using (MethodLogger methodLogger = LoggerHelper.CreateMethodLogger(Log, "CopyJaltetroDocs"))
             {
                 CoreModule coreModule = CoreModule.GetCoreModule(toEntityContext);
                 var toJaltetroDocPath = coreModule.GetJCDocumentPath();
@@ -640,7 +640,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         {
             Status status = Status.NoError;
 
-            using (MethodLogger methodLogger = LoggerHelper.CreateMethodLogger(Log, nameof(CopyJaltetroDocs)))
+            using (MethodLogger methodLogger = LoggerHelper.CreateMethodLogger(Log, "CopyJaltetroDocs"))
             {
                 CoreModule coreModule = CoreModule.GetCoreModule(fromEntityContext);
                 var fromJaltetroDocPath = coreModule.GetJCDocumentPath();

@@ -48,7 +48,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 			}
 
 			return ContextHelper.CreateContext(dBInfo.DbUserName, dBInfo.DbUserPassword,
-				dBInfo.AsUser, dBInfo.Address, dBInfo.Port, new PostgresDb(databaseName, true), schemaNames: schemaNames);
+				dBInfo.AsUser, dBInfo.Address, dBInfo.Port, new PostgresDb(databaseName, true), schemas: schemaNames);
 		}
 
 		/// <summary>

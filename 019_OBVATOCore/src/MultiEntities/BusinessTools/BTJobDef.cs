@@ -151,7 +151,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         /// Returns false for a null job. Otherwise it returns true when at least one stored job
         /// matches the criteria below.
         /// </summary>
-        internal static bool AlreadyExists(JobDef jobDef, bool checkJobParametrers)
+        internal static bool AlreadyExists(JobDef jobDef, bool checkJobParametrers = false)
         {
             if (jobDef == null)
             {
@@ -164,18 +164,18 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
             // exact serialized parameter string when checkJobParametrers is true. With
             // checkJobParametrers true, parameters serialized in a different property order or
             // with different whitespace do not count as equal.
-            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.JOB_TYPE, jobDef.Type, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
+            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.Type, jobDef.Type, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
             
             // An empty entity key widens the search to every job of this type, whatever entity it
             // belongs to.
             if (!string.IsNullOrEmpty(jobDef.EntityKey))
             {
-                criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.ENTITY_KEY, jobDef.EntityKey, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
+                criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.EntityKey, jobDef.EntityKey, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
             }
 
             if (checkJobParametrers)
             {
-                criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.PARAMETERS, jobDef.Parameters, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
+                criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.Parameters, jobDef.Parameters, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
             }
 
             long count = jobDefs.QueryCount(criteria);
@@ -361,12 +361,12 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         {
             JobDefCollection jobDefs = new JobDefCollection(hubContext);
             Criteria criteria = new Criteria();
-            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.ENTITY_KEY, entityKey, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
-            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.JOB_TYPE, "SendNotificationJob", Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
+            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.EntityKey, entityKey, Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
+            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.Type, "SendNotificationJob", Criterion.Operators.EQ), Criteria.LogicalOperartors.AND);
             // The match uses the localized title from the current UI culture as a substring of the
             // serialized parameters. Only jobs whose stored JSON contains that same text are
             // deleted.
-            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.PARAMETERS, MutliEntitiesCoreStrings.UpdateNotificationMessageTitle, Criterion.Operators.CONTAINS), Criteria.LogicalOperartors.AND);
+            criteria.Add(new Criterion(ServicesEntities.JOB_DEF, JobDefAttributes.Parameters, MutliEntitiesCoreStrings.UpdateNotificationMessageTitle, Criterion.Operators.CONTAINS), Criteria.LogicalOperartors.AND);
             // Both zero arguments are passed through to Load unchanged, so the query's paging
             // behaviour is whatever Load does with them.
             jobDefs.Load(criteria, 0, 0);

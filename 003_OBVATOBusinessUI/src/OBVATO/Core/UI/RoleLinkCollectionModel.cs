@@ -32,7 +32,7 @@ namespace OBVATO.Core.UI
             RoleCollection roles = new RoleCollection(Context);
 
             Criteria criterias = new Criteria();
-            criterias.Add(new Criterion(CoreLoginEntity.Role, RoleAttributes.GroupType, OBVATO.Classes.RoleSystemId.RestrictedUsers, Criterion.Operators.NotEqual));
+            criterias.Add(new Criterion(CoreLoginEntity.Role, RoleAttributes.SystemId, OBVATO.Classes.RoleSystemId.RestrictedUsers, Criterion.Operators.NotEqual));
 
             // Roles already in the collection are excluded so no role is assigned twice. This
             // filter is applied whenever the collection is not empty, or on the "ALL" refill call.

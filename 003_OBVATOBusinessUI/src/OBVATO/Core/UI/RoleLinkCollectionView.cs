@@ -33,7 +33,7 @@ namespace OBVATO.Core.UI
 
             Criteria criterias = new Criteria();
 
-            criterias.Add(new Criterion(CoreLoginEntity.Role, RoleAttributes.GroupType, Classes.RoleSystemId.RestrictedUsers, Criterion.Operators.NotEqual));
+            criterias.Add(new Criterion(CoreLoginEntity.Role, RoleAttributes.SystemId, Classes.RoleSystemId.RestrictedUsers, Criterion.Operators.NotEqual));
             
 
             // When the collection has items, or on the "ALL" call made after the last removal,

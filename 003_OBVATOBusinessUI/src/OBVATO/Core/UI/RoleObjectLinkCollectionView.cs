@@ -40,7 +40,7 @@ namespace OBVATO.Core.UI
             Criteria criterias = new Criteria();
             // Restricted-user roles are excluded from the picker. Roles already linked are not
             // excluded here, so the same role can be picked twice.
-            criterias.Add(new Criterion(CoreLoginEntity.Role, RoleAttributes.GroupType, RoleSystemId.RestrictedUsers, Criterion.Operators.NotEqual));
+            criterias.Add(new Criterion(CoreLoginEntity.Role, RoleAttributes.SystemId, RoleSystemId.RestrictedUsers, Criterion.Operators.NotEqual));
             roles.Load(criterias, 0, 0);
 
             RoleCollectionModel roleModel = new RoleCollectionModel(roles, Context);

@@ -19,9 +19,7 @@ using OBVATO.Business.UI;
 
 using OBVATO.SYRANOR;
 using OBVATO.CRM;
-using OBVATO.CRM.DataObjects;
 using OBVATO.Core.IxdeVex.UI;
-using OBVATO.CRM.UI.Corporate.Contact.DataObjects;
 using OBVATO.Core.Utils;
 using OBVATO.Core.IxdeVex.DataObjects;
 using OBVATO.Core.GED;

@@ -1,0 +1,54 @@
+using AlvoBex.Client;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+
+namespace OBVATO.Business.UI.ValriRio
+{
+    /// <summary>
+    /// Editor of a group of blocs of the web service: its parts in their order.
+    /// </summary>
+    public class WebDocGroupEditView : WebDocBaseEditView
+    {
+        public WebDocGroupEditView(AlvoBexClient api, ValriRioConfigViewModel config)
+            : base(api, config)
+        {
+            ModelUniqueTag = "WebDocGroup";
+        }
+
+        private ContentGroupViewModel Content
+        {
+            get { return Data as ContentGroupViewModel; }
+        }
+
+        /// <summary>
+        /// The parts in their order; a change of the list or of a part's rank makes the item dirty.
+        /// </summary>
+        public IEnumerable<ContentPartViewModel> PartLinks
+        {
+            get { return Content != null && Content.PartLinks != null ? Content.PartLinks.OrderBy(x => x.Rank) : Enumerable.Empty<ContentPartViewModel>(); }
+        }
+
+        protected override void AttachData()
+        {
+            base.AttachData();
+            if (Content != null && Content.PartLinks != null)
+            {
+                Content.PartLinks.CollectionChanged += (s, e) => { IsDirty = true; NotifyPropertyChanged("PartLinks"); };
+            }
+        }
+        protected override void FillSaveForm(ContentBaseForm form)
+        {
+            base.FillSaveForm(form);
+            if (Content != null)
+            {
+                form.Parts = PartLinks.Select(x => new ContentPartForm { Id = x.Id, ContentId = x.ContentId, Rank = x.Rank }).ToList();
+            }
+        }
+
+        protected override FrameworkElement GetDefaultControl()
+        {
+            return new WebDocGroupControl() { DataContext = this };
+        }
+    }
+}
