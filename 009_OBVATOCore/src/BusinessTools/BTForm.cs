@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using OBVATO.Core.DataObjects;
 using OBVATO.Classes;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.BusinessTools
 {
@@ -181,7 +181,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 case MultiChoiceType.Gender:
                     return new[] { Gender.Male, Gender.Female, Gender.NotGendered }
-                        .Select(x => Tuple.Create(((int)x).ToString(), GetDescription(x))).ToList();
+                        .Select(x => Tuple.Create(((int)x).ToString(), x.GetEnumDescription())).ToList();
                 case MultiChoiceType.Title:
                     return Singleton<LocalizableStringManager>.Instance.GetStringList("physical_actor_title", context)
                         .Select(x => Tuple.Create(x.Id.ToString(), x.Value)).ToList();
@@ -349,13 +349,6 @@ namespace OBVATO.Core.BusinessTools
                 };
                 manager.SendWebHook(url, data, null, data.EntityKey);
             }
-        }
-
-        private static string GetDescription(Enum value)
-        {
-            FieldInfo field = value.GetType().GetField(value.ToString());
-            var attribute = field?.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false).FirstOrDefault() as System.ComponentModel.DescriptionAttribute;
-            return attribute?.Description ?? value.ToString();
         }
     }
 }

@@ -50,22 +50,6 @@ namespace OBVATO.Core.DataObjects
             }
         }
 
-        /// <summary>
-        /// A concrete schema class; a type whose base cannot be loaded (a screen class where the
-        /// user interface library is absent) is none.
-        /// </summary>
-        private static bool IsSchema(Type type)
-        {
-            try
-            {
-                return !type.IsAbstract && typeof(Schema).IsAssignableFrom(type);
-            }
-            catch (TypeLoadException)
-            {
-                return false;
-            }
-        }
-
         private Dictionary<string, Type> Types
         {
             get
@@ -77,17 +61,7 @@ namespace OBVATO.Core.DataObjects
                         m_types = new Dictionary<string, Type>();
                         foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(x => x.FullName.StartsWith("OBVATO")))
                         {
-                            Type[] types;
-                            try
-                            {
-                                types = assembly.GetTypes();
-                            }
-                            catch (ReflectionTypeLoadException e)
-                            {
-                                types = e.Types.Where(x => x != null).ToArray();
-                            }
-
-                            foreach (Type type in types.Where(IsSchema))
+                            foreach (Type type in AssemblyTypes.ConcreteClassesOf(typeof(Schema), assembly))
                             {
                                 m_types[type.Name] = type;
                             }

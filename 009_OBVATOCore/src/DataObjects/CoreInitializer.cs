@@ -29,17 +29,7 @@ namespace OBVATO.Core.DataObjects
                 s_isInitialized = true;
 
                 Logger log = Logger.GetLogger("OBVATO.Core.DataObjects.CoreInitializer");
-                Type[] types;
-                try
-                {
-                    types = typeof(CoreInitializer).Assembly.GetTypes();
-                }
-                catch (ReflectionTypeLoadException e)
-                {
-                    types = e.Types.Where(t => t != null).ToArray();
-                }
-
-                foreach (Type type in types.Where(IsRegisterClass))
+                foreach (Type type in AssemblyTypes.ConcreteClassesOf(typeof(IRegister), typeof(CoreInitializer).Assembly))
                 {
                     try
                     {
@@ -52,19 +42,6 @@ namespace OBVATO.Core.DataObjects
                         log.Error(e);
                     }
                 }
-            }
-        }
-
-        private static bool IsRegisterClass(Type type)
-        {
-            try
-            {
-                return typeof(IRegister).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract && !type.ContainsGenericParameters;
-            }
-            catch (TypeLoadException)
-            {
-                // A type whose base class can't be loaded on this machine (a WPF control under Mono) is no register.
-                return false;
             }
         }
     }

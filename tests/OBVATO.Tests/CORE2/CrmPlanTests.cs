@@ -15,11 +15,9 @@ namespace OBVATO.Tests.CORE2
     /// </summary>
     public class CrmPlanTests : IClassFixture<DatabaseFixture>
     {
-        private sealed class CrmDb : DatabaseDescriptor
+        private sealed class CrmDb : PostgresDb
         {
             public CrmDb(string name) : base(name, true) { }
-
-            public override bool IsKindOf(DbStorage storage) { return storage is PostgresDbStorage; }
 
 
             protected override void BuildSchemasList()

@@ -14,11 +14,9 @@ namespace OBVATO.Tests.CORE2
     /// </summary>
     public class DocGeneratorTests : IClassFixture<DatabaseFixture>
     {
-        private sealed class DocGeneratorDb : DatabaseDescriptor
+        private sealed class DocGeneratorDb : PostgresDb
         {
             public DocGeneratorDb(string name) : base(name, true) { }
-
-            public override bool IsKindOf(DbStorage storage) { return storage is PostgresDbStorage; }
 
 
             protected override void BuildSchemasList()

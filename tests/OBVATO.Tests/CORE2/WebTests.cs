@@ -16,11 +16,9 @@ namespace OBVATO.Tests.CORE2
         /// <summary>
         /// The web schemas as the multi-entities database carries them.
         /// </summary>
-        private sealed class WebDb : DatabaseDescriptor
+        private sealed class WebDb : PostgresDb
         {
             public WebDb(string name) : base(name, true) { }
-
-            public override bool IsKindOf(DbStorage storage) { return storage is PostgresDbStorage; }
 
 
             protected override void BuildSchemasList()
