@@ -130,6 +130,19 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
+        /// The date the matter was closed (its End); null while it is open.
+        /// </summary>
+        public DateTime? ClosedDate
+        {
+            get { return Matter != null ? Matter.End : null; }
+        }
+
+        public bool IsRestricted
+        {
+            get { return Matter != null && Matter.IsRestricted; }
+        }
+
+        /// <summary>
         /// The data of the matter type (civil, criminal, family... metadata); null when the type has
         /// none.
         /// </summary>

@@ -16,6 +16,7 @@ namespace OBVATO.Business.Model
     public class ReportTemplateModel : BusinessObjectModel
     {
         private ObservableCollection<CustomParamsItemsModel> m_Params;
+        private ClassificationItemLinkCollectionModel m_Classifications;
 
         public ReportTemplateModel(ReportTemplate template)
             : base(template)
@@ -32,9 +33,17 @@ namespace OBVATO.Business.Model
             get { return Template.Name; }
         }
 
-        public ClassificationItemLinkCollection Classifications
+        /// <summary>
+        /// The template's categories, as the classification list edits them (built once).
+        /// </summary>
+        public ClassificationItemLinkCollectionModel Classifications
         {
-            get { return Template.Classifications; }
+            get
+            {
+                if (m_Classifications == null)
+                    m_Classifications = new ClassificationItemLinkCollectionModel(Template.Classifications);
+                return m_Classifications;
+            }
         }
 
         /// <summary>
@@ -66,6 +75,7 @@ namespace OBVATO.Business.Model
         protected override void DetachData()
         {
             base.DetachData();
+            m_Classifications = null;
             if (m_Params != null)
             {
                 m_Params.CollectionChanged -= Params_CollectionChanged;

@@ -491,6 +491,60 @@ namespace OBVATO.Business.UI {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Journal des appels.
+        /// </summary>
+        public static string BCCallLogTitle {
+            get {
+                return ResourceManager.GetString("BCCallLogTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Durée (secondes).
+        /// </summary>
+        public static string BCDuration {
+            get {
+                return ResourceManager.GetString("BCDuration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to De.
+        /// </summary>
+        public static string BCFrom {
+            get {
+                return ResourceManager.GetString("BCFrom", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Résultat.
+        /// </summary>
+        public static string BCResult {
+            get {
+                return ResourceManager.GetString("BCResult", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Objet.
+        /// </summary>
+        public static string BCSubject {
+            get {
+                return ResourceManager.GetString("BCSubject", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to À.
+        /// </summary>
+        public static string BCTo {
+            get {
+                return ResourceManager.GetString("BCTo", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Calculatrice.
         /// </summary>
         public static string Calculator {

@@ -192,5 +192,41 @@ namespace OBVATO.Business.UI {
                 return ResourceManager.GetString("TxtRefreshInco", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rechercher par nom.
+        /// </summary>
+        public static string EnterpriseSearchByName {
+            get {
+                return ResourceManager.GetString("EnterpriseSearchByName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rechercher par NEQ.
+        /// </summary>
+        public static string EnterpriseSearchByNumber {
+            get {
+                return ResourceManager.GetString("EnterpriseSearchByNumber", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Aucune entreprise trouvée.
+        /// </summary>
+        public static string EnterpriseSearchNoResult {
+            get {
+                return ResourceManager.GetString("EnterpriseSearchNoResult", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Recherche d'entreprise au registre.
+        /// </summary>
+        public static string EnterpriseSearchTitle {
+            get {
+                return ResourceManager.GetString("EnterpriseSearchTitle", resourceCulture);
+            }
+        }
     }
 }

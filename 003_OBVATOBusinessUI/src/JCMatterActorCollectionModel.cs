@@ -297,7 +297,7 @@ namespace OBVATO.Business.UI
             }
         }
 
-        protected override void UpdateFilter()
+        protected internal override void UpdateFilter()
         {
             m_UpdateFilterThrottler.Queue(
                 () =>

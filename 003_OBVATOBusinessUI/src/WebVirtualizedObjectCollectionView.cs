@@ -222,7 +222,7 @@ namespace OBVATO.Business.UI
             return SelectedItem != null && SelectedItem.IsLoaded;
         }
         
-        protected override void UpdateFilter()
+        protected internal override void UpdateFilter()
         {
             // commandThrottler
             m_UpdateFilterThrottler.Queue(() =>

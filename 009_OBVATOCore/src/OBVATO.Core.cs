@@ -355,6 +355,10 @@ namespace OBVATO.Core.Corporate.DataObjects
         CallForPayment = 25,
         
         MultiConversionOperation = 26,
+        
+        CapitalRedesignation = 27,
+        
+        ChangeNominalValueOfSeries = 28,
     }
 }
 
@@ -1123,6 +1127,9 @@ namespace OBVATO.Core.DataObjects
         State = 2,
         
         Parameters = 3,
+        
+        // The name BTAlert gives the kind of alert (AlertType, AlertSystemId).
+        Type = SystemId,
     }
     
     public enum AlertState
@@ -1132,6 +1139,11 @@ namespace OBVATO.Core.DataObjects
         OkNotificationSent = 1,
         
         ErrorNotificationSent = 2,
+        
+        // The names BTAlert gives the same states.
+        UNKNOWN = Queued,
+        OK = OkNotificationSent,
+        ALERTED = ErrorNotificationSent,
     }
     
     public enum AlertSystemId

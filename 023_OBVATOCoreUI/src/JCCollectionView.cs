@@ -53,6 +53,7 @@ namespace OBVATO.Core.UI
 		private bool m_IsFooterVisible;
 		private bool m_CanEditPivotColumn;
 		private bool m_IsVirtualizing = true;
+		private VirtualizationMode m_VirtualizationMode = VirtualizationMode.Recycling;
 		private bool m_ShouldShowOnlySelected;
 		private DataGridHeadersVisibility m_HeadersVisibility = DataGridHeadersVisibility.Column;
 		private JCPreviewModel m_PreviewModel;
@@ -605,6 +606,22 @@ namespace OBVATO.Core.UI
 			}
 		}
 
+		/// <summary>
+		/// How the grid virtualizes its rows (recycled or standard containers).
+		/// </summary>
+		public VirtualizationMode VirtualizationMode
+		{
+			get { return m_VirtualizationMode; }
+			set
+			{
+				if (m_VirtualizationMode != value)
+				{
+					m_VirtualizationMode = value;
+					NotifyPropertyChanged("VirtualizationMode");
+				}
+			}
+		}
+
 		public DataGridHeadersVisibility HeadersVisibility
 		{
 			get { return m_HeadersVisibility; }
@@ -795,14 +812,15 @@ namespace OBVATO.Core.UI
 		}
 
 		/// <summary>
-		/// Presets the filters from "Filter:Value" lines (values joined by semicolons); with
-		/// overwrite, the filters that are not named lose their selection.
+		/// Presets the filters from "Filter:Value" lines (values joined by semicolons);
+		/// cumulateFilters keeps the selection of the filters that are not named, otherwise they
+		/// lose it.
 		/// </summary>
-		public void InitSelection(string selectedFilters, bool overwrite)
+		public void InitSelection(string selectedFilters, bool cumulateFilters)
 		{
 			var selections = new JCCustomFilterSelections();
 			selections.StringSettings = selectedFilters ?? string.Empty;
-			if (overwrite)
+			if (!cumulateFilters)
 			{
 				foreach (var filter in CustomFilters.Where(f => !selections.Any(s => s.Filter == f.Key || s.Filter == f.Name)))
 				{
@@ -841,7 +859,7 @@ namespace OBVATO.Core.UI
 		/// <summary>
 		/// Filters the view again with the search text and the custom filters.
 		/// </summary>
-		protected virtual void UpdateFilter()
+		protected internal virtual void UpdateFilter()
 		{
 			IsComputingFilter = true;
 			try
@@ -1006,7 +1024,7 @@ namespace OBVATO.Core.UI
 			if (PivotSettings.FiltersClosed.HasValue)
 				FilterWindowIsOpen = !PivotSettings.FiltersClosed.Value;
 			if (!string.IsNullOrEmpty(PivotSettings.SelectedFilters))
-				InitSelection(PivotSettings.SelectedFilters, true);
+				InitSelection(PivotSettings.SelectedFilters, false);
 			if (PivotSettings.TextFilter != null)
 				Filter = PivotSettings.TextFilter;
 			ApplyColumnSettings();
@@ -1112,6 +1130,15 @@ namespace OBVATO.Core.UI
 				}
 				return m_RightToolbarItems;
 			}
+		}
+
+		/// <summary>
+		/// Puts the add button (AddItemCommand) first in the right toolbar, once.
+		/// </summary>
+		protected void SetAddItemCommandToolbarItem()
+		{
+			if (!RightToolbarItems.OfType<JCStandardToolbarItemModel>().Any(x => x.DoCommand == AddItemCommand))
+				RightToolbarItems.Insert(0, new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["AddButton"] as Style, AddItemCommand, UIStrings.AddItemCommand));
 		}
 
 		/// <summary>
@@ -1397,6 +1424,156 @@ namespace OBVATO.Core.UI
 		public T Find<T>(Window parentWindow, JCCoreWindow newWindow) where T : class
 		{
 			return DoFind(parentWindow, newWindow) as T;
+		}
+
+		#endregion
+
+		#region Toggle Filter Active
+
+		private bool? m_ShowFilterActive;
+		private Visibility m_ToggleFilterActiveVisible = Visibility.Collapsed;
+		private ICommand m_ToggleFilterActiveCommand;
+		private ObservableCollection<NamedRelayCommand> m_ToggleFilterActiveCommands;
+
+		/// <summary>
+		/// null shows all records, true only the active ones, false only the inactive ones; the
+		/// derived views read it in their custom filters and report subtitles.
+		/// </summary>
+		public bool? ShowFilterActive
+		{
+			get { return m_ShowFilterActive; }
+			set
+			{
+				if (m_ShowFilterActive != value)
+				{
+					m_ShowFilterActive = value;
+					NotifyPropertyChanged("ShowFilterActive");
+					NotifyPropertyChanged("ToggleFilterActiveStyle");
+					NotifyPropertyChanged("ToggleFilterActiveToolTip");
+				}
+			}
+		}
+
+		public Visibility ToggleFilterActiveVisible
+		{
+			get { return m_ToggleFilterActiveVisible; }
+			set
+			{
+				if (m_ToggleFilterActiveVisible != value)
+				{
+					m_ToggleFilterActiveVisible = value;
+					NotifyPropertyChanged("ToggleFilterActiveVisible");
+				}
+			}
+		}
+
+		public ICommand ToggleFilterActiveCommand
+		{
+			get
+			{
+				if (m_ToggleFilterActiveCommand == null)
+				{
+					m_ToggleFilterActiveCommand = new RelayCommand(_ => ExecuteToggleFilterActiveCommand("toggle"), _ => CanExecuteToggleFilterActiveCommand(null));
+				}
+				return m_ToggleFilterActiveCommand;
+			}
+		}
+
+		public ObservableCollection<NamedRelayCommand> ToggleFilterActiveCommands
+		{
+			get
+			{
+				if (m_ToggleFilterActiveCommands == null)
+				{
+					m_ToggleFilterActiveCommands = new ObservableCollection<NamedRelayCommand>();
+					m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterActive, (_) => ExecuteToggleFilterActiveCommand(true), _ => CanExecuteToggleFilterActiveCommand(null)));
+					m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterInactive, (_) => ExecuteToggleFilterActiveCommand(false), _ => CanExecuteToggleFilterActiveCommand(null)));
+					m_ToggleFilterActiveCommands.Add(new NamedRelayCommand(UIStrings.FilterAll, (_) => ExecuteToggleFilterActiveCommand(null), _ => CanExecuteToggleFilterActiveCommand(null)));
+				}
+				return m_ToggleFilterActiveCommands;
+			}
+		}
+
+		public Style ToggleFilterActiveStyle
+		{
+			get
+			{
+				if (ShowFilterActive.HasValue)
+				{
+					return JCCoreResource.Instance.Dictionary[ShowFilterActive.Value ? "FilterActiveButton" : "FilterInactiveButton"] as Style;
+				}
+				return JCCoreResource.Instance.Dictionary["FilterAllButton"] as Style;
+			}
+		}
+
+		public string ToggleFilterActiveToolTip
+		{
+			get
+			{
+				if (ShowFilterActive.HasValue)
+				{
+					return ShowFilterActive.Value ? UIStrings.FilterActive : UIStrings.FilterInactive;
+				}
+				return UIStrings.FilterAll;
+			}
+		}
+
+		/// <summary>
+		/// The active/inactive drop-down button, bound to this view.
+		/// </summary>
+		protected FrameworkElement GetFilterActiveCommandButton()
+		{
+			JCDropDownButton button = new JCDropDownButton();
+			button.SetBinding(JCDropDownButton.CommandProperty, new Binding("ToggleFilterActiveCommand"));
+			button.SetBinding(JCDropDownButton.CommandListProperty, new Binding("ToggleFilterActiveCommands"));
+			button.SetBinding(JCDropDownButton.ToolTipProperty, new Binding("ToggleFilterActiveToolTip"));
+			button.SetBinding(JCDropDownButton.ButtonStyleProperty, new Binding("ToggleFilterActiveStyle"));
+			button.SetBinding(JCDropDownButton.VisibilityProperty, new Binding("ToggleFilterActiveVisible"));
+			button.SetBinding(JCDropDownButton.IsEnabledProperty, new Binding("IsLoading") { Converter = new JCNullOrEmptyConverter() });
+			button.SetValue(JCDropDownButton.DropButtonStyleProperty, JCCoreResource.Instance.Dictionary["DropDownButton"] as Style);
+			button.SetValue(JCDropDownButton.BorderThicknessProperty, new Thickness(0));
+			button.DataContext = this;
+			return button;
+		}
+
+		protected virtual void DoToggleFilterActive()
+		{
+		}
+
+		/// <summary>
+		/// null shows all, a bool sets active or inactive, any other value moves to the next state
+		/// in the cycle (all, active, inactive); the view is then filtered again.
+		/// </summary>
+		public void ExecuteToggleFilterActiveCommand(object parameter)
+		{
+			if (parameter == null)
+			{
+				ShowFilterActive = null;
+			}
+			else if (parameter is bool)
+			{
+				ShowFilterActive = (bool)parameter;
+			}
+			else if (!ShowFilterActive.HasValue)
+			{
+				ShowFilterActive = true;
+			}
+			else if (ShowFilterActive == true)
+			{
+				ShowFilterActive = false;
+			}
+			else
+			{
+				ShowFilterActive = null;
+			}
+
+			DoToggleFilterActive();
+			UpdateFilter();
+		}
+
+		private bool CanExecuteToggleFilterActiveCommand(string p)
+		{
+			return IsLoading == 0;
 		}
 
 		#endregion

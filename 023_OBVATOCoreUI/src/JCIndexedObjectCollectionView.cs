@@ -389,7 +389,7 @@ namespace OBVATO.Core.UI
             return SelectedItem != null && SelectedItem.IsLoaded && SelectedItems.Count() == 1;
         }
 
-        protected override void UpdateFilter()
+        protected internal override void UpdateFilter()
         {
             m_UpdateFilterThrottler.Queue(new Action(() =>
             {

@@ -320,7 +320,13 @@ namespace OBVATO.Core.UI
 
 		protected abstract void ExecuteDeleteItemCommand(object parameter);
 
-		protected abstract bool CanExecuteDeleteItemCommand(object parameter);
+		/// <summary>
+		/// An item can be deleted when one is selected; a derived model adds its own rights.
+		/// </summary>
+		protected virtual bool CanExecuteDeleteItemCommand(object parameter)
+		{
+			return SelectedItem != null;
+		}
 
 		/// <summary>
 		/// Opening an item of the tree expands or collapses it.

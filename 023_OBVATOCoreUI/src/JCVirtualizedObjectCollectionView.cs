@@ -467,7 +467,7 @@ namespace OBVATO.Core.UI
         /// DeferRefresh batches the sync and the search string change into a single refresh of the
         /// collection.
         /// </summary>
-        protected override void UpdateFilter()
+        protected internal override void UpdateFilter()
         {
             this.m_UpdateFilterThrottler.Queue(() =>
             {

@@ -90,7 +90,7 @@ namespace OBVATO.DataImporter
                 {
                     if (contact.IsCompany == 1)
                     {
-                        actor = new MoralActor(Context, ActorType.Actor)
+                        actor = new MoralActor(Context, ActorType.Moral)
                         {
                             Name = contact.CompanyName,
                         };
@@ -448,7 +448,7 @@ namespace OBVATO.DataImporter
                         // The property definition is loaded by system ID and by the actor's class,
                         // because definitions are per class.
                         propCrit.Add(new Criterion(OBVATO.Core.DataObjects.BusinessEntity.BusinessObjectPropertyDef, OBVATO.Core.DataObjects.BusinessObjectPropertyDefAttributes.SystemId, OBVATO.Classes.ActorPropIds.Lawyer), Criteria.LogicalOperartors.And);
-                        propCrit.Add(new Criterion(OBVATO.Core.DataObjects.BusinessEntity.BusinessObjectPropertyDef, OBVATO.Core.DataObjects.BusinessObjectPropertyDefAttributes.ClassRef, actor.ClassId), Criteria.LogicalOperartors.And);
+                        propCrit.Add(new Criterion(OBVATO.Core.DataObjects.BusinessEntity.BusinessObjectPropertyDef, OBVATO.Core.DataObjects.BusinessObjectPropertyDefAttributes.ObjectClassId, actor.ClassId), Criteria.LogicalOperartors.And);
                         propddef.Load(propCrit);
 
                         actor.Properties.Add(new BusinessObjectProperty(propddef, actor.Context) { BoolValue = true });

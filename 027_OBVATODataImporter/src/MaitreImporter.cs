@@ -372,7 +372,7 @@ namespace OBVATO.DataImporter
                 }
             }
 
-            Employee r = BTEmployee.GetEmployees(avocat.Nom, EmployeeViewType.Complete, Context).FirstOrDefault();
+            Employee r = BTEmployee.GetEmployees(avocat.Nom, EmployeeViewType.All, Context).FirstOrDefault();
 
             if (r == null)
             {
@@ -1059,7 +1059,7 @@ namespace OBVATO.DataImporter
         protected void AddNotification(BusinessObject bo, String title, String msg)
         {
             var n = new Notification(Context);
-            n.Level = NotificationLevel.Medium;
+            n.Level = NotificationLevel.Warning;
             n.Title = title;
             n.Message = msg;
             bo.Notifications.Add(n);

@@ -81,7 +81,7 @@ namespace OBVATO.ImportExport
             // CopyFrom runs after Load, so the loaded record's values are overwritten except the
             // excluded fields.
             to.CopyFrom(from, false, ActivityDefinitionAttributes.Code, ActivityDefinitionAttributes.Description,
-                        ActivityDefinitionAttributes.TaxGroupTypeId, ActivityDefinitionAttributes.FeeLevelId, ActivityDefinitionAttributes.GlAccountId,
+                        ActivityDefinitionAttributes.TaxGroupTypeId, ActivityDefinitionAttributes.FeeLevelId, ActivityDefinitionAttributes.GLAccountId,
                         ActivityDefinitionAttributes.SystemId);
             to.Code = code;
             to.Description = MigrationUtils.GetLocalizableString("activity_definition_description", from.Description, Context);

@@ -77,7 +77,7 @@ namespace OBVATO.ImportExport
                                      ActivityAttributes.MatterId,
                                      ActivityAttributes.RealTime,
                                      ActivityAttributes.IsCompleted,
-                                     ActivityAttributes.DateCompleted);
+                                     ActivityAttributes.CompletedOn);
 
             to.DefinitionId = Context.Mappings.ActivityDefMapping.Get(from.DefinitionId);
             to.MatterId = Context.Mappings.MatterMapping.Get(from.MatterId);
@@ -147,7 +147,7 @@ namespace OBVATO.ImportExport
                 }
 
                 ActivityTime toTime = new ActivityTime(to.Context);
-                toTime.CopyFrom(fromTime, false, ActivityTimeAttributes.Id, ActivityTimeAttributes.ActivityId, ActivityTimeAttributes.ActorId);
+                toTime.CopyFrom(fromTime, false, StandardAttributes.Id, ActivityTimeAttributes.ActivityId, ActivityTimeAttributes.ActorId);
 
                 toTime.ActorId = actorId;
 
@@ -182,7 +182,7 @@ namespace OBVATO.ImportExport
                     if (m_FakeInvoiceId == 0)
                     {
                         ClientTransaction trans = new ClientTransaction(Context.ContextTo);
-                        trans.TransType = SubLedgerTransactionType.AdjustmentSale;
+                        trans.TransType = SubLedgerTransactionType.FakeInvoice;
                         trans.TransDate = DateTime.Now;
                         trans.Description = "For billed activity without invoice number";
                         trans.Number = "FK0000";

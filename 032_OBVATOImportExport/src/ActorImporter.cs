@@ -172,7 +172,7 @@ namespace OBVATO.ImportExport
             var actorTo = new MoralActor(Context.ContextTo, ActorType.Moral);
 
             // ActorType is excluded because the constructor already set it to Moral.
-            actorTo.CopyFrom(actor, excludeMetaDatas: false, pcToNotCopy: MoralActorAttributes.ActorType);
+            actorTo.CopyFrom(actor, excludeMetaDatas: false, pcToNotCopy: ActorAttributes.Type);
 
             return actorTo;
         }

@@ -56,7 +56,7 @@ namespace OBVATO.ImportExport
         protected override void Terminate()
         {
             // We add the index to the chats and messages
-            Context.ContextTo.Storage.Transaction(() => { return BTChat.FixIndexedChats(Context.ContextTo); }, throwException: true);
+            Context.ContextTo.Storage.Transaction(() => { return BTChat.FixIndexedChats(Context.ContextTo, null); }, rethrow: true);
 
             // Continue
             base.Terminate();

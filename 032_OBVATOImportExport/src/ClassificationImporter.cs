@@ -285,7 +285,7 @@ namespace OBVATO.ImportExport
 
 			var toItem = new ClassificationItem(Context.ContextTo);
 			// copy all the fields but the ID and the group
-			toItem.CopyFrom(itemFrom, false, HierarchicalAttributes.ID, ClassificationItemAttributes.Group);
+			toItem.CopyFrom(itemFrom, false, StandardAttributes.ID, ClassificationItemAttributes.GroupId);
 
 			toItem.Definition = classDefTo;
 			if (itemFrom.SystemId != 0 && classDefTo.SystemId == ClassificationSystemIds.MatterTypes)

@@ -36,15 +36,15 @@ namespace OBVATO.ImportExport
                 {
                     var defId = new ClassificationDefCollection(Context).GetIds(null, new Criterion(
                                                                                             ListEntity.CLASSIFICATION_DEF,
-                                                                                            ClassificationDefAttributes.SYSTEM_ID,
+                                                                                            ClassificationDefAttributes.SystemId,
                                                                                             dcClassificationItem.DefinitionSystemId)).FirstOrDefault();
 
                     if (defId != 0)
                     {
                         Criteria cs = new Criteria();
 
-                        cs.Add(new Criterion(ListEntity.CLASSIFICATION_ITEM, ClassificationItemAttributes.CLASSIFICATION_DEF_ID, defId));
-                        cs.Add(new Criterion(ListEntity.CLASSIFICATION_ITEM, ClassificationItemAttributes.SYSTEM_ID, dcClassificationItem.SystemId),
+                        cs.Add(new Criterion(ListEntity.CLASSIFICATION_ITEM, ClassificationItemAttributes.ClassificationDefId, defId));
+                        cs.Add(new Criterion(ListEntity.CLASSIFICATION_ITEM, ClassificationItemAttributes.SystemId, dcClassificationItem.SystemId),
                                 Criteria.LogicalOperartors.And);
 
                         classificationItem = new ClassificationItem(Context);

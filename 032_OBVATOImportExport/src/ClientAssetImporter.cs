@@ -83,7 +83,7 @@ namespace OBVATO.ImportExport
             foreach (var t in assetFrom.Transactions)
             {
                 var tot = new ClientAssetTransaction(Context.ContextTo);
-                tot.CopyFrom(t, false, ClientAssetTransactionAttributes.Id, ClientAssetTransactionAttributes.CreatedBy, ClientAssetTransactionAttributes.CreatedOn);
+                tot.CopyFrom(t, false, StandardAttributes.Id, TrackingAttributes.CreatedBy, TrackingAttributes.CreatedOn);
 
                 tot.ClientAssetId = to.Id;
                 tot.Type = t.Type;

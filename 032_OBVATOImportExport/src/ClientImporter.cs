@@ -71,7 +71,7 @@ namespace OBVATO.ImportExport
         {
             ClientBO to = new ClientBO(Context.ContextTo);
             to.CopyFrom(from, false, ClientBOAttributes.ActorId,
-                        ClientBOAttributes.RespondentId, ClientBOAttributes.ResponsibleId,
+                        ClientBOAttributes.RespondantId, ClientBOAttributes.ResponsibleId,
                         ClientBOAttributes.CorrespondingAddressId, ClientBOAttributes.Number);
             // Source numbers are kept, with the prefix, only when UseSourceNumbers is set.
             // Otherwise Number stays excluded and is left to the target.

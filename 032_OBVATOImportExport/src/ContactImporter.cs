@@ -8,7 +8,7 @@ namespace OBVATO.ImportExport
 	internal class ContactImporter : BaseImporter<Contact, Contact>
 	{
 		public ContactImporter(MigrationContext context) : base(context, "contacts",
-			x => new ContactCollection(x) { SortDescriptor = { { BusinessEntity.CONTACT, StandardAttributes.ID, SortOrder.Ascending } } }) { }
+			x => new ContactCollection(x) { SortDescriptor = { { BusinessEntity.Contact, StandardAttributes.ID, SortOrder.Ascending } } }) { }
 
 		public override bool Validate()
 		{
@@ -23,7 +23,7 @@ namespace OBVATO.ImportExport
 		{
 			// if an actor wasn't discarded, add it to the condition
 			if (this.Context.ActorIds != null && this.Context.ActorIds.Length > 0)
-				this.Criteria = new OBVATO.Core.Filter.Criterion(BusinessEntity.CONTACT, ContactAttributes.ACTOR, this.Context.ActorIds, OBVATO.Core.Filter.Criterion.Operators.IN);
+				this.Criteria = new OBVATO.Core.Filter.Criterion(BusinessEntity.Contact, ContactAttributes.ActorId, this.Context.ActorIds, OBVATO.Core.Filter.Criterion.Operators.IN);
 
 			return base.Initialize();
 		}

@@ -18,7 +18,7 @@ namespace OBVATO.ImportExport
             // Sorted by actor id ascending, with null ids placed low, so the import runs in a
             // fixed order.
             var collection = new CorporationInfoCollection(ctx);
-            collection.SortDescriptor.Add(CorporateEntities.Actor, StandardAttributes.Id, OBVATO.Core.DataObjects.SortOrder.Ascending, SortNullOptions.NullsFirst);
+            collection.SortDescriptor.Add(CorporateEntities.CorporationInfo, StandardAttributes.Id, OBVATO.Core.DataObjects.SortOrder.Ascending, SortNullOptions.NullsFirst);
             return collection;
         })
         { }
@@ -37,9 +37,9 @@ namespace OBVATO.ImportExport
                 // When no corporation ids are given, every corporation with an actor id is taken
                 // instead.
                 if (this.Context.CorpoInfoIds != null && this.Context.CorpoInfoIds.Any())
-                    this.Criteria = new Criterion(CorporateEntities.Actor, StandardAttributes.Id, this.Context.CorpoInfoIds, Criterion.Operators.IsIn);
+                    this.Criteria = new Criterion(CorporateEntities.CorporationInfo, StandardAttributes.Id, this.Context.CorpoInfoIds, Criterion.Operators.IsIn);
                 else
-                    this.Criteria = new Criterion(CorporateEntities.Actor, StandardAttributes.Id, null, Criterion.Operators.IsNotNull);
+                    this.Criteria = new Criterion(CorporateEntities.CorporationInfo, StandardAttributes.Id, null, Criterion.Operators.IsNotNull);
             }
 
             return base.Initialize();
@@ -50,7 +50,7 @@ namespace OBVATO.ImportExport
             var corpoInfoTo = new CorporationInfo(0, this.Context.ContextTo);
             // Id, ActorId and CheckerId are left out of the copy because they are source ids;
             // ActorId and CheckerId are remapped below.
-            corpoInfoTo.CopyFrom(corpoInfoFrom, false , CorporationInfoAttributes.Id, CorporationInfoAttributes.ActorId, CorporationInfoAttributes.CheckerId);
+            corpoInfoTo.CopyFrom(corpoInfoFrom, false , StandardAttributes.Id, CorporationInfoAttributes.ActorId, CorporationInfoAttributes.CheckerId);
 
             corpoInfoTo.ActorId = this.Context.Mappings.ActorMapping.Get(corpoInfoFrom.ActorId);
 
@@ -130,7 +130,7 @@ namespace OBVATO.ImportExport
             foreach (var shareCategoryFrom in corpoInfoFrom.ShareCategories)
             {
                 var shareCategoryTo = new ShareCategory(this.Context.ContextTo);
-                shareCategoryTo.CopyFrom(shareCategoryFrom, false , ShareCategoryAttributes.CurrencyId);
+                shareCategoryTo.CopyFrom(shareCategoryFrom, false , ShareCategoryAttributes.Currency);
                 shareCategoryTo.Corporation = corpoInfoTo;
                 shareCategoryTo.Type = MigrationUtils.GetLocalizableString("corpo_share_types", shareCategoryFrom.Type, this.Context);
                 if (shareCategoryFrom.Currency != null) shareCategoryTo.Currency = Singleton<CurrencyCreator>.Instance.Create(shareCategoryFrom.Currency.IsoCode, this.Context.ContextTo);
@@ -234,7 +234,7 @@ namespace OBVATO.ImportExport
             var accountTo = new ShareAccount(this.Context.ContextTo);
             // Only Id is excluded; CategoryId is copied and then replaced by the mapped id on the
             // next line.
-            accountTo.CopyFrom(shareAccountFrom, false , ShareAccountAttributes.Id);
+            accountTo.CopyFrom(shareAccountFrom, false , StandardAttributes.Id);
             accountTo.CategoryId = this.Context.Mappings.ShareCategoryMapping.Get(shareAccountFrom.CategoryId);
 
             if (shareholderTo != null)
@@ -318,7 +318,7 @@ namespace OBVATO.ImportExport
                 var trxTo = new ShareTransaction(trxFrom.Operation, corpoInfoTo, this.Context.ContextTo);
                 // LinkedTransactionId is left out because the linked transaction may be copied
                 // later; the link is set in a second pass once every transaction has a new id.
-                trxTo.CopyFrom(trxFrom, false , ShareTransactionAttributes.Id, ShareTransactionAttributes.LinkedTransactionId);
+                trxTo.CopyFrom(trxFrom, false , StandardAttributes.Id, ShareTransactionAttributes.LinkedTransactionId);
                 if (trxFrom.CreditAccountId != 0)
                     trxTo.CreditAccountId = this.Context.Mappings.ShareAccountMapping.Get(trxFrom.CreditAccountId);
                 if (trxFrom.DebitAccountId != 0)

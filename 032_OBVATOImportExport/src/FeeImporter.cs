@@ -49,7 +49,7 @@ namespace OBVATO.ImportExport
         protected override Status Initialize()
         {
             m_employeeClassId = ClassIds.Get(typeof(Employee));
-            m_matterClassIds = ClassIds.GetDerivedClassIds(typeof(Matter), includeSelf: true);
+            m_matterClassIds = ClassIds.GetDerivedClassIds(typeof(Matter), includeParentId: true);
             m_clientClassId = ClassIds.Get(typeof(ClientBO));
             m_infobureauClassId = ClassIds.Get(typeof(InfoBureau));
 
@@ -119,7 +119,7 @@ namespace OBVATO.ImportExport
             var feeTo = new Fee(0, Context.ContextTo);
             // Id, owner, effective date, end lock date and personal hourly fees are left out of
             // the copy.
-            feeTo.CopyFrom(feeFrom, false, FeeAttributes.Id, FeeAttributes.ObjectId, FeeAttributes.EffectiveDate, FeeAttributes.EndLockDate, FeeAttributes.HourlyPersonalFees);
+            feeTo.CopyFrom(feeFrom, false, StandardAttributes.Id, FeeAttributes.ObjectId, FeeAttributes.EffectiveDate, FeeAttributes.EndLockDate, FeeAttributes.HourlyPersonalFees);
 
             if (feeFrom.ObjectClassId == m_employeeClassId)
                 feeTo.ObjectId = Context.Mappings.EmployeeMapping.Get(feeFrom.ObjectId);

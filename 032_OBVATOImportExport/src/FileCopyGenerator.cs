@@ -121,7 +121,7 @@ namespace OBVATO.ImportExport
 
         private void ProcessFilesFromJaltetroDoc(StreamWriter writer, Action<StreamWriter, JCJaltetroPathBuilder, JaltetroDoc> processDelegate)
         {
-            var criteria = new Criterion(JaltetroEntity.DocLogical, JaltetroDocAttributes.CollectionName, "WEB");
+            var criteria = new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.CollectionName, "WEB");
             var jaltetroDocuments = new JaltetroDocCollection(m_Context.ContextFrom);
             var count = jaltetroDocuments.QueryCount(criteria);
             var logger = LoggerHelper.GetProgress(Log, count);
@@ -134,7 +134,7 @@ namespace OBVATO.ImportExport
                 jaltetroDocuments = new JaltetroDocCollection(m_Context.ContextFrom);
                 // Sorting by ID keeps paging stable so no document is skipped or read twice across
                 // pages.
-                jaltetroDocuments.SortDescriptor.Add(JaltetroEntity.DocLogical, StandardAttributes.ID, SortOrder.Ascending);
+                jaltetroDocuments.SortDescriptor.Add(JaltetroEntity.JaltetroDoc, StandardAttributes.ID, SortOrder.Ascending);
                 var status = jaltetroDocuments.Load(criteria, i * m_Context.MaxItemsPerIterations, m_Context.MaxItemsPerIterations);
                 // A failed page stops the remaining pages silently, leaving the list short.
                 if (status != Status.ok)

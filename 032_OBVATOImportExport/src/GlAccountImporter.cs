@@ -46,9 +46,9 @@ namespace OBVATO.ImportExport
                 reference.Open(false);
                 using (var cmd = reference.Storage.CreateCommand())
                 {
-                    cmd.CommandText = "UPDATE " + Context.ContextTo.Storage.TableName(LedgerEntity.LedgerAccount)
+                    cmd.CommandText = "UPDATE " + Context.ContextTo.Storage.TableName(LedgerEntity.Tax)
                                     + " SET paid_glaccount_id = NULL, received_glaccount_id = NULL;"
-                                    + "UPDATE " + Context.ContextTo.Storage.TableName(EventEntity.EventDate)
+                                    + "UPDATE " + Context.ContextTo.Storage.TableName(EventEntity.ActivityDefinition)
                                     + " SET gl_account_id = NULL;";
                     cmd.ExecuteNonQuery();
                 }

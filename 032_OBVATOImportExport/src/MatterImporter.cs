@@ -23,8 +23,8 @@ namespace OBVATO.ImportExport
         public MatterImporter(MigrationContext context) : base(context, "matter", 
             x => { 
                 MatterCollection matters = new MatterCollection(x);
-                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.MatterTypeSystemId, SortOrder.Ascending, SortNullOptions.NullsFirst);
-                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.AccountingOfficeRef, SortOrder.Ascending, SortNullOptions.NullsFirst);
+                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.MatterTypeClassificationId, SortOrder.Ascending, SortNullOptions.NullsFirst);
+                matters.SortDescriptor.Add(MatterEntity.Instance, MatterAttributes.InfoBureauId, SortOrder.Ascending, SortNullOptions.NullsFirst);
                 matters.SortDescriptor.Add(MatterEntity.Instance, StandardAttributes.Id, SortOrder.Ascending);
                 return matters;}
         , null, false)
@@ -72,7 +72,7 @@ namespace OBVATO.ImportExport
             {
                 int supplierMatterTypeId = BTClassification.GetClassificationItemBySystemId(SystemClassificationItemIds.SupplierMatter,
                        ClassificationSystemIds.MatterTypes, Context.ContextFrom).Id;
-                criteria.Add(new Criterion(MatterEntity.Instance, MatterAttributes.MatterTypeRef, supplierMatterTypeId, Criterion.Operators.Different), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
+                criteria.Add(new Criterion(MatterEntity.Instance, MatterAttributes.MatterTypeClassificationId, supplierMatterTypeId, Criterion.Operators.Different), OBVATO.Core.Filter.Criteria.LogicalOperartors.And);
             }
             // Criteria is left unset when nothing was added, so the base loader applies no filter.
             if (criteria.IsEmpty == false) Criteria = criteria;
@@ -115,12 +115,12 @@ namespace OBVATO.ImportExport
             {
                 ClassificationItemDependencyCollection from = new ClassificationItemDependencyCollection(Context.ContextFrom);
                 Criteria criteria = new Criteria();
-                criteria.Add(new Criterion(ClassificationItemDependencyEntity.Instance, ClassificationItemDependencyAttributes.DependsOnItemId, oldItem.Id));
+                criteria.Add(new Criterion(ListEntity.ClassificationItemDependency, ClassificationItemDependencyAttributes.DependsOnItemId, oldItem.Id));
                 from.Load(criteria);
 
                 ClassificationItemDependencyCollection to = new ClassificationItemDependencyCollection(Context.ContextTo);
                 criteria = new Criteria();
-                criteria.Add(new Criterion(ClassificationItemDependencyEntity.Instance, ClassificationItemDependencyAttributes.DependsOnItemId, newItem.Id));
+                criteria.Add(new Criterion(ListEntity.ClassificationItemDependency, ClassificationItemDependencyAttributes.DependsOnItemId, newItem.Id));
                 to.Load(criteria);
 
                 foreach (ClassificationItemDependency bo in from)
@@ -166,7 +166,7 @@ namespace OBVATO.ImportExport
             // These attributes hold source ids or per-database values. They are excluded here and
             // set below, either translated through the mappings or regenerated.
             to.CopyFrom(from, false, MatterAttributes.ParentId, MatterAttributes.PreviousInstanceId, MatterAttributes.MatterStateClassificationId,
-                MatterAttributes.AccountingOfficeRef, MatterAttributes.Number, MatterAttributes.MatterTypeRef, MatterAttributes.InfoBureauRef);
+                MatterAttributes.InfoBureauId, MatterAttributes.Number, MatterAttributes.MatterTypeClassificationId, MatterAttributes.InfoBureauId);
 
             // When the info bureau has no mapping, the target's current info bureau is used.
             int infoBureauId = Context.Mappings.InfoBurreauMapping.Get(from.InfoBureauId);

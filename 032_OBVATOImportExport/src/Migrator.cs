@@ -432,8 +432,8 @@ namespace OBVATO.ImportExport
                 };
 
                 var criteria = new Criteria();
-                criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.ActorId, responsibleEmployee.ToHashSet().ToArray(), Criterion.Operators.In));
-                criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleWorkAdviceId, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
+                criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.ActorId, responsibleEmployee.ToHashSet().ToArray(), Criterion.Operators.In));
+                criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationClassItemIds, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
 
                 var indexedMatterActors = new IndexedMatterActorCollection(Context.ContextFrom);
                 var status = indexedMatterActors.Load(criteria);
@@ -474,7 +474,7 @@ namespace OBVATO.ImportExport
                         criteria = new Criteria();
                         if (keeptMatterTypes.Count > 0)
                         {
-                            criteria.Add(new Criterion(MatterEntity.Matter, MatterAttributes.MatterTypeId, keeptMatterTypes.ToArray(), Criterion.Operators.NotIn));
+                            criteria.Add(new Criterion(MatterEntity.Matter, MatterAttributes.MatterTypeClassificationId, keeptMatterTypes.ToArray(), Criterion.Operators.NotIn));
                         }
                         criteria.Add(new Criterion(MatterEntity.Matter, StandardAttributes.Id, mids, Criterion.Operators.In));
 
@@ -522,7 +522,7 @@ namespace OBVATO.ImportExport
                 }
 
                 MatterCollection matters = new MatterCollection(m_Context.ContextFrom);
-                List<int> matterIds = matters.GetIds(StandardAttributes.Id, new Criterion(MatterEntity.Matter, MatterAttributes.MatterNumber, matterNumbers, Criterion.Operators.In), true);
+                List<int> matterIds = matters.GetIds(StandardAttributes.Id, new Criterion(MatterEntity.Matter, MatterAttributes.Number, matterNumbers, Criterion.Operators.In), true);
                 if (matterIds.Count == 0)
                 {
                     Log.Error("{0} does not contains any known matter number.", matterFilePath);
@@ -544,8 +544,8 @@ namespace OBVATO.ImportExport
                 };
 
                 var criteria = new Criteria();
-                criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.MatterId, hashSet.ToArray(), Criterion.Operators.In));
-                criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleWorkAdviceId, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
+                criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.MatterId, hashSet.ToArray(), Criterion.Operators.In));
+                criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationClassItemIds, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
 
                 var indexedMatterActors = new IndexedMatterActorCollection(Context.ContextFrom);
                 var status = indexedMatterActors.Load(criteria);
@@ -591,16 +591,16 @@ namespace OBVATO.ImportExport
                                             };
 
             var criteria = new Criteria();
-            criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.ActorId, employeeActorIds, Criterion.Operators.In));
-            criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleWorkAdviceId, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
+            criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.ActorId, employeeActorIds, Criterion.Operators.In));
+            criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationClassItemIds, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
 
             var indexedMatterActors = new IndexedMatterActorCollection(Context.ContextFrom);
             var ids = indexedMatterActors.GetIds(IndexedMatterActorAttributes.MatterId, criteria, true);
             if (ids.Any() == false)
                 return ids;
 
-            var criteria2 = new Criteria().Add(new Criterion(IndexedDataEntity.IndexedMatter, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In), Criteria.LogicalOperartors.And)
-                                            .Add(new Criterion(IndexedDataEntity.IndexedMatter, IndexedMatterAttributes.MatterTypeId, 18, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            var criteria2 = new Criteria().Add(new Criterion(IndexedDataEntity.Matter, StandardAttributes.Id, ids.ToArray(), Criterion.Operators.In), Criteria.LogicalOperartors.And)
+                                            .Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.TypeSystemId, 18, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
 
             var indexedMatters = new IndexedMatterCollection(Context.ContextFrom);
             return indexedMatters.GetIds(StandardAttributes.Id, criteria2, true);
@@ -619,7 +619,7 @@ namespace OBVATO.ImportExport
             {
                 // matters
                 var criteria = new Criteria();
-                criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.MatterId, m_Context.MatterIds, Criterion.Operators.In));
+                criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.MatterId, m_Context.MatterIds, Criterion.Operators.In));
 
                 // Without intervenors, only actors in the listed roles are kept. A further
                 // condition, on actors whose RoleIds equal {2} or {2, 3}, is joined by Or to
@@ -636,15 +636,15 @@ namespace OBVATO.ImportExport
                             BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.Employee, ClassificationSystemIds.IntervenorRole, Context.ContextFrom).Id,
                             BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.EmployeeInvolvedInMatter, ClassificationSystemIds.IntervenorRole, Context.ContextFrom).Id
                     };
-                    clientCriteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleWorkAdviceId, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
+                    clientCriteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationClassItemIds, responsibleRoleWorkAdriceIds, Criterion.Operators.Contains));
 
                     // only filter for client and supllier creation
-                    var criteria2 = new Criteria().Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleIds, new int[] { 2 }, Criterion.Operators.Equal))
-                                                    .Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleIds, new int[] { 2, 3 }, Criterion.Operators.Equal), Criteria.LogicalOperartors.Or);
+                    var criteria2 = new Criteria().Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationTypes, new int[] { 2 }, Criterion.Operators.Equal))
+                                                    .Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationTypes, new int[] { 2, 3 }, Criterion.Operators.Equal), Criteria.LogicalOperartors.Or);
                     clientCriteria.Add(criteria2, Criteria.LogicalOperartors.And);
 
-                    var criteria3 = new Criteria().Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleIds, new int[] { 2 }, Criterion.Operators.NotEqual))
-                                                   .Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleIds, new int[] { 2, 3 }, Criterion.Operators.NotEqual), Criteria.LogicalOperartors.And);
+                    var criteria3 = new Criteria().Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationTypes, new int[] { 2 }, Criterion.Operators.NotEqual))
+                                                   .Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationTypes, new int[] { 2, 3 }, Criterion.Operators.NotEqual), Criteria.LogicalOperartors.And);
                     clientCriteria.Add(criteria3, Criteria.LogicalOperartors.Or);
 
                     criteria.Add(clientCriteria, Criteria.LogicalOperartors.And);
@@ -699,8 +699,8 @@ namespace OBVATO.ImportExport
                     };
 
                     var criteria = new Criteria();
-                    criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.RoleWorkAdviceId, clientRoleWorkAdriceIds, Criterion.Operators.Contains));
-                    criteria.Add(new Criterion(IndexedDataEntity.IndexedMatterActors, IndexedMatterActorAttributes.MatterId, m_Context.MatterIds, Criterion.Operators.In));
+                    criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationClassItemIds, clientRoleWorkAdriceIds, Criterion.Operators.Contains));
+                    criteria.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.MatterId, m_Context.MatterIds, Criterion.Operators.In));
 
                     // load indexed matter actor that are Clients
                     var indexedMatterActors = new IndexedMatterActorCollection(Context.ContextFrom);
@@ -801,7 +801,7 @@ namespace OBVATO.ImportExport
                 do
                 {
                     var contacts = new ContactCollection(m_Context.ContextFrom);
-                    var contactActorIds = contacts.GetIds(ContactAttributes.ActorId, new Criterion(BusinessEntity.Contact, ContactAttributes.ParentActorId, parentHashSet.ToArray(), Criterion.Operators.In), true);
+                    var contactActorIds = contacts.GetIds(ContactAttributes.ActorId, new Criterion(BusinessEntity.Contact, ContactAttributes.ContactOfId, parentHashSet.ToArray(), Criterion.Operators.In), true);
                     if(contactActorIds != null && contactActorIds.Count > 0)
                     {
                         var count = actorIds.Count;
@@ -907,7 +907,7 @@ namespace OBVATO.ImportExport
         private void GetAccountants(HashSet<int> corpoIds, HashSet<int> actorIds)
         {
             var accountantCollection = new AccountantCollection(m_Context.ContextFrom);
-            var ids = accountantCollection.GetIds(AccountantAttributes.ActorId, new Criterion(CorporateEntities.Accountant, AccountantAttributes.CorpoInfoId, corpoIds.ToArray(), Criterion.Operators.In), true);
+            var ids = accountantCollection.GetIds(AccountantAttributes.AccountantFirmId, new Criterion(CorporateEntities.Accountant, AccountantAttributes.CorporationId, corpoIds.ToArray(), Criterion.Operators.In), true);
             if(ids == null)
             {
                 return;
@@ -926,7 +926,7 @@ namespace OBVATO.ImportExport
 
             // The report-to query uses corpoIds after the recursion, so it also covers
             // corporations found through the new accountants.
-            ids = accountantCollection.GetIds(AccountantAttributes.ReportTo, new Criterion(CorporateEntities.Accountant, AccountantAttributes.CorpoInfoId, corpoIds.ToArray(), Criterion.Operators.In), true);
+            ids = accountantCollection.GetIds(AccountantAttributes.ContactId, new Criterion(CorporateEntities.Accountant, AccountantAttributes.CorporationId, corpoIds.ToArray(), Criterion.Operators.In), true);
             if (ids == null)
             {
                 return;
@@ -938,7 +938,7 @@ namespace OBVATO.ImportExport
         private void GetBanks(HashSet<int> corpoIds, HashSet<int> actorIds)
         {
             var bankCollection = new BankInfoCollection(m_Context.ContextFrom);
-            var ids = bankCollection.GetIds(BankInfoAttributes.ActorId, new Criterion(CorporateEntities.BankInfo, BankInfoAttributes.CorpoInfoId, corpoIds.ToArray(), Criterion.Operators.In), true);
+            var ids = bankCollection.GetIds(BankInfoAttributes.BankId, new Criterion(CorporateEntities.BankInfo, BankInfoAttributes.CorporationId, corpoIds.ToArray(), Criterion.Operators.In), true);
             if (ids == null)
             {
                 return;
@@ -954,7 +954,7 @@ namespace OBVATO.ImportExport
             }
 
             // Like the accountant step, this uses corpoIds as grown by the recursion above.
-            ids = bankCollection.GetIds(BankInfoAttributes.BillTo, new Criterion(CorporateEntities.BankInfo, BankInfoAttributes.CorpoInfoId, corpoIds.ToArray(), Criterion.Operators.In), true);
+            ids = bankCollection.GetIds(BankInfoAttributes.ContactId, new Criterion(CorporateEntities.BankInfo, BankInfoAttributes.CorporationId, corpoIds.ToArray(), Criterion.Operators.In), true);
             if (ids == null)
             {
                 return;
@@ -966,7 +966,7 @@ namespace OBVATO.ImportExport
         private void GetIncorporators(HashSet<int> corpoIds, HashSet<int> actorIds)
         {
             var incorporatorCollection = new IncorporatorCollection(m_Context.ContextFrom);
-            var ids = incorporatorCollection.GetIds(IncorporatorAttributes.ActorId, new Criterion(CorporateEntities.Incorporator, IncorporatorAttributes.CorpoInfoId, corpoIds.ToArray(), Criterion.Operators.In), true);
+            var ids = incorporatorCollection.GetIds(IncorporatorAttributes.ActorId, new Criterion(CorporateEntities.Incorporator, IncorporatorAttributes.CorporateId, corpoIds.ToArray(), Criterion.Operators.In), true);
             if (ids == null)
             {
                 return;
@@ -978,7 +978,7 @@ namespace OBVATO.ImportExport
         private void GetCorpoActors(HashSet<int> corpoIds, HashSet<int> actorIds)
         {
             var collection = new CorpoActorCollection(m_Context.ContextFrom);
-            var ids = collection.GetIds(CorpoActorAttributes.ActorId, new Criterion(CorporateEntities.CorpoActor, CorpoActorAttributes.CorpoInfoId, corpoIds.ToArray(), Criterion.Operators.In), true);
+            var ids = collection.GetIds(CorpoActorAttributes.ActorId, new Criterion(CorporateEntities.CorpoActor, CorpoActorAttributes.CorporationId, corpoIds.ToArray(), Criterion.Operators.In), true);
             if(ids == null)
             {
                 return;

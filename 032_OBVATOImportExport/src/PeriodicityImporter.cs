@@ -54,7 +54,7 @@ namespace OBVATO.ImportExport
         protected override Status Import(Periodicity from)
         {
             Periodicity to = new Periodicity(Context.ContextTo);
-            to.CopyFrom(from, false, PeriodicityAttributes.Definition);
+            to.CopyFrom(from, false, PeriodicityAttributes.Data);
             // The definition is cloned rather than copied by reference, so the target record owns
             // its own metadata object.
             to.Definition = MigrationUtils.CloneBaseMetaData(from.Definition).CastTo<PeriodicityDefinition>();

@@ -68,7 +68,7 @@ namespace OBVATO.ImportExport
         protected override Status Import(Planning from)
         {
             Planning to = new Planning(Context.ContextTo);
-            to.CopyFrom(from, false, PlanningAttributes.MatterId, PlanningAttributes.TemplateId,
+            to.CopyFrom(from, false, PlanningAttributes.MatterId, PlanningAttributes.TimetableTemplateId,
                         PlanningAttributes.ResponsibleActorId);
             to.MatterId = Context.Mappings.MatterMapping.Get(from.MatterId);
             // If the matter is not mapped, the planning is skipped and reported as Ok, not as an

@@ -66,17 +66,17 @@ namespace OBVATO.ImportExport
 					case PropertyDataType.Boolean:
 						val = bool.Parse(dcProperty.Value);
 						break;
-					case PropertyDataType.Int32:
+					case PropertyDataType.Integer:
 						val = int.Parse(dcProperty.Value);
 						break;
 					case PropertyDataType.Decimal:
 						val = decimal.Parse(dcProperty.Value);
 						break;
 					case PropertyDataType.Date:
-					case PropertyDataType.DateTime:
+					case PropertyDataType.Time:
 						val = DateTime.Parse(dcProperty.Value);
 						break;
-					case PropertyDataType.String:
+					case PropertyDataType.Text:
 						val = dcProperty.Value;
 						break;
 				}

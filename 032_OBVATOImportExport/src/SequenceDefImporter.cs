@@ -8,7 +8,7 @@ namespace OBVATO.ImportExport
             : base(context, "sequence defintions", x =>
             {
                 var collection = new SequenceDefCollection(x);
-                collection.SortDescriptor.Add(BaseEntity.SequenceDefinition, StandardAttributes.ID, SortOrder.Ascending);
+                collection.SortDescriptor.Add(BaseEntity.SequenceDef, StandardAttributes.ID, SortOrder.Ascending);
                 return collection;
             }, null, false)
         {

@@ -25,7 +25,7 @@ namespace OBVATO.ImportExport
 
             // ActorRef and the ledger total are excluded from the copy; the actor link is remapped
             // below.
-            stenoImported.CopyFrom(from, false, StenographyAttributes.ActorRef, StenographyAttributes.StenographyLedgerSumTotal);
+            stenoImported.CopyFrom(from, false, StenographyAttributes.ActorId, StenographyAttributes.StenographyLedgerSumTotal);
             stenoImported.ActorId = Context.Mappings.ActorMapping.Get(from.ActorId);
             // A zero mapping means the person was not migrated, so the record is skipped and
             // counted as success.

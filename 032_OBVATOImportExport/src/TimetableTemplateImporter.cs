@@ -23,7 +23,7 @@ namespace OBVATO.ImportExport
         /// </summary>
         /// <param name="context">The converter context.</param>
         public TimetableTemplateImporter(MigrationContext context)
-            : base(context, "planification", (x) => { var bc = new TimetableTemplateCollection(x); bc.SortDescriptor.Add(EventEntity.Name, StandardAttributes.Id, SortOrder.Ascending); return bc; }, null, false) { }
+            : base(context, "planification", (x) => { var bc = new TimetableTemplateCollection(x); bc.SortDescriptor.Add(EventEntity.TimetableTemplate, StandardAttributes.Id, SortOrder.Ascending); return bc; }, null, false) { }
         #endregion
 
         #region Overrides
@@ -41,7 +41,7 @@ namespace OBVATO.ImportExport
             var timetableTo = new TimetableTemplate(Context.ContextTo);
             // Name and resource name are excluded from the copy because the name is rebuilt as a
             // localizable string in the target below.
-            timetableTo.CopyFrom(timetableFrom, false, TimetableTemplateAttributes.BoName, TimetableTemplateAttributes.BoResName);
+            timetableTo.CopyFrom(timetableFrom, false, TimetableTemplateAttributes.Name);
             timetableTo.Name = MigrationUtils.GetLocalizableString("timetable_template_name", timetableFrom.Name, Context);
 
             // Translate StatutoryHoliday id.
@@ -91,7 +91,7 @@ namespace OBVATO.ImportExport
                 var eventTemplateTo = new EventTemplate(Context.ContextTo);
                 // The activity definition and type are excluded so the definition can be resolved
                 // against the target database below.
-                eventTemplateTo.CopyFrom(eventTemplateFrom, false, EventTemplateAttributes.ActivityDefinitionId, EventTemplateAttributes.Type, EventTemplateAttributes.BoName, EventTemplateAttributes.BoResName);
+                eventTemplateTo.CopyFrom(eventTemplateFrom, false, EventTemplateAttributes.ActivityDefinitionId, EventTemplateAttributes.Type, EventTemplateAttributes.Description);
                 eventTemplateTo.Description = MigrationUtils.GetLocalizableString("event_template_description", eventTemplateFrom.Description, Context);
                 eventTemplateTo.Timetable = timetableTo;
                 // Unlike the template holiday id, zero is not checked here, so a zero id is passed
@@ -183,7 +183,7 @@ namespace OBVATO.ImportExport
             {
                 var activityDef = new ActivityDefinition(Context.ContextTo);
 
-                Criterion criterion = new Criterion(EventEntity.ActivityAssetDefinition, ActivityDefinitionAttributes.SystemId, systemId, Criterion.Operators.Equals);
+                Criterion criterion = new Criterion(EventEntity.ActivityDefinition, ActivityDefinitionAttributes.SystemId, systemId, Criterion.Operators.Equals);
 
                 if (activityDef.Load(criterion) == Status.NoError)
                     return activityDef;
@@ -219,7 +219,7 @@ namespace OBVATO.ImportExport
 
                 switch (assigneeFrom.AssigneeType)
                 {
-                    case AssigneeType.Actor:
+                    case OBVATO.Core.AssigneeType.SpecificActor:
                         // A zero actor or role id means none and is not looked up.
                         if (assigneeFrom.ActorId != 0)
                         {
@@ -227,7 +227,7 @@ namespace OBVATO.ImportExport
                         }
                         break;
 
-                    case AssigneeType.IntervenorRole:
+                    case OBVATO.Core.AssigneeType.Intervenor:
                         if (assigneeFrom.IntervenorRoleId != 0)
                         {
                             // Intervenor roles are classification items, so they use the

@@ -713,7 +713,7 @@ namespace OBVATO.Reporting
         {
             // The annexe type is stored as its enum description text, for display.
             this.Type = annexe.AnnexeType.GetEnumDescription();
-            this.FileName = annexe.FileName;
+            this.FileName = annexe.File;
         }
 
         public String FileName { get; set; }

@@ -35,6 +35,14 @@ namespace OBVATO.Reporting
         public string FullName { get; set; }
         public string Initial { get; set; }
 
+        /// <summary>
+        /// The name, as the report sheets show and sort the actor.
+        /// </summary>
+        public override string ToString()
+        {
+            return FullName ?? string.Empty;
+        }
+
 
 
 

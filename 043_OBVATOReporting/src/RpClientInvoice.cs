@@ -1012,8 +1012,8 @@ namespace OBVATO.Reporting
             var isAdjustment = false;
 
             //2011-12-15 : Afficher la date de l'ajustement **************************************-09-15 13:59 pour pas être à cheval sur deux dates
-            if (item.Definition.SystemId == ActivityDefinitionType.FeeAdjustment ||
-                item.Definition.SystemId == ActivityDefinitionType.FeeAdjustmentJudicial)
+            if (item.Definition.SystemId == ActivityDefSystemId.AdjustFee ||
+                item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicial)
             {
                 // A fee adjustment counts only when it has no source transaction or belongs to
                 // this invoice. Adjustments from other invoices are listed but neither totalled
@@ -1026,7 +1026,7 @@ namespace OBVATO.Reporting
 
                     if (extra != null)
                     {
-                        if (item.Definition.SystemId == ActivityDefinitionType.FeeAdjustmentJudicial)
+                        if (item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicial)
                         {
                             // For judicial kinds, an empty remark keeps the activity description.
                             // For the non-judicial kind, the remark always replaces it, even when
@@ -1043,15 +1043,15 @@ namespace OBVATO.Reporting
                     }
                 }
             }
-            else if (item.Definition.SystemId == ActivityDefinitionType.RetainerAdjustment ||
-                item.Definition.SystemId == ActivityDefinitionType.RetainerAdjustmentJudicial)
+            else if (item.Definition.SystemId == ActivityDefSystemId.AdjustFeeProvisional ||
+                item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicialProvisional)
             {
                 isAdjustment = true;
                 FeeAdjustMnt = FeeAdjustMnt + item.Amount.GetValueOrDefault();
 
                 if (extra != null)
                 {
-                    if (item.Definition.SystemId == ActivityDefinitionType.RetainerAdjustmentJudicial)
+                    if (item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicialProvisional)
                     {
                         if (!String.IsNullOrEmpty(extra.AdjustFeeJudicialRemark))
                         {
@@ -1064,8 +1064,8 @@ namespace OBVATO.Reporting
                     }
                 }
             }
-            else if (item.Definition.SystemId == ActivityDefinitionType.OutlayAdjustment ||
-                     item.Definition.SystemId == ActivityDefinitionType.OutlayAdjustmentJudicial)
+            else if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlay ||
+                     item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicial)
             {
                 isAdjustment = true;
 
@@ -1073,7 +1073,7 @@ namespace OBVATO.Reporting
 
                 if (extra != null)
                 {
-                    if (item.Definition.SystemId == ActivityDefinitionType.OutlayAdjustmentJudicial)
+                    if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicial)
                     {
                         if (!String.IsNullOrEmpty(extra.AdjustOutlayRemark))
                         {
@@ -1086,8 +1086,8 @@ namespace OBVATO.Reporting
                     }
                 }
             }
-            else if (item.Definition.SystemId == ActivityDefinitionType.FeesSlipAdjustment ||
-                     item.Definition.SystemId == ActivityDefinitionType.FeesSlipAdjustmentJudicial)
+            else if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayProvisional ||
+                     item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicialProvisional)
             {
                 isAdjustment = true;
 
@@ -1095,7 +1095,7 @@ namespace OBVATO.Reporting
 
                 if (extra != null)
                 {
-                    if (item.Definition.SystemId == ActivityDefinitionType.FeesSlipAdjustmentJudicial)
+                    if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicialProvisional)
                     {
                         if (!String.IsNullOrEmpty(extra.AdjustOutlayJudicialRemark))
                         {
@@ -1265,8 +1265,8 @@ namespace OBVATO.Reporting
             var isAdjustment = false;
 
             //2011-12-15 : Afficher la date de l'ajustement **************************************-09-15 13:59 pour pas être à cheval sur deux dates
-            if (item.Definition.SystemId == ActivityDefinitionType.FeeAdjustment ||
-                item.Definition.SystemId == ActivityDefinitionType.FeeAdjustmentJudicial)
+            if (item.Definition.SystemId == ActivityDefSystemId.AdjustFee ||
+                item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicial)
             {
                 isAdjustment = true;
 
@@ -1274,7 +1274,7 @@ namespace OBVATO.Reporting
                 // for single activities.
                 FeeAdjustMnt = FeeAdjustMnt + ActivityGroup.Sum(x => x.Amount.GetValueOrDefault());
 
-                if (item.Definition.SystemId == ActivityDefinitionType.FeeAdjustmentJudicial)
+                if (item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicial)
                 {
                     if (!String.IsNullOrEmpty(extra.AdjustFeeRemark))
                     {
@@ -1286,14 +1286,14 @@ namespace OBVATO.Reporting
                     result.Description = extra.AdjustFeeRemark;
                 }
             }
-            else if (item.Definition.SystemId == ActivityDefinitionType.RetainerAdjustment ||
-                     item.Definition.SystemId == ActivityDefinitionType.RetainerAdjustmentJudicial)
+            else if (item.Definition.SystemId == ActivityDefSystemId.AdjustFeeProvisional ||
+                     item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicialProvisional)
             {
                 isAdjustment = true;
 
                 FeeAdjustMnt = FeeAdjustMnt + ActivityGroup.Sum(x => x.Amount.GetValueOrDefault());
 
-                if (item.Definition.SystemId == ActivityDefinitionType.RetainerAdjustmentJudicial)
+                if (item.Definition.SystemId == ActivityDefSystemId.AdjustFeeJudicialProvisional)
                 {
                     if (!String.IsNullOrEmpty(extra.AdjustFeeJudicialRemark))
                     {
@@ -1305,14 +1305,14 @@ namespace OBVATO.Reporting
                     result.Description = extra.AdjustFeeJudicialRemark;
                 }
             }
-            else if (item.Definition.SystemId == ActivityDefinitionType.OutlayAdjustment ||
-                     item.Definition.SystemId == ActivityDefinitionType.OutlayAdjustmentJudicial)
+            else if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlay ||
+                     item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicial)
             {
                 isAdjustment = true;
 
                 OutlayAdjustMnt = OutlayAdjustMnt + ActivityGroup.Sum(x => x.Amount.GetValueOrDefault());
 
-                if (item.Definition.SystemId == ActivityDefinitionType.OutlayAdjustmentJudicial)
+                if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicial)
                 {
                     if (!String.IsNullOrEmpty(extra.AdjustOutlayRemark))
                     {
@@ -1324,14 +1324,14 @@ namespace OBVATO.Reporting
                     result.Description = extra.AdjustOutlayRemark;
                 }
             }
-            else if (item.Definition.SystemId == ActivityDefinitionType.FeesSlipAdjustment ||
-                     item.Definition.SystemId == ActivityDefinitionType.FeesSlipAdjustmentJudicial)
+            else if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayProvisional ||
+                     item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicialProvisional)
             {
                 isAdjustment = true;
 
                 OutlayAdjustMnt = OutlayAdjustMnt + ActivityGroup.Sum(x => x.Amount.GetValueOrDefault());
 
-                if (item.Definition.SystemId == ActivityDefinitionType.FeesSlipAdjustmentJudicial)
+                if (item.Definition.SystemId == ActivityDefSystemId.AdjustOutlayJudicialProvisional)
                 {
                     if (!String.IsNullOrEmpty(extra.AdjustOutlayJudicialRemark))
                     {

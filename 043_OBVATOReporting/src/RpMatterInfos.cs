@@ -21,6 +21,14 @@ namespace OBVATO.Reporting
         public int MatterId { get; set; }
         public string MatterNumber { get; set; }
         public string Number { get { return MatterNumber; } }
+
+        /// <summary>
+        /// The matter number, as the report sheets show and sort the matter.
+        /// </summary>
+        public override string ToString()
+        {
+            return MatterNumber ?? string.Empty;
+        }
         public string MatterLanguage { get; set; }
         public DateTime? OpenDate { get; set; }
         public DateTime? EndDate { get; set; }

@@ -190,7 +190,7 @@ namespace OBVATO.Reporting
             // sum of absolute values. For example, totals of 100 and -30 give 70. Debit rows get a
             // positive Normalized and credit rows a negative one. Only one of Debit or Credit is
             // set; the other stays 0.
-            if (data.TransType == TrustTransactionType.Debit)
+            if (data.TransType == OBVATO.Core.DataObjects.SubLedgerTransactionType.TrustAdvance)
             {
                 Debit = Math.Abs(Details.Sum(x => x.Total));
                 Normalized = Debit;
@@ -306,7 +306,7 @@ namespace OBVATO.Reporting
                 string administrator = infoBureau.ActorRef.DisplayName;
                 // On a Debit, the client gives and the administrator receives. On any other type
                 // the roles are swapped. User is the emitter in both cases.
-                if (data.TransType == OBVATO.Core.DataObjects.TrustTransactionType.Debit)
+                if (data.TransType == OBVATO.Core.DataObjects.SubLedgerTransactionType.TrustAdvance)
                 {
                     Giver = client;
                     Reveiver = administrator;

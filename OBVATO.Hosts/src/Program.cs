@@ -5,7 +5,7 @@ namespace OBVATO.Hosts
 {
     /// <summary>
     /// "OBVATO.Hosts.exe services [settings file]", "OBVATO.Hosts.exe webapi settings-file request.json"
-    /// or "OBVATO.Hosts.exe office [ribbon id]": one host example each (see the classes beside this one).
+    /// or "OBVATO.Hosts.exe office [word|excel|powerpoint|outlook|addin] [ribbon id]": one host example each (see the classes beside this one).
     /// </summary>
     public static class Program
     {
@@ -22,7 +22,7 @@ namespace OBVATO.Hosts
                 case "office":
                     return OfficeHost.Run(rest);
                 default:
-                    Console.Error.WriteLine("usage: OBVATO.Hosts services [settings file] | webapi settings-file request.json | office [ribbon id]");
+                    Console.Error.WriteLine("usage: OBVATO.Hosts services [settings file] | webapi settings-file request.json | office [word|excel|powerpoint|outlook|addin] [ribbon id]");
                     return 2;
             }
         }

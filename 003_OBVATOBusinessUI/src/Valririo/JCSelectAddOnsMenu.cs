@@ -412,7 +412,7 @@ namespace OBVATO.Business.UI.ValriRio
                     accordCollectionModel.SelectedItem = translation;
                 }
 
-                accordCollectionModel.ControlView.ContainerManager.ShowModal(new JCEmptyWindow { JCIconPath = Singleton<JCCoreResource>.Instance.Dictionary["ValriRioumentIcon"] as Style }, JDUIStrings.DlglAccordTitle, accordCollectionModel.ControlView, accordCollectionModel);
+                accordCollectionModel.ContainerManager.ShowModal(new JCEmptyWindow { JCIconPath = Singleton<JCCoreResource>.Instance.Dictionary["ValriRioumentIcon"] as Style }, JDUIStrings.DlglAccordTitle, accordCollectionModel.ControlView, accordCollectionModel);
 
                 // Detaching runs after the modal dialog closes, once the user has finished with
                 // the collection.

@@ -238,7 +238,7 @@ namespace OBVATO.Core.BusinessTools
         public static LEDESParamsMetaData GetMatterTracker(Matter matter, bool completeWithClient = false)
         {
             LEDESParamsMetaData clienttracker = null;
-            MetaData clientMetaData = null;
+            DataObjects.MetaData clientMetaData = null;
 
             var client = BTIntervenor.GetClient(matter);
 

@@ -58,7 +58,7 @@ namespace OBVATO.Core.BusinessTools
             }
             // maxJobs of zero is the default; how the loader treats zero is left to it. On failure
             // null is returned, not an empty list, so callers must check for null.
-            var status = dt.Load(criteria: criteria, max: maxJobs);
+            var status = dt.Load(criteria: criteria, limit: maxJobs);
             if (status != Status.OK)
                 return null;
 

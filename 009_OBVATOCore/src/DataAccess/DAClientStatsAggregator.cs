@@ -41,8 +41,8 @@ namespace OBVATO.Core.DataAccess
             // Trust distributions are kept out inside the join, so matters remain even without any
             // other transaction.
             queryBuilder += "LEFT JOIN " + TableName(IndexedDataEntity.SubLedgerTransaction) + " ON " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId) + " = " + Column(IndexedDataEntity.Matter, StandardAttributes.Id) + " AND " +
-                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.TrustDistributionInterim).ToString() + " AND " +
-                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.TrustDistribution).ToString();
+                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.Provision).ToString() + " AND " +
+                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.Refund).ToString();
             // The date bounds belong to the transaction join and must precede the ledger join; End
             // covers its whole day by comparing to the next day.
             if (Dates != null)

@@ -135,8 +135,8 @@ namespace OBVATO.Core.DataAccess
             // Trust distribution types are excluded in the join condition rather than in WHERE, so
             // a matter with only such transactions still appears with a null fee.
             queryBuilder += "LEFT JOIN " + TableName(IndexedDataEntity.SubLedgerTransaction) + " ON " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId) + " = " + Column(IndexedDataEntity.Matter, StandardAttributes.Id) + " AND " +
-                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.TrustDistributionInterim).ToString() + " AND " +
-                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.TrustDistribution).ToString();
+                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.Provision).ToString() + " AND " +
+                Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type) + " != " + ((int)SubLedgerTransactionType.Refund).ToString();
             // The date bounds extend the preceding join condition, so they must be appended before
             // the next LEFT JOIN starts.
             if (Dates != null)

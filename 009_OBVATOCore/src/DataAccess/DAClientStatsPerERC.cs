@@ -144,7 +144,7 @@ namespace OBVATO.Core.DataAccess
             // Excluding types and dates inside ON keeps matters that have no qualifying
             // transactions, with a fee of 0. Putting these conditions in WHERE would remove those
             // matters from the counts.
-            queryBuilder += "LEFT JOIN " + TableName(IndexedDataEntity.SubLedgerTransaction) + " ON " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId, true) + " = " + Column(IndexedDataEntity.Matter, StandardAttributes.Id, true) + " AND " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) + " != " + ((int)Transaction.SubLedgerType.TransfertAudit).ToString() + " AND " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) + " != " + ((int)Transaction.SubLedgerType.TransfertArrivage).ToString();
+            queryBuilder += "LEFT JOIN " + TableName(IndexedDataEntity.SubLedgerTransaction) + " ON " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.MatterId, true) + " = " + Column(IndexedDataEntity.Matter, StandardAttributes.Id, true) + " AND " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) + " != " + ((int)SubLedgerTransactionType.Provision).ToString() + " AND " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) + " != " + ((int)SubLedgerTransactionType.Refund).ToString();
             if (Dates != null)
             {
                 if (Dates.Start != null)

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 
@@ -286,7 +287,7 @@ namespace OBVATO.Core.DataAccess
             qb += "                   = " + ((int)ShareOperations.Crystallization).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsCrystallization);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
-            qb += "                   = " + ((int)ShareOperations.CallforPayment).ToString();
+            qb += "                   = " + ((int)ShareOperations.CallForPayment).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsCallForPayment);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
             qb += "                   = " + ((int)ShareOperations.Transfert).ToString();
@@ -382,10 +383,10 @@ namespace OBVATO.Core.DataAccess
             qb += "                   = " + ((int)ShareOperations.Purchase).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsPurchase);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
-            qb += "                   = " + ((int)ShareOperations.CompanyRepurchase).ToString();
+            qb += "                   = " + ((int)ShareOperations.CompanyRedemption).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsCompanyRedemption);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
-            qb += "                   = " + ((int)ShareOperations.Redemption).ToString();
+            qb += "                   = " + ((int)ShareOperations.ShareholderRedemption).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsShareholderRedemption);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
             qb += "                   = " + ((int)ShareOperations.Cancellation).ToString();
@@ -397,10 +398,10 @@ namespace OBVATO.Core.DataAccess
             qb += "                   = " + ((int)ShareOperations.Consolidation).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsConsolidation);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
-            qb += "                   = " + ((int)ShareOperations.ReplaceCertificatesByAnotherSeries).ToString();
+            qb += "                   = " + ((int)ShareOperations.CertificateReplacement).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsCertificateReplacement);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
-            qb += "                   = " + ((int)ShareOperations.ReplaceCertificateForLoss).ToString();
+            qb += "                   = " + ((int)ShareOperations.CertificateReplacementFromLoss).ToString();
             qb += "           THEN " + qb.FormatParam(CoreStrings.ShareOperationsCertificateReplacementFromLoss);
             qb += "           WHEN " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
             qb += "                   = " + ((int)ShareOperations.CapitalActionIncrease).ToString();

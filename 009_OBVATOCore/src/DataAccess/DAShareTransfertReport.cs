@@ -1,5 +1,6 @@
 using System;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 
@@ -89,11 +90,11 @@ namespace OBVATO.Core.DataAccess
 			// The bound is strict, so transfers dated exactly on the report date are excluded.
 			queryBuilder += "       < " + queryBuilder.FormatParam(m_reportDate);
 			queryBuilder += "   AND " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
-			// Relies on the enum values from SellShare to TransferShare being contiguous; an
+			// Relies on the enum values from Transfert to ChangeRegisteredHolder being contiguous; an
 			// operation added between them in the enum would be picked up too.
-			queryBuilder += "       >= " + ((int)ShareTransactionOperation.SellShare).ToString();
+			queryBuilder += "       >= " + ((int)ShareOperations.Transfert).ToString();
 			queryBuilder += "   AND " + Column("t", CorporateEntities.ShareTransaction, ShareTransactionAttributes.Operation);
-			queryBuilder += "       <= " + ((int)ShareTransactionOperation.TransferShare).ToString();
+			queryBuilder += "       <= " + ((int)ShareOperations.ChangeRegisteredHolder).ToString();
 			// Soft-deleted transactions are filtered out here and never reach the register.
 			queryBuilder += "   AND " + Column("t", CorporateEntities.ShareTransaction, TrackingAttributes.Deleted);
 			queryBuilder += "   = " + queryBuilder.FormatParam(false);

@@ -91,14 +91,21 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The assignees of all the activities, read in one query.
+        /// The assignees of all the activities, read in one query (only the attributes given, when
+        /// given).
         /// </summary>
-        public ActivityAssigneeCollection LoadAssignees()
+        public ActivityAssigneeCollection LoadAssignees(Enum[] attributes = null)
         {
             ActivityAssigneeCollection assignees = new ActivityAssigneeCollection(Context);
             int[] ids = this.Select(x => x.Id).Where(x => x != 0).Distinct().ToArray();
             if (ids.Any())
-                assignees.Load(new Criterion(EventEntity.ActivityAssignee, ActivityAssigneeAttributes.ActivityId, ids, Criterion.Operators.In));
+            {
+                Criterion criterion = new Criterion(EventEntity.ActivityAssignee, ActivityAssigneeAttributes.ActivityId, ids, Criterion.Operators.In);
+                if (attributes != null)
+                    assignees.Query(attributes.Concat(new Enum[] { StandardAttributes.Id, ActivityAssigneeAttributes.ActivityId }).Distinct(), criterion);
+                else
+                    assignees.Load(criterion);
+            }
             return assignees;
         }
 

@@ -1,4 +1,5 @@
 using OBVATO.Core.DataAccess;
+using OBVATO.Core.Filter;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -9,9 +10,22 @@ namespace OBVATO.Core.DataObjects
     {
         public ActorMatterReport(Context context) : base(context) { }
 
+        /// <summary>
+        /// A report read in the given order (null: the report's own).
+        /// </summary>
+        public ActorMatterReport(Context context, SortDescriptor sortDescriptor) : base(context)
+        {
+            SortDescriptor = sortDescriptor;
+        }
+
+        /// <summary>
+        /// Also lists the employees' matters (their colleague links), as DAActorMatterReport does.
+        /// </summary>
+        public bool IncludeEmployees { get; set; }
+
         internal override DataAccessCollector GetDAInstance()
         {
-            return new DAActorMatterReport(Context.Storage);
+            return new DAActorMatterReport(Context.Storage) { IncludeEmployees = IncludeEmployees };
         }
 
         protected override ActorMatterReportItem CreateInstance(JCAttributeCollection attributes)

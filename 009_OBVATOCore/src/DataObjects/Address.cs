@@ -87,6 +87,16 @@ namespace OBVATO.Core.DataObjects
             return FormatAddress();
         }
 
+        /// <summary>
+        /// Whether the other address is the same place: same format and the same written address
+        /// (case and surrounding blanks aside), whatever its owner, type or dates.
+        /// </summary>
+        public bool IsEquivalent(Address other)
+        {
+            return other != null && Format == other.Format
+                && string.Equals((FormatAddress() ?? string.Empty).Trim(), (other.FormatAddress() ?? string.Empty).Trim(), StringComparison.OrdinalIgnoreCase);
+        }
+
         #region Properties
 
         public int ActorId

@@ -141,8 +141,8 @@ namespace OBVATO.Core.DataObjects
                             , propChanges
                             , docObj.ObjectClassId
                             , docObj.ObjectId
-                            , (BusinessObjectMetadata)null
-                            , (int?)null
+                            , (string)null
+                            , (string)null
                             , boHistory.UserName
                             , boHistory.ActionTimestamp);
 

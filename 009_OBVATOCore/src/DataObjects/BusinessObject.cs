@@ -492,6 +492,16 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public bool ValidateErrors { get; set; } = true;
 
+        /// <summary>
+        /// Whether the object's validation reports its warning rules (true by default); the screens
+        /// set it false once the user has confirmed the object despite its warnings.
+        /// </summary>
+        public bool ValidateWarnings
+        {
+            get { return ValidationManager.ValidateWarnings; }
+            set { ValidationManager.ValidateWarnings = value; }
+        }
+
         public ValidationManager ValidationManager
         {
             get

@@ -572,6 +572,16 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Reads only the attributes given first, for the criteria given last:
+        /// Query(attribute1, attribute2, ..., criteria).
+        /// </summary>
+        public Status Query(params object[] attributesThenCriteria)
+        {
+            ICriteria criteria = attributesThenCriteria.LastOrDefault() as ICriteria;
+            return Query(attributesThenCriteria.OfType<Enum>().ToArray(), criteria);
+        }
+
+        /// <summary>
         /// Query the storage for the specified attributes and criteria.
         /// </summary>
         /// <param name="attributes">Which attributes to load</param>
@@ -593,8 +603,9 @@ namespace OBVATO.Core.DataObjects
         /// <param name="idAttribute">The identifier attribute.</param>
         /// <param name="criteria">The criteria.</param>
         /// <param name="selectDistinct">if set to <c>true</c>  [select distinct].</param>
+        /// <param name="includeDeleted">true keeps the rows flagged deleted.</param>
         /// <returns></returns>
-        public List<int> GetIds(Enum idAttribute = null, ICriteria criteria = null, bool selectDistinct = true)
+        public List<int> GetIds(Enum idAttribute = null, ICriteria criteria = null, bool selectDistinct = true, bool includeDeleted = false)
         {
             // GetIds returns null on an exception but an empty list when access is denied.
             // GetDistinct returns null in both cases.
@@ -613,7 +624,7 @@ namespace OBVATO.Core.DataObjects
                     if (idAttribute == null)
                         idAttribute = StandardAttributes.Id;
 
-                    QueryBuilder queryBuilder = GetIdsQuery(idAttribute, criteria, selectDistinct);
+                    QueryBuilder queryBuilder = GetIdsQuery(idAttribute, criteria, selectDistinct, includeDeleted);
                     result = DataAccessInstance.GetIds(queryBuilder);
 
                     storageRef.Close();
@@ -634,12 +645,12 @@ namespace OBVATO.Core.DataObjects
         /// <param name="criteria">The criteria.</param>
         /// <param name="selectDistinct">if set to <c>true</c> [select distinct].</param>
         /// <returns></returns>
-        public QueryBuilder GetIdsQuery(Enum idAttribute = null, ICriteria criteria = null, bool selectDistinct = true)
+        public QueryBuilder GetIdsQuery(Enum idAttribute = null, ICriteria criteria = null, bool selectDistinct = true, bool includeDeleted = false)
         {
             if (idAttribute == null)
                 idAttribute = StandardAttributes.Id;
 
-            QueryBuilder queryBuilder = BuildGetIdsQuery(idAttribute, criteria, selectDistinct);
+            QueryBuilder queryBuilder = BuildGetIdsQuery(idAttribute, criteria, selectDistinct, includeDeleted);
             AppendPermissionQuery(1, queryBuilder);
             AppendGroupByExpression(queryBuilder);
             // Sorting is added only without DISTINCT. A DISTINCT select may not allow ORDER BY on
@@ -1017,19 +1028,20 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         /// <param name="idAttributes">The column to use for the Ids</param>
         /// <returns></returns>
-        protected virtual QueryBuilder BuildGetIdsQuery(Enum idAttributes, ICriteria criteria, bool selectDistinct = true)
+        protected virtual QueryBuilder BuildGetIdsQuery(Enum idAttributes, ICriteria criteria, bool selectDistinct = true, bool includeDeleted = false)
         {
             QueryBuilder queryBuilder = Context.Storage.CreateQueryBuilder();
+            bool filterDeleted = !includeDeleted && HasColumn(TrackingAttributes.Deleted);
 
             queryBuilder += (selectDistinct ? "SELECT DISTINCT " : "SELECT ") + ColumnName(TableName(), idAttributes);
             queryBuilder += "FROM   " + DataAccessInstance.BuildFromTableQuery(queryBuilder);
 
             // WHERE is written only when a deleted-flag filter or a non-empty criteria follows.
             // Any permission clause appended later then joins with AND or starts its own WHERE.
-            if ((criteria != null && !criteria.IsEmpty) || (HasColumn(TrackingAttributes.Deleted)))
+            if ((criteria != null && !criteria.IsEmpty) || filterDeleted)
                 queryBuilder += "WHERE ";
 
-            if (HasColumn(TrackingAttributes.Deleted))
+            if (filterDeleted)
             {
                 queryBuilder += ColumnName(TrackingAttributes.Deleted) + "=" + queryBuilder.FormatParam(false, false);
                 if (criteria != null && !criteria.IsEmpty)

@@ -49,6 +49,14 @@ namespace OBVATO.Core.DataObjects
             set { SetObjectProperty(nameof(Definition), m_Definition, value); }
         }
 
+        /// <summary>
+        /// The id of the definition, without reading it.
+        /// </summary>
+        public int DefinitionId
+        {
+            get { return Convert.ToInt32(Attributes[BusinessObjectPropertyAttributes.DefinitionId]); }
+        }
+
         public int ObjectClassId
         {
             get { return Convert.ToInt32(Attributes[BusinessObjectPropertyAttributes.ObjectClassId]); }

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 
@@ -63,6 +67,67 @@ namespace OBVATO.Core.DataObjects
         public ClassificationItemCollection Items
         {
             get { return m_Items.Value; }
+        }
+
+        /// <summary>
+        /// Adds to the classification the items of a CSV text (';' between the fields, a header
+        /// line naming the columns): code, fr, en and, when given, parent (the code of the parent
+        /// item, read earlier in the text or already in the classification). An item whose code the
+        /// classification already has takes the new names instead. Each item is saved as it is read;
+        /// the first failed save stops the import.
+        /// </summary>
+        public Status ImportFromCSV(Stream stream, Encoding encoding)
+        {
+            Dictionary<string, ClassificationItem> byCode = Items.GetRecursiveList()
+                .Where(x => !string.IsNullOrEmpty(x.Code))
+                .GroupBy(x => x.Code)
+                .ToDictionary(x => x.Key, x => x.First());
+
+            using (CsvReader csv = new CsvReader(stream, true, encoding, ';'))
+            {
+                CsvRow row;
+                while ((row = csv.ReadRow()) != null)
+                {
+                    string code = row["code"];
+                    if (string.IsNullOrWhiteSpace(code))
+                        continue;
+
+                    Dictionary<string, string> names = new Dictionary<string, string>
+                    {
+                        { "fr", row["fr"] ?? string.Empty },
+                        { "en", row["en"] ?? string.Empty },
+                    };
+
+                    ClassificationItem item;
+                    if (byCode.TryGetValue(code, out item))
+                    {
+                        if (item.Value != null && item.Value.SetValuesFrom(names))
+                        {
+                            Status saved = item.Value.Save(Context, ListTypeNames.ClassificationItemValue);
+                            if (saved != Status.Success)
+                                return saved;
+                        }
+                    }
+                    else
+                    {
+                        item = new ClassificationItem(Context);
+                        item.Code = code;
+                        item.Definition = this;
+                        item.Value = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString(ListTypeNames.ClassificationItemValue, names, Context);
+                        byCode[code] = item;
+                    }
+
+                    string parentCode = row["parent"];
+                    ClassificationItem parent;
+                    if (!string.IsNullOrWhiteSpace(parentCode) && byCode.TryGetValue(parentCode, out parent) && parent != item)
+                        item.ParentId = parent.Id;
+
+                    Status status = item.Save();
+                    if (status != Status.Success)
+                        return status;
+                }
+            }
+            return Status.Success;
         }
 
         /// <summary>

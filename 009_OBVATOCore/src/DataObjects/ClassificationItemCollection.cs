@@ -55,6 +55,15 @@ namespace OBVATO.Core.DataObjects
             return null;
         }
 
+        /// <summary>
+        /// The first item of the tree whose name, in French or in English, is the value; null when
+        /// none is.
+        /// </summary>
+        public ClassificationItem Find(string value, StringComparison comparison)
+        {
+            return FindRecursively(x => x.Value != null && x.Value.IsEqual(value, comparison));
+        }
+
         #region Bulk load
 
         /// <summary>

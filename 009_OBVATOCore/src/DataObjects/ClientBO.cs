@@ -13,6 +13,11 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class ClientBO : LifetimeBusinessObject
     {
+        /// <summary>
+        /// The entity the ClientBO is stored under.
+        /// </summary>
+        public static readonly Enum Entity = MatterEntity.ClientBO;
+
         private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Actor> m_Actor;
         private LazyBusinessObject<Actor> m_Responsible;

@@ -73,6 +73,14 @@ namespace OBVATO.Core.DataObjects
             set { SetObjectProperty(nameof(EmployeeRef), m_EmployeeRef, value); }
         }
 
+        /// <summary>
+        /// Gives the colleague its employee read by a collection, without reading it again.
+        /// </summary>
+        internal void SetLoadedEmployee(Employee value)
+        {
+            m_EmployeeRef.Value = value;
+        }
+
         public int ColleagueOfId
         {
             get { return Convert.ToInt32(Attributes[ColleagueAttributes.ColleagueOfId]); }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using OBVATO.Core.Filter;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 
@@ -32,6 +35,38 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase CreateDAInstance()
         {
             return new DAColleague(Context.Storage);
+        }
+
+        /// <summary>
+        /// The employees the colleagues refer to, read in one query (only the attributes given,
+        /// when given).
+        /// </summary>
+        public EmployeeCollection LoadEmployees(Enum[] attributes = null)
+        {
+            EmployeeCollection result = new EmployeeCollection(Context);
+            int[] ids = this.Select(x => x.EmployeeId).Where(x => x != 0).Distinct().ToArray();
+            if (ids.Any())
+            {
+                Criterion criterion = new Criterion(BusinessEntity.Employee, StandardAttributes.Id, ids, Criterion.Operators.In);
+                if (attributes != null)
+                    result.Query(attributes.Concat(new Enum[] { StandardAttributes.Id }).Distinct(), criterion);
+                else
+                    result.Load(criterion);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Gives each colleague its employee among those given, without reading it again.
+        /// </summary>
+        public void AssignEmployees(IEnumerable<Employee> items)
+        {
+            Dictionary<int, Employee> byId = items.GroupBy(x => x.Id).ToDictionary(x => x.Key, x => x.First());
+            foreach (Colleague item in this)
+            {
+                if (byId.TryGetValue(item.EmployeeId, out Employee found))
+                    item.SetLoadedEmployee(found);
+            }
         }
     }
 }

@@ -21,4 +21,5 @@ public enum CoreLoginEntity
 	// Other names callers give the same values.
 	USER = UserLogin,
 	Login = UserLogin,
+	ClassId = UserLogin,
 }

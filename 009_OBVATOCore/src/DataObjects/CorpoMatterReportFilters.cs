@@ -527,7 +527,7 @@ namespace OBVATO.Core.DataObjects
                     loadItems, 
                     CorpoMatterReportAttributes.ClassificationItemIds,
                     CorpoMatterReportAttributes.ClassificationDefIds, 
-                    withFilter: true);
+                    allowEmptyItem: true);
             }
 
             return allClassificationsFilter;

@@ -12,6 +12,13 @@ namespace OBVATO.Core.DataObjects
 	{
 		Read = 1,
 		Modify = 2,
-		Delete = 4
+		Delete = 4,
+
+		// The combinations callers name: read only, read and write, every right, and the rights
+		// given to the user who creates the object (all of them).
+		ReadOnly = Read,
+		ReadWrite = Read | Modify,
+		Full = Read | Modify | Delete,
+		Create = Full,
 	}
 }

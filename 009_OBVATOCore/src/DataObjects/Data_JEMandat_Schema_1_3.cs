@@ -71,7 +71,7 @@ namespace OBVATO.Core.DataObjects
                 context,
                 null,
                 itemListDef,
-                allowUpdate: true
+                renameExistingOne: true
             );
 
 
@@ -100,7 +100,7 @@ namespace OBVATO.Core.DataObjects
                 context,
                 null,
                 itemListDefForMatterStatus,
-                allowUpdate: true
+                renameExistingOne: true
             );
 
             if (itemForMatterStatus == null)

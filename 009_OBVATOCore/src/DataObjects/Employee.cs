@@ -12,6 +12,11 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class Employee : LifetimeBusinessObject
     {
+        /// <summary>
+        /// The entity the Employee is stored under.
+        /// </summary>
+        public static readonly Enum Entity = BusinessEntity.Employee;
+
         private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Actor> m_Actor;
         private LazyBusinessObject<InfoBureau> m_InfoBureauRef;

@@ -1,4 +1,6 @@
+using Newtonsoft.Json;
 using OBVATO.Core.DataAccess;
+using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 
@@ -55,11 +57,27 @@ namespace OBVATO.Core.DataObjects
             set { SetAttribute(FormItemConditionAttributes.ParentFormItemId, value); }
         }
 
-        public string Answer
+        /// <summary>
+        /// The answer of the parent item that shows this item (the column holds it as JSON, as
+        /// MatterFormItemLink.Answer does).
+        /// </summary>
+        public MatterFormBaseMetaData.MatterFormAnswer Answer
         {
-            get { return Attributes[FormItemConditionAttributes.Answer] as string; }
-            set { SetAttribute(FormItemConditionAttributes.Answer, value); }
+            get
+            {
+                string json = Attributes[FormItemConditionAttributes.Answer] as string;
+                if (m_Answer == null && !string.IsNullOrWhiteSpace(json))
+                    m_Answer = JsonConvert.DeserializeObject<MatterFormBaseMetaData.MatterFormAnswer>(json);
+                return m_Answer;
+            }
+            set
+            {
+                m_Answer = value;
+                SetAttribute(FormItemConditionAttributes.Answer, value != null ? JsonConvert.SerializeObject(value) : null);
+            }
         }
+
+        private MatterFormBaseMetaData.MatterFormAnswer m_Answer;
 
         #endregion
     }

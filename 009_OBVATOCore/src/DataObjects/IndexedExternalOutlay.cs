@@ -63,7 +63,7 @@ namespace OBVATO.Core.DataObjects
             Amount = outlay.Amount;
             Note = outlay.Note;
             Source = outlay.Source;
-            MatterId = outlay.MatterId == 0 ? (int?)null : outlay.MatterId;
+            MatterId = outlay.MatterId;
             Inactive = outlay.Inactive;
             ActorId = outlay.ActorId;
 
@@ -158,12 +158,12 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The matter found for MatterNumber.
+        /// The matter found for MatterNumber (0: none).
         /// </summary>
-        public int? MatterId
+        public int MatterId
         {
-            get { return Attributes[IndexedExternalOutlayAttributes.MatterId].CastTo<int?>(); }
-            set { SetNullableAttribute(IndexedExternalOutlayAttributes.MatterId, value); }
+            get { return Attributes[IndexedExternalOutlayAttributes.MatterId].CastTo<int?>() ?? 0; }
+            set { SetNullableAttribute(IndexedExternalOutlayAttributes.MatterId, value == 0 ? (int?)null : value); }
         }
 
         /// <summary>

@@ -11,6 +11,11 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class InfoBureau : BusinessObject
     {
+        /// <summary>
+        /// The entity the InfoBureau is stored under.
+        /// </summary>
+        public static readonly Enum Entity = BusinessEntity.InfoBureau;
+
         private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Actor> m_ActorRef;
         private LazyBusinessObject<Address> m_AddressRef;
@@ -158,6 +163,23 @@ namespace OBVATO.Core.DataObjects
                 {
                     metaData.AccountStatementTemplateId = value;
                     NotifyPropertyChanged(nameof(AccountStatementTemplateId));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The project invoice report template of the office (in its settings).
+        /// </summary>
+        public int? InvoiceProjectReportTemplateId
+        {
+            get { return InfoBureauMetaData?.InvoiceProjectReportTemplateId; }
+            set
+            {
+                InfoBureauMetaData metaData = EditableMetaData;
+                if (metaData.InvoiceProjectReportTemplateId != value)
+                {
+                    metaData.InvoiceProjectReportTemplateId = value;
+                    NotifyPropertyChanged(nameof(InvoiceProjectReportTemplateId));
                 }
             }
         }

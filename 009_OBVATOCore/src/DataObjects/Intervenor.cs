@@ -109,6 +109,14 @@ namespace OBVATO.Core.DataObjects
             return BTIntervenor.GetIntervenorBillingAddress(this);
         }
 
+        /// <summary>
+        /// The e-mail the intervenor's invoices go to (BTIntervenor.GetIntervenorBillingEmail).
+        /// </summary>
+        public Email GetIntervenorBillingEmail()
+        {
+            return BTIntervenor.GetIntervenorBillingEmail(this);
+        }
+
         #endregion
 
         #region Properties

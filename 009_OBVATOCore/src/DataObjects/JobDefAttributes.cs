@@ -19,6 +19,12 @@ namespace OBVATO.Core.DataObjects
     ScheduledJobDefId,
     AppEnvKey,
     Priority,
-    DelayedStartTime
+    DelayedStartTime,
+
+    // Other names callers give the same values (019: the jobs of an entity by its key).
+    JOB_TYPE = Type,
+    ENTITY_KEY = EntityKey,
+    PARAMETERS = Parameters,
+    matter_key = EntityKey,
   }
 }

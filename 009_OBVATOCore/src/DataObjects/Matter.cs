@@ -544,6 +544,16 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The court number of the matter, from its type's metadata when that type has one (as
+        /// BTMatter.GetMatterCourtName reads it); empty otherwise.
+        /// </summary>
+        public string GetMatterCourtNumber()
+        {
+            ICourtNumberMetaData courtData = MatterTypeMetaData?.MetaDataObject as ICourtNumberMetaData;
+            return courtData?.CourtNumber ?? string.Empty;
+        }
+
+        /// <summary>
         /// The meta data of the matter type's own data.
         /// </summary>
         public MetaData MatterTypeMetaData

@@ -33,5 +33,9 @@ namespace OBVATO.Core.DataObjects
     /// CorpoActor has no LocalizableDescription and so no localized label.
     /// </summary>
     CorpoActor,
+    /// <summary>
+    /// The opposing party (the roles the conflict CSV import reads).
+    /// </summary>
+    Adversary,
   }
 }

@@ -92,7 +92,7 @@ namespace OBVATO.Core.DataObjects
                 List<MatterFormItemLink> answers = matterForm.GetAllItems().ToList();
                 return conditions.Any(condition => answers.Any(x =>
                     x.FormItemLink != null && x.FormItemLink.FormItemId == condition.ParentFormItemId
-                    && x.Answer != null && string.Equals(x.Answer.Answer, condition.Answer, StringComparison.InvariantCultureIgnoreCase)));
+                    && x.Answer != null && string.Equals(x.Answer.Answer, condition.Answer?.Answer, StringComparison.InvariantCultureIgnoreCase)));
             }
         }
 

@@ -5,6 +5,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
+using OBVATO.Core.Filter;
 using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
@@ -212,7 +213,7 @@ namespace OBVATO.Core.DataObjects
 
         /// <summary>
         /// The sequence of that name of the rule's office, else of the current office, else of the
-        /// master office.
+        /// master office, else one of no office.
         /// </summary>
         private SequenceDef FindSequenceDef(string name)
         {
@@ -232,7 +233,15 @@ namespace OBVATO.Core.DataObjects
                 if (definition != null)
                     return definition;
             }
-            return null;
+
+            // The schema migrations make their sequences before any office exists; they have none
+            // until BTSequenceDef.SetInfoBureauOnAll gives them one.
+            Criteria criteria = new Criteria();
+            criteria.Add(new Criterion(BaseEntity.SequenceDef, SequenceDefAttributes.Name, name), Criteria.LogicalOperartors.And);
+            SequenceDefCollection definitions = new SequenceDefCollection(Context);
+            if (definitions.Load(criteria) != Status.Success)
+                return null;
+            return definitions.FirstOrDefault(x => x.InfoBureauId == 0);
         }
 
         #endregion

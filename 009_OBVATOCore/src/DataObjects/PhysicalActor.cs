@@ -1,6 +1,7 @@
 using System;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -11,6 +12,7 @@ namespace OBVATO.Core.DataObjects
     public class PhysicalActor : Actor
     {
         private LazyBusinessObject<Actor> m_Company;
+        private LazyBusinessObject<Actor> m_Spouse;
         private LazyBusinessObjectCollection<CitizenshipCollection> m_Citizenships;
         private LocalizableString m_Title;
 
@@ -46,6 +48,7 @@ namespace OBVATO.Core.DataObjects
         {
             base.Initialize();
             m_Company = new LazyBusinessObject<Actor>(Singleton<ActorCreator>.Instance, this, PhysicalActorAttributes.CompanyId, false, Context);
+            m_Spouse = new LazyBusinessObject<Actor>(Singleton<ActorCreator>.Instance, this, PhysicalActorAttributes2.SpouseActorId, false, Context);
             m_Citizenships = CreateLazyDependency(Singleton<CitizenshipCollectionCreator>.Instance, CitizenshipAttributes.ActorId);
         }
 
@@ -135,6 +138,36 @@ namespace OBVATO.Core.DataObjects
         {
             get { return m_Company.Value as MoralActor; }
             set { SetObjectProperty<Actor>(nameof(Company), m_Company, value); }
+        }
+
+        /// <summary>
+        /// The marital status (its id, business.physical_actor.marital_status); null when not given.
+        /// </summary>
+        public int? MaritalStatus
+        {
+            get { return Attributes[PhysicalActorAttributes2.MaritalStatus].CastTo<int?>(); }
+            set { SetNullableAttribute(PhysicalActorAttributes2.MaritalStatus, value); }
+        }
+
+        public int? SpouseActorId
+        {
+            get { return Attributes[PhysicalActorAttributes2.SpouseActorId].CastTo<int?>(); }
+            set
+            {
+                if (SetNullableAttribute(PhysicalActorAttributes2.SpouseActorId, value))
+                {
+                    m_Spouse.Reset();
+                    NotifyPropertyChanged(nameof(Spouse));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The spouse; null when none is given.
+        /// </summary>
+        public Actor Spouse
+        {
+            get { return SpouseActorId.HasValue ? m_Spouse.Value : null; }
         }
     }
 }

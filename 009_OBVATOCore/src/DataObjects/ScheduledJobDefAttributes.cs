@@ -16,6 +16,9 @@ namespace OBVATO.Core.DataObjects
 		NextRunTime,
 		AppEnvKey,
 		EndsOn,
-		Priority
+		Priority,
+
+		// The name BTEntity gives the entity key.
+		Key = EntityKey,
 	}
 }

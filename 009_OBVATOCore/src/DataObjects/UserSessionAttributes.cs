@@ -20,5 +20,6 @@ namespace OBVATO.Core.DataObjects
 
 		// Other names callers give the same values.
 		SESSION_LASTTOUCH = LastTouch,
+		UserLoginId = UserId,
 	}
 }

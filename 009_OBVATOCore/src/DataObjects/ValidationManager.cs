@@ -111,6 +111,13 @@ namespace OBVATO.Core.DataObjects
                 return true;
             ValidationResult result = new ValidationResult();
             rule.Rule(result);
+            if (result.HasError && !ValidateWarnings && result.ErrorLevel == c_WarningErrorLevel)
+            {
+                // Warnings are not reported: the rule passes.
+                if (resetOnValid)
+                    ResetValidationResult(rule.PropertyName);
+                return true;
+            }
             if (result.HasError)            
                 SetValidationResult(rule.PropertyName, result);            
             else if (resetOnValid)            
@@ -136,6 +143,8 @@ namespace OBVATO.Core.DataObjects
         }
         public void SetMessage(string propertyName, string message, int errorLevel)
         {
+            if (!ValidateWarnings && errorLevel == c_WarningErrorLevel)
+                return;
             if (!m_validationResults.ContainsKey(propertyName) || m_validationResults[propertyName].ErrorLevel >= errorLevel)
             {
                 ValidationResult result = new ValidationResult();
@@ -243,6 +252,11 @@ namespace OBVATO.Core.DataObjects
         {
             return m_validationMethods.Keys;
         }
+
+        /// <summary>
+        /// Whether the warning rules are reported (true by default); once false, only errors are.
+        /// </summary>
+        public bool ValidateWarnings { get; set; } = true;
 
         /// <summary>
         /// A warning alone also makes this false.

@@ -90,6 +90,15 @@ namespace OBVATO.Core.DataObjects
         public Context Context { get; private set; }
 
         /// <summary>
+        /// The criteria every read of the list adds to its filters (set before a reload).
+        /// </summary>
+        public ICriteria PresetCriteria
+        {
+            get { return m_PresetCriteria; }
+            set { m_PresetCriteria = value; }
+        }
+
+        /// <summary>
         /// The words searched for; null searches nothing.
         /// </summary>
         public string[] SearchString { get; set; }

@@ -48,11 +48,12 @@ namespace OBVATO.Core.Filter
         }
 
         /// <summary>
-        /// Adds the condition "attribute of entity op value", joined with And.
+        /// Adds the condition "attribute of entity (or of the alias) op value", joined with And
+        /// unless another operator is given.
         /// </summary>
-        public Criteria Add(Enum entity, Enum attribute, object value, Criterion.Operators op = Criterion.Operators.Equal)
+        public Criteria Add(Enum entity, Enum attribute, object value, Criterion.Operators op = Criterion.Operators.Equal, string alias = null, LogicalOperartors logicalOperator = LogicalOperartors.And)
         {
-            return Add(new Criterion(entity, attribute, value, op), LogicalOperartors.And);
+            return Add(new Criterion(entity, attribute, value, op, alias), logicalOperator);
         }
 
         public int Count

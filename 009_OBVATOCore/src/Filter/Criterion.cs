@@ -43,6 +43,11 @@ namespace OBVATO.Core.Filter
             var queryBuilder = dataAccessBase.Storage.CreateQueryBuilder();
             StringBuilder sql = new StringBuilder();
 
+            if (m_operator == Operators.Exists)
+            {
+                return "EXISTS (" + queryBuilder.FormatParam(m_value) + ")";
+            }
+
             if (m_operator == Operators.Literal)
             {
                 // A literal without an attribute is emitted as given, with no attribute
@@ -160,6 +165,8 @@ namespace OBVATO.Core.Filter
             StartsLike,
             EndsLike,
             Literal,
+            /// <summary>EXISTS (sub-query): the value is the sub-query (a Litteral), no attribute.</summary>
+            Exists,
             // Other names that callers give the same operators.
             EqualTo = Equal,
             ValueIn = In,

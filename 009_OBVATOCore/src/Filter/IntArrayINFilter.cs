@@ -9,10 +9,17 @@ namespace OBVATO.Core.Filter
     /// </summary>
     public class IntArrayINFilter : MultiFilter
     {
-        public IntArrayINFilter(string name, string key, Enum entity, Enum attribute, bool allowEmptyItem = false, Enum attributeOnEmpty = null)
+        public IntArrayINFilter(string name, string key, Enum entity, Enum attribute, bool allowEmptyItem = false, Enum attributeOnEmpty = null, bool isGlobal = false)
                 : base(name, key, entity, attribute, allowEmptyItem, attributeOnEmpty)
         {
+            IsGlobal = isGlobal;
         }
+
+        /// <summary>
+        /// A filter on the listed object itself, outside the filter groups (e.g. the status of an
+        /// invoice draft among the matter filters).
+        /// </summary>
+        public bool IsGlobal { get; }
 
         /// <summary>
         /// A filter on a column of a report (no entity): attributeRefField is the report's id column.

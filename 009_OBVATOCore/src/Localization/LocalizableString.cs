@@ -59,6 +59,15 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The text of the culture's language (its two-letter name), as this[language].
+        /// </summary>
+        public string this[CultureInfo culture]
+        {
+            get { return this[culture?.TwoLetterISOLanguageName]; }
+            set { this[culture?.TwoLetterISOLanguageName] = value; }
+        }
+
+        /// <summary>
         /// The text of a language ("fr", "en", "sys"); null for a language the entry does not have.
         /// </summary>
         public string this[string language]
@@ -197,6 +206,16 @@ namespace OBVATO.Core.DataObjects
         public bool IsEqual(string value, StringComparison comparison)
         {
             return IsEqual(value, value, false, comparison);
+        }
+
+        /// <summary>
+        /// Whether the other string has the same text in every language (French and English), and
+        /// the same system text too when includeSystemValue.
+        /// </summary>
+        public bool EqualValues(LocalizableString other, bool includeSystemValue = false)
+        {
+            return other != null && SupportedLanguages.All(language => string.Equals(this[language], other[language]))
+                && (!includeSystemValue || string.Equals(this[c_SystemKey], other[c_SystemKey]));
         }
 
         public bool IsEqualSystem(string value, StringComparison comparison = StringComparison.InvariantCultureIgnoreCase)

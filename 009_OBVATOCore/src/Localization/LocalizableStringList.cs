@@ -62,6 +62,14 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Whether entries were added, changed or removed since the list was read or saved.
+        /// </summary>
+        public bool IsDirty
+        {
+            get { return m_ChangeTracker.HasChanged(); }
+        }
+
+        /// <summary>
         /// The entry of that id (or system id); null when the list has none.
         /// </summary>
         public LocalizableString GetLocalizableString(int id, bool useSystemId = false, bool logMissing = false)

@@ -18,5 +18,14 @@ namespace OBVATO.Core
         {
             get { return GetType().Name; }
         }
+
+        /// <summary>
+        /// The name of the concrete type (as MetaDataType), not written in the JSON.
+        /// </summary>
+        [JsonIgnore]
+        public string TypeName
+        {
+            get { return MetaDataType; }
+        }
     }
 }

@@ -411,7 +411,7 @@ namespace OBVATO.Core.MetaData
                     this.m_MappingBehaviors = new ObservableItemCollection<MappingBehavior>();
                     // The weak subscription lets the collection keep firing without holding this
                     // definition alive.
-                    JCWeakEventManager.AddHandler<EventArgs>(this.m_MappingBehaviors, "Changed", new EventHandler<EventArgs>(MappingBehaviorsPropertyChanged));
+                    OBVATO.Core.JCWeakEventManager.AddHandler<EventArgs>(this.m_MappingBehaviors, "Changed", new EventHandler<EventArgs>(MappingBehaviorsPropertyChanged));
                 }
                 return this.m_MappingBehaviors;
             }
@@ -423,14 +423,14 @@ namespace OBVATO.Core.MetaData
                     // detached list no longer raise changes here.
                     if(this.m_MappingBehaviors != null)
                     {
-                        JCWeakEventManager.RemoveHandler<EventArgs>(this.m_MappingBehaviors, "Changed", new EventHandler<EventArgs>(MappingBehaviorsPropertyChanged));
+                        OBVATO.Core.JCWeakEventManager.RemoveHandler<EventArgs>(this.m_MappingBehaviors, "Changed", new EventHandler<EventArgs>(MappingBehaviorsPropertyChanged));
                     }
                     this.m_MappingBehaviors = value;
                     // A null assignment leaves the field null, and the next get then builds a
                     // fresh subscribed collection.
                     if(this.m_MappingBehaviors != null)
                     {
-                        JCWeakEventManager.AddHandler<EventArgs>(this.m_MappingBehaviors, "Changed", new EventHandler<EventArgs>(MappingBehaviorsPropertyChanged));
+                        OBVATO.Core.JCWeakEventManager.AddHandler<EventArgs>(this.m_MappingBehaviors, "Changed", new EventHandler<EventArgs>(MappingBehaviorsPropertyChanged));
                     }
                     // Replacing the collection is reported under its own name, separately from
                     // changes to its items.

@@ -16,5 +16,14 @@ namespace OBVATO.Core.DataObjects
                 collection.Load();
             return collection;
         }
+
+        /// <summary>
+        /// The metadata of the object, under its id (MetaDataAttributes.ObjectId), without tracking
+        /// by the parent.
+        /// </summary>
+        public MetaDataCollection Create(BusinessObject parent, Context context)
+        {
+            return Create(parent, MetaDataAttributes.ObjectId, false, context);
+        }
     }
 }

@@ -45,9 +45,18 @@ namespace OBVATO.Core.Utils
             return culture.DateTimeFormat.ShortDatePattern;
         }
 
+        /// <summary>
+        /// The date format of the current culture; setting it changes the format of the current
+        /// language in the formats read by GetCultureDateFormat.
+        /// </summary>
         public string DateFormat
         {
             get { return GetCultureDateFormat(Culture); }
+            set
+            {
+                DateFormats.Remove(Culture.Name);
+                DateFormats[Culture.TwoLetterISOLanguageName] = value;
+            }
         }
 
         public string TimeFormat

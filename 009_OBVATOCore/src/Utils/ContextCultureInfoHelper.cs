@@ -9,13 +9,14 @@ namespace OBVATO.Core.Utils
     public static class ContextCultureInfoHelper
     {
         /// <summary>
-        /// The culture of the language in the region of the context's culture (e.g. "en" in a
-        /// "fr-CA" context gives "en-CA"), with the date format the context uses for it; the
-        /// language alone when that region does not exist for it.
+        /// The culture of the language in the region of the current culture (e.g. "en" on a
+        /// "fr-CA" machine gives "en-CA"), with the date format the context uses for it; the
+        /// language alone when that region does not exist for it. The context's own culture is
+        /// not read: Context.Culture is made here the first time it is asked.
         /// </summary>
         public static CultureInfo CreateCulture(Context context, string language)
         {
-            CultureInfo contextCulture = context?.Culture ?? CultureInfo.CurrentCulture;
+            CultureInfo contextCulture = CultureInfo.CurrentCulture;
             string region = contextCulture.IsNeutralCulture || string.IsNullOrEmpty(contextCulture.Name) ? null : new RegionInfo(contextCulture.Name).TwoLetterISORegionName;
 
             CultureInfo culture;
@@ -25,7 +26,10 @@ namespace OBVATO.Core.Utils
             }
             catch (CultureNotFoundException)
             {
-                culture = new CultureInfo(language);
+                // "iv" names the invariant culture (a machine without a locale).
+                culture = language == CultureInfo.InvariantCulture.TwoLetterISOLanguageName
+                    ? (CultureInfo)CultureInfo.InvariantCulture.Clone()
+                    : new CultureInfo(language);
             }
 
             if (!culture.IsNeutralCulture && context != null)

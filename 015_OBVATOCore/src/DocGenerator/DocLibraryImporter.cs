@@ -165,7 +165,7 @@ namespace OBVATO.Core.DocGenerator
             #region system classifications
             Dictionary<string, ClassificationItem> systemClassificationsDict = new Dictionary<string, ClassificationItem>();
             ClassificationDef cDefLib = new ClassificationDef(Context);
-            Criterion critLib = new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.ClassificationSystemId, ClassificationSystemIds.DocumentType);
+            Criterion critLib = new Criterion(ListEntity.ClassificationDef, ClassificationDefAttributes.SystemId, ClassificationSystemIds.DocumentType);
             var gBError = cDefLib.Load(critLib);
             if (gBError == Status.Success)
             {

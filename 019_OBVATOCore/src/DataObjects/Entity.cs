@@ -485,16 +485,16 @@ namespace OBVATO.Core.DataObjects
 
       // Each reference loads lazily from its id attribute. The id setters reset these references
       // when the id changes.
-      m_Host = new LazyBusinessObject<Host>(Singleton<HostCreator>.Instance, this, EntityAttributes.HostId, lazyLoadId: false, context: Context);
-      m_Owner = new LazyBusinessObject<UserLogin>(Singleton<UserLoginCreator>.Instance, this, EntityAttributes.OwnerId, lazyLoadId: false, context: Context);
+      m_Host = new LazyBusinessObject<Host>(Singleton<HostCreator>.Instance, this, EntityAttributes.HostId, assignParentTracker: false, context: Context);
+      m_Owner = new LazyBusinessObject<UserLogin>(Singleton<UserLoginCreator>.Instance, this, EntityAttributes.OwnerId, assignParentTracker: false, context: Context);
       // Metadata and notes are dependent collections, matched to this entity through their
       // ObjectId attribute.
       m_MetaDataCollection = CreateLazyDependency<MetaDataCollection>(Singleton<MetaDataCollectionCreator>.Instance, MetaDataAttributes.ObjectId);
       m_Notes = CreateLazyDependency<NoteCollection>(Singleton<NoteCollectionCreator>.Instance, NoteAttributes.ObjectId);
-      m_Parent = new LazyBusinessObject<Entity>(Singleton<EntityCreator>.Instance, this, EntityAttributes.ParentId, lazyLoadId: false, context: Context);
-      m_AppEnvRef = new LazyBusinessObject<AppEnvironment>(Singleton<AppEnvironmentCreator>.Instance, this, EntityAttributes.AppEnvId, lazyLoadId: false, context: Context);
-      m_EditionRef = new LazyBusinessObject<Edition>(Singleton<EditionCreator>.Instance, this, EntityAttributes.EditionId, lazyLoadId: false, context: Context);
-      m_EntityTemplateRef = new LazyBusinessObject<EntityTemplate>(Singleton<EntityTemplateCreator>.Instance, this, EntityAttributes.EntityTemplateId, lazyLoadId: false, context: Context);
+      m_Parent = new LazyBusinessObject<Entity>(Singleton<EntityCreator>.Instance, this, EntityAttributes.ParentId, assignParentTracker: false, context: Context);
+      m_AppEnvRef = new LazyBusinessObject<AppEnvironment>(Singleton<AppEnvironmentCreator>.Instance, this, EntityAttributes.AppEnvId, assignParentTracker: false, context: Context);
+      m_EditionRef = new LazyBusinessObject<Edition>(Singleton<EditionCreator>.Instance, this, EntityAttributes.EditionId, assignParentTracker: false, context: Context);
+      m_EntityTemplateRef = new LazyBusinessObject<EntityTemplate>(Singleton<EntityTemplateCreator>.Instance, this, EntityAttributes.EntityTemplateId, assignParentTracker: false, context: Context);
 
     }
 

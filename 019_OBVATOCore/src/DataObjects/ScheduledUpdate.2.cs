@@ -26,6 +26,7 @@ namespace OBVATO.Core.DataObjects
         Updating = 2,
         Updated = 3,
         Failed = 4,
-        JurisZoneFailed = 5
+        JurisZoneFailed = 5,
+        NoChange = 6
     }
 }

@@ -11,16 +11,12 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// Collection of ScheduledUpdate items loaded by criteria through DAScheduledUpdate.
     /// </summary>
-    public class ScheduledUpdateCollection : CriteriaDataObjectCollection
+    public class ScheduledUpdateCollection : BusinessObjectCollection<ScheduledUpdate>
     {
 
         #region Constructor
 
-        public ScheduledUpdateCollection(Context context) : this(null, context)
-        {
-        }
-
-        public ScheduledUpdateCollection(JCAttributeCollection attributes, Context context) : base(attributes, context)
+        public ScheduledUpdateCollection(Context context) : base(context)
         {
         }
 
@@ -28,38 +24,20 @@ namespace OBVATO.Core.DataObjects
 
         #region Internal Overrides
 
-        /// <summary>
-        /// Every matching row is read into a list at once. Cast throws if any row is not a
-        /// JCAttributeCollection.
-        /// </summary>
-        internal override IList<JCAttributeCollection> GetAttributes(Context context, Criteria criteria)
+        // The rows are read by criteria (Load(ICriteria), QueryCount(ICriteria)) through DAScheduledUpdate.
+        protected override void InitializeInstance(ScheduledUpdate instance)
         {
-            return new DAScheduledUpdate(context.Storage).Query(context.DataAccessContext, criteria).Cast<JCAttributeCollection>().ToList();
+            // The items stand alone: nothing is taken from a parent.
         }
 
-        /// <summary>
-        /// Rows are yielded lazily as they are enumerated. OfType drops rows that are not a
-        /// JCAttributeCollection instead of throwing.
-        /// </summary>
-        internal override IEnumerable<JCAttributeCollection> GetStreamAttributes(Context context, Criteria criteria)
+        protected override IBusinessObjectCreator<ScheduledUpdate> InstanceCreator
         {
-            return new DAScheduledUpdate(context.Storage).QueryStream(context.DataAccessContext, criteria).OfType<JCAttributeCollection>();
+            get { return ScheduledUpdateCreator.Instance; }
         }
 
-        /// <summary>
-        /// Child collections share this collection's Context.
-        /// </summary>
-        internal override DataObjectCollectionBase<CriteriaDataObjectCollection, Entity> CreateCollection(JCAttributeCollection attributes)
+        internal override DataAccessBase CreateDAInstance()
         {
-            return new ScheduledUpdateCollection(attributes, Context);
-        }
-
-        public override Type ItemClassType
-        {
-            get
-            {
-                return typeof(ScheduledUpdate);
-            }
+            return new DAScheduledUpdate(Context.Storage);
         }
 
         #endregion Internal Overrides

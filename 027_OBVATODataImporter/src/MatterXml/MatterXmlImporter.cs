@@ -127,7 +127,7 @@ namespace OBVATO.DataImporter.MatterXml
 			bool isPrivatePractice = false;
 			Employee ppEmployee = null;
 			// A responsible code that starts with "P" marks a private practice case; the
-			// responsible is then the employee whose last name is c_PrivatePracticeName, and the
+			// responsible is then the employee indexed under the name c_PrivatePracticeName, and the
 			// import fails if none exists.
 			if (!string.IsNullOrEmpty(omnisMatter.matter_associate_resp_id) && omnisMatter.matter_associate_resp_id.StartsWith("P"))
 			{
@@ -372,8 +372,8 @@ namespace OBVATO.DataImporter.MatterXml
 			{
 				IdNumberCollection idnums = new IdNumberCollection(context);
 				Criteria crit = new Criteria();
-				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.ClassId, ClassIds.Get(typeof(PhysicalActor)))); // Only Physical
-				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.Descriptor, sinDesc.Id));
+				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.ObjectClassId, ClassIds.Get(typeof(PhysicalActor)))); // Only Physical
+				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.DescriptorId, sinDesc.Id));
 				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.Value, sin));
 				idnums.Load(crit);
 
@@ -583,8 +583,8 @@ namespace OBVATO.DataImporter.MatterXml
 			{
 				IdNumberCollection idnums = new IdNumberCollection(context);
 				Criteria crit = new Criteria();
-				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.ClassId, ClassIds.Get(typeof(Employee))));
-				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.Descriptor, descriptor.Id));
+				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.ObjectClassId, ClassIds.Get(typeof(Employee))));
+				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.DescriptorId, descriptor.Id));
 				crit.Add(new Criterion(BusinessEntity.IdNumber, IdNumberAttributes.Value, code));
 				idnums.Load(crit);
 
@@ -638,8 +638,8 @@ namespace OBVATO.DataImporter.MatterXml
 		private static Employee GetPrivatePracticeActor(Context context)
 		{
 			IndexedActorCollection list = new IndexedActorCollection(context);
-			list.SortDescriptor.Add(IndexedDataEntity.ObjectName, StandardAttributes.Name);
-			list.Load(new Criterion(IndexedDataEntity.ObjectName, IndexedActorAttributes.LastName, MatterXmlImporter.c_PrivatePracticeName));
+			list.SortDescriptor.Add(IndexedDataEntity.Actor, StandardAttributes.Name);
+			list.Load(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Name, MatterXmlImporter.c_PrivatePracticeName));
 
 			foreach (IndexedObject<Actor> ip in list)
 			{

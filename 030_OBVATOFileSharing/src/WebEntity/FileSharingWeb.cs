@@ -208,7 +208,7 @@ namespace OBVATO.FileSharing.WebEntity
 												 activityEvent.EndTime = dateAbsoluteEnd;
 
 												 desc = desc + (FileSharing.Client.FileSharingStrings.SharedFileName) + " : " + (publishedFile.Name) + "\n";
-												 if(actors.Load(new Criterion(null, null, BTPublishing.GetActorIdsPublishedToSubQuery(publishedFile.Id, publishedFile.Context), Criterion.Operators.InSubQuery)) == Status.NoError)
+												 if(actors.Load(new Criterion(null, null, BTPublishing.GetActorIdsPublishedToSubQuery(publishedFile.Id, publishedFile.Context), Criterion.Operators.Literal)) == Status.NoError)
 												 {
 													 if(actors.Any())
 													 {
@@ -300,7 +300,7 @@ namespace OBVATO.FileSharing.WebEntity
 				foreach(PublishedFile published in filteredPublished)
 				{
 					IndexedActorCollection actors = new IndexedActorCollection(publisheds.Context);
-					if(actors.Load(new Criterion(null, null, BTPublishing.GetActorIdsPublishedToSubQuery(published.Id, published.Context), Criterion.Operators.InSubQuery)) == Status.NoError)
+					if(actors.Load(new Criterion(null, null, BTPublishing.GetActorIdsPublishedToSubQuery(published.Id, published.Context), Criterion.Operators.Literal)) == Status.NoError)
 					{
 						if(actors.Any())
 						{

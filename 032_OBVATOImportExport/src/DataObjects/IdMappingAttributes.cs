@@ -10,6 +10,10 @@ namespace OBVATO.ImportExport.DataObjects
         ObjectId,
         ExternalClassId,
         ExternalId,
-        ExternalName
+        ExternalName,
+
+        // Other names callers give the same columns (019 BTEntity).
+        ClassId = ObjectClassId,
+        MappingString = ExternalId,
     }
 }

@@ -48,7 +48,7 @@ namespace OBVATO.ImportExport.DataObjects
             {
                 queryBuilder += " WHERE ";
                 // The parent id goes in as a query parameter rather than as text in the SQL.
-                queryBuilder += ColumnName(HierarchicalAttributes.ClassId) + "=" + queryBuilder.FormatParam(Parent.Id, false);
+                queryBuilder += ColumnName(HierarchicalAttributes.ParentId) + "=" + queryBuilder.FormatParam(Parent.Id, false);
             }
         }
 

@@ -6,6 +6,11 @@ namespace OBVATO.ImportExport.DataObjects
     public enum MappingEntity
     {
         IdMapping,
-        JaltetroImport
+        JaltetroImport,
+
+        // Other names callers give the same tables (019 BTEntity: the id mappings, and the
+        // mapping of the imported files to their documents).
+        ClassId = IdMapping,
+        JaltetroIdMapping = JaltetroImport,
     }
 }

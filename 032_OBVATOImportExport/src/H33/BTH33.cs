@@ -386,7 +386,7 @@ namespace OBVATO.ImportExport.H33
         /// </summary>
         public static ActorAndCorpo ConvertOrganisme(Context context, H33OrganismeDetail organisme)
         {
-            MoralActor actor = new MoralActor(context, ActorType.MoralActor);
+            MoralActor actor = new MoralActor(context, ActorType.Moral);
             actor.Name = organisme.NomLegal;
 
             actor.Language = new JCLanguage("fr");

@@ -663,7 +663,7 @@ namespace OBVATO.ImportExport.Poco
             if (actor == null)
             {
                 // A new company is always created with the customer actor type.
-                actor = actorData.Type == 0 ? new PhysicalActor(context).CastTo<Actor>() : new MoralActor(context, ActorType.Customer).CastTo<Actor>();
+                actor = actorData.Type == 0 ? new PhysicalActor(context).CastTo<Actor>() : new MoralActor(context, ActorType.Moral).CastTo<Actor>();
                 // Only a newly created actor gets an employee record; an existing actor is never
                 // turned into an employee here.
                 isEmployeeChanged = isEmployee;
@@ -832,7 +832,7 @@ namespace OBVATO.ImportExport.Poco
             }
 
             // The search string is "LastName, FirstName", for example "Smith, Anna".
-            var employees = BTEmployee.GetEmployees(actorData.LastName + ", " + actorData.FirstName, EmployeeViewType.NameOnly, context);
+            var employees = BTEmployee.GetEmployees(actorData.LastName + ", " + actorData.FirstName, EmployeeViewType.All, context);
 
             // The loop returns null at the first employee whose first or last name differs, so
             // later results in the list are never checked.

@@ -1160,9 +1160,9 @@ namespace OBVATO.ValriRio.Word
 
         /// <summary>
         /// Wraps a value in the short markup tag that ProcessFormat recognises. ColBlack has no
-        /// tag, so its value is returned unwrapped.
+        /// tag, so its value is returned unwrapped. Without a format the value is set in bold.
         /// </summary>
-        public static String FormatValue(String value, FormatTags format)
+        public static String FormatValue(String value, FormatTags format = FormatTags.Bold)
         {
             string acttag = String.Empty;
 

@@ -96,7 +96,7 @@ namespace OBVATO.Reporting.Builder
             // Only provision-type subledger lines are read; they serve to find which files ever
             // had a provision.
             criteriaSub.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction,
-                IndexedSubLedgerTransactionAttributes.Type, (int)ActTransType.Provision,
+                IndexedSubLedgerTransactionAttributes.Type, (int)SubLedgerTransactionType.Provision,
                 Criterion.Operators.Equal));
             if (Dates.Start != null || Dates.End != null)
             {

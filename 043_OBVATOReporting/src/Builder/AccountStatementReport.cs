@@ -231,6 +231,57 @@ namespace OBVATO.Reporting.Builder
             }
         }
 
+        /// <summary>
+        /// The matter's client transactions up to the statement date that make its receivable
+        /// (BTFinancial.IsImpactingReceivable), by date: AllTransactions holds them all, each with
+        /// the running sum of its normalized amount. Those dated before ShowTransAfter make the
+        /// opening balances; the others are listed in Transactions, less the paid invoices when the
+        /// template excludes them. InvoicesAndPayers holds the invoices still open.
+        /// </summary>
+        private void FetchTransactionData(RpAccountStatementMatterRow matterRow)
+        {
+            DateTime statementDate = WizardModel.ParametersData.StatementDate ?? DateTime.Today;
+            DateTime? showAfter = WizardModel.ParametersData.ShowTransAfter;
+            bool excludePaidInvoice = WizardModel.ParametersData.TemplateModelRef.ExcludePaidInvoice;
+
+            Criteria criteria = new Criteria();
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId, matterRow.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, statementDate.Date.AddDays(1), Criterion.Operators.LessThan), Criteria.LogicalOperartors.And);
+
+            SubLedgerTransactionCollection trades = new SubLedgerTransactionCollection(Context);
+            trades.SortDescriptor.Add(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, SortOrder.Ascending);
+            trades.SortDescriptor.Add(LedgerEntity.SubLedgerTransaction, StandardAttributes.Id, SortOrder.Ascending);
+            trades.Load(criteria);
+
+            decimal runningSum = 0;
+            foreach (SubLedgerTransaction trade in trades.Where(x => x.TransDate.HasValue && OBVATO.Core.BusinessTools.Ledger.BTFinancial.IsImpactingReceivable(x, statementDate)))
+            {
+                var row = new RpAccountStatementTransactionRow(trade);
+                runningSum += row.Normalized;
+                row.Normalized_SumRunning = runningSum;
+                matterRow.AllTransactions.Add(row);
+                matterRow.TotalAmount += row.Amount;
+                matterRow.TotalPaidAmount += row.PaidAmount;
+                matterRow.TotalBalance += row.Balance;
+
+                bool isInvoice = OBVATO.Core.BusinessTools.Ledger.BTSubLedgerTransaction.TransactionTypeIsFacturation(trade.TransType);
+                if (showAfter.HasValue && trade.TransDate.Value.Date < showAfter.Value.Date)
+                {
+                    matterRow.OpeningBalance += row.Normalized;
+                    if (!isInvoice)
+                        matterRow.OpeningSummaryBalance += row.Normalized;
+                }
+                else if (!(excludePaidInvoice && isInvoice && trade.Balance == 0))
+                {
+                    matterRow.Transactions.Add(row);
+                }
+
+                if (isInvoice && trade.Balance != 0)
+                    matterRow.InvoicesAndPayers.Add(new RpAccountStatementInvoiceRow(trade));
+            }
+        }
+
         private decimal ComputeReceivableBalanceFromDate(IEnumerable<RpAccountStatementTransactionRow> transactions, DateRange range)
         {
             // Undated transactions fall in no bucket; only the date part is compared.

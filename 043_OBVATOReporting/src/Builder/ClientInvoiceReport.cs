@@ -221,7 +221,7 @@ namespace OBVATO.Reporting.Builder
         public void ApplyFieldValue(OBVATO.ValriRio.Fields.FieldLoader90 loader, int invoiceId = 0)
         {
             //groupe invoice
-            loader.SetLoaded(OBVATO.ValriRio.Fields.JDFieldGroup.Invoice);
+            loader.SetLoaded(OBVATO.ValriRio.Fields.JDFieldGroup.RIN);
 
             // When m_Data is null, the invoice group is marked loaded but no field receives a
             // value.

@@ -109,7 +109,7 @@ namespace OBVATO.Reporting.Builder
                 classificationItems.LoadFlat = true;
                 
                     // List of wished ClassificationDef
-                classificationItems.Load(new Criterion((ListEntity)StandardDataEntity.ClassificationItem, (Enum)ClassificationItemAttributes.ClassificationDefId, ClassificationDefIds, OBVATO.Core.Filter.Criterion.Operators.In));
+                classificationItems.Load(new Criterion(ListEntity.ClassificationItem, (Enum)ClassificationItemAttributes.ClassificationDefId, ClassificationDefIds, OBVATO.Core.Filter.Criterion.Operators.In));
 
                     // Load the ClassificationDef
                 var classificationDefs = classificationItems.LoadRelatedClassificationDefs(null);

@@ -265,7 +265,7 @@ namespace OBVATO.Reporting.Builder
         }
 
         /// <summary>
-        /// Activity classification columns for time-entry rows, keyed on ActivityId and prefixed
+        /// Activity classification columns for time-entry rows, keyed on the row Id (the activity) and prefixed
         /// "Activite:".
         /// </summary>
         private void AddActivityTECIClassificationColumns(ExcelDataColumns<TECReportItem> columns, Context context)
@@ -288,7 +288,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     columns.AddColumn("Activite:" + def.Name.ToString(), CellFormatting.Normal, (x) =>
                     {
-                        return GetClassificationValue(def, x.ActivityId, lnkLookup[def.Id]);
+                        return GetClassificationValue(def, x.Id, lnkLookup[def.Id]);
                     });
                 }
             }
@@ -321,7 +321,7 @@ namespace OBVATO.Reporting.Builder
         }
 
         /// <summary>
-        /// Activity classification columns for invoiced-activity rows, keyed on ERCActivityId.
+        /// Activity classification columns for invoiced-activity rows, keyed on ActivityId.
         /// </summary>
         private void AddActivityVMClassificationColumns(ExcelDataColumns<InvoicedActivityViewModel> columns, Context context)
         {
@@ -341,7 +341,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     columns.AddColumn("Activite:" + def.Name.ToString(), CellFormatting.Normal, (x) =>
                     {
-                        return GetClassificationValue(def, x.ERCActivityId, lnkLookup[def.Id]);
+                        return GetClassificationValue(def, x.ActivityId, lnkLookup[def.Id]);
                     });
                 }
             }

@@ -28,7 +28,7 @@ namespace OBVATO.Reporting.Builder
         /// </summary>
         protected void PopulateGLMonthlySheet(ExcelFileCreator s, String sheetName, String tmpPath)
         {
-            OBVATO.Common.Reporting.GLMonthBalance.GLMonthlyBalanceReport glMonthlyBalanceReport = new  OBVATO.Common.Reporting.GLMonthBalance.GLMonthlyBalanceReport(UnrestrictedContext);
+            GLMonthlyBalanceReport glMonthlyBalanceReport = new GLMonthlyBalanceReport(UnrestrictedContext);
             // FetchData is cast with "as", so a result of any other type leaves rptGLMonthlyData
             // null. The first read of Periods below would then throw a NullReferenceException.
             RpGLMonthlyBalance rptGLMonthlyData = glMonthlyBalanceReport.FetchData() as RpGLMonthlyBalance;

@@ -44,65 +44,59 @@ namespace OBVATO.Reporting.Builder
                 // Dependencies are loaded before the generator runs because the generated items
                 // read Matter, Client, Erd, Erc, Assignee and Employee through the activity.
                 activities.LoadAllDependencies();
-                activityDetailedList.AddRange(BTActivityReportGenerator.GetActivityDetailedReport(UnrestrictedContext, activities, new JCProgress()));
+                activityDetailedList.AddRange(BTActivityReportGenerator.GetActivityDetailedReport(UnrestrictedContext, activities, new JCProgress(), System.Threading.CancellationToken.None));
             }
 
             // Create a new DataSet and add a new DataTable to it.
             ExcelDataColumns<BTActivityDetailedReportItem> filters = new ExcelDataColumns<BTActivityDetailedReportItem>(this.m_UseDataConversion);
-            // Convert.ToInt32 throws if an id is not numeric or is outside the int range, and that
-            // stops the whole export.
-            filters.AddColumn(ColumnStrings.Col_Id, CellFormatting.Normal, n => Convert.ToInt32(n.Activity.Event.StandardId));
-            filters.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Normal, n => n.Activity.Matter.StandardId);
-            filters.AddColumn(ColumnStrings.Col_MatterDesc, CellFormatting.Normal, n => n.Activity.Matter.StandardName);
-            filters.AddColumn(ColumnStrings.Col_Tarification, CellFormatting.Normal, n => EnumTools.GetDescription<EventAttributesExtension.Tarification>(n.TarificationNr));
-            filters.AddColumn(ColumnStrings.Col_ClientId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Client.StandardId));
-            filters.AddColumn(ColumnStrings.Col_Client, CellFormatting.Normal, n => n.Activity.Client.StandardName);
-            filters.AddColumn(ColumnStrings.Col_ERDId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Erd.StandardId));
-            filters.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, n => n.Activity.Erd.StandardName);
-            filters.AddColumn(ColumnStrings.Col_ERCId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Erc.StandardId));
-            filters.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, n => n.Activity.Erc.StandardName);
-            filters.AddColumn(ColumnStrings.Col_Planification, CellFormatting.Normal, n => n.Activity.Planification.Name);
-            filters.AddColumn(ColumnStrings.Col_Description, CellFormatting.Normal, n => n.Activity.Event.StandardName);
-            filters.AddColumn(ColumnStrings.Col_Location, CellFormatting.Normal, n => n.Activity.Location);
-            filters.AddColumn(ColumnStrings.Col_Start, CellFormatting.DateTime, n => GetActivityStart(n.Activity));
-            filters.AddColumn(ColumnStrings.Col_End, CellFormatting.DateTime, n => GetActivityEnd(n.Activity));
-            filters.AddColumn(ColumnStrings.Col_PlanifiedTime, CellFormatting.Integer, n => FormatTime(n.Activity.PlannedTime));
-            filters.AddColumn(ColumnStrings.Col_TecDate, CellFormatting.Date, n => GetTecDate(n.StatusDates));
+            filters.AddColumn(ColumnStrings.Col_Id, CellFormatting.Normal, n => n.Id);
+            filters.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Normal, n => n.MatterNumber);
+            filters.AddColumn(ColumnStrings.Col_MatterDesc, CellFormatting.Normal, n => n.MatterDescription);
+            filters.AddColumn(ColumnStrings.Col_Tarification, CellFormatting.Normal, n => n.Tarification);
+            filters.AddColumn(ColumnStrings.Col_ClientId, CellFormatting.Integer, n => n.ClientId);
+            filters.AddColumn(ColumnStrings.Col_Client, CellFormatting.Normal, n => n.ClientName);
+            filters.AddColumn(ColumnStrings.Col_ERDId, CellFormatting.Integer, n => n.ERDId);
+            filters.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, n => n.ERDName);
+            filters.AddColumn(ColumnStrings.Col_ERCId, CellFormatting.Integer, n => n.ERCId);
+            filters.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, n => n.ERCName);
+            filters.AddColumn(ColumnStrings.Col_Planification, CellFormatting.Normal, n => n.Planification);
+            filters.AddColumn(ColumnStrings.Col_Description, CellFormatting.Normal, n => n.Description);
+            filters.AddColumn(ColumnStrings.Col_Location, CellFormatting.Normal, n => n.Location);
+            filters.AddColumn(ColumnStrings.Col_Start, CellFormatting.DateTime, n => n.Start);
+            filters.AddColumn(ColumnStrings.Col_End, CellFormatting.DateTime, n => n.End);
+            filters.AddColumn(ColumnStrings.Col_PlanifiedTime, CellFormatting.Integer, n => n.PlanifiedTime);
+            filters.AddColumn(ColumnStrings.Col_TecDate, CellFormatting.Date, n => n.TECDate);
             filters.AddColumn(ColumnStrings.Col_Status, CellFormatting.Normal, n => n.Status);
-            filters.AddColumn(ColumnStrings.Col_Billed, CellFormatting.Boolean, n => n.Activity.Billed);
-            filters.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, n => GetInvoiceDate(n.StatusDates));
-            filters.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Normal, n => GetInvoiceNumber(n.StatusDates));
-            filters.AddColumn(ColumnStrings.Col_TotalFeeTime, CellFormatting.Integer, n => FormatTime(GetTotalFeeTime(n)));
-            filters.AddColumn(ColumnStrings.Col_OutlayQuantity, CellFormatting.Integer, n => n.OutlayInfo.Quantity);
-            filters.AddColumn(ColumnStrings.Col_OutlayPrice, CellFormatting.Amount, n => n.OutlayInfo.Amount);
-            filters.AddColumn(ColumnStrings.Col_Total, CellFormatting.Amount, n => GetTotal(n));
-            filters.AddColumn(ColumnStrings.Col_FixedTotal, CellFormatting.Amount, n => GetFixedTotal(n));
-            filters.AddColumn(ColumnStrings.Col_Code, CellFormatting.Normal, n => GetCodeNr(n));
-            filters.AddColumn(ColumnStrings.Col_CodeType, CellFormatting.Normal, n => GetCodeType(n));
-            filters.AddColumn(ColumnStrings.Col_FeeOrOutlay, CellFormatting.Normal, n => GetFeeOrOutlay(n));
-            filters.AddColumn(ColumnStrings.Col_Billable, CellFormatting.Boolean, n => n.Activity.Billable);
-            filters.AddColumn(ColumnStrings.Col_AssigneeId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Assignee.StandardId));
-            filters.AddColumn(ColumnStrings.Col_Assignee, CellFormatting.Normal, n => n.Activity.Assignee.StandardName);
-            // The periodicity columns below give an empty string when an item has no periodicity,
-            // so a recurring activity and a one-time activity have the same number of cells.
-            filters.AddColumn(ColumnStrings.Col_HasPeriodicity, CellFormatting.Boolean, n => n.Periodicity != null);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityType, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.Event.StandardName : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityCalendar, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.RecCalculationType : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityFrequency, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.Detail.RFrequency.ToString() : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityOccurences, CellFormatting.Normal, n => n.Periodicity != null ? n.Periodicity.Count.ToString() : string.Empty);
-            // Dates are passed through FormatDate here, unlike the other date columns, so that the
-            // empty-string case and the dated case are both strings.
-            filters.AddColumn(ColumnStrings.Col_PeriodicityStart, CellFormatting.Date, n => n.Periodicity != null ? FormatDate(n.Periodicity.Start) : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_PeriodicityEnd, CellFormatting.Date, n => n.Periodicity != null ? FormatDate(n.Periodicity.End) : string.Empty);
-            filters.AddColumn(ColumnStrings.Col_TimeEntryDate, CellFormatting.Date, n => n.Activity.EntryDatetime);
-            filters.AddColumn(ColumnStrings.Col_TimeEntryAmount, CellFormatting.Amount, n => Convert.ToDouble(n.Activity.TotalEntryAmount));
-            filters.AddColumn(ColumnStrings.Col_TimeEntryCode, CellFormatting.Normal, n => n.Activity.EntryCode);
-            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployeeId, CellFormatting.Integer, n => Convert.ToInt32(n.Activity.Employee.StandardId));
-            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployee, CellFormatting.Normal, n => n.Activity.Employee.StandardName);
-            filters.AddColumn(ColumnStrings.Col_ClassDef, CellFormatting.Normal, n => GetActivityClassDef(n.Activity));
-            filters.AddColumn(ColumnStrings.Col_ClassItem, CellFormatting.Normal, n => GetActivityClassItem(n.Activity));
-            filters.AddColumn(ColumnStrings.Col_NoteDate, CellFormatting.DateTime, n => n.Activity.NoteDate);
-            filters.AddColumn(ColumnStrings.Col_NoteText, CellFormatting.Normal, n => n.Activity.Note);
+            filters.AddColumn(ColumnStrings.Col_Billed, CellFormatting.Boolean, n => n.Billed);
+            filters.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, n => n.InvoiceDate);
+            filters.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Normal, n => n.InvoiceNumber);
+            filters.AddColumn(ColumnStrings.Col_TotalFeeTime, CellFormatting.Integer, n => n.TotalFeeTime);
+            filters.AddColumn(ColumnStrings.Col_OutlayQuantity, CellFormatting.Integer, n => n.OutlayQuantity);
+            filters.AddColumn(ColumnStrings.Col_OutlayPrice, CellFormatting.Amount, n => n.OutlayPrice);
+            filters.AddColumn(ColumnStrings.Col_Total, CellFormatting.Amount, n => n.Total);
+            filters.AddColumn(ColumnStrings.Col_FixedTotal, CellFormatting.Amount, n => n.FixedTotal);
+            filters.AddColumn(ColumnStrings.Col_Code, CellFormatting.Normal, n => n.Code);
+            filters.AddColumn(ColumnStrings.Col_CodeType, CellFormatting.Normal, n => n.CodeType);
+            filters.AddColumn(ColumnStrings.Col_FeeOrOutlay, CellFormatting.Normal, n => n.FeeOrOutlay);
+            filters.AddColumn(ColumnStrings.Col_Billable, CellFormatting.Boolean, n => n.Billable);
+            filters.AddColumn(ColumnStrings.Col_AssigneeId, CellFormatting.Integer, n => n.AssigneeId);
+            filters.AddColumn(ColumnStrings.Col_Assignee, CellFormatting.Normal, n => n.AssigneeName);
+            filters.AddColumn(ColumnStrings.Col_HasPeriodicity, CellFormatting.Boolean, n => n.HasPeriodicity);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityType, CellFormatting.Normal, n => n.PeriodicityType);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityCalendar, CellFormatting.Normal, n => n.PeriodicityCalendar);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityFrequency, CellFormatting.Normal, n => n.PeriodicityFrequency);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityOccurences, CellFormatting.Normal, n => n.PeriodicityOccurences);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityStart, CellFormatting.Date, n => n.PeriodicityStart);
+            filters.AddColumn(ColumnStrings.Col_PeriodicityEnd, CellFormatting.Date, n => n.PeriodicityEnd);
+            filters.AddColumn(ColumnStrings.Col_TimeEntryDate, CellFormatting.Date, n => n.TimeEntryDate);
+            filters.AddColumn(ColumnStrings.Col_TimeEntryAmount, CellFormatting.Amount, n => n.TimeEntryAmount);
+            filters.AddColumn(ColumnStrings.Col_TimeEntryCode, CellFormatting.Normal, n => n.TimeEntryCode);
+            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployeeId, CellFormatting.Integer, n => n.TimeEntryEmployeeId);
+            filters.AddColumn(ColumnStrings.Col_TimeEntryEmployee, CellFormatting.Normal, n => n.TimeEntryEmployeeName);
+            filters.AddColumn(ColumnStrings.Col_ClassDef, CellFormatting.Normal, n => n.ClassDef);
+            filters.AddColumn(ColumnStrings.Col_ClassItem, CellFormatting.Normal, n => n.ClassItem);
+            filters.AddColumn(ColumnStrings.Col_NoteDate, CellFormatting.DateTime, n => n.NoteDate);
+            filters.AddColumn(ColumnStrings.Col_NoteText, CellFormatting.Normal, n => n.NoteText);
 
             // Fill the DataSet.
             DataSet activityDataSet = ExcelDataSet.CreateDataSet(filters, activityDetailedList.OfType<BTActivityDetailedReportItem>().ToList(), ModelStrings.Activities);
@@ -121,16 +115,16 @@ namespace OBVATO.Reporting.Builder
             // Create a new DataSet and add tables to it.
             ExcelDataColumns<RpAREmployeOperations> filters = new ExcelDataColumns<RpAREmployeOperations>(this.m_UseDataConversion);
             filters.AddColumn(ColumnStrings.Col_Date, CellFormatting.Date, n => n.Date);
-            filters.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, n => n.Employee.StandardName);
-            filters.AddColumn(ColumnStrings.Col_TimeF, CellFormatting.Amount, n => n.TimeF);
-            filters.AddColumn(ColumnStrings.Col_TimeNF, CellFormatting.Amount, n => n.TimeNF);
-            filters.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.Amount, n => n.HourFact);
+            filters.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, n => n.ActorFullName);
+            filters.AddColumn(ColumnStrings.Col_TimeF, CellFormatting.Amount, n => n.HourInvoicable);
+            filters.AddColumn(ColumnStrings.Col_TimeNF, CellFormatting.Amount, n => n.HourNotInvoicable);
+            filters.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.Amount, n => n.HourInvoiced);
             filters.AddColumn(ColumnStrings.Col_MntInvoiced, CellFormatting.Amount, n => n.MntInvoiced);
             filters.AddColumn(ColumnStrings.Col_MntAdjustement, CellFormatting.Amount, n => n.MntAdjustement);
             filters.AddColumn(ColumnStrings.Col_MntRadiation, CellFormatting.Amount, n => n.MntRadiation);
-            filters.AddColumn(ColumnStrings.Col_MntCredit, CellFormatting.Amount, n => n.MntCredit);
-            filters.AddColumn(ColumnStrings.Col_TimeWIPCanceled, CellFormatting.Amount, n => n.TimeWIPCanceled);
-            filters.AddColumn(ColumnStrings.Col_MntWIPCanceled, CellFormatting.Amount, n => n.MntWIPCanceled);
+            filters.AddColumn(ColumnStrings.Col_MntCredit, CellFormatting.Amount, n => n.MntCredited);
+            filters.AddColumn(ColumnStrings.Col_TimeWIPCanceled, CellFormatting.Amount, n => n.HourTECCanceled);
+            filters.AddColumn(ColumnStrings.Col_MntWIPCanceled, CellFormatting.Amount, n => n.MntTECCanceled);
             filters.AddColumn(ColumnStrings.Col_MntPaid, CellFormatting.Amount, n => n.MntPaid);
 
             // The table is named after the sheet, while the activity table uses

@@ -72,24 +72,24 @@ namespace OBVATO.Reporting.Builder
 			var cols = new ExcelDataColumns<InvoicedActivityReportItem>(m_UseDataConversion);
 
 			cols.AddColumn(ColumnStrings.Col_Id, CellFormatting.Normal, (item) => item.ActivityId.ToString());
-			cols.AddColumn(ColumnStrings.Col_Date, CellFormatting.Date, (item) => item.ActivityDate.ToLocalTime());
+			cols.AddColumn(ColumnStrings.Col_Date, CellFormatting.Date, (item) => item.OccurredOn.ToLocalTime());
 			cols.AddColumn(ColumnStrings.Col_TecDate, CellFormatting.Date, (item) => item.TecDate?.ToLocalTime());
 			cols.AddColumn(ColumnStrings.Col_InvoiceDate, CellFormatting.Date, (item) => item.InvoiceDate?.ToLocalTime());
 			cols.AddColumn(ColumnStrings.Col_InvoiceNumber, CellFormatting.Normal, (item) => item.InvoiceNumber);
 			cols.AddColumn(ColumnStrings.Col_Client, CellFormatting.Normal, (item) => item.ClientName);
 			cols.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Normal, (item) => item.MatterNumber);
 			cols.AddColumn(ColumnStrings.Col_MatterDesc, CellFormatting.Normal, (item) => item.MatterDescription);
-			cols.AddColumn(ColumnStrings.Col_ActivityCode, CellFormatting.Normal, (item) => item.ActivityCode);
-			cols.AddColumn(ColumnStrings.Col_Description, CellFormatting.Normal, (item) => item.TimeDescription);
-			cols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, (item) => item.ProviderShortName);
-			cols.AddColumn(ColumnStrings.Col_FeeCode, CellFormatting.Normal, (item) => item.ChargeableCode);
-			cols.AddColumn(ColumnStrings.Col_FeeRate, CellFormatting.Amount, (item) => item.ProviderRate);
-			cols.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.Amount, (item) => item.ChargeableTime);
-			cols.AddColumn(ColumnStrings.Col_HourFee, CellFormatting.Amount, (item) => item.HourlyFee);
-			cols.AddColumn(ColumnStrings.Col_FixedFee, CellFormatting.Amount, (item) => item.FixedFee);
+			cols.AddColumn(ColumnStrings.Col_ActivityCode, CellFormatting.Normal, (item) => item.DefinitionCode);
+			cols.AddColumn(ColumnStrings.Col_Description, CellFormatting.Normal, (item) => item.Description);
+			cols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, (item) => item.EmployeeName);
+			cols.AddColumn(ColumnStrings.Col_FeeCode, CellFormatting.Normal, (item) => item.FeeCode);
+			cols.AddColumn(ColumnStrings.Col_FeeRate, CellFormatting.Amount, (item) => item.FeeRate);
+			cols.AddColumn(ColumnStrings.Col_HourFact, CellFormatting.Amount, (item) => item.TimeBillable);
+			cols.AddColumn(ColumnStrings.Col_HourFee, CellFormatting.Amount, (item) => item.FeeBillableHourly);
+			cols.AddColumn(ColumnStrings.Col_FixedFee, CellFormatting.Amount, (item) => item.FeeBillableFixed);
 			cols.AddColumn(ColumnStrings.Col_Outlay, CellFormatting.Amount, (item) => item.Outlay);
-			cols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, (item) => item.ErcName);
-			cols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, (item) => item.ErdName);
+			cols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, (item) => GetActorName(item.ERCActorId));
+			cols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, (item) => GetActorName(item.ERDActorId));
 
 			var dataSet = ExcelDataSet.CreateDataSet(cols, report.OfType<InvoicedActivityReportItem>().ToList(), sheetName);
 			SaveSheet(s, dataSet, cols.Select(x => x.Format).ToArray(), tmpPath, sheetName);
@@ -113,7 +113,7 @@ namespace OBVATO.Reporting.Builder
 			{
 				var rowWatch = LoggerHelper.GetWatch(Log);
 				list.AddRange(
-					BTMatterReportGenerator.GetJCMatterDetailedReport(UnrestrictedContext, matterPart.ToArray())
+					BTMatterReportGenerator.GetJCMatterDetailedReport(UnrestrictedContext, matterPart.ToArray(), new OBVATO.Core.Types.JCProgress(), System.Threading.CancellationToken.None)
 				);
 				// Each block's time is logged, so slow batches can be picked out from the total
 				// logged after the loop.
@@ -151,9 +151,9 @@ namespace OBVATO.Reporting.Builder
 			var toFilter = new Criteria();
 
 			toFilter.Add(new Criterion(null, ActorMatterReportAttributes.MatterId, matterIds.ToArray(), Criterion.Operators.In));
-			// Gets the actor ids linked to the matter ids, drawn from ActorRoleId. The filter
+			// Gets the actor ids linked to the matter ids, drawn from ActorId. The filter
 			// takes the whole matter id array in one criterion.
-			var actorIds = r.GetIds(null, ActorMatterReportAttributes.ActorRoleId, null, toFilter, true);
+			var actorIds = r.GetIds(null, ActorMatterReportAttributes.ActorId, null, toFilter, true);
 
 			var count = actorIds.Count;
 
@@ -166,7 +166,7 @@ namespace OBVATO.Reporting.Builder
 					// Offset and limit are cast to int for Skip and Take, so the id count must fit
 					// in an int.
 					var ids = actorIds.Skip((int)offset).Take((int)limit).ToArray();
-					var rpt = BTActorReportGenerator.GetJCActorDetailedReport(UnrestrictedContext, ids);
+					var rpt = BTActorReportGenerator.GetJCActorDetailedReport(UnrestrictedContext, ids, new OBVATO.Core.Types.JCProgress(), System.Threading.CancellationToken.None);
 
 					return rpt;
 				},
@@ -199,7 +199,7 @@ namespace OBVATO.Reporting.Builder
 			var excelCols = new ExcelDataColumns<RpARPaymentStats>(m_UseDataConversion);
 
 
-			// Matter and Employee are dereferenced without a null check, so every row needs both.
+			// Matter is dereferenced without a null check, so every row needs one.
 			excelCols.AddColumn(ColumnStrings.Col_MatterNumber, CellFormatting.Normal, (o) => o.Matter.Number);
 			excelCols.AddColumn(ColumnStrings.Col_ERC, CellFormatting.Normal, (o) => o.OpenedByName);
 			excelCols.AddColumn(ColumnStrings.Col_ERD, CellFormatting.Normal, (o) => o.ResponsibleName);
@@ -208,7 +208,7 @@ namespace OBVATO.Reporting.Builder
 			excelCols.AddColumn(ColumnStrings.Col_MntInvoice, CellFormatting.Amount, (o) => o.InvoiceAmount);
 			excelCols.AddColumn(ColumnStrings.Col_PaiementDate, CellFormatting.Date, (o) => o.PaidDate?.ToLocalTime());
 			excelCols.AddColumn(ColumnStrings.Col_MntPaid, CellFormatting.Amount, (o) => o.PaidAmount);
-			excelCols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, (o) => o.Employee.ShortName);
+			excelCols.AddColumn(ColumnStrings.Col_Employee, CellFormatting.Normal, (o) => o.SplitEmployeFirstAndLastName);
 			// Distribution is written with RateCurrency format like the amounts, not as a
 			// percentage format.
 			excelCols.AddColumn(ColumnStrings.Col_Percent, CellFormatting.Amount, (o) => o.Distribution);

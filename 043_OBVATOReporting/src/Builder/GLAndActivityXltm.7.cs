@@ -99,7 +99,7 @@ namespace OBVATO.Reporting.Builder
 
       }
       //We need to put role id for each string of rolesSelected
-      ClassificationDef classification = BTClassification.GetClassificationDef(UnrestrictedContext, ClassificationSystemIds.IntervenorRole, IsProxyDefinition: false);
+      ClassificationDef classification = BTClassification.GetClassificationDef(UnrestrictedContext, ClassificationSystemIds.IntervenorRole, false);
       // The flattened list covers nested items of the intervenor-role classification, so roles
       // below the top level can also be matched.
       var list = classification.Items.GetRecursiveList();
@@ -118,7 +118,7 @@ namespace OBVATO.Reporting.Builder
       {
         // Roles are matched on the exact classification text, including accents and case; a role
         // name not found gets id 0 but still gets its own column.
-        var model = list.FirstOrDefault(e => e.Value == item);
+        var model = list.FirstOrDefault(e => e.Value.Value == item);
         int id = model != null ? model.Id : 0;
         listRole.Add(new Tuple<string, int>(item, id));
       }

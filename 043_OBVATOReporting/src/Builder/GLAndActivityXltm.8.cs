@@ -78,12 +78,12 @@ namespace OBVATO.Reporting.Builder
                     DateRange daterange = new DateRange(Dates.End, Dates.End);
                     // Only referrers current on the report end date are kept, since the range
                     // spans that single day.
-                    foreach (Referencement re in allrefs.Where(x => x.IsCurrent(daterange)))
+                    foreach (Referencement re in allrefs.Where(x => x.IsAlive(daterange)))
                     {
                         OBVATO.Reporting.Data.RpRDD rdd = new OBVATO.Reporting.Data.RpRDD();
                         rdd.Matter = RpMatterInfos.CreateWithCache(re.ObjectId, Context);
                         rdd.Actor = RpActor.CreateWithCache(re.ActorId, Context);
-                        rdd.Percent = re.IncentiveValue;
+                        rdd.Percent = re.IncentiveValue.GetValueOrDefault();
                         rdd.Start = re.Start;
                         rdd.End = re.End;
                         rdd.CibleClient = false;
@@ -97,7 +97,7 @@ namespace OBVATO.Reporting.Builder
                         ClientBO clientbo = BTActor.GetClientBO(matter.ClientId, Context, false);
                         if (clientbo != null)
                         {
-                            foreach (Referencement clRef in clientbo.Referencements.Where(x => x.IsCurrent(daterange)))
+                            foreach (Referencement clRef in clientbo.Referencements.Where(x => x.IsAlive(daterange)))
                             {
                                 bool found = false;
                                 // A client referrer is skipped when the same actor appears in any
@@ -117,7 +117,7 @@ namespace OBVATO.Reporting.Builder
                                     OBVATO.Reporting.Data.RpRDD rdd = new OBVATO.Reporting.Data.RpRDD();
                                     rdd.Matter = matter;
                                     rdd.Actor = RpActor.CreateWithCache(clRef.ActorId, Context);
-                                    rdd.Percent = clRef.IncentiveValue;
+                                    rdd.Percent = clRef.IncentiveValue.GetValueOrDefault();
                                     rdd.Start = clRef.Start;
                                     rdd.End = clRef.End;
                                     // Marks rows inherited from the client rather than set on the
@@ -267,49 +267,7 @@ namespace OBVATO.Reporting.Builder
                     dataType = CellFormatting.Integer;
 
                 string colname = keyGp.First().Item1;
-                columns.AddColumn(colname, dataType, mreport =>
-                {
-                    // Metadata is loaded once per row and column, so a report with many custom
-                    // columns reads each matter's metadata many times.
-                    MetaDataCollection metaData = BTMatterMetaData.GetMatterMetaDataItems(mreport.MatterId, context, true);
-                    foreach (var col in keyGp)
-                    {
-                        // The metadata item must map, through its classification id and key, to a
-                        // definition whose (label, type) tuple equals this group member. Items
-                        // from classifications whose section or label had no text are never
-                        // matched.
-                        var cstn = metaData.FirstOrDefault(x=>customData.ContainsKey(x.ClassificationId.ToString() + "|" + x.Key) && customData[x.ClassificationId.ToString() + "|" + x.Key] == col);
-                        if (cstn != null)
-                        {
-                            switch (cstn.DataType)
-                            {
-                                case MetaDataItemType.DateTime:
-                                case MetaDataItemType.Date:
-                                    return cstn.Data?.ToString();
-
-                                case MetaDataItemType.Bool:
-                                    // Booleans are written as 1 or 0 to fit the Int format given
-                                    // to Boolean columns. A null BoolData becomes 0.
-                                    return cstn.BoolData == true ? 1 : 0;
-
-                                case MetaDataItemType.String:
-                                    return cstn.Data?.ToString();
-
-                                case MetaDataItemType.Double:
-                                    return cstn.DoubleData;
-
-                                case MetaDataItemType.Int:
-                                    return cstn.IntData;
-
-                                case MetaDataItemType.Text:
-                                    return cstn.Data?.ToString();
-                            }
-                        }
-                    }
-                    // Null is returned when the matter has no value for any definition in this
-                    // group.
-                    return null;
-                });
+                columns.AddColumn(colname, dataType, mreport => GetCustomMatterData(mreport.Id, colname, context, customData));
             }
 
             DataSet resultSet = ExcelDataSet.CreateDataSet(columns, matterReport.ToList(), OBVATO.Business.Model.ModelStrings.Matters);

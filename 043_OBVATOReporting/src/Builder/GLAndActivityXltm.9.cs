@@ -122,7 +122,7 @@ namespace OBVATO.Reporting.Builder
 
             var data = new ExcelDataColumns<MatterReportItem>(this.m_UseDataConversion); // classe permetant de selectionné les colone qui seront utilisé dans le fichier excel
 
-            data.AddColumn(ColumnStrings.Col_Number, CellFormatting.Normal, (item, filler) => item.Number);
+            data.AddColumn(ColumnStrings.Col_Number, CellFormatting.Normal, (item) => item.Number);
 
 
 
@@ -145,57 +145,7 @@ namespace OBVATO.Reporting.Builder
 
                 var colname = grp.First().Item1;
 
-                data.AddColumn(colname, format, (item, filler) =>
-                {
-                    if (item.CustomMetaData != null && item.CustomMetaData.CustomMatterMetaDataKeyValues != null)
-                    {
-                        // Matching here is case-sensitive, unlike the grouping. After a rename,
-                        // colname is "key|Type", so it only matches a stored value whose key
-                        // literally contains that text.
-                        var field = item.CustomMetaData.CustomMatterMetaDataKeyValues.FirstOrDefault(x => x.Key == colname);
-
-                        if (field != null)
-                        {
-                            if (field.Type == CustomMatterMetaDataType.Decimal)
-                            {
-                                return field.Value;
-                            }
-                            else if (field.Type == CustomMatterMetaDataType.Date)
-                            {
-                                DateTime tempValue = CustomMatterMetaDataKeyValue.GetDateValue(field.Value);
-                                return tempValue;
-                            }
-                            else if (field.Type == CustomMatterMetaDataType.Time)
-                            {
-                                DateTime tempValue = CustomMatterMetaDataKeyValue.GetDateValue(field.Value);
-                                return tempValue;
-                            }
-                            else if (field.Type == CustomMatterMetaDataType.List)
-                            {
-                                List<ValueName> tempValues = ValueName.ConvertValueList(field.Value);
-
-
-                                // Only the first name of each list entry is shown, joined with
-                                // ";".
-                                return string.Join(";", tempValues.Select(x => x.name1).ToArray());
-                            }
-                            else if (field.Type == CustomMatterMetaDataType.Integer)
-                            {
-                                // Convert.ToInt32 throws on text that is not a whole number, and a
-                                // value outside the Int32 range overflows. Either case ends the
-                                // whole sheet build.
-                                var tempValue = Convert.ToInt32(field.Value);
-
-                                return tempValue;
-                            }
-                            else
-                                return field.Value;
-                        }
-                    }
-                    // A matter with no value for this key, or no custom data at all, gets an empty
-                    // cell.
-                    return null;
-                });
+                data.AddColumn(colname, format, (item) => GetCustomMatterData(item.Id, colname, context, allCustoms));
             }
 
             var dataTable = ExcelDataSet.CreateDataSet<MatterReportItem>(data, matterData.ToList(), ModelStrings.Matters);
@@ -237,7 +187,7 @@ namespace OBVATO.Reporting.Builder
                 var matter = OBVATO.Utilities.Singleton<MatterCreator>.Instance.Create(item.Id, context);
                 // The recursive list is rebuilt for every matter. A matter whose type is absent
                 // from the classification produces no rows.
-                var matterType = matterTypes.Items.GetRecursiveList().FirstOrDefault(x => x.Id == item.Type.Id);
+                var matterType = matterTypes.Items.GetRecursiveList().FirstOrDefault(x => x.Id == item.Type);
 
                 if (matterType != null && matterType.MatterTypeDef != null && matterType.MatterTypeDef.CustomMetaDataDefSections != null)
                 {
@@ -371,15 +321,15 @@ namespace OBVATO.Reporting.Builder
             // Data conversion is forced on here instead of following m_UseDataConversion.
             var data = new ExcelDataColumns<MatterMetaDataVItem>(true); // classe permetant de selectionné les colone qui seront utilisé dans le fichier excel
 
-            data.AddColumn(ColumnStrings.Col_Number, CellFormatting.Normal, (item, filler) => item.MatterNumber);
-            data.AddColumn("Section", CellFormatting.Normal, (item, filler) => item.Section);
-            data.AddColumn("Champs", CellFormatting.Normal, (item, filler) => item.Field);
-            data.AddColumn("IDUnique", CellFormatting.Normal, (item, filler) => item.Key);
-            data.AddColumn("Text", CellFormatting.Normal, (item, filler) => item.StringValue);
-            data.AddColumn("Nombre", CellFormatting.Integer, (item, filler) => item.IntegerValue);
-            data.AddColumn("Montant", CellFormatting.Amount, (item, filler) => item.DecimalValue);
-            data.AddColumn("Date", CellFormatting.Date, (item, filler) => item.DateValue);
-            data.AddColumn("DateHeure", CellFormatting.DateTime, (item, filler) => item.DateTimeValue);
+            data.AddColumn(ColumnStrings.Col_Number, CellFormatting.Normal, (item) => item.MatterNumber);
+            data.AddColumn("Section", CellFormatting.Normal, (item) => item.Section);
+            data.AddColumn("Champs", CellFormatting.Normal, (item) => item.Field);
+            data.AddColumn("IDUnique", CellFormatting.Normal, (item) => item.Key);
+            data.AddColumn("Text", CellFormatting.Normal, (item) => item.TextValue);
+            data.AddColumn("Nombre", CellFormatting.Integer, (item) => item.NumberValue);
+            data.AddColumn("Montant", CellFormatting.Amount, (item) => item.AmountValue);
+            data.AddColumn("Date", CellFormatting.Date, (item) => item.DateValue);
+            data.AddColumn("DateHeure", CellFormatting.DateTime, (item) => item.DateTimeValue);
 
             // Rows are sorted by matter number, then section name, then table row order, then
             // field label, so all values of one table row stay together.

@@ -130,13 +130,13 @@ namespace OBVATO.Reporting.Builder
                 // Ci and Ca operations are kept apart from the other operations. They are never
                 // shown as rows of their own; below they are spread onto each holder of the same
                 // category.
-                var revocationCategories = shareReport.Where(x => (x.OperationType == (int)ShareOperationType.StockOperationCi) || (x.OperationType == (int)ShareOperationType.StockOperationCa))
+                var revocationCategories = shareReport.Where(x => (x.OperationType == (int)OBVATO.Core.Corporate.DataObjects.ShareOperations.CapitalActionIncrease) || (x.OperationType == (int)OBVATO.Core.Corporate.DataObjects.ShareOperations.CapitalActionDecrease))
                                               .Select(x => new RpShareRegister(x)).ToList();
 
                 List<RpShareRegister> listShareReg = new List<RpShareRegister>();
                 // Each row is built with the whole non-Ci/Ca list, so its constructor can see the
                 // holder's other movements.
-                List<ShareReportItem> listShares = shareReport.Where(x => (x.OperationType != (int)ShareOperationType.StockOperationCi) && (x.OperationType != (int)ShareOperationType.StockOperationCa)).ToList();
+                List<ShareReportItem> listShares = shareReport.Where(x => (x.OperationType != (int)OBVATO.Core.Corporate.DataObjects.ShareOperations.CapitalActionIncrease) && (x.OperationType != (int)OBVATO.Core.Corporate.DataObjects.ShareOperations.CapitalActionDecrease)).ToList();
 
                 foreach (ShareReportItem rpItem in listShares)
                 {

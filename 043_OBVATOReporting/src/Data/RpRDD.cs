@@ -85,5 +85,18 @@ namespace OBVATO.Reporting.Data
         /// Si le RDD cible le client ou pas.
         /// </summary>
         public bool CibleClient { get; set; }
+
+        /// <summary>
+        /// The names of the referral sheet: the matter's client, the referrer, and what the
+        /// referral targets (the client, or the matter itself).
+        /// </summary>
+        public string Client => Matter?.ClientName;
+
+        public string GetReferrerString()
+        {
+            return Actor?.FullName ?? string.Empty;
+        }
+
+        public string TargetDisplay => CibleClient ? OBVATO.Business.Model.ColumnStrings.Col_Client : OBVATO.Business.Model.ColumnStrings.Col_Matter;
     }
 }

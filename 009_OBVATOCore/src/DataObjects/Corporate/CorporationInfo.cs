@@ -189,6 +189,18 @@ namespace OBVATO.Core.Corporate.DataObjects
             set { SetObjectProperty(nameof(Actor), m_Actor, value); }
         }
 
+        /// <summary>
+        /// The current head office address of the company; null when it has none.
+        /// </summary>
+        public Address Headquarters
+        {
+            get
+            {
+                return Actor?.Addresses.FirstOrDefault(x => x.Type != null && x.Type.SystemId == MoralActorAddressSystemIds.Headquarters
+                                                         && (x.End == null || x.End > DateTime.Now));
+            }
+        }
+
         public int CheckerId
         {
             get { return Convert.ToInt32(Attributes[CorporationInfoAttributes.CheckerId]); }

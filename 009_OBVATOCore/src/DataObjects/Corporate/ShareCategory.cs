@@ -35,6 +35,16 @@ namespace OBVATO.Core.Corporate.DataObjects
         {
         }
 
+        /// <summary>
+        /// A new share class with the attributes of the source (not its id nor its tracking
+        /// values) when copy is true; the caller then gives it its corporation.
+        /// </summary>
+        public ShareCategory(ShareCategory source, bool copy) : base(source?.Context)
+        {
+            if (copy)
+                CopyFrom(source);
+        }
+
         protected override void Initialize()
         {
             base.Initialize();

@@ -91,7 +91,7 @@ namespace OBVATO.Core.Conflict.BusinessTools
 
             // The trailing semicolon is trimmed because the text is embedded inside the outer
             // query as a literal.
-            var _Criterion = new Criterion(null, null, new Litteral (_QueryBuilder.CommandText.TrimEnd(';')), Criterion.Operators.Exists, null);
+            var _Criterion = new Criterion(null, null, new Litteral (_QueryBuilder.CommandText.TrimEnd(';')), Criterion.Operators.Literal, null);
             return _Criterion;
 
         }

@@ -121,7 +121,7 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
                 if (infoBureauIds != null && infoBureauIds.Length > 0)
                 {
                     IndexedMatterCollection matters = new IndexedMatterCollection(context, null);
-                    Criterion infoBureauCriterion =  new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.InfoBureauRef, infoBureauIds, Criterion.Operators.In, null);
+                    Criterion infoBureauCriterion =  new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.InfoBureauId, infoBureauIds, Criterion.Operators.In, null);
                     criteria.Add(new Tuple<Enum, ICriteria>(IndexedDataEntity.Matter, infoBureauCriterion));
                 }
             }
@@ -188,8 +188,8 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
                     selectedOfficeIds = new[] { myInfoBureau.Id };
                     var currentEmployeeId = context.GetCurrentUserEmployeeId();
                     ColleagueCollection colleagues = new ColleagueCollection(context);
-                    colleagues.Load(new Criterion(BusinessEntity.Colleague, ColleagueAttributes.EmployeeRef, currentEmployeeId, Criterion.Operators.EqualTo, null), 0u, 0u);
-                    colleagues.AssignEmployees(colleagues.LoadEmployees(new Enum[] { StandardAttributes.Id, EmployeeAttributes.InfoBureauRef }));
+                    colleagues.Load(new Criterion(BusinessEntity.Colleague, ColleagueAttributes.EmployeeId, currentEmployeeId, Criterion.Operators.EqualTo, null), 0u, 0u);
+                    colleagues.AssignEmployees(colleagues.LoadEmployees(new Enum[] { StandardAttributes.Id, EmployeeAttributes.InfoBureauId }));
                     // The user's own office is kept alongside the colleagues' offices, and
                     // Distinct removes repeats, e.g. own office 4 and colleagues in 4, 7, 7 give
                     // {7, 4}.
@@ -242,7 +242,7 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
                 if (Equals(IndexedDataEntity.IntervenorMatterActor, criteria.Item1))
                 {
                     IndexedMatterActorCollection actors = new IndexedMatterActorCollection(context); //pour chaque critère à un MatterActor
-                    var ids = actors.GetIds(IndexedMatterActorAttributes.MatterRef, criteria.Item2, true);
+                    var ids = actors.GetIds(IndexedMatterActorAttributes.MatterId, criteria.Item2, true);
                     // Each criterion narrows the running set; the first one seeds it. The sequence
                     // stays lazy until ToArray or Any below, so each Intersect is evaluated there.
                     matterIds = matterIds == null ? ids : matterIds.Intersect(ids); //on fait l'intersection avec les matter ids du critère

@@ -44,5 +44,8 @@ namespace OBVATO.Core.DocGenerator.DataObjects
 		Description = 12, //Description
 		
 		Type = 13, //Type
+
+		// The name 002 gives the system id of the report a template belongs to (e.g. 206, the check card).
+		ParentId = SystemId,
 	}
 }

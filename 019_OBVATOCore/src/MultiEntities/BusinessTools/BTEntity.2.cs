@@ -2,7 +2,6 @@ using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
-using OBVATO.Core.MultiEntities.Filter;
 using OBVATO.Core.MultiEntities.utils;
 using OBVATO.Core.Storage;
 using OBVATO.Core.Types;

@@ -587,7 +587,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                 {
                     var list = new EntityCollection(context);
                     list.Load(new Criterion(MultiEntitiesEnum.Entity, StandardAttributes.Id,
-                        entityIds, OBVATO.Core.Filter.Criterion.Operators.Any), 0);
+                        entityIds, OBVATO.Core.Filter.Criterion.Operators.In), 0);
                     foreach (var item in list)
                     {
                         if (!item.CanEdit)
@@ -636,7 +636,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 
                     var list = new EntityCollection(context);
                     list.Load(new Criterion(MultiEntitiesEnum.Entity, StandardAttributes.Id,
-                        entityIds, OBVATO.Core.Filter.Criterion.Operators.Any), 0);
+                        entityIds, OBVATO.Core.Filter.Criterion.Operators.In), 0);
                     foreach (var item in list)
                     {
                         if (!item.CanEdit)

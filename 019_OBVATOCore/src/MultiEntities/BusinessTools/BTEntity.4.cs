@@ -5,7 +5,6 @@ using System.Linq;
 using OBVATO.AuthenticationApi.Client;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
-using OBVATO.Core.Directory;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MultiEntities.BusinessTools.infrastructure;

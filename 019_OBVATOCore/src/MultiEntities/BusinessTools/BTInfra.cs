@@ -71,7 +71,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                         Log.Error("Unbale to initialize the infra in the main hub.");
                         return false;
                     }
-                    var returnInfra = client.InitializeNewInfra(InfraSynchHelper.CreateSynchInfraForm(infra));
+                    var returnInfra = ATInfraForServices.InitializeNewInfra(client, InfraSynchHelper.CreateSynchInfraForm(infra));
                     if (returnInfra == null)
                     {
                         Log.Error("Unbale to initialize the infra in the main hub.");

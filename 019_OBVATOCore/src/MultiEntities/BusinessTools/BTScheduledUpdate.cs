@@ -36,7 +36,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         }
 
         public const string c_CheckUpdateBatchEntityKey = "CHECK_UPDATE";
-        public static Status ScheduleEntities(IEnumerable<Entity> entities, string destAppEnvKey, Context context, bool now, string batchKey = null, string dependencyBachKey = null)
+        public static Status ScheduleEntities(IEnumerable<Entity> entities, string destAppEnvKey, Context context, bool now = false, string batchKey = null, string dependencyBachKey = null, bool checkNewEntityStatusCanUpdate = false)
         {            
             // An empty input schedules nothing, so no completion check is created for the batch
             // either.
@@ -53,6 +53,11 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                 var lastDateToUpdate = now_today;
                 foreach (var entity in entities)
                 {
+                    // checkNewEntityStatusCanUpdate: only an entity in service (Assigned) is scheduled, not one being updated, deleted or not yet assigned.
+                    if (checkNewEntityStatusCanUpdate && entity.EntityState != EntityState.Assigned)
+                    {
+                        continue;
+                    }
                     var scheduledUpdate = new ScheduledUpdate(context);
                     scheduledUpdate.EntityKey = entity.Key;
                     // With now set, the window opens at the current time of day and lasts a fixed
