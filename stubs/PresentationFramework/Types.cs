@@ -6,6 +6,13 @@
 using System;
 using System.Reflection;
 
+namespace Microsoft.Win32
+{
+    public abstract class CommonDialog { }
+    public abstract class FileDialog : global::Microsoft.Win32.CommonDialog { }
+    public class OpenFileDialog : global::Microsoft.Win32.FileDialog { }
+}
+
 namespace System.ComponentModel
 {
     public static class DesignerProperties { }
@@ -141,6 +148,7 @@ namespace System.Windows.Controls
     public class TreeView : global::System.Windows.Controls.ItemsControl { }
     public class TreeViewItem : global::System.Windows.Controls.HeaderedItemsControl { }
     public class UIElementCollection { }
+    public enum VirtualizationMode : int { }
     public abstract class VirtualizingPanel : global::System.Windows.Controls.Panel { }
     public class WebBrowser : global::System.Windows.Interop.ActiveXHost { }
 }
