@@ -336,6 +336,21 @@ namespace OBVATO.Core.DataAccess
         /// </summary>
         /// <param name="id"> Id of data to be loaded </param>
         /// <returns> the query builder with the sql expression to load </returns>
+        /// <summary>
+        /// Collections load from the main table joined with the three child tables, so criteria
+        /// may name the columns of any of them (a transaction has a row in at most one). The join
+        /// is on the id and the deleted flag, which the child rows share with the main row, so the
+        /// base class's unqualified deleted condition names one column.
+        /// </summary>
+        public override string BuildFromTableQuery(QueryBuilder queryBuilder)
+        {
+            string shared = " USING (" + ColumnName(StandardAttributes.Id) + ", " + ColumnName(TrackingAttributes.Deleted) + ")";
+            return TableName
+                + " LEFT JOIN " + ClientTransactionTableName + shared
+                + " LEFT JOIN " + TrustTransactionTableName + shared
+                + " LEFT JOIN " + SupplierTransactionTableName + shared;
+        }
+
         protected override QueryBuilder BuildLoadQuery(int id)
         {
             // Loads the main row and all three child tables in a single row. Columns from the
