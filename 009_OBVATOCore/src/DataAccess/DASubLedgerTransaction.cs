@@ -332,11 +332,6 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Builds query to load a SubLedgerTransaction object from database
-        /// </summary>
-        /// <param name="id"> Id of data to be loaded </param>
-        /// <returns> the query builder with the sql expression to load </returns>
-        /// <summary>
         /// Collections load from the main table joined with the three child tables, so criteria
         /// may name the columns of any of them (a transaction has a row in at most one). The join
         /// is on the id and the deleted flag, which the child rows share with the main row, so the
@@ -351,6 +346,11 @@ namespace OBVATO.Core.DataAccess
                 + " LEFT JOIN " + SupplierTransactionTableName + shared;
         }
 
+        /// <summary>
+        /// Builds query to load a SubLedgerTransaction object from database
+        /// </summary>
+        /// <param name="id"> Id of data to be loaded </param>
+        /// <returns> the query builder with the sql expression to load </returns>
         protected override QueryBuilder BuildLoadQuery(int id)
         {
             // Loads the main row and all three child tables in a single row. Columns from the

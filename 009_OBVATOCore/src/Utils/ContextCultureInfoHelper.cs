@@ -16,8 +16,8 @@ namespace OBVATO.Core.Utils
         /// </summary>
         public static CultureInfo CreateCulture(Context context, string language)
         {
-            CultureInfo contextCulture = CultureInfo.CurrentCulture;
-            string region = contextCulture.IsNeutralCulture || string.IsNullOrEmpty(contextCulture.Name) ? null : new RegionInfo(contextCulture.Name).TwoLetterISORegionName;
+            CultureInfo current = CultureInfo.CurrentCulture;
+            string region = current.IsNeutralCulture || string.IsNullOrEmpty(current.Name) ? null : new RegionInfo(current.Name).TwoLetterISORegionName;
 
             CultureInfo culture;
             try
