@@ -220,7 +220,8 @@ namespace OBVATO.Core.BusinessTools
 
         /// <summary>
         /// Finds the rule for a system case type across all case-file classes. Unlike the other
-        /// lookups it returns the rule as stored, without resolving parents.
+        /// lookups it returns the rule as stored, without resolving parents. On a database with no
+        /// office yet (during its creation), the rules without an office (id 0) are looked up.
         /// </summary>
         public static NumberExpression GetForSystemMatter(int classItemSystemId, Context context)
         {
@@ -228,7 +229,7 @@ namespace OBVATO.Core.BusinessTools
 
             HashSet<int> infoBureauIds = new HashSet<int>();
 
-            infoBureauIds.Add(context.GetCurrentInfoBureau().Id);
+            infoBureauIds.Add(context.GetCurrentInfoBureau()?.Id ?? 0);
 
             BTInfoBureau.GetDefaultInfoBureau(context);
             if (context.GetMasterInfoBureau() != null)
@@ -247,7 +248,7 @@ namespace OBVATO.Core.BusinessTools
                 return null;
 
 
-            var temp = expressionsCollection.Count == 1 ? expressionsCollection.First() : expressionsCollection.First(x => x.InfoBureauId == context.GetCurrentInfoBureau().Id);
+            var temp = expressionsCollection.Count == 1 ? expressionsCollection.First() : expressionsCollection.First(x => x.InfoBureauId == (context.GetCurrentInfoBureau()?.Id ?? 0));
 
             return temp;
         }

@@ -17,6 +17,23 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
+        /// One row by id, read with the table's own columns. The id and deleted columns are named
+        /// with the table, because the reads of the indexed tables join other tables
+        /// (BuildFromTableQuery) whose columns have the same names.
+        /// </summary>
+        protected override QueryBuilder BuildLoadQuery(int id)
+        {
+            QueryBuilder query = Storage.CreateQueryBuilder();
+            query += "SELECT " + TableName + ".* FROM " + BuildFromTableQuery(query);
+            query += " WHERE " + ColumnName(TableName, StandardAttributes.Id) + "=" + query.FormatParam(id, false);
+            if (HasColumn(TrackingAttributes.Deleted))
+            {
+                query += " AND " + ColumnName(TableName, TrackingAttributes.Deleted) + "=" + query.FormatParam(false, false);
+            }
+            return query;
+        }
+
+        /// <summary>
         /// Creates, or drops, one index per column of the table, named idx_table_column: GIN for
         /// the arrays (search_parts, *_ids) and trigram GIN for search_string, B-tree otherwise.
         /// </summary>

@@ -6,7 +6,8 @@ using OBVATO.Core.Types;
 namespace OBVATO.Core.DataAccess
 {
     /// <summary>
-    /// Data access to the phone numbers of actors; a number is kept as its text.
+    /// Data access to the phone numbers of actors; a number is kept as it was entered, so that
+    /// a number read back compares equal to the same number entered again (BTForm, BTActor).
     /// </summary>
     internal class DAPhone : DataAccessBase
     {
@@ -18,7 +19,7 @@ namespace OBVATO.Core.DataAccess
         public override object FromAttribute(Enum attribute, object value)
         {
             if (value is JCPhoneNumber)
-                return value.ToString();
+                return ((JCPhoneNumber)value).RawInput;
 
             return base.FromAttribute(attribute, value);
         }

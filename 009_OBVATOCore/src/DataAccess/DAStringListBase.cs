@@ -6,8 +6,8 @@ using OBVATO.Utilities.Logging;
 namespace OBVATO.Core.DataAccess
 {
     /// <summary>
-    /// Base of the data access to string lists. Load, Save and Delete run the subclass's Do*
-    /// step and turn an exception into the storage's status of it.
+    /// Base of the data access to string lists. Load, Save and Delete open the storage, run the
+    /// subclass's Do* step and turn an exception into the storage's status of it.
     /// </summary>
     internal abstract class DAStringListBase<T> where T : class
     {
@@ -66,8 +66,12 @@ namespace OBVATO.Core.DataAccess
                     return Status.InvalidArguments;
                 }
 
+                // The storage is opened here when the caller has not opened it (read-only for a
+                // load), as the other data-access classes that run their own commands do.
+                DbStorageRef storageRef = m_storage.NewReference();
                 try
                 {
+                    storageRef.Open(name == "Load");
                     action();
                     return Status.Success;
                 }
@@ -75,6 +79,10 @@ namespace OBVATO.Core.DataAccess
                 {
                     ml.Error("an exception occurred in {0}. {1}", name, e.Message);
                     return m_storage.GetStatus(e);
+                }
+                finally
+                {
+                    storageRef.Close();
                 }
             }
         }

@@ -1,0 +1,69 @@
+using System.IO;
+using System.Resources;
+using OBVATO.Core;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
+using OBVATO.Core.Storage;
+using OBVATO.Licensing;
+using OBVATO.Tests.Support;
+using Xunit;
+
+namespace OBVATO.Tests.Start
+{
+    /// <summary>
+    /// The non-window steps of the main program's start (OBVATO.Start's App, through the login of part
+    /// 038): the settings file, the contexts on the configured PostgreSQL, the login, then the licence.
+    /// The licence stays in force: there is no licence key here, so the licensing module cannot be made
+    /// and no login takes a licence seat.
+    /// </summary>
+    public class StartChainTests : IClassFixture<DatabaseFixture>
+    {
+        private const string c_LoginSchema = "CoreLoginSchema_1_1";
+        private readonly DatabaseFixture m_db;
+
+        public StartChainTests(DatabaseFixture db)
+        {
+            m_db = db;
+        }
+
+        [Fact]
+        public void TheLoginFindsTheUserButTheLicenceRefusesItsSeat()
+        {
+            string configFile = Path.Combine(Path.GetTempPath(), m_db.DatabaseName + ".cfg");
+            Assert.True(m_db.CreateConfig().Save(configFile));
+            try
+            {
+                // The firm's database exists before anyone logs in: JCDb creates it (as BTMisc.CreateEmptyDB).
+                Assert.True(m_db.CreateStorage(new JCDb(m_db.DatabaseName)).Initialize(null, true));
+                CoreInitializer.Intialize();
+                // As JCCoreLoginModel.LoginAsync: the instance context (licence seats) and the database
+                // context (logins), both from the instance's settings file.
+                Context instContext = ContextHelper.CreateContext(configFile, x => new JCLoginDb(x, true), null, true, c_LoginSchema);
+                Context ctx = ContextHelper.CreateContext(configFile, x => new JCLoginDb(x, true), null, true, c_LoginSchema);
+                Assert.NotNull(instContext);
+                Assert.NotNull(ctx);
+                Assert.IsType<PostgresDbStorage>(ctx.Storage);
+                Assert.Equal(m_db.DatabaseName, ctx.Configuration.DatabaseName);
+
+                UserLogin admin = new UserLogin(ctx) { UserCode = "ADM", UserName = "admin", Password = "s3cret-pass", IsEnabled = true };
+                Assert.Equal(Status.Success, admin.Save());
+                Assert.Null(UserLogin.LoadWithUserNameAndPwd("admin", "wrong", ctx));
+                UserLogin login = UserLogin.LoadWithUserNameAndPwd("ADMIN", "s3cret-pass", ctx);
+                Assert.NotNull(login);
+
+                // The licence check: without its key the licensing module can't be made, so the login
+                // stops there, and a seat asked for directly is refused the same way.
+                Assert.Throws<MissingManifestResourceException>(() => LicensingModule.GetLicensingModule(ctx));
+                Assert.Throws<MissingManifestResourceException>(() => BTLicensing.RegisterLogin(login, instContext, false));
+
+                UserSessionCollection sessions = new UserSessionCollection(instContext);
+                sessions.Load(new Criterion(CoreLoginEntity.UserSession, UserSessionAttributes.Closed, false));
+                Assert.Empty(sessions);
+            }
+            finally
+            {
+                File.Delete(configFile);
+            }
+        }
+    }
+}
