@@ -154,6 +154,19 @@ namespace OBVATO.Utilities.Extensions
         }
 
         /// <summary>
+        /// The text without its quotes: "\"a b\"" gives "a b". A text that does not both begin and
+        /// end with the quote character is given as it is.
+        /// </summary>
+        public static string Unquote(this string value, char quote = '"')
+        {
+            if (value != null && value.Length >= 2 && value[0] == quote && value[value.Length - 1] == quote)
+            {
+                return value.Substring(1, value.Length - 2);
+            }
+            return value;
+        }
+
+        /// <summary>
         /// The first length characters of the text.
         /// </summary>
         public static string Truncate(this string value, int length)
