@@ -5,8 +5,8 @@ namespace OBVATO.Core.Storage
     /// <summary>
     /// The firm's database, the default data kind of CoreModule ("JCDb"): the latest version of
     /// every schema of the core (base, lists, logins, business objects, matters, events, indexed
-    /// data, documents, ledgers, corporate records, permissions, audit...). Schemas that a module
-    /// adds on demand (publishing, document generation...) register themselves when used.
+    /// data, documents, ledgers, corporate records, permissions, audit, publishing...). Schemas
+    /// that a feature adds on demand (the LEDES invoices) register themselves when used.
     /// </summary>
     public class JCDb : DatabaseDescriptor
     {
@@ -56,6 +56,7 @@ namespace OBVATO.Core.Storage
             AddSchema("DashboardSchema_1_1");
             AddSchema("FiltersSchema_1_0");
             AddSchema("ServicesSchema_1_4");
+            AddSchema("PublishingSchema_1_9");
         }
     }
 }
