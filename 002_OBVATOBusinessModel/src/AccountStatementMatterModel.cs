@@ -91,7 +91,7 @@ namespace OBVATO.Business.Model
             {
                 // Unlike ClientActor, this is not cached and queries the matter on every read.
                 var intervenors = m_Matter.GetIntervenorFromMatterBySystemId(new int[] { IntervenorRoleSystemIds.MatterResponsible });
-                if (intervenors.Count == 0) return String.Empty;
+                if (intervenors.Count() == 0) return String.Empty;
                 return intervenors.First().Actor.DisplayName;
             }
         }

@@ -389,7 +389,7 @@ namespace OBVATO.Business.Model
                         var intervenorList = trans.MatterRef.GetIntervenorFromMatterBySystemId(IntervenorRoleSystemIds.ClientsRoleIds);
                         // Logs when there is not exactly one client, but still goes on with the
                         // first one; with no client at all, First throws.
-                        if (intervenorList.Count != 1) logger.Error("The matter with id " + trans.MatterRef.Id + "  doesnt have a client");
+                        if (intervenorList.Count() != 1) logger.Error("The matter with id " + trans.MatterRef.Id + "  doesnt have a client");
 
                         trans.ActorRef = intervenorList.First().Actor;
                         trans.TransType = SubLedgerTransactionType.Interest;

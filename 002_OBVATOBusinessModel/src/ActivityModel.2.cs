@@ -1588,7 +1588,7 @@ namespace OBVATO.Business.Model
         protected override void PreloadData()
         {
             var activity = Activity;
-            var actorAttributes = new Enum[] { StandardAttributes.Name, ActorAttributes.ActorTypeId, ActorAttributes.IsActive,
+            var actorAttributes = new Enum[] { StandardAttributes.Name, ActorAttributes.ActorTypeId, LifetimeAttributes.IsActive,
                 PhysicalActorAttributes.LastName, PhysicalActorAttributes.FirstName, MoralActorAttributes.DisplayName,
                 MoralActorAttributes.RepresentativeId};
             // Related actors and classification definitions are bulk-loaded and attached up front,

@@ -549,11 +549,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel Restriction
         {
-            get { return UserLogin.GetRestriction(RestrictionType.UserLogin); }
+            get { return UserLogin.GetRestriction(RestrictionType.MattersAndActivities); }
             set
             {
                 RestrictionMetaData restriction = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.UserLogin, out restriction);
+                AvailableRestrictions.TryGetValue(RestrictionType.MattersAndActivities, out restriction);
                 // A restriction the access type does not display cannot be limited, so any value
                 // set for it is stored as EditAll. The same rule applies to each restriction
                 // setter below.
@@ -586,11 +586,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionActivity
         {
-            get { return UserLogin.GetRestriction(RestrictionType.Activity); }
+            get { return UserLogin.GetRestriction(RestrictionType.Activities); }
             set
             {
                 RestrictionMetaData restriction = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.Activity, out restriction);
+                AvailableRestrictions.TryGetValue(RestrictionType.Activities, out restriction);
                 var level = (restriction != null && restriction.Display) ? value : RestrictionLevel.EditAll;
 
                 if (UserLogin.RestrictionActivity != level)
@@ -603,11 +603,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionEmployee
         {
-            get { return UserLogin.GetRestriction(RestrictionType.Employee); }
+            get { return UserLogin.GetRestriction(RestrictionType.Employees); }
             set
             {
                 RestrictionMetaData restriction = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.Employee, out restriction);
+                AvailableRestrictions.TryGetValue(RestrictionType.Employees, out restriction);
                 var level = (restriction != null && restriction.Display) ? value : RestrictionLevel.EditAll;
 
                 if (UserLogin.RestrictionEmployee != level)
@@ -622,7 +622,7 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                var level = UserLogin.GetRestriction(RestrictionType.InfoBureau);
+                var level = UserLogin.GetRestriction(RestrictionType.Offices);
 
                 // An employee without an office has no office data to reach, so this reads as
                 // NoAccess whatever is stored; the setter still writes the stored level.
@@ -635,7 +635,7 @@ namespace OBVATO.Business.Model
             set
             {
                 RestrictionMetaData restriction = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.InfoBureau, out restriction);
+                AvailableRestrictions.TryGetValue(RestrictionType.Offices, out restriction);
                 var level = (restriction != null && restriction.Display) ? value : RestrictionLevel.EditAll;
 
                 if (UserLogin.RestrictionInfoBureau != level)
@@ -665,11 +665,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionStats
         {
-            get { return UserLogin.GetRestriction(RestrictionType.Statistics); }
+            get { return UserLogin.GetRestriction(RestrictionType.StatsRestriction); }
             set
             {
                 RestrictionMetaData restriction = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.Statistics, out restriction);
+                AvailableRestrictions.TryGetValue(RestrictionType.StatsRestriction, out restriction);
                 var level = (restriction != null && restriction.Display) ? value : RestrictionLevel.EditAll;
 
                 if (UserLogin.RestrictionStats != level)

@@ -524,7 +524,7 @@ namespace OBVATO.Business.Model
                         {
                             // The matter status whose SystemId is MatterStatusClose is looked up
                             // so that closed matters are excluded from the count.
-                            ClassificationItem matterStatusClosed = BTMatter.GetMatterStatusList(Context).FirstOrDefault(x => x.SystemId == (int)ClassificationSystemID.MatterStatusClose);
+                            ClassificationItem matterStatusClosed = BTMatter.GetMatterStatusList(Context).FirstOrDefault(x => x.SystemId == MatterStatusSystemIds.Done);
                             // On ne supprime pas les dossiers de type facture flat fee et admnistratif
                             // et barrettage facture pour vérifier si contient des factures 
                             if (matterStatusClosed != null)
@@ -533,9 +533,9 @@ namespace OBVATO.Business.Model
                                 // Flat-fee, superficial and administrative matters are left out of
                                 // the count. Those types do not block deletion by themselves.
                                 ICriteria hiddenTypeCrit = BTMatter.BuildIndexedMatterExcludeTypeCriteria(cr, Context
-                                    , (int)MatterType.FlatFee
-                                    , (int)MatterType.Superficial
-                                    , (int)MatterType.AdministrativeFile);
+                                    , (int)MatterTypeSystemIds.FlatFee
+                                    , (int)MatterTypeSystemIds.Superficial
+                                    , (int)MatterTypeSystemIds.AdministrativeFile);
                                 m_AllowDelete = matters.QueryCount(hiddenTypeCrit) == 0;
                                 if (m_AllowDelete == false)
                                 {
@@ -548,9 +548,9 @@ namespace OBVATO.Business.Model
                             // On ne supprime pas les dossiers de type facture flat fee et admnistratif
                             // et barrettage facture pour vérifier si contient des factures 
                             ICriteria hiddenTypeCrit = BTMatter.BuildIndexedMatterExcludeTypeCriteria(cr, Context
-                                , (int)MatterType.FlatFee
-                                , (int)MatterType.Superficial
-                                , (int)MatterType.AdministrativeFile);
+                                , (int)MatterTypeSystemIds.FlatFee
+                                , (int)MatterTypeSystemIds.Superficial
+                                , (int)MatterTypeSystemIds.AdministrativeFile);
                             m_AllowDelete = matters.QueryCount(hiddenTypeCrit) == 0;
                             if (m_AllowDelete == false)
                             {

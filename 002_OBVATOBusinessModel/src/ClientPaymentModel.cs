@@ -148,7 +148,7 @@ namespace OBVATO.Business.Model
         {
             // The header is locked once a numbered receipt exists, and editing also requires
             // client write access.
-            get { return base.ComputeCanEditHeader && (Payment.Receipt == null || string.IsNullOrEmpty(Payment.Receipt.Number)) && Singleton<PermissionManager>.Instance.HasAccess(OperationIds.ClientModification, SecureOperationType.WriteAccess, Context); }
+            get { return base.ComputeCanEditHeader && (Payment.Receipt == null || string.IsNullOrEmpty(Payment.Receipt.Number)) && Singleton<PermissionManager>.Instance.HasAccess(-1309 /* FeatureIds.LedgerTransactionTypeARPayment */, 2, Context); }
         }
 
         #region Validation
@@ -179,7 +179,7 @@ namespace OBVATO.Business.Model
                 // warning, so the save can still go ahead.
                 if (IsNew && !ProduceReceiptOnSave)
                 {
-                    result.ErrorLevel = ResultMessage.ErrorLevels.Warning;
+                    result.ErrorLevel = (int)ValidationErrorLevel.Warning;
                     result.ErrorMessage = ModelStrings.CashAmountRule70;
                 }
             }
@@ -195,7 +195,7 @@ namespace OBVATO.Business.Model
                 decimal totalCash = BTFinancial.ComputeReceivedCash(new[] { Payment.MatterId }, Context) + Amount;
                 if (totalCash >= 7500)
                 {
-                    result.ErrorLevel = ResultMessage.ErrorLevels.Warning;
+                    result.ErrorLevel = (int)ValidationErrorLevel.Warning;
                     result.ErrorMessage = string.Format(ModelStrings.CashAmountRule71, totalCash.AmountToString(false));
                 }
             }
@@ -211,7 +211,7 @@ namespace OBVATO.Business.Model
                 decimal applied = AppliedDetails.Sum(x => x.AppliedAmount) + AppliedToAmount + (TypeId != 0 ? AdjustmentAmount : 0.0M);
                 if (applied < Amount)
                 {
-                    result.ErrorLevel = ResultMessage.ErrorLevels.Warning;
+                    result.ErrorLevel = (int)ValidationErrorLevel.Warning;
                     result.ErrorMessage = string.Format(ModelStrings.ClientPaymentAppliedAmountDontMatchAmount);
                 }
             }
@@ -383,7 +383,7 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                return IsNew || Singleton<PermissionManager>.Instance.HasAccess(OperationIds.ClientModification, SecureOperationType.WriteAccess, Context);
+                return IsNew || Singleton<PermissionManager>.Instance.HasAccess(-1309 /* FeatureIds.LedgerTransactionTypeARPayment */, 2, Context);
             }
         }
 

@@ -328,7 +328,7 @@ namespace OBVATO.Business.Model
             {
                 // A saved refund's allocations can be changed only by users with edit rights on
                 // trust transaction administration.
-                return IsNew || PermissionManager.Instance.HasAccess(OBVATO.RENBEDOR.DataObjects.AccessGroup.AdminTransactionTrust, BusinessTools.GroupAccessType.Edit, Context);
+                return IsNew || PermissionManager.Instance.HasAccess(-1339 /* FeatureIds.LedgerTrustFamily */, 2 /* PermissionActionIds.Modify */, Context);
             }
         }
 

@@ -297,7 +297,7 @@ namespace OBVATO.Business.Model
             {
                 // A courthouse without a moral actor is given a new legal-person actor so the
                 // later lookups have something to read.
-                Courthouse.Actor = new MoralActor(Context, ActorType.LegalPerson);
+                Courthouse.Actor = new MoralActor(Context, ActorType.Moral);
             }
 
             m_NameFRVisibility = true;

@@ -697,11 +697,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel Restriction
         {
-            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Dossier); }
+            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.MattersAndActivities); }
             set 
             {
                 RestrictionMetaData rest = null;                
-                AvailableRestrictions.TryGetValue(RestrictionType.Dossier, out rest);
+                AvailableRestrictions.TryGetValue(RestrictionType.MattersAndActivities, out rest);
                 // A restriction that the current access type does not display is forced to None,
                 // whatever value the UI sends. The same rule applies to every restriction setter
                 // below.
@@ -716,11 +716,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionTimeSheet
         {
-            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Temps); }
+            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.TimeSheet); }
             set 
             {
                 RestrictionMetaData rest = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.Temps, out rest);
+                AvailableRestrictions.TryGetValue(RestrictionType.TimeSheet, out rest);
                 var restrictionLvl = (rest != null && rest.Display) ? value : RestrictionLevel.None;
                 if (UserLogin.RestrictionTimeSheet != restrictionLvl)
                 {
@@ -732,11 +732,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionActivity
         {
-            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Activite); }
+            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Activities); }
             set
             {
                 RestrictionMetaData rest = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.Activite, out rest);
+                AvailableRestrictions.TryGetValue(RestrictionType.Activities, out rest);
                 var restrictionLvl = (rest != null && rest.Display) ? value : RestrictionLevel.None;
                 if (UserLogin.RestrictionActivity != restrictionLvl)
                 {
@@ -748,11 +748,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionEmployee
         {
-            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Employe); }
+            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Employees); }
             set
             {
                 RestrictionMetaData rest = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.Employe, out rest);
+                AvailableRestrictions.TryGetValue(RestrictionType.Employees, out rest);
                 var restrictionLvl = (rest != null && rest.Display) ? value : RestrictionLevel.None;
                 if (UserLogin.RestrictionEmployee != restrictionLvl)
                 {
@@ -764,11 +764,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionInfoBureau
         {
-            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.InfoBureau); }
+            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Offices); }
             set
             {
                 RestrictionMetaData rest = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.InfoBureau, out rest);
+                AvailableRestrictions.TryGetValue(RestrictionType.Offices, out rest);
                 var restrictionLvl = (rest != null && rest.Display) ? value : RestrictionLevel.None;
                 if (UserLogin.RestrictionInfoBureau != restrictionLvl)
                 {
@@ -796,11 +796,11 @@ namespace OBVATO.Business.Model
 
         public RestrictionLevel RestrictionStats
         {
-            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.Statistiques); }
+            get { return BTUserLogin.GetRestriction(UserLogin, RestrictionType.StatsRestriction); }
             set
             {
                 RestrictionMetaData rest = null;
-                AvailableRestrictions.TryGetValue(RestrictionType.Statistiques, out rest);
+                AvailableRestrictions.TryGetValue(RestrictionType.StatsRestriction, out rest);
                 var restrictionLvl = (rest != null && rest.Display) ? value : RestrictionLevel.None;
                 if (UserLogin.RestrictionStats != restrictionLvl)
                 {

@@ -173,7 +173,7 @@ namespace OBVATO.Business.Model
                     }
                     if (m_MoralActor == null)
                     {
-                        m_MoralActor = new OBVATO.Core.DataObjects.MoralActor(m_Context, ActorType.Core);
+                        m_MoralActor = new OBVATO.Core.DataObjects.MoralActor(m_Context, ActorType.Moral);
                     }
                 }
 
@@ -200,7 +200,7 @@ namespace OBVATO.Business.Model
                     m_CorpoInfo = new OBVATO.Core.Corporate.DataObjects.CorporationInfo(MoralActor, this.m_Context);
                     if (MoralActor.Id > 0)
                     {
-                        m_CorpoInfo.Load(new OBVATO.Core.Filter.Criterion(CorporateEntities.CorporationInfoAttributes, CorporationInfoAttributes.ID, MoralActor.Id));
+                        m_CorpoInfo.Load(new OBVATO.Core.Filter.Criterion(CorporateEntities.CorporationInfo, CorporationInfoAttributes.ID, MoralActor.Id));
                     }
                 }
 

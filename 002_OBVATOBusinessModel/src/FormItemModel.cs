@@ -808,7 +808,7 @@ namespace OBVATO.Business.Model
         private void ValidateIsUsedInForms(ValidationResult result)
         {
             // This applies only when Id has changed on an item that forms already reference.
-            if (IsUsedInForms && FormItem.HasAttributeChanged(FormItemAttributes.Id))
+            if (IsUsedInForms && FormItem.HasAttributeChanged(StandardAttributes.Id))
             {
                 result.ErrorMessage = CoreStrings.ErrorFormItemInUse;
             }

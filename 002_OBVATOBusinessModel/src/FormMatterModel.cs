@@ -231,7 +231,7 @@ namespace OBVATO.Business.Model
                 {
                     // The role definition is fetched without asserting; the item found is cached,
                     // but a null result is looked up again on each read.
-                    var classificationDef = BTClassification.GetClassificationDef(this.Context, ClassificationSystemIds.IntervenorRole, pindAssert: false);
+                    var classificationDef = BTClassification.GetClassificationDef(this.Context, ClassificationSystemIds.IntervenorRole);
                     this.m_JurisMandatAssigneeClassification = classificationDef.Items.FirstOrDefault(x => x.SystemId == IntervenorRoleSystemIds.JurisMandatAssigne);
                 }
                 return m_JurisMandatAssigneeClassification;

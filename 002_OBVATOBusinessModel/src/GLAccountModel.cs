@@ -78,7 +78,7 @@ namespace OBVATO.Business.Model
                     // Pausing the tracker keeps the lazily created empty name from counting as a
                     // user change that marks the account dirty.
                     Account.Tracker.Pause();
-                    Account.Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("gl_account_name", String.Empty, Context: Context);
+                    Account.Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("gl_account_name", String.Empty, null, Context);
                     Account.Tracker.Resume();
                 }
 

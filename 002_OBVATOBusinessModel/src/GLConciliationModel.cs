@@ -36,7 +36,7 @@ namespace OBVATO.Business.Model
 
         public bool CanEdit
         {
-            get { return IsNew || !Closed && Singleton<PermissionManager>.Instance.HasAccess(LedgerEntity.GL, LedgerRight.Modifier, Context); }
+            get { return IsNew || !Closed && Singleton<PermissionManager>.Instance.HasAccess(-1321 /* FeatureIds.LedgerBankConciliation */, 2 /* PermissionActionIds.Modify */, Context); }
         }
 
         public int SelectedBank 
@@ -647,7 +647,7 @@ namespace OBVATO.Business.Model
             
             var cr = new Criteria();
             cr.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ClassTypeId, this.ClassId), Criteria.LogicalOperartors.And);
-            cr.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ClassId, this.Id), Criteria.LogicalOperartors.And);
+            cr.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, this.Id), Criteria.LogicalOperartors.And);
             cr.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.OriginalApplication, "WEB"), Criteria.LogicalOperartors.And);
 
             // This counts only documents linked to this object's class and Id that are marked as

@@ -36,7 +36,7 @@ namespace OBVATO.Business.Model
                 if (bureau != null)
                 {
                     InfoBureauModel bureauModel = new InfoBureauModel(bureau);
-                    SystemAccount bank = bureauModel.AssetSystemAccounts.FirstOrDefault(x => x.SystemId == SystemId.CompanyBankOperating);
+                    SystemAccount bank = bureauModel.AssetSystemAccounts.FirstOrDefault(x => x.SystemId == OBVATO.Classes.LedgerSystemAccountIds.Bank);
                     if (bank != null && bank.AccountRef != null)
                     {
                         SelectedBankRef = bank.AccountRef;

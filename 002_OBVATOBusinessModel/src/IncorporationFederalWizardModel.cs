@@ -36,7 +36,7 @@ namespace OBVATO.Business.Model
             }
             if (data == null)
             { 
-                data = BTIncorporation.CreateIncorporation(null, Context,OilGasProgramRefId:null, OilGasWellRefId:null);
+                data = BTIncorporation.CreateIncorporation(null, Context);
             }
             return null;
         }

@@ -179,7 +179,7 @@ namespace OBVATO.Business.Model
                 if (m_Currencies == null)
                 {
                     CurrencyCollection cur = new CurrencyCollection(Context);
-                    cur.Load(new Criterion(BusinessEntity.Enterprise, CurrencyAttributes.Local, true), 0, 0);
+                    cur.Load(new Criterion(BusinessEntity.Currency, CurrencyAttributes.Local, true), 0, 0);
                     m_Currencies = cur;
                 }
                 return m_Currencies;

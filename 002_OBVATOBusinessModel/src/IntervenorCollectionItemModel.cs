@@ -82,7 +82,7 @@ namespace OBVATO.Business.Model
             // Matches activities on this matter, assigned to this actor, that are not ended; all
             // three conditions must hold.
             criteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.MatterId, Intervenor.MatterId), Criteria.LogicalOperartors.And);
-            criteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.ActorId, new int[] { Intervenor.ActorId }, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+            criteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.AssigneeActorIds, new int[] { Intervenor.ActorId }, Criterion.Operators.Contains), Criteria.LogicalOperartors.And);
             criteria.Add(new Criterion(IndexedDataEntity.Activity, IndexedActivityAttributes.Ended, false), Criteria.LogicalOperartors.And);
             return criteria;
         }

@@ -72,17 +72,17 @@ namespace OBVATO.Business.Model
 
                 //mandat
                 var row = (IndexedMatter)Singleton<IndexedMatterCreator>.Instance.Create(data.MatterId, context);
-                MatterSystemId = row.TypeSystemId;
+                MatterSystemId = row.TypeSystemId ?? 0;
                 MatterIsRestricted = row.IsRestricted;
                 MatterEndDate = row.End;
 
                 //type de mandat
-                ClassificationItem mattype = Singleton<ClassificationItemCachedCreator>.Instance.Create(row.Type, context);
+                ClassificationItem mattype = Singleton<ClassificationItemCachedCreator>.Instance.Create(row.Type ?? 0, context);
                 if (mattype != null)
                     MatterColor = mattype.Color;
 
                 //responsable
-                ERDId = row.ResponsibleId;
+                ERDId = row.ResponsibleId ?? 0;
                 // A matter without an ERC actor yields 0 rather than null.
                 ERCId = row.ERCActorId??0;   
             }

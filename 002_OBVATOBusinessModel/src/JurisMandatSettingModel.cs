@@ -44,7 +44,7 @@ namespace OBVATO.Business.Model
                 if(m_AvailableFormGroups == null)
                 {
                     FormGroupCollection coGroups = new FormGroupCollection(m_EntityContext);
-                    coGroups.Load(new Criterion(BusinessEntity.Standard, FormGroupAttributes.Enabled, true));
+                    coGroups.Load(new Criterion(BusinessEntity.FormGroup, FormGroupAttributes.Enabled, true));
                     m_AvailableFormGroups = coGroups.Select(x => new KeyValuePair<int, string>(x.Id, x.Name.Value)).ToList();
                 }
                 return m_AvailableFormGroups;

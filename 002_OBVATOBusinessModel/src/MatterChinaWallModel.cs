@@ -259,10 +259,10 @@ namespace OBVATO.Business.Model
         public IEnumerable<int> GetAuthorisationAllowedActor()
         {
             Criteria employeecriteria = new Criteria();
-            employeecriteria.Add(new Criterion((BusinessEntity)EmployeeAttributes.BusinessEntityTypeId, LifetimeAttributes.IsActive, null, Criterion.Operators.Equal, null), Criteria.LogicalOperartors.And);
-            employeecriteria.Add(new Criterion((BusinessEntity)EmployeeAttributes.BusinessEntityTypeId, EmployeeAttributes.Id, AuthorizedPersonCollectionModel.Select(x => x.ActorId).ToArray(), Criterion.Operators.NoIn, null), Criteria.LogicalOperartors.And);
+            employeecriteria.Add(new Criterion(BusinessEntity.Employee, LifetimeAttributes.IsActive, null, Criterion.Operators.Equal, null), Criteria.LogicalOperartors.And);
+            employeecriteria.Add(new Criterion(BusinessEntity.Employee, EmployeeAttributes.ActorId, AuthorizedPersonCollectionModel.Select(x => x.ActorId).ToArray(), Criterion.Operators.NoIn, null), Criteria.LogicalOperartors.And);
             EmployeeCollection employees = new EmployeeCollection(Context);
-            return employees.GetIds(EmployeeAttributes.Id, employeecriteria, true);
+            return employees.GetIds(EmployeeAttributes.ActorId, employeecriteria, true);
         }
 
         #endregion Matter Data
@@ -389,7 +389,7 @@ namespace OBVATO.Business.Model
         protected override void PreloadData()
         {
             var matter = Matter;
-            ActorCollection authorizedActors = matter.AuthorizedPeople.LoadRelatedActors(new Enum[] { StandardAttributes.Name, ActorAttributes.TypeId, ActorAttributes.IsActive, PhysicalActorAttributes.IsActive, PhysicalActorAttributes.IsDeceased, MoralActorAttributes.IsActive, MoralActorAttributes.IsDissolved });
+            ActorCollection authorizedActors = matter.AuthorizedPeople.LoadRelatedActors(new Enum[] { StandardAttributes.Name, ActorAttributes.TypeId, LifetimeAttributes.IsActive, PhysicalActorAttributes.IsActive, PhysicalActorAttributes.IsDeceased, MoralActorAttributes.IsActive, MoralActorAttributes.IsDissolved });
             matter.AuthorizedPeople.AssignActors(authorizedActors);
         }
         #endregion Protected Methods

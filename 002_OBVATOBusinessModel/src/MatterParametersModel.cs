@@ -449,12 +449,12 @@ namespace OBVATO.Business.Model
             {
                 // Payment terms are loaded only for users with read access to invoice payments;
                 // for other users this stays null, and Save and IsValid skip it.
-                if (m_PPAInfoModel == null && Singleton<PermissionManager>.Instance.HasAccess(SystemAccess.FinanceInvoiceEditPayment, UserOperations.Read, Context))
+                if (m_PPAInfoModel == null && Singleton<PermissionManager>.Instance.HasAccess(-1358 /* FeatureIds.LedgerPPA */, 1, Context))
                 {
                     var ppa = new PPAInfo(Context);
                     // If there are no stored terms for this matter, a new record is prepared with
                     // a set-amount kind and linked to the matter, so saving creates it.
-                    if (ppa.Load(new Criterion(LedgerEntity.Matter, PPAInfoAttributes.Id, Matter.Id)) != Status.Ok)
+                    if (ppa.Load(new Criterion(LedgerEntity.PPAInfo, PPAInfoAttributes.MatterId, Matter.Id)) != Status.Ok)
                     {
                         ppa.PPAKind = PPAKindType.SetAmount;
                         ppa.MatterRef = Matter;

@@ -219,7 +219,7 @@ namespace OBVATO.Business.Model
 
         public int InfoBureauId
         {
-            get { return Posting.InfoBureauId; }
+            get { return Posting.InfoBureauId ?? 0; }
             set
             {
                 if (!Posting.InfoBureauId.Equals(value))

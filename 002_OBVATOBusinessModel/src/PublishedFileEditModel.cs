@@ -81,7 +81,7 @@ namespace OBVATO.Business.Model
         }
         public int DefinitionId
         {
-            get { return PublishedFile.DefinitionId; }
+            get { return PublishedFile.DefinitionId ?? 0; }
         }
         public string FileName
         {

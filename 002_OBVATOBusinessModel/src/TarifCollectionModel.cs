@@ -44,7 +44,7 @@ namespace OBVATO.Business.Model
             List<IGrouping<string, TarifCollectionItemModel>> duplicateCodes = this.GroupBy(x => x.Code).ToList();
             foreach (IGrouping<string, TarifCollectionItemModel> codes in duplicateCodes)
             {
-                List<TarifCollectionItemModel> activeCodes = codes.Where(x => x.Operation == FeeOperation.Insert && x.IsAlive()).ToList();
+                List<TarifCollectionItemModel> activeCodes = codes.Where(x => x.Operation == FeeOperation.Fixed && x.IsAlive()).ToList();
                 IEnumerable<TarifCollectionItemModel> duplicateCodesList = BTLifeTimeBO.GetBOActiveAtSameTime(activeCodes).Cast<TarifCollectionItemModel>();
                 // A single active fee in a group is not a duplicate. Two overlapping ones, say
                 // with periods Jan–Jun and Mar–Dec, both get the warning.

@@ -73,7 +73,7 @@ namespace OBVATO.Business.Model
 
             // In Office view this stays null and is never read, because every use below is guarded
             // by the same Office check.
-            int[] myActivityIds = UserViewType != EmployeeViewType.Office ? new ActivityAssigneeCollection(this.m_Context).GetIds(ActivityAssigneeAttributes.Id, new Criterion(EventEntity.ActivityAssignee, ActivityAssigneeAttributes.ActorId, actorIds, Criterion.Operators.In), true).ToArray() : null;
+            int[] myActivityIds = UserViewType != EmployeeViewType.Office ? new ActivityAssigneeCollection(this.m_Context).GetIds(ActivityAssigneeAttributes.ActivityId, new Criterion(EventEntity.ActivityAssignee, ActivityAssigneeAttributes.ActorId, actorIds, Criterion.Operators.In), true).ToArray() : null;
 
             // No assigned activity means the phase query could only return nothing, so the time
             // entries already added are kept and the phase step is skipped.

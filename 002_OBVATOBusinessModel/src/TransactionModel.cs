@@ -57,7 +57,7 @@ namespace OBVATO.Business.Model
         /// <summary>
         /// The date of the transaction (today while none is set).
         /// </summary>
-        public DateTime Date
+        public DateTime? Date
         {
             get { return Transaction.TransDate ?? DateTime.Today; }
             set { Transaction.TransDate = value; }

@@ -288,7 +288,7 @@ namespace OBVATO.Business.Model
             // Periodicity is saved first, inside the same storage transaction, because the
             // template row must store the periodicity's Id. If either save fails, the result is
             // not Ok and the whole unit is returned as failed.
-            return Context.Storage.Transaction<Status>(new DbStorage.MethodInTransaction(delegate()
+            return Context.Storage.Transaction(new DbStorage.MethodInTransaction(delegate()
             {
                 Status result = Periodicity.Save();
 

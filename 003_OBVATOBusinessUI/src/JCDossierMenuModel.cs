@@ -25,7 +25,7 @@ namespace OBVATO.Business.UI
             // are not re-evaluated.
             if (m_Model == null)
             {
-                var criteria = BTMatter.BuildIndexedMatterExcludeTypeCriteria(null, Context, MatterType.Complément);
+                var criteria = BTMatter.BuildIndexedMatterExcludeTypeCriteria(null, Context, MatterTypeSystemIds.Complément);
 
                 m_Model = new MatterReportView(criteria, false, base.Context, base.ContainerManager);
                 m_Model.InitializeAsync();

@@ -220,6 +220,9 @@ namespace OBVATO.Business.UI
 
         private void SetIncorporation()
         {
+            IncorporationModel = new JCESCOntarioIncorporationModel(
+                BTESCIncorporation.RefreshIncorporation(CorpoRequest.Incorporation as JCESCOntarioIncorporation, m_MoralActor, Context),
+                CorpoRequest, m_RENBEDORService, Context);
         }
 
         /// <summary>

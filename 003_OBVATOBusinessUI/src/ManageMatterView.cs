@@ -266,7 +266,7 @@ namespace OBVATO.Business.UI
                         });
                     }
                     // Email and organization matters get no parameters entry.
-                    if (Matter.TypeSystemId != (int)MatterSystemType.Email && Matter.TypeSystemId != (int)MatterSystemType.Organization)
+                    if (Matter.TypeSystemId != MatterTypeSystemIds.Email && Matter.TypeSystemId != MatterTypeSystemIds.Organization)
                     {
                         BottomTreeViewItems.Add(new MatterParametersMenuView(Matter, Context, MenuContainerModel));
                     }

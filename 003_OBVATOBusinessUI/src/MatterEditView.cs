@@ -666,7 +666,7 @@ namespace OBVATO.Business.UI
                     model.Filter = result.OrderNumber;
                     // The load is started without being awaited, so the dialog may open before the
                     // filtered requests arrive.
-                    _ = model.InitializeAsync();
+                    model.InitializeAsync();
                     model.ShowDialog();
                     return;
                 }

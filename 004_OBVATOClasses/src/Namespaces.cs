@@ -24,3 +24,4 @@ namespace OBVATO.Classes.Reflection { }
 namespace OBVATO.Classes.SearchCriterias { }
 namespace OBVATO.Classes.ValriRio.Documents.Events { }
 namespace OBVATO.Classes.Workflow.DataObjects { }
+namespace OBVATO.DataContracts.ImportExport.Core.Version100.DataAccess.Data { }

@@ -243,7 +243,7 @@ namespace OBVATO.Consigno
                                     Log.Warn("The orginal document does not exist we create a new one.");
                                     using (var iStream = File.OpenRead(file.FullName))
                                     {
-                                        status1 = BTJaltetro.CreateJALTETRODoc(ref jaltetroDoc, matter, fileName, iStream, "",
+                                        status1 = BTJaltetro.CreateJALTETRODoc(out jaltetroDoc, matter, fileName, iStream, "",
                                             JaltetroDocSavingMethod.AllowToExist, "WEB");
                                         if (status1 != Status.Ok)
                                         {
@@ -257,7 +257,7 @@ namespace OBVATO.Consigno
                                     if (BTJaltetro.IsDeletedForRecovery(jaltetroDoc))
                                     {
                                         string message1 = null;
-                                        status1 = BTJaltetro.Recover(jaltetroDoc, JaltetroDocSavingMethod.AllowToRecover, ref message1);
+                                        status1 = BTJaltetro.Recover(jaltetroDoc, JaltetroDocSavingMethod.AllowToRecover, out message1);
                                         if (status1 != Status.Ok)
                                         {
                                             Log.Error(message1);
@@ -313,7 +313,7 @@ namespace OBVATO.Consigno
                     using (var iStream = File.OpenRead(auditPath))
                     {
                         JaltetroDoc jaltetroDoc = null;
-                        BTJaltetro.CreateJALTETRODoc(ref jaltetroDoc, matter, Path.GetFileName(auditPath), iStream, "", JaltetroDocSavingMethod.AllowToExist, "WEB");
+                        BTJaltetro.CreateJALTETRODoc(out jaltetroDoc, matter, Path.GetFileName(auditPath), iStream, "", JaltetroDocSavingMethod.AllowToExist, "WEB");
                     }
                 }
 

@@ -17,6 +17,25 @@ namespace OBVATO.Core
         }
 
         /// <summary>
+        /// The message for a date outside the allowed range: the unauthorized transaction date
+        /// error followed by the range's bounds (in the context's culture), those it has; empty for
+        /// no range.
+        /// </summary>
+        public static string GetRangeValidationString(OBVATO.Utilities.Helpers.DateRange range, Context context)
+        {
+            if (range == null)
+                return string.Empty;
+
+            System.IFormatProvider culture = context != null ? context.Culture : null;
+            string start = range.Start.HasValue ? range.Start.Value.ToString("d", culture) : string.Empty;
+            string end = range.End.HasValue ? range.End.Value.ToString("d", culture) : string.Empty;
+            if (start.Length == 0 && end.Length == 0)
+                return CoreStrings.ErrTransactionDateUnauthorized;
+
+            return CoreStrings.ErrTransactionDateUnauthorized + " (" + start + " - " + end + ")";
+        }
+
+        /// <summary>
         /// The message shown for a status that is not a success: missing rights, object not found,
         /// or an unknown error for the others; empty for a success.
         /// </summary>

@@ -111,6 +111,7 @@ namespace OBVATO.Core.ClientTransactions { }
 namespace OBVATO.Core.Cloning { }
 namespace OBVATO.Core.CollectionExtension { }
 namespace OBVATO.Core.Collections { }
+namespace OBVATO.Core.Commands { }
 namespace OBVATO.Core.Common { }
 namespace OBVATO.Core.Communication { }
 namespace OBVATO.Core.Communication.Email { }

@@ -67,6 +67,13 @@ namespace OBVATO.Core
         
         [LocalizableDescription("ConflictInterestSourceOtherName", typeof(CoreStrings))]
         CorpoOtherName = 3,
+        
+        // Other names callers give the same values.
+        [LocalizableDescription("ConflictInterestSourceIntervenor", typeof(CoreStrings))]
+        MatterOrActorContactRelated = MatterActor,
+        
+        [LocalizableDescription("ConflictInterestSourceClient", typeof(CoreStrings))]
+        ClientRelated = Client,
     }
     
     public interface ICustomModule
@@ -188,6 +195,16 @@ namespace OBVATO.Core.BusinessTools
         
         [LocalizableDescription("EmployeeViewTypeAll", typeof(CoreStrings))]
         All = 3,
+        
+        // Other names callers give the same values.
+        [LocalizableDescription("EmployeeViewTypeTeam", typeof(CoreStrings))]
+        MyGroup = Team,
+        
+        [LocalizableDescription("EmployeeViewTypeInfoBureau", typeof(CoreStrings))]
+        Section = InfoBureau,
+        
+        [LocalizableDescription("EmployeeViewTypeAll", typeof(CoreStrings))]
+        Office = All,
     }
     
     public enum UserLoginChangeAction
@@ -225,6 +242,14 @@ namespace OBVATO.Core.BusinessTools
         LocalCopy = 4,
         
         Temporary = 5,
+
+        // Methods the callers name that have no member above (values follow Temporary). Auto is the
+        // default of an upload to the document service, which picks the method itself; with
+        // AllowToExist (create) and AllowToRecover (recover) a document of the same name may stand
+        // beside the new one: no conflict handling applies.
+        Auto = 6,
+        AllowToExist = 7,
+        AllowToRecover = 8,
 
         // Other names that the Office add-ins give the saving methods: a new version of an
         // existing document (created when there is none), a copy beside it, an e-mail's content.
@@ -359,6 +384,14 @@ namespace OBVATO.Core.Corporate.DataObjects
         CapitalRedesignation = 27,
         
         ChangeNominalValueOfSeries = 28,
+
+        // Other names callers give the same operations (with the same label, whichever name ToString gives).
+        [LocalizableDescription("ShareOperationsTransfert", typeof(CoreStrings))]
+        Cession = Transfert,
+        [LocalizableDescription("ShareOperationsCancellation", typeof(CoreStrings))]
+        Annulation = Cancellation,
+        [LocalizableDescription("ShareOperationsCertificateReplacement", typeof(CoreStrings))]
+        Merging = CertificateReplacement,
     }
 }
 
@@ -522,6 +555,9 @@ namespace OBVATO.Core.DataObjects
         Detail = 7,
         
         PayerDetail = 8,
+        
+        // Another name callers give the same value.
+        ERS = ERC,
     }
     
     public enum ActivityDefinitionAttributes
@@ -731,6 +767,11 @@ namespace OBVATO.Core.DataObjects
         FeeId = 4,
         
         FeeRate = 5,
+        
+        // Other names callers give the same values: the fee of a time entry, and the date its
+        // time is billed for.
+        Fee = FeeId,
+        BillingDate = OccurredOn,
     }
     
     public enum ActorAttributes
@@ -745,6 +786,13 @@ namespace OBVATO.Core.DataObjects
 
         // Other names callers give the same values.
         Name = FullName,
+        ActorTypeId = Type,
+        TypeId = Type,
+        // In a list of attributes to load: the actor row's basic column is its name; its e-mail
+        // addresses are not a column of the row (they load with the actor's emails), so the name
+        // is read in their place.
+        Basic = FullName,
+        Email = FullName,
     }
     
     public enum ActorMatterReportAttributes
@@ -1028,6 +1076,22 @@ namespace OBVATO.Core.DataObjects
 
         // Other names callers give the same values.
         ActivityDefinitionId = DefinitionId,
+        
+        // Whether the activity is active (the activity screen toggles it); value after ExpenseTotal.
+        IsActive = 29,
+        
+        // Left out of the copy when activities are imported; no column stores them.
+        IsBilled = 30,
+        IsExpense = 31,
+        RealTime = 32,
+        
+        // Other names callers give the same values: the courthouse of an activity is its address,
+        // the transaction it comes from its source transaction, its billing invoice its invoice,
+        // and an activity with no time is an all-day one.
+        CourtHouseId = AddressId,
+        ClassIdTransaction = SrcTransId,
+        BillingInvoiceID = InvoiceId,
+        NoTime = AllDay,
     }
     
     public enum ActivityChronoAttributes
@@ -1080,6 +1144,23 @@ namespace OBVATO.Core.DataObjects
         
         [LocalizableDescription("ActivityCodeMappingTypeBUSINESSCONNECT", typeof(CoreStrings))]
         BUSINESSCONNECT = 4,
+        
+        // Relation types the mapping screens name (values follow the last member).
+        TimeEntry = 5,
+        
+        Invoice = 6,
+        
+        ActivityAdministration = 7,
+        
+        Statistics = 8,
+        
+        ActivityAnnualReport = 9,
+        
+        MultiToMulti = 10,
+        
+        Reverse = 11,
+        
+        ActivityTypeToActivityCode = 12,
     }
     
     public enum ActivityCodeMappingItemAttributes
@@ -1167,6 +1248,17 @@ namespace OBVATO.Core.DataObjects
         
         [LocalizableDescription("EventTAssigneeCurrentEmployee", typeof(CoreStrings))]
         CurrentEmployee = 4,
+        
+        // Other names callers give the same values: the ERC is the client responsible, and the two
+        // assignees of the credit limit activities are the ERC (Authorized) and, by default, the ERD.
+        [LocalizableDescription("MatterRoleClientResponsible", typeof(CoreStrings))]
+        ERC = ClientResponsible,
+        
+        [LocalizableDescription("MatterRoleClientResponsible", typeof(CoreStrings))]
+        Authorized = ClientResponsible,
+        
+        [LocalizableDescription("MatterRoleMatterResponsible", typeof(CoreStrings))]
+        NoRole = MatterResponsible,
     }
     
     public enum AppliedDetailAttributes
@@ -1297,6 +1389,9 @@ namespace OBVATO.Core.DataObjects
         NumberExpression = 7,
         
         EventHookDef = 8,
+        
+        // Another name callers give the same value.
+        EventHook = EventHookDef,
     }
     
     public enum BaseReportAttributes
@@ -1397,6 +1492,9 @@ namespace OBVATO.Core.DataObjects
         MatterFormItemLink = 43,
         
         FormItemCondition = 44,
+        
+        // Another name callers give the same value.
+        ACTOR = Actor,
     }
     
     public enum BusinessEntity2

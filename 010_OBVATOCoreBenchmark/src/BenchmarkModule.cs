@@ -537,7 +537,7 @@ namespace OBVATO.Core.Benchmark
 
             Criteria criteria = new Criteria();
 
-            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SubLedger, (int)SubLedger.ServiceFee));
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SubLedger, (int)SubLedgerTransactionType.Invoice));
             if (this.PreviousDate != null)
             {
                 criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, this.PreviousDate.Value.Date, Criterion.Operators.GreaterOrEqual));
@@ -635,7 +635,7 @@ namespace OBVATO.Core.Benchmark
 
             Status status = Status.NoError;
             uint batchSize = 999;
-            var invoIdCrit = new Criterion(EventEntity.Activity, ActivityAttributes.BillingInvoiceID, invoices.Select(x => x.Id).ToArray(), Criterion.Operators.IncludedInValuesList);
+            var invoIdCrit = new Criterion(EventEntity.Activity, ActivityAttributes.InvoiceId, invoices.Select(x => x.Id).ToArray(), Criterion.Operators.IncludedInValuesList);
 
             int iterations = ((int)(new ActivityCollection(Context).QueryCount(invoIdCrit) / batchSize)) + 1;
 
@@ -770,7 +770,7 @@ namespace OBVATO.Core.Benchmark
             }
 
             Criteria criteria = new Criteria();
-            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SubLedger, new[] { (int)SubLedger.Income, (int)SubLedger.OutlayTax }, Criterion.Operators.IncludedInValuesList));
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SubLedger, new[] { (int)SubLedgerTransactionType.Payment, (int)SubLedgerTransactionType.TrustWithdraw }, Criterion.Operators.IncludedInValuesList));
             if (this.PreviousDate != null)
             {
                 criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, this.PreviousDate.Value.Date, Criterion.Operators.GreaterOrEqual));
@@ -863,7 +863,7 @@ namespace OBVATO.Core.Benchmark
 
             Criteria criteria = new Criteria();
 
-            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SubLedger, (int)SubLedger.TaxReceivable));
+            criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.SubLedger, (int)SubLedgerTransactionType.Radiation));
             if (this.PreviousDate != null)
             {
                 criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, this.PreviousDate.Value.Date, Criterion.Operators.GreaterOrEqual));

@@ -214,7 +214,7 @@ namespace OBVATO.Core.BusinessConnect
         /// Does nothing when already logged in; otherwise clears the cached ids and tries the
         /// stored token before falling back to username, extension and password.
         /// </summary>
-        public void Login(bool remember)
+        public void Login(bool remember = false)
         {
             if (!Platform.LoggedIn())
             {

@@ -106,7 +106,12 @@ namespace OBVATO.Jaltetro.Common {
                 criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, m_matter.ClassId));
                 criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, "WALL"));
                 criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.Name, file.FileName, OBVATO.Core.Filter.Criterion.Operators.Equal));
-                criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.FolderPath, file.SubFolder, OBVATO.Core.Filter.Criterion.Operators.Equal));
+                // The folder path is that of the document's folder (FolderId), a folder of the matter; a root
+                // document has none, and no document stands in a folder that does not exist.
+                var folder = string.IsNullOrEmpty(file.SubFolder) ? null : OBVATO.Core.BusinessTools.BTJaltetroFolder.GetFolderByName(file.SubFolder, m_matter.Context, m_matter.ClassId, m_matter.Id);
+                if (folder == null && !string.IsNullOrEmpty(file.SubFolder))
+                    return null;
+                criteria.Add(new OBVATO.Core.Filter.Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.FolderId, folder?.Id, folder == null ? OBVATO.Core.Filter.Criterion.Operators.IsNull : OBVATO.Core.Filter.Criterion.Operators.Equal));
 
                 if (result.Load(criteria) == Status.Success) {
                     return result;

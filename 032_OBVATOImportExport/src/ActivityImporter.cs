@@ -90,8 +90,8 @@ namespace OBVATO.ImportExport
 
             if (from.PlanningId != null)
                 to.PlanningId = Context.Mappings.PlanningMapping.Get(from.PlanningId.Value);
-            if (from.PeriodicityId != 0)
-                to.PeriodicityId = Context.Mappings.PeriodicityMapping.Get(from.PeriodicityId);
+            if ((from.PeriodicityId ?? 0) != 0)
+                to.PeriodicityId = Context.Mappings.PeriodicityMapping.Get(from.PeriodicityId.Value);
             if (from.ActivityStateId != null)
                 to.ActivityStateId = Context.Mappings.ClassificationItemMapping.Get(from.ActivityStateId.Value);
 

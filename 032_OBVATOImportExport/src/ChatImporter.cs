@@ -53,9 +53,9 @@ namespace OBVATO.ImportExport
             }
 
             // Zero means no activity, so it is not looked up and keeps the copied value.
-            if (chatFrom.ActivityId != 0)
+            if ((chatFrom.ActivityId ?? 0) != 0)
             {
-                importedChat.ActivityId = Context.Mappings.ActivityMapping.Get(chatFrom.ActivityId);
+                importedChat.ActivityId = Context.Mappings.ActivityMapping.Get(chatFrom.ActivityId.Value);
             }
 
             var s = importedChat.Save();

@@ -193,8 +193,8 @@ namespace OBVATO.ImportExport
             corpoActorTo.Corporate = corpoInfoTo;
             corpoActorTo.ActorId = this.Context.Mappings.ActorMapping.Get(corpoActorFrom.ActorId);
             corpoActorTo.TitleId = this.Context.Mappings.ClassificationItemMapping.Get(corpoActorFrom.TitleId);
-            if (corpoActorFrom.FunctionId.HasValue)
-                corpoActorTo.FunctionId = this.Context.Mappings.ClassificationItemMapping.Get(corpoActorFrom.FunctionId.Value);
+            if (corpoActorFrom.FunctionId != 0)
+                corpoActorTo.FunctionId = this.Context.Mappings.ClassificationItemMapping.Get(corpoActorFrom.FunctionId);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace OBVATO.ImportExport
             parents.Load(qb);
 
             foreach (var parent in parents)
-                m_Parents.Add(new Tuple<int, int>(parent.ObjectClassId, parent.ObjectId));
+                m_Parents.Add(new Tuple<int, int>(parent.ObjectClassId, parent.ObjectId ?? 0));
 
             // The progress total is taken from the owner collection.
             var totalFees = parents.QueryCount();
@@ -122,13 +122,13 @@ namespace OBVATO.ImportExport
             feeTo.CopyFrom(feeFrom, false, StandardAttributes.Id, FeeAttributes.ObjectId, FeeAttributes.EffectiveDate, FeeAttributes.EndLockDate, FeeAttributes.HourlyPersonalFees);
 
             if (feeFrom.ObjectClassId == m_employeeClassId)
-                feeTo.ObjectId = Context.Mappings.EmployeeMapping.Get(feeFrom.ObjectId);
+                feeTo.ObjectId = Context.Mappings.EmployeeMapping.Get(feeFrom.ObjectId ?? 0);
             else if (feeFrom.ObjectClassId == m_infobureauClassId)
-                feeTo.ObjectId = Context.Mappings.InfoBurreauMapping.Get(feeFrom.ObjectId);
+                feeTo.ObjectId = Context.Mappings.InfoBurreauMapping.Get(feeFrom.ObjectId ?? 0);
             else if (feeFrom.ObjectClassId == m_clientClassId)
-                feeTo.ObjectId = Context.Mappings.ClientMapping.Get(feeFrom.ObjectId);
+                feeTo.ObjectId = Context.Mappings.ClientMapping.Get(feeFrom.ObjectId ?? 0);
             else if (m_matterClassIds.Contains(feeFrom.ObjectClassId))
-                feeTo.ObjectId = Context.Mappings.MatterMapping.Get(feeFrom.ObjectId);
+                feeTo.ObjectId = Context.Mappings.MatterMapping.Get(feeFrom.ObjectId ?? 0);
 
             // An owner with no mapping gives 0, and the fee is skipped without error.
             if (feeTo.ObjectId == 0)

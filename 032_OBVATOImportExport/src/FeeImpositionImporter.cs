@@ -56,7 +56,7 @@ namespace OBVATO.ImportExport
                 return Status.OK;
 
             if(feeFrom.MatterId != null)
-                feeTo.MatterId = Context.Mappings.MatterMapping.Get(feeFrom.MatterId.Value);
+                feeTo.MatterId = Context.Mappings.MatterMapping.Get(feeFrom.MatterId);
             // Same rule for the matter: 0 means no match, and the imposition is not saved.
             if (feeTo.MatterId == 0)
                 return Status.OK;

@@ -55,7 +55,7 @@ namespace OBVATO.ImportExport
         protected override Status Import(JaltetroFolder from)
         {
             // Folders owned by a non-matter object are skipped; ownerless folders go on.
-            if (from.ObjectClassId != null && !OBVATO.Core.BusinessTools.BTMatter.IsMatterClassId(from.ObjectClassId.Value))
+            if (from.ObjectClassId != 0 && !OBVATO.Core.BusinessTools.BTMatter.IsMatterClassId(from.ObjectClassId))
             {
                 return Status.OK;
             }
@@ -63,9 +63,9 @@ namespace OBVATO.ImportExport
             JaltetroFolder to = new JaltetroFolder(Context.ContextTo);
             to.CopyFrom(from, false, JaltetroFolderAttributes.ObjectId);
 
-            if (from.ObjectId != null)
+            if (from.ObjectId != 0)
             {
-                to.ObjectId = Context.Mappings.MatterMapping.Get(from.ObjectId.Value);
+                to.ObjectId = Context.Mappings.MatterMapping.Get(from.ObjectId);
             }
 
             // Also true for an ownerless folder if the copy leaves ObjectId at 0, so such a folder

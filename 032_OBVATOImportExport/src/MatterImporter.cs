@@ -209,9 +209,9 @@ namespace OBVATO.ImportExport
             {
                 int actorId = Context.Mappings.ActorMapping.Get(referencement.ActorId);
                 int? referencementId = null;
-                if(referencement.ParentId != 0)
+                if((referencement.ParentId ?? 0) != 0)
                 {
-                    referencementId = Context.Mappings.ReferencementMapping.Get(referencement.ParentId);
+                    referencementId = Context.Mappings.ReferencementMapping.Get(referencement.ParentId.Value);
                 }
                 // An unmapped actor (0) or a parent that maps to 0 means the referencement is
                 // skipped. A top-level referencement (source ParentId 0) leaves referencementId

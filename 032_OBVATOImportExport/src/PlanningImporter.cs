@@ -80,7 +80,7 @@ namespace OBVATO.ImportExport
             // Template and responsible actor are remapped. If either is unmapped, the result
             // depends on what Get returns for a missing key.
             to.TemplateId = Context.Mappings.TimeTableMapping.Get(from.TemplateId);
-            to.ResponsibleActorId = Context.Mappings.ActorMapping.Get(from.ResponsibleActorId);
+            to.ResponsibleActorId = Context.Mappings.ActorMapping.Get(from.ResponsibleActorId ?? 0);
             Status rv = to.Save();
             if (rv != Status.Ok)
             {

@@ -30,7 +30,7 @@ namespace OBVATO.Reporting
             this.MatterNumber = data.MatterNumber;
             var actors = new IndexedActorCollection(data.Context);
             // Loads the actors whose ids come from the publishing subquery for this file id.
-            var status = actors.Load(new Criterion(null, null, BTPublishing.GetActorIdsPublishedToSubQuery(data.Id,data.Context), Criterion.Operators.In));
+            var status = actors.Load(new Criterion(null, null, BTPublishing.GetActorIdsPublishedToSubQuery(data.Id,data.Context), Criterion.Operators.Literal));
             // Assignees stays null when the load fails, which is different from an empty list.
             if (status == Status.Success)
             {

@@ -7,7 +7,6 @@ using AlvoBex.Client;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static OBVATO.Core.UI.JCFilterProxie;
 
 namespace OBVATO.Business.UI.ValriRio
 {

@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using static OBVATO.Core.UI.JCFilterProxie;
 using OBVATO.Utilities.Helpers; 
 using OBVATO.Core.HelpKeys;
 

@@ -52,5 +52,26 @@ namespace OBVATO.Core.BusinessTools
             }
             return data;
         }
+
+        /// <summary>
+        /// The briefcase ordering used when no briefcase definition is stored: the first document
+        /// (JaltetroDoc) classification, with every selectable item of it as a section, in the order
+        /// of their ids, ranked from 1; no section when there is no document classification.
+        /// </summary>
+        public static FileDefinitonData GetDefaultBriefCaseOrderingData(Context context)
+        {
+            var data = new FileDefinitonData();
+            ClassificationDef documentClassification = BTClassification.GetClassificationDef(context, new System.Type[] { typeof(JaltetroDoc) }).OrderBy(x => x.Id).FirstOrDefault();
+            if (documentClassification == null)
+                return data;
+
+            data.SelectedClassificationDefId = documentClassification.Id;
+            int rank = 1;
+            foreach (ClassificationItem item in documentClassification.Items.GetRecursiveList().Where(x => x.IsSelectable).OrderBy(x => x.Id))
+            {
+                data.ClassificationItemLinks.Add(new ItemLink { ClassificationItemId = item.Id, Rank = rank++ });
+            }
+            return data;
+        }
     }
 }

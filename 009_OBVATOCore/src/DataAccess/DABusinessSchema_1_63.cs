@@ -40,6 +40,16 @@ namespace OBVATO.Core.DataAccess
     }
 
     /// <summary>
+    /// The base mapping runs first so that every form column from earlier versions stays mapped;
+    /// is_private marks the forms that the public form wizard leaves out.
+    /// </summary>
+    protected override void BuildFormMapping(StorageAttributesMapper mapper)
+    {
+      base.BuildFormMapping(mapper);
+      mapper.AddMapping(FormAttributes.IsPrivate, "is_private");
+    }
+
+    /// <summary>
     /// Returns the complete 1.63 table script rather than appending to the base script.
     /// </summary>
     protected override DataObjects.QueryBuilder BuildCreateQuery()

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataTransfer;
 using OBVATO.Core.Filter;
@@ -21,37 +23,13 @@ namespace OBVATO.Core.DataAccess
         public DAClientTransactionAggregate(DbStorage storage)
             : base(storage, "sag", typeof(ClientTransactionAggregateAttributes))
         {
-            // The same billing types as the indexed aggregate, but without Grant.
-            m_TransationTypes = new Int32[] {
-                (Int32)NomenActivityType.OpenTaxee,
-                (Int32)NomenActivityType.OpenFee,
-                (Int32)NomenActivityType.Credits,
-                (Int32)NomenActivityType.DividendsInc,
-                (Int32)NomenActivityType.Interests,
-                (Int32)NomenActivityType.ResistFee,
-                (Int32)NomenActivityType.AssumFee,
-                (Int32)NomenActivityType.ReversedReceipt,
-                (Int32)CorporateOperation.LegalExpenses
-            };
-
-            // The literal 12 is a raw type code. ReversedReceipt and LegalExpenses also appear in
-            // the billing list, so rows of those types count toward both sums.
-            m_EncaissementTypes = new Int32[] {
-                (Int32)NomenActivityType.Payments,
-                (Int32)IndexedSubLedgerTransactionAttributes.CashedEntry,
-                (Int32)IndexedSubLedgerTransactionAttributes.CashedOut,
-                (Int32)IndexedSubLedgerTransactionAttributes.CashedMiscellaneous,
-                (Int32)CorporateOperation.DividendsDecl,
-                (Int32)CorporateOperation.CapReimb,
-                12,
-                (Int32)NomenActivityType.ReversedPayment,
-                (Int32)NomenActivityType.ReversedReceipt,
-                (Int32)CorporateOperation.LegalExpenses
-            };
-
-            m_ProvisionTypes = new Int32[] {
-                (Int32)NomenActivityType.Provisions
-            };
+            // The same billing, payment and provision types as the indexed aggregate
+            // (DAIndexedSubLedgerTransactionAggregate), as IndexedSubLedgerTransaction.SetAmounts
+            // fills its columns: billing kinds (neither trust, provision nor payment), payment
+            // kinds, and provisions.
+            m_TransationTypes = Enum.GetValues(typeof(SubLedgerTransactionType)).Cast<SubLedgerTransactionType>().Where(t => t != SubLedgerTransactionType.Provision && !BTSubLedgerTransaction.IsTrustTransaction(t) && !BTSubLedgerTransaction.TransactionTypeIsPayment(t)).Select(t => (Int32)t).Distinct().ToArray();
+            m_EncaissementTypes = Enum.GetValues(typeof(SubLedgerTransactionType)).Cast<SubLedgerTransactionType>().Where(t => !BTSubLedgerTransaction.IsTrustTransaction(t) && BTSubLedgerTransaction.TransactionTypeIsPayment(t)).Select(t => (Int32)t).Distinct().ToArray();
+            m_ProvisionTypes = new Int32[] { (Int32)SubLedgerTransactionType.Provision };
         }
 
         protected override QueryBuilder BuildLoadQuery(ICriteria criteria)
@@ -74,11 +52,11 @@ namespace OBVATO.Core.DataAccess
             query += ",";
             // Trust deposits are summed from TotalTransAmount, while withdrawals below are summed
             // from TotalPayAmount.
-            query += query.AggregateFunction(AggregateFunctions.Sum, " CASE WHEN " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionAttributes.Deposit, Criterion.Operators.Equal).ToString(this) + " THEN " + Column(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TotalTransAmount) + " END ", Column(ClientTransactionAggregateAttributes.SumDepotsFideicomi));
+            query += query.AggregateFunction(AggregateFunctions.Sum, " CASE WHEN " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionType.Deposit, Criterion.Operators.Equal).ToString(this) + " THEN " + Column(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TotalTransAmount) + " END ", Column(ClientTransactionAggregateAttributes.SumDepotsFideicomi));
             query += ",";
-            query += query.AggregateFunction(AggregateFunctions.Sum, " CASE WHEN " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionAttributes.Withdrawal, Criterion.Operators.Equal).ToString(this) + " THEN " + Column(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TotalPayAmount) + " END ", Column(ClientTransactionAggregateAttributes.SumRetraitFideicomi));
+            query += query.AggregateFunction(AggregateFunctions.Sum, " CASE WHEN " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionType.TrustWithdraw, Criterion.Operators.Equal).ToString(this) + " THEN " + Column(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TotalPayAmount) + " END ", Column(ClientTransactionAggregateAttributes.SumRetraitFideicomi));
             query += ",";
-            query += query.AggregateFunction(AggregateFunctions.Sum, " CASE WHEN " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionAttributes.Deposit, Criterion.Operators.Equal).ToString(this) + " OR " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionAttributes.Withdrawal, Criterion.Operators.Equal).ToString(this) + " THEN " + Column(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Balance) + " END ", Column(ClientTransactionAggregateAttributes.SumSoldeFideicomi));
+            query += query.AggregateFunction(AggregateFunctions.Sum, " CASE WHEN " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionType.Deposit, Criterion.Operators.Equal).ToString(this) + " OR " + new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, (int)SubLedgerTransactionType.TrustWithdraw, Criterion.Operators.Equal).ToString(this) + " THEN " + Column(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Balance) + " END ", Column(ClientTransactionAggregateAttributes.SumSoldeFideicomi));
             // Nothing is appended before FROM, WHERE or AND, so correct spacing relies on
             // QueryBuilder joining the pieces.
             query += "FROM " + TableName(LedgerEntity.SubLedgerTransaction);

@@ -30,13 +30,23 @@ namespace OBVATO.Core.DataAccess
 
     /// <summary>
     /// Unlike the other versions, this returns the stored-procedure script rather than a tables
-    /// script. No mappings change in this version.
+    /// script.
     /// </summary>
     protected override DataObjects.QueryBuilder BuildCreateQuery()
     {
       QueryBuilder sql = Storage.CreateQueryBuilder();
       sql += CoreLoginSchemaRes_1_50.storedprocs;
       return sql;
+    }
+
+    /// <summary>
+    /// The data permissions also keep whether their login is told of the changes of a virtual
+    /// data room (the version the firm and login databases use).
+    /// </summary>
+    protected override void BuildDataPermissionDataMapping(StorageAttributesMapper mapper)
+    {
+      base.BuildDataPermissionDataMapping(mapper);
+      mapper.AddMapping(DataPermissionAttributes.NotifyUserOnVDRChanges, "notify_user_on_vdr_changes");
     }
 
     #endregion

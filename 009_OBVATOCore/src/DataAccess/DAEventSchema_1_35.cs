@@ -53,6 +53,7 @@ namespace OBVATO.Core.DataAccess
             base.BuildActivityMapping(mapper);
             mapper.AddMapping(ActivityAttributes.ExpenseId, "expense_id");
             mapper.AddMapping(ActivityAttributes.ExpenseTotal, "expense_total");
+            mapper.AddMapping(ActivityAttributes.IsActive, "is_active");
         }
         #endregion
 

@@ -13,7 +13,7 @@ namespace OBVATO.Core.DataObjects
     /// UnitPrice), of a kind (Definition). Its amount is billed by an invoice (Invoice); until then
     /// it is work in progress, counted on its TecDate.
     /// </summary>
-    public class Activity : BusinessObject
+    public class Activity : BusinessObject, IClassificableObject
     {
         #region Fields
 
@@ -468,6 +468,15 @@ namespace OBVATO.Core.DataObjects
         {
             get { return Convert.ToBoolean(Attributes[ActivityAttributes.IsImmutable]); }
             set { SetAttribute(ActivityAttributes.IsImmutable, value); }
+        }
+
+        /// <summary>
+        /// Whether the activity is active; an activity never deactivated (no value stored) is.
+        /// </summary>
+        public bool IsActive
+        {
+            get { return Attributes[ActivityAttributes.IsActive] == null || Convert.ToBoolean(Attributes[ActivityAttributes.IsActive]); }
+            set { SetAttribute(ActivityAttributes.IsActive, value); }
         }
 
         public int? InvoiceId

@@ -14,7 +14,7 @@ namespace OBVATO.Core.DataObjects
     /// by which tax group type, its price (a fixed fee, or the unit price of an outlay), its fee
     /// level, and the accounts its billing is booked to.
     /// </summary>
-    public class ActivityDefinition : BusinessObject
+    public class ActivityDefinition : BusinessObject, IClassificableObject
     {
         private LocalizableString m_Description;
         private LazyBusinessObject<ActivityDefinition> m_Parent;

@@ -11,7 +11,7 @@ namespace OBVATO.Core.DataObjects
     /// contacts, notes, classifications and meta data come with it. FullName keeps the display
     /// name in the actor row, for the searches.
     /// </summary>
-    public abstract class Actor : LifetimeBusinessObject
+    public abstract class Actor : LifetimeBusinessObject, IClassificableObject
     {
         private LazyBusinessObjectCollection<AddressCollection> m_Addresses;
         private LazyBusinessObjectCollection<PhoneCollection> m_Phones;
@@ -82,6 +82,14 @@ namespace OBVATO.Core.DataObjects
         public ClientBO GetClientBO(bool createIfNotExists = false)
         {
             return BTActor.GetClientBO(this, createIfNotExists);
+        }
+
+        /// <summary>
+        /// The supplier record of the actor (created when asked and missing).
+        /// </summary>
+        public SupplierBO GetSupplierBO(bool createIfNotExists = false)
+        {
+            return BTActor.GetSupplierBO(this, createIfNotExists);
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 
@@ -32,6 +34,33 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase CreateDAInstance()
         {
             return new DAAuthorizedMatterActor(Context.Storage);
+        }
+
+        /// <summary>
+        /// The actors of all the entries, read in one query (only the attributes given, when
+        /// given).
+        /// </summary>
+        public ActorCollection LoadRelatedActors(IEnumerable<Enum> attributes = null)
+        {
+            return RelatedObjectsLoader.Load<ActorCollection, Actor>(new ActorCollection(Context), BusinessEntity.Actor, StandardAttributes.Id, this.Select(x => x.ActorId), attributes);
+        }
+
+        /// <summary>
+        /// Gives each entry its actor among those given, without reading it again.
+        /// </summary>
+        public void AssignActors(IEnumerable<Actor> actors)
+        {
+            Dictionary<int, Actor> byId = actors.GroupBy(x => x.Id).ToDictionary(x => x.Key, x => x.First());
+            foreach (AuthorizedMatterActor item in this)
+            {
+                Actor actor;
+                if (byId.TryGetValue(item.ActorId, out actor))
+                {
+                    item.Tracker.Pause();
+                    item.Actor = actor;
+                    item.Tracker.Resume();
+                }
+            }
         }
     }
 }

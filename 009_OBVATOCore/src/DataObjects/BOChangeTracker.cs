@@ -20,7 +20,7 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// Returns a read-only view over the live dictionary, not a snapshot.
         /// </summary>
-        public IReadOnlyDictionary<Enum, Change> Changes
+        public override IReadOnlyDictionary<Enum, Change> Changes
         {
             get
             {

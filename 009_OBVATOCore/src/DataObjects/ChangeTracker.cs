@@ -18,6 +18,15 @@ namespace OBVATO.Core.DataObjects
         public ChangeTracker ParentTracker { get { return m_ParentTracker; } set { m_ParentTracker = value; } }
 
         /// <summary>
+        /// The attribute changes recorded since tracking started: a business object's tracker
+        /// (BOChangeTracker) records them; this tracker records none.
+        /// </summary>
+        public virtual IReadOnlyDictionary<Enum, Change> Changes
+        {
+            get { return new Dictionary<Enum, Change>(); }
+        }
+
+        /// <summary>
         /// If true sets dirty on parent if it exists
         /// </summary>
         private bool m_IsDirty=false;

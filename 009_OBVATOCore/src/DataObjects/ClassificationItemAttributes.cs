@@ -17,5 +17,8 @@ public enum ClassificationItemAttributes
 	GroupName,
 	Rank,
 	IsDefaultRank,
-	GroupId
+	GroupId,
+	// Other names callers give the same value: the item's text.
+	Description = Value,
+	PathValue = Value,
 }

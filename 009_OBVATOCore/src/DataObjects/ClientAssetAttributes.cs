@@ -7,6 +7,8 @@ namespace OBVATO.Core.DataObjects
 	{
 		MatterId,
 		TypeId,
-		Description
+		Description,
+		// Left out of the copy when clients' assets are imported; no column stores it.
+		TrustBalance
 	}
 }

@@ -32,5 +32,11 @@ public enum ClientAssetTransactionType
 	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.ClientAssetTakingPossession), typeof(CoreStrings))]
 	TakingPossession,
 	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.ClientAssetRemissionOfPossesion), typeof(CoreStrings))]
-	RemissionOfPossesion
+	RemissionOfPossesion,
+	// Other names callers give the same values: an Out is taken into the firm's keeping, a Return
+	// gives it back to the client.
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.ClientAssetTakingPossession), typeof(CoreStrings))]
+	Out = TakingPossession,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.ClientAssetRemissionOfPossesion), typeof(CoreStrings))]
+	Return = RemissionOfPossesion,
 }

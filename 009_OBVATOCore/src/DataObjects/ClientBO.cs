@@ -11,7 +11,7 @@ namespace OBVATO.Core.DataObjects
     /// The client record of an actor, for a period: its client number, the lawyer responsible for
     /// the client, the respondent, and the billing data (ClientData).
     /// </summary>
-    public class ClientBO : LifetimeBusinessObject
+    public class ClientBO : LifetimeBusinessObject, IClassificableObject
     {
         /// <summary>
         /// The entity the ClientBO is stored under.

@@ -10,6 +10,10 @@ namespace OBVATO.Core.DataObjects
 		ResponsibleId,
 		ClientData,
 		RespondantId,
-		ImposedResponsible
+		ImposedResponsible,
+		// Another name callers give the same value: the client's contact, its respondent.
+		ContactId = RespondantId,
+		// Left out of the copy when clients are imported; no column stores it.
+		CorrespondingAddressId = 6,
 	}
 }

@@ -7,6 +7,12 @@ namespace OBVATO.Core.DataObjects
 	{
 		EmployeeId,
 		ColleagueOfId,
-		RoleId
+		RoleId,
+		// Another name callers give the same value: the employee the colleague is related to.
+		RelatedEmployeId = ColleagueOfId,
+		// Left out of the copy when colleagues are imported; no column stores them.
+		Inactive = 3,
+		InverseRelationshipId = 4,
+		IsPrimaryContact = 5,
 	}
 }

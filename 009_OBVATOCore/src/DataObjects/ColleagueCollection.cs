@@ -38,6 +38,34 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The rank after the last colleague's (1 for the first).
+        /// </summary>
+        public int NextRank()
+        {
+            return Count == 0 ? 1 : this.Max(x => x.Rank) + 1;
+        }
+
+        /// <summary>
+        /// Adds the source's colleagues (not deleted), with their roles, periods and ranks: the
+        /// owner of this collection then works with the same colleagues.
+        /// </summary>
+        public void CopyFrom(ColleagueCollection source)
+        {
+            foreach (Colleague colleague in source.Where(x => !x.IsDeleted).ToList())
+            {
+                Colleague copy = new Colleague(Context);
+                copy.EmployeeId = colleague.EmployeeId;
+                copy.RoleId = colleague.RoleId;
+                copy.Rank = colleague.Rank;
+                copy.Start = colleague.Start;
+                copy.End = colleague.End;
+                if (Parent is Employee)
+                    copy.ColleagueOf = (Employee)Parent;
+                Add(copy);
+            }
+        }
+
+        /// <summary>
         /// The employees the colleagues refer to, read in one query (only the attributes given,
         /// when given).
         /// </summary>

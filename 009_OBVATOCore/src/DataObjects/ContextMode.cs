@@ -17,6 +17,9 @@ namespace OBVATO.Core.DataObjects
 
 		// Other names callers give the same values.
 		Regular = Application,
+		// Modes the models set around a save (values follow Admin).
+		Transaction = 6,
+		Batch = 7,
 	}
 
 }

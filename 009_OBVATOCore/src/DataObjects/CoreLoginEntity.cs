@@ -22,4 +22,6 @@ public enum CoreLoginEntity
 	USER = UserLogin,
 	Login = UserLogin,
 	ClassId = UserLogin,
+	Application = UserLogin,
+	Alias = UserAlias,
 }

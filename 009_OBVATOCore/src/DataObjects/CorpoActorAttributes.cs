@@ -8,5 +8,8 @@ public enum CorpoActorAttributes
 	CorporationId,
 	ActorId,
 	TitleId,
-	FunctionId
+	FunctionId,
+	// Other names callers give the same values.
+	Corporation = CorporationId,
+	Title = TitleId,
 }

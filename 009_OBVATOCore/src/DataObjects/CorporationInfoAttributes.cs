@@ -31,4 +31,8 @@ public enum CorporationInfoAttributes
 	MaxDirectorNumber,
 	FixedDirectorNumber,
 	JudicialDistrictId,
+	// Other names callers give the same value: a corporation's information is stored under its
+	// moral actor's id.
+	ID = ActorId,
+	Actor = ActorId,
 }

@@ -18,5 +18,17 @@ namespace OBVATO.Core.DataObjects
         {
             return new Currency(attributes, context);
         }
+
+        /// <summary>
+        /// The currency of the ISO code (as the currency table holds it); null when there is none.
+        /// </summary>
+        public Currency Create(string isoCode, Context context)
+        {
+            if (string.IsNullOrEmpty(isoCode))
+                return null;
+
+            Currency item = new Currency(context);
+            return item.Load(new Filter.Criterion(BusinessEntity.Currency, CurrencyAttributes.IsoCode, isoCode)) == Status.Success ? item : null;
+        }
     }
 }

@@ -70,5 +70,25 @@ namespace OBVATO.Core.DataObjects
             get { return (DataPermissionAccess)Convert.ToInt32(Attributes[DataPermissionAttributes.Access]); }
             set { SetAttribute(DataPermissionAttributes.Access, (int)value); }
         }
+
+        /// <summary>
+        /// The login is told of the changes of the virtual data room the permission is on.
+        /// </summary>
+        public bool NotifyUserOnVDRChanges
+        {
+            get { return Convert.ToBoolean(Attributes[DataPermissionAttributes.NotifyUserOnVDRChanges]); }
+            set { SetAttribute(DataPermissionAttributes.NotifyUserOnVDRChanges, value); }
+        }
+
+        /// <summary>
+        /// The actions of the data permission feature that the permission manager checks (the
+        /// action flags of BTFeaturePermission.Actions): granting a permission writes one, revoking
+        /// it deletes it.
+        /// </summary>
+        public enum FeatureId
+        {
+            GrantDataPermission = BusinessTools.BTFeaturePermission.Actions.Write,
+            RevokeDataPermission = BusinessTools.BTFeaturePermission.Actions.Delete,
+        }
     }
 }

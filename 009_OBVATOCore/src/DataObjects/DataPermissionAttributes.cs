@@ -8,5 +8,6 @@ public enum DataPermissionAttributes
 	ObjectClassId,
 	ObjectId,
 	UserLoginId,
-	Access
+	Access,
+	NotifyUserOnVDRChanges
 }

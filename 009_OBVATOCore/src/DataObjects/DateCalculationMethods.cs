@@ -10,6 +10,8 @@ namespace OBVATO.Core.DataObjects
 		Absolute,
 		FirstDayOfTheMonth,
 		LastDayOfTheMonth,
-		Undefined
+		Undefined,
+		// Another name callers give the same value: the calendar date, not moved to a business day.
+		NextCalendarDay = Absolute,
 	}
 }

@@ -17,9 +17,17 @@ namespace OBVATO.Core.DataObjects
             m_Language = language;
         }
 
+        /// <summary>
+        /// The period of the register: only the terms that overlap it are read (open on a side
+        /// without a date).
+        /// </summary>
+        public System.DateTime? StartDate { get; set; }
+        public System.DateTime? EndDate { get; set; }
+
         internal override DataAccessCollector GetDAInstance()
         {
-            return new DADirectorReport(Context.Storage, m_CorporationId, m_Language);
+            // The period is copied when the collector is created, as AdministratorReport does.
+            return new DADirectorReport(Context.Storage, m_CorporationId, m_Language) { StartDate = StartDate, EndDate = EndDate };
         }
 
         protected override DirectorReportItem CreateInstance(JCAttributeCollection attributes)

@@ -10,7 +10,7 @@ namespace OBVATO.Core.DataObjects
     /// The employee record of an actor of the firm, for a period: its position (employee position
     /// list), office, numbers, hourly rate, weekly time and color.
     /// </summary>
-    public class Employee : LifetimeBusinessObject
+    public class Employee : LifetimeBusinessObject, IClassificableObject
     {
         /// <summary>
         /// The entity the Employee is stored under.
@@ -185,6 +185,18 @@ namespace OBVATO.Core.DataObjects
         public MetaData EmployeeMetaData
         {
             get { return MetaDataCollection.FirstOrDefault(x => x.MetaDataObject is EmployeeBaseMetaData); }
+            set
+            {
+                // The item holding the settings is replaced (as Matter replaces its meta data).
+                MetaData current = EmployeeMetaData;
+                if (ReferenceEquals(current, value))
+                    return;
+                if (current != null)
+                    MetaDataCollection.Remove(current);
+                if (value != null)
+                    MetaDataCollection.Add(value);
+                NotifyPropertyChanged(nameof(EmployeeMetaData));
+            }
         }
 
         /// <summary>
@@ -193,6 +205,15 @@ namespace OBVATO.Core.DataObjects
         public ColleagueCollection Colleagues
         {
             get { return m_Colleagues.Value; }
+        }
+
+        /// <summary>
+        /// The offices of the employee's colleagues (each once), read in one query.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<int> GetColleaguesBureauIds()
+        {
+            EmployeeCollection employees = Colleagues.LoadEmployees(new Enum[] { EmployeeAttributes.InfoBureauId });
+            return employees.Select(x => x.InfoBureauId).Where(x => x != 0).Distinct().ToList();
         }
 
         /// <summary>

@@ -22,5 +22,7 @@ public enum EventEntity
     ActivityCode,
     ActivityChrono,
     ToDoTask,
-    ExternalOutlay
+    ExternalOutlay,
+    // Another name callers give the same value: the time entries of the invoiced activity report.
+    INVOICEDACTIVITY = ActivityTime,
 }

@@ -14,4 +14,9 @@ public enum EventTAssigneeAttributes
 	AssigneeType,
 	IntervenorRoleId,
     ActorId,
+	// Left out of the copy when timetable templates are imported; no column stores them.
+	Avancement,
+	Level,
+	Pct,
+	OriginalAssignee,
 }

@@ -12,6 +12,12 @@ namespace OBVATO.Core.DataObjects
 		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.EventTAssigneeFixedEmployee), typeof(CoreStrings))]
 		FixedEmployee,
 		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.EventTAssigneeCurrentEmployee), typeof(CoreStrings))]
-		CurrentEmployee
+		CurrentEmployee,
+		// Assignees the template import names: a team or a unit (values follow CurrentEmployee), and
+		// a user, the fixed employee under another name.
+		Team = 3,
+		Unit = 4,
+		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.EventTAssigneeFixedEmployee), typeof(CoreStrings))]
+		User = FixedEmployee,
 	}
 }

@@ -28,5 +28,10 @@ namespace OBVATO.Core.DataObjects
 		/// </summary>
 		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.EventTypeCollection), typeof(CoreStrings))]
 		Collection,
+		// Types the template import names (values follow Collection).
+		Audit = 6,
+		Chore = 7,
+		Message = 8,
+		Recurring = 9,
 	}
 }

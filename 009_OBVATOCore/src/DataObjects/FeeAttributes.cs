@@ -19,4 +19,8 @@ public enum FeeAttributes
 	MatterTypeId,
 	MatterTypeIds,
 	EmployeeIds,
+	// Left out of the copy when fees are imported; no column stores them.
+	EffectiveDate,
+	EndLockDate,
+	HourlyPersonalFees,
 }

@@ -12,4 +12,6 @@ public enum FeeImpositionAttributes
 	[System.Obsolete]
 	FeeId,
 	FeeCode,
+	// Left out of the copy when fee impositions are imported; no column stores it.
+	Total,
 }

@@ -73,6 +73,14 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Notification was changed since the permission was read.
+        /// </summary>
+        public bool NotificationHasChanged
+        {
+            get { return HasAttributeChanged(FilePermissionAttributes.Notification); }
+        }
+
+        /// <summary>
         /// The login may edit the virtual data room of the file.
         /// </summary>
         public bool CanEditVdr

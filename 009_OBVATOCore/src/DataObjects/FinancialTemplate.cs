@@ -30,6 +30,25 @@ namespace OBVATO.Core.DataObjects
         {
         }
 
+        /// <summary>
+        /// A new template of the given type, with the empty definition of that type that its edit
+        /// models fill (an invoice template holds an InvoiceModelDef...).
+        /// </summary>
+        public FinancialTemplate(FinancialTemplateType type, Context context = null) : base(context)
+        {
+            Type = type;
+            switch (type)
+            {
+                case FinancialTemplateType.Invoice: Definition = new InvoiceModelDef(); break;
+                case FinancialTemplateType.Statement: Definition = new StatementModelDef(); break;
+                case FinancialTemplateType.Receipt: Definition = new ReceiptModelDef(); break;
+                case FinancialTemplateType.SupplierPurchase: Definition = new SupplierPurchaseModelDef(); break;
+                case FinancialTemplateType.AccountingTransaction: Definition = new AccountTransactionModelDef(); break;
+                case FinancialTemplateType.CheckPrint: Definition = new CheckPrintModelDef(); break;
+                case FinancialTemplateType.SupplierCredit: Definition = new SupplierCreditModelDef(); break;
+            }
+        }
+
         internal override DataAccessBase GetDAInstance()
         {
             return new DAFinancialTemplate(Context.Storage);

@@ -8,6 +8,8 @@ namespace OBVATO.Core.DataObjects
 		Type,
 		Name,
 		Description,
-		Definition
+		Definition,
+		// Another name callers give the same value.
+		FinancialTemplateType = Type,
 	}
 }

@@ -28,6 +28,15 @@ namespace OBVATO.Core.DataObjects
 		/// fixed.
 		/// </summary>
 		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.FinancialTemplateTypeSupplierCredit), typeof(CoreStrings))]
-		SupplierCredit
+		SupplierCredit,
+		// Other names callers give the same values.
+		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.FinancialTemplateTypeStatement), typeof(CoreStrings))]
+		AccountStatement = Statement,
+		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.FinancialTemplateTypeStatement), typeof(CoreStrings))]
+		AccountStatementReport = Statement,
+		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.FinancialTemplateTypeAccTransaction), typeof(CoreStrings))]
+		Auto_Transaction = AccountingTransaction,
+		[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.FinancialTemplateTypeCheckPrint), typeof(CoreStrings))]
+		BillingPrintModel = CheckPrint,
 	}
 }

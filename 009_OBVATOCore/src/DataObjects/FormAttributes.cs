@@ -17,5 +17,7 @@ public enum FormAttributes
 	FormGroupId,
 	HideDescription,
 	DisplayMatterNumber,
-	ApproverId
+	ApproverId,
+	// The form is private: the public form wizard leaves it out.
+	IsPrivate
 }

@@ -100,12 +100,12 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// Each code of Code, trimmed (none when Code is empty).
         /// </summary>
-        public IEnumerable<string> Codes
+        public List<string> Codes
         {
             get
             {
                 return string.IsNullOrWhiteSpace(Code)
-                    ? Enumerable.Empty<string>()
+                    ? new List<string>()
                     : Code.Split(s_CodeSeparators, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
             }
         }

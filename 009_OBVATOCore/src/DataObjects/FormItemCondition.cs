@@ -79,6 +79,16 @@ namespace OBVATO.Core.DataObjects
 
         private MatterFormBaseMetaData.MatterFormAnswer m_Answer;
 
+        /// <summary>
+        /// The answer given to the parent question (the filled item given) is the one this
+        /// condition asks for, compared as MatterFormItemLink.IsVisible compares it.
+        /// </summary>
+        public bool ValidateAnswer(MatterFormItemLink parentAnswer)
+        {
+            return parentAnswer != null && parentAnswer.Answer != null
+                && string.Equals(parentAnswer.Answer.Answer, Answer?.Answer, System.StringComparison.InvariantCultureIgnoreCase);
+        }
+
         #endregion
     }
 }

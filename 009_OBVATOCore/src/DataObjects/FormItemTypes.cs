@@ -54,4 +54,38 @@ public enum FormItemTypes
 	/// </summary>
 	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesAppointment), typeof(CoreStrings))]
 	Appointment,
+	// Types the form models name that the list above lacks (values follow Appointment).
+	Intervenant = 18,
+	Instrument = 19,
+	RealEstateRemission = 20,
+	Dates = 21,
+	DATE_CURRENT_DATE = 22,
+	DateFromItemDate = 23,
+	Enumeration = 24,
+	RichText = 25,
+	// Other names callers give the same values (with the same label, whichever name ToString gives).
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesBoolean), typeof(CoreStrings))]
+	Bool = Boolean,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesBoolean), typeof(CoreStrings))]
+	BOOLEAN = Boolean,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesDate), typeof(CoreStrings))]
+	DATE = Date,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesActivity), typeof(CoreStrings))]
+	DATE_RANGE = Interval,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesDecimal), typeof(CoreStrings))]
+	DECIMAL = Decimal,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesInteger), typeof(CoreStrings))]
+	INTEGER = Integer,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesIntervenor), typeof(CoreStrings))]
+	Intervenants = Intervenor,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesDocument), typeof(CoreStrings))]
+	Instruments = Document,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesDocument), typeof(CoreStrings))]
+	Documents = Document,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesDocument), typeof(CoreStrings))]
+	File = Document,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesMultiChoice), typeof(CoreStrings))]
+	MultipleSelectionLov = MultiChoice,
+	[LocalizableDescriptionAttribute(nameof(CoreCommunicationsStrings.AnswerTypesMultiChoice), typeof(CoreStrings))]
+	Category = MultiChoice,
 }

@@ -38,6 +38,11 @@ namespace OBVATO.Core.DataObjects
         CategoryMetaData,
         /// <summary>Optional sorting GroupId</summary>
         GroupId,
+        // Left out of the copy when accounts are imported (balance and cashflow fields); no column
+        // stores them.
+        RemainingFunds,
+        CreditBalance,
+        GlCashflowClass,
     }
 
     /// <summary>
@@ -374,6 +379,15 @@ namespace OBVATO.Core.DataObjects
         /// no localized label.
         /// </summary>
         UndepositedTrust = 99,
+
+        // Other names callers give the same values.
+        [LocalizableDescription("AccountCategoryAsset", typeof(CoreStrings))]
+        Assets = Asset,
+        [LocalizableDescription("AccountCategoryExpense", typeof(CoreStrings))]
+        Charge = Expense,
+        [LocalizableDescription("AccountCategoryTrust", typeof(CoreStrings))]
+        TrustFund = Trust,
+        AccountFundTrustFidu = UndepositedTrust,
     }
 
     public enum GLAccountSubCategory
@@ -384,6 +398,12 @@ namespace OBVATO.Core.DataObjects
         Bank = 1,
         [LocalizableDescription("AccountSubCategoryCreditCard", typeof(CoreStrings))]
         CreditCard = 2,
+
+        // Other names callers give the same value.
+        [LocalizableDescription("AccountSubCategoryNotDefined", typeof(CoreStrings))]
+        None = NotDefined,
+        [LocalizableDescription("AccountSubCategoryNotDefined", typeof(CoreStrings))]
+        Zero = NotDefined,
     }
 
 
@@ -396,5 +416,8 @@ namespace OBVATO.Core.DataObjects
         Default = 0,
         Debit = 1,
         Credit = 2,
+
+        // Another name callers give the same value (the account's natural balance).
+        Balance = Default,
     }
 }

@@ -32,8 +32,10 @@ namespace OBVATO.Core.DataObjects
         IsFakePosting,
 
         /// <summary> Nom utilise en attribut dans l'exportation Excel</summary>
-        EditedAccountDescription
+        EditedAccountDescription,
 
+        // Another name callers give the same value: the bank account of the posting.
+        BankAccountBranchId = AccountId,
     }
 
     /// <summary>

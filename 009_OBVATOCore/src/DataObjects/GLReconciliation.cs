@@ -11,6 +11,11 @@ namespace OBVATO.Core.DataObjects
         StartDate,
         EndDate,
         StatementBalance,
+
+        // Other names callers give the same values: the bank account reconciled, and a completed
+        // (closed) reconciliation.
+        BankAccountBranchId = AccountId,
+        IsConciliated = Closed,
     }
 
 

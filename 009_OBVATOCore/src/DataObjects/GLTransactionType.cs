@@ -145,5 +145,31 @@ namespace OBVATO.Core.DataObjects
 
         // Types additionnels pour besoin spécifiques
         OpeningInTransit = 701,
+
+        // Other names callers give the same values (with the same label, whichever name ToString gives).
+        [LocalizableDescription("TransactionTypeARInvoice", typeof(CoreStrings))]
+        ClientInvoice = AR_Invoice,
+        [LocalizableDescription("TransactionTypeARPayment", typeof(CoreStrings))]
+        Rider = AR_Payment,
+        [LocalizableDescription("TransactionTypeARRefund", typeof(CoreStrings))]
+        ClientPayment = AR_Refund,
+        [LocalizableDescription("TransactionTypeOpeningBalance", typeof(CoreStrings))]
+        OpeningBalance = GL_OpeningBalance,
+        [LocalizableDescription("TransactionTypeOpeningBalance", typeof(CoreStrings))]
+        Initial = GL_OpeningBalance,
+        [LocalizableDescription("TransactionTypeJournal", typeof(CoreStrings))]
+        Transfer = GL_Journal,
+        [LocalizableDescription("TransactionTypeTaxRebate", typeof(CoreStrings))]
+        TaxRebate = GL_TaxRebate,
+        [LocalizableDescription("TransactionTypeTaxRebate", typeof(CoreStrings))]
+        TaxRebateAmount = GL_TaxRebate,
+        [LocalizableDescription("TransactionTypeTaxRebate", typeof(CoreStrings))]
+        CreditCard = GL_TaxRebate,
+        [LocalizableDescription("TransactionTypeTaxRebate", typeof(CoreStrings))]
+        FiscalAdjustment = GL_TaxRebate,
+        [LocalizableDescription("TransactionTypeTrustDeposit", typeof(CoreStrings))]
+        TrustSponding = Trust_Deposit,
+        [LocalizableDescription("TransactionTypeTrustWithdrawal", typeof(CoreStrings))]
+        Disbursement = Trust_Withdraw,
     }
 }

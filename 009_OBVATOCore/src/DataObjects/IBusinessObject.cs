@@ -32,6 +32,10 @@ namespace OBVATO.Core.DataObjects
     {
         void Add(BusinessObject businessObject);
         /// <summary>
+        /// The number of objects the collection holds.
+        /// </summary>
+        int Count { get; }
+        /// <summary>
         /// The zero defaults for offset and limit are passed on as given; how an implementation
         /// reads a zero is up to that implementation.
         /// </summary>

@@ -84,5 +84,23 @@ namespace OBVATO.Core.DataObjects
             get { return Attributes[IdNumberDescriptorAttributes.ConfidentialFeatureId] as int?; }
             set { SetNullableAttribute(IdNumberDescriptorAttributes.ConfidentialFeatureId, value); }
         }
+
+        /// <summary>
+        /// The numbers of this kind are confidential: they are shown only with the confidential
+        /// id number feature.
+        /// </summary>
+        public bool IsConfidential()
+        {
+            return ConfidentialFeatureId.HasValue;
+        }
+
+        /// <summary>
+        /// Makes the numbers of this kind confidential (to the confidential id number feature) or
+        /// not.
+        /// </summary>
+        public void SetIsConfidential(bool isConfidential)
+        {
+            ConfidentialFeatureId = isConfidential ? OBVATO.Classes.FeatureIds.ConfidentialIdNumber : (int?)null;
+        }
     }
 }

@@ -141,5 +141,8 @@ namespace OBVATO.Core.DataObjects
         /// <summary>Expense Definition AP</summary>
         ExpenseId,
 
+        // Other names callers give the same values.
+        Ended = IsCompleted,
+
     }
 }

@@ -52,5 +52,9 @@ namespace OBVATO.Core.DataObjects
 
         // Other names callers give the same values.
         ActorType = Type,
+        EntityType = Type,
+        // In a list of attributes to load: the indexed actor row holds no e-mail address, so its
+        // name is read in its place.
+        EmailAddress = Name,
     }
 }

@@ -21,6 +21,16 @@ namespace OBVATO.Core.DataObjects
         ExternalOutlay,
         Chat,
         Timesheet,
-        MatterCustomData
+        MatterCustomData,
+
+        // Other names callers give the same entities (the indexed matters, actors, activities and
+        // sub-ledger transactions).
+        IndexedMatter = Matter,
+        IntervenorView = Matter,
+        IndexDimAndClassHierarchyFlat = Matter,
+        IndexedActor = Actor,
+        Name = Actor,
+        InvoicedActivity = Activity,
+        SUBLEDGERTRANS = SubLedgerTransaction,
     }
 }

@@ -52,5 +52,11 @@ namespace OBVATO.Core.DataObjects
         IsCheckedout,
 
         CheckoutUserId,
+
+        // Other names callers give the same values (the owner object of the document).
+        IndexableObjId = ObjectId,
+        IndexableClass = ObjectClassId,
+        Actor = ObjectId,
+        DocClassId = ObjectClassId,
     }
 }

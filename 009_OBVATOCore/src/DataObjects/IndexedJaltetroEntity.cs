@@ -15,5 +15,9 @@ namespace OBVATO.Core.DataObjects
         DocDeleted = 2,
 
         JaltetroDocMsg =3,
+
+        // Other names callers give the indexed documents.
+        IndexedJaltetroDoc = Doc,
+        Client = Doc,
     }
 }

@@ -78,5 +78,12 @@ namespace OBVATO.Core.DataObjects
         Status = MatterState,
         MatterTypeClassificationId = Type,
         MatterTypeClassificationID = Type,
+        Actor = ClientActorId,
+        ActorId = ClientActorId,
+        ClientId = ClientActorId,
+        ClientOrSupplierActorId = ClientActorId,
+        SupplierActorId = ClientActorId,
+        MatterStatusClassificationItemId = MatterState,
+        CreationDate = Start,
     }
 }

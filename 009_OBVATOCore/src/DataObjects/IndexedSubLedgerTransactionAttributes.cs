@@ -53,6 +53,9 @@ namespace OBVATO.Core.DataObjects
     PricingModeSystemId,
     ClassificationItemIds,
     ClassificationDefIds,
-    Description
+    Description,
+
+    // Other names callers give the same values.
+    StandardMatterInfoId = MatterId,
   }
 }

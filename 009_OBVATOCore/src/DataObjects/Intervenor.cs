@@ -12,7 +12,7 @@ namespace OBVATO.Core.DataObjects
     /// party...) are items of the intervenor role classification, linked to it as its
     /// classifications; the first one is its Role.
     /// </summary>
-    public class Intervenor : BusinessObject
+    public class Intervenor : BusinessObject, IClassificableObject
     {
         private LazyBusinessObject<Matter> m_Matter;
         private LazyBusinessObject<Actor> m_Actor;

@@ -9,7 +9,7 @@ namespace OBVATO.Core.DataObjects
     /// An actor related to an intervenor of a matter (its lawyer, its representative...), with
     /// the relation's roles as its classifications.
     /// </summary>
-    public class IntervenorRelation : BusinessObject
+    public class IntervenorRelation : BusinessObject, IClassificableObject
     {
         private LazyBusinessObject<Intervenor> m_Intervenor;
         private LazyBusinessObject<Actor> m_RelatedTo;

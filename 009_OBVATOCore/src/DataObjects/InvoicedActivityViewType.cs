@@ -22,6 +22,29 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// TecDetailed has no LocalizableDescription and so no localized label.
     /// </summary>
-    TecDetailed = 6
+    TecDetailed = 6,
+
+    // Other names callers give the same views (with the same label, whichever name ToString gives).
+    [LocalizableDescription("ViewTypeDetail", typeof(CoreStrings))]
+    Detail = Detailed,
+    ByNumberTecDate = TecDetailed,
+    [LocalizableDescription("MatterClassTypeName", typeof(CoreStrings))]
+    ByMatter = Matters,
+    [LocalizableDescription("ViewTypeEmploye", typeof(CoreStrings))]
+    ByEmploye = Employee,
+    [LocalizableDescription("ViewTypeEmploye", typeof(CoreStrings))]
+    ByEmployeeMatter = Employee,
+    [LocalizableDescription("ViewTypeEmployeMatter", typeof(CoreStrings))]
+    MatterEmploye = EmployeeMatter,
+    [LocalizableDescription("ViewTypeEmployeMatter", typeof(CoreStrings))]
+    ByEmployeeMatterCode = EmployeeMatter,
+    [LocalizableDescription("ViewTypeEmployeCode", typeof(CoreStrings))]
+    ByEmployeeMatterTimeCode = EmployeeCode,
+    [LocalizableDescription("ViewTypeEmployeCode", typeof(CoreStrings))]
+    EmployeeAbsence = EmployeeCode,
+    [LocalizableDescription("ViewTypeCode", typeof(CoreStrings))]
+    ByCode = Code,
+    [LocalizableDescription("ViewTypeCode", typeof(CoreStrings))]
+    ByAbsenceCode = Code,
   }
 }

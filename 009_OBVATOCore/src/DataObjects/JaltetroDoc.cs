@@ -65,8 +65,19 @@ namespace OBVATO.Core.DataObjects
 
         VDRId,
 
-        Comments
+        Comments,
 
+        // Other names callers give the same columns (the owner, the virtual type "WEB"/"WALL"/"VDR"
+        // that files a document, the folder link).
+        ClassTypeId = ObjectClassId,
+        ClassId = ObjectClassId,
+        DataId = ObjectId,
+        OriginalApplication = VirtualType,
+        DocSource = VirtualType,
+        InFolder = VirtualType,
+        CollectionName = VirtualType,
+        Status = VirtualType,
+        JaltetroPathId = FolderId,
     }
 
 
@@ -292,7 +303,7 @@ namespace OBVATO.Core.DataObjects
     /// (VirtualType: WEB, VDR...). A user checks it out to edit it; its older contents are kept as
     /// versions.
     /// </summary>
-    public class JaltetroDoc : BusinessObject
+    public class JaltetroDoc : BusinessObject, IClassificableObject
     {
         private LazyBusinessObject<JaltetroFolder> m_Folder;
         private LazyBusinessObject<UserLogin> m_CheckoutUser;

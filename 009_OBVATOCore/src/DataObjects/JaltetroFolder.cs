@@ -14,6 +14,11 @@ namespace OBVATO.Core.DataObjects
         ObjectId,
 
         Identifier,
+
+        // Other names callers give the owner of a folder (the record it belongs to and its class):
+        // both are null for the plain folders that no record owns.
+        Record = ObjectId,
+        Image = ObjectClassId,
     }
 
     /// <summary>

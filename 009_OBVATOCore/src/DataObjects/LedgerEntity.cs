@@ -104,6 +104,8 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// Another name of GLConciliationPostings (same value), as the reconciliation screens and reports name it
     /// </summary>
-    GLConciliationPosting = GLConciliationPostings
+    GLConciliationPosting = GLConciliationPostings,
+    GL_POSTING = GLPosting,
+    GL_CONCILIATION = GLConciliation,
   }
 }

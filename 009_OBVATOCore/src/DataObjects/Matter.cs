@@ -17,7 +17,7 @@ namespace OBVATO.Core.DataObjects
     /// parameters (MatterParameterMetaData) and the user's custom fields (CustomMetaData). Type
     /// keeps the class id of the object, so that MatterCreator builds the right subclass.
     /// </summary>
-    public class Matter : LifetimeBusinessObject
+    public class Matter : LifetimeBusinessObject, IClassificableObject
     {
         private LazyBusinessObjectCollection<FeeCollection> m_Fees;
         private LazyBusinessObject<Matter> m_Parent;
@@ -590,6 +590,14 @@ namespace OBVATO.Core.DataObjects
                 }
                 NotifyPropertyChanged(nameof(CustomMetaData));
             }
+        }
+
+        /// <summary>
+        /// The last account statement kept with the matter (its report data as JSON), or null.
+        /// </summary>
+        public LastAccountStatementMetaData LastAccountStatement
+        {
+            get { return MetaDataCollection.GetData<LastAccountStatementMetaData>(); }
         }
 
         public bool UseMatterFeeLevel

@@ -55,5 +55,14 @@ namespace OBVATO.Core.DataObjects
     /// Dossier d'équipe
     /// </summary>
     public const int TeamMatter = 25;
+
+    // Matter types that the screens name (as MatterType / MatterSystemType) and that no id above
+    // gives: the next free ids, to check against the matter types of the seed data.
+    public const int FlatFee = 26;
+    public const int Superficial = 27;
+    public const int AdministrativeFile = 28;
+    public const int Complément = 29;
+    public const int Email = 30;
+    public const int Organization = 31;
   }
 }

@@ -43,6 +43,18 @@ namespace OBVATO.Core.DataObjects
             set { SetAttribute(MetaDataAttributes.ObjectId, value); }
         }
 
+        /// <summary>
+        /// Ties the meta data to the object it describes: its class and its id (the id through the
+        /// related object, as the owner's other references are kept).
+        /// </summary>
+        public void SyncWithRelatedObject(BusinessObject relatedObject)
+        {
+            if (relatedObject == null)
+                return;
+            ObjectClassId = relatedObject.ClassId;
+            SyncWithRelatedObject(relatedObject, MetaDataAttributes.ObjectId);
+        }
+
         public BaseMetaData MetaDataObject
         {
             get

@@ -497,6 +497,10 @@ namespace OBVATO.Core.DataObjects
     /// <summary>
     /// Carte Credit
     /// </summary>
-    CreditCard
+    CreditCard,
+
+    // Other name callers give the plain kind (a new plan of set amounts, neither direct deposit
+    // nor credit card).
+    SetAmount = None,
   }
 }

@@ -13,6 +13,14 @@ namespace OBVATO.Core.DataObjects
     /// Get the company ID
     /// </summary>
     CompanyId,
-    Initials
+    Initials,
+
+    // In a list of attributes to load, the group and state names (Basic, OtherInformation,
+    // IsActive, IsDeceased) are not columns of the physical actor row (the state is the actor's
+    // lifetime), so its name and title are read in their place.
+    Basic = LastName,
+    OtherInformation = Title,
+    IsActive = LastName,
+    IsDeceased = LastName,
   }
 }

@@ -15,6 +15,10 @@ namespace OBVATO.Core.DataObjects
 		[LocalizableDescriptionAttribute("FinancialTemplateTypeInvoice", typeof(CoreStrings))]
 		Invoice,
 		[LocalizableDescriptionAttribute("FinancialTemplateTypeStatement", typeof(CoreStrings))]
-		Statement
+		Statement,
+
+		// Other name callers give the assembled PDF (with the same label, whichever name ToString gives).
+		[LocalizableDescriptionAttribute("AssembledPDFFormat", typeof(CoreStrings))]
+		Pdf = AssembledPDF,
 	}
 }

@@ -15,6 +15,10 @@ namespace OBVATO.Core.DataObjects
 		[LocalizableDescriptionAttribute("Briefcase", typeof(CoreStrings))]
 		Briefcase,
 		[LocalizableDescriptionAttribute("Benchmark", typeof(CoreStrings))]
-		Benchmark
+		Benchmark,
+
+		// Kinds the file sharing names that have no member above (values follow Benchmark).
+		Document = 4,
+		GoogleDrive = 5,
 	}
 }

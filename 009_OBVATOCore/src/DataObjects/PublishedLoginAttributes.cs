@@ -12,5 +12,8 @@ namespace OBVATO.Core.DataObjects
 		ObjectId,
 		LoginKey,
 		LoginName,
+
+		// Other names callers give the same values.
+		ClassId = ObjectClassId,
 	}
 }

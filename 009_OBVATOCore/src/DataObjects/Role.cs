@@ -12,6 +12,7 @@ namespace OBVATO.Core.DataObjects
     {
         private LocalizableString m_Name;
         private LazyBusinessObjectCollection<FeaturePermissionCollection> m_Permissions;
+        private LazyBusinessObjectCollection<RoleLinkCollection> m_Members;
 
         public Role(Context context = null) : base(context)
         {
@@ -34,6 +35,8 @@ namespace OBVATO.Core.DataObjects
         {
             base.Initialize();
             m_Permissions = CreateLazyDependency(Singleton<FeaturePermissionCollectionCreator>.Instance, FeaturePermissionAttributes.RoleId);
+            // Read only: the links belong to the logins, so they are not saved or deleted with the role.
+            m_Members = new LazyBusinessObjectCollection<RoleLinkCollection>(Singleton<RoleLinkCollectionCreator>.Instance, this, false, RoleLinkAttributes.RoleId, Context);
         }
 
         public override string ToString()
@@ -64,6 +67,14 @@ namespace OBVATO.Core.DataObjects
         public FeaturePermissionCollection Permissions
         {
             get { return m_Permissions.Value; }
+        }
+
+        /// <summary>
+        /// The links of the logins that hold the role.
+        /// </summary>
+        public RoleLinkCollection Members
+        {
+            get { return m_Members.Value; }
         }
     }
 }

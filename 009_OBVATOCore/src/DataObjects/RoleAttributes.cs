@@ -9,5 +9,8 @@ namespace OBVATO.Core.DataObjects
 	{
 		Name,
 		SystemId,
+
+		// Other name callers give the system id: 0 or null for the roles that users made.
+		Type = SystemId,
 	}
 }

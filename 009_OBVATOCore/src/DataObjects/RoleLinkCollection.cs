@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 
@@ -30,6 +31,22 @@ namespace OBVATO.Core.DataObjects
         {
             if (Parent is UserLogin)
                 instance.UserLoginId = Parent.Id;
+        }
+
+        /// <summary>
+        /// Adds links to the profiles of the source's links (not deleted): the owner of this
+        /// collection then holds the same profiles.
+        /// </summary>
+        public void CopyFrom(RoleLinkCollection source)
+        {
+            foreach (RoleLink link in source.Where(x => !x.IsDeleted).ToList())
+            {
+                RoleLink copy = new RoleLink(Context);
+                copy.RoleId = link.RoleId;
+                if (Parent is UserLogin)
+                    copy.UserLoginId = Parent.Id;
+                Add(copy);
+            }
         }
 
         internal override DataAccessBase CreateDAInstance()

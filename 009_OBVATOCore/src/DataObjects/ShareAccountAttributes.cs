@@ -15,5 +15,7 @@ namespace OBVATO.Core.DataObjects
 
 		// Other names callers give the same values.
 		CategoryId = ShareCategoryId,
+		Category = ShareCategoryId,
+		Actor = CorpoActorId,
 	}
 }

@@ -47,5 +47,8 @@ namespace OBVATO.Core.DataObjects
 		DividendDiscretionary,
 		AllPowersRevoked,
 		TransfertRestrictionMemo,
+
+		// Other names callers give the same values.
+		Corporation = CorporationId,
 	}
 }

@@ -8,5 +8,11 @@ namespace OBVATO.Core.DataObjects
 		IssuedFromId,
 		CanceledFromId,
 		Number,
+
+		// Other names callers give the same values.
+		IssuedFrom = IssuedFromId,
+		ShareTransactionId = IssuedFromId,
+		Canceled = CanceledFromId,
+		TransfertTransactionId = CanceledFromId,
 	}
 }

@@ -22,5 +22,8 @@ namespace OBVATO.Core.DataObjects
 		TotalPaid,
 		TotalConsideration,
 		Detail,
+
+		// Other names callers give the same values.
+		Credit = CreditAccountId,
 	}
 }

@@ -7,6 +7,9 @@ namespace OBVATO.Core.DataObjects
 	{
 		Default,
 		NullsFirst,
-		NullsLast
+		NullsLast,
+
+		// Other name callers give the default placement.
+		Unknown = Default,
 	}
 }

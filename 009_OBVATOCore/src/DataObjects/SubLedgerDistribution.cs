@@ -114,6 +114,9 @@ namespace OBVATO.Core.DataObjects
         public decimal TotalMnt
         {
             get { return Convert.ToDecimal(Attributes[SubLedgerDistributionAttributes.TotalMnt]); }
+            // Set directly when the net amount is edited; a later change of the hours or of the
+            // adjustment computes it again.
+            set { SetAttribute(SubLedgerDistributionAttributes.TotalMnt, value.AsAmount(), nameof(TotalMnt)); }
         }
 
         private void UpdateTotal()

@@ -22,6 +22,15 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class SubLedgerTransaction : BusinessObject
     {
+        /// <summary>
+        /// The kinds of sub-ledger transactions, as the transaction type stored with them tells them
+        /// (a cashing type is used by the collections, i.e. the payments).
+        /// </summary>
+        public enum SubLedgerKinds
+        {
+            Collection = (int)SubLedgerTransactionType.Payment,
+        }
+
         #region Fields
 
         private LazyBusinessObject<Matter> m_MatterRef;

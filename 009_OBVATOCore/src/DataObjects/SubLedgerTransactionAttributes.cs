@@ -58,5 +58,10 @@ namespace OBVATO.Core.DataObjects
 
 		// Other names callers give the same values.
 		TransactionDate = TransDate,
+		TransactionTypeId = TransType,
+		SubLedgerKind = TransType,      // compared with (int)SubLedgerTransaction.SubLedgerKinds
+		SubLedger = TransType,          // compared with the transaction type (invoices, payments, radiations)
+		SubLedgerId = TransType,        // compared with the type number (2 = Credit for the credit note types)
+		ClassificationItemId = TypeId,  // the cashing / credit note type item of the transaction
 	}
 }

@@ -32,5 +32,61 @@ namespace OBVATO.Core.DataObjects
 		TransfertTrust = 9,
 		[LocalizableDescriptionAttribute("TransactionModeDirectDeposit", typeof(CoreStrings))]
 		DirectDeposit = 10,
+
+		// Modes the ledger screens and the import name that have no member above (values follow DirectDeposit).
+		Paypal = 11,
+		Credit_Card_on_line = 12,
+		PaylandShort = 13,
+		Debit = 14,
+		Credit = 15,
+		Refund = 16,
+		CashDiscount = 17,
+		CreditUsage = 18,
+		EBilling = 19,
+		APPreAuthPayment = 20,
+		APPreAuthPaymentTrust = 21,
+		CashSandwichEntry = 22,
+		DebitCard = 23,
+
+		// Other names callers give the same values (with the same label, whichever name ToString gives).
+		[LocalizableDescriptionAttribute("TransactionTypeUndefined", typeof(CoreStrings))]
+		None = Undefined,
+		[LocalizableDescriptionAttribute("TransactionTypeUndefined", typeof(CoreStrings))]
+		Unknown = Undefined,
+		[LocalizableDescriptionAttribute("TransactionModeLater", typeof(CoreStrings))]
+		AccountTransaction = Later,
+		[LocalizableDescriptionAttribute("TransactionModeLater", typeof(CoreStrings))]
+		Billing = Later,
+		[LocalizableDescriptionAttribute("TransactionModeLater", typeof(CoreStrings))]
+		Invoice = Later,
+		[LocalizableDescriptionAttribute("TransactionModeLater", typeof(CoreStrings))]
+		InvoiceOnly = Later,
+		[LocalizableDescriptionAttribute("TransactionModeLater", typeof(CoreStrings))]
+		Montly = Later,
+		[LocalizableDescriptionAttribute("TransactionModeLater", typeof(CoreStrings))]
+		OwnAccount = Later,
+		[LocalizableDescriptionAttribute("TransactionModeCash", typeof(CoreStrings))]
+		CashTransaction = Cash,
+		[LocalizableDescriptionAttribute("TransactionModeCheck", typeof(CoreStrings))]
+		Chq = Check,
+		[LocalizableDescriptionAttribute("TransactionModeCheck", typeof(CoreStrings))]
+		BankChequeCertified = Check,
+		[LocalizableDescriptionAttribute("TransactionModeTransfert", typeof(CoreStrings))]
+		BankTransfer = Transfert,
+		[LocalizableDescriptionAttribute("TransactionModeTransfert", typeof(CoreStrings))]
+		EFT = Transfert,
+		[LocalizableDescriptionAttribute("TransactionModeInteract", typeof(CoreStrings))]
+		Interac = Interact,
+		[LocalizableDescriptionAttribute("TransactionModeCreditOther", typeof(CoreStrings))]
+		CreditCard = CreditOther,
+		[LocalizableDescriptionAttribute("TransactionModeCreditOther", typeof(CoreStrings))]
+		Card = CreditOther,
+		[LocalizableDescriptionAttribute("TransactionModeTransfertTrust", typeof(CoreStrings))]
+		TrustWithdraw = TransfertTrust,
+		[LocalizableDescriptionAttribute("TransactionModeDirectDeposit", typeof(CoreStrings))]
+		Direct = DirectDeposit,
+		[LocalizableDescriptionAttribute("TransactionModeDirectDeposit", typeof(CoreStrings))]
+		Electronic = DirectDeposit,
+		PayPal = Paypal,
 	}
 }

@@ -67,7 +67,56 @@ namespace OBVATO.Core.DataObjects
 		[LocalizableDescriptionAttribute("ExpenseAccountDraft", typeof(CoreStrings))]
 		ExpenseAccountDraft=25,
 		[LocalizableDescriptionAttribute("ExpenseAccountPayment", typeof(CoreStrings))]
-		ExpenseAccountPayment=26
+		ExpenseAccountPayment=26,
 
+		// Types the ledger screens name that have no member above (values follow ExpenseAccountPayment).
+		TransApplyDeposit = 27,
+		TransAdjClientDeposit = 28,
+
+		// Other names callers give the same values (with the same label, whichever name ToString gives).
+		[LocalizableDescriptionAttribute("TransactionTypePayment", typeof(CoreStrings))]
+		ClientPayment = Payment,
+		[LocalizableDescriptionAttribute("TransactionTypePayment", typeof(CoreStrings))]
+		Client = Payment,
+		[LocalizableDescriptionAttribute("TransactionTypeMultiPayment", typeof(CoreStrings))]
+		GlobalPayment = MultiPayment,
+		[LocalizableDescriptionAttribute("TransactionTypePayment", typeof(CoreStrings))]
+		APPayment = SupplierPayment,
+		[LocalizableDescriptionAttribute("TransactionTypeFakePayment", typeof(CoreStrings))]
+		Other = ExternalPayment,
+		[LocalizableDescriptionAttribute("TransactionTypeCredit", typeof(CoreStrings))]
+		CreditNote = Credit,
+		[LocalizableDescriptionAttribute("TransactionTypeCredit", typeof(CoreStrings))]
+		TransCreditNoteClient = Credit,
+		[LocalizableDescriptionAttribute("TransactionTypeInvoice", typeof(CoreStrings))]
+		Debit = Invoice,
+		[LocalizableDescriptionAttribute("TransactionTypeInvoiceAccounting", typeof(CoreStrings))]
+		ClientAccountInvoice = InvoiceAccounting,
+		[LocalizableDescriptionAttribute("TransactionTypeNSF", typeof(CoreStrings))]
+		Fees = NSF,
+		[LocalizableDescriptionAttribute("TransactionTypeNSF", typeof(CoreStrings))]
+		Return = NSF,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustAdvance", typeof(CoreStrings))]
+		Trust = TrustAdvance,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustAdvance", typeof(CoreStrings))]
+		Deposit = TrustAdvance,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustAdvance", typeof(CoreStrings))]
+		Remuneration = TrustAdvance,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustAdvance", typeof(CoreStrings))]
+		TrustInvoicePayment = TrustAdvance,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustWithdrawal", typeof(CoreStrings))]
+		PaymentFromTrust = TrustWithdraw,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustWithdrawal", typeof(CoreStrings))]
+		CreditCardTransaction = TrustWithdraw,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustWithdrawal", typeof(CoreStrings))]
+		TransApplyTrust = TrustWithdraw,
+		[LocalizableDescriptionAttribute("TransactionTypeTrustWithdrawal", typeof(CoreStrings))]
+		OutstandingFundsInOut = TrustWithdraw,
+		SourceDeduction = TrustMainWithdraw,
+		TrustAccountingInOut = TrustMainWithdraw,
+		[LocalizableDescriptionAttribute("TransactionTypeRefund", typeof(CoreStrings))]
+		ImmediateDeposit = Refund,
+		[LocalizableDescriptionAttribute("TransactionTypeAdjustment", typeof(CoreStrings))]
+		TransAdjustmentClient = Adjustment,
 	}
 }

@@ -14,7 +14,7 @@ namespace OBVATO.Core.DataObjects
     /// taxes and tax numbers, currency, payment reference...), which the properties below read and
     /// write.
     /// </summary>
-    public class SupplierBO : LifetimeBusinessObject
+    public class SupplierBO : LifetimeBusinessObject, IClassificableObject
     {
         private LazyBusinessObject<Actor> m_Actor;
         private LazyBusinessObject<Actor> m_Responsible;

@@ -12,5 +12,9 @@ namespace OBVATO.Core.DataObjects
 		Employee,
 		EmployeeMatter,
 		EmployeeCode,
+
+		// Other names callers give the same groupings.
+		ERS = ERC,
+		MatterEmployee = EmployeeMatter,
 	}
 }

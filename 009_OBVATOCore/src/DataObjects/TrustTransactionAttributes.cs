@@ -11,6 +11,10 @@ namespace OBVATO.Core.DataObjects
 		// optional
 		MainTransactionId,
 		DisponibilityDate,
-		WithdrawToSelf		
+		WithdrawToSelf,
+
+		// Other names callers give the link to the main (sub-ledger) transaction.
+		MainTransaction = MainTransactionId,
+		SubLedgerTransactionId = MainTransactionId,
 	}
 }

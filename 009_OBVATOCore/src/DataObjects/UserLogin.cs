@@ -338,6 +338,14 @@ namespace OBVATO.Core.DataObjects
             set { SetAttribute(UserLoginAttributes.AccessTypeCode, value); }
         }
 
+        /// <summary>
+        /// The anonymous visitor login of the Juris Mandat access (its access type).
+        /// </summary>
+        public bool IsJMAnonymous
+        {
+            get { return AccessTypeCode == OBVATO.Core.BusinessTools.PermissionManager.c_LicenceAccessJurisMandat; }
+        }
+
         public RestrictionLevel Restriction
         {
             get { return (RestrictionLevel)Convert.ToInt32(Attributes[UserLoginAttributes.Restriction]); }

@@ -44,5 +44,6 @@ namespace OBVATO.Core.DataObjects
 
 		// Other names callers give the same columns.
 		Login = UserName,
+		EmployeeActorId = ActorId,
 	}
 }

@@ -11,13 +11,22 @@ namespace OBVATO.Core.Filter
     /// Ordered list of conditions, each joined to the one before by its own operator; the first
     /// entry's operator is never written.
     /// </summary>
-    public class Criteria : ICriteria
+    [JsonObject]
+    public class Criteria : ICriteria, System.Collections.IEnumerable
     {
         private List<Tuple<ICriteria, LogicalOperartors>> m_criterions;
 
         public Criteria()
         {
             m_criterions = new List<Tuple<ICriteria, LogicalOperartors>>();
+        }
+
+        /// <summary>
+        /// The conditions held, in order (so that a collection initializer can fill a Criteria).
+        /// </summary>
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            return m_criterions.Select(x => x.Item1).GetEnumerator();
         }
 
         public Criteria Add(ICriteria criterion, LogicalOperartors logicalOperator = LogicalOperartors.And)

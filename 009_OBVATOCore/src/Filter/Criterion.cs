@@ -35,6 +35,15 @@ namespace OBVATO.Core.Filter
         }
 
         /// <summary>
+        /// A condition on an attribute of the entity being read (no entity: the column is that of
+        /// the data access that renders it), as new Criterion(attribute, value, operator).
+        /// </summary>
+        public static Criterion Create<T>(T attribute, object value, Operators @operator = Operators.Equal) where T : struct, Enum
+        {
+            return new Criterion(attribute, value, @operator);
+        }
+
+        /// <summary>
         /// Renders one condition as SQL with values formatted as parameters through the storage's
         /// query builder.
         /// </summary>
@@ -188,7 +197,8 @@ namespace OBVATO.Core.Filter
             EqualsToIgnoreCase = EqualIgnoreCase, IsNot = NotEqual, BeginsWith = StartsLike,
             GreaterOrEqual = GreaterThanOrEqual, LessOrEqual = LessThanOrEqual, IncludedInValuesList = In,
             IsEqual = Equal, opEq = Equal, EQ = Equal, GreaterThanOrEqualTo = GreaterThanOrEqual, BeingOneOf = In, DIFFERENT_NULL = IsNotNull,
-            IsEqualTo_IgnoreCase = EqualIgnoreCase, EqualsIgnoreCase = EqualIgnoreCase, IsCaseInsensitive = EqualIgnoreCase, Ilike = Like
+            IsEqualTo_IgnoreCase = EqualIgnoreCase, EqualsIgnoreCase = EqualIgnoreCase, IsCaseInsensitive = EqualIgnoreCase, Ilike = Like,
+            Sql = Literal
         }
     }
     /// <summary>

@@ -165,6 +165,17 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The validation rules of the entry and their messages (the list editor shows them when
+        /// the list is not valid).
+        /// </summary>
+        public ValidationManager ValidationManager
+        {
+            get { return m_ValidationManager ?? (m_ValidationManager = new ValidationManager()); }
+        }
+
+        private ValidationManager m_ValidationManager;
+
+        /// <summary>
         /// Whether a text changed since it was read or saved.
         /// </summary>
         public bool IsDirty

@@ -70,6 +70,18 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Runs the rules of every entry (all of them, so each one holds its messages) and tells
+        /// whether they all pass.
+        /// </summary>
+        public bool IsValid()
+        {
+            bool valid = true;
+            foreach (LocalizableString item in this)
+                valid &= item.ValidationManager.Validate(true);
+            return valid;
+        }
+
+        /// <summary>
         /// The entry of that id (or system id); null when the list has none.
         /// </summary>
         public LocalizableString GetLocalizableString(int id, bool useSystemId = false, bool logMissing = false)

@@ -6,7 +6,13 @@ namespace OBVATO.Core.MetaData
         /// Chooses which date is used when grouping by date.
         /// </summary>
         InvoiceDate,
-        LastActivityDate
+        LastActivityDate,
+
+        // Other names callers give the same values: the invoice date, or the date of the fees
+        // (the transactions) themselves.
+        Invoice = InvoiceDate,
+        Fee = LastActivityDate,
+        TransactionDate = LastActivityDate,
     }
 
     /// <summary>
@@ -24,7 +30,15 @@ namespace OBVATO.Core.MetaData
         Monthly,
 
         [Utilities.LocalizableDescription("TxtAnnual", typeof(CoreStrings))]
-        Annual
+        Annual,
+
+        // No recurrence (a one-time entry); the value follows Annual.
+        None = 4,
+
+        // Other names callers give the same values (with the same label, whichever name ToString gives).
+        [Utilities.LocalizableDescription("TxtDaily", typeof(CoreStrings))]
+        Days = Daily,
+        OneTimeOnly = None,
     }
 
     /// <summary>
@@ -38,5 +52,10 @@ namespace OBVATO.Core.MetaData
 
         [Utilities.LocalizableDescription("TrustAccountTypeParticular", typeof(CoreStrings))]
         Particular,
+
+        // The two sides of a trust account pair that GLAccountModel checks: a liability trust
+        // account must be linked to an asset trust account (values follow Particular).
+        Liability = 2,
+        Asset = 3,
     }
 }

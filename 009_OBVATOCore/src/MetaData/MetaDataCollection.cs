@@ -55,6 +55,19 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// Replaces the value of type T by the given item's value, or adds the item when the
+        /// collection holds none of that type.
+        /// </summary>
+        public void SetMetaData<T>(MetaData value) where T : BaseMetaData
+        {
+            MetaData item = GetMetaData<T>();
+            if (item == null)
+                Add(value);
+            else
+                item.MetaDataObject = value.MetaDataObject;
+        }
+
+        /// <summary>
         /// A new item of the parent's metadata.
         /// </summary>
         private MetaData CreateNew()

@@ -88,6 +88,15 @@ namespace OBVATO.Core.Types
             get { return IsValid ? m_Digits.Substring(6, 4) : string.Empty; }
         }
 
+        /// <summary>
+        /// The number without country code, extension or punctuation (area code, exchange and
+        /// line, e.g. 5145551234); empty when not valid.
+        /// </summary>
+        public string NationalNumber
+        {
+            get { return IsValid ? m_Digits : string.Empty; }
+        }
+
         public string Extension
         {
             get { return m_Extension ?? string.Empty; }

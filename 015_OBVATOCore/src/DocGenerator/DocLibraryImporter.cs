@@ -520,7 +520,7 @@ namespace OBVATO.Core.DocGenerator
                 {
                     ClassificationItemLink classificationItemLink = new ClassificationItemLink(Context);
                     classificationItemLink.ClassificationItem = systemClassification;
-                    classificationItemLink.SyncWithRelatedObject(c);
+                    classificationItemLink.SyncWithRelatedObject(c, ClassificationItemLinkAttributes.ObjectId);
                     c.Classifications.Add(classificationItemLink);
                     isAssign = true;
                 }

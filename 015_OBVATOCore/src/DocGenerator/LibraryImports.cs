@@ -161,7 +161,7 @@ namespace OBVATO.Core.DocGenerator
 
 								link.ClassificationItem = referenceClassificationItem;
 								
-								link.SyncWithRelatedObject(c);
+								link.SyncWithRelatedObject(c, ClassificationItemLinkAttributes.ObjectId);
 								c.Classifications.Add(link);
 								needResave = true;
 						  }

@@ -159,5 +159,13 @@ namespace OBVATO.Core.SOQUIJ.Resources {
                 return ResourceManager.GetString("SoquijUnknownError", resourceCulture);
             }
         }
+        /// <summary>
+        ///   Looks up a localized string similar to The SOQUIJ service version ({0}) is not supported by this program (supported version: {1})..
+        /// </summary>
+        public static string SoquijVersionNotSupported {
+            get {
+                return ResourceManager.GetString("SoquijVersionNotSupported", resourceCulture);
+            }
+        }
     }
 }

@@ -155,7 +155,7 @@ namespace OBVATO.FileSharing.Client
         private static FileDefinition GetFileDefinition(Context context)
         {
             FileDefinition fileDefinition = new FileDefinition(context);
-            fileDefinition.FileType = PublishedFileType.Report;
+            fileDefinition.FileType = PublishedFileType.Benchmark;
             fileDefinition.Name = "Benchmark";
             // Gives French and English display names. Other languages fall back to Name in
             // Publish.
@@ -313,7 +313,7 @@ namespace OBVATO.FileSharing.Client
             // definition id. All four must match what Publish saved.
             filter.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.LinkToClassID, matter.ClassId));
             filter.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.LinkToObjectId, matter.Id));
-            filter.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.FileType, PublishedFileType.Report));
+            filter.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.FileType, PublishedFileType.Benchmark));
             filter.Add(new Criterion(PublishingEntity.PublishedFile, PublishedFileAttributes.DefinitionId, definition.Id));
             if (publishedFile.Load(filter) == Status.OK)
             {
@@ -333,7 +333,7 @@ namespace OBVATO.FileSharing.Client
             {
                 //no file add 
                 publishedFile = new PublishedFile(context);
-                publishedFile.FileType = PublishedFileType.Report;
+                publishedFile.FileType = PublishedFileType.Benchmark;
                 publishedFile.LinkToClassId = matter.ClassId;
                 publishedFile.LinkToObjectId = matter.Id;
                 publishedFile.DefinitionId = definition.Id;

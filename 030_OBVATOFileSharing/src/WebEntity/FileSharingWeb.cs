@@ -102,7 +102,7 @@ namespace OBVATO.FileSharing.WebEntity
 			}
 
 			UserAlias userAlias = new UserAlias(context);
-			criterion = new Criterion(CoreLoginEntity.Alias, UserAliasAttributes.AliasLogin, email, Criterion.Operators.EqualNoCase);
+			criterion = new Criterion(CoreLoginEntity.UserAlias, UserAliasAttributes.UserName, email, Criterion.Operators.EqualNoCase);
 			if(userAlias.Load(criterion) == Status.NoError)
 			{
 				if(userAlias.UserLoginRef == null)
@@ -228,7 +228,7 @@ namespace OBVATO.FileSharing.WebEntity
 													 {
 														 JaltetroDocCollection jvirtualDocs = new JaltetroDocCollection(jcurrentContext);
 														 Criteria criteria1 = new Criteria();
-														 criteria1.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ParentId, publishedVirtualDocument.Id, Criterion.Operators.Equal));
+														 criteria1.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VDRId, publishedVirtualDocument.Id, Criterion.Operators.Equal));
 														 criteria1.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, "WEB"));
 														 jvirtualDocs.SortDescriptor.Add(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.FileModification);
 														 jvirtualDocs.Load(criteria1, 0, 5);
@@ -712,7 +712,7 @@ namespace OBVATO.FileSharing.WebEntity
 					return hr;
 
 				JaltetroDocCollection docs = new JaltetroDocCollection(context);
-				docs.Load(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ParentId, vdr.Id, Criterion.Operators.Equal));
+				docs.Load(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VDRId, vdr.Id, Criterion.Operators.Equal));
 				List<Tuple<string, string, string>> filesToCopy = new List<Tuple<string, string, string>>();
 				List<string> filesToDelete = new List<string>();
 
@@ -957,7 +957,7 @@ namespace OBVATO.FileSharing.WebEntity
 						if(doc.VirtualType == "VDR")
 						{
 							JaltetroDocCollection docs = new JaltetroDocCollection(context);
-							docs.Load(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ParentId, doc.Id, Criterion.Operators.Equal));
+							docs.Load(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VDRId, doc.Id, Criterion.Operators.Equal));
 							foreach(JaltetroDoc vdrContent in docs)
 							{
 								// clear permissions
@@ -1041,7 +1041,7 @@ namespace OBVATO.FileSharing.WebEntity
 				criteriaSameFolder.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectClassId, bo.ClassId, Criterion.Operators.Equal));
 				criteriaSameFolder.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ObjectId, bo.Id, Criterion.Operators.Equal));
 				criteriaSameFolder.Add(new Criterion(JaltetroEntity.JaltetroDoc, StandardAttributes.Id, doc.Id, Criterion.Operators.Different));
-				criteriaSameFolder.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ParentId, null, Criterion.Operators.IsNull));
+				criteriaSameFolder.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VDRId, null, Criterion.Operators.IsNull));
 				criteriaSameFolder.Add(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VirtualType, new string[] { "WEB", "WEBSHARED", "VDR" }, Criterion.Operators.In));
 				docsInSameFolder.Load(criteriaSameFolder);
 				if (docsInSameFolder.Count > 0)
@@ -1106,7 +1106,7 @@ namespace OBVATO.FileSharing.WebEntity
 				if (doc.VirtualType == "VDR")
 				{
 					JaltetroDocCollection docs = new JaltetroDocCollection(doc.Context);
-					docs.Load(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.ParentId, doc.Id, Criterion.Operators.Equal));
+					docs.Load(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VDRId, doc.Id, Criterion.Operators.Equal));
 					bosToSave.AddRange(docs);
 
 					foreach (JaltetroDoc vdrContent in docs)
@@ -1298,12 +1298,12 @@ namespace OBVATO.FileSharing.WebEntity
 				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, -752, 1,		FeaturePermissionAccess.Full);
 				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, -212, 1,		FeaturePermissionAccess.Full);
 				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, -1210, 1,		FeaturePermissionAccess.Full);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Matter), PermissionBase.READ,																FeaturePermissionAccess.Read);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionBase.READ,																FeaturePermissionAccess.Read);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionBase.CREATE,															FeaturePermissionAccess.Read);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionBase.UPDATE,															FeaturePermissionAccess.Read);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionBase.DELETE,															FeaturePermissionAccess.Read);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Actor),   PermissionBase.READ,																FeaturePermissionAccess.Full);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Matter), PermissionActionIds.View,																FeaturePermissionAccess.Read);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionActionIds.View,																FeaturePermissionAccess.Read);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionActionIds.Add,															FeaturePermissionAccess.Read);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionActionIds.Modify,															FeaturePermissionAccess.Read);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(JaltetroDoc),  PermissionActionIds.Delete,															FeaturePermissionAccess.Read);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Actor),   PermissionActionIds.View,																FeaturePermissionAccess.Full);
 				if(publishedRole.Save() != Status.NoError)
 					throw new FaultException("Could not create user role");
 
@@ -1347,8 +1347,8 @@ namespace OBVATO.FileSharing.WebEntity
 				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, -809, 1,		FeaturePermissionAccess.Full);
 				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, -717, 1,		FeaturePermissionAccess.Full);
 				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, -709, 1,		FeaturePermissionAccess.Full);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Actor), PermissionBase.READ,																FeaturePermissionAccess.Read);
-				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Matter), PermissionBase.READ,																FeaturePermissionAccess.Read);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Actor), PermissionActionIds.View,																FeaturePermissionAccess.Read);
+				Singleton<PermissionManager>.Instance.AddFeaturePermission(publishedRole, typeof(Matter), PermissionActionIds.View,																FeaturePermissionAccess.Read);
 				if(publishedRole.Save() != Status.NoError)
 					throw new FaultException("Could not create user role");
 				BTRole.ForceRefreshSystemId(RoleSystemId.VirutalMinuteBookUsers, context);

@@ -4,7 +4,6 @@ using OBVATO.Business.Model.ValriRio;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataObjects;
-using OBVATO.Core.Incorporation.DataObjects;
 using OBVATO.Core.Types.ValriRio.Module;
 using OBVATO.Core.UI;
 using OBVATO.DataContracts.ImportExport.Core.Version100.DataAccess.Data;
@@ -43,7 +42,7 @@ namespace OBVATO.Business.UI.Model.ValriRio
                 Core.DataObjects.Matter matter = null;
                 // Without read rights on matter reports the user sees an error and gets null, and
                 // nothing is cached, so the rights check runs again on every call.
-                if (!Singleton<PermissionManager>.Instance.HasAccess(LibDataType.MatterReport, (int)RightType.ReadRight, context))
+                if (!Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.MatterManageMattersFeature, BTFeaturePermission.Actions.Read, context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return null;

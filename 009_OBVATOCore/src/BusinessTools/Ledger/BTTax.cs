@@ -404,7 +404,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         /// The federal tax and the five provincial harmonized taxes all count. QcPST and any other
         /// id return false.
         /// </summary>
-        public static bool IsGSTOrHST(int systemId)
+        public static bool IsGSTOrHST(this int systemId)
         {
             if (systemId == TaxSystemId.GST)
             {

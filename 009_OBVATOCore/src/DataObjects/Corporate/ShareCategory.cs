@@ -13,7 +13,7 @@ namespace OBVATO.Core.Corporate.DataObjects
     /// restrictions that its shares carry. The shares issued are held in the share accounts of the
     /// category: one for each shareholder, and one without a holder for the corporation itself.
     /// </summary>
-    public class ShareCategory : LifetimeBusinessObject
+    public class ShareCategory : LifetimeBusinessObject, IClassificableObject
     {
         private LazyBusinessObject<CorporationInfo> m_Corporation;
         private LazyBusinessObject<Currency> m_Currency;

@@ -72,20 +72,20 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
                     if (SelectedMatterGroupId == 1)
                     {
                         var item = BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.ClientResponsible, ClassificationSystemIds.IntervenorRole, context);
-                        matterResponsibleCrit.Add(new Criterion(IndexedDataEntity.IntervenorMatterActor, IndexedMatterActorAttributes.RoleRef, new int[]{item.Id}, Criterion.Operators.OneOf, null), Criteria.LogicalOperartors.And);
+                        matterResponsibleCrit.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationClassItemIds, new int[]{item.Id}, Criterion.Operators.Overlaps, null), Criteria.LogicalOperartors.And);
                     }
                     else if (SelectedMatterGroupId == 2)
                     {
                         var item = BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.MatterResponsible, ClassificationSystemIds.IntervenorRole, context);
-                        matterResponsibleCrit.Add(new Criterion(IndexedDataEntity.IntervenorMatterActor, IndexedMatterActorAttributes.RoleRef, new int[] { item.Id }, Criterion.Operators.OneOf, null), Criteria.LogicalOperartors.And);
+                        matterResponsibleCrit.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.RelationClassItemIds, new int[] { item.Id }, Criterion.Operators.Overlaps, null), Criteria.LogicalOperartors.And);
                         
                     }
                     // This employee criterion is added whatever the group, so
                     // SelectedResponsibleId must be set whenever group 1 or 2 is chosen.
-                    matterResponsibleCrit.Add(new Criterion(IndexedDataEntity.IntervenorMatterActor, IndexedMatterActorAttributes.EmployeeRef, SelectedResponsibleId, Criterion.Operators.EqualTo, null), Criteria.LogicalOperartors.And);
+                    matterResponsibleCrit.Add(new Criterion(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.ActorId, SelectedResponsibleId, Criterion.Operators.EqualTo, null), Criteria.LogicalOperartors.And);
 
 
-                    criteria.Add(new Tuple<Enum, ICriteria>(IndexedDataEntity.IntervenorMatterActor, matterResponsibleCrit));
+                    criteria.Add(new Tuple<Enum, ICriteria>(IndexedDataEntity.MatterActor, matterResponsibleCrit));
                 }
                 if (SelectedMatterTypeId != 0)
                 {
@@ -239,7 +239,7 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
             //Dans ce foreach c'est là qu'on fait l'intersection des Critères (ex. « matières où je suis responsable » AND « matières actives » ext) 
             foreach (var criteria in criterias)
             {
-                if (Equals(IndexedDataEntity.IntervenorMatterActor, criteria.Item1))
+                if (Equals(IndexedDataEntity.MatterActor, criteria.Item1))
                 {
                     IndexedMatterActorCollection actors = new IndexedMatterActorCollection(context); //pour chaque critère à un MatterActor
                     var ids = actors.GetIds(IndexedMatterActorAttributes.MatterId, criteria.Item2, true);

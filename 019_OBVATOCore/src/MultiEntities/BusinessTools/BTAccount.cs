@@ -1214,7 +1214,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                 }
 
                 // Change attempts are reset even when the save failed.
-                BTUserLogin.ResetChangeAttempts(UserLoginChangeAction.Email, userLogin);
+                BTUserLogin.ResetChangeAttempts(UserLoginChangeAction.Username, userLogin);
             }
             catch (Exception e)
             {
@@ -1823,8 +1823,8 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                 DataPermissionCollection permissions = new DataPermissionCollection(multiDBcontext);
                 var primCrit = new Criteria();
                 primCrit.Add(new Criterion(CoreLoginEntity.DataPermission, DataPermissionAttributes.UserLoginId, userLogin.Id, Criterion.Operators.Is), Criteria.LogicalOperartors.And);
-                primCrit.Add(new Criterion(CoreLoginEntity.DataPermission, DataPermissionAttributes.XClassId, entity.ClassId, Criterion.Operators.Is), Criteria.LogicalOperartors.And);
-                primCrit.Add(new Criterion(CoreLoginEntity.DataPermission, DataPermissionAttributes.XObjectId, entity.Id, Criterion.Operators.IsNot), Criteria.LogicalOperartors.And);
+                primCrit.Add(new Criterion(CoreLoginEntity.DataPermission, DataPermissionAttributes.ObjectClassId, entity.ClassId, Criterion.Operators.Is), Criteria.LogicalOperartors.And);
+                primCrit.Add(new Criterion(CoreLoginEntity.DataPermission, DataPermissionAttributes.ObjectId, entity.Id, Criterion.Operators.IsNot), Criteria.LogicalOperartors.And);
                 s = permissions.Load(primCrit);
                 if (s != Status.Succeeded)
                 {

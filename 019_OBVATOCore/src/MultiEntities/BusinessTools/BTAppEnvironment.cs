@@ -178,7 +178,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         {
             if (!Singleton<PermissionManager>.Instance.CouldHaveAccess(
                 typeof(AppEnvironment),
-                PermissionManager.AccessType.List,
+                OBVATO.Classes.PermissionActionIds.View,
                 context))
             {
                 return;

@@ -86,7 +86,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         {
             if (!Singleton<PermissionManager>.Instance.CouldHaveAccess(
                 typeof(Entity),
-                PermissionManager.AccessType.List,
+                OBVATO.Classes.PermissionActionIds.View,
                 context))
             {
                 return;

@@ -52,7 +52,7 @@ public class BTHardDeleteMatter
 					IndexedActorCollection iaCol = new IndexedActorCollection(context);
 					// Only the first indexed actor linked to the matter is detached. Its
 					// MinuteBookId is reset to 0.
-					iaCol.Load(new Criterion(IndexedDataEntity.IndexedActorInfos, IndexedActorAttributes.MatterId, matter.Id), 0, 0);
+					iaCol.Load(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.MinuteBookId, matter.Id), 0, 0);
 					if (iaCol.Any())
 					{
 						IndexedActor iActor = iaCol.FirstOrDefault() as IndexedActor;
@@ -69,13 +69,13 @@ public class BTHardDeleteMatter
 						var corpoInfo = BTMatter.GetCorporationInfo(cMatter);
 						//Transactions des titres du Corporation IDS.CorporateEntities.ShareTransaction
 						ShareTransactionCollection sTransColl = new ShareTransactionCollection(context);
-						sTransColl.Load(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.CorporationRef, corpoInfo.Id), 0, 0);
+						sTransColl.Load(new Criterion(CorporateEntities.ShareTransaction, ShareTransactionAttributes.CorporationId, corpoInfo.Id), 0, 0);
 						// Share transactions are deleted before share categories.
 						sTransColl.Delete();
 
 						//Titres du Corporation
 						ShareCategoryCollection sCatColl = new ShareCategoryCollection(context);
-						sCatColl.Load(new Criterion(CorporateEntities.ShareCategory, ShareCategoryAttributes.CorporationRef, corpoInfo.Id), 0, 0);
+						sCatColl.Load(new Criterion(CorporateEntities.ShareCategory, ShareCategoryAttributes.CorporationId, corpoInfo.Id), 0, 0);
 						sCatColl.Delete();
 					}
 
@@ -90,7 +90,7 @@ public class BTHardDeleteMatter
 				// Suppression des JALTETRO générique du dossier (pas de l'activite)
 				JaltetroDocCollection jaltetroCol = new JaltetroDocCollection(context);
 				Criteria jaltetroCrit = new Criteria();
-				jaltetroCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ClassId, matter.ClassId));
+				jaltetroCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ObjectClassId, matter.ClassId));
 				jaltetroCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ObjectId, matter.Id));
 				jaltetroCol.Load(jaltetroCrit, 0, 0);
 				foreach (JaltetroDoc jaltetro in jaltetroCol)
@@ -108,7 +108,7 @@ public class BTHardDeleteMatter
 					//Suppression des JALTETRO generique de l'activité
 					JaltetroDocCollection jaltetroActCol = new JaltetroDocCollection(context);
 					Criteria jaltetroActCrit = new Criteria();
-					jaltetroActCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ClassId, activity.ClassId));
+					jaltetroActCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ObjectClassId, activity.ClassId));
 					jaltetroActCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ObjectId, activity.Id));
 					jaltetroActCol.Load(jaltetroActCrit, 0, 0);
 					foreach (JaltetroDoc jaltetro in jaltetroActCol)
@@ -141,12 +141,12 @@ public class BTHardDeleteMatter
 
 				//MESSAGE INTERNE
 				ChatCollection chatCol = new ChatCollection(context);
-				chatCol.Load(new Criterion(BusinessEntity.Chat, ChatAttributes.MatterRef, matter.Id), 0, 0);
+				chatCol.Load(new Criterion(BusinessEntity.Chat, ChatAttributes.MatterId, matter.Id), 0, 0);
 				foreach (Chat chat in chatCol)
 				{
 					// Per-user chat settings are removed before their chat is deleted.
 					ChatUserSettingCollection chatUtilitaireCol = new ChatUserSettingCollection(context);
-					chatUtilitaireCol.Load(new Criterion(BusinessEntity.ChatUserSetting, ChatUserSettingAttributes.ChatRef, chat.Id), 0, 0);
+					chatUtilitaireCol.Load(new Criterion(BusinessEntity.ChatUserSetting, ChatUserSettingAttributes.ChatId, chat.Id), 0, 0);
 					foreach (ChatUserSetting chatUtilitaire in chatUtilitaireCol)
 					{
 						status = chatUtilitaire.Delete();
@@ -157,7 +157,7 @@ public class BTHardDeleteMatter
 					//Suppression des JALTETRO générique du message interne
 					JaltetroDocCollection jaltetroChatCol = new JaltetroDocCollection(context);
 					Criteria jaltetroChatCrit = new Criteria();
-					jaltetroChatCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ClassId, chat.ClassId));
+					jaltetroChatCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ObjectClassId, chat.ClassId));
 					jaltetroChatCrit.Add(new Criterion(JaltetroEntity.Document, JaltetroDocAttributes.ObjectId, chat.Id));
 					jaltetroChatCol.Load(jaltetroChatCrit, 0, 0);
 					foreach (JaltetroDoc jaltetro in jaltetroChatCol)
@@ -186,7 +186,7 @@ public class BTHardDeleteMatter
 
 				//Données de PPA
 				PPAInfoCollection ppaInfosColl = new PPAInfoCollection(context);
-				ppaInfosColl.Load(new Criterion(LedgerEntity.PPAInfo, PPAInfoAttributes.MatterRef, matter.Id), 0, 0);
+				ppaInfosColl.Load(new Criterion(LedgerEntity.PPAInfo, PPAInfoAttributes.MatterId, matter.Id), 0, 0);
 				foreach (var ppaInfo in ppaInfosColl)
 				{
 					status = ppaInfo.Delete();
@@ -250,7 +250,7 @@ public class BTHardDeleteMatter
 					context.Mode = ContextMode.Batch;
 					//TRANSACTION DEPOT ET RECU
 					SubLedgerTransactionCollection trxCol = new SubLedgerTransactionCollection(context);
-					trxCol.Load(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Matter, matter.Id), 0, 0);
+					trxCol.Load(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId, matter.Id), 0, 0);
 					// Ledger transactions are anonymized, not deleted. The actor, invoice, check,
 					// receipt and payors are cleared and the description is replaced.
 					foreach (SubLedgerTransaction trx in trxCol)

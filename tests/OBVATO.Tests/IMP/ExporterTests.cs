@@ -1,0 +1,76 @@
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.DataContracts;
+using OBVATO.ImportExport;
+using OBVATO.Tests.Support;
+using Xunit;
+
+namespace OBVATO.Tests.IMP
+{
+    /// <summary>
+    /// The export of part 032 (Exporter, as file sharing and the matter report hand an actor or
+    /// matter to it) and the import of such an export (Importer, as file sharing reads it back)
+    /// on the firm's database.
+    /// </summary>
+    public class ExporterTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly Context m_context;
+
+        public ExporterTests(DatabaseFixture db)
+        {
+            PostgresDbStorage storage = db.CreateStorage(new JCDb(db.DatabaseName));
+            Assert.True(storage.Initialize(null, true));
+            m_context = new Context { Storage = storage, CurrentUserCode = "tester" };
+        }
+
+        private PhysicalActor SavedActor(string firstName, string lastName, string email)
+        {
+            PhysicalActor saved = new PhysicalActor(m_context) { FirstName = firstName, LastName = lastName };
+            saved.Emails.Add(new Email(m_context) { Address = email });
+            Assert.Equal(Status.Success, saved.Save());
+            PhysicalActor actor = new PhysicalActor(saved.Id, m_context);
+            Assert.Equal(Status.Success, actor.Load());
+            return actor;
+        }
+
+        [Fact]
+        public void AnActorIsExportedUnderItsIdWithItsEmails()
+        {
+            PhysicalActor actor = SavedActor("Marie", "Tremblay", "marie@example.com");
+
+            DCJCDataContainer container = new Exporter(m_context, "firm") { ExportClassifications = false }.ExportActor(actor);
+
+            Assert.Equal("firm", container.InstanceName);
+            DCPhysicalActor exported = Assert.Single(container.PhysicalActors);
+            Assert.Equal(actor.Id.ToString(), exported.Id);
+            Assert.Equal("Marie", exported.FirstName);
+            Assert.Equal("Tremblay", exported.LastName);
+            Assert.Equal("marie@example.com", Assert.Single(exported.Emails).Address);
+            Assert.Null(exported.Classifications);
+        }
+
+        [Fact]
+        public void AnExportOfThisInstallationImportedBackUpdatesTheSameActor()
+        {
+            PhysicalActor actor = SavedActor("Julie", "Gagnon", "julie@example.com");
+            DCJCDataContainer container = new Exporter(m_context, "firm") { ExportClassifications = false }.ExportActor(actor);
+            container.PhysicalActors[0].LastName = "Gagnon-Roy";
+
+            Assert.True(new Importer(m_context, "firm").Import(container));
+
+            PhysicalActor read = new PhysicalActor(actor.Id, m_context);
+            Assert.Equal(Status.Success, read.Load());
+            Assert.Equal("Julie", read.FirstName);
+            Assert.Equal("Gagnon-Roy", read.LastName);
+            Assert.Equal("julie@example.com", Assert.Single(read.Emails).Address);
+        }
+
+        [Fact]
+        public void WithoutAnExternalIdNothingIsExported()
+        {
+            PhysicalActor actor = new PhysicalActor(m_context) { FirstName = "Luc", LastName = "Roy" };
+
+            Assert.Null(new Exporter(m_context).ExportActor(actor));
+        }
+    }
+}
