@@ -43,20 +43,20 @@ namespace OBVATO.Core.DataAccess
 
         public Status Load(T list)
         {
-            return Run("Load", () => DoLoad(list));
+            return Run("Load", true, () => DoLoad(list));
         }
 
         public Status Save(T list, bool isNew)
         {
-            return Run("Save", () => DoSave(list, isNew));
+            return Run("Save", false, () => DoSave(list, isNew));
         }
 
         public Status Delete(T list)
         {
-            return Run("Delete", () => DoDelete(list));
+            return Run("Delete", false, () => DoDelete(list));
         }
 
-        private Status Run(string name, Action action)
+        private Status Run(string name, bool readOnly, Action action)
         {
             using (MethodLogger ml = LoggerHelper.CreateMethodLogger(Log, name))
             {
@@ -71,7 +71,7 @@ namespace OBVATO.Core.DataAccess
                 DbStorageRef storageRef = m_storage.NewReference();
                 try
                 {
-                    storageRef.Open(name == "Load");
+                    storageRef.Open(readOnly);
                     action();
                     return Status.Success;
                 }
