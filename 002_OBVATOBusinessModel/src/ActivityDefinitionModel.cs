@@ -570,6 +570,13 @@ namespace OBVATO.Business.Model
             m_FeeLevel = null;
         }
 
+        protected override void InitializeValidationManager()
+        {
+            base.InitializeValidationManager();
+            ValidationManager.Register("TaxGroupId", ValidateTaxGroup);
+            ValidationManager.Register("DefaultMinimumTime", ValidateDefaultMinimumTime);
+        }
+
         private void ValidateTaxGroup(ValidationResult result)
         {
             // A facturable definition needs a tax group. A null id and an id of 0 both count as

@@ -82,8 +82,8 @@ namespace OBVATO.Business.Model
             if (filePermissionLoginIds.Length != 0)
             {
                 IndexedActorCollection actors = new IndexedActorCollection(m_Context);
-                actors.Query(new Enum[]{StandardAttributes.Name, IndexedActorAttributes.EmailAddress}, new Criterion(IndexedDataEntity.IndexedActor, StandardAttributes.ObjectID, filePermissionLoginIds, Criterion.Operators.In));
-                var actorNameDic = actors.ToDictionary(x => x.Id, x => x.Name);
+                actors.Query(new Enum[]{StandardAttributes.Id, IndexedActorAttributes.Name, IndexedActorAttributes.EmailAddress}, new Criterion(IndexedDataEntity.IndexedActor, StandardAttributes.ObjectID, filePermissionLoginIds, Criterion.Operators.In));
+                var actorNameDic = actors.Cast<IndexedActor>().ToDictionary(x => x.Id, x => x.Name);
 
                 // Groups by login, so a login group's count is how many permissions that login
                 // holds across the selected files.

@@ -147,6 +147,11 @@ namespace OBVATO.Core
         public string EntityKey { get; set; }
 
         /// <summary>
+        /// The kind of firm the instance is set up for (Standard unless the settings file says).
+        /// </summary>
+        public ClientType ClientType { get; set; }
+
+        /// <summary>
         /// Overwrites the source file with the XML form after keeping a ".legacy" copy. Copy throws
         /// if that copy already exists, so a second conversion attempt is logged and returns null.
         /// </summary>

@@ -1037,6 +1037,16 @@ namespace OBVATO.Core
             get { return ResourceManager.GetString("ErrGLAccountSystemInactive", resourceCulture); }
         }
 
+        public static string ErrIntervenorRelationEmpty
+        {
+            get { return ResourceManager.GetString("ErrIntervenorRelationEmpty", resourceCulture); }
+        }
+
+        public static string ErrIntervenorRoleEmpty
+        {
+            get { return ResourceManager.GetString("ErrIntervenorRoleEmpty", resourceCulture); }
+        }
+
         public static string ErrLedgerAlreadyCanceled
         {
             get { return ResourceManager.GetString("ErrLedgerAlreadyCanceled", resourceCulture); }

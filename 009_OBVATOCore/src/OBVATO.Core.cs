@@ -1090,6 +1090,10 @@ namespace OBVATO.Core.DataObjects
         // and an activity with no time is an all-day one.
         CourtHouseId = AddressId,
         ClassIdTransaction = SrcTransId,
+        // An activity made by an entry (a ledger transaction) is the one with a source
+        // transaction: a copy of activities leaves it out, a copy of the work in progress only
+        // keeps those without it.
+        IsEntry = SrcTransId,
         BillingInvoiceID = InvoiceId,
         NoTime = AllDay,
     }

@@ -13,7 +13,8 @@ namespace OBVATO.Core.UI
 	/// meets them). Start runs the work on a background thread behind a modal window that shows
 	/// progress; the work shows a step on the UI thread (SetCurrentStep), waits there
 	/// (WaitForNextStep) until the step's command goes on (ContinueNextStep), then runs on.
-	/// Closing the window cancels: the waiting step ends and the work stops.
+	/// Closing the window cancels: the waiting step ends and the work stops. A wizard made with
+	/// canCancel false can't be closed by the user while its work runs.
 	/// </summary>
 	public class JCUndetermintateWizardModel : JCBaseModel
 	{
@@ -26,11 +27,13 @@ namespace OBVATO.Core.UI
 		private string m_StepTitle;
 		private string m_WizardLabel;
 		private bool m_IsDone;
+		private readonly bool m_CanCancel;
 
-		public JCUndetermintateWizardModel(string title, Style icon = null)
+		public JCUndetermintateWizardModel(string title, Style icon = null, bool canCancel = true)
 		{
 			m_Title = title;
 			m_Icon = icon;
+			m_CanCancel = canCancel;
 		}
 
 		public string Title
@@ -200,7 +203,12 @@ namespace OBVATO.Core.UI
 
 		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			if (!m_IsDone)
+			if (!m_IsDone && !m_CanCancel)
+			{
+				// The work may not be cancelled: the window stays until it ends.
+				e.Cancel = true;
+			}
+			else if (!m_IsDone)
 			{
 				// Closed by the user: the work is cancelled at its next step.
 				IsCancelled = true;

@@ -155,7 +155,7 @@ namespace OBVATO.Business.UI.ValriRio
             if (context == null)
                 context = Singleton<Contexts>.Instance.CurrentContext;
             // Vérifie les droits d'accès au module de génération de documents
-            if (!Singleton<PermissionManager>.Instance.HasAccess(ModuleID.DocGenerator, Business.Model.Permission.PermissionType.None, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.GeneralProductionValriRio, BTFeaturePermission.Actions.Read, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return false;
@@ -218,8 +218,8 @@ namespace OBVATO.Business.UI.ValriRio
         /// </summary>
         public static Matter AskOrGetManageModelMatter(Context context)
         {
-            // This access check uses ModuleID.NumeroBordereau, not DocGenerator.
-            if (!Singleton<PermissionManager>.Instance.HasAccess(ModuleID.NumeroBordereau, Business.Model.Permission.PermissionType.None, context))
+            // This access check is that of the matter picker (managing matters), not DocGenerator's.
+            if (!Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.MatterManageMattersFeature, BTFeaturePermission.Actions.Read, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;

@@ -32,6 +32,15 @@ namespace OBVATO.Core.DataObjects
             return new DAAccessType(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_Description != null && m_Description.IsDirty ? m_Description.Save(Context, "access_type_description") : Status.Success;
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         public override string ToString()
         {
             return Code ?? string.Empty;

@@ -86,6 +86,15 @@ namespace OBVATO.Core.DataObjects
             return new DAActivityDefinition(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_Description != null && m_Description.IsDirty ? m_Description.Save(Context, ListTypeNames.ActivityDefinitionDescription) : Status.Success;
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         public override string ToString()
         {
             return Description == null ? (Code ?? string.Empty) : Code + " - " + Description.Value;

@@ -43,6 +43,15 @@ namespace OBVATO.Core.DataObjects
             return new DAClassificationDef(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, ListTypeNames.ClassificationDefName) : Status.Success;
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         public override string ToString()
         {
             return Name?.Value ?? string.Empty;

@@ -242,11 +242,13 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The matter type that the item defines, when its meta data hold one.
+        /// The matter type that the item defines, when its meta data hold one; set, it replaces
+        /// the item's matter type meta data (or adds it).
         /// </summary>
         public MatterTypeDefMetaData MatterTypeDef
         {
             get { return MetaDataCollection?.GetData<MatterTypeDefMetaData>(); }
+            set { MetaDataCollection.SetMetaData(value); }
         }
 
         #endregion

@@ -123,6 +123,15 @@ namespace OBVATO.Core.DataObjects
 
         public ApplicationConfig Configuration { get; set; }
 
+        /// <summary>
+        /// The parameters of the instance (its settings file, Configuration); a context made without
+        /// one has the default parameters.
+        /// </summary>
+        public ApplicationConfig Parameters
+        {
+            get { return Configuration ?? new ApplicationConfig(); }
+        }
+
         public Context()
         {
             m_customObjects = new ConcurrentDictionary<string, object>();

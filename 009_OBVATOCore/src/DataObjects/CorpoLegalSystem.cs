@@ -47,7 +47,8 @@ namespace OBVATO.Core.DataObjects
         public override Status DoSave()
         {
             UpdateJsonAttribute(CorpoLegalSystemAttributes.Metadata, m_Metadata, nameof(Metadata));
-            return base.DoSave();
+            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, CorpoListTypes.LegalSystem) : Status.Success;
+            return status == Status.Success ? base.DoSave() : status;
         }
 
         public LocalizableString Name

@@ -54,6 +54,17 @@ namespace OBVATO.Core.DataObjects
             return new DAFinancialTemplate(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, ListTypeNames.FinancialTemplateName) : Status.Success;
+            if (status == Status.Success && m_Description != null && m_Description.IsDirty)
+                status = m_Description.Save(Context, ListTypeNames.FinancialTemplateDescription);
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         public override string ToString()
         {
             return Name != null ? Name.Value : string.Empty;

@@ -50,6 +50,15 @@ namespace OBVATO.Core.DataObjects
             return new DAForm(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, "form_name") : Status.Success;
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         public override string ToString()
         {
             return Name?.ToString() ?? string.Empty;

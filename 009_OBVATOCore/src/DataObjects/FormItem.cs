@@ -49,6 +49,15 @@ namespace OBVATO.Core.DataObjects
             return new DAFormItem(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_Label != null && m_Label.IsDirty ? m_Label.Save(Context, "form_item") : Status.Success;
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         public override string ToString()
         {
             return Label?.ToString() ?? Name ?? string.Empty;

@@ -36,6 +36,10 @@ namespace OBVATO.Core.DataObjects
 
         // Another name callers give the same value: the bank account of the posting.
         BankAccountBranchId = AccountId,
+
+        // The opening in-transit items (InTransitOpeningModel) are the postings that the opening
+        // screen writes as fake postings (InTransitOpeningView: IsFakePosting = true).
+        Outstanding = IsFakePosting,
     }
 
     /// <summary>

@@ -49,7 +49,8 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public void ValidateTransDate(ValidationResult result)
         {
-            if (Context.IsImportOrMigration())
+            // The opening entries are dated before the ledger start (InTransitOpeningItemModel).
+            if (Context.IsImportOrMigration() || TransType == GLTransactionType.OpeningInTransit)
                 return;
             if (!TransDate.HasValue || !BTGL.GetAllowedTransactionDate(Context, false).Include(TransDate, true, true))
                 result.ErrorMessage = CoreStrings.ErrTransactionDateUnauthorized;
@@ -78,7 +79,8 @@ namespace OBVATO.Core.DataObjects
                 return;
             }
 
-            if (!TotalDebit.AmountEqual(TotalCredit))
+            // A fake posting is left out of the balance (GLPostingAttributes.IsFakePosting).
+            if (!Postings.Where(x => !x.IsDeleted && !x.IsFakePosting).Sum(x => x.Debit).AmountEqual(Postings.Where(x => !x.IsDeleted && !x.IsFakePosting).Sum(x => x.Credit)))
                 result.ErrorMessage = CoreStrings.ErrTransactionPostingsBalance;
         }
 

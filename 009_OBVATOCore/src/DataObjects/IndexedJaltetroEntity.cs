@@ -19,5 +19,10 @@ namespace OBVATO.Core.DataObjects
         // Other names callers give the indexed documents.
         IndexedJaltetroDoc = Doc,
         Client = Doc,
+
+        // The names BTEntity gives the tables it empties when an entity is cloned without its
+        // documents: the documents' index, and the content read from their messages.
+        Index = Doc,
+        Content = JaltetroDocMsg,
     }
 }

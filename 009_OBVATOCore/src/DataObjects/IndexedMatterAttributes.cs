@@ -85,5 +85,8 @@ namespace OBVATO.Core.DataObjects
         SupplierActorId = ClientActorId,
         MatterStatusClassificationItemId = MatterState,
         CreationDate = Start,
+        FolderFlags = TypeSystemId,             // compared with 18 (MatterTypeSystemIds.Employee) by the employee fee list
+        IM_LatestFormStartDate = Start,         // the form reports' date range: the form matter's own period
+        IM_LatestFormEndDate = End,
     }
 }

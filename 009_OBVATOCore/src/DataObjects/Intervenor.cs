@@ -92,6 +92,14 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The intervenor has a role (the rule of the intervenor rows' Role column).
+        /// </summary>
+        public void ValidateRole(ValidationResult result)
+        {
+            ValidationManager.ValidateIdNotEmpty(RoleId, CoreStrings.ErrIntervenorRoleEmpty, result);
+        }
+
+        /// <summary>
         /// The main role is a reference person role for the matter's type (ERC, ERD, client...).
         /// </summary>
         public bool IsReferencePersons

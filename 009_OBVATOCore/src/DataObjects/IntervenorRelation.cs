@@ -121,6 +121,14 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
+        /// The relation has its kind (the rule of the relation rows' Relation column).
+        /// </summary>
+        public void ValidateRelation(ValidationResult result)
+        {
+            ValidationManager.ValidateIdNotEmpty(RelationId, CoreStrings.ErrIntervenorRelationEmpty, result);
+        }
+
+        /// <summary>
         /// Gives the classification links read at once for several relations (the collection's
         /// bulk load).
         /// </summary>

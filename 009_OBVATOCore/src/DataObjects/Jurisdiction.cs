@@ -32,6 +32,17 @@ namespace OBVATO.Core.DataObjects
             return new DAJurisdiction(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_CourtName != null && m_CourtName.IsDirty ? m_CourtName.Save(Context, c_CourtNameList) : Status.Success;
+            if (status == Status.Success && m_Chamber != null && m_Chamber.IsDirty)
+                status = m_Chamber.Save(Context, c_CourtNameList);
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         public override string ToString()
         {
             return Name;

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
+using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.MetaData;
 
@@ -87,6 +90,61 @@ namespace OBVATO.Core.DataObjects
         private void OnMetaDataObjectChanged(object sender, PropertyChangedEventArgs e)
         {
             NotifyPropertyChanged(nameof(MetaDataObject));
+        }
+
+        /// <summary>
+        /// The message properties of an e-mail file, read with the MsgReader package: an Outlook
+        /// message (.msg) or a MIME message (.eml). Keys: MsgTitle (subject), MsgDate (send date, local
+        /// time, in the current culture), MsgFromName, MsgFromAddress, MsgToName and MsgToAddress (the
+        /// To recipients, ';'-separated, names and addresses in the same order) and MsgCC (the Cc
+        /// addresses, ';'-separated); a property the message lacks has no key. Other files have no
+        /// message properties (empty dictionary). A file that can't be read (still locked...) throws.
+        /// </summary>
+        public static Dictionary<string, string> GetDocProperties(string fileName)
+        {
+            var properties = new Dictionary<string, string>();
+            string extension = Path.GetExtension(fileName ?? String.Empty).ToLowerInvariant();
+            if (extension == ".msg")
+            {
+                using (var message = new MsgReader.Outlook.Storage.Message(fileName, FileAccess.Read))
+                {
+                    AddDocProperty(properties, "MsgTitle", message.Subject);
+                    AddDocProperty(properties, "MsgDate", message.SentOn?.LocalDateTime.ToString());
+                    AddDocProperty(properties, "MsgFromName", message.Sender?.DisplayName);
+                    AddDocProperty(properties, "MsgFromAddress", message.Sender?.Email);
+                    var recipients = message.Recipients ?? new List<MsgReader.Outlook.Storage.Recipient>();
+                    var to = recipients.Where(x => x.Type == MsgReader.Outlook.RecipientType.To).ToList();
+                    if (to.Count > 0)
+                    {
+                        properties["MsgToName"] = String.Join(";", to.Select(x => x.DisplayName ?? String.Empty));
+                        properties["MsgToAddress"] = String.Join(";", to.Select(x => x.Email ?? String.Empty));
+                    }
+                    AddDocProperty(properties, "MsgCC", String.Join(";", recipients.Where(x => x.Type == MsgReader.Outlook.RecipientType.Cc).Select(x => x.Email)));
+                }
+            }
+            else if (extension == ".eml")
+            {
+                MsgReader.Mime.Header.MessageHeader headers = MsgReader.Mime.Message.Load(new FileInfo(fileName)).Headers;
+                AddDocProperty(properties, "MsgTitle", headers.Subject);
+                if (headers.DateSent != DateTimeOffset.MinValue)
+                    AddDocProperty(properties, "MsgDate", headers.DateSent.LocalDateTime.ToString());
+                AddDocProperty(properties, "MsgFromName", headers.From?.DisplayName);
+                AddDocProperty(properties, "MsgFromAddress", headers.From?.Address);
+                if (headers.To != null && headers.To.Count > 0)
+                {
+                    properties["MsgToName"] = String.Join(";", headers.To.Select(x => x.DisplayName ?? String.Empty));
+                    properties["MsgToAddress"] = String.Join(";", headers.To.Select(x => x.Address ?? String.Empty));
+                }
+                if (headers.Cc != null)
+                    AddDocProperty(properties, "MsgCC", String.Join(";", headers.Cc.Select(x => x.Address)));
+            }
+            return properties;
+        }
+
+        private static void AddDocProperty(Dictionary<string, string> properties, string key, string value)
+        {
+            if (!String.IsNullOrEmpty(value))
+                properties[key] = value;
         }
     }
 }

@@ -22,5 +22,9 @@ namespace OBVATO.Core.DataObjects
     OtherInformation = Title,
     IsActive = LastName,
     IsDeceased = LastName,
+
+    // The actor's emails (Actor.Emails) are a collection of their own, not a column; the name
+    // leaves them out of a copy of the actor's attributes.
+    Emails = Initials + 1,
   }
 }

@@ -31,6 +31,15 @@ namespace OBVATO.Core.DataObjects
             return new DARole(Context.Storage);
         }
 
+        /// <summary>
+        /// Texts edited through the object are written to their string list before it is saved.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, ListTypeNames.RoleName) : Status.Success;
+            return status == Status.Success ? base.DoSave() : status;
+        }
+
         protected override void Initialize()
         {
             base.Initialize();

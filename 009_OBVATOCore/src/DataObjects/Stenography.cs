@@ -81,14 +81,9 @@ namespace OBVATO.Core.DataObjects
         {
             if (!IsDeleted && m_Definition != null && m_Definition.IsDirty)
             {
-                LocalizableStringList list = Singleton<LocalizableStringManager>.Instance.GetStringList(ListTypeNames.StenographyDefinition, Context);
-                if (list != null)
-                {
-                    Status status = list.Save();
-                    if (status != Status.Success)
-                        return status;
-                    m_Definition.ResetTracker();
-                }
+                Status status = m_Definition.Save(Context, ListTypeNames.StenographyDefinition);
+                if (status != Status.Success)
+                    return status;
             }
             return base.DoSave();
         }

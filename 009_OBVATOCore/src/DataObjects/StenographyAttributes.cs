@@ -12,5 +12,9 @@ namespace OBVATO.Core.DataObjects
 		[Obsolete("Use ActorId instead.")]
 		UserLoginId,
 		ActorId,
+
+		// Not stored (no column): the import (032 StenoImporter) leaves it out of its copies, so
+		// naming it there copies exactly what the other attributes hold.
+		StenographyLedgerSumTotal,
 	}
 }

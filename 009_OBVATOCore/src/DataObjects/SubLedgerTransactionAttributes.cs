@@ -63,5 +63,6 @@ namespace OBVATO.Core.DataObjects
 		SubLedger = TransType,          // compared with the transaction type (invoices, payments, radiations)
 		SubLedgerId = TransType,        // compared with the type number (2 = Credit for the credit note types)
 		ClassificationItemId = TypeId,  // the cashing / credit note type item of the transaction
+		Voided = IsCanceled,            // the APBatchPPA report's batch selection (voided = canceled)
 	}
 }

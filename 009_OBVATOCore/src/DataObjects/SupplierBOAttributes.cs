@@ -14,5 +14,11 @@ namespace OBVATO.Core.DataObjects
 		ResponsibleId,
 		SupplierData,
 		RespondantId,
+		// Left out of the copy when suppliers are imported; no column stores them.
+		AccountsReceivablePolicy,
+		AuditTrail,
+		DiscussionId,
+		Supersedes,
+		SuppliersClientsRelationId,
 	}
 }

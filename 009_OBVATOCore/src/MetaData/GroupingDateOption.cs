@@ -32,12 +32,15 @@ namespace OBVATO.Core.MetaData
         [Utilities.LocalizableDescription("TxtAnnual", typeof(CoreStrings))]
         Annual,
 
-        // No recurrence (a one-time entry); the value follows Annual.
-        None = 4,
+        // No type chosen yet (a new template or recurrence): Create knows only the four kinds
+        // above, so the callers' default starts daily, as default(PeriodictyType) does.
+        [Utilities.LocalizableDescription("TxtDaily", typeof(CoreStrings))]
+        None = Daily,
 
         // Other names callers give the same values (with the same label, whichever name ToString gives).
         [Utilities.LocalizableDescription("TxtDaily", typeof(CoreStrings))]
         Days = Daily,
+        [Utilities.LocalizableDescription("TxtDaily", typeof(CoreStrings))]
         OneTimeOnly = None,
     }
 

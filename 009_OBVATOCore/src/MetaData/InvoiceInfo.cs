@@ -1,5 +1,7 @@
+using Newtonsoft.Json;
 using OBVATO.Utilities;
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace OBVATO.Core.MetaData
@@ -85,6 +87,27 @@ namespace OBVATO.Core.MetaData
                     m_JaltetroDocCopyIds = value;
                     NotifyPropertyChanged("JaltetroDocCopyIds");
                 }
+            }
+        }
+
+        /// <summary>
+        /// The entries of the invoice in the document store, by document id: its document, its
+        /// copies and its LEDES file, those it keeps; empty when none was filed. Not written in
+        /// the JSON (read from the ids above).
+        /// </summary>
+        [JsonIgnore]
+        public List<int> Entries
+        {
+            get
+            {
+                List<int> entries = new List<int>();
+                if (JaltetroDocId.HasValue)
+                    entries.Add(JaltetroDocId.Value);
+                if (JaltetroDocCopyIds != null)
+                    entries.AddRange(JaltetroDocCopyIds);
+                if (LEDESJaltetroDocId.HasValue)
+                    entries.Add(LEDESJaltetroDocId.Value);
+                return entries;
             }
         }
 

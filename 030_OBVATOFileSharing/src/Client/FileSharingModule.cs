@@ -38,7 +38,7 @@ namespace OBVATO.FileSharing.Client
             EventHookDef hook = BTEventHookDef.GetFromEventName("SharingExpiration",this.Context);
             // The hook is created only once, and only by a user with administer rights on setup
             // tools; other users start without it until an administrator opens the module.
-            if (hook == null && Singleton<PermissionManager>.Instance.HasAccess(PermissionManager.BasePermissions.SETUP_TOOLS, PermissionManager.AccessTypes.Administer, this.Context))
+            if (hook == null && Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.AdminSettingsFeature, BTFeaturePermission.Actions.Write, this.Context))
             {
                 DefineHook("SharingExpiration");
             }

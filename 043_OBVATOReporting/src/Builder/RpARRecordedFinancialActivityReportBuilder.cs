@@ -173,7 +173,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     // With no matters chosen, non-facturable, rewrite non-facturable and training
                     // matter types are excluded from the date-filtered criteria.
-                    var critMatter = critActivity;
+                    ICriteria critMatter = critActivity;
                     critMatter = BTMatter.BuildIndexedMatterExcludeTypeCriteria(
                         critActivity,
                         Context,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -70,6 +71,25 @@ namespace OBVATO.Utilities.Extensions
             foreach (string oldValue in oldValues.Where(x => !string.IsNullOrEmpty(x)))
             {
                 text = text.Replace(oldValue, newValue);
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// The text with each key of replacements replaced by its value, in their order; with
+        /// ignoreCase the keys match whatever their case.
+        /// </summary>
+        public static string Replace(this string text, IDictionary<string, string> replacements, bool ignoreCase)
+        {
+            if (text == null || replacements == null)
+            {
+                return text;
+            }
+            foreach (var pair in replacements.Where(x => !string.IsNullOrEmpty(x.Key)))
+            {
+                text = ignoreCase
+                    ? System.Text.RegularExpressions.Regex.Replace(text, System.Text.RegularExpressions.Regex.Escape(pair.Key), (pair.Value ?? string.Empty).Replace("$", "$$"), System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+                    : text.Replace(pair.Key, pair.Value);
             }
             return text;
         }

@@ -1,6 +1,7 @@
 // Stand-in for the phone service's client library (its Platform class): no registry serves it. A small
 // working client of the service's REST API, written from the calls in 011_OBVATOCoreBusinessConnect:
-// password sign-in, token refresh and revoke, GET requests with the bearer token.
+// password sign-in, token refresh and revoke, GET requests with the bearer token; push-notification
+// subscriptions are made by the plain stand-in SubscriptionService (no notification channel).
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -111,6 +112,18 @@ namespace OBVATO.Core.BusinessConnect
             {
                 Auth = new Auth();
             }
+        }
+
+        /// <summary>
+        /// A new subscription to push notifications (SubscriptionService), registered at once when
+        /// register is true; the caller adds its event filters and registers it again.
+        /// </summary>
+        public SubscriptionService CreateSubscription(bool rateLimited = false, bool register = false)
+        {
+            var subscription = new SubscriptionService(rateLimited);
+            if (register)
+                subscription.Register();
+            return subscription;
         }
 
         /// <summary>Sends a GET request signed with the access token; an error status throws ApiException.</summary>

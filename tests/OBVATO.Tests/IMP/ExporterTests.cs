@@ -1,3 +1,6 @@
+using System.IO;
+using OBVATO.Classes;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.DataContracts;
@@ -63,6 +66,50 @@ namespace OBVATO.Tests.IMP
             Assert.Equal("Julie", read.FirstName);
             Assert.Equal("Gagnon-Roy", read.LastName);
             Assert.Equal("julie@example.com", Assert.Single(read.Emails).Address);
+        }
+
+        [Fact]
+        public void MattersExportedToAFileAreReadAndImportedBackByTheSameInstallation()
+        {
+            // The office every imported matter is given (as a new firm's database gets it).
+            MoralActor office = new MoralActor(m_context) { Name = "Bureau" };
+            NorthAmericanAddress officeAddress = new NorthAmericanAddress(office, m_context) { CivicAddress = "1234 Office street", City = "Québec" };
+            office.Addresses.Add(officeAddress);
+            Assert.Equal(Status.Success, office.Save());
+            Assert.Equal(Status.Success, new InfoBureau(m_context) { ActorRef = office, AddressRef = officeAddress, Identifiant = "HQ", CurrencyId = 7 }.Save());
+
+            PhysicalActor client = SavedActor("Paul", "Lavoie", "paul@example.com");
+            Matter matter = new Matter(m_context) { Number = "2024-0100", Description = "Vente d'immeuble" };
+            matter.MatterTypeId = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, m_context).Id;
+            matter.Intervenors.Add(new Intervenor(m_context) { Actor = client });
+            Assert.Equal(Status.Success, matter.Save());
+            string file = Path.GetTempFileName();
+            try
+            {
+                // As the matter list's "export XML" writes the file and the import screen reads it.
+                Assert.True(new Exporter(m_context, "firm") { ExportClassifications = false }.ExportMatters(file, new[] { matter }));
+                Importer importer = new Importer(m_context, "firm");
+                DCJCDataContainer container = importer.GetDataContainer(file);
+
+                DCMatter exported = Assert.Single(container.Matters);
+                Assert.Equal(matter.Id.ToString(), exported.Id);
+                Assert.Equal(MatterTypeSystemIds.Civil, exported.MatterType);
+                Assert.Equal("2024-0100", exported.Number);
+                Assert.Equal(client.Id.ToString(), Assert.Single(container.PhysicalActors).Id);
+                exported.Description = "Vente d'immeuble commercial";
+
+                Assert.True(importer.Import(container));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+
+            Matter read = new Matter(matter.Id, m_context);
+            Assert.Equal(Status.Success, read.Load());
+            Assert.Equal("2024-0100", read.Number);
+            Assert.Equal("Vente d'immeuble commercial", read.Description);
+            Assert.Equal(client.Id, Assert.Single(read.Intervenors).ActorId);
         }
 
         [Fact]

@@ -1,0 +1,62 @@
+using OBVATO.Business.Model;
+using OBVATO.Core;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.MetaData;
+using OBVATO.Core.Storage;
+using OBVATO.Tests.Support;
+using OBVATO.Utilities;
+using Xunit;
+
+namespace OBVATO.Tests.BM
+{
+    /// <summary>
+    /// The trust accounts of the ledger as the account screen makes them (GLAccountModel): the
+    /// liability account of the trust is saved only when it is linked to an asset trust account.
+    /// </summary>
+    public class GLAccountModelTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture m_db;
+
+        public GLAccountModelTests(DatabaseFixture db)
+        {
+            m_db = db;
+        }
+
+        private static GLAccountModel NewAccount(Context context, string number, GLAccountCategory category, string name)
+        {
+            GLAccountModel model = new GLAccountModel(new GLAccount(context)) { Category = category, Number = number };
+            model.Name.Value = name;
+            return model;
+        }
+
+        [Fact]
+        public void ATrustLiabilityIsSavedOnlyWhenLinkedToAnAssetTrustAccount()
+        {
+            PostgresDbStorage storage = m_db.CreateStorage(new JCDb(m_db.DatabaseName));
+            Assert.True(storage.Initialize(null, true));
+            Context context = new Context { Storage = storage };
+
+            GLAccountModel bank = NewAccount(context, "1010", GLAccountCategory.Asset, "Banque");
+            Assert.Equal(Status.Success, bank.Save());
+            GLAccountModel trustBank = NewAccount(context, "1050", GLAccountCategory.Trust, "Banque en fidéicommis");
+            trustBank.TrustAccountType = TrustAccountType.Asset;
+            Assert.Equal(Status.Success, trustBank.Save());
+
+            GLAccountModel liability = NewAccount(context, "2050", GLAccountCategory.Trust, "Fidéicommis des clients");
+            liability.TrustAccountType = TrustAccountType.Liability;
+            Assert.Equal(Status.InvalidObject, liability.Save());
+            Assert.Contains(CoreStrings.NoLinkedGLAccountError, liability.GetErrorMsg());
+
+            // The link is checked on the stored account, read back as the screen reads it.
+            liability.TrustAccountLinkedGLAccount = bank.Id;
+            Assert.Equal(Status.InvalidObject, liability.Save());
+            Assert.Contains(CoreStrings.LinkedGLAccountWrongType, liability.GetErrorMsg());
+
+            liability.TrustAccountLinkedGLAccount = trustBank.Id;
+            Assert.Equal(Status.Success, liability.Save());
+            GLAccountModel stored = new GLAccountModel(Singleton<GLAccountCreator>.Instance.Create(liability.Id, context));
+            Assert.Equal(TrustAccountType.Liability, stored.TrustAccountType);
+            Assert.Equal(trustBank.Id, stored.TrustAccountLinkedGLAccount);
+        }
+    }
+}
