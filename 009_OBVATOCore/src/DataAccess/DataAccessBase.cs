@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
@@ -47,7 +48,8 @@ namespace OBVATO.Core.DataAccess
             m_entity = entities[0];
             m_tableName = m_storage.TableName(entities[0]);
             m_attributesMapping = new StorageAttributesMapper();
-            foreach (var t in entities)
+            // A layout at an older version (MultiEntitiesDb) lacks the tables of later schemas.
+            foreach (var t in entities.Where(x => m_storage.HasTable(x)))
             {
                 m_attributesMapping.Merge(m_storage.GetAttributesMapping(t));
             }
