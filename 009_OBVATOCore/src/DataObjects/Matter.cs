@@ -82,6 +82,32 @@ namespace OBVATO.Core.DataObjects
             return new DAMatter(Context.Storage);
         }
 
+        /// <summary>
+        /// The matter lists and reports read the search index (indexed_data.matter): its entry
+        /// follows each save and delete, as an activity's does.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        internal void SyncIndex()
+        {
+            IndexedObject<Matter> entry = Singleton<IndexedMatterCreator>.Instance.Create(Id, Context) ?? new IndexedMatter(Context);
+            entry.SyncFrom(this);
+        }
+
         public override string ToString()
         {
             return string.IsNullOrEmpty(Description) ? Number : Number + " - " + Description;

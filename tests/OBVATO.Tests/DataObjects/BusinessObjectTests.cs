@@ -51,6 +51,11 @@ namespace OBVATO.Tests.DataObjects
             Assert.Equal(client.Id, intervenor.ActorId);
             Assert.Equal("REF-7", intervenor.ReferenceNumber);
             Assert.Equal("Tremblay, Jeanne", intervenor.Actor.DisplayName);
+
+            // The matter lists read the search index, which follows the save.
+            IndexedMatter indexed = Singleton<IndexedMatterCreator>.Instance.Create(matter.Id, context);
+            Assert.NotNull(indexed);
+            Assert.Equal("2024-0001", indexed.Number);
         }
 
         [Fact]
