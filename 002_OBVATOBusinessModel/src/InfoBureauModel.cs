@@ -1344,7 +1344,7 @@ namespace OBVATO.Business.Model
                 var requestCollection = new IndexedRequestCollection(Context);
                 Criteria criteria = new Criteria();
                 criteria.Add(new Criterion(IndexedThirdPartyEntity.IndexedRequest, IndexedRequestAttributes.Status, (int)IndexedRequestData.RecordStatus.WaitingForSending, Criterion.Operators.Equal));
-                criteria.Add(new Criterion(IndexedThirdPartyEntity.IndexedRequest, IndexedRequestAttributes.RequestMode, new int[] { (int)IndexedRequestData.RequestMode.Create, (int)IndexedRequestData.RequestMode.ConsumerInquiry }, Criterion.Operators.Is), Criteria.LogicalOperartors.And);
+                criteria.Add(new Criterion(IndexedThirdPartyEntity.IndexedRequest, IndexedRequestAttributes.RequestMode, new int[] { (int)IndexedRequestData.RequestMode.Create, (int)IndexedRequestData.RequestMode.ConsumerInquiry }, Criterion.Operators.In), Criteria.LogicalOperartors.And);
                 List<int> indexedRequestId = requestCollection.GetIds(StandardAttributes.Id, criteria);
                 if (indexedRequestId.Count() > 0)
                 {

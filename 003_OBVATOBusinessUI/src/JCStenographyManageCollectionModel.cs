@@ -10,7 +10,7 @@ namespace OBVATO.Business.UI
     /// <summary>
     /// A list of shorthand codes (Stenography): their code and their definition in French and
     /// English, sorted by code. Editable for management, or read-only to pick codes from it
-    /// (EmployeeHelper.SelectStenographyItems picks those of the office).
+    /// (EmployeeHelper.SelectStenographyItems offers the codes that have a status).
     /// </summary>
     public class JCStenographyManageCollectionModel : JCBusinessObjectCollectionView<Stenography>
     {

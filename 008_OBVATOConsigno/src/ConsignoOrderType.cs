@@ -1,3 +1,5 @@
+using OBVATO.Core.ThirdParty.DataObjects;
+
 namespace OBVATO.Consigno
 {
     /// <summary>
@@ -8,6 +10,6 @@ namespace OBVATO.Consigno
         /// <summary>
         /// A signing workflow created from a signing project.
         /// </summary>
-        public const int Create = 0;
+        public const int Create = (int)IndexedRequestData.RequestMode.Create;
     }
 }

@@ -611,6 +611,9 @@ namespace OBVATO.Core.DataObjects
         IsExpense = 23,
         
         ExpenseGLAccountId = 24,
+        
+        // Column is_leaf (event 1.35): no other definition has it as its parent; the database keeps it.
+        IsLeaf = 25,
     }
     
     public enum ActivityDefinitionReportAttributes

@@ -14,6 +14,15 @@ namespace OBVATO.ValriRio.Pdf
     public static class PdfHelper
     {
         /// <summary>
+        /// The PDF library's setup, called before each document is made. The vendor's library took its
+        /// licence key here; no key is made for it (README), and the stand-in library under stubs/ needs
+        /// no other setup, so nothing is set.
+        /// </summary>
+        public static void EnsureInitialisation()
+        {
+        }
+
+        /// <summary>
         /// A length in inches as PDF units (points, 72 to the inch).
         /// </summary>
         public static float InchToSize(double inches)

@@ -10,7 +10,7 @@ namespace OBVATO.Hosts
 {
     /// <summary>
     /// The web API of part 049 (an ASP.NET service, not in this source) receives a CreateAccountInfo as
-    /// JSON, checks it, creates the login of the account in the database of its settings file and answers
+    /// JSON, checks it, stores the account's actor and login in the database of its settings file and answers
     /// the account as it is stored. This example reads the request from a file and writes the answer out.
     /// </summary>
     public static class WebApiHost
@@ -35,7 +35,14 @@ namespace OBVATO.Hosts
                 return 1;
             }
             UserLogin login = request.Account.ToUserLogin(new Role[0], context, true);
-            Status status = login.Save();
+            // The login keeps its actor's id, taken when the actor is set: the new actor is stored first,
+            // then the login points at it (as the program's other callers store an actor before its login).
+            Status status = login.Actor.Save();
+            if (status == Status.Success)
+            {
+                login.ActorId = login.Actor.Id;
+                status = login.Save();
+            }
             if (status != Status.Success)
             {
                 Console.Error.WriteLine("The account was not created: " + status);

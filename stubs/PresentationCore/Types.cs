@@ -1,7 +1,8 @@
 // Stand-in for the WPF PresentationCore types (class, interface, enum, struct and delegate names, with the WPF base classes)
 // that the program's own classes derive from, implement, or hold in fields and signatures, for test runs under Mono
 // only: with them the program's assembly loads and lists all its types (Assembly.GetTypes, which Settings.CreateInstance
-// and the other scans of the program use). They hold no members: no screen is shown under Mono. Written from the
+// and the other scans of the program use). They hold no members (no screen is shown under Mono) but TextAlignment's
+// values, which the PDF page layouts read outside any screen (034). Written from the
 // names the program's assembly refers to, with the kinds and bases of the framework's reference assemblies.
 using System;
 using System.Reflection;
@@ -36,7 +37,7 @@ namespace System.Windows
     public delegate void RoutedEventHandler();
     public enum RoutingStrategy : int { }
     public enum SizeToContent : int { }
-    public enum TextAlignment : int { }
+    public enum TextAlignment : int { Left = 0, Right = 1, Center = 2, Justify = 3 }
     public enum TextTrimming : int { }
     public enum TextWrapping : int { }
     public class UIElement : global::System.Windows.Media.Visual { }

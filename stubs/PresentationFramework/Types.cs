@@ -1,7 +1,8 @@
 // Stand-in for the WPF PresentationFramework types (class, interface, enum, struct and delegate names, with the WPF base classes)
 // that the program's own classes derive from, implement, or hold in fields and signatures, for test runs under Mono
 // only: with them the program's assembly loads and lists all its types (Assembly.GetTypes, which Settings.CreateInstance
-// and the other scans of the program use). They hold no members: no screen is shown under Mono. Written from the
+// and the other scans of the program use). They hold no members (no screen is shown under Mono) but the alignments and
+// Thickness that the PDF page layouts read and build outside any screen (034). Written from the
 // names the program's assembly refers to, with the kinds and bases of the framework's reference assemblies.
 using System;
 using System.Reflection;
@@ -54,10 +55,17 @@ namespace System.Windows
     public static class SystemParameters { }
     public class TemplateBindingExtension { }
     public class TemplatePartAttribute : global::System.Attribute { }
-    public struct Thickness { }
+    public struct Thickness
+    {
+        public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+    }
     public abstract class TriggerBase : global::System.Windows.DependencyObject { }
     public class TriggerCollection { }
-    public enum VerticalAlignment : int { }
+    public enum VerticalAlignment : int { Top = 0, Center = 1, Bottom = 2, Stretch = 3 }
     public class Window : global::System.Windows.Controls.ContentControl { }
     public class WindowCollection { }
     public enum WindowStartupLocation : int { }

@@ -100,10 +100,9 @@ namespace OBVATO.Core.DataAccess {
             try {
                 QueryBuilder util = storage.CreateQueryBuilder();
                 StorageAttributesMapper schemaVersionMapping = storage.GetAttributesMapping(BaseEntity.SchemaVersion);
-                // Version 1.0 is taken as the first install of a schema and inserts a row. Any
-                // other version updates the existing row, so a schema first created at a version
-                // other than 1.0 has no row to update.
-                if (version.Equals(new Version(1, 0))) {
+                // Version 1.0, or the first version of a schema that has no row yet (one whose
+                // versions start above 1.0), inserts a row. Any other version updates it.
+                if (version.Equals(new Version(1, 0)) || GetSchemaVersion(name, storage) == new Version(0, 0)) {
                     util += "INSERT INTO " + storage.TableName(BaseEntity.SchemaVersion);
                     util += "           ("; 
                     util += "            " + schemaVersionMapping.Get(SchemaVersionAttributes.Name);

@@ -33,14 +33,15 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Adds the classification item to the number expression mapping.
+        /// Adds the classification item and the rank to the number expression mapping.
         /// </summary>
         protected override void BuildNumberExpressionMapping(StorageAttributesMapper mapper)
         {
-            // The base mappings are added first, so this version only adds its new column on top
+            // The base mappings are added first, so this version only adds its new columns on top
             // of them.
             base.BuildNumberExpressionMapping(mapper);
             mapper.AddMapping(NumberExpressionAttributes.ClassificationItemId, ("classification_item_id"));
+            mapper.AddMapping(NumberExpressionAttributes.Rank, "rank");
         }
 
         #region Logging

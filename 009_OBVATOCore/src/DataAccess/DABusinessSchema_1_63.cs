@@ -50,6 +50,15 @@ namespace OBVATO.Core.DataAccess
     }
 
     /// <summary>
+    /// The stenography columns of 1.39, then the entry's status.
+    /// </summary>
+    protected override void BuildStenographyMapping(StorageAttributesMapper mapper)
+    {
+      base.BuildStenographyMapping(mapper);
+      mapper.AddMapping(StenographyAttributes.Status, "status");
+    }
+
+    /// <summary>
     /// Returns the complete 1.63 table script rather than appending to the base script.
     /// </summary>
     protected override DataObjects.QueryBuilder BuildCreateQuery()

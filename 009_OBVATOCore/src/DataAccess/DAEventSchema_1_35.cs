@@ -55,6 +55,16 @@ namespace OBVATO.Core.DataAccess
             mapper.AddMapping(ActivityAttributes.ExpenseTotal, "expense_total");
             mapper.AddMapping(ActivityAttributes.IsActive, "is_active");
         }
+
+        /// <summary>
+        /// The definitions of earlier versions, then is_leaf, which the 1.35 script's triggers keep
+        /// from the parent_id of the other definitions.
+        /// </summary>
+        protected override void BuildActivityDefinitionMapping(StorageAttributesMapper mapper)
+        {
+            base.BuildActivityDefinitionMapping(mapper);
+            mapper.AddMapping(ActivityDefinitionAttributes.IsLeaf, "is_leaf");
+        }
         #endregion
 
         /// <summary>

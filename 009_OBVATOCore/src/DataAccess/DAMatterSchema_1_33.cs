@@ -36,6 +36,16 @@ namespace OBVATO.Core.DataAccess {
 		}
 
 		/// <summary>
+		/// The matter's authorized people (AuthorizedMatterActor) also keep whether an entry
+		/// excludes its actor and whether the user entered it.
+		/// </summary>
+		protected override void BuildAuthorizedMatterActorMapping(StorageAttributesMapper mapper) {
+			base.BuildAuthorizedMatterActorMapping(mapper);
+			mapper.AddMapping(AuthorizedMatterUserAttributes.IsExclusion, "is_exclusion");
+			mapper.AddMapping(AuthorizedMatterUserAttributes.IsUserDefined, "is_user_defined");
+		}
+
+		/// <summary>
 		/// Create build query.
 		/// </summary>
 		/// <returns>Returns the created build query.</returns>

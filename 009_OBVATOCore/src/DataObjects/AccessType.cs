@@ -37,7 +37,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_Description != null && m_Description.IsDirty ? m_Description.Save(Context, "access_type_description") : Status.Success;
+            Status status = m_Description.SaveIfEdited(Context, "access_type_description");
             return status == Status.Success ? base.DoSave() : status;
         }
 

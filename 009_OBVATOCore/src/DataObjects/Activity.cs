@@ -146,12 +146,14 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// Brings the search index entry of the activity in line with it (removes it once deleted).
+        /// Brings the search index entry and the time sheet rows of the activity in line with it
+        /// (removes them once deleted).
         /// </summary>
         internal void SyncIndex()
         {
             IndexedObject<Activity> entry = Singleton<IndexedActivityCreator>.Instance.Create(Id, Context) ?? new IndexedActivity(Context);
             entry.SyncFrom(this);
+            IndexedTimesheet.SyncFrom(this);
         }
 
         #endregion

@@ -91,7 +91,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_Description != null && m_Description.IsDirty ? m_Description.Save(Context, ListTypeNames.ActivityDefinitionDescription) : Status.Success;
+            Status status = m_Description.SaveIfEdited(Context, ListTypeNames.ActivityDefinitionDescription);
             return status == Status.Success ? base.DoSave() : status;
         }
 

@@ -55,6 +55,26 @@ namespace OBVATO.Core.DataObjects
             return new DAActivityTime(Context.Storage);
         }
 
+        /// <summary>
+        /// The time sheet reads the indexed time sheet (indexed_data.timesheet): the entry's row
+        /// follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                saved = IndexedTimesheet.SyncFrom(this);
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                status = IndexedTimesheet.SyncFrom(this);
+            return status;
+        }
+
         public int ActivityId
         {
             get { return Convert.ToInt32(Attributes[ActivityTimeAttributes.ActivityId]); }

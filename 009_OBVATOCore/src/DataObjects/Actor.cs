@@ -3,6 +3,7 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.Types;
 using OBVATO.Utilities;
+using OBVATO.Core.Utils;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -65,13 +66,34 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The display name is written in the actor row with the rest.
+        /// The display name is written in the actor row with the rest. The actor lists and the
+        /// conflict searches read the search index (indexed_data.actor): its entry follows each
+        /// save and delete.
         /// </summary>
         public override Status DoSave()
         {
             if (!IsDeleted && FullName != DisplayName)
                 FullName = DisplayName;
-            return base.DoSave();
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the actor in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<Actor>(Context, Singleton<ActorCreator>.Instance, Singleton<IndexedActorCreator>.Instance).Sync(this);
         }
 
         #region Related objects

@@ -237,25 +237,7 @@ namespace OBVATO.Core.DataObjects
                 if (!IsDeleted && !IsValid())
                     return Status.InvalidObject;
 
-                DbStorageRef storageRef = Context.Storage.NewReference();
-                try
-                {
-                    storageRef.Open(false);
-                    storageRef.BeginTransaction();
-
-                    status = DoSave();
-
-                    if (status == Status.Success)
-                        status = storageRef.CheckReferenceIntegrity();
-
-                    storageRef.EndTransaction(status);
-                    storageRef.Close();
-                }
-                catch (Exception exp)
-                {
-                    status = storageRef.Close(exp);
-                    logger.Error("an exception occurred when trying to save {0}. {1}", GetType().Name, exp.Message);
-                }
+                status = Context.Storage.Transaction(DoSave, true);
 
                 if (status == Status.Success)
                     m_changeTracker.Clear();
@@ -278,25 +260,7 @@ namespace OBVATO.Core.DataObjects
                     return Status.InvalidRight;
                 }
 
-                DbStorageRef storageRef = Context.Storage.NewReference();
-                try
-                {
-                    storageRef.Open(false);
-                    storageRef.BeginTransaction();
-
-                    status = DoDelete();
-
-                    if (status == Status.Success)
-                        status = storageRef.CheckReferenceIntegrity();
-
-                    storageRef.EndTransaction(status);
-                    storageRef.Close();
-                }
-                catch (Exception exp)
-                {
-                    status = storageRef.Close(exp);
-                    logger.Error("an exception occurred when trying to delete {0}. {1}", GetType().Name, exp.Message);
-                }
+                status = Context.Storage.Transaction(DoDelete, true);
 
                 if (status == Status.Success)
                     m_changeTracker.Clear();

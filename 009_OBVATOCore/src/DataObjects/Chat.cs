@@ -2,6 +2,7 @@ using System;
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
+using OBVATO.Core.Utils;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -38,6 +39,33 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase GetDAInstance()
         {
             return new DAChat(Context.Storage);
+        }
+
+        /// <summary>
+        /// The chat lists read the search index: its entry follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the chat in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<Chat>(Context, Singleton<ChatCreator>.Instance, Singleton<IndexedChatCreator>.Instance).Sync(this);
         }
 
         public override string ToString()

@@ -48,7 +48,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, ListTypeNames.ClassificationDefName) : Status.Success;
+            Status status = m_Name.SaveIfEdited(Context, ListTypeNames.ClassificationDefName);
             return status == Status.Success ? base.DoSave() : status;
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
+using OBVATO.Core.Utils;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -71,6 +72,33 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase GetDAInstance()
         {
             return new DAClientBO(Context.Storage);
+        }
+
+        /// <summary>
+        /// The client lists and reports read the search index: its entry follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the client in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<ClientBO>(Context, Singleton<ClientBOCreator>.Instance, Singleton<IndexedClientCreator>.Instance).Sync(this);
         }
 
         public override string ToString()

@@ -47,7 +47,7 @@ namespace OBVATO.Core.DataObjects
         public override Status DoSave()
         {
             UpdateJsonAttribute(CorpoLegalSystemAttributes.Metadata, m_Metadata, nameof(Metadata));
-            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, CorpoListTypes.LegalSystem) : Status.Success;
+            Status status = m_Name.SaveIfEdited(Context, CorpoListTypes.LegalSystem);
             return status == Status.Success ? base.DoSave() : status;
         }
 

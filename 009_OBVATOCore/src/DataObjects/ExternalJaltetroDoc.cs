@@ -1,6 +1,8 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities.Extensions;
 using System;
+using OBVATO.Core.Utils;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -24,6 +26,33 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase GetDAInstance()
         {
             return new DAExternalJaltetroDoc(Context.Storage);
+        }
+
+        /// <summary>
+        /// The external document lists read the search index: its entry follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the external document in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<ExternalJaltetroDoc>(Context, Singleton<ExternalJaltetroDocCreator>.Instance, Singleton<IndexedExternalJaltetroDocCreator>.Instance).Sync(this);
         }
 
         public override string ToString()

@@ -1,6 +1,8 @@
 using OBVATO.Core.DataAccess;
 using OBVATO.Utilities.Extensions;
 using System;
+using OBVATO.Core.Utils;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -24,6 +26,33 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase GetDAInstance()
         {
             return new DAExternalOutlay(Context.Storage);
+        }
+
+        /// <summary>
+        /// The external outlay lists read the search index: its entry follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the external outlay in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<ExternalOutlay>(Context, Singleton<ExternalOutlayCreator>.Instance, Singleton<IndexedExternalOutlayCreator>.Instance).Sync(this);
         }
 
         public override string ToString()

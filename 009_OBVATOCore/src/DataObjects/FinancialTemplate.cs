@@ -59,9 +59,9 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, ListTypeNames.FinancialTemplateName) : Status.Success;
-            if (status == Status.Success && m_Description != null && m_Description.IsDirty)
-                status = m_Description.Save(Context, ListTypeNames.FinancialTemplateDescription);
+            Status status = m_Name.SaveIfEdited(Context, ListTypeNames.FinancialTemplateName);
+            if (status == Status.Success)
+                status = m_Description.SaveIfEdited(Context, ListTypeNames.FinancialTemplateDescription);
             return status == Status.Success ? base.DoSave() : status;
         }
 

@@ -55,7 +55,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, "form_name") : Status.Success;
+            Status status = m_Name.SaveIfEdited(Context, "form_name");
             return status == Status.Success ? base.DoSave() : status;
         }
 

@@ -54,7 +54,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_Label != null && m_Label.IsDirty ? m_Label.Save(Context, "form_item") : Status.Success;
+            Status status = m_Label.SaveIfEdited(Context, "form_item");
             return status == Status.Success ? base.DoSave() : status;
         }
 

@@ -96,7 +96,7 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_Name != null && m_Name.IsDirty ? m_Name.Save(Context, ListTypeNames.GLAccountName) : Status.Success;
+            Status status = m_Name.SaveIfEdited(Context, ListTypeNames.GLAccountName);
             return status == Status.Success ? base.DoSave() : status;
         }
 

@@ -295,6 +295,7 @@ namespace OBVATO.Core.DataObjects
 {
     using OBVATO.Core.DataAccess;
     using OBVATO.Core.MetaData;
+    using OBVATO.Core.Utils;
 
     /// <summary>
     /// A document of the document manager, attached to an object (its class and id: a matter, an
@@ -336,6 +337,33 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase GetDAInstance()
         {
             return new DAJaltetroDoc(Context.Storage);
+        }
+
+        /// <summary>
+        /// The document lists read the search index: its entry follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the document in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<JaltetroDoc>(Context, Singleton<JaltetroDocCreator>.Instance, Singleton<IndexedJaltetroDocCreator>.Instance).Sync(this);
         }
 
         public override string ToString()

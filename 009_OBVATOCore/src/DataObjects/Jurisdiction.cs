@@ -37,9 +37,9 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
-            Status status = m_CourtName != null && m_CourtName.IsDirty ? m_CourtName.Save(Context, c_CourtNameList) : Status.Success;
-            if (status == Status.Success && m_Chamber != null && m_Chamber.IsDirty)
-                status = m_Chamber.Save(Context, c_CourtNameList);
+            Status status = m_CourtName.SaveIfEdited(Context, c_CourtNameList);
+            if (status == Status.Success)
+                status = m_Chamber.SaveIfEdited(Context, c_CourtNameList);
             return status == Status.Success ? base.DoSave() : status;
         }
 

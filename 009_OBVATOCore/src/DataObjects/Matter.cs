@@ -106,6 +106,9 @@ namespace OBVATO.Core.DataObjects
         {
             IndexedObject<Matter> entry = Singleton<IndexedMatterCreator>.Instance.Create(Id, Context) ?? new IndexedMatter(Context);
             entry.SyncFrom(this);
+            // The rows of its intervenors (indexed_data.matter_actor), read by the conflict
+            // statuses and the matter filters, as a minute book does.
+            IndexedMatterActor.SyncMatter(this, Context);
         }
 
         public override string ToString()

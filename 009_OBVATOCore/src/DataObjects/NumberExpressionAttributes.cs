@@ -18,6 +18,8 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     InfoBureauId,
     Version,
-    ClassificationItemId
+    ClassificationItemId,
+    // Column rank (base 1.18); the import (032 NumberExpressionImporter) copies the expressions in its order.
+    Rank
   }
 }

@@ -16,5 +16,9 @@ namespace OBVATO.Core.DataObjects
 		// Not stored (no column): the import (032 StenoImporter) leaves it out of its copies, so
 		// naming it there copies exactly what the other attributes hold.
 		StenographyLedgerSumTotal,
+
+		// Column status (business 1.63). Only the entries that hold one are offered to pick from
+		// (003 EmployeeHelper.SelectStenographyItems).
+		Status,
 	}
 }

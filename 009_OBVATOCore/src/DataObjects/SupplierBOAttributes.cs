@@ -20,5 +20,8 @@ namespace OBVATO.Core.DataObjects
 		DiscussionId,
 		Supersedes,
 		SuppliersClientsRelationId,
+		// The names the migration (032 Migrator) gives the supplier's contact (its respondent).
+		BillTo = RespondantId,
+		ReportTo = RespondantId,
 	}
 }

@@ -1,5 +1,7 @@
 using System;
 using OBVATO.Core.DataAccess;
+using OBVATO.Core.Utils;
+using OBVATO.Utilities;
 
 namespace OBVATO.Core.DataObjects
 {
@@ -24,6 +26,33 @@ namespace OBVATO.Core.DataObjects
         internal override DataAccessBase GetDAInstance()
         {
             return new DAUserSession(Context.Storage);
+        }
+
+        /// <summary>
+        /// The session lists of the administration read the search index: its entry follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the session in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<UserSession>(Context, Singleton<UserSessionCreator>.Instance, Singleton<IndexedUserSessionCreator>.Instance).Sync(this);
         }
 
         public override string ToString()

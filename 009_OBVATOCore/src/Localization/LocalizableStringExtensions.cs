@@ -40,5 +40,14 @@ namespace OBVATO.Core.DataObjects
             manager.ResetStringList(tableName, context);
             return status;
         }
+
+        /// <summary>
+        /// The save step of an object's text: the entry is written (see Save) only when it is loaded
+        /// and was edited since; else nothing is written and the object's save goes on (Success).
+        /// </summary>
+        public static Status SaveIfEdited(this LocalizableString value, Context context, string tableName)
+        {
+            return value != null && value.IsDirty ? value.Save(context, tableName) : Status.Success;
+        }
     }
 }

@@ -42,6 +42,7 @@ namespace OBVATO.Core.ThirdParty.DataAccess
             mapper.AddMapping(IndexedRequestAttributes.OrderStatus, "order_status");
             mapper.AddMapping(IndexedRequestAttributes.OrderType, "order_type");
             mapper.AddMapping(IndexedRequestAttributes.MatterId, "matter_id");
+            mapper.AddMapping(IndexedRequestAttributes.RequestMode, "request_mode");
         }
     }
 }

@@ -269,6 +269,7 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		OrderStatus,
 		OrderType,
 		MatterId,
+		RequestMode,
 		Status = OrderStatus,
 		RequestClassId = OrderType,
 	}

@@ -118,6 +118,7 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 				if (order != null)
 				{
 					OrderStatus = (JCRequestStatus)order.OrderStatus;
+					RequestMode = order.OrderType;
 					OrderNumber = order.OrderNumber;
 					OrderDate = order.OrderDate;
 					OrderByActorId = order.OrderByActorId;
@@ -189,6 +190,16 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 		{
 			get { return (JCRequestType)Attributes[IndexedRequestAttributes.OrderType].CastTo<int>(); }
 			set { SetAttribute(IndexedRequestAttributes.OrderType, (int)value, nameof(OrderType)); }
+		}
+
+		/// <summary>
+		/// The kind of the order that the request follows (RequestBaseMetaData.OrderType, an
+		/// IndexedRequestData.RequestMode); null for a request that follows no order.
+		/// </summary>
+		public int? RequestMode
+		{
+			get { return Attributes[IndexedRequestAttributes.RequestMode].CastTo<int?>(); }
+			set { SetNullableAttribute(IndexedRequestAttributes.RequestMode, value, nameof(RequestMode)); }
 		}
 
 		public int? MatterId

@@ -15,23 +15,11 @@ namespace OBVATO.Tests.CORE2
     /// </summary>
     public class DocGeneratorContentTests : IClassFixture<DatabaseFixture>
     {
-        private sealed class DocGeneratorDb : PostgresDb
-        {
-            public DocGeneratorDb(string name) : base(name, true) { }
-
-
-            protected override void BuildSchemasList()
-            {
-                AddSchema("BaseSchema_1_13");
-                AddSchema("DocGeneratorSchema_1_13");
-            }
-        }
-
         private readonly Context m_context;
 
         public DocGeneratorContentTests(DatabaseFixture db)
         {
-            PostgresDbStorage storage = db.CreateStorage(new DocGeneratorDb(db.DatabaseName));
+            PostgresDbStorage storage = db.CreateStorage(new DocGeneratorTests.DocGeneratorDb(db.DatabaseName));
             Assert.True(storage.Initialize(null, true));
             m_context = new Context { Storage = storage, CurrentUserCode = "tester" };
             Contexts.Instance.CurrentContext = m_context;

@@ -14,7 +14,10 @@ namespace OBVATO.Tests.CORE2
     /// </summary>
     public class DocGeneratorTests : IClassFixture<DatabaseFixture>
     {
-        private sealed class DocGeneratorDb : PostgresDb
+        /// <summary>
+        /// The base and DocGenerator schemas (also for DocGeneratorContentTests).
+        /// </summary>
+        internal sealed class DocGeneratorDb : PostgresDb
         {
             public DocGeneratorDb(string name) : base(name, true) { }
 

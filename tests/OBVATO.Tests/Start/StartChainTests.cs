@@ -65,5 +65,31 @@ namespace OBVATO.Tests.Start
                 File.Delete(configFile);
             }
         }
+
+        /// <summary>
+        /// After the login, ContextWrapper.InitializeTokenContext opens the session's firm database as the
+        /// working context with no schema update allowed: a firm database made by JCDb must open so, also
+        /// with the schemas whose versions start above 1.0 (the documents' index, the third permissions).
+        /// </summary>
+        [Fact]
+        public void TheWorkingContextOpensTheFirmDatabaseWithoutUpdatingIt()
+        {
+            string configFile = Path.Combine(Path.GetTempPath(), m_db.DatabaseName + "-work.cfg");
+            Assert.True(m_db.CreateConfig().Save(configFile));
+            try
+            {
+                Assert.True(m_db.CreateStorage(new JCDb(m_db.DatabaseName)).Initialize(null, true));
+                CoreInitializer.Intialize();
+
+                Context context = ContextHelper.CreateContext(configFile, m_db.DatabaseName, x => new JCDb(x, true), null, false);
+
+                Assert.NotNull(context);
+                Assert.True(context.Storage.IsInitialized());
+            }
+            finally
+            {
+                File.Delete(configFile);
+            }
+        }
     }
 }

@@ -6,6 +6,7 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Utilities;
+using OBVATO.Core.Utils;
 
 namespace OBVATO.Core.Corporate.DataObjects
 {
@@ -82,6 +83,33 @@ namespace OBVATO.Core.Corporate.DataObjects
         internal override DataAccessBase GetDAInstance()
         {
             return new DACorporationInfo(Context.Storage);
+        }
+
+        /// <summary>
+        /// The corporation lists read the search index: its entry follows each save and delete.
+        /// </summary>
+        public override Status DoSave()
+        {
+            Status saved = base.DoSave();
+            if (saved == Status.Success && !IsDeleted)
+                SyncIndex();
+            return saved;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the corporation in line with it (removes it once deleted).
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<CorporationInfo>(Context, Singleton<CorporationInfoCreator>.Instance, Singleton<IndexedCorporationInfoCreator>.Instance).Sync(this);
         }
 
         public override string ToString()

@@ -3,6 +3,7 @@ using System.Linq;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
+using OBVATO.Core.Utils;
 using OBVATO.Utilities;
 
 namespace OBVATO.Core.Corporate.DataObjects
@@ -77,7 +78,26 @@ namespace OBVATO.Core.Corporate.DataObjects
                 m_Account.CategoryId = Id;
                 status = m_Account.DoSave();
             }
+            if (status == Status.Success && !IsDeleted)
+                SyncIndex();
             return status;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the category in line with it (removes it once deleted):
+        /// the share category lists read it.
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<ShareCategory>(Context, Singleton<ShareCategoryCreator>.Instance, Singleton<IndexedShareCategoryCreator>.Instance).Sync(this);
         }
 
         #region Methods

@@ -6,6 +6,7 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataObjects.Corpo;
+using OBVATO.Core.Utils;
 using OBVATO.Utilities;
 
 namespace OBVATO.Core.Corporate.DataObjects
@@ -94,7 +95,26 @@ namespace OBVATO.Core.Corporate.DataObjects
             status = base.DoSave();
             if (status == Status.Success && !IsDeleted && m_CertificateIssued != null)
                 status = SaveCertificate(m_CertificateIssued);
+            if (status == Status.Success && !IsDeleted)
+                SyncIndex();
             return status;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the transaction in line with it (removes it once
+        /// deleted): the share registers read it, and a share conversion completes it.
+        /// </summary>
+        internal void SyncIndex()
+        {
+            new IndexSynchro<ShareTransaction>(Context, Singleton<ShareTransactionCreator>.Instance, Singleton<IndexedShareTransactionCreator>.Instance).Sync(this);
         }
 
         private void SyncWithAccounts()

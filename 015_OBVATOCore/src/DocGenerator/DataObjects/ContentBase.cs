@@ -3,6 +3,7 @@ using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataAccess;
 using OBVATO.Core.Filter;
+using OBVATO.Core.Utils;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Utilities.Logging;
@@ -67,7 +68,28 @@ namespace OBVATO.Core.DocGenerator.DataObjects
             Status status = base.DoSave();
             if (status == Status.Success && m_Keywords != null)
                 status = m_Keywords.DoSave();
+            if (status == Status.Success && !IsDeleted)
+                SyncIndex();
             return status;
+        }
+
+        public override Status DoDelete()
+        {
+            Status status = base.DoDelete();
+            if (status == Status.Success)
+                SyncIndex();
+            return status;
+        }
+
+        /// <summary>
+        /// Brings the search index entry of the content in line with it (removes it once
+        /// deleted), where the storage has the indexed schema of the document generator, as an
+        /// Excel template does.
+        /// </summary>
+        internal void SyncIndex()
+        {
+            if (Context.Storage.IsSchemaCreated(DADocGeneratorIndexedSchema_1_0.c_name, "1.0"))
+                new IndexSynchro<ContentBase>(Context, Singleton<ContentBaseCreator>.Instance, Singleton<IndexedContentCreator>.Instance).Sync(this);
         }
 
         public string Name
