@@ -64,6 +64,8 @@ namespace OBVATO.Core.DataObjects
             Description = matter.Description;
             Type = matter.MatterTypeIsNull ? (int?)null : matter.MatterTypeId;
             TypeSystemId = matter.MatterTypeIsNull ? (int?)null : matter.MatterTypeSystemId;
+            // The type ids that the lists' type restrictions (NotOverlaps) test: the matter's type.
+            MatterTypeRestrictionIds = matter.MatterTypeIsNull ? new int[0] : new[] { matter.MatterTypeId };
             MatterState = matter.MatterStateClassificationId;
             PricingMode = matter.PricingModeSystemId;
             Start = matter.Start;

@@ -32,7 +32,7 @@ namespace OBVATO.Core.Storage
             AddSchema("BaseSchema_1_17");
             AddSchema("ListSchema_1_12");
             AddSchema("IntegritySchema_1_5");
-            AddSchema("CoreLoginSchema_1_50");
+            AddSchema("CoreLoginSchema2_1_0");
             AddSchema("IndexedCoreLoginSchema_1_2");
             AddSchema("BusinessSchema_1_63");
             AddSchema("BusinessSchema2_1_4");
@@ -60,6 +60,8 @@ namespace OBVATO.Core.Storage
             AddSchema("ImportExportSchema_1_6");
             AddSchema("ThirdPartyIntegrationSchema_1_0");
             AddSchema("ThirdPartyIndexedSchema_1_0");
+            AddSchema("CalculatorSchema_1_0");
+            AddSchema("ConflictSchema_1_6");
         }
     }
 }

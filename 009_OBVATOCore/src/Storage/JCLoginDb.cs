@@ -24,7 +24,7 @@ namespace OBVATO.Core.Storage
         protected override void BuildSchemasList()
         {
             AddSchema("BaseSchema_1_18");
-            AddSchema("CoreLoginSchema_1_50");
+            AddSchema("CoreLoginSchema2_1_0");
             AddSchema("IndexedCoreLoginSchema_1_2");
         }
     }

@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.51 of the "core_login" schema, after 1.50. Its tables and script come from
+    /// DACoreLoginSchema_1_51.
+    /// </summary>
+    public sealed class CoreLoginSchema_1_51 : Schema
+    {
+        public const string c_name = "core_login";
+
+        public CoreLoginSchema_1_51()
+            : base(c_name)
+        {
+            AddParent("CoreLoginSchema_1_50");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DACoreLoginSchema_1_51(storage);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.52 of the "core_login" schema, after 1.51. Its tables and script come from
+    /// DACoreLoginSchema_1_52.
+    /// </summary>
+    public sealed class CoreLoginSchema_1_52 : Schema
+    {
+        public const string c_name = "core_login";
+
+        public CoreLoginSchema_1_52()
+            : base(c_name)
+        {
+            AddParent("CoreLoginSchema_1_51");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DACoreLoginSchema_1_52(storage);
+        }
+    }
+}

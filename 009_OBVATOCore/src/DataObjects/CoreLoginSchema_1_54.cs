@@ -1,0 +1,25 @@
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.DataObjects
+{
+    /// <summary>
+    /// Version 1.54 of the "core_login" schema, after 1.53. Its tables and script come from
+    /// DACoreLoginSchema_1_54.
+    /// </summary>
+    public sealed class CoreLoginSchema_1_54 : Schema
+    {
+        public const string c_name = "core_login";
+
+        public CoreLoginSchema_1_54()
+            : base(c_name)
+        {
+            AddParent("CoreLoginSchema_1_53");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DACoreLoginSchema_1_54(storage);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using OBVATO.Core.Conflict.DataAccess;
+using OBVATO.Core.DataAccess;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+
+namespace OBVATO.Core.Conflict.DataObjects
+{
+    /// <summary>
+    /// Version 1.6 of the "conflict" schema, after 1.5. Its tables and script come from
+    /// DAConflictSchema_1_6.
+    /// </summary>
+    public sealed class ConflictSchema_1_6 : Schema
+    {
+        public ConflictSchema_1_6()
+            : base(DAConflictSchema_1_0.c_name)
+        {
+            AddParent("ConflictSchema_1_5");
+        }
+
+        internal override DASchema GetDataAccessInstance(DbStorage storage)
+        {
+            return new DAConflictSchema_1_6(storage);
+        }
+    }
+}
