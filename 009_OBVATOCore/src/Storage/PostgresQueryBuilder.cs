@@ -10,6 +10,7 @@ namespace OBVATO.Core.Storage
     /// <summary>
     /// QueryBuilder for PostgreSQL: LIKE tests ignore case (ILIKE), the array tests use @> and
     /// &amp;&amp;, byte arrays are bytea literals and sequences array literals such as '{1,2}'.
+    /// Contains with a text value looks for that text inside the column as Like does.
     /// </summary>
     public class PostgresQueryBuilder : QueryBuilder
     {
@@ -44,8 +45,8 @@ namespace OBVATO.Core.Storage
 
         /// <summary>
         /// A whole condition: "left op right". The null tests take only the left side; the case
-        /// insensitive equality compares lower cases; the array tests "not contains" and "not
-        /// overlaps" negate @> and &amp;&amp;.
+        /// insensitive equality compares lower cases; Contains is ILIKE '%text%' for a text value,
+        /// @> for an array; the array tests "not contains" and "not overlaps" negate @> and &amp;&amp;.
         /// </summary>
         public override string Operator(Criterion.Operators criterionOperator, string left, string right = null)
         {
@@ -58,6 +59,8 @@ namespace OBVATO.Core.Storage
                     return "lower(" + left + ") = lower(" + right + ")";
                 case Criterion.Operators.BitwiseEqual:
                     return "(" + left + " & " + right + ")";
+                case Criterion.Operators.Contains:
+                    return IsTextLiteral(right) ? left + " ILIKE '%" + right.Substring(1, right.Length - 2) + "%'" : left + " @> " + right;
                 case Criterion.Operators.NotContains:
                     return "NOT (" + left + " @> " + right + ")";
                 case Criterion.Operators.NotOverlaps:
@@ -67,6 +70,15 @@ namespace OBVATO.Core.Storage
                 default:
                     return left + " " + Operator(criterionOperator) + " " + right;
             }
+        }
+
+        /// <summary>
+        /// A quoted text value, not an array literal '{...}'.
+        /// </summary>
+        private static bool IsTextLiteral(string value)
+        {
+            return value != null && value.Length >= 2 && value[0] == '\'' && value[value.Length - 1] == '\''
+                && !(value.StartsWith("'{") && value.EndsWith("}'"));
         }
 
         protected override string FormatBytes(byte[] bytes)

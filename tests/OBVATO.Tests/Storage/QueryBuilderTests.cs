@@ -76,5 +76,15 @@ namespace OBVATO.Tests.Storage
             Assert.Equal("lower(code) = lower('AB')", query.Operator(Criterion.Operators.EqualIgnoreCase, "code", query.FormatParam("AB")));
             Assert.Equal("OR", query.Operator(Criteria.LogicalOperartors.Or));
         }
+
+        [Fact]
+        public void ContainsSearchesAWordInTextAndKeepsTheArrayTest()
+        {
+            QueryBuilder query = new PostgresQueryBuilder();
+
+            Assert.Equal("name ILIKE '%O''Brien%'", query.Operator(Criterion.Operators.Contains, "name", query.FormatParam("O'Brien")));
+            Assert.Equal("ids @> '{3,4}'", query.Operator(Criterion.Operators.Contains, "ids", query.FormatParam(new[] { 3, 4 })));
+            Assert.Equal("names @> '{\"a\"}'", query.Operator(Criterion.Operators.Contains, "names", query.FormatParam(new[] { "a" })));
+        }
     }
 }
