@@ -56,7 +56,11 @@ namespace OBVATO.Core.DataObjects
                     return;
                 if (!links.TryGetValue(actorId, out var list))
                     links[actorId] = list = new List<(StandardClassTypes, int, ClassificationItemLinkCollection)>();
-                list.Add((type, id, classifications));
+                // The index utilities read each link's item: a link without one (a migrated party
+                // whose role did not come along) is left out.
+                var withItems = new ClassificationItemLinkCollection(context);
+                withItems.AddRange(classifications.Where(x => x.ClassificationItem != null));
+                list.Add((type, id, withItems));
             }
 
             if (!matter.IsDeleted)

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.ImportExport;
 using OBVATO.Tests.Support;
@@ -13,7 +15,8 @@ namespace OBVATO.Tests.COREM
     /// <summary>
     /// The actors a migration of listed matters takes along (Migrator, before its importers run):
     /// the clients of the listed matters, and the contact (respondent) of each of those clients,
-    /// which the client import then maps.
+    /// which the client import then maps. Then the whole migration of listed matters, to another
+    /// firm's database.
     /// </summary>
     public class MigratorClientFilterTests : IClassFixture<DatabaseFixture>
     {
@@ -108,6 +111,47 @@ namespace OBVATO.Tests.COREM
             finally
             {
                 File.Delete(numbers);
+            }
+        }
+
+        [Fact]
+        public void TwoPeopleAndTheirMattersMoveToAnotherFirmDatabase()
+        {
+            int clientRole = RoleItemId(IntervenorRoleSystemIds.Client);
+            foreach (int systemId in new[] { IntervenorRoleSystemIds.Supplier, IntervenorRoleSystemIds.MatterResponsible, IntervenorRoleSystemIds.ClientResponsible, IntervenorRoleSystemIds.SupplierResponsible, IntervenorRoleSystemIds.Employee, IntervenorRoleSystemIds.EmployeeInvolvedInMatter })
+                RoleItemId(systemId);
+            // Jeanne is the client of her matter; Marc is a party of his with no role (older data).
+            foreach (var (name, role) in new[] { ("Jeanne", clientRole), ("Marc", 0) })
+            {
+                Matter matter = new Matter(m_context) { Number = "2024-05" + name, Description = "Bail",
+                    MatterTypeId = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, m_context).Id };
+                Intervenor party = new Intervenor(m_context) { ActorId = SavedActor(name) };
+                if (role != 0)
+                    party.RoleId = role;
+                matter.Intervenors.Add(party);
+                Assert.Equal(Status.Success, matter.Save());
+            }
+
+            string numbers = Path.GetTempFileName();
+            File.WriteAllLines(numbers, new[] { "\"2024-05Jeanne\"", "\"2024-05Marc\"" });
+            using (DatabaseFixture other = new DatabaseFixture())
+            {
+                // The other firm's database, with its office.
+                PostgresDbStorage storage = other.CreateStorage(new JCDb(other.DatabaseName));
+                Assert.True(storage.Initialize(null, true));
+                Context target = new Context { Storage = storage, CurrentUserCode = "tester" };
+                MoralActor firm = new MoralActor(target) { Name = "Cabinet" };
+                Assert.Equal(Status.Success, firm.Save());
+                Assert.Equal(Status.Success, new InfoBureau(target) { ActorId = firm.Id, Identifiant = "MTL" }.Save());
+
+                var migration = new MigrationContext(m_context, target) { MigrationMatterFilter = MigrationFilter.FromList, MatterNumbersFilePath = numbers, MigrateClients = true, MigrateIntervenors = true, UseSourceNumbers = true, IsSourceWeb = true };
+                bool moved = new Migrator(migration).Migrate();
+                File.Delete(numbers);
+                Assert.True(moved);
+
+                MatterCollection matters = new MatterCollection(target);
+                Assert.Equal(Status.Success, matters.Load(new Criterion(MatterEntity.Matter, MatterAttributes.Number, new[] { "2024-05Jeanne", "2024-05Marc" }, Criterion.Operators.In)));
+                Assert.Equal(new[] { "2024-05Jeanne Jeanne", "2024-05Marc Marc" }, matters.Select(x => x.Number + " " + ((PhysicalActor)x.Intervenors.Single().Actor).FirstName).OrderBy(x => x));
             }
         }
     }
