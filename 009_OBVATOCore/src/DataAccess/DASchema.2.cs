@@ -186,7 +186,7 @@ namespace OBVATO.Core.DataAccess
             util += "  ," + util.FormatParam(groupId,false);
             util += "  ," + util.FormatParam(canBeFilterd,false);
             util += "  ," + util.FormatParam((int)dataType,false);
-            util += "  )";
+            util += "  );";
 
             return util.CommandText;
         }
@@ -202,7 +202,7 @@ namespace OBVATO.Core.DataAccess
             util += "  ," + util.FormatParam(isUnique,false);
             util += "  ," + util.FormatParam(isDeprecated,false);
             util += "  ," + util.FormatParam(versionTime,false);
-            util += "  )";
+            util += "  );";
 
             return util.CommandText;
         }
@@ -212,7 +212,7 @@ namespace OBVATO.Core.DataAccess
             util += "SELECT list.add_classification_def_link(";
             util += "  " + util.FormatParam(systemId,false);
             util += "  ," + util.FormatParam(classId,false);
-            util += "  )";
+            util += "  );";
 
             return util.CommandText;
         }

@@ -290,7 +290,14 @@ namespace OBVATO.Core.DataObjects
                     Attributes[TrackingAttributes.ModifiedBy] = user;
                 }
 
+                // The data access leaves null values out of an update: a value cleared since the
+                // object was read is handed to it as DBNull, so that the column is emptied.
+                List<Enum> cleared = wasNew ? new List<Enum>() : m_changeTracker.Changes.Keys.Where(x => Attributes[x] == null).ToList();
+                foreach (Enum attribute in cleared)
+                    Attributes[attribute] = DBNull.Value;
                 status = DataAccessInstance.Save(Attributes, wasNew);
+                foreach (Enum attribute in cleared.Where(x => Attributes[x] is DBNull))
+                    Attributes[attribute] = null;
                 if (status != Status.Success)
                     return status;
 

@@ -44,12 +44,15 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// Texts edited through the object are written to their string list before it is saved.
+        /// Texts edited through the object are written to their string list before it is saved;
+        /// the classifications kept in the cache are read again after it.
         /// </summary>
         public override Status DoSave()
         {
             Status status = m_Name.SaveIfEdited(Context, ListTypeNames.ClassificationDefName);
-            return status == Status.Success ? base.DoSave() : status;
+            status = status == Status.Success ? base.DoSave() : status;
+            ClassificationDefCollection.ClearCache(Context, false);
+            return status;
         }
 
         public override string ToString()

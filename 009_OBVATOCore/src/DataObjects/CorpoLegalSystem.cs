@@ -46,7 +46,6 @@ namespace OBVATO.Core.DataObjects
 
         public override Status DoSave()
         {
-            UpdateJsonAttribute(CorpoLegalSystemAttributes.Metadata, m_Metadata, nameof(Metadata));
             Status status = m_Name.SaveIfEdited(Context, CorpoListTypes.LegalSystem);
             return status == Status.Success ? base.DoSave() : status;
         }
@@ -100,10 +99,13 @@ namespace OBVATO.Core.DataObjects
             set { SetObjectProperty(nameof(LegalFormRef), m_LegalFormRef, value); }
         }
 
+        /// <summary>
+        /// Held as the object in its attribute: the data access writes it as JSON and reads it back.
+        /// </summary>
         public LegalSystemMetadata Metadata
         {
             get { return GetJsonAttribute(CorpoLegalSystemAttributes.Metadata, ref m_Metadata); }
-            set { SetJsonAttribute(CorpoLegalSystemAttributes.Metadata, value, ref m_Metadata); }
+            set { m_Metadata = value; SetAttribute(CorpoLegalSystemAttributes.Metadata, value); }
         }
     }
 }

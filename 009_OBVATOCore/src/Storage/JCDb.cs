@@ -5,8 +5,9 @@ namespace OBVATO.Core.Storage
     /// <summary>
     /// The firm's database, the default data kind of CoreModule ("JCDb"): the latest version of
     /// every schema of the core (base, lists, logins, business objects, matters, events, indexed
-    /// data, documents, ledgers, corporate records, permissions, audit, publishing...). Schemas
-    /// that a feature adds on demand (the LEDES invoices) register themselves when used.
+    /// data, documents, ledgers, corporate records, permissions, audit, publishing...), then the
+    /// data schemas that fill them. Schemas that a feature adds on demand (the LEDES invoices)
+    /// register themselves when used.
     /// </summary>
     public class JCDb : DatabaseDescriptor
     {
@@ -62,6 +63,14 @@ namespace OBVATO.Core.Storage
             AddSchema("ThirdPartyIndexedSchema_1_0");
             AddSchema("CalculatorSchema_1_0");
             AddSchema("ConflictSchema_1_6");
+            // The firm's data (chart of accounts, taxes, activity codes, titles, roles...), on
+            // the latest version of the schemas above; each chain creates its dependencies first.
+            AddSchema("Data_JEContentieux_Schema_1_39");
+            AddSchema("Data_JEContentieux2_Schema_1_3");
+            AddSchema("Data_JEContentieux3_Schema_1_1");
+            AddSchema("Data_JEContentieux4_Schema_1_0");
+            AddSchema("Data_JEAvocat_Schema_1_10");
+            AddSchema("Data_JEMandat_Schema_1_8");
         }
     }
 }

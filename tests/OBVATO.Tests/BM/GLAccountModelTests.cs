@@ -38,7 +38,7 @@ namespace OBVATO.Tests.BM
 
             GLAccountModel bank = NewAccount(context, "1010", GLAccountCategory.Asset, "Banque");
             Assert.Equal(Status.Success, bank.Save());
-            GLAccountModel trustBank = NewAccount(context, "1050", GLAccountCategory.Trust, "Banque en fidéicommis");
+            GLAccountModel trustBank = NewAccount(context, "1055", GLAccountCategory.Trust, "Banque en fidéicommis");
             trustBank.TrustAccountType = TrustAccountType.Asset;
             Assert.Equal(Status.Success, trustBank.Save());
 

@@ -745,6 +745,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             // optional division, and returns the save status.
             var taxGroup = new TaxGroup(context);
             taxGroup.Type = taxGroupType;
+            taxGroup.SystemId = systemId;
             var name = new Dictionary<string, string>();
             name["fr"] = nameFR;
             name["en"] = nameEN;
