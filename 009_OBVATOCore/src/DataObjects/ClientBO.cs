@@ -75,10 +75,19 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The client lists and reports read the search index: its entry follows each save and delete.
+        /// A new client left without a number (automatic numbering, ClientModel) takes the next one
+        /// of the client number rule. The client lists and reports read the search index: its entry
+        /// follows each save and delete.
         /// </summary>
         public override Status DoSave()
         {
+            if (IsNew && !IsDeleted && string.IsNullOrEmpty(Number))
+            {
+                NumberExpression expression = BusinessTools.BTNumberExpression.Get(BusinessTools.BTActor.c_ClientNumberExpressionName, Context);
+                if (expression != null)
+                    Number = expression.GetNextNumber();
+            }
+
             Status saved = base.DoSave();
             if (saved == Status.Success && !IsDeleted)
                 SyncIndex();
