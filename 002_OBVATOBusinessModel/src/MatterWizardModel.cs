@@ -104,6 +104,9 @@ namespace OBVATO.Business.Model
             if (MatterModel.Save() != Status.Success)
                 return false;
 
+            // The new matter gets its own copy of the default folders, with their roles.
+            BTJaltetroFolder.CreateDefaultFolders(m_Context, MatterModel.GetMatter());
+
             MatterAutomaticNumberChanged = automaticNumber && expectedNumber != null && expectedNumber != MatterModel.Number;
             return true;
         }
