@@ -57,6 +57,8 @@ namespace OBVATO.Core.Storage
             AddSchema("FiltersSchema_1_0");
             AddSchema("ServicesSchema_1_4");
             AddSchema("PublishingSchema_1_9");
+            AddSchema("DocGeneratorSchema2_1_7");
+            AddSchema("DocGeneratorSchema3_1_0");
             AddSchema("ImportExportSchema_1_6");
             AddSchema("ThirdPartyIntegrationSchema_1_0");
             AddSchema("ThirdPartyIndexedSchema_1_0");
