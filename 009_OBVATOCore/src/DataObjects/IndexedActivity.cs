@@ -72,7 +72,7 @@ namespace OBVATO.Core.DataObjects
             TecDate = activity.TecDate;
             Quantity = activity.Quantity;
             UnitPrice = activity.UnitPrice;
-            FixedFee = activity.IsFixedFee ? activity.Amount : null;
+            IsFixedFee = activity.IsFixedFee;
             AddressId = activity.AddressId;
             ExpenseId = activity.ExpenseId;
 
@@ -404,17 +404,12 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The amount of a fixed-fee activity (nothing for the others).
+        /// Whether the activity is billed at a fixed fee (the activity's flag).
         /// </summary>
-        public decimal? FixedFee
-        {
-            get { return Attributes[IndexedActivityAttributes.FixedFee].CastTo<decimal?>(); }
-            set { SetNullableAttribute(IndexedActivityAttributes.FixedFee, value); }
-        }
-
         public bool IsFixedFee
         {
-            get { return FixedFee.HasValue; }
+            get { return Attributes[IndexedActivityAttributes.FixedFee].CastTo<bool?>() ?? false; }
+            set { SetAttribute(IndexedActivityAttributes.FixedFee, value); }
         }
 
         public int? AddressId

@@ -54,6 +54,12 @@ namespace OBVATO.Core.Storage
                 case Criterion.Operators.IsNull:
                 case Criterion.Operators.IsNotNull:
                     return left + " " + Operator(criterionOperator);
+                case Criterion.Operators.Equal:
+                case Criterion.Operators.NotEqual:
+                    // Equal or not to no value (null) tests for none: "= NULL" is never true.
+                    if (right == "NULL")
+                        return left + " " + Operator(criterionOperator == Criterion.Operators.Equal ? Criterion.Operators.IsNull : Criterion.Operators.IsNotNull);
+                    return left + " " + Operator(criterionOperator) + " " + right;
                 case Criterion.Operators.EqualIgnoreCase:
                     return "lower(" + left + ") = lower(" + right + ")";
                 case Criterion.Operators.BitwiseEqual:

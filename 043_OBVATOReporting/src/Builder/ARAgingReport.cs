@@ -88,7 +88,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     AddMatterCriteria(
                         criteria,
-                        null,
+                        IndexedDataEntity.Matter,
                         StandardAttributes.Id);
 
                     this.PresetCriteria = criteria;
@@ -102,7 +102,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     AddMatterCriteria(
                         this.PresetCriteria as Criteria,
-                        null,
+                        IndexedDataEntity.Matter,
                         StandardAttributes.Id);
                 }
             }

@@ -97,7 +97,7 @@ namespace OBVATO.Reporting.Builder
             var crit = new Criteria();
             // Only client transaction types are loaded here, unlike the combined client and trust
             // listing.
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes));
+            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.In));
 
             // A non-empty filter replaces ids passed to the constructor; an empty one yields null
             // and the date path is used.

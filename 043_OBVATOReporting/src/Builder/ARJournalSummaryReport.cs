@@ -63,9 +63,9 @@ namespace OBVATO.Reporting.Builder
 			var criteria = new Criteria();
 			// All criteria are joined with And: client transaction types, the date range on
 			// TransactionDate, then the selected main files on MainMatterId.
-			criteria.Add(new Criterion((LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.In), Criteria.LogicalOperartors.And);
-			BTCriteria.AddDateRangeCriteria(criteria, (LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.TransDate, Dates);
-			AddMatterCriteria(criteria, (LedgerEntity)LedgerEntity.ClientTransaction, SubLedgerTransactionAttributes.MatterId);
+			criteria.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, BTSubLedgerTransaction.ClientTransactionTypes, Criterion.Operators.In), Criteria.LogicalOperartors.And);
+			BTCriteria.AddDateRangeCriteria(criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate, Dates);
+			AddMatterCriteria(criteria, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId);
 
 			transactions.Load(criteria);
 

@@ -56,7 +56,7 @@ namespace OBVATO.Reporting.Builder
                 ActivityCodeType.VacationHeading, Context);
 
             var criteria = new Criteria();
-            OBVATO.Core.BusinessTools.BTCriteria.AddDateRangeCriteria(criteria, IndexedDataEntity.SubLedgerTransaction,
+            OBVATO.Core.BusinessTools.BTCriteria.AddDateRangeCriteria(criteria, IndexedDataEntity.Activity,
                 IndexedActivityAttributes.StartTime, Dates);
 
             // With no matters selected, the matter filter is left out and all matters are
@@ -73,7 +73,7 @@ namespace OBVATO.Reporting.Builder
             var rowLimit = 4995;
             var offset = 0;
             var reportItems = BTInvoicedActivity.GetInvoicedActivityReportList(
-                InvoicedActivityViewType.Employee, false, Context, null, null, null, criteria, null,
+                InvoicedActivityViewType.Detailed, false, Context, null, null, null, criteria, null,
                 rowLimit, offset);
 
             // Pages are fetched at offset steps of rowLimit until an empty page comes back, so a
@@ -142,7 +142,7 @@ namespace OBVATO.Reporting.Builder
 
                 offset += rowLimit;
                 reportItems = BTInvoicedActivity.GetInvoicedActivityReportList(
-                    InvoicedActivityViewType.Employee, false, Context, null, null, null, criteria, null,
+                    InvoicedActivityViewType.Detailed, false, Context, null, null, null, criteria, null,
                     rowLimit, offset);
             }
 

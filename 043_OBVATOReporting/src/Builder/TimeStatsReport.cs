@@ -71,12 +71,12 @@ namespace OBVATO.Reporting.Builder
             // the first empty page.
             int limit = 4995;
             int i = 0;
-            var res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Matters, false, this.Context, sorts, null, null, criteria, null, limit, i);
+            var res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, this.Context, sorts, null, null, criteria, null, limit, i);
             while(res.Count > 0)
                 {
                 res.ToList().ForEach(x=>AddData(x, invoicedActivities));
                 i += limit;
-                res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Matters, false, this.Context, sorts, null, null, criteria, null, limit, i);
+                res = BTInvoicedActivity.GetInvoicedActivityReportList(InvoicedActivityViewType.Detailed, false, this.Context, sorts, null, null, criteria, null, limit, i);
                 }
             // si un staff intéressé est demandé, on filtre
             var actors = this.GetActorIds();
