@@ -115,7 +115,7 @@ namespace OBVATO.Reporting.Builder
             }
             else
             {
-                crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, StandardAttributes.Id, ObjectIds.ToArray()));
+                crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, StandardAttributes.Id, ObjectIds.ToArray(), Criterion.Operators.In));
             }
 
             transactionSet.Load(crit);
