@@ -159,13 +159,14 @@ namespace OBVATO.Tests.REP
             TimeSheetReport sheet = BTTimeSheet.GetTimeSheetReport(m_context, sort);
             Assert.Equal(new[] { 450m, 300m }, sheet.Select(x => x.TotalValue));
 
-            // Statistics of the time entries only (the outlay has none), billed amounts of the ledger's function.
+            // Statistics of the time entries only (the outlay has none), at their rate, billable.
             var stats = (List<RpTimeStats>)new TimeStatsReport(m_context, Year).FetchData();
             Assert.Equal(new[] { "2024-0201", "2024-0202" }, stats.Select(x => x.MatterMatterNumber).OrderBy(x => x));
             Assert.Equal(new[] { 300m, 450m }, stats.OrderBy(x => x.MatterMatterNumber).Select(x => x.MntTotal));
             Assert.All(stats, x => Assert.Equal(x.TimeTotal, x.Time_FA));
 
-            // Productivity: the lawyer's 6 billable hours worth 750, 4.5 of them in the period's last week.
+            // Productivity: the lawyer's 6 billable hours worth 750 (billed by the ledger's function), 4.5 of them in the
+            // period's last week.
             var productivity = (RpARProductivity)new ARProductivityReport(m_context, Year).FetchData();
             RpARProductivityActor lawyer = Assert.Single(productivity.ActorStats, x => x.ActorId != 0);
             Assert.Equal(new[] { 6m, 750m, 4.5m }, new[] { lawyer.PeriodOtherFA, lawyer.PeriodMntFA, lawyer.WeekOtherFA });
