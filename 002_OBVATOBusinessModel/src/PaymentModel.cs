@@ -889,7 +889,7 @@ namespace OBVATO.Business.Model
             if(!this.AppliedDetails.Any(x => x.IsAdjustment == true))
                 amountUndistributed -= this.AdjustmentAmount;
 
-            if ( amountUndistributed.AmountIsNegative() )
+            if ( amountUndistributed.AmountIsNegative(false) )
             {
                 result.ErrorMessage = CoreStrings.ErrLedgerTransAmountInvalid;
             }

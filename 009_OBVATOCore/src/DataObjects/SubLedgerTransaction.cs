@@ -83,12 +83,6 @@ namespace OBVATO.Core.DataObjects
             m_InvoicedActivities = new LazyBusinessObjectCollection<ActivityCollection>(Singleton<ActivityCollectionCreator>.Instance, this, false, ActivityAttributes.InvoiceId, Context);
         }
 
-        protected override void InitializeValidationManager()
-        {
-            base.InitializeValidationManager();
-            ValidationManager.Register(nameof(TotalTransAmount), ValidateAmount);
-        }
-
         internal void SetLoadedMatterRef(Matter value)
         {
             m_MatterRef.Value = value;
@@ -106,7 +100,9 @@ namespace OBVATO.Core.DataObjects
 
         /// <summary>
         /// The amounts are validated for every type but in imports and migrations: a transaction
-        /// that is not cancelled carries a transaction or a payment amount.
+        /// that is not cancelled carries a transaction or a payment amount. A rule of the models
+        /// (PaymentModel's Amount), as ValidateTransDate and ValidateNumber: the models that save
+        /// a transaction set its amounts in their save, after validating.
         /// </summary>
         public virtual void ValidateAmount(ValidationResult result)
         {
