@@ -44,13 +44,36 @@ namespace OBVATO.Core.DataObjects
 
         /// <summary>
         /// Keeps the date of the source with the detail, so the details can be read by date
-        /// without their source.
+        /// without their source. What the save changes in the amount applied is taken off the
+        /// balance of the transaction it is applied to and put on that of its source.
         /// </summary>
         public override Status DoSave()
         {
-            if (!IsDeleted && SourceRef != null && SourceRef.TransDate.HasValue)
+            if (IsDeleted)
+                return base.DoSave();
+            if (SourceRef != null && SourceRef.TransDate.HasValue)
                 SourceTransDate = SourceRef.TransDate;
-            return base.DoSave();
+            decimal applied = Amount - (IsNew ? decimal.Zero : Convert.ToDecimal(OriginalAttributeValue(AppliedDetailAttributes.Amount)));
+            Status status = base.DoSave();
+            return status == Status.Success ? MoveBalances(applied) : status;
+        }
+
+        /// <summary>
+        /// A deleted detail gives its amount back to the transaction it was applied to.
+        /// </summary>
+        public override Status DoDelete()
+        {
+            decimal applied = -Convert.ToDecimal(OriginalAttributeValue(AppliedDetailAttributes.Amount));
+            Status status = base.DoDelete();
+            return status == Status.Success ? MoveBalances(applied) : status;
+        }
+
+        private Status MoveBalances(decimal applied)
+        {
+            Status status = AppliedToRef != null ? AppliedToRef.MoveBalance(-applied) : Status.Success;
+            if (status == Status.Success && SourceRef != null)
+                status = SourceRef.MoveBalance(applied);
+            return status;
         }
 
         /// <summary>

@@ -218,9 +218,13 @@ namespace OBVATO.Core.DataObjects
                 return;
             }
 
-            decimal balance = TotalTransAmount - TotalPayAmount + AppliedDetails.Where(x => !x.IsDeleted).Sum(x => x.Amount);
+            // The details as stored: saving a detail moves the balances by what it changes.
+            decimal balance = TotalTransAmount - TotalPayAmount;
             if (!IsNew)
             {
+                AppliedDetailCollection appliedFromThis = new AppliedDetailCollection(Context);
+                appliedFromThis.Load(new Criterion(LedgerEntity.AppliedDetail, AppliedDetailAttributes.SourceId, Id, Criterion.Operators.Equal));
+                balance += appliedFromThis.Sum(x => x.Amount);
                 AppliedDetailCollection appliedToThis = new AppliedDetailCollection(Context);
                 appliedToThis.Load(new Criterion(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, Id, Criterion.Operators.Equal));
                 // Details of this transaction applied to itself are already counted above.
@@ -228,6 +232,26 @@ namespace OBVATO.Core.DataObjects
             }
             Balance = balance;
             IsPaid = Balance.AmountIsZero();
+        }
+
+        /// <summary>
+        /// Adds an amount to the stored balance (and paid state) of the transaction, then reads
+        /// them back into it and its search index entry.
+        /// </summary>
+        internal Status MoveBalance(decimal delta)
+        {
+            if (IsNew || delta.AmountIsZero())
+                return Status.Success;
+            Status status = GetDAInstance().CastTo<DASubLedgerTransaction>().ApplyPaymentAmount(Id, delta);
+            SubLedgerTransaction stored = status == Status.Success ? Singleton<SubLedgerTransactionCreator>.Instance.Create(Id, Context) : null;
+            if (stored == null)
+                return status == Status.Success ? Status.NotFound : status;
+            Tracker.Pause();
+            Balance = stored.Balance;
+            IsPaid = stored.IsPaid;
+            Tracker.Resume();
+            SyncIndex();
+            return status;
         }
 
         /// <summary>

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using OBVATO.Business.Model;
+using OBVATO.Classes;
+using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
+using OBVATO.Core.BusinessTools.Ledger;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Tests.Support;
+using OBVATO.Utilities;
+using OBVATO.Utilities.Helpers;
+using Xunit;
+
+namespace OBVATO.Tests.BM
+{
+    /// <summary>
+    /// The finance jobs of a new firm (its chart of accounts, taxes and codes from the data
+    /// schemas) through the screens' models: payments and refunds on an invoice, trust deposits
+    /// and withdrawals, the fiscal year and its closed period.
+    /// </summary>
+    public class FinanceJobTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture m_db;
+
+        public FinanceJobTests(DatabaseFixture db)
+        {
+            m_db = db;
+        }
+
+        private Context CreateContext()
+        {
+            PostgresDbStorage storage = m_db.CreateStorage(new JCDb(m_db.DatabaseName));
+            Assert.True(storage.Initialize(null, true));
+            Context context = new Context { Storage = storage };
+            UserLogin login = new UserLogin(context) { UserCode = "ADM" + Guid.NewGuid().ToString("N").Substring(0, 6), UserName = "admin", Password = "s3cret-pass", IsEnabled = true };
+            Assert.Equal(Status.Success, login.Save());
+            context.CurrentLoginId = login.Id;
+            context.SetCurrentProfileIds();
+            return context;
+        }
+
+        private static Matter SaveClientMatter(Context context)
+        {
+            PhysicalActor client = new PhysicalActor(context) { FirstName = "Marie", LastName = "Tremblay" };
+            Assert.Equal(Status.Success, client.Save());
+            Matter matter = new Matter(context) { Number = "2024-" + client.Id, Description = "Dossier",
+                MatterTypeId = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, context).Id };
+            matter.Intervenors.Add(new Intervenor(context) { ActorId = client.Id,
+                RoleId = BTClassification.GetClassification(context, ClassificationSystemIds.IntervenorRole, IntervenorRoleSystemIds.Client).Id });
+            Assert.Equal(Status.Success, matter.Save());
+            return matter;
+        }
+
+        /// <summary>
+        /// An invoice of 425 of fees (2.125 h at 200) made by the invoice wizard, and a cashing
+        /// type of the office on the first bank account offered.
+        /// </summary>
+        private static ClientTransaction SaveInvoice(Context context, Matter matter, out int cashingTypeId)
+        {
+            PhysicalActor lawyer = new PhysicalActor(context) { FirstName = "Luc", LastName = "Gagnon" };
+            Assert.Equal(Status.Success, lawyer.Save());
+            Activity activity = new Activity(context) { Matter = matter, Definition = BTActivityDefinition.GetActivityDefinition("RED", context),
+                Description = "Rédaction", StartTime = DateTime.Today.AddHours(9), EndTime = DateTime.Today.AddHours(11) };
+            activity.TimeEntries.Add(new ActivityTime(context) { ActorId = lawyer.Id, ElapsedTime = 2.125m, FeeRate = 200m });
+            Assert.Equal(Status.Success, activity.Save());
+            ClientInvoiceWizardModel wizard = new ClientInvoiceWizardModel(context, new[] { matter.Id }, matter.Id) { InvoicedActivities = new List<Activity> { activity } };
+            Assert.True(wizard.ExecuteStepSummary());
+            Assert.Equal(Status.Success, context.Storage.Transaction(() => wizard.CreatedInvoice.Save(), true));
+
+            CashingTypeCollectionItemModel cashingType = new CashingTypeCollectionItemModel(context) { AccountId = BTGL.GetBanks(context).First().Key,
+                Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("classification_item_value", new Dictionary<string, string> { { "fr", "Chèque" }, { "en", "Cheque" } }, context) };
+            Assert.Equal(Status.Success, cashingType.Save());
+            cashingTypeId = cashingType.Id;
+            return wizard.CreatedInvoice;
+        }
+
+        private static ClientPaymentModel NewPayment(Context context, Matter matter, int cashingTypeId, decimal amount)
+        {
+            ClientPaymentModel payment = new ClientPaymentModel(new ClientTransaction(context) { TransType = SubLedgerTransactionType.Payment });
+            payment.MatterId = matter.Id;
+            payment.PaymentDate = DateTime.Today;
+            payment.SelectedBank = BTGL.GetBanks(context).First().Key;
+            payment.TypeId = cashingTypeId;
+            payment.Amount = amount;
+            return payment;
+        }
+
+        private static void AssertBalanced(GLTransaction entry)
+        {
+            Assert.NotEqual(0m, entry.TotalDebit);
+            Assert.Equal(entry.TotalDebit, entry.TotalCredit);
+        }
+
+        [Fact]
+        public void APaymentAppliedToTheWholeInvoicePaysIt()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            ClientTransaction invoice = SaveInvoice(context, matter, out int cashingTypeId);
+            Assert.Equal(425m, BTFinancial.ComputeReceivable(matter));
+
+            ClientPaymentModel payment = NewPayment(context, matter, cashingTypeId, 425m);
+            Assert.Equal(invoice.Id, Assert.Single(payment.AppliedDetails).AppliedToId);
+            payment.AppliedDetails.Single().AppliedAmount = 425m;
+            Assert.Equal(Status.Success, payment.Save());
+
+            SubLedgerTransaction paid = Singleton<SubLedgerTransactionCreator>.Instance.Create(invoice.Id, context);
+            Assert.Equal(0m, paid.Balance);
+            Assert.True(paid.IsPaid);
+            Assert.Equal(0m, Singleton<SubLedgerTransactionCreator>.Instance.Create(payment.Id, context).Balance);
+            Assert.Equal(0m, BTFinancial.ComputeReceivable(matter));
+            AssertBalanced(((SubLedgerTransaction)payment.GetData()).GLTransactionRef);
+        }
+
+        [Fact]
+        public void WhatAPaymentLeavesOverIsRefunded()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            ClientTransaction invoice = SaveInvoice(context, matter, out int cashingTypeId);
+            ClientPaymentModel payment = NewPayment(context, matter, cashingTypeId, 500m);
+            payment.AppliedDetails.Single().AppliedAmount = 425m;
+            // Applying less than the amount is a warning the user accepts.
+            payment.ValidationManager.ValidateWarnings = false;
+            Assert.Equal(Status.Success, payment.Save());
+            Assert.True(Singleton<SubLedgerTransactionCreator>.Instance.Create(invoice.Id, context).IsPaid);
+            Assert.Equal(-75m, BTFinancial.ComputeReceivable(matter));
+
+            ClientRefundModel refund = new ClientRefundModel(new ClientTransaction(context) { TransType = SubLedgerTransactionType.Refund });
+            refund.MatterId = matter.Id;
+            refund.PaymentDate = DateTime.Today;
+            refund.SelectedBank = BTGL.GetBanks(context).First().Key;
+            refund.Amount = 75m;
+            Assert.Equal(Status.Success, refund.Save());
+            Assert.Equal(0m, BTFinancial.ComputeReceivable(matter));
+            AssertBalanced(((SubLedgerTransaction)refund.GetData()).GLTransactionRef);
+        }
+
+        [Fact]
+        public void TrustFundsDepositedAreWithdrawn()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            // The firm's office (the cheque's default payee).
+            MoralActor firm = new MoralActor(context) { Name = "Cabinet" };
+            Assert.Equal(Status.Success, firm.Save());
+            Assert.Equal(Status.Success, new InfoBureau(context) { ActorId = firm.Id, IsMaster = true }.Save());
+
+            TrustDepositModel deposit = new TrustDepositModel(new TrustTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.TrustAdvance });
+            deposit.Amount = 1000m;
+            Assert.Equal(Status.Success, deposit.Save());
+
+            TrustWithdrawModel withdrawal = new TrustWithdrawModel(new TrustTransaction(context) { TransType = SubLedgerTransactionType.TrustWithdraw });
+            Assert.NotEqual(0, withdrawal.SelectedTrustAccount);
+            TrustWithdrawDetailItemModel line = withdrawal.AddDetail(matter);
+            Assert.Equal(1000m, line.FeeAvailable);
+            line.FeeAmount = 300m;
+            Assert.Equal(Status.Success, withdrawal.Save());
+
+            SubLedgerTransaction withdrawn = withdrawal.GetTransaction();
+            Assert.Equal(300m, withdrawn.TotalPayAmount);
+            Assert.Equal(300m, withdrawn.GLTransactionRef.TotalCredit);
+            TrustWithdrawModel next = new TrustWithdrawModel(new TrustTransaction(context) { TransType = SubLedgerTransactionType.TrustWithdraw });
+            Assert.Equal(700m, next.AddDetail(matter).FeeAvailable);
+        }
+
+        [Fact]
+        public void AnEntryDatedInTheClosedPeriodIsRefused()
+        {
+            Context context = CreateContext();
+            int year = DateTime.Today.Year;
+            Assert.True(LedgerModule.GetLedgerModule(context).SetCurrentFiscalYear(new DateRange(new DateTime(year, 1, 1), new DateTime(year, 12, 31))));
+            Assert.True(LedgerModule.GetLedgerModule(context).SetPeriodClosed(new DateTime(year, 1, 31)));
+            Assert.Equal(new DateTime(year, 1, 1), LedgerModule.GetLedgerModule(context).GetCurrentFiscalYear().Start);
+
+            GLTransaction entry = new GLTransaction(context) { TransType = GLTransactionType.GL_Journal, TransDate = new DateTime(year, 1, 15), Description = "Virement" };
+            TransactionModel model = new TransactionModel(entry);
+            model.ApplyAmount(BTGL.GetAccount("1100", context), 10m, GLBalanceKind.Debit, true);
+            model.ApplyAmount(BTGL.GetAccount("1105", context), 10m, GLBalanceKind.Credit, true);
+            Assert.NotEqual(Status.Success, model.Save());
+            Assert.Contains(CoreStrings.ErrTransactionDateUnauthorized, model.GetErrorMsg());
+
+            entry.TransDate = new DateTime(year, 2, 1);
+            Assert.Equal(Status.Success, model.Save());
+        }
+    }
+}
