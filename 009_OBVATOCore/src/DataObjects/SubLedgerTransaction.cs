@@ -83,12 +83,6 @@ namespace OBVATO.Core.DataObjects
             m_InvoicedActivities = new LazyBusinessObjectCollection<ActivityCollection>(Singleton<ActivityCollectionCreator>.Instance, this, false, ActivityAttributes.InvoiceId, Context);
         }
 
-        protected override void InitializeValidationManager()
-        {
-            base.InitializeValidationManager();
-            ValidationManager.Register(nameof(TotalTransAmount), ValidateAmount);
-        }
-
         internal void SetLoadedMatterRef(Matter value)
         {
             m_MatterRef.Value = value;
@@ -106,7 +100,9 @@ namespace OBVATO.Core.DataObjects
 
         /// <summary>
         /// The amounts are validated for every type but in imports and migrations: a transaction
-        /// that is not cancelled carries a transaction or a payment amount.
+        /// that is not cancelled carries a transaction or a payment amount. A rule of the models
+        /// (PaymentModel's Amount), as ValidateTransDate and ValidateNumber: the models that save
+        /// a transaction set its amounts in their save, after validating.
         /// </summary>
         public virtual void ValidateAmount(ValidationResult result)
         {
@@ -222,9 +218,13 @@ namespace OBVATO.Core.DataObjects
                 return;
             }
 
-            decimal balance = TotalTransAmount - TotalPayAmount + AppliedDetails.Where(x => !x.IsDeleted).Sum(x => x.Amount);
+            // The details as stored: saving a detail moves the balances by what it changes.
+            decimal balance = TotalTransAmount - TotalPayAmount;
             if (!IsNew)
             {
+                AppliedDetailCollection appliedFromThis = new AppliedDetailCollection(Context);
+                appliedFromThis.Load(new Criterion(LedgerEntity.AppliedDetail, AppliedDetailAttributes.SourceId, Id, Criterion.Operators.Equal));
+                balance += appliedFromThis.Sum(x => x.Amount);
                 AppliedDetailCollection appliedToThis = new AppliedDetailCollection(Context);
                 appliedToThis.Load(new Criterion(LedgerEntity.AppliedDetail, AppliedDetailAttributes.AppliedToId, Id, Criterion.Operators.Equal));
                 // Details of this transaction applied to itself are already counted above.
@@ -232,6 +232,26 @@ namespace OBVATO.Core.DataObjects
             }
             Balance = balance;
             IsPaid = Balance.AmountIsZero();
+        }
+
+        /// <summary>
+        /// Adds an amount to the stored balance (and paid state) of the transaction, then reads
+        /// them back into it and its search index entry.
+        /// </summary>
+        internal Status MoveBalance(decimal delta)
+        {
+            if (IsNew || delta.AmountIsZero())
+                return Status.Success;
+            Status status = GetDAInstance().CastTo<DASubLedgerTransaction>().ApplyPaymentAmount(Id, delta);
+            SubLedgerTransaction stored = status == Status.Success ? Singleton<SubLedgerTransactionCreator>.Instance.Create(Id, Context) : null;
+            if (stored == null)
+                return status == Status.Success ? Status.NotFound : status;
+            Tracker.Pause();
+            Balance = stored.Balance;
+            IsPaid = stored.IsPaid;
+            Tracker.Resume();
+            SyncIndex();
+            return status;
         }
 
         /// <summary>
