@@ -194,11 +194,17 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The supplier's registration number for each tax (by tax id).
+        /// The supplier's registration number for each tax (by tax id): the billing data's own
+        /// list (made with the data when there is none yet), which the supplier card fills in place.
         /// </summary>
         public Dictionary<int, string> TaxesAndNumbers
         {
-            get { return SupplierData?.TaxesAndNumbers; }
+            get
+            {
+                if (SupplierData == null)
+                    Attributes[SupplierBOAttributes.SupplierData] = new Supplier();
+                return SupplierData.TaxesAndNumbers;
+            }
             set { SetData(x => x.TaxesAndNumbers = value, nameof(TaxesAndNumbers)); }
         }
 
