@@ -58,7 +58,9 @@ namespace OBVATO.Core.DataObjects
         /// transaction it is applied to: of what remains open on it (its detailed balance, this
         /// detail left out) with useBalance, else of its full amounts. The rounding difference
         /// goes to the last non-zero part, so the parts always add up to Amount. A detail applied to
-        /// anything but a client transaction is all fees.
+        /// anything but a client transaction (a supplier's purchase...) has no parts: such a
+        /// transaction has no fees, outlays or taxes to pay apart (the applied lines' model gives
+        /// it no balance of each).
         /// </summary>
         public void SpreadAmountByRatio(bool useBalance)
         {
@@ -66,7 +68,7 @@ namespace OBVATO.Core.DataObjects
             ClientTransaction target = AppliedToRef as ClientTransaction;
             if (target == null)
             {
-                FeeAmount = Amount;
+                FeeAmount = decimal.Zero;
                 OutlayAmount = decimal.Zero;
                 Tax1Amount = decimal.Zero;
                 Tax2Amount = decimal.Zero;

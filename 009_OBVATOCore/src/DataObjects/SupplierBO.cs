@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
@@ -47,8 +48,15 @@ namespace OBVATO.Core.DataObjects
             return new DASupplierBO(Context.Storage);
         }
 
+        /// <summary>
+        /// A new supplier without a number of its own (the card's automatic numbering) takes the
+        /// next number of the supplier number rule on its first save.
+        /// </summary>
         public override Status DoSave()
         {
+            if (IsNew && !IsDeleted && string.IsNullOrEmpty(Number))
+                Number = NumberRule?.GetNextNumber();
+
             Status status = base.DoSave();
             if (status == Status.Success && !IsDeleted)
                 SyncIndex();
@@ -78,11 +86,19 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The supplier number is required.
+        /// The supplier number is required, but from a new supplier that the number rule numbers
+        /// on its first save.
         /// </summary>
         public void ValidateNumber(ValidationResult result)
         {
+            if (IsNew && string.IsNullOrEmpty(Number) && NumberRule != null)
+                return;
             ValidationManager.ValidateStringNotEmpty(Number, CoreStrings.ErrTransactionNumberEmpty, result);
+        }
+
+        private NumberExpression NumberRule
+        {
+            get { return BTNumberExpression.Get(BTActor.c_SupplierNumberExpressionName, Context, null); }
         }
 
         public string Number
