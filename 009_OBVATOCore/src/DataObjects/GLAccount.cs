@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
@@ -288,7 +290,7 @@ namespace OBVATO.Core.DataObjects
         public BaseMetaData SubCategoryMetaData
         {
             get { return ReadMetaData(GLAccountAttributes.SubCategoryMetaData); }
-            set { SetAttribute(GLAccountAttributes.SubCategoryMetaData, value); }
+            set { SetMetaData(GLAccountAttributes.SubCategoryMetaData, value); }
         }
 
         /// <summary>
@@ -297,7 +299,7 @@ namespace OBVATO.Core.DataObjects
         public BaseMetaData CategoryMetaData
         {
             get { return ReadMetaData(GLAccountAttributes.CategoryMetaData); }
-            set { SetAttribute(GLAccountAttributes.CategoryMetaData, value); }
+            set { SetMetaData(GLAccountAttributes.CategoryMetaData, value); }
         }
 
         public int? CheckPrintTemplateId
@@ -358,6 +360,29 @@ namespace OBVATO.Core.DataObjects
                 Attributes[attribute] = value;
             }
             return value as BaseMetaData;
+        }
+
+        private void SetMetaData(Enum attribute, BaseMetaData value, [CallerMemberName] string propertyName = null)
+        {
+            RemoveHandler(ReadMetaData(attribute), new PropertyChangedEventHandler(MetaDataChanged));
+            SetAttribute(attribute, value, propertyName);
+            AddHandler(value, new PropertyChangedEventHandler(MetaDataChanged));
+        }
+
+        internal override void FinishLoad()
+        {
+            base.FinishLoad();
+            AddHandler(SubCategoryMetaData, new PropertyChangedEventHandler(MetaDataChanged));
+            AddHandler(CategoryMetaData, new PropertyChangedEventHandler(MetaDataChanged));
+        }
+
+        /// <summary>
+        /// An edit made in a meta data object of the account (a bank's last check number...) is an
+        /// edit of the account, which its save then writes.
+        /// </summary>
+        private void MetaDataChanged(object sender, PropertyChangedEventArgs e)
+        {
+            NotifyPropertyChanged(sender == CategoryMetaData ? nameof(CategoryMetaData) : nameof(SubCategoryMetaData));
         }
 
         #endregion

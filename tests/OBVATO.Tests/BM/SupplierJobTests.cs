@@ -1,0 +1,124 @@
+using System.Linq;
+using OBVATO.Business.Model;
+using OBVATO.Classes;
+using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
+using OBVATO.Core.BusinessTools.Ledger;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.MetaData;
+using OBVATO.Core.Storage;
+using OBVATO.Tests.Support;
+using OBVATO.Utilities;
+using Xunit;
+
+namespace OBVATO.Tests.BM
+{
+    /// <summary>
+    /// The supplier jobs of a new firm (initialised as the program does an empty database: its
+    /// office, the number rules given to it) through the screens' models: the supplier matter and
+    /// its card, purchases, a credit, a payment and cheques.
+    /// </summary>
+    public class SupplierJobTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture m_db;
+
+        public SupplierJobTests(DatabaseFixture db)
+        {
+            m_db = db;
+        }
+
+        /// <summary>
+        /// A supplier matter made by the matter wizard (the supplier, its card, the responsible),
+        /// on a new firm database; the card shows the number its save gives.
+        /// </summary>
+        private Matter SaveSupplierMatter()
+        {
+            PostgresDbStorage storage = m_db.CreateStorage(new JCDb(m_db.DatabaseName));
+            Assert.True(storage.Initialize(null, true));
+            Context context = new Context { Storage = storage };
+            if (BTInfoBureau.GetDefaultInfoBureau(context) == null)
+                Assert.True(BTMisc.InititaliseEmptyDB(context, out string error, null, "JCDb"), error);
+            PhysicalActor lawyer = new PhysicalActor(context) { FirstName = "Luc", LastName = "Gagnon" };
+            MoralActor supplier = new MoralActor(context) { Name = "Papeterie Laval inc." };
+            Assert.Equal(Status.Success, lawyer.Save());
+            Assert.Equal(Status.Success, supplier.Save());
+
+            MatterWizardModel wizard = new MatterWizardModel(context, MatterTypeSystemIds.Supplier, supplier.Id);
+            wizard.NewMatterType = BTMatter.GetMatterTypeFromSystemId(MatterTypeSystemIds.Supplier, context);
+            Assert.True(wizard.ExecuteNext());
+            foreach (IntervenorCollectionItemModel person in wizard.MatterModel.ReferencePersonCollectionModel.Where(x => x.ActorId == 0))
+                person.ActorId = lawyer.Id;
+            Assert.True(wizard.ExecuteNext());
+            SupplierModel card = ((SupplierMatterModel)wizard.MatterModel).SupplierModel.Model;
+            card.TaxGroupClassificationSelected = card.TaxGroupClassificationAvailable.First(x => x.SystemId == TaxGroupTypeId.GSTPSTTaxes);
+            string number = card.Number;
+            Assert.NotEmpty(number);
+            Assert.True(wizard.ExecuteNext(), wizard.GetErrorMsg());
+            Assert.Equal(number, BTActor.GetSupplierBO(supplier).Number);
+            return Singleton<MatterCreator>.Instance.Create(wizard.MatterModel.GetMatter().Id, context);
+        }
+
+        private static SupplierTransaction Reread(SubLedgerTransaction transaction)
+        {
+            SupplierTransaction read = (SupplierTransaction)Singleton<SubLedgerTransactionCreator>.Instance.Create(transaction.Id, transaction.Context);
+            Assert.NotEqual(0m, read.GLTransactionRef.TotalDebit);
+            Assert.Equal(read.GLTransactionRef.TotalDebit, read.GLTransactionRef.TotalCredit);
+            return read;
+        }
+
+        private static PostingCollectionItemModel Expense(Matter matter, decimal debit, decimal credit = 0m)
+        {
+            return new PostingCollectionItemModel(new GLPosting(matter.Context) { AccountId = BTGL.GetAccount("5110", matter.Context).Id, InfoBureauId = matter.InfoBureauId }) { AsDebit = debit, AsCredit = credit };
+        }
+
+        [Fact]
+        public void APurchasePaidByChequeIsBalancedAndItsChequeTakesTheBanksNextNumber()
+        {
+            Matter matter = SaveSupplierMatter();
+
+            SupplierPurchaseModel purchase = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter, true), true) { InvoiceNumber = "FAC-881" };
+            GLAccountModel bank = new GLAccountModel(Singleton<GLAccountCreator>.Instance.Create(purchase.SelectedBank, matter.Context)) { BankNextCheckNumber = "0458" };
+            Assert.Equal(Status.Success, bank.Save());
+            purchase.Postings.Add(Expense(matter, 200m));
+            Assert.NotEqual(0m, purchase.TPSTaxAmount.Value + purchase.TVQTaxAmount.Value);
+            Assert.Equal(Status.Success, purchase.Save());
+            Assert.Equal(0m, Reread(purchase.GetSubLedgerTransaction()).Balance);
+
+            // The screen's check command: the purchase saved with its cheque, then the cheque.
+            SubLedgerTransaction paid = purchase.GetSubLedgerTransaction();
+            purchase.GetCheck();
+            Assert.Equal(Status.Success, purchase.Save());
+            CheckModel cheque = new CheckModel(paid, paid.MetaDataCollection.GetMetaData<CheckInfo>(), matter.Context);
+            Assert.Equal("0458", cheque.Number);
+            Assert.Equal(purchase.TotalWithTax, cheque.Amount);
+            Assert.Equal(Status.Success, cheque.Save());
+            SupplierTransaction read = Reread(paid);
+            Assert.Equal("0458", read.Check.Number);
+            Assert.EndsWith(": 0458", read.GLTransactionRef.Description);
+            Assert.Equal("0459", new GLAccountModel(Singleton<GLAccountCreator>.Instance.Create(purchase.SelectedBank, matter.Context)).BankNextCheckNumber);
+        }
+
+        [Fact]
+        public void APaymentAppliedToAPurchaseAndACreditSettlesBoth()
+        {
+            Matter matter = SaveSupplierMatter();
+            SupplierPurchaseModel purchase = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter), false) { InvoiceNumber = "FAC-882" };
+            purchase.Postings.Add(Expense(matter, 500m));
+            Assert.Equal(Status.Success, purchase.Save());
+            Assert.Equal(purchase.TotalWithTax, Reread(purchase.GetSubLedgerTransaction()).Balance);
+            SupplierCreditModel credit = new SupplierCreditModel(BTLedgerSupplier.CreateCreditTransaction(matter, false), false) { InvoiceNumber = "CR-12" };
+            credit.Postings.Add(Expense(matter, 0m, 100m));
+            Assert.Equal(Status.Success, credit.Save());
+            Assert.Equal(-credit.TotalWithTax, Reread((SubLedgerTransaction)credit.GetData()).Balance);
+
+            SupplierPaymentModel payment = new SupplierPaymentModel(BTLedgerSupplier.CreatePaymentTransaction(matter)) { PaymentMode = SubLedgerTransactionMode.Check };
+            payment.Amount = purchase.TotalWithTax - credit.TotalWithTax;
+            Assert.Equal(2, payment.AppliedDetails.Count);
+            payment.AutoApply();
+            Assert.Equal(Status.Success, payment.Save());
+            Assert.Equal(0m, Reread(payment.GetTransaction()).Balance);
+            Assert.True(Reread(purchase.GetSubLedgerTransaction()).IsPaid);
+            Assert.True(Reread((SubLedgerTransaction)credit.GetData()).IsPaid);
+        }
+    }
+}
