@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using OBVATO.Business.UI;
 using OBVATO.Classes;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Conflict;
 using OBVATO.Core.Conflict.BusinessTools;
 using OBVATO.Core.Conflict.DataObjects;
@@ -76,20 +78,11 @@ namespace OBVATO.Tests.Storage
             Assert.Equal(Status.Success, client.Save());
             Assert.Equal(Status.Success, new Employee(lawyer, m_context).Save());
 
-            // ActorHelper.LookForSimilarActor: the name holds the text as typed.
-            IndexedActorCollection actors = new IndexedActorCollection(m_context);
-            Assert.Equal(Status.Success, actors.Load(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Name, "jeanne", Criterion.Operators.Contains)));
-            Assert.Equal(new[] { lawyer.Id }, actors.Select(x => x.Id));
-
-            // EmployeeHelper.SelectEmployeeFromTimeSheet: the same among the employees' actors.
-            EmployeeCollection employees = new EmployeeCollection(m_context);
-            Assert.Equal(Status.Success, employees.Load(new Criteria()));
-            Criteria criteria = new Criteria();
-            criteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, employees.Select(x => x.ActorId).ToArray(), Criterion.Operators.In));
-            criteria.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Name, "TREMB", Criterion.Operators.Contains));
-            IndexedActorCollection found = new IndexedActorCollection(m_context);
-            Assert.Equal(Status.Success, found.Load(criteria));
-            Assert.Equal(new[] { lawyer.Id }, found.Select(x => x.Id));
+            // As the screens look them up (one match is taken without a dialog): the actor whose
+            // name holds the text, and the same among the employees' actors.
+            Contexts.Instance.CurrentContext = m_context;
+            Assert.Equal(lawyer.Id, ActorHelper.LookForSimilarActor(m_context, "jeanne").Id);
+            Assert.Equal(lawyer.Id, EmployeeHelper.SelectEmployeeFromTimeSheet("TREMB", EmployeeViewType.All, m_context));
         }
     }
 }
