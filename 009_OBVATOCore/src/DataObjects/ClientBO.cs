@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
@@ -75,10 +76,15 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The client lists and reports read the search index: its entry follows each save and delete.
+        /// A new client without a number takes the next one of the "Client" rule (as ClientModel's
+        /// automatic numbering shows it). The client lists and reports read the search index: its
+        /// entry follows each save and delete.
         /// </summary>
         public override Status DoSave()
         {
+            if (IsNew && !IsDeleted && string.IsNullOrEmpty(Number))
+                Number = BTNumberExpression.Get(NumberExpression.c_ClientExpressionName, Context)?.GetNextNumber();
+
             Status saved = base.DoSave();
             if (saved == Status.Success && !IsDeleted)
                 SyncIndex();
@@ -107,10 +113,12 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The client number is required.
+        /// The client number is required, unless a new client is to take it from its rule at the save.
         /// </summary>
         public void ValidateNumber(ValidationResult result)
         {
+            if (IsNew && string.IsNullOrEmpty(Number) && !string.IsNullOrEmpty(BTNumberExpression.Get(NumberExpression.c_ClientExpressionName, Context)?.PeekNextNumber()))
+                return;
             ValidationManager.ValidateStringNotEmpty(Number, CoreStrings.ResourceManager.GetString("ErrorClientNumberEmpty", CoreStrings.Culture), result);
         }
 
