@@ -590,8 +590,10 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
-        /// Gives the matter the next number of its number expression; for an expression with
-        /// editable parts, the parts the user typed are kept and the matter keeps the expression.
+        /// Gives the matter the next number of its number expression; the matter keeps the
+        /// expression (as the matter import does), which its renumbering splits the number with.
+        /// For an expression with editable parts, the parts the user typed are kept, with the
+        /// number in its bracketed form.
         /// </summary>
         public virtual void SetNextNumber()
         {
@@ -600,16 +602,13 @@ namespace OBVATO.Business.Model
                 return;
 
             string nextNumber = expression.GetNextNumber(GetClientOrSupplierNumber());
+            Matter.MatterNumberExpression = new MatterNumberExpressionMetaData { Expression = expression.Expression };
             if (expression.Version != null)
             {
                 NumberParts parts = NumberParts ?? new NumberParts(expression, GetClientOrSupplierNumber());
                 string numberExpression;
                 Number = parts.ApplyEditableParts(nextNumber, out numberExpression);
-                Matter.MatterNumberExpression = new MatterNumberExpressionMetaData
-                {
-                    Expression = expression.Expression,
-                    NumberExpression = numberExpression
-                };
+                Matter.MatterNumberExpression.NumberExpression = numberExpression;
             }
             else
             {

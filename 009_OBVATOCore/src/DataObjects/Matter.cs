@@ -437,12 +437,21 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The form of the matter numbers (its expression), when the matter gives its own.
+        /// The form of the matter numbers (its expression), when the matter gives its own: one of its
+        /// meta data, saved with it (as the matter schema 1.17 and the matter import keep it).
         /// </summary>
         public MatterNumberExpressionMetaData MatterNumberExpression
         {
-            get { return Attributes[MatterAttributes.MatterNumberExpression] as MatterNumberExpressionMetaData; }
-            set { SetAttribute(MatterAttributes.MatterNumberExpression, value); }
+            get { return MetaDataCollection.GetData<MatterNumberExpressionMetaData>(); }
+            set
+            {
+                MetaData current = MetaDataCollection.FirstOrDefault(x => x.MetaDataObject is MatterNumberExpressionMetaData);
+                if (current != null)
+                    current.MetaDataObject = value;
+                else if (value != null)
+                    MetaDataCollection.Add(new MetaData(Context) { ObjectClassId = ClassId, ObjectId = Id, MetaDataObject = value });
+                NotifyPropertyChanged(nameof(MatterNumberExpression));
+            }
         }
 
         #endregion
