@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using OBVATO.Business.Model;
+using OBVATO.Core.BusinessTools;
+using OBVATO.Core.DataObjects;
+using OBVATO.Tests.Support;
+using OBVATO.Utilities;
+using Xunit;
+
+namespace OBVATO.Tests.CORE
+{
+    /// <summary>
+    /// An intake form's draft (MatterFormWizardModel): a form matter whose requester is the person
+    /// who fills the form in.
+    /// </summary>
+    public class IntakeFormDraftTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture m_db;
+
+        public IntakeFormDraftTests(DatabaseFixture db)
+        {
+            m_db = db;
+        }
+
+        [Fact]
+        public void ADraftIsSavedWithItsRequesterAndReadBack()
+        {
+            Context context = NewFirm.Open(m_db);
+            PhysicalActor requester = NewFirm.NewPerson(context, "Julie", "Côté");
+            Form form = new Form(context) { Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("form_name", new Dictionary<string, string> { { "fr", "Demande" }, { "en", "Request" } }, context) };
+            Assert.Equal(Status.Success, form.Save());
+
+            // The first step makes the draft matter, the requester given as the form's requester.
+            ClassificationItem draftType = BTMatter.GetMatterTypeFromSystemId(MatterTypeSystemIds.FormDraft, context, true);
+            MatterFormWizardModel wizard = new MatterFormWizardModel(context, context, null, draftType, requester.Id) { FormId = form.Id };
+            Assert.True(wizard.ExecuteNext());
+            Assert.True(wizard.SaveFormDraft(), wizard.GetErrorMsg());
+
+            MatterFormWizardModel reread = new MatterFormWizardModel(context, context, wizard.MatterModel.Id);
+            reread.LoadFormDraft();
+            Assert.Equal(form.Id, reread.FormId);
+            Assert.Equal(requester.Id, reread.MatterModel.Applicant.ActorId);
+        }
+    }
+}
