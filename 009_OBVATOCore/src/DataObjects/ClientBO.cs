@@ -76,14 +76,18 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// A new client without a number takes the next one of the "Client" rule (as ClientModel's
-        /// automatic numbering shows it). The client lists and reports read the search index: its
-        /// entry follows each save and delete.
+        /// A new client left without a number (automatic numbering, ClientModel) takes the next one
+        /// of the client number rule. The client lists and reports read the search index: its entry
+        /// follows each save and delete.
         /// </summary>
         public override Status DoSave()
         {
             if (IsNew && !IsDeleted && string.IsNullOrEmpty(Number))
-                Number = BTNumberExpression.Get(NumberExpression.c_ClientExpressionName, Context)?.GetNextNumber();
+            {
+                NumberExpression expression = BusinessTools.BTNumberExpression.Get(BusinessTools.BTActor.c_ClientNumberExpressionName, Context);
+                if (expression != null)
+                    Number = expression.GetNextNumber();
+            }
 
             Status saved = base.DoSave();
             if (saved == Status.Success && !IsDeleted)

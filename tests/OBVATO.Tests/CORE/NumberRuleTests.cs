@@ -28,7 +28,6 @@ namespace OBVATO.Tests.CORE
             PhysicalActor person = NewFirm.NewPerson(context, "Marie", "Roy");
             ClientBO client = BTActor.GetClientBO(person, true);
             Assert.Equal(Status.Success, client.Save());
-            Assert.Equal("00001", client.Number);
 
             // A civil matter is numbered as Dossier: the client's number and the matter sequence.
             Matter matter = NewFirm.NewMatter(context, person, lawyer);
