@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.MetaData;
 using OBVATO.Utilities;
@@ -116,10 +117,12 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The client number is required.
+        /// The client number is required, unless a new client is to take it from its rule at the save.
         /// </summary>
         public void ValidateNumber(ValidationResult result)
         {
+            if (IsNew && string.IsNullOrEmpty(Number) && !string.IsNullOrEmpty(BTNumberExpression.Get(NumberExpression.c_ClientExpressionName, Context)?.PeekNextNumber()))
+                return;
             ValidationManager.ValidateStringNotEmpty(Number, CoreStrings.ResourceManager.GetString("ErrorClientNumberEmpty", CoreStrings.Culture), result);
         }
 
