@@ -46,7 +46,7 @@ namespace OBVATO.Core.DataObjects
 
         protected override LazyBusinessObjectCollection<ClassificationItemCollection> CreateLazyChildrenCollection()
         {
-            return CreateLazyDependency(Singleton<ClassificationItemCollectionCreator>.Instance, HierarchicalAttributes.ParentId);
+            return CreateLazyDependency(Singleton<ClassificationItemCollectionCreator>.Instance, HierarchicalAttributes.ParentId, false);
         }
 
         internal override DataAccessBase GetDAInstance()

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using OBVATO.Classes;
@@ -39,16 +38,10 @@ namespace OBVATO.Tests.COREM
             m_context = new Context { Storage = storage, CurrentUserCode = "tester" };
         }
 
+        // The intervenor roles come with the firm data.
         private int RoleItemId(int systemId)
         {
-            ClassificationItem existing = BTClassification.GetClassificationItemBySystemId(systemId, ClassificationSystemIds.IntervenorRole, m_context);
-            if (existing != null)
-                return existing.Id;
-            ClassificationDef roles = BTClassification.GetClassificationDef(m_context, ClassificationSystemIds.IntervenorRole, true)
-                ?? BTClassification.CreateClassificationDef("Rôle", ClassificationSystemIds.IntervenorRole, null, m_context);
-            ClassificationItem item = BTClassification.CreateClassificationItem(roles, new Dictionary<string, string> { { "fr", "R" + systemId }, { "en", "R" + systemId } }, m_context, null, systemId);
-            Assert.Equal(Status.Success, item.Save());
-            return item.Id;
+            return BTClassification.GetClassificationItemBySystemId(systemId, ClassificationSystemIds.IntervenorRole, m_context).Id;
         }
 
         private int SavedActor(string name)
@@ -70,8 +63,6 @@ namespace OBVATO.Tests.COREM
         {
             int clientRole = RoleItemId(IntervenorRoleSystemIds.Client);
             int responsibleRole = RoleItemId(IntervenorRoleSystemIds.MatterResponsible);
-            foreach (int systemId in new[] { IntervenorRoleSystemIds.ClientResponsible, IntervenorRoleSystemIds.SupplierResponsible, IntervenorRoleSystemIds.Employee, IntervenorRoleSystemIds.EmployeeInvolvedInMatter })
-                RoleItemId(systemId);
 
             int lawyer = SavedActor("Avocat");
             int contact = SavedActor("Contact");
@@ -118,8 +109,6 @@ namespace OBVATO.Tests.COREM
         public void TwoPeopleAndTheirMattersMoveToAnotherFirmDatabase()
         {
             int clientRole = RoleItemId(IntervenorRoleSystemIds.Client);
-            foreach (int systemId in new[] { IntervenorRoleSystemIds.Supplier, IntervenorRoleSystemIds.MatterResponsible, IntervenorRoleSystemIds.ClientResponsible, IntervenorRoleSystemIds.SupplierResponsible, IntervenorRoleSystemIds.Employee, IntervenorRoleSystemIds.EmployeeInvolvedInMatter })
-                RoleItemId(systemId);
             // Jeanne is the client of her matter; Marc is a party of his with no role (older data).
             foreach (var (name, role) in new[] { ("Jeanne", clientRole), ("Marc", 0) })
             {
