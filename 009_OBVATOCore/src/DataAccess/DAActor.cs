@@ -7,7 +7,8 @@ namespace OBVATO.Core.DataAccess
     /// <summary>
     /// Data access to actors: business.actor with business.physical_actor for a person and
     /// business.moral_actor for any other kind (organisation, group, courthouse). The language is
-    /// kept by its code and the type by its number.
+    /// kept by its code and the type by its name in lower case ("physical", "moral"...), as the
+    /// reports compare it.
     /// </summary>
     internal class DAActor : DataAccessExtended
     {
@@ -30,7 +31,7 @@ namespace OBVATO.Core.DataAccess
             if (attribute.Equals(ActorAttributes.Language) && value is string)
                 return new JCLanguage((string)value);
             if (attribute.Equals(ActorAttributes.Type) && value != null && !(value is ActorType))
-                return (ActorType)Convert.ToInt32(value);
+                return (ActorType)Enum.Parse(typeof(ActorType), value.ToString(), true);
 
             return base.ToAttribute(attribute, value);
         }
@@ -40,6 +41,8 @@ namespace OBVATO.Core.DataAccess
             JCLanguage language = value as JCLanguage;
             if (language != null)
                 return language.Code;
+            if (value is ActorType)
+                return value.ToString().ToLowerInvariant();
 
             return base.FromAttribute(attribute, value);
         }

@@ -8,7 +8,8 @@ namespace OBVATO.Core.DataAccess
     /// <summary>
     /// Data access to addresses: business.address with business.north_america_address or
     /// business.international_address after the address format. The postal code is kept as its
-    /// text and the format by its number.
+    /// text and the format by its name in lower case ("northamerica", "international"), as the
+    /// reports compare it.
     /// </summary>
     internal class DAAddress : DataAccessExtended
     {
@@ -29,7 +30,7 @@ namespace OBVATO.Core.DataAccess
         public override object ToAttribute(Enum attribute, object value)
         {
             if (attribute.Equals(AddressAttributes.Format) && value != null && !(value is AddressFormat))
-                return (AddressFormat)Convert.ToInt32(value);
+                return (AddressFormat)Enum.Parse(typeof(AddressFormat), value.ToString(), true);
 
             return base.ToAttribute(attribute, value);
         }
@@ -38,6 +39,9 @@ namespace OBVATO.Core.DataAccess
         {
             if (value is JCPostalCode)
                 return value.ToString();
+
+            if (value is AddressFormat)
+                return value.ToString().ToLowerInvariant();
 
             return base.FromAttribute(attribute, value);
         }
