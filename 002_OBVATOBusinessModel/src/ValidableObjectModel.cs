@@ -58,6 +58,7 @@ namespace OBVATO.Business.Model
 
 		/// <summary>
 		/// Runs every rule; the messages are then read through GetErrorMsg or IDataErrorInfo.
+		/// Warnings alone do not make the model invalid: the screen shows them before saving.
 		/// </summary>
 		public virtual bool IsValid()
 		{
@@ -65,7 +66,7 @@ namespace OBVATO.Business.Model
 			m_IsValidating = true;
 			try
 			{
-				isValid = ValidationManager.Validate(true);
+				isValid = ValidationManager.Validate(true) || !ValidationManager.HasErrors;
 			}
 			finally
 			{
