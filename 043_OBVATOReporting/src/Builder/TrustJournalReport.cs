@@ -74,9 +74,9 @@ namespace OBVATO.Reporting.Builder
             // exclude opening
             if (MatterIds == null)
             {
-                // Without a matter filter, rows with no accounting id are dropped, which excludes
-                // openings; with a matter filter they are kept.
-                crit.Add(new Criterion(LedgerEntity.TrustTransaction, TrustTransactionAttributes.MainTransactionId, null, Criterion.Operators.IsNotNull));
+                // Without a matter filter, rows with no trust account (the account the journal
+                // groups by) are dropped, which excludes openings; with a matter filter they are kept.
+                crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MainAccountId, null, Criterion.Operators.IsNotNull));
             }
 
             BTCriteria.AddDateRangeCriteria(crit, LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransDate,
