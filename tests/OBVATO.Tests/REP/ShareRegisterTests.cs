@@ -1,0 +1,103 @@
+using System;
+using System.Linq;
+using OBVATO.Business.Model;
+using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
+using OBVATO.Core.Corporate.DataObjects;
+using OBVATO.Core.DataObjects;
+using OBVATO.Core.Storage;
+using OBVATO.Core.Types;
+using OBVATO.Reporting;
+using OBVATO.Reporting.Builder;
+using OBVATO.Tests.Support;
+using OBVATO.Utilities.Helpers;
+using Xunit;
+
+namespace OBVATO.Tests.REP
+{
+    /// <summary>
+    /// The registers of a corporation's shares (part 043) after 100 shares are issued to one holder
+    /// and 40 of them are transferred to another (STMultiTransferModel, the transfer screen's model).
+    /// </summary>
+    public class ShareRegisterTests : IClassFixture<DatabaseFixture>, IDisposable
+    {
+        private readonly Context m_context;
+        private readonly ReportExport m_export;
+
+        public ShareRegisterTests(DatabaseFixture db)
+        {
+            PostgresDbStorage storage = db.CreateStorage(new JCDb(db.DatabaseName));
+            Assert.True(storage.Initialize(null, true));
+            m_context = new Context { Storage = storage };
+            UserLogin login = new UserLogin(m_context) { UserCode = "ADM", UserName = "admin", Password = "s3cret-pass", IsEnabled = true };
+            Assert.Equal(Status.Success, login.Save());
+            m_context.CurrentLoginId = login.Id;
+            m_context.SetCurrentProfileIds();
+            m_export = new ReportExport(m_context);
+        }
+
+        public void Dispose()
+        {
+            m_export.Dispose();
+        }
+
+        private T WithAddress<T>(T actor, string street, string city, string postalCode) where T : Actor
+        {
+            actor.Addresses.Add(new NorthAmericanAddress(actor, m_context) { CivicAddress = street, City = city, Rank = 1,
+                CountryId = BTAddress.GetFromCode("CA", m_context).Id, PostalCode = new JCPostalCode(postalCode, "CA") });
+            Assert.Equal(Status.Success, actor.Save());
+            return actor;
+        }
+
+        [Fact]
+        public void FortySharesTransferredShowInTheRegistersAndTheirExport()
+        {
+            MoralActor company = WithAddress(new MoralActor(m_context) { Name = "Gestion Roy inc." }, "1000 rue Sherbrooke", "Montréal", "H3A 1G1");
+            PhysicalActor anne = WithAddress(new PhysicalActor(m_context) { FirstName = "Anne", LastName = "Roy" }, "12 rue Laval", "Québec", "G1R 4T2");
+            PhysicalActor marc = WithAddress(new PhysicalActor(m_context) { FirstName = "Marc", LastName = "Roy" }, "5 rue Cartier", "Laval", "H7N 2Y5");
+            CorporationInfo corporation = new CorporationInfo(company, m_context);
+            ShareCategory category = new ShareCategory(m_context) { Name = "A" };
+            corporation.ShareCategories.Add(category);
+            CorpoActor seller = BTCorpoActor.CreateNewShareholder(anne, corporation);
+            CorpoActor buyer = BTCorpoActor.CreateNewShareholder(marc, corporation);
+            corporation.CorpoActors.Add(seller);
+            corporation.CorpoActors.Add(buyer);
+            Assert.Equal(Status.Success, corporation.Save());
+
+            ShareTransaction emission = new ShareTransaction(ShareOperations.Emission, corporation) { Date = new DateTime(2024, 5, 1), CreditedQuantity = 100, DebitedQuantity = 100 };
+            BTShareTransaction.SyncDebitedAccount(emission, null, category, null, m_context);
+            BTShareTransaction.SyncCreditedAccount(emission, seller, category, m_context);
+            emission.CertificateIssued.Number = "A-1";
+            Assert.Equal(Status.Success, emission.Save());
+
+            // The transfer of 1 June: the holder's certificate, 40 of its shares to the other holder.
+            // The missing transfer number is a warning that the screen shows before it saves.
+            STMultiTransferModel transfer = new STMultiTransferModel(m_context) { CorporationId = corporation.Id, Date = new DateTime(2024, 6, 1), ShareCategoryId = category.Id };
+            Assert.Equal(new[] { seller.Id }, transfer.AvailableTransferrors.Select(x => x.Item1));
+            Assert.Equal(new[] { seller.Id, buyer.Id }, transfer.AvailableShareholders.Select(x => x.Item1).OrderBy(x => x));
+            transfer.TransferrorId = seller.Id;
+            STMultiTransferCertificate certificate = Assert.Single(transfer.Certificates);
+            certificate.Assignees.Add(new STMultiTransferAssignee(certificate) { AssigneeId = buyer.Id, Quantity = 40 });
+            transfer.UpdateNewCertificates();
+            Assert.Equal(Status.Success, transfer.Save());
+
+            DateRange dates = new DateRange(null, new DateTime(2024, 12, 31));
+            // As the corporate book's register screen sets them (CorpoPdfBuilder).
+            ShareholderRegistersReport holders = new ShareholderRegistersReport(m_context) { CorpoId = corporation.Id, Dates = dates, LanguageCode = "fr" };
+            string holdersPdf = m_export.Pdf(holders);
+            Assert.Equal(new[] { "Anne Roy", "Marc Roy" }, ((RpCorpoActorRegisters)holders.FetchData()).Registers.Select(x => x.Name).OrderBy(x => x));
+            Assert.Contains("Anne Roy|12 rue Laval", holdersPdf);
+            Assert.Contains("Marc Roy|5 rue Cartier", holdersPdf);
+
+            ShareRegistersReport shares = new ShareRegistersReport(m_context) { CorpoId = corporation.Id, Dates = dates, LanguageCode = "fr" };
+            var balances = ((RpShareRegisters)shares.FetchData()).Registers.GroupBy(x => x.Name).ToDictionary(x => x.Key, x => x.Last().Balance);
+            Assert.Equal(60m, balances["Anne Roy"]);
+            Assert.Equal(40m, balances["Marc Roy"]);
+
+            ShareTransfertRegistersReport transfers = new ShareTransfertRegistersReport(m_context) { CorpoId = corporation.Id, Dates = dates, LanguageCode = "fr" };
+            RpShareTransfertRegister row = Assert.Single(((RpShareTransfertRegisters)transfers.FetchData()).Registers);
+            Assert.Equal(new object[] { "Anne Roy", "Marc Roy", 40m }, new object[] { row.Transferor, row.Assignee, row.NumberOfShares });
+            Assert.Contains("Anne Roy|Marc Roy|40", m_export.Pdf(transfers));
+        }
+    }
+}
