@@ -5,11 +5,9 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.DataObjects;
-using OBVATO.Core.Storage;
 using OBVATO.Core.Types;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
-using OBVATO.Tests.Support;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
@@ -19,26 +17,15 @@ namespace OBVATO.Tests.REP
     /// The registers of a corporation's shares (part 043) after 100 shares are issued to one holder
     /// and 40 of them are transferred to another (STMultiTransferModel, the transfer screen's model).
     /// </summary>
-    public class ShareRegisterTests : IClassFixture<DatabaseFixture>, IDisposable
+    public class ShareRegisterTests : IClassFixture<FirmReportTests.Firm>
     {
+        private readonly FirmReportTests.Firm m_firm;
         private readonly Context m_context;
-        private readonly ReportExport m_export;
 
-        public ShareRegisterTests(DatabaseFixture db)
+        public ShareRegisterTests(FirmReportTests.Firm firm)
         {
-            PostgresDbStorage storage = db.CreateStorage(new JCDb(db.DatabaseName));
-            Assert.True(storage.Initialize(null, true));
-            m_context = new Context { Storage = storage };
-            UserLogin login = new UserLogin(m_context) { UserCode = "ADM", UserName = "admin", Password = "s3cret-pass", IsEnabled = true };
-            Assert.Equal(Status.Success, login.Save());
-            m_context.CurrentLoginId = login.Id;
-            m_context.SetCurrentProfileIds();
-            m_export = new ReportExport(m_context);
-        }
-
-        public void Dispose()
-        {
-            m_export.Dispose();
+            m_firm = firm;
+            m_context = firm.Context;
         }
 
         private T WithAddress<T>(T actor, string street, string city, string postalCode) where T : Actor
@@ -84,7 +71,7 @@ namespace OBVATO.Tests.REP
             DateRange dates = new DateRange(null, new DateTime(2024, 12, 31));
             // As the corporate book's register screen sets them (CorpoPdfBuilder).
             ShareholderRegistersReport holders = new ShareholderRegistersReport(m_context) { CorpoId = corporation.Id, Dates = dates, LanguageCode = "fr" };
-            string holdersPdf = m_export.Pdf(holders);
+            string holdersPdf = ReportExport.Pdf(m_firm, holders);
             Assert.Equal(new[] { "Anne Roy", "Marc Roy" }, ((RpCorpoActorRegisters)holders.FetchData()).Registers.Select(x => x.Name).OrderBy(x => x));
             Assert.Contains("Anne Roy|12 rue Laval", holdersPdf);
             Assert.Contains("Marc Roy|5 rue Cartier", holdersPdf);
@@ -97,7 +84,7 @@ namespace OBVATO.Tests.REP
             ShareTransfertRegistersReport transfers = new ShareTransfertRegistersReport(m_context) { CorpoId = corporation.Id, Dates = dates, LanguageCode = "fr" };
             RpShareTransfertRegister row = Assert.Single(((RpShareTransfertRegisters)transfers.FetchData()).Registers);
             Assert.Equal(new object[] { "Anne Roy", "Marc Roy", 40m }, new object[] { row.Transferor, row.Assignee, row.NumberOfShares });
-            Assert.Contains("Anne Roy|Marc Roy|40", m_export.Pdf(transfers));
+            Assert.Contains("Anne Roy|Marc Roy|40", ReportExport.Pdf(m_firm, transfers));
         }
     }
 }

@@ -8,36 +8,26 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
-using OBVATO.Core.Storage;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
-using OBVATO.Tests.Support;
-using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
 namespace OBVATO.Tests.REP
 {
     /// <summary>
-    /// The trust journal and the client statistics per matter (part 043) on a matter with a time
-    /// entry, its invoice and a trust deposit, made as the program makes them.
+    /// The trust journal and the client statistics per matter (part 043) on the firm's two matters,
+    /// one invoiced, with a trust deposit made through its screen's model (TrustDepositModel).
     /// </summary>
-    public class TrustAndClientStatsTests : IClassFixture<DatabaseFixture>, IDisposable
+    public class TrustAndClientStatsTests : IClassFixture<FirmReportTests.Firm>
     {
+        private readonly FirmReportTests.Firm m_firm;
         private readonly Context m_context;
-        private readonly ReportExport m_export;
 
-        public TrustAndClientStatsTests(DatabaseFixture db)
+        public TrustAndClientStatsTests(FirmReportTests.Firm firm)
         {
-            PostgresDbStorage storage = db.CreateStorage(new JCDb(db.DatabaseName));
-            Assert.True(storage.Initialize(null, true));
-            m_context = new Context { Storage = storage };
-            m_export = new ReportExport(m_context);
-        }
-
-        public void Dispose()
-        {
-            m_export.Dispose();
+            m_firm = firm;
+            m_context = firm.Context;
         }
 
         private void SaveTrustAccount(string number, TrustAccountType type, int linkedId = 0)
@@ -52,52 +42,27 @@ namespace OBVATO.Tests.REP
         [Fact]
         public void ADepositAndAnInvoicedFeeShowInTheTrustJournalAndTheClientStats()
         {
-            PhysicalActor lawyer = new PhysicalActor(m_context) { FirstName = "Luc", LastName = "Gagnon" };
-            Assert.Equal(Status.Success, lawyer.Save());
-            UserLogin login = new UserLogin(m_context) { UserCode = "LG", UserName = "lgagnon", Password = "s3cret-pass", IsEnabled = true, ActorId = lawyer.Id };
-            Assert.Equal(Status.Success, login.Save());
-            m_context.CurrentLoginId = login.Id;
-            m_context.SetCurrentProfileIds();
-            Assert.Equal(Status.Success, new InfoBureau(m_context) { ActorId = lawyer.Id, Identifiant = "MTL" }.Save());
             SaveTrustAccount("1055", TrustAccountType.Asset);
             SaveTrustAccount("2050", TrustAccountType.Liability, BTGL.GetAccount("1055", m_context).Id);
-
-            MoralActor company = new MoralActor(m_context) { Name = "Bouchard inc." };
-            Assert.Equal(Status.Success, company.Save());
-            Matter matter = BTMatter.CreateMatter(MatterTypeSystemIds.Civil, m_context);
-            matter.Number = "2024-0300";
-            matter.Description = "Bail";
-            matter.Start = new DateTime(2024, 1, 10);
-            matter.Intervenors.Add(new Intervenor(m_context) { Actor = company,
-                RoleId = BTClassification.GetClassification(m_context, ClassificationSystemIds.IntervenorRole, IntervenorRoleSystemIds.Client).Id });
-            Assert.Equal(Status.Success, matter.Save());
-            ActivityDefinition drafting = new ActivityDefinition(m_context) { Code = "REDAC", IsFacturable = true, IsActive = true };
-            Assert.Equal(Status.Success, drafting.Save());
-            Activity fee = new Activity(m_context) { Matter = matter, Definition = drafting, Description = "Rédaction", StartTime = new DateTime(2024, 3, 4, 9, 0, 0) };
-            fee.TimeEntries.Add(new ActivityTime(m_context) { ActorId = lawyer.Id, ElapsedTime = 1.5m, FeeRate = 200m, OccurredOn = new DateTime(2024, 3, 4) });
-            Assert.Equal(Status.Success, fee.Save());
-            ClientTransaction invoice = BTSubLedgerTransaction.CreateInvoiceFromActivities(m_context, matter, new[] { Singleton<ActivityCreator>.Instance.Create(fee.Id, m_context) },
-                new DateTime(2024, 3, 31), null, null, false, false);
-            Assert.Equal(Status.Success, m_context.Storage.Transaction(() => invoice.Save(), true));
-
-            // The deposit as the finance menu opens it: the matter's client, the firm's trust account.
-            TrustTransaction deposit = new TrustTransaction(m_context) { TransType = SubLedgerTransactionType.TrustAdvance, MatterRef = matter, ActorRef = company };
+            // The deposit as the finance menu opens it: the matter's client; the firm's trust account.
+            TrustTransaction deposit = new TrustTransaction(m_context) { TransType = SubLedgerTransactionType.TrustAdvance, MatterRef = m_firm.Billed,
+                ActorRef = BTMatter.GetIntervenorFromMatterBySystemId(m_firm.Billed, IntervenorRoleSystemIds.ClientsRoleIds).First().Actor };
             deposit.Tracker.Clear();
-            TrustDepositModel depositModel = new TrustDepositModel(deposit) { PaymentDate = new DateTime(2024, 3, 5), Amount = 500m };
-            Assert.Equal(Status.Success, depositModel.Save());
+            Assert.Equal(Status.Success, new TrustDepositModel(deposit) { PaymentDate = new DateTime(2024, 3, 5), Amount = 500m }.Save());
 
-            DateRange dates = new DateRange(new DateTime(2024, 1, 1), new DateTime(2024, 12, 31));
-            TrustJournalReport journal = new TrustJournalReport(m_context) { Dates = dates };
+            DateRange year = new DateRange(new DateTime(2024, 1, 1), new DateTime(2024, 12, 31));
+            TrustJournalReport journal = new TrustJournalReport(m_context) { Dates = year };
             RpTrustJournal entry = Assert.Single((List<RpTrustJournal>)journal.FetchData());
             Assert.Equal(new object[] { deposit.Id, "1055", 500m }, new object[] { entry.TransactionTransId, entry.TransactionAccountNumber, entry.Debit });
-            Assert.Contains("1055|Fidéicommis|1055|False|False|500", m_export.Pdf(journal));
+            Assert.Contains("1055|Fidéicommis|1055|False|False|500", ReportExport.Pdf(m_firm, journal));
 
-            ClientStatsPerMatterReport stats = new ClientStatsPerMatterReport(m_context) { Dates = dates };
-            RpClientStatsPerClient client = Assert.Single((List<RpClientStatsPerClient>)stats.FetchData());
-            Assert.Equal("Bouchard inc.", client.ClientName);
-            RpClientStatsPerMatter row = Assert.Single(client.Matters);
-            Assert.Equal(new object[] { "2024-0300", "MTL", 300m }, new object[] { row.MatterNumber, row.InfoBureauIdentifiant, row.Honoraires });
-            Assert.Contains("2024-0300|Bail|01/10/2024|MTL|300", m_export.Pdf(stats));
+            // One row a client, with its matter and the fees invoiced.
+            ClientStatsPerMatterReport stats = new ClientStatsPerMatterReport(m_context) { Dates = year };
+            var matters = ((List<RpClientStatsPerClient>)stats.FetchData()).ToDictionary(x => x.ClientName, x => Assert.Single(x.Matters));
+            Assert.Equal(new[] { "Roy, Client", "Tremblay, Client" }, matters.Keys.OrderBy(x => x));
+            RpClientStatsPerMatter billed = matters["Tremblay, Client"];
+            Assert.Equal(new object[] { "2024-0201", "MTL", 300m }, new object[] { billed.MatterNumber, billed.InfoBureauIdentifiant, billed.Honoraires });
+            Assert.Contains("2024-0201|Dossier Tremblay", ReportExport.Pdf(m_firm, stats));
         }
     }
 }
