@@ -70,7 +70,6 @@ namespace OBVATO.Core.DataObjects
 		ExpenseAccountPayment=26,
 
 		// Types the ledger screens name that have no member above (values follow ExpenseAccountPayment).
-		TransApplyDeposit = 27,
 		TransAdjClientDeposit = 28,
 
 		// Other names callers give the same values (with the same label, whichever name ToString gives).
@@ -116,6 +115,9 @@ namespace OBVATO.Core.DataObjects
 		TrustAccountingInOut = TrustMainWithdraw,
 		[LocalizableDescriptionAttribute("TransactionTypeRefund", typeof(CoreStrings))]
 		ImmediateDeposit = Refund,
+		// A refund's applied amounts are stored negative and shown positive (AutoApplyPayment, FixBalance).
+		[LocalizableDescriptionAttribute("TransactionTypeRefund", typeof(CoreStrings))]
+		TransApplyDeposit = Refund,
 		[LocalizableDescriptionAttribute("TransactionTypeAdjustment", typeof(CoreStrings))]
 		TransAdjustmentClient = Adjustment,
 	}

@@ -51,7 +51,7 @@ namespace OBVATO.Core.DataObjects
 
         /// <summary>
         /// The taxes of the group on the amount at the date, in the group's order: for each, the
-        /// taxed amount and the tax, rounded to the cent.
+        /// taxed amount and the tax, not rounded (the callers round the totals they keep).
         /// </summary>
         public IEnumerable<TaxDetails> Compute(decimal amount, DateTime date)
         {
@@ -61,7 +61,7 @@ namespace OBVATO.Core.DataObjects
                 TaxDetails detail = new TaxDetails();
                 detail.SetTax(item.Tax);
                 detail.Amount = amount;
-                detail.ComputedTax = item.Tax.Compute(amount, date).AsAmount();
+                detail.ComputedTax = item.Tax.Compute(amount, date);
                 details.Add(detail);
             }
             return details;
@@ -69,7 +69,7 @@ namespace OBVATO.Core.DataObjects
 
         /// <summary>
         /// The taxes included in a total: the amount before taxes is found so that it plus the
-        /// group's taxes on it (as Compute gives them, rounded to the cent) make the total; the
+        /// group's taxes on it (as Compute gives them, each rounded to the cent) make the total; the
         /// rounding difference stays in the amount before taxes.
         /// </summary>
         public IEnumerable<TaxDetails> Reverse(decimal amountAfterTaxes, DateTime date, out decimal amountBeforeTaxes)
@@ -80,6 +80,8 @@ namespace OBVATO.Core.DataObjects
 
             decimal estimate = ((amountAfterTaxes - fixedPart) / (1 + rate)).AsAmount();
             List<TaxDetails> details = Compute(estimate, date).ToList();
+            foreach (TaxDetails detail in details)
+                detail.ComputedTax = detail.ComputedTax.AsAmount();
             amountBeforeTaxes = amountAfterTaxes - details.Sum(x => x.ComputedTax);
             foreach (TaxDetails detail in details)
                 detail.Amount = amountBeforeTaxes;

@@ -17,8 +17,8 @@ namespace OBVATO.Tests.BM
 {
     /// <summary>
     /// The finance jobs of a new firm (its chart of accounts, taxes and codes from the data
-    /// schemas) through the screens' models: payments and refunds on an invoice, trust deposits
-    /// and withdrawals, the fiscal year and its closed period.
+    /// schemas) through the screens' models: payments and refunds on an invoice, the taxes of a
+    /// fee adjustment, trust deposits and withdrawals, the fiscal year and its closed period.
     /// </summary>
     public class FinanceJobTests : IClassFixture<DatabaseFixture>
     {
@@ -54,10 +54,10 @@ namespace OBVATO.Tests.BM
         }
 
         /// <summary>
-        /// An invoice of 425 of fees (2.125 h at 200) made by the invoice wizard, and a cashing
-        /// type of the office on the first bank account offered.
+        /// An invoice made by the invoice wizard of 425 of fees (2.125 h at 200) and the fee
+        /// adjustment given, and a cashing type of the office on the first bank account offered.
         /// </summary>
-        private static ClientTransaction SaveInvoice(Context context, Matter matter, out int cashingTypeId)
+        private static ClientTransaction SaveInvoice(Context context, Matter matter, out int cashingTypeId, decimal adjustFee = 0m)
         {
             PhysicalActor lawyer = new PhysicalActor(context) { FirstName = "Luc", LastName = "Gagnon" };
             Assert.Equal(Status.Success, lawyer.Save());
@@ -66,6 +66,7 @@ namespace OBVATO.Tests.BM
             activity.TimeEntries.Add(new ActivityTime(context) { ActorId = lawyer.Id, ElapsedTime = 2.125m, FeeRate = 200m });
             Assert.Equal(Status.Success, activity.Save());
             ClientInvoiceWizardModel wizard = new ClientInvoiceWizardModel(context, new[] { matter.Id }, matter.Id) { InvoicedActivities = new List<Activity> { activity } };
+            wizard.AdjustementData.AdjustFee = adjustFee;
             Assert.True(wizard.ExecuteStepSummary());
             Assert.Equal(Status.Success, context.Storage.Transaction(() => wizard.CreatedInvoice.Save(), true));
 
@@ -133,9 +134,27 @@ namespace OBVATO.Tests.BM
             refund.PaymentDate = DateTime.Today;
             refund.SelectedBank = BTGL.GetBanks(context).First().Key;
             refund.Amount = 75m;
+            // The refund is applied to what the payment left over.
+            refund.AppliedDetails.Single().AppliedAmount = 75m;
             Assert.Equal(Status.Success, refund.Save());
+            Assert.Equal(0m, Singleton<SubLedgerTransactionCreator>.Instance.Create(payment.Id, context).Balance);
             Assert.Equal(0m, BTFinancial.ComputeReceivable(matter));
             AssertBalanced(((SubLedgerTransaction)refund.GetData()).GLTransactionRef);
+        }
+
+        [Fact]
+        public void AFeeAdjustmentLowersTheInvoiceTaxes()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            Assert.Equal(Status.Success, new ClientBO(context) { ActorId = matter.Intervenors[0].ActorId,
+                TaxGroupClassificationItemId = BTClassification.GetClassification(context, ClassificationSystemIds.TaxGroupTypes, TaxGroupTypeId.GSTPSTTaxes).Id }.Save());
+
+            // 425 of fees less 20: GST 20.25 and QST 40.40 on 405.
+            ClientTransaction invoice = SaveInvoice(context, matter, out _, -20m);
+            Assert.Equal(60.65m, invoice.MntTotalTax);
+            Assert.Equal(465.65m, Singleton<SubLedgerTransactionCreator>.Instance.Create(invoice.Id, context).TotalTransAmount);
+            AssertBalanced(invoice.GLTransactionRef);
         }
 
         [Fact]
