@@ -21,7 +21,6 @@ namespace System.ComponentModel
 
 namespace System.Windows
 {
-    public class Application : global::System.Windows.DependencyObject { }
     public class DataTemplate : global::System.Windows.FrameworkTemplate { }
     public class DataTrigger : global::System.Windows.TriggerBase { }
     public class EventSetter : global::System.Windows.SetterBase { }
@@ -122,7 +121,7 @@ namespace System.Windows.Controls
     public class HeaderedContentControl : global::System.Windows.Controls.ContentControl { }
     public class HeaderedItemsControl : global::System.Windows.Controls.ItemsControl { }
     public class Image : global::System.Windows.FrameworkElement { }
-    public class ItemCollection : global::System.Windows.Data.CollectionView { }
+    public class ItemCollection : global::System.Windows.Data.CollectionView { internal ItemCollection() : base(new object[0]) { } }
     public class ItemContainerGenerator { }
     public class ItemsControl : global::System.Windows.Controls.Control { }
     public class ItemsPanelTemplate : global::System.Windows.FrameworkTemplate { }
@@ -191,12 +190,9 @@ namespace System.Windows.Data
     public abstract class BindingBase { }
     public abstract class BindingExpressionBase { }
     public enum BindingMode : int { }
-    public class CollectionView : global::System.Windows.DependencyObject { }
     public abstract class CollectionViewGroup { }
-    public class CollectionViewSource : global::System.Windows.DependencyObject { }
     public interface IMultiValueConverter { }
     public interface IValueConverter { }
-    public class ListCollectionView : global::System.Windows.Data.CollectionView { }
     public class MultiBinding : global::System.Windows.Data.BindingBase { }
     public class PriorityBinding : global::System.Windows.Data.BindingBase { }
     public class PropertyGroupDescription { }

@@ -1,9 +1,12 @@
 using System;
 using System.Linq;
+using OBVATO.Classes;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.CRM;
 using OBVATO.Core.CRM.DataObjects;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
+using OBVATO.CRM.UI;
 using OBVATO.Tests.Support;
 using Xunit;
 
@@ -11,18 +14,18 @@ namespace OBVATO.Tests.CORE2
 {
     /// <summary>
     /// The CRM of part 014 (plans of client files, products, dated price lists) on a fresh
-    /// database with the program's CRM schema.
+    /// firm database with the program's CRM schema.
     /// </summary>
     public class CrmPlanTests : IClassFixture<DatabaseFixture>
     {
-        private sealed class CrmDb : PostgresDb
+        private sealed class CrmDb : JCDb
         {
             public CrmDb(string name) : base(name, true) { }
 
 
             protected override void BuildSchemasList()
             {
-                AddSchema("BaseSchema_1_13");
+                base.BuildSchemasList();
                 AddSchema("CRMSchema_1_0");
             }
         }
@@ -94,6 +97,33 @@ namespace OBVATO.Tests.CORE2
             Assert.NotEqual(archived.Number, current.Single().Number);
 
             Assert.Equal(PlanStatusEnum.Soumission, PlanHelper.GetCurrentSoumission(42, product.Id).Single().PlanStatus);
+        }
+
+        [Fact]
+        public void APlanOfTwoProductItemsGivesItsTotalInItsModel()
+        {
+            Matter matter = new Matter(m_context) { Number = "2024-1", Description = "Dossier",
+                MatterTypeId = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, m_context).Id };
+            Assert.Equal(Status.Success, matter.Save());
+            Product product = NewProduct("FORFAIT");
+            ProductItem seat = new ProductItem(product, m_context) { BaseCode = "POSTE" };
+            ProductItem module = new ProductItem(product, m_context) { BaseCode = "MODULE", QuantityInDefaultPlan = 2 };
+            product.ProductItems.Add(seat);
+            product.ProductItems.Add(module);
+            Assert.Equal(Status.Success, product.Save());
+            PriceList list = NewPriceList(product, "current", new DateTime(2020, 1, 1), null);
+            foreach (var price in new[] { (seat, ProductItemPriceType.Buy, 100), (seat, ProductItemPriceType.Service, 10), (module, ProductItemPriceType.Buy, 50), (module, ProductItemPriceType.Service, 5) })
+                Assert.Equal(Status.Success, new PriceValue(0, m_context) { ProductItemId = price.Item1.Id, PriceListId = list.Id, PriceType = price.Item2, Value = price.Item3 }.Save());
+
+            // As the matter's "new plan" menu opens it; choosing the product fills the plan.
+            JCPlanModel model = new JCPlanModel(new Plan(0, m_context) { MatterRef = matter, PlanStatus = PlanStatusEnum.Proposition, Begin = DateTime.Today });
+            model.Data.ProductId = product.Id;
+
+            Assert.Equal(2, model.Data.PlanItems.Count);
+            // Bought 100 + 2 x 50, service 10 + 2 x 5; GST 5 % and QST 9.975 % on each part.
+            PlanRecapitulatifLine total = model.Recapitulatif.Single(x => x.Description == "TOTAL");
+            Assert.Equal(220, total.SubTotal);
+            Assert.Equal(252.95, total.Total, 2);
         }
 
         [Fact]
