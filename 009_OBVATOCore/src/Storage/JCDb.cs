@@ -65,6 +65,7 @@ namespace OBVATO.Core.Storage
             AddSchema("ThirdPartyIndexedSchema_1_0");
             AddSchema("CalculatorSchema_1_0");
             AddSchema("ConflictSchema_1_6");
+            AddSchema("CRMSchema_1_0");
             // The firm's data (chart of accounts, taxes, activity codes, titles, roles...), on
             // the latest version of the schemas above; each chain creates its dependencies first.
             AddSchema("Data_JEContentieux_Schema_1_39");

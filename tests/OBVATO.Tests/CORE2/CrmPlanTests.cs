@@ -14,27 +14,15 @@ namespace OBVATO.Tests.CORE2
 {
     /// <summary>
     /// The CRM of part 014 (plans of client files, products, dated price lists) on a fresh
-    /// firm database with the program's CRM schema.
+    /// firm database.
     /// </summary>
     public class CrmPlanTests : IClassFixture<DatabaseFixture>
     {
-        private sealed class CrmDb : JCDb
-        {
-            public CrmDb(string name) : base(name, true) { }
-
-
-            protected override void BuildSchemasList()
-            {
-                base.BuildSchemasList();
-                AddSchema("CRMSchema_1_0");
-            }
-        }
-
         private readonly Context m_context;
 
         public CrmPlanTests(DatabaseFixture db)
         {
-            PostgresDbStorage storage = db.CreateStorage(new CrmDb(db.DatabaseName));
+            PostgresDbStorage storage = db.CreateStorage(new JCDb(db.DatabaseName));
             Assert.True(storage.Initialize(null, true));
             m_context = new Context { Storage = storage, CurrentUserCode = "tester" };
             // PlanHelper's lookups without a context work on the current one, as in the program.
