@@ -479,6 +479,11 @@ namespace OBVATO.Core.Storage
                     if (!bSucceeded)
                         m_storageMapper = null;
 
+                    // A failed schema creation leaves its transaction open: it is rolled back
+                    // before the connection goes back to the pool.
+                    if (IsOpen())
+                        Rollback();
+
                     if (IsOpen())
                         Close();
                 }

@@ -6,6 +6,7 @@ using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Licensing;
 using OBVATO.Tests.Support;
+using OBVATO.Utilities.Extensions;
 using Xunit;
 
 namespace OBVATO.Tests.Start
@@ -63,6 +64,30 @@ namespace OBVATO.Tests.Start
             finally
             {
                 File.Delete(configFile);
+            }
+        }
+
+        /// <summary>
+        /// The login on a database that is still empty creates its schemas (JCLoginDb: base 1.18's
+        /// migration reads the lists and the matter types), also right after a schema creation has
+        /// failed in the same process: the failed creation's transaction must not stay open on the
+        /// connection that goes back to the pool.
+        /// </summary>
+        [Fact]
+        public void TheLoginCreatesItsSchemasOnAnEmptyDatabaseAfterAFailedCreation()
+        {
+            using (DatabaseFixture empty = new DatabaseFixture())
+            {
+                CoreInitializer.Intialize();
+                PostgresDb baseOnly = new PostgresDb(empty.DatabaseName);
+                baseOnly.AddSchema("BaseSchema_1_18");
+                Assert.False(empty.CreateStorage(baseOnly).Initialize(null, true));
+
+                // As JCCoreLoginModel's contexts, with the settings already read.
+                Context ctx = ContextHelper.CreateContext(empty.UserName, empty.Password.ToSecureString(), null, empty.Host, empty.Port,
+                    new JCLoginDb(empty.DatabaseName, true), null, true, c_LoginSchema);
+                Assert.NotNull(ctx);
+                Assert.Equal(Status.Success, new UserLogin(ctx) { UserCode = "ADM", UserName = "admin", Password = "s3cret-pass", IsEnabled = true }.Save());
             }
         }
 
