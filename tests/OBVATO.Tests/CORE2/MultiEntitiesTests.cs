@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MultiEntities;
+using OBVATO.Core.MultiEntities.BusinessTools;
 using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
@@ -35,7 +37,8 @@ namespace OBVATO.Tests.CORE2
                 DbUserName = db.UserName,
                 DbPassword = db.Password,
                 DbPrefix = "jc_",
-                CurrentInfraKey = "local"
+                CurrentInfraKey = "local",
+                EntityTemplate = db.DatabaseName + "_tpl"
             };
             Assert.True(new JCXmlSerializer().Serialize<MultiEntitiesConfig>(config, m_configFile));
         }
@@ -69,6 +72,54 @@ namespace OBVATO.Tests.CORE2
             Assert.DoesNotContain("s3cret!", read.EncryptedDbUserPassword);
 
             Assert.Null(store.Get(hostId + 1000));
+        }
+
+        [Fact]
+        public void TwoFirmsMadeOnTheHubOpenTheirContexts()
+        {
+            Context hub = MultiEntitiesConfig.CreateContext(m_configFile, null);
+            string template = hub.GetMultiEntitiesConfig().EntityTemplate;
+            PostgresDbStorage server = m_db.CreateStorage(new PostgresDb("postgres", true));
+            List<Entity> firms = new List<Entity>();
+            try
+            {
+                // The firm database the settings name as the firms' template, made as JCDb makes a firm's.
+                Assert.Equal(Status.Success, server.CreateDatabase(template, new Dictionary<string, string> { { "ENCODING", "UTF8" }, { "TEMPLATE", "template0" } }));
+                PostgresDbStorage templateStorage = m_db.CreateStorage(new JCDb(template));
+                Assert.True(templateStorage.Initialize(null, true));
+                templateStorage.Logout();
+                ConnectionPool.Instance.ClearAll();
+
+                // The hub's records of this infra, its environment and the server of its firms (the settings' one).
+                Singleton<HostDBInfoStoreFactory>.Instance.Register(new HubHostDBInfoStore(m_configFile));
+                Infra infra = new Infra(hub) { Name = "local", Key = "local" };
+                Assert.True(BTInfra.InitializeNewInfra(infra));
+                Assert.Equal(Status.Success, new AppEnvironment(hub) { AppEnvKey = "app", InfraId = infra.Id }.Save());
+                Assert.True(BTHost.InitializeNewHost(new Host(hub) { Address = m_db.Host, Port = m_db.Port, DbUserName = m_db.UserName,
+                    DbUserPassword = m_db.Password.ToSecureString(), AsUser = m_db.UserName, CanAddEntity = true, InfraId = infra.Id }));
+
+                for (int i = 0; i < 2; i++)
+                {
+                    Entity firm = BTEntity.InitializeNewEntity("Firm " + i, "app", null, null, null, null, hub);
+                    firms.Add(firm);
+                    Assert.Equal(Status.Success, BTEntity.CreateNew(firm, template));
+                    Context context = BTEntity.CreateContext(firm, null, true);
+                    Assert.Equal(firm.Key, context.GetEntityKey());
+                    Assert.Equal(firm.DatabaseName, context.Storage.DbDescriptor.Name);
+                    Assert.Equal(firm.DbUserName, context.Storage.User.Name);
+                }
+                Assert.NotEqual(firms[0].Key, firms[1].Key);
+            }
+            finally
+            {
+                server.DeleteDatabase(template);
+                foreach (Entity firm in firms)
+                {
+                    server.DeleteDatabase(firm.DatabaseName);
+                    new User(firm.DbUserName, null, new Context { Storage = server }) { IsInternal = true }.Delete();
+                }
+                server.Logout();
+            }
         }
     }
 }

@@ -187,7 +187,10 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 					if (string.IsNullOrWhiteSpace(entity.DatabaseName))
 					{
 						entity.SetDatabaseName();
+						SetNewDBinfo(entity);
 					}
+					if (string.IsNullOrWhiteSpace(entity.AsUser))
+						entity.AsUser = entity.Host.AsUser;
 					if (!entity.IsValid())
 						return Status.InvalidParameters; //error
 
