@@ -42,7 +42,7 @@ namespace OBVATO.Core.DataObjects
 
         protected override LazyBusinessObjectCollection<FormItemLinkCollection> CreateLazyChildrenCollection()
         {
-            return CreateLazyDependency(Singleton<FormItemLinkCollectionCreator>.Instance, HierarchicalAttributes.ParentId);
+            return CreateLazyDependency(Singleton<FormItemLinkCollectionCreator>.Instance, HierarchicalAttributes.ParentId, false);
         }
 
         /// <summary>

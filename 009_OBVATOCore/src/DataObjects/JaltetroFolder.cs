@@ -85,7 +85,7 @@ namespace OBVATO.Core.DataObjects
 
         protected override LazyBusinessObjectCollection<JaltetroFolderCollection> CreateLazyChildrenCollection()
         {
-            return CreateLazyDependency(Singleton<JaltetroFolderCollectionCreator>.Instance, HierarchicalAttributes.ParentId);
+            return CreateLazyDependency(Singleton<JaltetroFolderCollectionCreator>.Instance, HierarchicalAttributes.ParentId, false);
         }
 
         internal override DataAccessBase GetDAInstance()

@@ -46,7 +46,7 @@ namespace OBVATO.Core.DataObjects
 
         protected override LazyBusinessObjectCollection<MatterFormItemLinkCollection> CreateLazyChildrenCollection()
         {
-            return CreateLazyDependency(Singleton<MatterFormItemLinkCollectionCreator>.Instance, HierarchicalAttributes.ParentId);
+            return CreateLazyDependency(Singleton<MatterFormItemLinkCollectionCreator>.Instance, HierarchicalAttributes.ParentId, false);
         }
 
         /// <summary>

@@ -28,6 +28,13 @@ namespace OBVATO.Tests.CORE
             PhysicalActor requester = NewFirm.NewPerson(context, "Julie", "Côté");
             Form form = new Form(context) { Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("form_name", new Dictionary<string, string> { { "fr", "Demande" }, { "en", "Request" } }, context) };
             Assert.Equal(Status.Success, form.Save());
+            // A section of the form with one question under it.
+            FormItem section = new FormItem(context) { Name = "Section", ItemType = FormItemTypes.Section }, question = new FormItem(context) { Name = "Nom", ItemType = FormItemTypes.Text };
+            Assert.Equal(Status.Success, section.Save());
+            Assert.Equal(Status.Success, question.Save());
+            FormItemLink sectionLink = new FormItemLink(context) { FormId = form.Id, FormItemId = section.Id, Rank = 1 };
+            Assert.Equal(Status.Success, sectionLink.Save());
+            Assert.Equal(Status.Success, new FormItemLink(context) { FormId = form.Id, FormItemId = question.Id, ParentId = sectionLink.Id, Rank = 1 }.Save());
 
             // The first step makes the draft matter, the requester given as the form's requester.
             ClassificationItem draftType = BTMatter.GetMatterTypeFromSystemId(MatterTypeSystemIds.FormDraft, context, true);
@@ -39,6 +46,9 @@ namespace OBVATO.Tests.CORE
             reread.LoadFormDraft();
             Assert.Equal(form.Id, reread.FormId);
             Assert.Equal(requester.Id, reread.MatterModel.Applicant.ActorId);
+            // The question is answered once, under the section's answer.
+            MatterFormItemLinkCollectionItemModel sectionAnswer = Assert.Single(Assert.Single(reread.MatterForms).Items);
+            Assert.Equal(question.Id, Assert.Single(sectionAnswer.Childrens).FormItemLink.FormItemId);
         }
     }
 }

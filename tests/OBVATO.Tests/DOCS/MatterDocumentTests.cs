@@ -101,6 +101,16 @@ namespace OBVATO.Tests.DOCS
         }
 
         [Fact]
+        public void TheMattersFolderTreeHoldsEachFolderOnce()
+        {
+            // The model folders' tree, copied to the matter, as its folders are read.
+            Matter matter = NewMatter();
+            JaltetroFolder mails = BTJaltetroFolder.GetAvailableFolders(m_context, matter.ClassId, matter.Id).Single(x => x.PathValue == "Correspondances/Courriels");
+            Assert.Equal(new[] { "Courriels" }, mails.Parent.Children.Cast<JaltetroFolder>().Select(x => x.Name));
+            Assert.Equal(new[] { "Envoyés", "Reçus" }, mails.Children.Cast<JaltetroFolder>().Select(x => x.Name).OrderBy(x => x));
+        }
+
+        [Fact]
         public void ASecondVersionKeepsTheFirstFile()
         {
             Matter matter = NewMatter();
