@@ -19,7 +19,7 @@ namespace OBVATO.Core
         /// A record that keeps an entry id of the list: the ids of the actors whose records hold
         /// the entry, the kind of the record, and whether only moral (true) or physical (false)
         /// actors take their entries from that list (the physical and moral lists number their
-        /// entries each from 1).
+        /// entries each on its own: the same id may be in both).
         /// </summary>
         private class Reference
         {

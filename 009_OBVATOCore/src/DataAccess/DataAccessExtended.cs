@@ -21,10 +21,10 @@ namespace OBVATO.Core.DataAccess
         protected DataAccessExtended(Enum mainEntity, Enum[] extensionEntities, DbStorage storage)
             : base(new List<Enum>(new[] { mainEntity }.Concat(extensionEntities)), storage)
         {
-            m_main = new Table(mainEntity, storage);
+            m_main = new Table(mainEntity, storage, this);
             foreach (Enum entity in extensionEntities)
             {
-                m_extensions[entity] = new Table(entity, storage);
+                m_extensions[entity] = new Table(entity, storage, this);
             }
         }
 
@@ -58,9 +58,26 @@ namespace OBVATO.Core.DataAccess
         /// </summary>
         private class Table : DataAccessBase
         {
-            public Table(Enum entity, DbStorage storage)
+            private readonly DataAccessExtended m_owner;
+
+            public Table(Enum entity, DbStorage storage, DataAccessExtended owner)
                 : base(entity, storage)
             {
+                m_owner = owner;
+            }
+
+            /// <summary>
+            /// A value is written and read back as the object's data access converts it (an address's
+            /// format by its name...).
+            /// </summary>
+            public override object FromAttribute(Enum attribute, object value)
+            {
+                return m_owner.FromAttribute(attribute, value);
+            }
+
+            public override object ToAttribute(Enum attribute, object value)
+            {
+                return m_owner.ToAttribute(attribute, value);
             }
 
             /// <summary>

@@ -30,8 +30,13 @@ namespace OBVATO.Tests.REP
 
         private T WithAddress<T>(T actor, string street, string city, string postalCode) where T : Actor
         {
-            actor.Addresses.Add(new NorthAmericanAddress(actor, m_context) { CivicAddress = street, City = city, Rank = 1,
-                CountryId = BTAddress.GetFromCode("CA", m_context).Id, PostalCode = new JCPostalCode(postalCode, "CA") });
+            Country canada = BTAddress.GetFromCode("CA", m_context);
+            NorthAmericanAddress address = new NorthAmericanAddress(actor, m_context) { CivicAddress = street, City = city, Rank = 1,
+                CountryId = canada.Id, DivisionId = canada.Divisions.First(x => x.Abbreviation == "QC").Id, PostalCode = new JCPostalCode(postalCode, "CA") };
+            // The type that the address list gives a new address (JCAddressCollectionModel).
+            address.Type = LocalizableStringManager.Instance.GetLocalizableString(address.ListTypeName,
+                actor is MoralActor ? MoralActorAddressSystemIds.Headquarters : PhysicalActorAddressSystemIds.Domicile, m_context, true);
+            actor.Addresses.Add(address);
             Assert.Equal(Status.Success, actor.Save());
             return actor;
         }
@@ -77,9 +82,12 @@ namespace OBVATO.Tests.REP
             Assert.Contains("Marc Roy|5 rue Cartier", holdersPdf);
 
             ShareRegistersReport shares = new ShareRegistersReport(m_context) { CorpoId = corporation.Id, Dates = dates, LanguageCode = "fr" };
-            var balances = ((RpShareRegisters)shares.FetchData()).Registers.GroupBy(x => x.Name).ToDictionary(x => x.Key, x => x.Last().Balance);
+            var registers = ((RpShareRegisters)shares.FetchData()).Registers;
+            var balances = registers.GroupBy(x => x.Name).ToDictionary(x => x.Key, x => x.Last().Balance);
             Assert.Equal(60m, balances["Anne Roy"]);
             Assert.Equal(40m, balances["Marc Roy"]);
+            // A person's address in the register: her home (a person's address types -1 and -2 qualify).
+            Assert.StartsWith("12 rue Laval", registers.First(x => x.Name == "Anne Roy").Address);
 
             ShareTransfertRegistersReport transfers = new ShareTransfertRegistersReport(m_context) { CorpoId = corporation.Id, Dates = dates, LanguageCode = "fr" };
             RpShareTransfertRegister row = Assert.Single(((RpShareTransfertRegisters)transfers.FetchData()).Registers);
