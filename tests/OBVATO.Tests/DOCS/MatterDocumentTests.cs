@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -7,8 +8,15 @@ using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
+using OBVATO.Core.MultiEntities;
+using OBVATO.Core.MultiEntities.BusinessTools;
 using OBVATO.Core.Storage;
+using OBVATO.FileSharing.Client;
+using OBVATO.FileSharing.WebEntity;
 using OBVATO.Tests.Support;
+using OBVATO.Utilities;
+using OBVATO.Utilities.Extensions;
 using Xunit;
 
 namespace OBVATO.Tests.DOCS
@@ -20,11 +28,13 @@ namespace OBVATO.Tests.DOCS
     /// </summary>
     public class MatterDocumentTests : IClassFixture<DatabaseFixture>, IDisposable
     {
+        private readonly DatabaseFixture m_db;
         private readonly Context m_context;
         private readonly string m_documents = Path.Combine(Path.GetTempPath(), "obvato_docs_" + Guid.NewGuid().ToString("N"));
 
         public MatterDocumentTests(DatabaseFixture db)
         {
+            m_db = db;
             PostgresDbStorage storage = db.CreateStorage(new JCDb(db.DatabaseName));
             Assert.True(storage.Initialize(null, true));
             m_context = new Context { Storage = storage };
@@ -124,19 +134,83 @@ namespace OBVATO.Tests.DOCS
         }
 
         [Fact]
-        public void APublishingRequestGoesAsFarAsThePortalsClient()
+        public void APublishingRequestGoesToTheFirmsJurisZoneOnTheHub()
         {
             Matter matter = NewMatter();
             JaltetroDoc doc = Upload(m_context, matter, "À publier");
-            PublishedFileEditModel model = new PublishedFileEditModel(BTPublishing.GetOrCreatePublishedFile(m_context, matter, 0, new[] { doc.Id }, "Lettre"));
-            Assert.True(model.ValidatePublish());
-            Assert.Equal(doc.Id, model.PublishContents.Single().Doc.Id);
+            // The user publishing it gets its login on the portal by his e-mail.
+            Actor lawyer = m_context.GetCurrentUser();
+            lawyer.Emails.Add(new Email(lawyer, m_context) { Address = "luc@cabinet.example" });
+            Assert.Equal(Status.Success, lawyer.Save());
+            m_context.Storage.Logout();
+            ConnectionPool.Instance.ClearAll();
 
-            // The portal's client works in the firm's entity of the multi-entities hub (its
-            // JurisZone database): a firm database made alone belongs to no hub, so the request
-            // stops there and nothing of it is kept.
-            Assert.Equal(Status.Error, model.Publish());
-            Assert.Equal(0, new PublishedFileCollection(m_context).QueryCount());
+            // The hub of the settings file, its infra, environment and host; this firm's database is
+            // the template of the firm's entity and of its JurisZone (the portal: its key + "_jz").
+            PostgresDbStorage server = m_db.CreateStorage(new PostgresDb("postgres", true));
+            string hubName = m_db.DatabaseName + "_hub", configFile = Path.Combine(m_documents, "hub.config");
+            Entity[] entities = new Entity[2];
+            try
+            {
+                Assert.Equal(Status.Success, server.CreateDatabase(hubName, new Dictionary<string, string> { { "ENCODING", "UTF8" }, { "TEMPLATE", "template0" } }));
+                PostgresDbStorage hubStorage = m_db.CreateStorage(new MultiEntitiesDb(hubName));
+                Assert.True(hubStorage.Initialize(null, true));
+                hubStorage.Logout();
+                Assert.True(new JCXmlSerializer().Serialize<MultiEntitiesConfig>(new MultiEntitiesConfig { Host = m_db.Host, Port = m_db.Port, DatabaseName = hubName,
+                    DbUserName = m_db.UserName, DbPassword = m_db.Password, DbPrefix = "jc_", CurrentInfraKey = "local",
+                    EmailTemplateRoot = m_documents, EmailTemplates = { new EmailTemplate { Name = EmailTemplateEnum.AccountActivationTemplate } } }, configFile));
+                Context hub = MultiEntitiesConfig.CreateContext(configFile, null);
+                Singleton<HostDBInfoStoreFactory>.Instance.Register(new HubHostDBInfoStore(configFile));
+                Infra infra = new Infra(hub) { Name = "local", Key = "local" };
+                Assert.True(BTInfra.InitializeNewInfra(infra));
+                Assert.Equal(Status.Success, new AppEnvironment(hub) { AppEnvKey = "app", InfraId = infra.Id, ConfigRootPath = m_documents }.Save());
+                Assert.True(BTHost.InitializeNewHost(new Host(hub) { Address = m_db.Host, Port = m_db.Port, DbUserName = m_db.UserName,
+                    DbUserPassword = m_db.Password.ToSecureString(), AsUser = m_db.UserName, CanAddEntity = true, InfraId = infra.Id }));
+                entities[0] = BTEntity.InitializeNewEntity("Cabinet", "app", null, null, null, null, hub);
+                Assert.Equal(Status.Success, BTEntity.CreateNew(entities[0], m_db.DatabaseName));
+                entities[1] = BTEntity.InitializeNewEntity("Cabinet-JurisZone", "app", null, null, null, BTEntity.GetJurisZoneEntityKey(entities[0].Key), hub);
+                Assert.Equal(Status.Success, BTEntity.CreateNew(entities[1], m_db.DatabaseName));
+
+                // Both databases brought up to date, as the hub's EntityUpdater opens an entity.
+                Assert.NotNull(BTEntity.CreateContext(entities[1], null, true));
+                Context firm = BTEntity.CreateContext(entities[0], null, true);
+                firm.CurrentLoginId = m_context.CurrentLoginId;
+                firm.SetCurrentProfileIds();
+                // The portal's web address (a setting of the firm, pointed at this machine) is where its new logins activate.
+                FileSharingModule portal = FileSharingModule.GetModule(firm);
+                Assert.True(portal.SetFileSharingWebURL("http://127.0.0.1:8089/portail/"));
+                PublishedFileEditModel model = new PublishedFileEditModel(BTPublishing.GetOrCreatePublishedFile(firm, MatterCreator.Instance.Create(matter.Id, firm), 0, new[] { doc.Id }, "Lettre"),
+                    portal.GetFileSharingWebURL() + "activation?cle={0}", portal.GetFileSharingWebURL() + "document?cle={0}");
+                model.FileName = "Lettre";
+                Assert.True(model.ValidatePublish());
+                Status published = model.Publish();
+                Assert.True(published == Status.Success, published + ": " + model.GetErrorMsg());
+                // Kept in the firm: the file with its keys on the portal and the user's login there; on the hub
+                // his account; in the JurisZone the virtual data room holding a copy of the document.
+                PublishedFileCollection files = new PublishedFileCollection(firm);
+                PublishedLoginCollection logins = new PublishedLoginCollection(firm);
+                Assert.Equal(Status.Success, files.Load());
+                Assert.Equal(Status.Success, logins.Load());
+                PublishedFile file = files.Single();
+                Assert.NotEmpty(logins.Single(x => x.LoginName == "luc@cabinet.example").LoginKey);
+                Assert.True(BTUserLogin.Exists("luc@cabinet.example", hub));
+                Context jz = BTEntity.GetJurisZoneContext(firm);
+                JaltetroDoc room = (JaltetroDoc)FileSharingWeb.LoadObjectFromKey(jz, file.RemoteFileKey);
+                JaltetroDocCollection copies = new JaltetroDocCollection(jz);
+                Assert.Equal(Status.Success, copies.Load(new Criterion(JaltetroEntity.JaltetroDoc, JaltetroDocAttributes.VDRId, room.Id, Criterion.Operators.Equal)));
+                Assert.Equal("À publier", File.ReadAllText(BTJaltetro.GetJaltetroPhysicalPath(jz, copies.Single())));
+            }
+            finally
+            {
+                ConnectionPool.Instance.ClearAll();
+                server.DeleteDatabase(hubName);
+                foreach (Entity entity in entities.Where(x => x != null))
+                {
+                    server.DeleteDatabase(entity.DatabaseName);
+                    new User(entity.DbUserName, null, new Context { Storage = server }) { IsInternal = true }.Delete();
+                }
+                server.Logout();
+            }
         }
     }
 }
