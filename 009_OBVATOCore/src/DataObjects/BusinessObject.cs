@@ -589,7 +589,8 @@ namespace OBVATO.Core.DataObjects
 
         /// <summary>
         /// Sets a lazy reference: the referencing attribute takes the object's id and the property
-        /// is notified. Returns true when the reference changed.
+        /// is notified; a new object's id once its first save gives it one, so that the next save of
+        /// this object (or of its collection) writes it. Returns true when the reference changed.
         /// </summary>
         protected bool SetObjectProperty<T>(string propertyName, LazyBusinessObject<T> lazyObject, T value) where T : BusinessObject
         {
@@ -597,6 +598,8 @@ namespace OBVATO.Core.DataObjects
                 return false;
 
             lazyObject.Value = value;
+            if (value != null && value.IsNew && lazyObject.Attribute != null)
+                value.SavedEvent += (sender, e) => { if (lazyObject.Equals(value)) SetAttribute(lazyObject.Attribute, value.Id, propertyName); };
             if (lazyObject.Attribute != null)
             {
                 object oldId = Attributes[lazyObject.Attribute];

@@ -192,7 +192,10 @@ namespace OBVATO.Tests.DOCS
                 Assert.Equal(Status.Success, files.Load());
                 Assert.Equal(Status.Success, logins.Load());
                 PublishedFile file = files.Single();
-                Assert.NotEmpty(logins.Single(x => x.LoginName == "luc@cabinet.example").LoginKey);
+                PublishedLogin login = logins.Single(x => x.LoginName == "luc@cabinet.example");
+                Assert.NotEmpty(login.LoginKey);
+                // The file's saved permission points at that login.
+                Assert.Equal(login.Id, file.Permissions.Single().PublishedLoginId);
                 Assert.True(BTUserLogin.Exists("luc@cabinet.example", hub));
                 Context jz = BTEntity.GetJurisZoneContext(firm);
                 JaltetroDoc room = (JaltetroDoc)FileSharingWeb.LoadObjectFromKey(jz, file.RemoteFileKey);
