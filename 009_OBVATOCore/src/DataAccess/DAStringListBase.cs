@@ -82,7 +82,9 @@ namespace OBVATO.Core.DataAccess
                 }
                 finally
                 {
-                    storageRef.Close();
+                    // A connection that could not be opened is not handed back to the pool.
+                    if (m_storage.IsOpen())
+                        storageRef.Close();
                 }
             }
         }
