@@ -83,11 +83,7 @@ namespace OBVATO.Core.DataObjects
         public override Status DoSave()
         {
             if (IsNew && !IsDeleted && string.IsNullOrEmpty(Number))
-            {
-                NumberExpression expression = BusinessTools.BTNumberExpression.Get(BusinessTools.BTActor.c_ClientNumberExpressionName, Context);
-                if (expression != null)
-                    Number = expression.GetNextNumber();
-            }
+                Number = NumberRule?.GetNextNumber() ?? Number;
 
             Status saved = base.DoSave();
             if (saved == Status.Success && !IsDeleted)
@@ -121,9 +117,14 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public void ValidateNumber(ValidationResult result)
         {
-            if (IsNew && string.IsNullOrEmpty(Number) && !string.IsNullOrEmpty(BTNumberExpression.Get(NumberExpression.c_ClientExpressionName, Context)?.PeekNextNumber()))
+            if (IsNew && string.IsNullOrEmpty(Number) && !string.IsNullOrEmpty(NumberRule?.PeekNextNumber()))
                 return;
             ValidationManager.ValidateStringNotEmpty(Number, CoreStrings.ResourceManager.GetString("ErrorClientNumberEmpty", CoreStrings.Culture), result);
+        }
+
+        private NumberExpression NumberRule
+        {
+            get { return BTNumberExpression.Get(BTActor.c_ClientNumberExpressionName, Context); }
         }
 
         public string Number
