@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using OBVATO.Core.DataObjects;
 
 namespace OBVATO.RENBEDOR
@@ -196,6 +197,18 @@ namespace OBVATO.RENBEDOR
                 return string.IsNullOrEmpty(StreetNumber) && string.IsNullOrEmpty(StreetName)
                     && string.IsNullOrEmpty(City) && string.IsNullOrEmpty(PostalCode);
             }
+        }
+
+        /// <summary>
+        /// The address on one line, as the other filing addresses show it: "suite-number street,
+        /// city, province, postal code, country", leaving out what is not given; empty for an empty
+        /// address.
+        /// </summary>
+        public override string ToString()
+        {
+            string number = string.IsNullOrWhiteSpace(SuiteNumber) ? StreetNumber : SuiteNumber.Trim() + "-" + StreetNumber;
+            string street = string.Join(" ", new[] { number, StreetName }.Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => x.Trim()));
+            return string.Join(", ", new[] { street, City, Province, PostalCode, Country }.Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => x.Trim()));
         }
     }
 }

@@ -205,7 +205,7 @@ namespace OBVATO.Reporting.Builder
                     {
                         continue;
                     }
-                    var item = GetMatterAging(matter);
+                    var item = matterItems.First(x => x.MatterMatterId == matter.Id);
                     // Outstanding receivables are invoiced plus credit, other and radiation
                     // amounts, minus payments.
                     item.CAR = reportItem.Invoiced + reportItem.Credit + reportItem.Other + reportItem.Radiation - reportItem.Payment;
@@ -217,6 +217,7 @@ namespace OBVATO.Reporting.Builder
 
             data.AgingItems = matterItems;
             data.Intervals = intervals;
+            data.ComputeSums();
 
             LoggerHelper.LogWatch(Log, watch, "TecAgingReport.FetchData() : {0}", Logger.Level.Diagnostic);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using OBVATO.Business.Model;
 using OBVATO.RENBEDOR;
 using OBVATO.RENBEDOR.Mapper;
 using OBVATO.RENBEDOR.RENBEDORSoap;
@@ -104,6 +105,27 @@ namespace OBVATO.Tests.EXT
             var refused = new JCESCSearchResult(new ESCPSResponse { errors = new[] { new RENBEDORError { code = "E12", message = "Invalid user" }, new RENBEDORError { message = "Try later" } } }, "RENBEDOR");
             Assert.Equal(new[] { "E12: Invalid user", "Try later" }, refused.Error);
             Assert.True(new JCESCSearchResult((RENBEDORResponse)null, "Presearch").HasError);
+        }
+
+        [Fact]
+        public void ANoticeOfChangeShowsTheExtractedAddressesAsText()
+        {
+            var answer = new RENBEDORResponse
+            {
+                orderStatus = (int)RENBEDOR.RENBEDOR.OrderStatus.Invoiced,
+                results = new[]
+                {
+                    new RENBEDORData { groups = new[]
+                    {
+                        G("Registered/Head Office", V("Street Number", "100"), V("Street Name", "KING ST W"), V("City", "TORONTO"), V("Province Code", "ON"), V("Postal Code", "M5X 1A9"), V("Country Code", "CA")),
+                        G("Administrator Information", V("First Name", "JANE"), V("Last Name", "DOE"), V("Street Number", "1"), V("Street Name", "MAIN ST"), V("City", "OTTAWA"), V("Province", "ONTARIO"), V("Country", "CANADA"))
+                    } }
+                }
+            };
+
+            NoticeOfChangeModel notice = new NoticeOfChangeGroupModel(new JCESCInitialReturn(), new JCESCDataExtractResult(answer, null).Data).ServiceNoticeOfChange;
+            Assert.Equal("100 KING ST W, TORONTO, ON, M5X 1A9, CA", notice.RegisteredHeadOfficeAddress);
+            Assert.Equal("1 MAIN ST, OTTAWA, ONTARIO, CANADA", Assert.Single(notice.DirectorOfficerInformations).Address);
         }
 
         [Fact]

@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
+using OBVATO.Core.BusinessTools.Ledger;
+using OBVATO.Core.DataObjects;
+using OBVATO.Reporting;
+using OBVATO.Reporting.Builder;
+using OBVATO.Reporting.Templates;
+using OBVATO.Tests.PDF;
+using OBVATO.Tests.Support;
+using OBVATO.Utilities.Helpers;
+using Xunit;
+
+namespace OBVATO.Tests.REP
+{
+    /// <summary>
+    /// Reports on a new firm (NewFirm) whose instance folder is the server folder that the program ships
+    /// (_JcSrv beside OBVATO.dll, copied as BTEntity.CopyJcSrv copies it): a client's matter with 2.5 h at 120
+    /// invoiced and 4.5 h at 120 unbilled.
+    /// </summary>
+    public class NewFirmReportTests : IClassFixture<NewFirmReportTests.Firm>
+    {
+        public sealed class Firm : IDisposable
+        {
+            private readonly DatabaseFixture m_db = new DatabaseFixture();
+
+            public Firm()
+            {
+                Context = NewFirm.Open(m_db);
+                Folder = Path.Combine(Path.GetTempPath(), m_db.DatabaseName);
+                FileHelper.Copy(Path.Combine(Path.GetDirectoryName(typeof(BaseReport).Assembly.Location), "_JcSrv"), Folder);
+                Context.Configuration = new ApplicationConfig { FileName = Path.Combine(Folder, "Conf", "app.cfg") };
+
+                PhysicalActor client = NewFirm.NewPerson(Context, "Marie", "Roy");
+                Assert.Equal(Status.Success, BTActor.GetClientBO(client, true).Save());
+                Lawyer = NewFirm.NewPerson(Context, "Luc", "Gagnon");
+                Matter = NewFirm.NewMatter(Context, client, Lawyer);
+                Activity billed = NewActivity(new DateTime(2024, 3, 4), 2.5m);
+                NewActivity(new DateTime(2024, 12, 27), 4.5m);
+                ClientTransaction invoice = BTSubLedgerTransaction.CreateInvoiceFromActivities(Context, Matter, new[] { billed }, new DateTime(2024, 3, 31), "Services");
+                Assert.Equal(Status.Success, Context.Storage.Transaction(() => invoice.Save(), true));
+            }
+
+            public Context Context { get; private set; }
+            public string Folder { get; private set; }
+            public PhysicalActor Lawyer { get; private set; }
+            public Matter Matter { get; private set; }
+
+            private Activity NewActivity(DateTime day, decimal hours)
+            {
+                Activity activity = BTActivity.CreateActivity(Matter, Context);
+                activity.Definition = BTActivityDefinition.GetActivityDefinition("RED", Context);
+                activity.Description = "Rédaction";
+                activity.StartTime = day.AddHours(9);
+                activity.EndTime = activity.StartTime;
+                activity.TimeEntries.Add(new ActivityTime(Context) { ActorId = Lawyer.Id, ElapsedTime = hours, FeeRate = 120m, OccurredOn = day });
+                Assert.Equal(Status.Success, activity.Save());
+                return activity;
+            }
+
+            public void Dispose()
+            {
+                m_db.Dispose();
+                Directory.Delete(Folder, true);
+            }
+        }
+
+        private static readonly DateRange Year = new DateRange(new DateTime(2024, 1, 1), new DateTime(2024, 12, 31));
+        private readonly Firm m_firm;
+
+        public NewFirmReportTests(Firm firm)
+        {
+            m_firm = firm;
+        }
+
+        [Fact]
+        public void AReportWithoutATemplateOfItsOwnIsExportedThroughTheShippedFallback()
+        {
+            Context context = m_firm.Context;
+            var facade = new ReportingFacade();
+
+            // The matter list of the selected matters, as the matter screens make it, as PDF.
+            var matters = new MatterListReport(context, new[] { m_firm.Matter.Id });
+            Assert.Null(matters.TemplateRef);
+            string pdf = Path.Combine(m_firm.Folder, "matters.pdf");
+            facade.ExportPDFDocument(context, matters, pdf);
+            // The narrow cells wrap their text: the shown strings are read joined.
+            Assert.Contains(m_firm.Matter.Number, string.Concat(PdfPages.Texts(pdf, out _)).Replace("|", ""));
+
+            // The time entries of the lawyer over the year, as the time sheet's menu makes them, as XLSX.
+            var times = new TimeLogReport(context) { MinDate = Year.Start, MaxDate = Year.End, ActorIds = new[] { m_firm.Lawyer.Id } };
+            string xlsx = Path.Combine(m_firm.Folder, "times.xlsx");
+            facade.ExportExcelDocument(context, times, xlsx);
+            using (SpreadsheetDocument document = SpreadsheetDocument.Open(xlsx, false))
+            {
+                string[] cells = document.WorkbookPart.WorksheetParts.SelectMany(x => x.Worksheet.Descendants<Cell>()).Select(x => x.InnerText).ToArray();
+                Assert.Contains("4.5", cells);
+                Assert.Contains("2.5", cells);
+            }
+        }
+
+        [Fact]
+        public void TheWorkInProgressAgingTotalsItsIntervalsAndShowsEachMattersUnpaidAmount()
+        {
+            var aging = (RpTecMatterAging)new TecAgingReport(m_firm.Context, Year).FetchData();
+            RpTecMatterAgingItem row = Assert.Single(aging.AgingItems);
+            Assert.Equal(540m, row.Aging_0);
+            Assert.Equal(540m, aging.Aging_0);
+            Assert.Equal(300m, row.CAR);
+        }
+    }
+}
