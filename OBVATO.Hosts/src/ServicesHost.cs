@@ -1,5 +1,7 @@
 using System;
+using OBVATO.Core.Utils;
 using OBVATO.Service.Common;
+using OBVATO.Utilities;
 
 namespace OBVATO.Hosts
 {
@@ -21,6 +23,8 @@ namespace OBVATO.Hosts
                 Console.Error.WriteLine("The services module did not start with " + configFile + ".");
                 return 1;
             }
+            // The jobs run here send their web hooks through it.
+            Singleton<WebHookManagerFactory>.Instance.Register(new WebHookManager());
             Console.WriteLine("Services module {0} on {1}:{2}/{3}", module.Id, module.Context.Configuration.Host,
                 module.Context.Configuration.Port, module.Context.Configuration.DatabaseName);
             Console.WriteLine("Base address: {0}; local address: {1}", module.ServicesBaseAddress, ServicesHelper.GetBaseNamedPipeAddress());

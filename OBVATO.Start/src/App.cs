@@ -38,6 +38,8 @@ namespace OBVATO.Start
             {
                 CoreInitializer.Intialize();
             }
+            // The web hooks (an activity's changes, the hooks of the events) are sent through it.
+            Singleton<WebHookManagerFactory>.Instance.Register(new WebHookManager());
 
             string instance = e.Args.Where(x => x.StartsWith("/instance=", StringComparison.OrdinalIgnoreCase))
                 .Select(x => x.Substring("/instance=".Length)).FirstOrDefault();

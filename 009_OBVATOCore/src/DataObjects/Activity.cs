@@ -131,17 +131,33 @@ namespace OBVATO.Core.DataObjects
                     Attributes[ActivityAttributes.PeriodicityId] = periodicity.Id;
                 }
             }
+            // The event is made before the save, with the state and the changes it saves; its
+            // subscribers (the ActivityChanges web hook, the calendar sync) get it once committed.
+            ActivitySavedEvent savedEvent = !IsDeleted && (IsNew || IsDirty || HasChanged)
+                ? new ActivitySavedEvent(this, IsNew ? SavedState.Created : SavedState.Updated, Tracker.Changes) : null;
             Status saved = base.DoSave();
             if (saved == Status.Success && !IsDeleted)
+            {
                 SyncIndex();
+                if (savedEvent != null)
+                    Context.Storage.AddOnCommit(() => Singleton<EventBus>.Instance.Publish(savedEvent));
+            }
             return saved;
         }
 
         public override Status DoDelete()
         {
+            bool wasNew = IsNew;
             Status status = base.DoDelete();
             if (status == Status.Success)
+            {
                 SyncIndex();
+                if (!wasNew)
+                {
+                    ActivitySavedEvent deletedEvent = new ActivitySavedEvent(this, SavedState.Deleted, Tracker.Changes);
+                    Context.Storage.AddOnCommit(() => Singleton<EventBus>.Instance.Publish(deletedEvent));
+                }
+            }
             return status;
         }
 

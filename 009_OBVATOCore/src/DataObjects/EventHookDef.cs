@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using OBVATO.Core.DataAccess;
 
 namespace OBVATO.Core.DataObjects
@@ -8,6 +9,8 @@ namespace OBVATO.Core.DataObjects
     /// </summary>
     public class EventHookDef : BusinessObject
     {
+        private HookDefs m_hookedDefs;
+
         public EventHookDef(Context context = null) : base(context)
         {
         }
@@ -38,12 +41,40 @@ namespace OBVATO.Core.DataObjects
             set { SetAttribute(EventHookDefAttributes.EventName, value); }
         }
 
+        /// <summary>
+        /// A hook added to or changed in the definitions held is a change of the object, so that
+        /// its save writes it.
+        /// </summary>
         public HookDefs HookDefinitions
         {
-            get { return Attributes[EventHookDefAttributes.HookDefinitions] as HookDefs; }
-            set { SetAttribute(EventHookDefAttributes.HookDefinitions, value); }
+            get
+            {
+                HookDefs hookDefs = Attributes[EventHookDefAttributes.HookDefinitions] as HookDefs;
+                Hook(hookDefs);
+                return hookDefs;
+            }
+            set
+            {
+                SetAttribute(EventHookDefAttributes.HookDefinitions, value);
+                Hook(value);
+            }
         }
 
         #endregion
+
+        private void Hook(HookDefs hookDefs)
+        {
+            if (ReferenceEquals(hookDefs, m_hookedDefs))
+                return;
+
+            RemoveHandler(m_hookedDefs, OnHookDefinitionsChanged);
+            m_hookedDefs = hookDefs;
+            AddHandler(m_hookedDefs, OnHookDefinitionsChanged);
+        }
+
+        private void OnHookDefinitionsChanged(object sender, PropertyChangedEventArgs e)
+        {
+            NotifyPropertyChanged(nameof(HookDefinitions));
+        }
     }
 }

@@ -294,6 +294,7 @@ namespace OBVATO.Core.DataObjects
 namespace OBVATO.Core.DataObjects
 {
     using OBVATO.Core.DataAccess;
+    using OBVATO.Core.Events;
     using OBVATO.Core.MetaData;
     using OBVATO.Core.Utils;
 
@@ -344,17 +345,32 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
+            // Its subscribers get the state and the changes it saves once committed.
+            JaltetroDocSavedEvent savedEvent = !IsDeleted && (IsNew || IsDirty || HasChanged)
+                ? new JaltetroDocSavedEvent(this, IsNew ? SavedState.Created : SavedState.Updated, Tracker.Changes) : null;
             Status saved = base.DoSave();
             if (saved == Status.Success && !IsDeleted)
+            {
                 SyncIndex();
+                if (savedEvent != null)
+                    Context.Storage.AddOnCommit(() => Singleton<EventBus>.Instance.Publish(savedEvent));
+            }
             return saved;
         }
 
         public override Status DoDelete()
         {
+            bool wasNew = IsNew;
             Status status = base.DoDelete();
             if (status == Status.Success)
+            {
                 SyncIndex();
+                if (!wasNew)
+                {
+                    JaltetroDocSavedEvent deletedEvent = new JaltetroDocSavedEvent(this, SavedState.Deleted, Tracker.Changes);
+                    Context.Storage.AddOnCommit(() => Singleton<EventBus>.Instance.Publish(deletedEvent));
+                }
+            }
             return status;
         }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataAccess;
+using OBVATO.Core.Events;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Types;
 using OBVATO.Utilities;
@@ -88,10 +89,43 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         public override Status DoSave()
         {
+            // Once the save is committed, the hooks of the event run (EventHookSubcriber) and the
+            // parties are checked (ConflictIntervenorValidator): OpeningMatter for a new matter,
+            // MatterIntervenantChanged for the intervenors added, changed or removed.
+            bool opening = IsNew && !IsDeleted;
+            IntervenorHookEventParams intervenorChanges = opening ? null : GetIntervenorChanges();
             Status saved = base.DoSave();
             if (saved == Status.Success && !IsDeleted)
+            {
                 SyncIndex();
+                HookEvent hookEvent = null;
+                if (opening)
+                    hookEvent = new HookEvent(EventNames.OpeningMatter, Context, new HookEventParams { MatterId = Id });
+                else if (intervenorChanges != null)
+                    hookEvent = new HookEvent(EventNames.MatterIntervenantChanged, Context, intervenorChanges);
+                if (hookEvent != null && !Context.IsImportOrMigration())
+                    Context.Storage.AddOnCommit(() => Singleton<EventBus>.Instance.Publish(hookEvent));
+            }
             return saved;
+        }
+
+        /// <summary>
+        /// The actors of the intervenors added, changed and removed since the matter was read; null
+        /// when none.
+        /// </summary>
+        private IntervenorHookEventParams GetIntervenorChanges()
+        {
+            CollectionTracker tracker = m_Intervenors.IsNull() ? null : Intervenors.Tracker.GetCollectionTracker(Intervenors);
+            if (tracker == null || !tracker.HasChanged())
+                return null;
+
+            List<Intervenor> updated = tracker.UpdatedItems.OfType<Change>().Select(x => x.New).OfType<Intervenor>().ToList();
+            int[] added = tracker.AddedItems.OfType<Intervenor>().Where(x => !x.IsDeleted).Select(x => x.ActorId).Distinct().ToArray();
+            int[] removed = tracker.DeletedItems.OfType<Intervenor>().Concat(updated.Where(x => x.IsDeleted)).Where(x => !x.IsNew).Select(x => x.ActorId).Distinct().ToArray();
+            int[] changed = updated.Where(x => !x.IsDeleted).Select(x => x.ActorId).Distinct().ToArray();
+            if (added.Length == 0 && removed.Length == 0 && changed.Length == 0)
+                return null;
+            return new IntervenorHookEventParams { MatterId = Id, AddedIntervenorActorIds = added, UpdatedIntervenorActorIds = changed, RemovedIntervenorActorIds = removed };
         }
 
         public override Status DoDelete()

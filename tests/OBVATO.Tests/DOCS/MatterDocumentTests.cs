@@ -8,6 +8,7 @@ using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Events;
 using OBVATO.Core.Filter;
 using OBVATO.Core.MultiEntities;
 using OBVATO.Core.MultiEntities.BusinessTools;
@@ -108,6 +109,30 @@ namespace OBVATO.Tests.DOCS
             Assert.Equal("Bonjour", File.ReadAllText(BTJaltetro.GetJaltetroPhysicalPath(user, doc)));
             // A second one of the same name in the folder is renamed (the search index is asked).
             Assert.Equal("lettre (1).txt", Upload(user, matter, "Encore").Name);
+        }
+
+        [Fact]
+        public void ADocumentsSavesAreAnnouncedWithTheirChanges()
+        {
+            // What the document's audit waits for (JaltetroAuditSubscriber), once each save is committed.
+            Matter matter = NewMatter();
+            List<JaltetroDocSavedEvent> saved = new List<JaltetroDocSavedEvent>();
+            EventSubscriptionToken token = Singleton<EventBus>.Instance.Subscribe<JaltetroDocSavedEvent>(saved.Add);
+            try
+            {
+                JaltetroDoc doc = Upload(m_context, matter, "Bonjour");
+                Assert.Equal(SavedState.Created, saved.First().State);
+                Assert.Contains(JaltetroDocAttributes.Name, saved.First().Changes.Keys);
+                saved.Clear();
+                doc.Comments = "Signée";
+                Assert.Equal(Status.Success, doc.Save());
+                JaltetroDocSavedEvent update = Assert.Single(saved);
+                Assert.Equal(new object[] { doc.Id, SavedState.Updated, "Signée" }, new object[] { update.SavedDocument.Id, update.State, update.Changes[JaltetroDocAttributes.Comments].New });
+            }
+            finally
+            {
+                Singleton<EventBus>.Instance.Unsubscribe(token);
+            }
         }
 
         [Fact]
