@@ -1232,6 +1232,11 @@ namespace OBVATO.Core
             get { return ResourceManager.GetString("ErrTypeTransactionCannotCanceled", resourceCulture); }
         }
 
+        public static string ErrUserLoginUserNameEmpty
+        {
+            get { return ResourceManager.GetString("ErrUserLoginUserNameEmpty", resourceCulture); }
+        }
+
         public static string ErrVoidLockedByTaxTrans
         {
             get { return ResourceManager.GetString("ErrVoidLockedByTaxTrans", resourceCulture); }

@@ -36,8 +36,9 @@ namespace OBVATO.Hosts
             }
             UserLogin login = request.Account.ToUserLogin(new Role[0], context, true);
             // The login keeps its actor's id, taken when the actor is set: the new actor is stored first,
-            // then the login points at it (as the program's other callers store an actor before its login).
-            Status status = login.Actor.Save();
+            // then the login points at it (as the program's other callers store an actor before its login);
+            // a login its own checks refuse (a user name already used) stores nothing.
+            Status status = login.IsValid() ? login.Actor.Save() : Status.InvalidObject;
             if (status == Status.Success)
             {
                 login.ActorId = login.Actor.Id;
@@ -45,7 +46,7 @@ namespace OBVATO.Hosts
             }
             if (status != Status.Success)
             {
-                Console.Error.WriteLine("The account was not created: " + status);
+                Console.Error.WriteLine("The account was not created: " + status + " " + string.Join(" ", login.ValidationManager.GetErrorMessages()));
                 return 1;
             }
             AccountInfo answer = new AccountInfo();

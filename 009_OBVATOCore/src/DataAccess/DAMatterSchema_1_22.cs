@@ -1,12 +1,13 @@
 using System;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DataAccess.Schema.Matter;
 using OBVATO.Core.Storage;
 
 namespace OBVATO.Core.DataAccess
 {
     /// <summary>
-    /// Step 1.22 of the "matter" schema. It registers no table and maps no column of its
-    /// own, so it runs no script and only records its version.
+    /// Step 1.22 of the "matter" schema: a matter's previous instance (the matter it was made a new
+    /// instance of), which the migration of MatterSchema_1_22 fills from the old parent links.
     /// </summary>
     public class DAMatterSchema_1_22 : DAMatterSchema_1_21
     {
@@ -22,7 +23,13 @@ namespace OBVATO.Core.DataAccess
 
         protected override QueryBuilder BuildCreateQuery()
         {
-            return Storage.CreateQueryBuilder();
+            return Storage.CreateQueryBuilder() + MatterSchemaRes_1_22.tables;
+        }
+
+        protected override void BuildMatterMapping(StorageAttributesMapper mapper)
+        {
+            base.BuildMatterMapping(mapper);
+            mapper.AddMapping(MatterAttributes.PreviousInstanceId, "previous_instance_id");
         }
     }
 }

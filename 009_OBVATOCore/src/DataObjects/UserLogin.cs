@@ -92,13 +92,22 @@ namespace OBVATO.Core.DataObjects
             }
         }
 
+        protected override void InitializeValidationManager()
+        {
+            base.InitializeValidationManager();
+            ValidationManager.Register(nameof(UserName), ValidateUserName);
+        }
+
         /// <summary>
-        /// The user name may not be another login's (nor an alias of another login).
+        /// The user name is required and may not be another login's (nor an alias of another login).
         /// </summary>
         public void ValidateUserName(ValidationResult result)
         {
             if (string.IsNullOrWhiteSpace(UserName))
+            {
+                result.ErrorMessage = CoreStrings.ErrUserLoginUserNameEmpty;
                 return;
+            }
             UserLogin other = BTUserLogin.FindByUserName(UserName, true, Context);
             if (other != null && other.Id != Id)
                 result.ErrorMessage = CoreStrings.UserLoginUserNameAlreadyUsed;

@@ -10,10 +10,27 @@ namespace OBVATO.Core.Storage
     /// <summary>
     /// QueryBuilder for PostgreSQL: LIKE tests ignore case (ILIKE), the array tests use @> and
     /// &amp;&amp;, byte arrays are bytea literals and sequences array literals such as '{1,2}'.
-    /// Contains with a text value looks for that text inside the column as Like does.
+    /// Contains with a text value looks for that text inside the column as Like does. An array
+    /// compared (Equal or Contains) to a column of one value means one of its values, as In.
     /// </summary>
     public class PostgresQueryBuilder : QueryBuilder
     {
+        private readonly Func<string, bool> m_isArrayColumn;
+        private readonly HashSet<string> m_arrays = new HashSet<string>();
+
+        public PostgresQueryBuilder()
+        {
+        }
+
+        /// <summary>
+        /// isArrayColumn tells whether a column (as the condition names it) holds arrays; without
+        /// it every column compared to an array is taken as one.
+        /// </summary>
+        public PostgresQueryBuilder(Func<string, bool> isArrayColumn)
+        {
+            m_isArrayColumn = isArrayColumn;
+        }
+
         /// <summary>
         /// The SQL token of a comparison, for example "=" or "IN".
         /// </summary>
@@ -46,7 +63,8 @@ namespace OBVATO.Core.Storage
         /// <summary>
         /// A whole condition: "left op right". The null tests take only the left side; the case
         /// insensitive equality compares lower cases; Contains is ILIKE '%text%' for a text value,
-        /// @> for an array; the array tests "not contains" and "not overlaps" negate @> and &amp;&amp;.
+        /// @> for an array (= ANY, as Equal to an array, on a column of one value); the array tests
+        /// "not contains" and "not overlaps" negate @> and &amp;&amp;.
         /// </summary>
         public override string Operator(Criterion.Operators criterionOperator, string left, string right = null)
         {
@@ -60,12 +78,16 @@ namespace OBVATO.Core.Storage
                     // Equal or not to no value (null) tests for none: "= NULL" is never true.
                     if (right == "NULL")
                         return left + " " + Operator(criterionOperator == Criterion.Operators.Equal ? Criterion.Operators.IsNull : Criterion.Operators.IsNotNull);
+                    if (criterionOperator == Criterion.Operators.Equal && IsMembership(left, right))
+                        return left + " = ANY (" + right + ")";
                     return left + " " + Operator(criterionOperator) + " " + right;
                 case Criterion.Operators.EqualIgnoreCase:
                     return "lower(" + left + ") = lower(" + right + ")";
                 case Criterion.Operators.BitwiseEqual:
                     return "(" + left + " & " + right + ")";
                 case Criterion.Operators.Contains:
+                    if (IsMembership(left, right))
+                        return left + " = ANY (" + right + ")";
                     return IsTextLiteral(right) ? left + " ILIKE '%" + right.Substring(1, right.Length - 2) + "%'" : left + " @> " + right;
                 case Criterion.Operators.NotContains:
                     return "NOT (" + left + " @> " + right + ")";
@@ -76,6 +98,14 @@ namespace OBVATO.Core.Storage
                 default:
                     return left + " " + Operator(criterionOperator) + " " + right;
             }
+        }
+
+        /// <summary>
+        /// The value is an array this builder wrote and the column holds one value.
+        /// </summary>
+        private bool IsMembership(string left, string right)
+        {
+            return m_arrays.Contains(right) && m_isArrayColumn != null && !m_isArrayColumn(left);
         }
 
         /// <summary>
@@ -94,7 +124,9 @@ namespace OBVATO.Core.Storage
 
         protected override string FormatArray(IEnumerable<object> items)
         {
-            return Quote("{" + string.Join(",", items.Select(FormatArrayItem)) + "}");
+            string literal = Quote("{" + string.Join(",", items.Select(FormatArrayItem)) + "}");
+            m_arrays.Add(literal);
+            return literal;
         }
 
         private static string FormatArrayItem(object item)

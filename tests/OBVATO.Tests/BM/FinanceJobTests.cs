@@ -34,7 +34,8 @@ namespace OBVATO.Tests.BM
             PostgresDbStorage storage = m_db.CreateStorage(new JCDb(m_db.DatabaseName));
             Assert.True(storage.Initialize(null, true));
             Context context = new Context { Storage = storage };
-            UserLogin login = new UserLogin(context) { UserCode = "ADM" + Guid.NewGuid().ToString("N").Substring(0, 6), UserName = "admin", Password = "s3cret-pass", IsEnabled = true };
+            string code = "ADM" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            UserLogin login = new UserLogin(context) { UserCode = code, UserName = code, Password = "s3cret-pass", IsEnabled = true };
             Assert.Equal(Status.Success, login.Save());
             context.CurrentLoginId = login.Id;
             context.SetCurrentProfileIds();

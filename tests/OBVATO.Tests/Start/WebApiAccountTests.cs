@@ -10,7 +10,8 @@ namespace OBVATO.Tests.Start
 {
     /// <summary>
     /// The web API core (part 049, as OBVATO.Hosts' "webapi" runs it): an account request becomes a login
-    /// saved in the firm database, and the stored login answers as the same account.
+    /// saved in the firm database, and the stored login answers as the same account; a user name
+    /// already used or empty is refused.
     /// </summary>
     public class WebApiAccountTests : IClassFixture<DatabaseFixture>
     {
@@ -51,6 +52,15 @@ namespace OBVATO.Tests.Start
                 Assert.False(answer.IsMoralActor);
                 Assert.Equal(new[] { "Anne", "Roy", "anne.roy@example.org", "en" }, new[] { answer.FirstName, answer.LastName, answer.Email, answer.Language });
                 Assert.Equal(Gender.Female, answer.Gender);
+
+                // A second account of the same address, and a login typed with no name, are refused
+                // with their message.
+                UserLogin again = request.ToUserLogin(new Role[0], context, true);
+                Assert.Equal(Status.InvalidObject, again.Save());
+                Assert.Equal(new[] { CoreStrings.UserLoginUserNameAlreadyUsed }, again.ValidationManager.GetErrorMessages());
+                UserLogin unnamed = new UserLogin(context) { UserCode = "NN", Password = "Secret-123" };
+                Assert.Equal(Status.InvalidObject, unnamed.Save());
+                Assert.Equal(new[] { CoreStrings.ErrUserLoginUserNameEmpty }, unnamed.ValidationManager.GetErrorMessages());
             }
             finally
             {

@@ -36,12 +36,13 @@ namespace OBVATO.Tests.Support
         }
 
         /// <summary>
-        /// A civil matter of the client, made as the matter screen's model makes it (its number from
-        /// its rule at the save).
+        /// A civil matter of the client (or the matter of the model given), made as the matter
+        /// screen's model makes it (its number from its rule at the save).
         /// </summary>
-        public static Matter NewMatter(Context context, Actor client, Actor lawyer)
+        public static Matter NewMatter(Context context, Actor client, Actor lawyer, MatterModel model = null)
         {
-            MatterModel model = new MatterModel(BTMatter.CreateMatter(MatterTypeSystemIds.Civil, context)) { Description = "Bail" };
+            model = model ?? new MatterModel(BTMatter.CreateMatter(MatterTypeSystemIds.Civil, context));
+            model.Description = "Bail";
             foreach (ClassificationItem role in model.ReferencePersonCollectionModel.Roles.Where(x => x.SystemId == IntervenorRoleSystemIds.Client || x.SystemId == IntervenorRoleSystemIds.MatterResponsible))
             {
                 IntervenorCollectionItemModel person = new IntervenorCollectionItemModel(new Intervenor(context) { ActorId = role.SystemId == IntervenorRoleSystemIds.Client ? client.Id : lawyer.Id });

@@ -1,0 +1,39 @@
+namespace OBVATO.Core.DataAccess.Schema.Matter {
+    /// <summary>
+    /// SQL scripts of one schema step, read from MatterSchemaRes_1_22.resx; each member is one script.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    public class MatterSchemaRes_1_22 {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal MatterSchemaRes_1_22() {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("OBVATO.Core.DataAccess.Schema.Matter.MatterSchemaRes_1_22", typeof(MatterSchemaRes_1_22).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string tables {
+            get {
+                return ResourceManager.GetString("tables", resourceCulture);
+            }
+        }
+    }
+}
