@@ -932,6 +932,15 @@ namespace OBVATO.Business.Model
             errors.Add(InvoicedActivities.GetCollectionErrorMsg(InvoicedActivities.Name, p, errorLevel));
         }
 
+        protected override void InitializeValidationManager()
+        {
+            base.InitializeValidationManager();
+            ValidationManager.RegisterBR("", "SystemAccounts", ValidateSystemAccounts);
+            ValidationManager.RegisterBR("", "TaxSystemAccount", ValidateSupplierTaxSystemAccount);
+            ValidationManager.Register("InvoiceNumber", ValidateNumber);
+            ValidationManager.Register("Postings", ValidatePostings);
+        }
+
         /// <summary>
         /// Validate the postings independently.
         /// A result message is returned only on failure.

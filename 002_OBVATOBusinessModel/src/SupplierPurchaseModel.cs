@@ -1196,6 +1196,16 @@ namespace OBVATO.Business.Model
 		#endregion
 
 		#region -Validation-
+		protected override void InitializeValidationManager()
+		{
+			base.InitializeValidationManager();
+			ValidationManager.RegisterBR("", "SystemAccounts", ValidateSystemAccountsRule);
+			ValidationManager.RegisterBR("", "TaxSystemAccount", ValidateTaxSystemAccountRule);
+			ValidationManager.Register("SelectedBank", ValidateBank);
+			ValidationManager.Register("InvoiceNumber", ValidateNumber);
+			ValidationManager.Register("Postings", ValidatePostings);
+		}
+
 		private void ValidateBank(ValidationResult result)
 		{
 			if (TransMode != SubLedgerTransactionMode.Invoice && ((SubLedgerTransaction)Transaction).MainAccountRef == null)

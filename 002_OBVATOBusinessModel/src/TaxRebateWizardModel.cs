@@ -242,12 +242,13 @@ namespace OBVATO.Business.Model
             transaction.Reference = 
                 $"RT-{ParametersData.StartDateCoveringPeriod:MMyyyy}";
             // The refund line carries received minus paid, which is negative on this branch, e.g.
-            // -200 for the numbers above; the four tax lines then empty each tax account.
-            transaction.ApplyAmount(ParametersData.GLAccountTaxRefund, receivedAmount - paidAmount, GLBalanceKind.Debit, true);
-            transaction.ApplyAmount(TPSTax.ReceivedGLAccount, TPSReceivableBalance, GLBalanceKind.Credit, true);
-            transaction.ApplyAmount(TPSTax.PaidGLAccount, TPSPaidBalance, GLBalanceKind.Debit, true);
-            transaction.ApplyAmount(TVQTax.ReceivedGLAccount, TVQReceivableBalance, GLBalanceKind.Credit, true);
-            transaction.ApplyAmount(TVQTax.PaidGLAccount, TVQPaidBalance, GLBalanceKind.Debit, true);
+            // -200 for the numbers above; the four tax lines then empty each tax account: each
+            // balance (received on the credit side, paid on the debit side) goes on the other side.
+            transaction.ApplyAmount(ParametersData.GLAccountTaxRefund, receivedAmount - paidAmount, GLBalanceKind.Credit, true);
+            transaction.ApplyAmount(TPSTax.ReceivedGLAccount, TPSReceivableBalance, GLBalanceKind.Debit, true);
+            transaction.ApplyAmount(TPSTax.PaidGLAccount, TPSPaidBalance, GLBalanceKind.Credit, true);
+            transaction.ApplyAmount(TVQTax.ReceivedGLAccount, TVQReceivableBalance, GLBalanceKind.Debit, true);
+            transaction.ApplyAmount(TVQTax.PaidGLAccount, TVQPaidBalance, GLBalanceKind.Credit, true);
 
             m_GLTransaction = new TransactionModel(transaction);
         }
@@ -277,12 +278,12 @@ namespace OBVATO.Business.Model
             transaction.GLTransactionRef.Description = string.Format(ModelStrings.TaxTransactionDescription, ParametersData.StartDateCoveringPeriod.ToShortDateString(), ParametersData.EndDateCoveringPeriod.ToShortDateString());
             transaction.GLTransactionRef.TransType = GLTransactionType.FiscalAdjustment;
             // Default postings from the purchase template are discarded; only the four tax-account
-            // lines remain.
+            // lines remain, each emptying its account as in GenerateGLTransaction.
             transaction.GLTransactionRef.Postings.Clear();
-            transaction.GLTransactionRef.ApplyAmount(TPSTax.ReceivedGLAccount, TPSReceivableBalance, GLBalanceKind.Credit, true);
-            transaction.GLTransactionRef.ApplyAmount(TPSTax.PaidGLAccount, TPSPaidBalance, GLBalanceKind.Debit, true);
-            transaction.GLTransactionRef.ApplyAmount(TVQTax.ReceivedGLAccount, TVQReceivableBalance, GLBalanceKind.Credit, true);
-            transaction.GLTransactionRef.ApplyAmount(TVQTax.PaidGLAccount, TVQPaidBalance, GLBalanceKind.Debit, true);
+            transaction.GLTransactionRef.ApplyAmount(TPSTax.ReceivedGLAccount, TPSReceivableBalance, GLBalanceKind.Debit, true);
+            transaction.GLTransactionRef.ApplyAmount(TPSTax.PaidGLAccount, TPSPaidBalance, GLBalanceKind.Credit, true);
+            transaction.GLTransactionRef.ApplyAmount(TVQTax.ReceivedGLAccount, TVQReceivableBalance, GLBalanceKind.Debit, true);
+            transaction.GLTransactionRef.ApplyAmount(TVQTax.PaidGLAccount, TVQPaidBalance, GLBalanceKind.Credit, true);
 
             // Allocation is turned off for this generated purchase.
             m_SupplierPurchaseModel = new SupplierPurchaseModel(transaction, false) { AllowAllocation = false };

@@ -285,11 +285,21 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The data of a bank (BankAccountInfo) or credit card (CreditCardAccountInfo) account.
+        /// The data of a bank (BankAccountInfo) or credit card (CreditCardAccountInfo) account; one
+        /// that has none stored yet gets an empty one, which its save then writes.
         /// </summary>
         public BaseMetaData SubCategoryMetaData
         {
-            get { return ReadMetaData(GLAccountAttributes.SubCategoryMetaData); }
+            get
+            {
+                BaseMetaData value = ReadMetaData(GLAccountAttributes.SubCategoryMetaData);
+                if (value == null && (SubCategory == GLAccountSubCategory.Bank || SubCategory == GLAccountSubCategory.CreditCard))
+                {
+                    value = SubCategory == GLAccountSubCategory.Bank ? (BaseMetaData)new BankAccountInfo() : new CreditCardAccountInfo();
+                    Attributes[GLAccountAttributes.SubCategoryMetaData] = value;
+                }
+                return value;
+            }
             set { SetMetaData(GLAccountAttributes.SubCategoryMetaData, value); }
         }
 

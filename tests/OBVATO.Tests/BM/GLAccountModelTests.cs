@@ -1,3 +1,4 @@
+using System.Linq;
 using OBVATO.Business.Model;
 using OBVATO.Core;
 using OBVATO.Core.DataObjects;
@@ -11,7 +12,8 @@ namespace OBVATO.Tests.BM
 {
     /// <summary>
     /// The trust accounts of the ledger as the account screen makes them (GLAccountModel): the
-    /// liability account of the trust is saved only when it is linked to an asset trust account.
+    /// liability account of the trust is saved only when it is linked to an asset trust account; the
+    /// set-up wizard keeps the numbers of a bank account.
     /// </summary>
     public class GLAccountModelTests : IClassFixture<DatabaseFixture>
     {
@@ -57,6 +59,21 @@ namespace OBVATO.Tests.BM
             GLAccountModel stored = new GLAccountModel(Singleton<GLAccountCreator>.Instance.Create(liability.Id, context));
             Assert.Equal(TrustAccountType.Liability, stored.TrustAccountType);
             Assert.Equal(trustBank.Id, stored.TrustAccountLinkedGLAccount);
+        }
+
+        [Fact]
+        public void TheSetUpWizardKeepsTheNumbersOfABankAccount()
+        {
+            Context context = NewFirm.Open(m_db);
+            InitializeEntityModel wizard = new InitializeEntityModel(context);
+            InitializeEntityBankAccountData bank = wizard.Data.BankAccounts.First(x => x.AccountNumber == "1100");
+            bank.InstitutionNumber = "815";
+            bank.TransitNumber = "30000";
+            bank.Folio = "1234567";
+            Assert.True(wizard.Complete(null, null, null, out string error) == Status.Success, error);
+
+            InitializeEntityBankAccountData stored = new InitializeEntityModel(context).Data.BankAccounts.First(x => x.AccountNumber == "1100");
+            Assert.Equal(new[] { "815", "30000", "1234567" }, new[] { stored.InstitutionNumber, stored.TransitNumber, stored.Folio });
         }
     }
 }

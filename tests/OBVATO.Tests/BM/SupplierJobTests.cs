@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using OBVATO.Business.Model;
 using OBVATO.Classes;
@@ -7,8 +8,10 @@ using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Storage;
+using OBVATO.Reporting.Builder;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Helpers;
 using Xunit;
 
 namespace OBVATO.Tests.BM
@@ -16,7 +19,7 @@ namespace OBVATO.Tests.BM
     /// <summary>
     /// The supplier jobs of a new firm (initialised as the program does an empty database: its
     /// office, the number rules given to it) through the screens' models: the supplier matter and
-    /// its card, purchases, a credit, a payment and cheques.
+    /// its card, purchases, a credit, a payment and cheques, the tax rebate.
     /// </summary>
     public class SupplierJobTests : IClassFixture<DatabaseFixture>
     {
@@ -119,6 +122,58 @@ namespace OBVATO.Tests.BM
             Assert.Equal(0m, Reread(payment.GetTransaction()).Balance);
             Assert.True(Reread(purchase.GetSubLedgerTransaction()).IsPaid);
             Assert.True(Reread((SubLedgerTransaction)credit.GetData()).IsPaid);
+        }
+
+        [Fact]
+        public void APurchaseWithAUsedInvoiceNumberIsHeldWithItsMessage()
+        {
+            Matter matter = SaveSupplierMatter();
+            SupplierPurchaseModel first = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter), false) { InvoiceNumber = "FAC-884" };
+            first.Postings.Add(Expense(matter, 100m));
+            Assert.Equal(Status.Success, first.Save());
+
+            // The screen asks before it saves what the model warns of.
+            SupplierPurchaseModel again = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter), false) { InvoiceNumber = "FAC-884" };
+            again.Postings.Add(Expense(matter, 100m));
+            again.IsValid();
+            Assert.Contains(ModelStrings.TxtSupplierInvoiceNumberIsUsed, again.GetErrorMsg(ValidationManager.c_WarningErrorLevel));
+
+            SupplierPurchaseModel noBank = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter, true), true) { InvoiceNumber = "FAC-885", SelectedBank = 0 };
+            noBank.Postings.Add(Expense(matter, 100m));
+            Assert.Equal(Status.Error, noBank.Save());
+            Assert.Contains(CoreStrings.ErrTransactionNoMainAccountRef, noBank.GetErrorMsg());
+        }
+
+        [Fact]
+        public void TheTaxRebateEmptiesTheTaxAccountsIntoTheRefundAccount()
+        {
+            Matter matter = SaveSupplierMatter();
+            SupplierPurchaseModel purchase = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter), false) { InvoiceNumber = "FAC-886" };
+            purchase.Postings.Add(Expense(matter, 1000m));
+            Assert.Equal(Status.Success, purchase.Save());
+
+            // The wizard's steps as its screen runs them: the parameters, the report of the period
+            // (which gives the wizard the balances of the tax accounts), the entry.
+            DateRange period = new DateRange(DateTime.Today.AddMonths(-1), DateTime.Today);
+            TaxRebateWizardModel wizard = new TaxRebateWizardModel(matter.Context);
+            wizard.ParametersData.StartDateCoveringPeriod = period.Start.Value;
+            wizard.ParametersData.EndDateCoveringPeriod = period.End.Value;
+            wizard.ParametersData.GLAccountTaxRefund = BTGL.GetAccount("1125", matter.Context);
+            wizard.ParametersData.SupplierMatterId = matter.Id;
+            Assert.True(wizard.ExecuteNext(), wizard.GetErrorMsg());
+            TpsTvqReport report = new TpsTvqReport(matter.Context, period);
+            report.FetchData();
+            Assert.True(report.TPSPaidBalance >= 50m && report.TVQPaidBalance >= 99.75m);
+            wizard.TPSPaidBalance = report.TPSPaidBalance;
+            wizard.TPSReceivableBalance = report.TPSReceivedBalance;
+            wizard.TVQPaidBalance = report.TVQPaidBalance;
+            wizard.TVQReceivableBalance = report.TVQReceivedBalance;
+            Assert.True(wizard.ExecuteNext());
+            Assert.True(wizard.ExecuteNext(), wizard.GetErrorMsg());
+
+            Assert.Equal(0m, wizard.TPSTax.PaidGLAccount.GetBalance(period));
+            Assert.Equal(0m, wizard.TVQTax.PaidGLAccount.GetBalance(period));
+            Assert.Equal(report.TPSPaidBalance + report.TVQPaidBalance, wizard.ParametersData.GLAccountTaxRefund.GetBalance(period, GLBalanceKind.Debit));
         }
     }
 }
