@@ -1457,6 +1457,16 @@ namespace OBVATO.Business.Model
             errors.Add(ChildActivities.GetCollectionErrorMsg(ChildActivities.Name, tab, errorLevel));
         }
 
+        protected override void InitializeValidationManager()
+        {
+            base.InitializeValidationManager();
+            ValidationManager.Register("Frequencies", ValidateFrequencies);
+            ValidationManager.Register("TECDate", ValidateTECDate);
+            ValidationManager.Register("Times", ValidateTimes);
+            ValidationManager.Register("Amount", ValidateCreditLimit);
+            ValidationManager.Register("ActivityStateId", ValidateActivityState);
+        }
+
         void ValidateFrequencies(ValidationResult result)
         {
             // A recurrent activity needs a frequency of at least 1.

@@ -303,9 +303,12 @@ namespace OBVATO.Core.DataObjects
             }
         }
 
+        /// <summary>
+        /// The credit limits of the client (none in use until given), read by those of its matters.
+        /// </summary>
         public CreditLimitInfo CreditLimitInfo
         {
-            get { return ClientData != null ? ClientData.CreditLimitInfo : null; }
+            get { return EditableClientData.CreditLimitInfo; }
             set
             {
                 if (!Equals(CreditLimitInfo, value))

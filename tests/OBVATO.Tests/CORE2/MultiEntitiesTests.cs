@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MultiEntities;
 using OBVATO.Core.MultiEntities.BusinessTools;
@@ -53,6 +54,19 @@ namespace OBVATO.Tests.CORE2
             Assert.Equal("jc_", hub.GetMultiEntitiesConfig().DbPrefix);
             Assert.Equal("local", hub.GetMultiEntitiesConfig().CurrentInfraKey);
             Assert.Null(MultiEntitiesConfig.CreateContext(m_configFile + ".missing", null));
+        }
+
+        [Fact]
+        public void TheHubsFirstOfficeHoldsItsAddress()
+        {
+            // The office that the hub's schema step 1.1 makes, in Québec, Canada, in Canadian dollars.
+            InfoBureau office = BTInfoBureau.GetInfoBureauFromIdentifier(MultiEntitiesConfig.CreateContext(m_configFile, null), "WEB");
+
+            Assert.NotNull(office);
+            Assert.Equal("Bluefield Legal inc.", office.ActorRef.DisplayName);
+            NorthAmericanAddress address = Assert.IsType<NorthAmericanAddress>(office.AddressRef);
+            Assert.Equal(new[] { "CA", "QC" }, new[] { address.Country.Abbreviation, address.Division.Abbreviation });
+            Assert.Equal("CAD", office.CurrencyRef.IsoCode);
         }
 
         [Fact]

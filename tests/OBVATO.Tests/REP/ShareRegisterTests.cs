@@ -86,6 +86,8 @@ namespace OBVATO.Tests.REP
             var balances = registers.GroupBy(x => x.Name).ToDictionary(x => x.Key, x => x.Last().Balance);
             Assert.Equal(60m, balances["Anne Roy"]);
             Assert.Equal(40m, balances["Marc Roy"]);
+            // The holders' accounts, which the transfer screens read, agree (the re-issued certificate moves no shares).
+            Assert.Equal(new[] { 60m, 40m }, new[] { seller, buyer }.Select(x => CorpoActorCreator.Instance.Create(x.Id, m_context).Accounts.Single().SharesBalance));
             // A person's address in the register: her home (a person's address types -1 and -2 qualify).
             Assert.StartsWith("12 rue Laval", registers.First(x => x.Name == "Anne Roy").Address);
 

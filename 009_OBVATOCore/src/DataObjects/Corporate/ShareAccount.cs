@@ -154,7 +154,8 @@ namespace OBVATO.Core.Corporate.DataObjects
         }
 
         /// <summary>
-        /// The shares in the account: credited less debited quantities.
+        /// The shares in the account: credited less debited quantities. A transaction that debits
+        /// and credits the same account (a certificate re-issued, cancelled or merged) moves no shares.
         /// </summary>
         public decimal SharesBalance
         {
@@ -163,6 +164,8 @@ namespace OBVATO.Core.Corporate.DataObjects
                 decimal balance = 0;
                 foreach (ShareTransaction transaction in Transactions)
                 {
+                    if (transaction.CreditAccountId == transaction.DebitAccountId)
+                        continue;
                     if (transaction.CreditAccountId == Id)
                         balance += transaction.CreditedQuantity;
                     if (transaction.DebitAccountId == Id)
