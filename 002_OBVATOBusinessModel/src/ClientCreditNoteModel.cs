@@ -9,8 +9,8 @@ namespace OBVATO.Business.Model
 {
     /// <summary>
     /// Edits a client credit note: a credit on the client's matter, applied to its invoices like a
-    /// payment. A new credit note gets its accounting entry when saved; the credit report is
-    /// printed from its data (GetInvoiceExtraInfo) under GetDefaultCreditFileName.
+    /// payment. A new credit note gets its fees, taxes and accounting entry when saved; the credit
+    /// report is printed from its data (GetInvoiceExtraInfo) under GetDefaultCreditFileName.
     /// </summary>
     public class ClientCreditNoteModel : PaymentModel
     {
@@ -20,8 +20,27 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
-        /// A new credit note: its balance and its accounting entry are made from it, then it is saved
-        /// when it and the model are valid.
+        /// A credit's total is negative (as the ledger, its entry and the reports read it); the
+        /// screen shows and edits its positive opposite.
+        /// </summary>
+        public override decimal Amount
+        {
+            get { return -Payment.TotalTransAmount; }
+            set
+            {
+                if (Payment.TotalTransAmount != -value)
+                {
+                    Payment.TotalTransAmount = -value;
+                    NotifyPropertyChanged("Amount");
+                    NotifyPropertyChanged("AmountUndistributed");
+                }
+            }
+        }
+
+        /// <summary>
+        /// A new credit note: its balance and its accounting entry are made from it; once it and the
+        /// model are valid, its fees, outlays, taxes, distribution and the entry's postings are made
+        /// from what it applies (ResynchWithAppliedDetails), which saves it.
         /// </summary>
         public override Status Save()
         {
@@ -30,11 +49,12 @@ namespace OBVATO.Business.Model
 
             if (IsNew)
             {
-                // The balance is the credit negated: applying it to invoices brings it back to zero.
-                Payment.Balance = -Payment.TotalPayAmount;
-                // CreateGLTransaction replaces the entry that Description reads from; the generated
-                // text of the entry follows the user's.
+                // The balance is the (negative) credit: applying it to invoices brings it back to zero.
+                Payment.ComputeBalance();
+                // The generated text of the entry follows the user's; it reads the reference of the
+                // credit's entry, an empty one until CreateGLTransaction makes it.
                 string userDescription = Description;
+                Payment.GLTransactionRef = new GLTransaction(Context);
                 Payment.GLTransactionRef = BTSubLedgerTransaction.CreateGLTransaction(Payment);
                 Payment.GLTransactionRef.Description = string.IsNullOrEmpty(userDescription)
                     ? BTSubLedgerTransaction.GetGLEntryDescription(Payment)
@@ -45,7 +65,7 @@ namespace OBVATO.Business.Model
                 // The postings are made again only when the amount changed, which keeps manual
                 // changes of the entry otherwise.
                 SubLedgerTransaction before = Singleton<SubLedgerTransactionCreator>.Instance.Create(Id, Context);
-                if (before != null && before.TotalPayAmount.AmountNotEqual(Payment.TotalPayAmount))
+                if (before != null && before.TotalTransAmount.AmountNotEqual(Payment.TotalTransAmount))
                 {
                     GLTransaction originalGlTrans = BTSubLedgerTransaction.CreateGLTransaction(Payment);
                     BTSubLedgerTransaction.SyncGLTransaction(Payment.GLTransactionRef, originalGlTrans.Postings);
@@ -57,7 +77,7 @@ namespace OBVATO.Business.Model
 
             if (IsValid() && Data.IsValid())
             {
-                Status status = Data.Save();
+                Status status = IsNew ? BTSubLedgerTransaction.ResynchWithAppliedDetails(Payment) : Data.Save();
                 NotifyPropertyChanged("GLTransactionNumber");
                 return status;
             }
@@ -77,7 +97,7 @@ namespace OBVATO.Business.Model
                 previousBalance = BTFinancial.ComputeReceivable(new[] { Payment.MatterId }, Context, date);
                 // The credit note itself is not part of the balance before it.
                 if (!IsNew)
-                    previousBalance += Payment.TotalPayAmount;
+                    previousBalance -= Payment.TotalTransAmount;
             }
             return new RpInvoiceExtra
             {

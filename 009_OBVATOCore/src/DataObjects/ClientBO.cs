@@ -303,9 +303,13 @@ namespace OBVATO.Core.DataObjects
             }
         }
 
+        /// <summary>
+        /// The credit limit of the billing data, never null (empty, unused, until it is given):
+        /// the matters' finance reads it on every client card and the client screen edits it in place.
+        /// </summary>
         public CreditLimitInfo CreditLimitInfo
         {
-            get { return ClientData != null ? ClientData.CreditLimitInfo : null; }
+            get { return EditableClientData.CreditLimitInfo; }
             set
             {
                 if (!Equals(CreditLimitInfo, value))

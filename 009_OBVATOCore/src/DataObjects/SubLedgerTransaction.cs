@@ -101,12 +101,12 @@ namespace OBVATO.Core.DataObjects
         /// <summary>
         /// The amounts are validated for every type but in imports and migrations: a transaction
         /// that is not cancelled carries a transaction or a payment amount. A rule of the models
-        /// (PaymentModel's Amount), as ValidateTransDate and ValidateNumber: the models that save
-        /// a transaction set its amounts in their save, after validating.
+        /// (PaymentModel's Amount), as ValidateTransDate and ValidateNumber. A returned cheque (NSF)
+        /// has no amount of its own: NSFCheckModel gives it the cheque's in its save, after validating.
         /// </summary>
         public virtual void ValidateAmount(ValidationResult result)
         {
-            if (Context.IsImportOrMigration() || IsCanceled)
+            if (Context.IsImportOrMigration() || IsCanceled || TransType == SubLedgerTransactionType.NSF)
                 return;
 
             if (TotalTransAmount.AmountIsZero() && TotalPayAmount.AmountIsZero())
@@ -114,8 +114,9 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// Writes the transaction (numbered on its first save when it has no number of its own),
-        /// then its general ledger entry pointed at it, then the activities it invoices.
+        /// Writes the transaction (numbered on its first save when it has no number of its own; a
+        /// new one given no balance, as a returned cheque, takes that of its amounts), then its
+        /// general ledger entry pointed at it, then the activities it invoices.
         /// </summary>
         public override Status DoSave()
         {
@@ -125,6 +126,8 @@ namespace OBVATO.Core.DataObjects
                 if (expression != null)
                     Number = expression.GetNextNumber();
             }
+            if (IsNew && !IsDeleted && Attributes[SubLedgerTransactionAttributes.Balance] == null)
+                ComputeBalance();
 
             Status status = base.DoSave();
             if (status != Status.Success || IsDeleted)

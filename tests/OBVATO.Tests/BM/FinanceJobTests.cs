@@ -8,6 +8,8 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
+using OBVATO.Reporting;
+using OBVATO.Reporting.Builder;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
@@ -18,7 +20,8 @@ namespace OBVATO.Tests.BM
     /// <summary>
     /// The finance jobs of a new firm (its chart of accounts, taxes and codes from the data
     /// schemas) through the screens' models: payments and refunds on an invoice, the taxes of a
-    /// fee adjustment, trust deposits and withdrawals, the fiscal year and its closed period.
+    /// fee adjustment, credit notes and returned cheques, trust deposits and withdrawals, the
+    /// fiscal year and its closed period. The client has its client card, as a matter requires.
     /// </summary>
     public class FinanceJobTests : IClassFixture<DatabaseFixture>
     {
@@ -34,6 +37,8 @@ namespace OBVATO.Tests.BM
             PostgresDbStorage storage = m_db.CreateStorage(new JCDb(m_db.DatabaseName));
             Assert.True(storage.Initialize(null, true));
             Context context = new Context { Storage = storage };
+            if (BTInfoBureau.GetDefaultInfoBureau(context) == null)
+                Assert.True(BTMisc.InititaliseEmptyDB(context, out string error, null, "JCDb"), error);
             UserLogin login = new UserLogin(context) { UserCode = "ADM" + Guid.NewGuid().ToString("N").Substring(0, 6), UserName = "admin", Password = "s3cret-pass", IsEnabled = true };
             Assert.Equal(Status.Success, login.Save());
             context.CurrentLoginId = login.Id;
@@ -45,6 +50,7 @@ namespace OBVATO.Tests.BM
         {
             PhysicalActor client = new PhysicalActor(context) { FirstName = "Marie", LastName = "Tremblay" };
             Assert.Equal(Status.Success, client.Save());
+            Assert.Equal(Status.Success, BTActor.GetClientBO(client, true).Save());
             Matter matter = new Matter(context) { Number = "2024-" + client.Id, Description = "Dossier",
                 MatterTypeId = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, context).Id };
             matter.Intervenors.Add(new Intervenor(context) { ActorId = client.Id,
@@ -88,6 +94,13 @@ namespace OBVATO.Tests.BM
             return payment;
         }
 
+        private static void SetGSTPST(Matter matter)
+        {
+            ClientBO card = BTActor.GetClientBO(matter.Intervenors[0].ActorId, matter.Context);
+            card.TaxGroupClassificationItemId = BTClassification.GetClassification(matter.Context, ClassificationSystemIds.TaxGroupTypes, TaxGroupTypeId.GSTPSTTaxes).Id;
+            Assert.Equal(Status.Success, card.Save());
+        }
+
         private static void AssertBalanced(GLTransaction entry)
         {
             Assert.NotEqual(0m, entry.TotalDebit);
@@ -101,6 +114,10 @@ namespace OBVATO.Tests.BM
             Matter matter = SaveClientMatter(context);
             ClientTransaction invoice = SaveInvoice(context, matter, out int cashingTypeId);
             Assert.Equal(425m, BTFinancial.ComputeReceivable(matter));
+            // The receivables reports read the credit limit of the client card.
+            DateRange today = new DateRange(DateTime.Today, DateTime.Today);
+            Assert.Equal(425m, Assert.Single(((RpARMatterAging)new ARAgingReport(context) { Dates = today, MatterIds = new[] { matter.Id } }.FetchData()).AgingItems).AgingTotal);
+            Assert.Equal(425m, Assert.Single((List<RpARMatterSummary>)new ARMatterSummaryReport(context) { Dates = today, MatterIds = new[] { matter.Id } }.FetchData()).CAR);
 
             ClientPaymentModel payment = NewPayment(context, matter, cashingTypeId, 425m);
             Assert.Equal(invoice.Id, Assert.Single(payment.AppliedDetails).AppliedToId);
@@ -147,14 +164,58 @@ namespace OBVATO.Tests.BM
         {
             Context context = CreateContext();
             Matter matter = SaveClientMatter(context);
-            Assert.Equal(Status.Success, new ClientBO(context) { ActorId = matter.Intervenors[0].ActorId,
-                TaxGroupClassificationItemId = BTClassification.GetClassification(context, ClassificationSystemIds.TaxGroupTypes, TaxGroupTypeId.GSTPSTTaxes).Id }.Save());
+            SetGSTPST(matter);
 
             // 425 of fees less 20: GST 20.25 and QST 40.40 on 405.
             ClientTransaction invoice = SaveInvoice(context, matter, out _, -20m);
             Assert.Equal(60.65m, invoice.MntTotalTax);
             Assert.Equal(465.65m, Singleton<SubLedgerTransactionCreator>.Instance.Create(invoice.Id, context).TotalTransAmount);
             AssertBalanced(invoice.GLTransactionRef);
+        }
+
+        [Fact]
+        public void ACreditNoteLowersTheInvoiceByItsFeesAndTaxes()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            SetGSTPST(matter);
+            // 425 of fees, GST 21.25 and QST 42.39: 488.64.
+            ClientTransaction invoice = SaveInvoice(context, matter, out _);
+            ClientCreditNoteModel credit = new ClientCreditNoteModel(new ClientTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.Credit, TransMode = SubLedgerTransactionMode.Later });
+            credit.Amount = 600m;
+            credit.AppliedDetails.Single().AppliedAmount = 600m;
+            Assert.NotEqual(Status.Success, credit.Save());
+            Assert.Contains(CoreStrings.ErrLedgerTransAmountTooBig, credit.GetErrorMsg());
+
+            credit.Amount = 114.98m;
+            credit.AppliedDetails.Single().AppliedAmount = 114.98m;
+            Assert.Equal(Status.Success, credit.Save());
+            Assert.Equal(488.64m - 114.98m, Singleton<SubLedgerTransactionCreator>.Instance.Create(invoice.Id, context).Balance);
+            ClientTransaction saved = (ClientTransaction)Singleton<SubLedgerTransactionCreator>.Instance.Create(credit.Id, context);
+            // Its entry debits the fees and taxes it takes off the invoice.
+            Assert.Equal(-114.98m, saved.MntFee + saved.MntTotalTax);
+            Assert.Equal(-14.97m, saved.MntTotalTax);
+            AssertBalanced(saved.GLTransactionRef);
+            Assert.Equal(114.98m, saved.GLTransactionRef.TotalDebit);
+        }
+
+        [Fact]
+        public void AReturnedChequePutsBackTheBalanceOfTheInvoiceItPaid()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            ClientTransaction invoice = SaveInvoice(context, matter, out int cashingTypeId);
+            ClientPaymentModel payment = NewPayment(context, matter, cashingTypeId, 425m);
+            payment.PaymentMode = SubLedgerTransactionMode.DirectDeposit;
+            payment.AppliedDetails.Single().AppliedAmount = 425m;
+            Assert.Equal(Status.Success, payment.Save());
+
+            NSFCheckModel nsf = new NSFCheckModel(new ClientTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.NSF });
+            nsf.SelectedGLDepotCheck = Assert.Single(nsf.Payments);
+            Assert.Equal(Status.Success, nsf.Save());
+            Assert.Equal(425m, Singleton<SubLedgerTransactionCreator>.Instance.Create(invoice.Id, context).Balance);
+            Assert.Equal(425m, BTFinancial.ComputeReceivable(matter));
+            AssertBalanced(nsf.GetTransaction().GLTransactionRef);
         }
 
         [Fact]
