@@ -304,7 +304,8 @@ namespace OBVATO.Core.DataObjects
         }
 
         /// <summary>
-        /// The credit limits of the client (none in use until given), read by those of its matters.
+        /// The credit limit of the billing data, never null (empty, unused, until it is given):
+        /// the matters' finance reads it on every client card and the client screen edits it in place.
         /// </summary>
         public CreditLimitInfo CreditLimitInfo
         {
