@@ -658,8 +658,9 @@ namespace OBVATO.Business.Model
 
         /// <summary>
         /// A number is used by one matter only. A new matter without a number gets the next one
-        /// at the save: its editable parts must then be filled, and its client must have a number
-        /// when the expression puts it in.
+        /// at the save: its editable parts must then be filled. A client without a number (a
+        /// company that the Quebec incorporation wizard has not made a client) leaves the
+        /// expression's client number empty, as the matter import numbers it.
         /// </summary>
         protected virtual void ValidateNumber(ValidationResult result)
         {
@@ -670,20 +671,8 @@ namespace OBVATO.Business.Model
                 return;
             }
 
-            if (IsNew && NumberParts != null)
-            {
-                if (NumberParts.HasEmptyEditablePart)
-                {
-                    result.ErrorMessage = CoreStrings.OneOrManyEditablePartEmpty;
-                }
-                else
-                {
-                    NumberExpression expression = GetNumberExpression();
-                    if (expression != null && expression.Expression != null && expression.Expression.Contains("{0}")
-                        && string.IsNullOrEmpty(GetClientOrSupplierNumber()))
-                        result.ErrorMessage = ModelStrings.ErrorNoClientNumber;
-                }
-            }
+            if (IsNew && NumberParts != null && NumberParts.HasEmptyEditablePart)
+                result.ErrorMessage = CoreStrings.OneOrManyEditablePartEmpty;
         }
 
         /// <summary>
