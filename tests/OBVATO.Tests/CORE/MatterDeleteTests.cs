@@ -3,13 +3,14 @@ using OBVATO.Business.Model;
 using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
 using OBVATO.Tests.Support;
 using Xunit;
 
 namespace OBVATO.Tests.CORE
 {
     /// <summary>
-    /// A matter with no entries is deleted after the matter list's check, and a closed one is
+    /// A matter with no entries (its opening activity removed) is deleted after the matter list's check, and a closed one is
     /// purged (hard delete); both checks look for a matter renewed from it.
     /// </summary>
     public class MatterDeleteTests : IClassFixture<DatabaseFixture>
@@ -30,6 +31,12 @@ namespace OBVATO.Tests.CORE
             PhysicalActor lawyer = NewFirm.NewPerson(context, "Luc", "Gagnon");
 
             Matter matter = NewFirm.NewMatter(context, client, lawyer);
+            // Its opening activity (the data's OpeningMatter hook) is removed from its activities first.
+            ActivityCollection activities = new ActivityCollection(context);
+            Criteria criteria = new Criteria();
+            criteria.Add(new Criterion(EventEntity.Activity, ActivityAttributes.MatterId, matter.Id, Criterion.Operators.Equal));
+            activities.Load(criteria);
+            Assert.Equal(Status.Success, Assert.Single(activities).Delete());
             string reason;
             Assert.True(BTMatter.CanDeleteMatter(matter.Id, context, out reason), reason);
             Assert.Equal(Status.Success, BTMatter.DeleteMatter(matter.Id, context));
