@@ -54,6 +54,8 @@ namespace OBVATO.Core.DataAccess
             mapper.AddMapping(ActivityAttributes.ExpenseId, "expense_id");
             mapper.AddMapping(ActivityAttributes.ExpenseTotal, "expense_total");
             mapper.AddMapping(ActivityAttributes.IsActive, "is_active");
+            // The parent activity, by which an activity's children are loaded (and deleted with it).
+            mapper.AddMapping(ActivityAttributes.ParentId, "parent_id");
         }
 
         /// <summary>
