@@ -91,8 +91,8 @@ namespace OBVATO.Core.DataObjects
 		Debit = Invoice,
 		[LocalizableDescriptionAttribute("TransactionTypeInvoiceAccounting", typeof(CoreStrings))]
 		ClientAccountInvoice = InvoiceAccounting,
-		[LocalizableDescriptionAttribute("TransactionTypeNSF", typeof(CoreStrings))]
-		Fees = NSF,
+		[LocalizableDescriptionAttribute("TransactionTypeInterest", typeof(CoreStrings))]
+		Fees = Interest,
 		[LocalizableDescriptionAttribute("TransactionTypeNSF", typeof(CoreStrings))]
 		Return = NSF,
 		[LocalizableDescriptionAttribute("TransactionTypeTrustAdvance", typeof(CoreStrings))]

@@ -198,10 +198,13 @@ namespace OBVATO.Tests.BM
             Assert.Equal(-14.97m, saved.MntTotalTax);
             AssertBalanced(saved.GLTransactionRef);
             Assert.Equal(114.98m, saved.GLTransactionRef.TotalDebit);
+            // Its fees to the credit-note account, its taxes to the taxes received.
+            Assert.Equal(100.01m, saved.GLTransactionRef.Postings.Where(x => x.AccountRef.Number == "4290").Sum(x => x.Debit));
+            Assert.Equal(14.97m, saved.GLTransactionRef.Postings.Where(x => x.AccountRef.Number == "2350" || x.AccountRef.Number == "2360").Sum(x => x.Debit));
         }
 
         [Fact]
-        public void AReturnedChequePutsBackTheBalanceOfTheInvoiceItPaid()
+        public void AReturnedChequePutsBackTheBalanceOfTheInvoiceItPaidAndChargesItsFee()
         {
             Context context = CreateContext();
             Matter matter = SaveClientMatter(context);
@@ -213,10 +216,15 @@ namespace OBVATO.Tests.BM
 
             NSFCheckModel nsf = new NSFCheckModel(new ClientTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.NSF });
             nsf.SelectedGLDepotCheck = Assert.Single(nsf.Payments);
+            // The bank's fee, charged to the client.
+            nsf.FeesChargedToClientAccount = 25m;
             Assert.Equal(Status.Success, nsf.Save());
             Assert.Equal(425m, Singleton<SubLedgerTransactionCreator>.Instance.Create(invoice.Id, context).Balance);
-            Assert.Equal(425m, BTFinancial.ComputeReceivable(matter));
+            Assert.Equal(450m, BTFinancial.ComputeReceivable(matter));
             AssertBalanced(nsf.GetTransaction().GLTransactionRef);
+            SubLedgerTransaction fee = Assert.Single(BTSubLedgerTransaction.GetFromMatters(new[] { matter.Id }, context, new[] { SubLedgerTransactionType.Fees }));
+            Assert.Equal(25m, fee.GLTransactionRef.Postings.Single(x => x.AccountRef.Number == "1110").Debit);
+            AssertBalanced(fee.GLTransactionRef);
         }
 
         [Fact]

@@ -6,10 +6,10 @@ namespace OBVATO.Core.BusinessTools.Ledger
     /// </summary>
     public enum AccountCore
     {
-        /// <summary>Clients: the accounts receivable.</summary>
-        CO00403Clients = SystemAccounts.Ar,
+        /// <summary>The fees of a credit note (the regular credit note type's rank 1 link).</summary>
+        CO00403Clients = SystemAccounts.FeesCredit,
 
-        /// <summary>Produits non taxables: the interest billed to the clients.</summary>
-        CO00406ProduitsNonTaxables = SystemAccounts.InvoiceInterests,
+        /// <summary>The disbursements of a credit note (the regular credit note type's rank 2 link).</summary>
+        CO00406ProduitsNonTaxables = SystemAccounts.DisbursementCredit,
     }
 }

@@ -20,11 +20,11 @@ namespace OBVATO.Core.BusinessTools.Ledger
         public const int Provision = 104;
         /// <summary>Virement du fidéicommis</summary>
         public const int Client_TrustAccount = 105;
-        public const int PaymentGateWayTransfer = 110;
-        public const int PaymentGateWayDebitCard = 111;
-        public const int PaymentGateWayMsterCard = 112;
-        public const int PaymentGateWayVisaCard = 113;
-        public const int PaymentGateWayCreditOtherCard = 114;
+        public const int PaymentGateWayTransfer = 105;
+        public const int PaymentGateWayDebitCard = 106;
+        public const int PaymentGateWayMsterCard = 107;
+        public const int PaymentGateWayVisaCard = 108;
+        public const int PaymentGateWayCreditOtherCard = 109;
         /// <summary>Comptes fournisseurs</summary>
         public const int Ap = 200;
         /// <summary>Comptes de dépenses à payer</summary>
@@ -42,17 +42,17 @@ namespace OBVATO.Core.BusinessTools.Ledger
         /// <summary>Débours</summary>
         public const int Disbursement = 405;
         /// <summary>Intérêts facturés aux clients</summary>
-        public const int InvoiceInterests = 406;
+        public const int InvoiceInterests = 407;
         /// <summary>Revenus d'intérêts</summary>
         public const int InterestIncome = 407;
         /// <summary>Honoraires crédités (notes de crédit)</summary>
-        public const int FeesCredit = 500;
+        public const int FeesCredit = 403;
         /// <summary>Débours crédités (notes de crédit)</summary>
-        public const int DisbursementCredit = 501;
+        public const int DisbursementCredit = 406;
         /// <summary>Frais bancaires</summary>
         public const int BankCharges = 502;
         /// <summary>Mauvaises créances radiées</summary>
-        public const int ExpenseLossRadiate = 503;
+        public const int ExpenseLossRadiate = 500;
         /// <summary>Dépense de provision pour mauvaises créances</summary>
         public const int ExpenseProvision = 504;
         /// <summary>Intérêts dus sur les dossiers clients</summary>
