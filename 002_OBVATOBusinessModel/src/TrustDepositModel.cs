@@ -482,6 +482,14 @@ namespace OBVATO.Business.Model
                 return m_Deposit;
             }
         }
+        protected override void InitializeValidationManager()
+        {
+            base.InitializeValidationManager();
+            ValidationManager.Register("SelectedTrustAccount", ValidateAccount);
+            ValidationManager.Register("SplitFee", ValidateSplitFeeAmount);
+            ValidationManager.Register("SplitSettlement", ValidateSplitSettlementAmount);
+        }
+
         public void ValidateAccount(ValidationResult result)
         {            
             if (SelectedTrustAccount == 0)

@@ -9,8 +9,9 @@ namespace OBVATO.Core.DataAccess
     /// <summary>
     /// The receivables of each matter from its client and trust transactions (ledger
     /// sub-ledger transactions, deleted ones left out, up to LimitDate when given), one row per
-    /// matter. Amounts keep the ledger's signs (credits and radiations negative) except the
-    /// payments, given as received (positive), so that invoiced + credit + other + radiation -
+    /// matter. Amounts keep the ledger's signs (credits and radiations negative, payments
+    /// received positive) except the returned cheques and refunds, stored as negative payments
+    /// and given in other as owed (positive), so that invoiced + credit + other + radiation -
     /// payment is what the client owes, and trust fee + trust settlement the trust balance.
     /// </summary>
     internal class DAARSummaryReport : DataAccessCollector
@@ -34,9 +35,9 @@ namespace OBVATO.Core.DataAccess
 
             qb += "SELECT " + Column(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.MatterId) + As(ARSummaryReportAttributes.MatterId);
             qb += "," + Sum(transAmount, SubLedgerTransactionType.Invoice, SubLedgerTransactionType.ProvisionalInvoice, SubLedgerTransactionType.InvoiceAccounting) + As(ARSummaryReportAttributes.Invoiced);
-            qb += ",-1 * " + Sum(payAmount, SubLedgerTransactionType.Payment, SubLedgerTransactionType.MultiPayment, SubLedgerTransactionType.ExternalPayment) + As(ARSummaryReportAttributes.Payment);
+            qb += "," + Sum(payAmount, SubLedgerTransactionType.Payment, SubLedgerTransactionType.MultiPayment, SubLedgerTransactionType.ExternalPayment) + As(ARSummaryReportAttributes.Payment);
             qb += "," + Sum(transAmount, SubLedgerTransactionType.Credit, SubLedgerTransactionType.CreditAccounting) + As(ARSummaryReportAttributes.Credit);
-            qb += "," + Sum(transAmount, SubLedgerTransactionType.Interest, SubLedgerTransactionType.Adjustment) + " + " + Sum(payAmount, SubLedgerTransactionType.NSF, SubLedgerTransactionType.Refund) + As(ARSummaryReportAttributes.Other);
+            qb += "," + Sum(transAmount, SubLedgerTransactionType.Interest, SubLedgerTransactionType.Adjustment) + " - " + Sum(payAmount, SubLedgerTransactionType.NSF, SubLedgerTransactionType.Refund) + As(ARSummaryReportAttributes.Other);
             qb += "," + Sum(transAmount, SubLedgerTransactionType.Radiation) + As(ARSummaryReportAttributes.Radiation);
             qb += "," + Sum(transAmount, SubLedgerTransactionType.Provision) + As(ARSummaryReportAttributes.BadDeptProv);
             qb += "," + Sum(payAmount, SubLedgerTransactionType.TrustWithdraw, SubLedgerTransactionType.TrustMainWithdraw) + As(ARSummaryReportAttributes.TrustFee);

@@ -248,6 +248,18 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
+        public void ADepositWhoseFeePartExceedsItsAmountIsRefused()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            TrustDepositModel deposit = new TrustDepositModel(new TrustTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.TrustAdvance });
+            deposit.Amount = 500m;
+            deposit.SplitFee = 800m;
+            Assert.NotEqual(Status.Success, deposit.Save());
+            Assert.Contains(ModelStrings.TrustDepositDistNotValidError, deposit.GetErrorMsg());
+        }
+
+        [Fact]
         public void AnEntryDatedInTheClosedPeriodIsRefused()
         {
             Context context = CreateContext();

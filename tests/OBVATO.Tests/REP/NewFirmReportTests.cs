@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
+using OBVATO.Business.Model;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
@@ -12,6 +14,7 @@ using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.Templates;
 using OBVATO.Tests.PDF;
 using OBVATO.Tests.Support;
+using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
@@ -39,8 +42,8 @@ namespace OBVATO.Tests.REP
                 Assert.Equal(Status.Success, BTActor.GetClientBO(client, true).Save());
                 Lawyer = NewFirm.NewPerson(Context, "Luc", "Gagnon");
                 Matter = NewFirm.NewMatter(Context, client, Lawyer);
-                Activity billed = NewActivity(new DateTime(2024, 3, 4), 2.5m);
-                NewActivity(new DateTime(2024, 12, 27), 4.5m);
+                Activity billed = NewActivity(Matter, new DateTime(2024, 3, 4), 2.5m);
+                NewActivity(Matter, new DateTime(2024, 12, 27), 4.5m);
                 ClientTransaction invoice = BTSubLedgerTransaction.CreateInvoiceFromActivities(Context, Matter, new[] { billed }, new DateTime(2024, 3, 31), "Services");
                 Assert.Equal(Status.Success, Context.Storage.Transaction(() => invoice.Save(), true));
             }
@@ -50,9 +53,9 @@ namespace OBVATO.Tests.REP
             public PhysicalActor Lawyer { get; private set; }
             public Matter Matter { get; private set; }
 
-            private Activity NewActivity(DateTime day, decimal hours)
+            public Activity NewActivity(Matter matter, DateTime day, decimal hours)
             {
-                Activity activity = BTActivity.CreateActivity(Matter, Context);
+                Activity activity = BTActivity.CreateActivity(matter, Context);
                 activity.Definition = BTActivityDefinition.GetActivityDefinition("RED", Context);
                 activity.Description = "Rédaction";
                 activity.StartTime = day.AddHours(9);
@@ -111,6 +114,58 @@ namespace OBVATO.Tests.REP
             Assert.Equal(540m, row.Aging_0);
             Assert.Equal(540m, aging.Aging_0);
             Assert.Equal(300m, row.CAR);
+        }
+
+        [Fact]
+        public void TheSummaryAndTheWorkInProgressAgingOweTheMattersBalanceAfterItsPayments()
+        {
+            // A second client's matter, worked after the year: 2.5 h at 120 invoiced (300), 1 h unbilled.
+            Context context = m_firm.Context;
+            PhysicalActor client = NewFirm.NewPerson(context, "Paul", "Roy");
+            Assert.Equal(Status.Success, BTActor.GetClientBO(client, true).Save());
+            Matter matter = NewFirm.NewMatter(context, client, m_firm.Lawyer);
+            Activity billed = m_firm.NewActivity(matter, DateTime.Today, 2.5m);
+            m_firm.NewActivity(matter, DateTime.Today, 1m);
+            ClientTransaction invoice = BTSubLedgerTransaction.CreateInvoiceFromActivities(context, matter, new[] { billed }, DateTime.Today, "Services");
+            Assert.Equal(Status.Success, context.Storage.Transaction(() => invoice.Save(), true));
+            CashingTypeCollectionItemModel cashingType = new CashingTypeCollectionItemModel(context) { AccountId = BTGL.GetBanks(context).First().Key,
+                Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("classification_item_value", new Dictionary<string, string> { { "fr", "Chèque" }, { "en", "Cheque" } }, context) };
+            Assert.Equal(Status.Success, cashingType.Save());
+
+            // A credit note of 50, a cheque of 100, a payment of 200 of which 50 is refunded, then the cheque returned: 100 owed.
+            ClientCreditNoteModel credit = new ClientCreditNoteModel(new ClientTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.Credit, TransMode = SubLedgerTransactionMode.Later });
+            credit.Amount = 50m;
+            credit.AppliedDetails.Single().AppliedAmount = 50m;
+            Assert.Equal(Status.Success, credit.Save());
+            foreach (decimal amount in new[] { 100m, 200m })
+            {
+                ClientPaymentModel payment = new ClientPaymentModel(new ClientTransaction(context) { TransType = SubLedgerTransactionType.Payment });
+                payment.MatterId = matter.Id;
+                payment.PaymentDate = DateTime.Today;
+                payment.SelectedBank = BTGL.GetBanks(context).First().Key;
+                payment.TypeId = cashingType.Id;
+                payment.PaymentMode = SubLedgerTransactionMode.DirectDeposit;
+                payment.Amount = amount;
+                payment.AppliedDetails.Single().AppliedAmount = Math.Min(amount, 150m);
+                payment.ValidationManager.ValidateWarnings = false;
+                Assert.Equal(Status.Success, payment.Save());
+            }
+            ClientRefundModel refund = new ClientRefundModel(new ClientTransaction(context) { TransType = SubLedgerTransactionType.Refund });
+            refund.MatterId = matter.Id;
+            refund.PaymentDate = DateTime.Today;
+            refund.SelectedBank = BTGL.GetBanks(context).First().Key;
+            refund.Amount = 50m;
+            refund.AppliedDetails.Single().AppliedAmount = 50m;
+            Assert.Equal(Status.Success, refund.Save());
+            NSFCheckModel nsf = new NSFCheckModel(new ClientTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.NSF });
+            nsf.SelectedGLDepotCheck = nsf.Payments.Single(x => x.Amount == 100m);
+            Assert.Equal(Status.Success, nsf.Save());
+            Assert.Equal(100m, BTFinancial.ComputeReceivable(matter));
+
+            DateRange toToday = new DateRange(Year.Start, DateTime.Today);
+            Assert.Equal(100m, Assert.Single((List<RpARMatterSummary>)new ARMatterSummaryReport(context) { Dates = toToday, MatterIds = new[] { matter.Id } }.FetchData()).CAR);
+            var aging = (RpTecMatterAging)new TecAgingReport(context, toToday) { MatterIds = new[] { matter.Id } }.FetchData();
+            Assert.Equal(100m, Assert.Single(aging.AgingItems).CAR);
         }
     }
 }
