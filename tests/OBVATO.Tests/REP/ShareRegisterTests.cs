@@ -96,5 +96,57 @@ namespace OBVATO.Tests.REP
             Assert.Equal(new object[] { "Anne Roy", "Marc Roy", 40m }, new object[] { row.Transferor, row.Assignee, row.NumberOfShares });
             Assert.Contains("Anne Roy|Marc Roy|40", ReportExport.Pdf(m_firm, transfers));
         }
+
+        [Fact]
+        public void ATransferCancelsTheCertificateItTakesSoItsSharesAreNotOfferedAgain()
+        {
+            MoralActor company = WithAddress(new MoralActor(m_context) { Name = "Placements Roy inc." }, "2000 rue Peel", "Montréal", "H3A 2W5");
+            PhysicalActor anne = WithAddress(new PhysicalActor(m_context) { FirstName = "Anne", LastName = "Roy" }, "12 rue Laval", "Québec", "G1R 4T2");
+            PhysicalActor marc = WithAddress(new PhysicalActor(m_context) { FirstName = "Marc", LastName = "Roy" }, "5 rue Cartier", "Laval", "H7N 2Y5");
+            CorporationInfo corporation = new CorporationInfo(company, m_context);
+            ShareCategory category = new ShareCategory(m_context) { Name = "A" };
+            corporation.ShareCategories.Add(category);
+            CorpoActor seller = BTCorpoActor.CreateNewShareholder(anne, corporation);
+            CorpoActor buyer = BTCorpoActor.CreateNewShareholder(marc, corporation);
+            corporation.CorpoActors.Add(seller);
+            corporation.CorpoActors.Add(buyer);
+            Assert.Equal(Status.Success, corporation.Save());
+            ShareTransaction emission = new ShareTransaction(ShareOperations.Emission, corporation) { Date = new DateTime(2024, 5, 1), CreditedQuantity = 100, DebitedQuantity = 100 };
+            BTShareTransaction.SyncDebitedAccount(emission, null, category, null, m_context);
+            BTShareTransaction.SyncCreditedAccount(emission, seller, category, m_context);
+            emission.CertificateIssued.Number = "A-1";
+            Assert.Equal(Status.Success, emission.Save());
+
+            // The seller's one certificate in force, the quantity given to the buyer, the new
+            // certificates issued under the numbers typed on the screen (by rank).
+            Func<DateTime, decimal, string[], STMultiTransferModel> transfer = (date, quantity, numbers) =>
+            {
+                STMultiTransferModel model = new STMultiTransferModel(m_context) { CorporationId = corporation.Id, Date = date, ShareCategoryId = category.Id, TransferrorId = seller.Id };
+                STMultiTransferCertificate certificate = Assert.Single(model.Certificates);
+                certificate.Assignees.Add(new STMultiTransferAssignee(certificate) { AssigneeId = buyer.Id, Quantity = quantity });
+                model.UpdateNewCertificates();
+                foreach (STMultiTransferNewCertificate issued in model.NewCertificates.OrderBy(x => x.Rank))
+                {
+                    issued.UseCertificate = true;
+                    issued.NewCertificateNumber = numbers[issued.Rank];
+                }
+                return model;
+            };
+            Assert.Equal(Status.Success, transfer(new DateTime(2024, 6, 1), 30, new[] { "A-2", "A-3" }).Save());
+
+            // A-1 is cancelled: only the 70 shares re-issued to the seller are offered.
+            STMultiTransferModel second = transfer(new DateTime(2024, 7, 1), 80, new[] { "A-4" });
+            Assert.Equal(new object[] { "A-3", 70m }, new object[] { second.Certificates.Single().CertificateNumber, second.Certificates.Single().NumberOfShares });
+            Assert.Equal(Status.DataNotValid, second.Save());
+            second.Certificates.Single().Assignees.Single().Quantity = 70;
+            second.UpdateNewCertificates();
+            Assert.Equal(Status.Success, second.Save());
+
+            Assert.Equal(new[] { 0m, 100m }, new[] { seller, buyer }.Select(x => CorpoActorCreator.Instance.Create(x.Id, m_context).Accounts.Single().SharesBalance));
+            ShareRegistersReport shares = new ShareRegistersReport(m_context) { CorpoId = corporation.Id, Dates = new DateRange(null, new DateTime(2024, 12, 31)), LanguageCode = "fr" };
+            var registers = ((RpShareRegisters)shares.FetchData()).Registers;
+            Assert.Equal(new decimal?[] { 0m, 100m }, new[] { "Anne Roy", "Marc Roy" }.Select(x => registers.Last(y => y.Name == x).Balance));
+            Assert.Equal("(A-1)", registers.Single(x => x.Name == "Anne Roy" && x.Date == new DateTime(2024, 6, 1) && x.CanceledCertificate != null).CanceledCertificate);
+        }
     }
 }

@@ -96,6 +96,8 @@ namespace OBVATO.Core.Corporate.DataObjects
             if (status == Status.Success && !IsDeleted && m_CertificateIssued != null)
                 status = SaveCertificate(m_CertificateIssued);
             if (status == Status.Success && !IsDeleted)
+                status = CancelUsedCertificates();
+            if (status == Status.Success && !IsDeleted)
                 SyncIndex();
             return status;
         }
@@ -123,6 +125,27 @@ namespace OBVATO.Core.Corporate.DataObjects
                 SetAttribute(ShareTransactionAttributes.DebitAccountId, DebitAccountLoaded.Id, nameof(DebitAccountId));
             if (CreditAccountLoaded != null && CreditAccountId != CreditAccountLoaded.Id)
                 SetAttribute(ShareTransactionAttributes.CreditAccountId, CreditAccountLoaded.Id, nameof(CreditAccountId));
+        }
+
+        /// <summary>
+        /// A certificate whose shares the certificate operations take is canceled by the
+        /// transaction, unless an earlier one canceled it.
+        /// </summary>
+        private Status CancelUsedCertificates()
+        {
+            if (m_CertificateOperations.IsNull())
+                return Status.Success;
+            foreach (CertificateOperation operation in CertificateOperations.Where(x => !x.IsDeleted && x.Quantity != 0))
+            {
+                ShareCertificate certificate = operation.Certificate;
+                if (certificate == null || certificate.IsCanceled)
+                    continue;
+                certificate.CanceledFromId = Id;
+                Status status = certificate.DoSave();
+                if (status != Status.Success)
+                    return status;
+            }
+            return Status.Success;
         }
 
         private Status SaveCertificate(ShareCertificate certificate)
