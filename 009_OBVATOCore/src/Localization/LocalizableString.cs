@@ -132,7 +132,7 @@ namespace OBVATO.Core.DataObjects
             get { return m_SystemId; }
             set
             {
-                if (m_SystemId != value)
+                if (m_SystemId != value || !m_IsSystem)
                 {
                     m_SystemId = value;
                     m_IsSystem = true;
