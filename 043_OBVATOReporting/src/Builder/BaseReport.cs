@@ -296,7 +296,7 @@ namespace OBVATO.Reporting.Builder
 		{
 			get
 			{
-				return AvailableTemplates.Select(x => Path.Combine(BaseReportPath, x.Filename)).ToList();
+				return AvailableTemplates.Where(x => !string.IsNullOrEmpty(x.Filename)).Select(x => Path.Combine(BaseReportPath, x.Filename)).ToList();
 			}
 		}
 		
@@ -304,7 +304,7 @@ namespace OBVATO.Reporting.Builder
 		{
 			get
 			{
-				if (TemplateRef != null)
+				if (TemplateRef != null && !string.IsNullOrEmpty(TemplateRef.Filename))
 					return Path.Combine(BaseReportPath, TemplateRef.Filename);
 				
 				return null;
@@ -315,7 +315,7 @@ namespace OBVATO.Reporting.Builder
 					TemplateRef = null;
 				else
 				{
-					var found = AvailableTemplates.FirstOrDefault(x => string.Equals(value, Path.Combine(BaseReportPath, x.Filename), StringComparison.InvariantCultureIgnoreCase));
+					var found = AvailableTemplates.FirstOrDefault(x => !string.IsNullOrEmpty(x.Filename) && string.Equals(value, Path.Combine(BaseReportPath, x.Filename), StringComparison.InvariantCultureIgnoreCase));
 					// A path that matches no template falls back to the first available template,
 					// not to none.
 					TemplateRef = found ?? AvailableTemplates.FirstOrDefault();

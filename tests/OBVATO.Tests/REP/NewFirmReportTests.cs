@@ -1,17 +1,22 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Utils;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
+using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.Templates;
 using OBVATO.Tests.PDF;
 using OBVATO.Tests.Support;
+using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
@@ -111,6 +116,31 @@ namespace OBVATO.Tests.REP
             Assert.Equal(540m, row.Aging_0);
             Assert.Equal(540m, aging.Aging_0);
             Assert.Equal(300m, row.CAR);
+        }
+
+        [Fact]
+        public void ATemplateDroppedOnTheTemplateScreenOpensBesideTheGroupEntryOfItsReport()
+        {
+            Context context = m_firm.Context;
+            string folder = JCPathHelper.GetJcSrvPathFromContext(context, JCPathHelper.c_ReportModele);
+
+            // The template screen's drop of 0201-Bilan.mrt: the file copied into the report folder, its
+            // template, then the group entry of its report, which has no file name.
+            const string fileName = "0201-Bilan.mrt";
+            File.Copy(Path.Combine(folder, BaseReport.c_DefaultMRT), Path.Combine(folder, fileName));
+            foreach (string file in new[] { fileName, null })
+            {
+                var template = new ReportTemplate(context) { Filename = file, LibraryName = "", Version = new Version(1, 0), SystemId = int.Parse(fileName.Substring(0, 4)) };
+                template.Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("report_template_name", fileName, Thread.CurrentThread.CurrentUICulture, context);
+                Assert.Equal(Status.Success, template.Save());
+            }
+
+            // Opened from the list as ExecuteOpenItem opens it: the builder takes the dropped file.
+            IReportBuilder builder = BTBuilder.NewInstance(201, context);
+            string dropped = Path.Combine(folder, fileName);
+            Assert.Contains(dropped, builder.AvailableTemplateFiles, StringComparer.OrdinalIgnoreCase);
+            builder.TemplateFileName = dropped;
+            Assert.Equal(dropped, builder.TemplateFileName);
         }
     }
 }
