@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using OBVATO.Business.Model;
@@ -9,8 +10,11 @@ using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Utils;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
+using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.Templates;
 using OBVATO.Tests.PDF;
 using OBVATO.Tests.Support;
@@ -166,6 +170,31 @@ namespace OBVATO.Tests.REP
             Assert.Equal(100m, Assert.Single((List<RpARMatterSummary>)new ARMatterSummaryReport(context) { Dates = toToday, MatterIds = new[] { matter.Id } }.FetchData()).CAR);
             var aging = (RpTecMatterAging)new TecAgingReport(context, toToday) { MatterIds = new[] { matter.Id } }.FetchData();
             Assert.Equal(100m, Assert.Single(aging.AgingItems).CAR);
+        }
+
+        [Fact]
+        public void ATemplateDroppedOnTheTemplateScreenOpensBesideTheGroupEntryOfItsReport()
+        {
+            Context context = m_firm.Context;
+            string folder = JCPathHelper.GetJcSrvPathFromContext(context, JCPathHelper.c_ReportModele);
+
+            // The template screen's drop of 0201-Bilan.mrt: the file copied into the report folder, its
+            // template, then the group entry of its report, which has no file name.
+            const string fileName = "0201-Bilan.mrt";
+            File.Copy(Path.Combine(folder, BaseReport.c_DefaultMRT), Path.Combine(folder, fileName));
+            foreach (string file in new[] { fileName, null })
+            {
+                var template = new ReportTemplate(context) { Filename = file, LibraryName = "", Version = new Version(1, 0), SystemId = int.Parse(fileName.Substring(0, 4)) };
+                template.Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("report_template_name", fileName, Thread.CurrentThread.CurrentUICulture, context);
+                Assert.Equal(Status.Success, template.Save());
+            }
+
+            // Opened from the list as ExecuteOpenItem opens it: the builder takes the dropped file.
+            IReportBuilder builder = BTBuilder.NewInstance(201, context);
+            string dropped = Path.Combine(folder, fileName);
+            Assert.Contains(dropped, builder.AvailableTemplateFiles, StringComparer.OrdinalIgnoreCase);
+            builder.TemplateFileName = dropped;
+            Assert.Equal(dropped, builder.TemplateFileName);
         }
     }
 }
