@@ -77,22 +77,8 @@ namespace OBVATO.Tests.BM
             Assert.True(wizard.ExecuteStepSummary());
             Assert.Equal(Status.Success, context.Storage.Transaction(() => wizard.CreatedInvoice.Save(), true));
 
-            CashingTypeCollectionItemModel cashingType = new CashingTypeCollectionItemModel(context) { AccountId = BTGL.GetBanks(context).First().Key,
-                Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("classification_item_value", new Dictionary<string, string> { { "fr", "Chèque" }, { "en", "Cheque" } }, context) };
-            Assert.Equal(Status.Success, cashingType.Save());
-            cashingTypeId = cashingType.Id;
+            cashingTypeId = NewFirm.NewCashingType(context);
             return wizard.CreatedInvoice;
-        }
-
-        private static ClientPaymentModel NewPayment(Context context, Matter matter, int cashingTypeId, decimal amount)
-        {
-            ClientPaymentModel payment = new ClientPaymentModel(new ClientTransaction(context) { TransType = SubLedgerTransactionType.Payment });
-            payment.MatterId = matter.Id;
-            payment.PaymentDate = DateTime.Today;
-            payment.SelectedBank = BTGL.GetBanks(context).First().Key;
-            payment.TypeId = cashingTypeId;
-            payment.Amount = amount;
-            return payment;
         }
 
         private static void SetGSTPST(Matter matter)
@@ -120,7 +106,7 @@ namespace OBVATO.Tests.BM
             Assert.Equal(425m, Assert.Single(((RpARMatterAging)new ARAgingReport(context) { Dates = today, MatterIds = new[] { matter.Id } }.FetchData()).AgingItems).AgingTotal);
             Assert.Equal(425m, Assert.Single((List<RpARMatterSummary>)new ARMatterSummaryReport(context) { Dates = today, MatterIds = new[] { matter.Id } }.FetchData()).CAR);
 
-            ClientPaymentModel payment = NewPayment(context, matter, cashingTypeId, 425m);
+            ClientPaymentModel payment = NewFirm.NewPayment(context, matter, cashingTypeId, 425m);
             Assert.Equal(invoice.Id, Assert.Single(payment.AppliedDetails).AppliedToId);
             payment.AppliedDetails.Single().AppliedAmount = 425m;
             Assert.Equal(Status.Success, payment.Save());
@@ -139,7 +125,7 @@ namespace OBVATO.Tests.BM
             Context context = CreateContext();
             Matter matter = SaveClientMatter(context);
             ClientTransaction invoice = SaveInvoice(context, matter, out int cashingTypeId);
-            ClientPaymentModel payment = NewPayment(context, matter, cashingTypeId, 500m);
+            ClientPaymentModel payment = NewFirm.NewPayment(context, matter, cashingTypeId, 500m);
             payment.AppliedDetails.Single().AppliedAmount = 425m;
             // Applying less than the amount is a warning the user accepts.
             payment.ValidationManager.ValidateWarnings = false;
@@ -209,7 +195,7 @@ namespace OBVATO.Tests.BM
             Context context = CreateContext();
             Matter matter = SaveClientMatter(context);
             ClientTransaction invoice = SaveInvoice(context, matter, out int cashingTypeId);
-            ClientPaymentModel payment = NewPayment(context, matter, cashingTypeId, 425m);
+            ClientPaymentModel payment = NewFirm.NewPayment(context, matter, cashingTypeId, 425m);
             payment.PaymentMode = SubLedgerTransactionMode.DirectDeposit;
             payment.AppliedDetails.Single().AppliedAmount = 425m;
             Assert.Equal(Status.Success, payment.Save());

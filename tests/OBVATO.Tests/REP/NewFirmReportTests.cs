@@ -132,9 +132,7 @@ namespace OBVATO.Tests.REP
             m_firm.NewActivity(matter, DateTime.Today, 1m);
             ClientTransaction invoice = BTSubLedgerTransaction.CreateInvoiceFromActivities(context, matter, new[] { billed }, DateTime.Today, "Services");
             Assert.Equal(Status.Success, context.Storage.Transaction(() => invoice.Save(), true));
-            CashingTypeCollectionItemModel cashingType = new CashingTypeCollectionItemModel(context) { AccountId = BTGL.GetBanks(context).First().Key,
-                Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("classification_item_value", new Dictionary<string, string> { { "fr", "Chèque" }, { "en", "Cheque" } }, context) };
-            Assert.Equal(Status.Success, cashingType.Save());
+            int cashingTypeId = NewFirm.NewCashingType(context);
 
             // A credit note of 50, a cheque of 100, a payment of 200 of which 50 is refunded, then the cheque returned: 100 owed.
             ClientCreditNoteModel credit = new ClientCreditNoteModel(new ClientTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.Credit, TransMode = SubLedgerTransactionMode.Later });
@@ -143,13 +141,8 @@ namespace OBVATO.Tests.REP
             Assert.Equal(Status.Success, credit.Save());
             foreach (decimal amount in new[] { 100m, 200m })
             {
-                ClientPaymentModel payment = new ClientPaymentModel(new ClientTransaction(context) { TransType = SubLedgerTransactionType.Payment });
-                payment.MatterId = matter.Id;
-                payment.PaymentDate = DateTime.Today;
-                payment.SelectedBank = BTGL.GetBanks(context).First().Key;
-                payment.TypeId = cashingType.Id;
+                ClientPaymentModel payment = NewFirm.NewPayment(context, matter, cashingTypeId, amount);
                 payment.PaymentMode = SubLedgerTransactionMode.DirectDeposit;
-                payment.Amount = amount;
                 payment.AppliedDetails.Single().AppliedAmount = Math.Min(amount, 150m);
                 payment.ValidationManager.ValidateWarnings = false;
                 Assert.Equal(Status.Success, payment.Save());

@@ -1,12 +1,16 @@
 // A new firm database as the program makes it, for the tests of the jobs that run on it: JCDb's
 // schemas (with the firm's data), then the firm's first office by BTMisc.InititaliseEmptyDB, which
 // gives it the number rules and sequences that the schemas made, and an administrator logged in.
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Classes;
 using OBVATO.Business.Model;
 using OBVATO.Core.BusinessTools;
+using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
+using OBVATO.Utilities;
 using Xunit;
 
 namespace OBVATO.Tests.Support
@@ -51,6 +55,32 @@ namespace OBVATO.Tests.Support
             }
             Assert.Equal(Status.Success, model.Save());
             return model.GetMatter();
+        }
+
+        /// <summary>
+        /// A cashing type "Chèque" of the office on the first bank account offered, as the cashing
+        /// type screen saves it.
+        /// </summary>
+        public static int NewCashingType(Context context)
+        {
+            CashingTypeCollectionItemModel cashingType = new CashingTypeCollectionItemModel(context) { AccountId = BTGL.GetBanks(context).First().Key,
+                Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("classification_item_value", new Dictionary<string, string> { { "fr", "Chèque" }, { "en", "Cheque" } }, context) };
+            Assert.Equal(Status.Success, cashingType.Save());
+            return cashingType.Id;
+        }
+
+        /// <summary>
+        /// A payment of the matter's client, dated today, on the first bank account, as the payment screen fills it.
+        /// </summary>
+        public static ClientPaymentModel NewPayment(Context context, Matter matter, int cashingTypeId, decimal amount)
+        {
+            ClientPaymentModel payment = new ClientPaymentModel(new ClientTransaction(context) { TransType = SubLedgerTransactionType.Payment });
+            payment.MatterId = matter.Id;
+            payment.PaymentDate = DateTime.Today;
+            payment.SelectedBank = BTGL.GetBanks(context).First().Key;
+            payment.TypeId = cashingTypeId;
+            payment.Amount = amount;
+            return payment;
         }
     }
 }
