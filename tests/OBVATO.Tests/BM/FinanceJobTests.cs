@@ -167,7 +167,7 @@ namespace OBVATO.Tests.BM
             Matter matter = SaveClientMatter(context);
             SetGSTPST(matter);
             // 425 of fees, GST 21.25 and QST 42.39: 488.64.
-            ClientTransaction invoice = SaveInvoice(context, matter, out _);
+            ClientTransaction invoice = SaveInvoice(context, matter, out int cashingTypeId);
             ClientCreditNoteModel credit = new ClientCreditNoteModel(new ClientTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.Credit, TransMode = SubLedgerTransactionMode.Later });
             credit.Amount = 600m;
             credit.AppliedDetails.Single().AppliedAmount = 600m;
@@ -187,6 +187,17 @@ namespace OBVATO.Tests.BM
             // Its fees to the credit-note account, its taxes to the taxes received.
             Assert.Equal(100.01m, saved.GLTransactionRef.Postings.Where(x => x.AccountRef.Number == "4290").Sum(x => x.Debit));
             Assert.Equal(14.97m, saved.GLTransactionRef.Postings.Where(x => x.AccountRef.Number == "2350" || x.AccountRef.Number == "2360").Sum(x => x.Debit));
+            // Its total credits the receivable, nothing the bank.
+            Assert.Equal(114.98m, saved.GLTransactionRef.Postings.Where(x => x.AccountRef.Number == "1110").Sum(x => x.Credit));
+            Assert.DoesNotContain(saved.GLTransactionRef.Postings, x => x.AccountRef.Number == "1100");
+
+            // After a payment, the entries leave on 1110 the client's balance and on 1100 what was received.
+            ClientPaymentModel payment = NewFirm.NewPayment(context, matter, cashingTypeId, 200m);
+            payment.AppliedDetails.Single().AppliedAmount = 200m;
+            Assert.Equal(Status.Success, payment.Save());
+            IEnumerable<GLPosting> postings = new[] { invoice.GLTransactionRef, saved.GLTransactionRef, ((SubLedgerTransaction)payment.GetData()).GLTransactionRef }.SelectMany(x => x.Postings);
+            Assert.Equal(BTFinancial.ComputeReceivable(matter), postings.Where(x => x.AccountRef.Number == "1110").Sum(x => x.Debit - x.Credit));
+            Assert.Equal(200m, postings.Where(x => x.AccountRef.Number == "1100").Sum(x => x.Debit - x.Credit));
         }
 
         [Fact]

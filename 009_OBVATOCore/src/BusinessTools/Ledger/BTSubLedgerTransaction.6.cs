@@ -435,7 +435,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         }
 
         /// <summary>
-        /// Builds the GL entry for a credit. The bank is credited for the full total, and fees,
+        /// Builds the GL entry for a credit. The receivable is credited for the full total, and fees,
         /// disbursements and each tax are debited. Fees and disbursements use the accounts chosen
         /// by the credit's classification.
         /// </summary>
@@ -471,7 +471,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             gl.Description = GetGLEntryDescription(trans);
 
             gl.Reference = trans.Reference;
-            gl.ApplyAmount(SystemAccounts.Client_ChequeScaccount, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
+            gl.ApplyAmount(SystemAccounts.Ar, trans.MatterRef.InfoBureauId, Math.Abs(trans.TotalTransAmount), GLBalanceKind.Credit, true);
 
             if (client_trans.AllFees.AmountIsNotZero())
             {
