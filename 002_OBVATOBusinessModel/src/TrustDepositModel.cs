@@ -488,6 +488,7 @@ namespace OBVATO.Business.Model
             ValidationManager.Register("SelectedTrustAccount", ValidateAccount);
             ValidationManager.Register("SplitFee", ValidateSplitFeeAmount);
             ValidationManager.Register("SplitSettlement", ValidateSplitSettlementAmount);
+            ValidationManager.Register("Amount", Deposit.ValidateAmount);
         }
 
         public void ValidateAccount(ValidationResult result)

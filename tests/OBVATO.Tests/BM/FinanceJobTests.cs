@@ -242,15 +242,29 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
-        public void ADepositWhoseFeePartExceedsItsAmountIsRefused()
+        public void ADepositOfNothingOrWhoseFeePartExceedsItsAmountIsRefused()
         {
             Context context = CreateContext();
             Matter matter = SaveClientMatter(context);
-            TrustDepositModel deposit = new TrustDepositModel(new TrustTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.TrustAdvance });
+            Func<TrustDepositModel> newDeposit = () => new TrustDepositModel(new TrustTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.TrustAdvance });
+            TrustDepositModel deposit = newDeposit();
             deposit.Amount = 500m;
             deposit.SplitFee = 800m;
             Assert.NotEqual(Status.Success, deposit.Save());
             Assert.Contains(ModelStrings.TrustDepositDistNotValidError, deposit.GetErrorMsg());
+
+            TrustDepositModel empty = newDeposit();
+            Assert.NotEqual(Status.Success, empty.Save());
+            Assert.True(empty.IsNew);
+            Assert.Contains(CoreStrings.ErrLedgerTransAmountInvalid, empty.GetErrorMsg());
+            empty.Amount = 1000m;
+            Assert.Equal(Status.Success, empty.Save());
+
+            TrustDepositModel split = newDeposit();
+            split.Amount = 500m;
+            split.SplitFee = 300m;
+            Assert.Equal(200m, split.SplitSettlement);
+            Assert.Equal(Status.Success, split.Save());
         }
 
         [Fact]
