@@ -97,55 +97,68 @@ namespace OBVATO.Tests.REP
             Assert.Contains("Anne Roy|Marc Roy|40", ReportExport.Pdf(m_firm, transfers));
         }
 
-        [Fact]
-        public void ATransferCancelsTheCertificateItTakesSoItsSharesAreNotOfferedAgain()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ATransferCancelsTheCertificateItTakesSoItsSharesAreNotOfferedAgain(bool useCertificate)
         {
             MoralActor company = WithAddress(new MoralActor(m_context) { Name = "Placements Roy inc." }, "2000 rue Peel", "Montréal", "H3A 2W5");
             PhysicalActor anne = WithAddress(new PhysicalActor(m_context) { FirstName = "Anne", LastName = "Roy" }, "12 rue Laval", "Québec", "G1R 4T2");
             PhysicalActor marc = WithAddress(new PhysicalActor(m_context) { FirstName = "Marc", LastName = "Roy" }, "5 rue Cartier", "Laval", "H7N 2Y5");
+            PhysicalActor luc = WithAddress(new PhysicalActor(m_context) { FirstName = "Luc", LastName = "Roy" }, "8 rue Dorion", "Laval", "H7N 3A1");
             CorporationInfo corporation = new CorporationInfo(company, m_context);
             ShareCategory category = new ShareCategory(m_context) { Name = "A" };
             corporation.ShareCategories.Add(category);
             CorpoActor seller = BTCorpoActor.CreateNewShareholder(anne, corporation);
             CorpoActor buyer = BTCorpoActor.CreateNewShareholder(marc, corporation);
+            CorpoActor other = BTCorpoActor.CreateNewShareholder(luc, corporation);
             corporation.CorpoActors.Add(seller);
             corporation.CorpoActors.Add(buyer);
+            corporation.CorpoActors.Add(other);
             Assert.Equal(Status.Success, corporation.Save());
-            ShareTransaction emission = new ShareTransaction(ShareOperations.Emission, corporation) { Date = new DateTime(2024, 5, 1), CreditedQuantity = 100, DebitedQuantity = 100 };
-            BTShareTransaction.SyncDebitedAccount(emission, null, category, null, m_context);
-            BTShareTransaction.SyncCreditedAccount(emission, seller, category, m_context);
-            emission.CertificateIssued.Number = "A-1";
-            Assert.Equal(Status.Success, emission.Save());
-
-            // The seller's one certificate in force, the quantity given to the buyer, the new
-            // certificates issued under the numbers typed on the screen (by rank).
-            Func<DateTime, decimal, string[], STMultiTransferModel> transfer = (date, quantity, numbers) =>
+            foreach (var issue in new[] { Tuple.Create(seller, 100m, "A-1"), Tuple.Create(other, 50m, "A-2") })
             {
-                STMultiTransferModel model = new STMultiTransferModel(m_context) { CorporationId = corporation.Id, Date = date, ShareCategoryId = category.Id, TransferrorId = seller.Id };
+                ShareTransaction emission = new ShareTransaction(ShareOperations.Emission, corporation) { Date = new DateTime(2024, 5, 1), CreditedQuantity = issue.Item2, DebitedQuantity = issue.Item2 };
+                BTShareTransaction.SyncDebitedAccount(emission, null, category, null, m_context);
+                BTShareTransaction.SyncCreditedAccount(emission, issue.Item1, category, m_context);
+                emission.CertificateIssued.Number = issue.Item3;
+                Assert.Equal(Status.Success, emission.Save());
+            }
+
+            // The transferor's one certificate in force, the quantity given to the assignee, the new
+            // certificates issued under the numbers typed on the screen (by rank) or, the box
+            // unticked (the screen's default), without a number.
+            Func<CorpoActor, CorpoActor, DateTime, decimal, string[], STMultiTransferModel> transfer = (from, to, date, quantity, numbers) =>
+            {
+                STMultiTransferModel model = new STMultiTransferModel(m_context) { CorporationId = corporation.Id, Date = date, ShareCategoryId = category.Id };
+                Assert.Contains(from.Id, model.AvailableTransferrors.Select(x => x.Item1));
+                model.TransferrorId = from.Id;
                 STMultiTransferCertificate certificate = Assert.Single(model.Certificates);
-                certificate.Assignees.Add(new STMultiTransferAssignee(certificate) { AssigneeId = buyer.Id, Quantity = quantity });
+                certificate.Assignees.Add(new STMultiTransferAssignee(certificate) { AssigneeId = to.Id, Quantity = quantity });
                 model.UpdateNewCertificates();
-                foreach (STMultiTransferNewCertificate issued in model.NewCertificates.OrderBy(x => x.Rank))
+                foreach (STMultiTransferNewCertificate issued in model.NewCertificates.Where(x => useCertificate))
                 {
                     issued.UseCertificate = true;
                     issued.NewCertificateNumber = numbers[issued.Rank];
                 }
                 return model;
             };
-            Assert.Equal(Status.Success, transfer(new DateTime(2024, 6, 1), 30, new[] { "A-2", "A-3" }).Save());
+            Assert.Equal(Status.Success, transfer(seller, buyer, new DateTime(2024, 6, 1), 30, new[] { "A-3", "A-4" }).Save());
 
             // A-1 is cancelled: only the 70 shares re-issued to the seller are offered.
-            STMultiTransferModel second = transfer(new DateTime(2024, 7, 1), 80, new[] { "A-4" });
-            Assert.Equal(new object[] { "A-3", 70m }, new object[] { second.Certificates.Single().CertificateNumber, second.Certificates.Single().NumberOfShares });
+            STMultiTransferModel second = transfer(seller, other, new DateTime(2024, 7, 1), 80, new[] { "A-5" });
+            Assert.Equal(new object[] { useCertificate ? "A-4" : string.Empty, 70m }, new object[] { second.Certificates.Single().CertificateNumber, second.Certificates.Single().NumberOfShares });
             Assert.Equal(Status.DataNotValid, second.Save());
             second.Certificates.Single().Assignees.Single().Quantity = 70;
             second.UpdateNewCertificates();
             Assert.Equal(Status.Success, second.Save());
+            // The buyer's 30 shares move on in turn.
+            Assert.Equal(Status.Success, transfer(buyer, other, new DateTime(2024, 8, 1), 30, new[] { "A-6" }).Save());
 
-            Assert.Equal(new[] { 0m, 100m }, new[] { seller, buyer }.Select(x => CorpoActorCreator.Instance.Create(x.Id, m_context).Accounts.Single().SharesBalance));
+            Assert.Equal(new[] { 0m, 0m, 150m }, new[] { seller, buyer, other }.Select(x => CorpoActorCreator.Instance.Create(x.Id, m_context).Accounts.Single().SharesBalance));
             ShareRegistersReport shares = new ShareRegistersReport(m_context) { CorpoId = corporation.Id, Dates = new DateRange(null, new DateTime(2024, 12, 31)), LanguageCode = "fr" };
             var registers = ((RpShareRegisters)shares.FetchData()).Registers;
-            Assert.Equal(new decimal?[] { 0m, 100m }, new[] { "Anne Roy", "Marc Roy" }.Select(x => registers.Last(y => y.Name == x).Balance));
+            Assert.Equal(new decimal?[] { 0m, 0m, 150m }, new[] { "Anne Roy", "Marc Roy", "Luc Roy" }.Select(x => registers.Last(y => y.Name == x).Balance));
             Assert.Equal("(A-1)", registers.Single(x => x.Name == "Anne Roy" && x.Date == new DateTime(2024, 6, 1) && x.CanceledCertificate != null).CanceledCertificate);
         }
     }

@@ -154,8 +154,9 @@ namespace OBVATO.Core.Corporate.DataObjects
                 certificate.IssuedFromId = Id;
             if (!certificate.IsNew && !certificate.HasChanged)
                 return Status.Success;
-            // A certificate without number is not issued (the operation issues none).
-            if (certificate.IsNew && string.IsNullOrEmpty(certificate.Number))
+            // Without a number, only a transaction that credits shares issues its certificate (a
+            // note or a conversion issues none).
+            if (certificate.IsNew && string.IsNullOrEmpty(certificate.Number) && CreditedQuantity == 0)
                 return Status.Success;
             return certificate.DoSave();
         }
