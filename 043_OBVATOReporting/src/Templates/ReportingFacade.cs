@@ -774,7 +774,7 @@ namespace OBVATO.Reporting.Templates
 
                         //Stimulsoft 2.0 doesn't provide the ability to send the full available template list with paths
                         //We do our own templates selection with "?template=" in the rest query
-                        Templates = builder.AvailableTemplates.Select(x => new AlternateTemplateViewModel(x)),
+                        Templates = builder.AvailableTemplates.Where(x => !string.IsNullOrEmpty(x.Filename)).Select(x => new AlternateTemplateViewModel(x)),
 
                         //export to PDF and/or excel for the current template
                         CanExportExcel = builder.TemplateRef != null ? builder.TemplateRef.ExportExcel : false,
@@ -941,8 +941,8 @@ namespace OBVATO.Reporting.Templates
         public bool CanExportWord { get; set; }
 
         /// <summary>
-        /// Returns an empty string when the filename does not match. A null filename throws
-        /// ArgumentNullException from Regex.Match.
+        /// Returns an empty string when the filename does not match. The viewer's answer lists
+        /// only templates with a file (a group entry has none), so the filename is not null.
         /// </summary>
         public static string ExtractReportNameFromFilename(string filename)
         {

@@ -117,11 +117,11 @@ namespace OBVATO.Business.UI.Model.Ledger
           // Report parameters are set before the template file and before showing, using the
           // matter ids given at construction, which may be null.
           ReportTemplateHelper.SetReportParams(Context, builder, m_MatterIds);
-          string fn = Path.Combine(OBVATO.Core.Utils.JCPathHelper.GetJcSrvPathFromContext(Context, OBVATO.Core.Utils.JCPathHelper.c_ReportModele), rt.Filename);
+          string fn = Path.Combine(OBVATO.Core.Utils.JCPathHelper.GetJcSrvPathFromContext(Context, OBVATO.Core.Utils.JCPathHelper.c_ReportModele), rt.Filename ?? string.Empty);
 
           // The template file is set on the builder only when the path under the Modeles folder is
-          // one of its available files, compared case-insensitively; otherwise the builder keeps
-          // its own default template.
+          // one of its available files, compared case-insensitively; otherwise (a group row has no
+          // file and combines to the folder itself) the builder keeps its own default template.
           if (builder.AvailableTemplateFiles.Contains(fn, StringComparer.OrdinalIgnoreCase))
           {
             builder.TemplateFileName = Path.Combine(fn);
