@@ -191,11 +191,11 @@ namespace OBVATO.Tests.REP
             builder.TemplateFileName = dropped;
             Assert.Equal(dropped, builder.TemplateFileName);
 
-            // The group row opened as ExecuteOpenItem opens it: its path is no file of the builder, which
-            // keeps its own template, the dropped one; the web viewer's answer serializes and lists it.
+            // The group row opened as ExecuteOpenItem opens it: its path, the folder itself, is no file of the
+            // builder, which keeps its own template, the dropped one; the web viewer's answer serializes and lists it.
             ReportTemplate group = builder.AvailableTemplates.Single(x => x.Filename == null);
             IReportBuilder opened = BTBuilder.NewInstance(group.SystemId, context);
-            Assert.DoesNotContain(Path.Combine(folder, group.Filename ?? string.Empty), opened.AvailableTemplateFiles, StringComparer.OrdinalIgnoreCase);
+            Assert.DoesNotContain(folder, opened.AvailableTemplateFiles, StringComparer.OrdinalIgnoreCase);
             Assert.Equal(dropped, opened.TemplateFileName);
             JObject answer = JObject.Parse(JsonConvert.SerializeObject(new ReportingFacade().TemplateAsJson(group.SystemId, context)));
             Assert.Equal("Bilan", (string)Assert.Single(answer["Templates"])["ReportFileName"]);

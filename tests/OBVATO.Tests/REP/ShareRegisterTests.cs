@@ -136,11 +136,12 @@ namespace OBVATO.Tests.REP
                 STMultiTransferCertificate certificate = Assert.Single(model.Certificates);
                 certificate.Assignees.Add(new STMultiTransferAssignee(certificate) { AssigneeId = to.Id, Quantity = quantity });
                 model.UpdateNewCertificates();
-                foreach (STMultiTransferNewCertificate issued in model.NewCertificates.Where(x => useCertificate))
-                {
-                    issued.UseCertificate = true;
-                    issued.NewCertificateNumber = numbers[issued.Rank];
-                }
+                if (useCertificate)
+                    foreach (STMultiTransferNewCertificate issued in model.NewCertificates)
+                    {
+                        issued.UseCertificate = true;
+                        issued.NewCertificateNumber = numbers[issued.Rank];
+                    }
                 return model;
             };
             Assert.Equal(Status.Success, transfer(seller, buyer, new DateTime(2024, 6, 1), 30, new[] { "A-3", "A-4" }).Save());
