@@ -250,13 +250,14 @@ namespace OBVATO.Business.Model
 		public override Status Save()
 		{
 			//ReportTemplateIds
+			var documents = DocumentsCollection;
 			StatementTemplateMetaData.ReportTemplateIds.Clear();
 			// Both id lists are rebuilt from the collection, so the collection's order becomes the
 			// stored order and documents removed from it are dropped. Reading DocumentsCollection
 			// here first loads it from the old ids if it was never opened, so saving without
 			// opening keeps the existing documents.
 			StatementTemplateMetaData.ContentBaseIds.Clear();
-			foreach (var doc in DocumentsCollection)
+			foreach (var doc in documents)
 			{
 				if (!doc.IsContentBase)
 				{
