@@ -566,6 +566,7 @@ namespace OBVATO.Business.Model
             base.DetachData();
             m_IsDirty = false;
             m_Classifications = null;
+            m_RoleObjectLinks = null;
             m_TaxGroup = null;
             m_FeeLevel = null;
         }
