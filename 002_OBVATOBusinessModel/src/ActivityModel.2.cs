@@ -225,6 +225,7 @@ namespace OBVATO.Business.Model
                     Activity.MatterId = value;
                     m_CollectionActivities = null;
                     m_FinancialStatus = null;
+                    m_FinancialSummary = null;
                     NotifyPropertyChanged("MatterId");
                     NotifyPropertyChanged("MatterLanguage");
                     NotifyPropertyChanged("MatterPricing");
@@ -1285,8 +1286,8 @@ namespace OBVATO.Business.Model
             {
                 if (m_FinancialSummary == null && DisplayCollectionSection)
                 {
-                    // Built for this single matter and immediately refreshed. It is not cleared
-                    // when MatterId changes, unlike the status and activity list.
+                    // Built for this single matter and immediately refreshed. It is cleared
+                    // when MatterId changes, like the status and activity list.
                     m_FinancialSummary = new FinancialSummaryModel(Context, new int[] { Matter.Id }, false);
                     m_FinancialSummary.UpdateAmount();
                 }
@@ -1499,8 +1500,8 @@ namespace OBVATO.Business.Model
         {
             if (IsDirty && !IsOutlay)
             {
-                // When no tracker exists for the time entries, the rights check is skipped and
-                // TimeEntriesChanged is not guarded against null.
+                // When no tracker exists for the time entries, the rights check and the
+                // TimeEntriesChanged check are skipped.
                 var tracker = Activity.TimeEntries.Tracker.GetCollectionTracker(Activity.TimeEntries);
                 string reason = null;
                 // Removing a time entry the user cannot edit is a rights error that blocks the
@@ -1519,7 +1520,7 @@ namespace OBVATO.Business.Model
                     var hasTimeOfSameDay = Times.Any(x => x.OccurredOn.HasValue && StartTime.Date != x.OccurredOn.Value.Date);
                     // The warning is raised when time entries on other days exist and either the
                     // NoTime attribute changed or the entries were added or re-dated.
-                    if ((isNoTime && hasTimeOfSameDay) || (TimeEntriesChanged(tracker) && hasTimeOfSameDay))
+                    if ((isNoTime && hasTimeOfSameDay) || (tracker != null && TimeEntriesChanged(tracker) && hasTimeOfSameDay))
                     {
                         result.ErrorLevel = 1;
                         result.ErrorMessage = ModelStrings.ActivityTimeWarning;
