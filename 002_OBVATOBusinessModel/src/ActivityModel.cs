@@ -149,6 +149,8 @@ namespace OBVATO.Business.Model
                 if (Activity.DefinitionId != value)
                 {
                     Activity.DefinitionId = value;
+                    m_defIsTPSTaxable = null;
+                    m_defIsTVQTaxable = null;
                     if (Activity.Definition != null)
                     {
                         m_DefinitionCode = Activity.Definition.Code;
@@ -171,8 +173,8 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // The result is cached on first read and not reset when DefinitionId changes, so
-                // it keeps the answer for the first definition read.
+                // The result is cached on first read and reset when DefinitionId changes or data
+                // is attached.
                 if (m_defIsTPSTaxable == null)
                 {
                     m_defIsTPSTaxable = BTTax.IsTaxGroupTPSTaxable(Activity.Definition);
@@ -206,8 +208,8 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // Unlike the other definition members this does not check for a null Definition.
-                return Activity.Definition.TaxGroupType;
+                // Like the other definition members this checks for a null Definition.
+                return Activity.Definition != null ? Activity.Definition.TaxGroupType : null;
             }
         }
 
@@ -366,6 +368,8 @@ namespace OBVATO.Business.Model
             }
             if (Data != null &&  Activity.Definition != null)
                 m_DefinitionCode = Activity.Definition.Code;
+            m_defIsTPSTaxable = null;
+            m_defIsTVQTaxable = null;
             this.NotifyPropertyChanged(null);
         }
 
