@@ -74,7 +74,7 @@ namespace OBVATO.Business.Model
                 var refUserlogin = new UserLogin(Context);
                 if (refUserlogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.ActorId, copyFromActorId)) == Status.OK)
                 {
-                    UserLogin.IsEnabled = refUserlogin.IsEnabled;
+                    HasAccessControl = refUserlogin.IsEnabled;
                     UserLogin.Restriction = refUserlogin.Restriction;
                     UserLogin.RestrictionActivity = refUserlogin.RestrictionActivity;
                     UserLogin.RestrictionBureauIds = refUserlogin.RestrictionBureauIds;
