@@ -63,6 +63,7 @@ namespace OBVATO.Business.Model
         protected override void AttachData()
         {
             base.AttachData();
+            m_AuthorizedPerson = null;
             // Data has just been attached, so the derived Name must be re-read.
             NotifyPropertyChanged("Name");
         }
@@ -71,8 +72,8 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // Cached on first read; the cache is never reset here, so it keeps the first
-                // object cast from Data.
+                // Cached on first read; AttachData resets the cache so the next read
+                // casts the newly attached Data.
                 if (m_AuthorizedPerson == null)
                 {
                     m_AuthorizedPerson = Data as AuthorizedMatterActor;
