@@ -81,7 +81,8 @@ namespace OBVATO.Business.Model {
             };
             // A payment is linked to an invoice only when its own save returns Status.None,
             // because the applied detail needs the saved transaction's Id as its source.
-            if (transaction.Save() == Status.None) {
+            Status status = transaction.Save();
+            if (status == Status.None) {
                 if (appliedTo == null) {
                     return Status.None;
                 }
@@ -91,13 +92,14 @@ namespace OBVATO.Business.Model {
                     AppliedToId = appliedTo.Id,
                     Amount = amount
                 };
-                if (detail.Save() == Status.None) {
+                status = detail.Save();
+                if (status == Status.None) {
                     return Status.None;
                 }
             }
-            // Status.SAVEOK is returned when either save does not return Status.None; a null
+            // The status of the save that did not return Status.None is returned; a null
             // target returns Status.None right after the payment is saved.
-            return Status.SAVEOK;
+            return status;
         }
 
         public static Status GenerateSoldeOuverture(Matter existingMatter, Actor actor, decimal amount) {
