@@ -497,7 +497,7 @@ namespace OBVATO.Business.Model
 						result.ErrorMessage = ModelStrings.ErrNoNameCashingTypes;
 						break;
 					}
-					if(item.IsNameUsed())
+					if(item.IsNameUsed() || (item.Id == 0 && this.Items.Any(x => x != item && x.Id == 0 && string.Equals(x.Name?.Value, item.Name.Value, StringComparison.CurrentCultureIgnoreCase))))
 					{
 						errors += System.Environment.NewLine + strBullet + item.Name.Value;
 					}
