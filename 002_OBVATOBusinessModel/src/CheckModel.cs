@@ -94,6 +94,9 @@ namespace OBVATO.Business.Model
 					return Context.Storage.Transaction(() =>
 						{
 							Status status = Status.Ok;
+							string previousNumber = CheckInfo.Number;
+							bool descriptionChanged = false;
+							string previousDescription = null;
 
 							// Si c'est le premier enregistrement et que le numéro de chèque est valide, on incrémente le last number sur le compte
 							if (!string.IsNullOrEmpty(Number) && string.IsNullOrEmpty(CheckInfo.Number))
@@ -136,6 +139,8 @@ namespace OBVATO.Business.Model
 								if(Transaction.GLTransactionRef != null)
 								{
 									GLTransaction glTrx = Transaction.GLTransactionRef;
+									previousDescription = glTrx.Description;
+									descriptionChanged = true;
 									glTrx.Description += " / " + string.Format("{0} : {1}", CoreStrings.NoCheck, Number);
 									status = Transaction.Save();
 
@@ -143,6 +148,8 @@ namespace OBVATO.Business.Model
 									// is saved.
 									if(status != Status.Ok)
 									{
+										glTrx.Description = previousDescription;
+										CheckInfo.Number = previousNumber;
 										return status;
 									}
 								}
@@ -155,6 +162,12 @@ namespace OBVATO.Business.Model
 								// only after the cheque saved without error.
 								IndexedSubLedgerTransaction indexedLedgerTrans = Singleton<IndexedSubLedgerTransactionCreator>.Instance.Create(m_Transaction.Id, Context) as IndexedSubLedgerTransaction;
 								indexedLedgerTrans.SyncFrom(m_Transaction);
+							}
+							else if (string.IsNullOrEmpty(previousNumber))
+							{
+								CheckInfo.Number = previousNumber;
+								if (descriptionChanged && Transaction.GLTransactionRef != null)
+									Transaction.GLTransactionRef.Description = previousDescription;
 							}
 
 							return status;
@@ -349,9 +362,9 @@ namespace OBVATO.Business.Model
 				}
 			}
 
-			// The result is capped at 1, so the extra page count worked out in Save is never more
+			// The result is at least 1, so the extra page count worked out in Save is never less
 			// than zero.
-			return Math.Min(pageCount, 1);
+			return Math.Max(pageCount, 1);
 		}
 
 		private string GetCheckToName()
