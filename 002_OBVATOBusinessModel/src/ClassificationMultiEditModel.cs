@@ -154,7 +154,14 @@ namespace OBVATO.Business.Model
                         {
                             // The existing link is retargeted in place instead of being removed
                             // and recreated, so any other data the link holds is kept.
-                            classificationToReplace.ClassificationItemId = multiEditItem.NewClassificationItemId.Value;
+                            if (clasifiableObject.Classifications.Any(x => x.ClassificationItemId == multiEditItem.NewClassificationItemId.Value))
+                            {
+                                clasifiableObject.Classifications.Remove(classificationToReplace);
+                            }
+                            else
+                            {
+                                classificationToReplace.ClassificationItemId = multiEditItem.NewClassificationItemId.Value;
+                            }
                         }
                     }
                 }
