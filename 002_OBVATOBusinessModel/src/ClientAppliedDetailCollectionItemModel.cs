@@ -81,7 +81,7 @@ namespace OBVATO.Business.Model
                     // The ceiling for a saved line is the balance left on the transaction plus
                     // what this line already holds, so re-editing can never push the line past the
                     // remaining balance. With balance 30 and applied 20, the maximum is 50.
-                    m_MaxAppliedAmount = Math.Abs(TransBalance) + Math.Abs(AppliedAmount);
+                    m_MaxAppliedAmount = Math.Abs(TransBalance);
 
                     if (Detail.IsOutlayOnly())
                     {
