@@ -99,7 +99,7 @@ namespace OBVATO.Business.Model
 
                 retVal = new ClientAssetTransactionReceiptModel(Transaction, metaData, Context);
                 retVal.SyncWithTransaction();
-                retVal.Comments = ClientAsset != null ? ClientAsset.Description : string.Empty;
+                retVal.Comments = Transaction.ClientAsset != null ? ClientAsset.Description : string.Empty;
                 return retVal;
             }
             retVal = new ClientAssetTransactionReceiptModel(Transaction, metaData, Context);
