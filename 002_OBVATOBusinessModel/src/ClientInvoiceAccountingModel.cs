@@ -342,8 +342,14 @@ namespace OBVATO.Business.Model
 
         void Postings_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Adding or removing lines clears only the total; the tax amounts stay as they are
-            // until an amount on a line is edited.
+            // Adding or removing lines clears the total. Removing a line that has an amount
+            // clears the cached tax amounts too; an empty line removed, or a line added (then
+            // given its amount), keeps them.
+            if (e.Action != NotifyCollectionChangedAction.Move && e.OldItems != null && e.OldItems.Cast<PostingCollectionItemModel>().Any(x => x.AsCredit.AmountIsNotZero()))
+            {
+                this.m_TPSTaxAmount = null;
+                this.m_TVQTaxAmount = null;
+            }
             this.m_TotalBeforeTax = null;
 
             NotifyPropertyChanged(nameof(TPSTaxAmount));
@@ -520,9 +526,9 @@ namespace OBVATO.Business.Model
             var outlaySum = this.Postings.Where(x => outlaySystemAccountsIds.Any(y => y == x.AccountId)).Sum(x => x.AsCredit);
             decimal totalHT = this.TotalBeforeTax - outlaySum;
 
-            // Transaction.Taxes must already be set by SetTaxes above; with no client tax group it
-            // can stay null here.
-            Transaction.SetFees(totalHT, outlaySum, Transaction.Taxes.Taxes, null);
+            // Transaction.Taxes is set by SetTaxes above; with no client tax group it can stay
+            // null here, and no tax details are passed.
+            Transaction.SetFees(totalHT, outlaySum, Transaction.Taxes?.Taxes, null);
 
             // Update postings
             AccountingFromTheInvoice();
@@ -732,8 +738,8 @@ namespace OBVATO.Business.Model
                     {
                         // The computed amounts are overwritten with the model's current TPS and
                         // TVQ amounts, so manual tax edits are saved rather than the group's
-                        // computation; a missing amount is saved as zero.
-                        tax.ComputedTax = BTTax.IsGSTOrHST(tax.GetTax(Context).SystemId) ? this.m_TPSTaxAmount.GetValueOrDefault() : this.m_TVQTaxAmount.GetValueOrDefault();
+                        // computation; a missing amount is recomputed first.
+                        tax.ComputedTax = BTTax.IsGSTOrHST(tax.GetTax(Context).SystemId) ? this.TPSTaxAmount.GetValueOrDefault() : this.TVQTaxAmount.GetValueOrDefault();
                     }
 
                     // A tax rebate entry keeps no tax details, matching
