@@ -235,6 +235,10 @@ namespace OBVATO.Business.Model
 		protected override void AttachData()
 		{
 			base.AttachData();
+			m_PreviousClientActorId =
+				(ClientModel != null && ClientModel.Model != null && ClientModel.Model.ActorRef != null)
+					? ClientModel.Model.ActorRef.Id
+					: 0;
 			// Tells bindings to re-read ClientModel, which is rebuilt lazily from the newly
 			// attached file.
 			NotifyPropertyChanged("ClientModel");
@@ -247,6 +251,7 @@ namespace OBVATO.Business.Model
 			if (m_ClientModel != null)
 				m_ClientModel.Model.PropertyChanged -= m_ClientModel_PropertyChanged;
 			m_ClientModel = null;
+			m_PreviousClientActorId = 0;
 		}
 
 		private ClientModelWrapper m_ClientModel;
