@@ -1048,11 +1048,11 @@ namespace OBVATO.Business.Model
             get
             {
                 // Reads through the client matter's parameters.
-                return MatterParameters.UseJurisZone;
+                return MatterParameters != null && MatterParameters.UseJurisZone;
             }
             set
             {
-                if (MatterParameters.UseJurisZone != value)
+                if (MatterParameters != null && MatterParameters.UseJurisZone != value)
                 {
                     MatterParameters.UseJurisZone = value;
                     NotifyPropertyChanged("UseJurisZone");
@@ -1067,11 +1067,11 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                return MatterParameters.UseJurisZoneStatement;
+                return MatterParameters != null && MatterParameters.UseJurisZoneStatement;
             }
             set
             {
-                if (MatterParameters.UseJurisZoneStatement != value)
+                if (MatterParameters != null && MatterParameters.UseJurisZoneStatement != value)
                 {
                     MatterParameters.UseJurisZoneStatement = value;
                     NotifyPropertyChanged("UseJurisZoneStatement");
@@ -1335,7 +1335,7 @@ namespace OBVATO.Business.Model
             get
             {
                 // Stays null, and is retried, while there is no matter or no parameter data.
-                // UseJurisZone reads this directly.
+                // UseJurisZone and UseJurisZoneStatement check it for null.
                 if (m_MatterParameters == null && Matter != null && Matter.MatterParameterMetaData != null)
                 {
                     m_MatterParameters = Matter.MatterParameterMetaData.MetaDataObject as MatterParameterBaseMetaData;
