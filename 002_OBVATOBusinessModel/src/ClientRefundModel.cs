@@ -237,7 +237,7 @@ namespace OBVATO.Business.Model
             }
         }
 
-        private bool m_ProduceCheckOnSave;
+        private bool m_ProduceCheckOnSave = true;
         /// <summary>
         /// Crée le chèque lors de l'enregistrement
         /// </summary>
@@ -245,9 +245,9 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // Returns whether a cheque can be produced, not the stored flag, so it is false
+                // Returns the stored flag only when a cheque can be produced, so it is false
                 // for a saved refund or a payment mode other than cheque.
-                return CanProduceCheckOnSave;
+                return CanProduceCheckOnSave && m_ProduceCheckOnSave;
             }
             set
             {
