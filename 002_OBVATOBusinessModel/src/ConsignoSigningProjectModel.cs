@@ -67,8 +67,8 @@ namespace OBVATO.Business.Model
             bool isValid = base.IsValid();
 
             // Every signer is validated even after one fails, so each signer's messages are filled
-            // in for the summary. Signers must not be null here, or the loop throws.
-            foreach (var signer in Signers)
+            // in for the summary. A null signer list is treated as having no signers here.
+            foreach (var signer in Signers ?? new List<ConsignoSigningProjectSignerModel>())
             {
                 if (!signer.IsValid())
                 {
@@ -139,7 +139,7 @@ namespace OBVATO.Business.Model
             List<Tuple<string, int>> list = new List<Tuple<string, int>>();
             string[] messages;
             Tuple<string, int> tuple;
-            foreach (ConsignoSigningProjectSignerModel documentsOldModel in Signers)
+            foreach (ConsignoSigningProjectSignerModel documentsOldModel in Signers ?? new List<ConsignoSigningProjectSignerModel>())
             {
                 messages = documentsOldModel.ValidationManager.GetMessages(errorLevel);
                 foreach (string message in messages)
