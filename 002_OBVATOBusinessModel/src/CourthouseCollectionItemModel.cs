@@ -190,8 +190,8 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // Address changes are not listed here.
-                return CourthouseActor.IsDirty || Phone.IsDirty || Fax.IsDirty || base.IsDirty;
+                // Address, phone and fax changes are listed here along with the actor.
+                return CourthouseActor.IsDirty || Address.IsDirty || Phone.IsDirty || Fax.IsDirty || base.IsDirty;
             }
         }
 
