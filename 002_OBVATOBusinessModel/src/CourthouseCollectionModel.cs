@@ -60,12 +60,24 @@ namespace OBVATO.Business.Model
 				{
 					if (item.IsDirty)
 					{
-						status = item.Save();
+						Status itemStatus = item.Save();
+						if (status == Status.Ok)
+						{
+							status = itemStatus;
+						}
 					}
 				}
-				foreach (CourthouseCollectionItemModel item in DeletedItems)
+				foreach (CourthouseCollectionItemModel item in DeletedItems.ToList())
 				{
-					status = item.Delete();
+					Status itemStatus = item.Delete();
+					if (itemStatus == Status.Ok)
+					{
+						m_DeletedItems.Remove(item);
+					}
+					else if (status == Status.Ok)
+					{
+						status = itemStatus;
+					}
 				}
 			}
 			else
