@@ -250,9 +250,11 @@ namespace OBVATO.Business.Model
             // Base attach first so the metadata exists before views re-read these properties.
             base.AttachData();
 
-            // Jurisdiction name and its read-only flag are not re-announced here, unlike in the
+            // Jurisdiction name and its read-only flag are re-announced here, as in the
             // family model.
             NotifyPropertyChanged("CourtNumber");
+            NotifyPropertyChanged("JuridictionName");
+            NotifyPropertyChanged("IsJurisdictionNameReadOnly");
             NotifyPropertyChanged("EventLocation");
             NotifyPropertyChanged("SignificationDate");
             NotifyPropertyChanged("PrescriptionDate");
