@@ -121,6 +121,7 @@ namespace OBVATO.Business.Model
                 {
                     Detail.BilledHourMnt = AdjustSignAmount(value);
                     this.NotifyPropertyChanged("BilledHourMnt");
+                    this.NotifyPropertyChanged("BilledRatio");
                 }
             }
         }
@@ -139,6 +140,7 @@ namespace OBVATO.Business.Model
                 {
                     Detail.BilledAjustementMnt = AdjustSignAmount(value);
                     this.NotifyPropertyChanged("BilledAjustementMnt");
+                    this.NotifyPropertyChanged("BilledRatio");
                 }
             }
         }
