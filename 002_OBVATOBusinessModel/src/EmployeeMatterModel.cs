@@ -22,7 +22,7 @@ namespace OBVATO.Business.Model
         public EmployeeMatterModel(EmployeeMatter matter)
             : base(matter)
         {
-            // The employee loaded with the matter is captured once here; ValidateReferencePersons
+            // The employee loaded with the matter is captured here and on each AttachData; ValidateReferencePersons
             // compares against it so a saved matter cannot be moved to another employee.
             m_PreviousEmployeeActorId = EmployeeActorId;
         }
@@ -256,6 +256,7 @@ namespace OBVATO.Business.Model
         protected override void AttachData()
         {
             base.AttachData();
+            m_PreviousEmployeeActorId = EmployeeActorId;
             // Passing null raises a change for every property, as all derived values depend on the
             // newly attached data.
             this.NotifyPropertyChanged(null);
@@ -269,6 +270,7 @@ namespace OBVATO.Business.Model
             this.m_EmployeeFees = null;
             this.m_EmployeeMatter = null;
             this.m_Employee = null;
+            this.m_UserLogin = null;
             this.m_EmployeeMetaData = null;
             if (this.m_Stenographys != null)
             {
@@ -324,12 +326,15 @@ namespace OBVATO.Business.Model
 
             // m_Employee is the cached field, not the property, so it is set only if Employee was
             // read before Save.
-            if (m_Employee.IsDirty)
+            if (m_Employee != null && m_Employee.IsDirty)
             {
                 result = m_Employee.Save();
             }
 
             this.Context.Storage.Transaction(() => {
+                if (result != Status.Ok)
+                    return result;
+
                 foreach (StenographyCollectionItemModel stenography in this.Stenographys)
                 {
                     if (stenography.IsDirty)
@@ -355,6 +360,7 @@ namespace OBVATO.Business.Model
                     }
                 }
 
+                m_StenographysToDelete.Clear();
                 return result;
             });
 
