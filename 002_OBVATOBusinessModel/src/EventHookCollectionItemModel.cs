@@ -80,6 +80,7 @@ namespace OBVATO.Business.Model
 		protected override void DetachData()
 		{
 			base.DetachData();
+			m_EventHook = null;
 
 			// Unsubscribing and clearing the cache means the next access after reattaching
 			// subscribes again to the new data.
