@@ -133,9 +133,10 @@ namespace OBVATO.Business.Model
         {
             base.DetachData();
 
-            // The guides cache is not cleared here, unlike the template and classification caches.
+            // The template, classification and guides caches are cleared here.
             m_Template = null;
             m_Classifications = null;
+            m_Guides = null;
         }
 
         protected override void FillErrorMsg(List<string> errors, int errorLevel = 0)
