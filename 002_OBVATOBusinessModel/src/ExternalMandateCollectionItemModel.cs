@@ -138,6 +138,7 @@ namespace OBVATO.Business.Model
     protected override void AttachData()
     {
       base.AttachData();
+      m_ExternalMandate = null;
       NotifyPropertyChanged(null);
     }
 
