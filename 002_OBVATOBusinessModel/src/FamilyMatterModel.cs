@@ -254,9 +254,9 @@ namespace OBVATO.Business.Model
             NotifyPropertyChanged("IsJurisdictionNameReadOnly");
             NotifyPropertyChanged("SignificationDate");
             NotifyPropertyChanged("PrescriptionDate");
-            // JudgmentChildSupportDate is not announced here, so a view bound to it is not told
+            // JudgmentChildSupportDate is announced here too, so a view bound to it is told
             // when new data is attached.
-            NotifyPropertyChanged("SignificationDate");
+            NotifyPropertyChanged("JudgmentChildSupportDate");
             NotifyPropertyChanged("WeddingDate");
             NotifyPropertyChanged("DivorceDate");
             NotifyPropertyChanged("AdoptionDate");
