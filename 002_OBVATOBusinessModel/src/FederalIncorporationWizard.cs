@@ -549,7 +549,22 @@ namespace OBVATO.Business.Model
                 throw new Exception(string.Join(Environment.NewLine, response.Messages.Select(x => x.FullErrorMessage)));
             }
 
-            return SaveIncorporation(JCIncorporationState.Refusedincorpo);
+            var data = response.Data as OBVATO.SYRANOR.JCCRACIncoStatus;
+            IncorporationData.RequestStatus = data.IncoStatus;
+
+            switch (data.IncoStatus)
+            {
+                case JCRequestStatus.Approved:
+                    return SaveIncorporation(JCIncorporationState.Request);
+
+                case JCRequestStatus.Cancelled:
+                    return SaveIncorporation(JCIncorporationState.RefusedRequest);
+
+                case JCRequestStatus.Refused:
+                    return SaveIncorporation(JCIncorporationState.Refusedincorpo);
+            }
+
+            return SaveIncorporation(IncorporationData.IncoStatus);
         }
 
         private void DoActorStep()
