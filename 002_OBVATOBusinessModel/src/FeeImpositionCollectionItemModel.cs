@@ -33,7 +33,9 @@ namespace OBVATO.Business.Model
         if (FeeImposition.EmployeeId != value)
         {
           FeeImposition.EmployeeId = value;
+          m_Tarifs = null;
           NotifyPropertyChanged("EmployeeId");
+          NotifyPropertyChanged("Tarifs");
           NotifyPropertyChanged("EmployeeName");
           NotifyPropertyChanged("ActorId");
         }
@@ -45,7 +47,7 @@ namespace OBVATO.Business.Model
       get
       {
         // Rates are loaded once from the employee on first read and are null while no employee is
-        // set. The cache is not cleared when EmployeeId changes, so later reads keep the first
+        // set. The cache is cleared when EmployeeId changes, so later reads load the new
         // employee's rates.
         if (m_Tarifs == null && EmployeeId.HasValue)
         {
