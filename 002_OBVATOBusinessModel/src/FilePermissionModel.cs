@@ -215,7 +215,7 @@ namespace OBVATO.Business.Model
 														 PublishedLoginAttributes.LoginName, EmailAddress));
 				// An address is taken only when logins exist for it and none belongs to this actor
 				// (same class and id). Error level 1 lets the lower-level error list leave it out.
-				if (_plCollPublishedLogin.Count > 0 && !_plCollPublishedLogin.Any(x => x.ObjectClassId == Actor.ClassId && x.ObjectId == Actor.Id))
+				if (_plCollPublishedLogin.Count > 0 && (Actor == null || !_plCollPublishedLogin.Any(x => x.ObjectClassId == Actor.ClassId && x.ObjectId == Actor.Id)))
 				{
 					result.ErrorMessage = String.Format(CoreStrings.ErrorFilePermissionEmailInUse, EmailAddress);
 					result.ErrorLevel = 1;
