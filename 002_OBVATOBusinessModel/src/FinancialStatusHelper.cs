@@ -82,8 +82,9 @@ namespace OBVATO.Business.Model
                     }
                     decimal newAmount = activity.Amount ?? 0;
                     decimal newTimeSpend = activity.TimeEntries.Sum((x) => x.ElapsedTime);
-                    // Assumes a non-null status; a client with no matters would make this null.
+                    // A missing client or a client with no matters gives a null status; then nothing is checked.
                     FinancialStatusModel currentFinancialStatusModel = GetFinancialStatus(activity.Matter);
+                    if (currentFinancialStatusModel == null) return;
                     decimal amountAfterActivity = currentFinancialStatusModel.UsedCredit - initialAmount + newAmount;
                     decimal timeSpendAfterActivity = currentFinancialStatusModel.UsedTime - initialTimeSpend + newTimeSpend;
 
