@@ -399,7 +399,7 @@ namespace OBVATO.Business.Model
       {
         // Stays null when the link has no children or the children are not a
         // FormItemLinkCollection. Callers that dereference it, as IsValid and FillErrorMsg do,
-        // would then throw.
+        // check for null first.
         if (m_Childrens == null && Link.Children != null && Link.Children is FormItemLinkCollection)
         {
           m_Childrens = new FormItemLinkCollectionModel(Link.Children as FormItemLinkCollection);
@@ -429,7 +429,7 @@ namespace OBVATO.Business.Model
     public override bool IsValid()
     {
       var result = base.IsValid();
-      if (!Childrens.IsValid())
+      if (Childrens != null && !Childrens.IsValid())
       {
         result = false;
       }
@@ -443,7 +443,7 @@ namespace OBVATO.Business.Model
       base.FillErrorMsg(errors, errorLevel);
       // guidesErrorMsg is always empty here. The label text names the group in the children's
       // message.
-      var childrenErrorMsg = Childrens.GetCollectionErrorMsg(Label != null ? Label.Value : "", guidesErrorMsg, errorLevel);
+      var childrenErrorMsg = Childrens?.GetCollectionErrorMsg(Label != null ? Label.Value : "", guidesErrorMsg, errorLevel);
       if (!string.IsNullOrEmpty(childrenErrorMsg))
       {
         var messages = childrenErrorMsg.Split('\n');
