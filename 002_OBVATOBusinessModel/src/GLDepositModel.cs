@@ -315,7 +315,7 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                return Payments.GetCashAmount();
+                return Payments.GetCheckAmount();
             }
         }
         public decimal TotalDeposit
