@@ -446,7 +446,7 @@ namespace OBVATO.Business.Model
             {
                 // Compares display strings, so picking a different address that prints the same
                 // text is treated as no change.
-                if (Address != value)
+                if ((Entity.Address == null ? null : Entity.Address.ToString()) != value)
                 {
                     Entity.Address = Entity.AvailableAddresses.FirstOrDefault(x => x.ToString() == value);
                     NotifyPropertyChanged("Address");
