@@ -27,27 +27,31 @@ namespace OBVATO.Business.Model
         /// </summary>
         public override Boolean ExecuteNext()
         {
+            Status status = Status.Ok;
             switch (CurrentStepIndex)
             {
                 case 0:
-                    DoStep1();
+                    status = DoStep1();
                     break;
                 case 1:
-                    DoStep2();
+                    status = DoStep2();
                     break;
                 case 2:
-                    DoStep3();
+                    status = DoStep3();
                     break;
                 case 3:
-                    DoStep4();
+                    status = DoStep4();
                     break;
                 case 4:
-                    DoStep5();
+                    status = DoStep5();
                     break;
                 case 5:
-                    DoStep6();
+                    status = DoStep6();
                     break;
             }
+
+            if (status != Status.Ok)
+                return false;
 
             base.ExecuteNext();
 
