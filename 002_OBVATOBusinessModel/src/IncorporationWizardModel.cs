@@ -105,12 +105,16 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
-        /// Reading Matter can create a matter, so calling this before the incorporation leaves the
-        /// New state goes through that creation path first.
+        /// Matter stays null while the incorporation is New, so calling this in that state does
+        /// nothing.
         /// </summary>
         public void ResetMatterNumber()
         {
-            Matter.ResetNumber();
+            OBVATO.Business.Model.CorporateBookMatterModel matterModel = Matter;
+            if (matterModel != null)
+            {
+                matterModel.ResetNumber();
+            }
         }
 
 
@@ -256,7 +260,10 @@ namespace OBVATO.Business.Model
                           this.IncorporationModel.MatterId,
                           Context
                         ) as OBVATO.Core.DataObjects.CorporateBookMatter;
-                        m_Matter = new OBVATO.Business.Model.CorporateBookMatterModel(matter);
+                        if (matter != null)
+                        {
+                            m_Matter = new OBVATO.Business.Model.CorporateBookMatterModel(matter);
+                        }
                     }
                     // Pour nouvelle incorporation
                     if (m_Matter == null)
