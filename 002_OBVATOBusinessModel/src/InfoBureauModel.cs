@@ -873,7 +873,7 @@ namespace OBVATO.Business.Model
             if (IsMultiBureau)
             {
                 var infoBureaus = new InfoBureauCollection(Context);
-                infoBureaus.Load();
+                infoBureaus.Load(BTInfoBureau.GetInfoBureauRestrictionCriteria(Context));
                 m_Succursales = new InfoSuccursaleCollectionModel(infoBureaus);
             }
         }
@@ -1210,6 +1210,7 @@ namespace OBVATO.Business.Model
             ValidationManager.Register("CurrencyId", InfoBureau.ValidateCurrencyRef);
 
             ValidationManager.Register("FinancialYearConversion", ValidateFinancialYearConversion);
+            ValidationManager.Register("InvoiceSequence", ValidateInvoiceSequence);
 
             // These system accounts must be assigned. 201 and 503 are required only with the
             // expense-account licence, which matches the Liabilities and Expenses lists hiding
@@ -1298,7 +1299,7 @@ namespace OBVATO.Business.Model
         private void ValidateFinancialYearConversion(ValidationResult result)
         {
             // When the date is unchanged, no queries run.
-            if (m_LedgerModule.GetConversionDate() != m_FinancialYearConversion)
+            if (m_LedgerModule != null && m_LedgerModule.GetConversionDate() != m_FinancialYearConversion)
             {
                 var tranCol = new GLTransactionCollection(Context);
                 Criteria criteria = new Criteria();
