@@ -681,9 +681,23 @@ namespace OBVATO.Business.Model
             }
             else
             {
-                // Only the InitialValue of an existing definition is changed.
+                // The InitialValue of an existing definition is changed, and a sequence that has
+                // already issued numbers is moved so that its next value is the chosen one.
                 seqDef.InitialValue = InvoiceSequence;
                 result = seqDef.Save();
+                if (result == Status.Ok)
+                {
+                    SequenceCollection seqColl = BTSequenceDef.GetNonDiscriminatedSequences(seqDef);
+                    if (seqColl != null && seqColl.Count == 1)
+                    {
+                        Sequence seq = seqColl.First();
+                        if (seq.CurrentValue != 0)
+                        {
+                            seq.CurrentValue = InvoiceSequence - seqDef.IncrementValue;
+                            result = seq.Save();
+                        }
+                    }
+                }
             }
 
             return result;
