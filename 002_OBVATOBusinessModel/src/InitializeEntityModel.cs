@@ -474,7 +474,7 @@ namespace OBVATO.Business.Model
             #region Séquence
             // A value of 0 means "leave as is". A sequence definition that cannot be found is
             // skipped without error.
-            if (Data.ClientSequenceStart != 0)
+            if (Data.ClientSequenceStart != 0 && infoBureau != null)
             {
                 SequenceDef currentSequenceDef = BTSequenceDef.Get("SequenceClient", infoBureau.Id, Context);
                 if (currentSequenceDef != null)
@@ -489,7 +489,7 @@ namespace OBVATO.Business.Model
                 }
             }
 
-            if (Data.MatterSequenceStart != 0)
+            if (Data.MatterSequenceStart != 0 && infoBureau != null)
             {
 
                 SequenceDef currentSequenceDef = BTSequenceDef.Get(multiBDField, infoBureau.Id, Context);
@@ -505,7 +505,7 @@ namespace OBVATO.Business.Model
                 }
             }
 
-            if (Data.InvoiceSequenceStart != 0)
+            if (Data.InvoiceSequenceStart != 0 && infoBureau != null)
             {
                 SequenceDef currentSequenceDef = BTSequenceDef.Get("SequenceFacture", infoBureau.Id, Context);
                 if (currentSequenceDef != null)
