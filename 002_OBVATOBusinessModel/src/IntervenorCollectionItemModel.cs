@@ -272,6 +272,7 @@ namespace OBVATO.Business.Model
             m_Intetevenor = null;
             m_MetaData = null;
             m_Role = null;
+            m_Roles = null;
             m_IntervenorRelationCollectionModel = null;
         }
 
