@@ -125,8 +125,11 @@ namespace OBVATO.Business.Model
         {
             base.AttachData();
             NotifyPropertyChanged("Name");
+            NotifyPropertyChanged("ActorId");
+            NotifyPropertyChanged("RelationId");
             NotifyPropertyChanged("Relation");
             NotifyPropertyChanged("ReferenceNumber");
+            NotifyPropertyChanged("HasReferenceNumber");
         }
 
         protected override void DetachData()
