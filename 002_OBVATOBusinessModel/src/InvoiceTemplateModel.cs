@@ -802,6 +802,8 @@ namespace OBVATO.Business.Model
 
             m_FinancialTemplate = null;
             m_MappingBehaviors = null;
+            m_DocumentsCollection = null;
+            m_CodeMapping = null;
         }
 
         /// <summary>
