@@ -104,6 +104,7 @@ namespace OBVATO.Business.Model
 			else
 			{
 				// Shown when no known phone matches the number.
+				participant.ActorRef = null;
 				participant.DisplayName = "???";
 			}
 
