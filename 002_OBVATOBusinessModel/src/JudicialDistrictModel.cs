@@ -165,7 +165,7 @@ namespace OBVATO.Business.Model
         {
             base.DetachData();
             m_District = null;
-            m_Jurisdiction = null;
+            m_Courthouse = null;
         }
 
         #endregion
