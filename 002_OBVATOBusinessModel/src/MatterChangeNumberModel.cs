@@ -222,6 +222,7 @@ namespace OBVATO.Business.Model
     void m_NumberExpressionParts_CollectionItemModified(object sender, CollectionItemModifiedEventArgs e)
     {
       SynchSequenceNumber();
+      NotifyPropertyChanged("FullNumber");
     }
 
     public void SynchSequenceNumber()
