@@ -351,6 +351,11 @@ namespace OBVATO.Business.Model
 			// Clearing these caches makes the next data object reload its own notes and
 			// activities.
 			m_LastClosingActivity = null;
+			m_Box = null;
+			m_Filing = null;
+			m_LastNote = null;
+			m_ClosingMatterClassificationId = null;
+			m_ClosingMatterClassification = null;
 		}
 
 		#endregion
