@@ -116,8 +116,8 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
-        /// Built once from the current data and not cleared on detach, so it keeps pointing at the
-        /// first matter seen.
+        /// Built once from the current data and cleared on detach, so it follows the attached
+        /// matter.
         /// </summary>
         internal MatterModel MatterModel
         {
@@ -145,8 +145,10 @@ namespace OBVATO.Business.Model
         {
             base.DetachData();
 
-            // ClientId is not cleared here, so it keeps the first client seen after a reattach.
+            // Cached values are cleared here, so they are recomputed after a reattach.
             m_Matter = null;
+            m_MatterModel = null;
+            m_ClientId = null;
             this.m_Client = null;
         } 
 
