@@ -100,7 +100,7 @@ namespace OBVATO.Business.Model
             MatterModel.SetNextNumber();
             UpdateOriginalMatterFromNewMatter(MatterModel.GetMatter(), OriginalMatter);
             // Any status other than ccSaveOk keeps the wizard on the last step.
-            var status = BTMatter.ChangeMatterType(OriginalMatter, Context, m_MatterType);
+            var status = BTMatter.ChangeMatterType(OriginalMatter, Context, NewMatterType);
             if (status != Status.ccSaveOk)
                 return false;
             return true;
