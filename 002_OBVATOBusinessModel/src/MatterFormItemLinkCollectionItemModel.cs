@@ -218,7 +218,7 @@ namespace OBVATO.Business.Model
 
         /// <summary>
         /// Null when the link has no children or they are not a MatterFormItemLinkCollection;
-        /// IsValid and FillErrorMsg dereference it with no check.
+        /// IsValid and FillErrorMsg then skip the children.
         /// </summary>
         public MatterFormItemLinkCollectionModel Childrens
         {
@@ -321,7 +321,7 @@ namespace OBVATO.Business.Model
         public override bool IsValid()
         {
             var isValid = base.IsValid();
-            if (!Childrens.IsValid())
+            if (Childrens != null && !Childrens.IsValid())
             {
                 isValid = false;
             }
@@ -343,7 +343,7 @@ namespace OBVATO.Business.Model
             base.FillErrorMsg(errors, errorLevel);
             // The question label is passed as the separator, so each child error line starts with
             // it.
-            var childrenErrorMsg = Childrens.GetCollectionErrorMsg((FormItemLink.Label != null ? FormItemLink.Label.Value : ""), conterIndex, errorLevel);
+            var childrenErrorMsg = Childrens != null ? Childrens.GetCollectionErrorMsg((FormItemLink.Label != null ? FormItemLink.Label.Value : ""), conterIndex, errorLevel) : null;
             if (!String.IsNullOrEmpty(childrenErrorMsg))
             {
                 var messageSplit = childrenErrorMsg.Split('\n');
@@ -401,7 +401,7 @@ namespace OBVATO.Business.Model
 
                         if (BTActor.GetClientBO(actor) == null)
                         {
-                            intervenorNameErrors.Add("L'intervenant " + actor.DisplayName + " n'est pas client");
+                            intervenorNameErrors.Add("L'intervenant " + (actor != null ? actor.DisplayName : item.ActorName) + " n'est pas client");
                         }
                     }
                     if (intervenorNameErrors.Count > 0)
