@@ -40,7 +40,10 @@ namespace OBVATO.Business.Model
 					InvoiceAddress.IntervenorId = value;
 					m_Intervenor = null;
 					m_AvailableAddresses = null;
+					m_Address = null;
 					NotifyPropertyChanged();
+					NotifyPropertyChanged("AvailableAddresses");
+					NotifyPropertyChanged("FormatedAddress");
 				}
 			}
 		}
@@ -123,7 +126,7 @@ namespace OBVATO.Business.Model
 				// a resolved intervenor.
 				if (m_Address == null && InvoiceAddress.AddressId.HasValue && InvoiceAddress.AddressId.Value != 0)
 				{
-					m_Address = AvailableAddresses.FirstOrDefault(x => x.Id == InvoiceAddress.AddressId.Value);
+					m_Address = AvailableAddresses != null ? AvailableAddresses.FirstOrDefault(x => x.Id == InvoiceAddress.AddressId.Value) : null;
 
 					if (m_Address == null)
 					{
