@@ -38,7 +38,9 @@ namespace OBVATO.Business.Model
 					InvoiceEmail.IntervenorId = value;
 					m_Intervenor = null;
 					m_AvailableEmails = null;
+					m_Email = null;
 					NotifyPropertyChanged();
+					NotifyPropertyChanged("EmailAddress");
 				}
 			}
 		}
@@ -158,7 +160,7 @@ namespace OBVATO.Business.Model
 				// id is reset to 0 on read.
 				if (m_Email == null && InvoiceEmail.EmailId.HasValue && InvoiceEmail.EmailId.Value != 0)
 				{
-					m_Email = AvailableEmails.FirstOrDefault(x => x.Id == InvoiceEmail.EmailId.Value);
+					m_Email = AvailableEmails != null ? AvailableEmails.FirstOrDefault(x => x.Id == InvoiceEmail.EmailId.Value) : null;
 
 					if (m_Email == null)
 					{
