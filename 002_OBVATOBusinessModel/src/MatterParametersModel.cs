@@ -787,6 +787,7 @@ namespace OBVATO.Business.Model
             base.DetachData();
             // The caches that depend on the detached data are dropped here. The payer list, the
             // client, the herited ids and the tax list are kept.
+            m_Matter = null;
             m_MatterParameters = null;
             m_CreditLimitInfo = null;
             m_InvoiceTemplate = null;
