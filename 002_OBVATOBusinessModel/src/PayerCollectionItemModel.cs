@@ -74,6 +74,8 @@ namespace OBVATO.Business.Model
 				if (Intervenor.ActorId != value)
 				{
 					Intervenor.ActorId = value;
+					m_AvailableAddresses = null;
+					NotifyPropertyChanged("AvailableAddresses");
 					NotifyPropertyChanged("ActorId");
 					NotifyPropertyChanged("Name");
 
