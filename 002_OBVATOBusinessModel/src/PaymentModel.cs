@@ -615,6 +615,8 @@ namespace OBVATO.Business.Model
                         Payment.ActorRef = clt.Actor;
 
                     NotifyPropertyChanged( "MatterId" );
+                    NotifyPropertyChanged( "AppliedDetails" );
+                    NotifyPropertyChanged( "AmountUndistributed" );
                 }
             }
         }
@@ -802,6 +804,7 @@ namespace OBVATO.Business.Model
 
             m_AvailableModes = null;
             m_CanEditHeader = null;
+            m_AppliedToAmount = null;
         }
         
         public override void OnDataPropertyChanged( string propertyName )
