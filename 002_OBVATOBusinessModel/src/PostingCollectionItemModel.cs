@@ -122,11 +122,18 @@ namespace OBVATO.Business.Model
             get { return Debit - Credit; }
             set
             {
-                // Zero goes to the credit branch, setting Credit to 0.
+                // The opposite side is cleared, so zero clears both sides. The posting is written
+                // directly, as the Debit and Credit setters take zero for the other side.
                 if (value.AmountIsPositive())
-                    Debit = value;
+                {
+                    Posting.Credit = 0M;
+                    Posting.Debit = value;
+                }
                 else
-                    Credit = -value;
+                {
+                    Posting.Debit = 0M;
+                    Posting.Credit = -value;
+                }
                 NotifyPropertyChanged();
             }
         }
