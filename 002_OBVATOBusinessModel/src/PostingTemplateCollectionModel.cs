@@ -115,9 +115,8 @@ namespace OBVATO.Business.Model
 
 		public bool CanContainDebit
 		{
-			// A line may take a debit only while its credit is exactly zero; a null credit does
-			// not count as zero here.
-			get { return m_Posting.Credit == 0m; }
+			// A line may take a debit only while its credit is zero; a null credit counts as zero.
+			get { return m_Posting.Credit.GetValueOrDefault() == 0m; }
 		}
 
 		/// <summary>
@@ -137,7 +136,7 @@ namespace OBVATO.Business.Model
 
 		public bool CanContainCredit
 		{
-			get { return m_Posting.Debit == 0m; }
+			get { return m_Posting.Debit.GetValueOrDefault() == 0m; }
 		}
 
 		/// <summary>
@@ -150,9 +149,9 @@ namespace OBVATO.Business.Model
 			set
 			{
 				// Zero or positive goes to Debit, negative to Credit as a positive number; for
-				// example -25 sets Credit to 25. The other side is left as it was.
-				if (value.AmountIsPositive(true)) Debit = value;
-				else Credit = -value;
+				// example -25 sets Credit to 25. The other side is set to zero.
+				if (value.AmountIsPositive(true)) { Debit = value; Credit = 0m; }
+				else { Credit = -value; Debit = 0m; }
 				NotifyPropertyChanged("AsDebit");
 
 			}
@@ -181,9 +180,9 @@ namespace OBVATO.Business.Model
 
 		public void LinkToNewAccount(GLAccount account)
 		{
-			// Unlike AccountId, this does not clear the cached account, so AccountRef can still
-			// hold the previous account.
+			// Like AccountId, this clears the cached account so AccountRef reloads on next read.
 			m_Posting.GLAccountId = account.Id;
+			m_AccountRef = null;
 			this.NotifyPropertyChanged("AccountNumber");
 			this.NotifyPropertyChanged("AccountDescription");
 		}
