@@ -302,6 +302,10 @@ namespace OBVATO.Business.Model
                             // An explicit local file wins over documents, and documents win over
                             // generated content; when none applies, the status of the last save is
                             // returned without anything being sent.
+                            if (status != Status.Ok)
+                            {
+                                return status;
+                            }
                             if (!string.IsNullOrEmpty(FilePath))
                             {
                                 status = FileSharingWebHelper.PublishFile(PublishedFile, FilePath, m_HubRedirectUrl, m_DocumentUrl, m_SendNotifications);
