@@ -206,7 +206,7 @@ namespace OBVATO.Business.Model
         /// </summary>
         public void SyncClientMatterIntervenors(IEnumerable<Intervenor> intervenors)
         {
-            List<IntervenorCollectionItemModel> toRemove = this.Where(x => x.Role.SystemId != IntervenorRoleSystemIds.Client).ToList();
+            List<IntervenorCollectionItemModel> toRemove = this.Where(x => x.Role == null || x.Role.SystemId != IntervenorRoleSystemIds.Client).ToList();
             foreach (IntervenorCollectionItemModel x in toRemove)
             {
                 this.Remove(x);
