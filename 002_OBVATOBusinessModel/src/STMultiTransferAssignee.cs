@@ -39,7 +39,9 @@ namespace OBVATO.Business.Model
                 if (m_AssigneeId != value)
                 {
                     m_AssigneeId = value;
+                    m_Assignee = null;
                     NotifyPropertyChanged("AssigneeId");
+                    NotifyPropertyChanged("AssigneeName");
                 }
             }
         }
@@ -177,8 +179,7 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // Loaded once and cached; changing AssigneeId later does not reload it, so
-                // AssigneeName may show the earlier actor.
+                // Loaded once and cached until AssigneeId changes.
                 if (m_Assignee == null && AssigneeId.HasValue && Certificate != null && Certificate.TranferModel != null)
                 {
                     m_Assignee = Singleton<CorpoActorCreator>.Instance.Create(AssigneeId.Value, Certificate.TranferModel.Context);
