@@ -198,8 +198,10 @@ namespace OBVATO.Business.Model
                 {
                     m_Date = value;
                     m_AvailableTransferrors = null;
+                    m_AvailableShareholders = null;
                     this.UpdateTransferrorCertificates();
                     NotifyPropertyChanged("Date");
+                    NotifyPropertyChanged("AvailableShareholders");
                     NotifyPropertyChanged("AvailableTransferrors");
                     NotifyPropertyChanged("Transferrors");
                 }
