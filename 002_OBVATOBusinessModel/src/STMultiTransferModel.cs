@@ -87,8 +87,10 @@ namespace OBVATO.Business.Model
                     this.m_Date = value;
                     this.m_Certificates = null;
                     this.m_AvailableTransferrors = null;
+                    this.m_AvailableShareholders = null;
                     NotifyPropertyChanged("Date");
                     NotifyPropertyChanged("AvailableTransferrors");
+                    NotifyPropertyChanged("AvailableShareholders");
                     NotifyPropertyChanged("Certificates");
                 }
             }
