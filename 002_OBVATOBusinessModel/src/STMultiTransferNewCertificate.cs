@@ -74,7 +74,9 @@ namespace OBVATO.Business.Model
                 if (m_DebitShareholderId != value)
                 {
                     m_DebitShareholderId = value;
+                    m_DebitShareholder = null;
                     NotifyPropertyChanged("DebitShareholderId");
+                    NotifyPropertyChanged("DebitShareholderName");
                 }
             }
         }
@@ -98,7 +100,9 @@ namespace OBVATO.Business.Model
                 if (m_CreditShareholderId != value)
                 {
                     m_CreditShareholderId = value;
+                    m_CreditShareholder = null;
                     NotifyPropertyChanged("CreditShareholderId");
+                    NotifyPropertyChanged("CreditShareholderName");
                 }
             }
         }
@@ -233,8 +237,7 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // Resolved once per instance and cached; a later change of DebitShareholderId
-                // keeps the earlier actor and name.
+                // Resolved on first use and cached until DebitShareholderId changes.
                 if (m_DebitShareholder == null && DebitShareholderId != null)
                 {
                     m_DebitShareholder = Singleton<CorpoActorCreator>.Instance.Create(DebitShareholderId.Value, Context);
@@ -247,8 +250,8 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                // Cached the same way as the debit shareholder; changing the id does not reload
-                // the actor.
+                // Cached the same way as the debit shareholder; changing the id reloads the actor
+                // on next use.
                 if (m_CreditShareholder == null && CreditShareholderId != null)
                 {
                     m_CreditShareholder = Singleton<CorpoActorCreator>.Instance.Create(CreditShareholderId.Value, Context);
