@@ -156,10 +156,10 @@ namespace OBVATO.Business.Model
             {
                 if (IsValid())
                 {
-                    // Any definition that was never read or set is still null here and is written
-                    // as null.
-                    StenoCode.DefinitionFrench = m_DefinitionFrench;
-                    StenoCode.DefinitionEnglish = m_DefinitionEnglish;
+                    // Any definition that was never read or set is read from the record first
+                    // through its getter.
+                    StenoCode.DefinitionFrench = DefinitionFrench;
+                    StenoCode.DefinitionEnglish = DefinitionEnglish;
                     return Data.Save();
                 }
                 else
@@ -172,9 +172,8 @@ namespace OBVATO.Business.Model
         protected override void InitializeValidationManager()
         {
             base.InitializeValidationManager();
-            // The validator is bound to the current StenoCode instance when the manager is
-            // initialized.
-            ValidationManager.Register("Code", StenoCode.ValidateCode);
+            // The validator reads StenoCode on each run, so it follows newly attached data.
+            ValidationManager.Register("Code", result => StenoCode.ValidateCode(result));
         }
 
         /// <summary>
@@ -182,6 +181,8 @@ namespace OBVATO.Business.Model
         /// </summary>
         protected override void AttachData()
         {
+            m_StenoCode = null;
+            m_classifications = null;
             base.AttachData();
             m_DefinitionFrench = null;
             m_DefinitionEnglish = null;
