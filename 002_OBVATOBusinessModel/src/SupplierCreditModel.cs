@@ -420,6 +420,7 @@ namespace OBVATO.Business.Model
                     Transaction.MatterId = value;
 
                     m_Summary = null;
+                    m_SupplierCard = null;
                     var supplier = BTIntervenor.GetClientOrSupplier(MatterRef);
                     if (supplier != null)
                     {
@@ -630,6 +631,13 @@ namespace OBVATO.Business.Model
         /// </summary>
         private void Postings_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Adding or removing a line that carries an amount resets the cached taxes; an empty
+            // line (ClearEmptyItems on save) leaves taxes typed by hand.
+            if (e.Action == NotifyCollectionChangedAction.Reset || new[] { e.NewItems, e.OldItems }.Where(x => x != null).SelectMany(x => x.Cast<PostingCollectionItemModel>()).Any(x => !x.DoesntHaveCreditAndDebit))
+            {
+                m_TPSTaxAmount = null;
+                m_TVQTaxAmount = null;
+            }
             m_TotalBeforeTax = null;
             NotifyPropertyChanged("TPSTaxAmount");
             NotifyPropertyChanged("TVQTaxAmount");
@@ -899,17 +907,18 @@ namespace OBVATO.Business.Model
 
         /// <summary>
         /// Runs the ledger rebuild with both trackers paused so rebuilding does not count as a user
-        /// edit. For a new transaction the ledger date is copied from the sub-ledger date.
+        /// edit. A changed sub-ledger date is copied to the ledger before, so the ledger is saved
+        /// with it.
         /// </summary>
         public override bool IsValid()
         {
 
-            GLTransaction.Tracker.Pause();
-            Transaction.Tracker.Pause();
-            if (Transaction.IsNew)
+            if (GLTransaction.TransDate != Transaction.TransDate)
             {
                 GLTransaction.TransDate = Transaction.TransDate;
             }
+            GLTransaction.Tracker.Pause();
+            Transaction.Tracker.Pause();
 
             AccountingFromTheInvoice();
             GLTransaction.Tracker.Resume();
@@ -1146,7 +1155,7 @@ namespace OBVATO.Business.Model
                         // Every GST or HST detail takes the TPS amount and every other detail
                         // takes the TVQ amount, so a group with two non-GST taxes stores the same
                         // value twice.
-                        taxDetail.ComputedTax = BTTax.IsGSTOrHST(taxDetail.GetTax(Context).SystemId) ? -m_TPSTaxAmount.GetValueOrDefault() : -m_TVQTaxAmount.GetValueOrDefault();
+                        taxDetail.ComputedTax = BTTax.IsGSTOrHST(taxDetail.GetTax(Context).SystemId) ? -TPSTaxAmount.GetValueOrDefault() : -TVQTaxAmount.GetValueOrDefault();
                     }
 
                     Transaction.Taxes = new TaxDetailsList() { Taxes = taxAmountList.ToObservableItemCollection() };
