@@ -81,9 +81,9 @@ namespace OBVATO.Business.Model
         {
             Status saveStatus = Status.Ok;
 
-            // The supplier is saved first; if that fails, the matter is not saved. This needs a
-            // supplier intervenor, because SupplierModel is null without one.
-            if (this.SupplierModel.Model.IsDirty)
+            // The supplier is saved first; if that fails, the matter is not saved. Without a
+            // supplier intervenor, SupplierModel is null and only the matter is saved.
+            if (this.SupplierModel != null && this.SupplierModel.Model.IsDirty)
             {
                 saveStatus = this.SupplierModel.Model.Save();
                 if (saveStatus != Status.Ok)
