@@ -616,7 +616,7 @@ namespace OBVATO.Business.Model
 		public override Status Delete()
 		{
 			Status deleteStatus = base.Delete();
-			return Status.Ok;
+			return deleteStatus;
 		}
 
 		protected override void FillErrorMsg(List<string> errors, int errorLevel = 0)
