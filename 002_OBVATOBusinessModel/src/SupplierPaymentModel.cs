@@ -19,7 +19,7 @@ namespace OBVATO.Business.Model
     {
 
         private List<SubLedgerTransactionMode> m_AvailableModes;
-        private bool m_ProduceCheckOnSave;
+        private bool m_ProduceCheckOnSave = true;
         private SupplierTransaction m_ClientTransaction;
 
         public SupplierPaymentModel(SubLedgerTransaction payment)
@@ -121,12 +121,11 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
-        /// The getter returns CanProduceCheckOnSave, not the stored field, so the value set here is
-        /// never read back through this property.
+        /// The getter returns the stored choice, and only while CanProduceCheckOnSave holds.
         /// </summary>
         public bool ProduceCheckOnSave
         {
-            get { return CanProduceCheckOnSave; }
+            get { return CanProduceCheckOnSave && m_ProduceCheckOnSave; }
             set
             {
                 if (!m_ProduceCheckOnSave.Equals(value))
@@ -249,7 +248,10 @@ namespace OBVATO.Business.Model
                 var curDesc = GLDescription;
                 // Only the text before the first delimiter is the user's part; e.g. "Rent / Ref:
                 // 12" gives "Rent".
-                return !string.IsNullOrEmpty(curDesc) ? curDesc.Split(new[] { UserDescriptionDelimeter }, StringSplitOptions.None).First().Trim() : string.Empty;
+                if (string.IsNullOrEmpty(curDesc)) return string.Empty;
+                var delimiter = UserDescriptionDelimeter;
+                if (string.IsNullOrEmpty(delimiter)) return curDesc.Trim();
+                return curDesc.Split(new[] { delimiter }, StringSplitOptions.None).First().Trim();
             }
             set
             {
