@@ -27,7 +27,7 @@ namespace OBVATO.Business.Model
 		private decimal? m_TPSTaxAmount;
 		private decimal? m_TVQTaxAmount;
 		private decimal? m_TotalBeforeTax;
-		private bool m_ProduceCheckOnSave;
+		private bool m_ProduceCheckOnSave = true;
 		private ActivityCollectionModel m_InvoicedActivities;
 		private ActivityCollection m_Activities;
 		private bool m_AllowAllocation;
@@ -589,7 +589,7 @@ namespace OBVATO.Business.Model
 		{
 			get
 			{
-				return CanProduceCheckOnSave;
+				return m_ProduceCheckOnSave && CanProduceCheckOnSave;
 			}
 			set
 			{
@@ -681,8 +681,13 @@ namespace OBVATO.Business.Model
 		}
 		private void Postings_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
-			// Adding or removing lines resets only the total. The cached taxes stay as they were
-			// until an amount is edited.
+			// Adding or removing a line that carries an amount resets the cached taxes; an empty
+			// line (ClearEmptyItems on save) leaves taxes typed by hand.
+			if (e.Action == NotifyCollectionChangedAction.Reset || new[] { e.NewItems, e.OldItems }.Where(x => x != null).SelectMany(x => x.Cast<PostingCollectionItemModel>()).Any(x => !x.DoesntHaveCreditAndDebit))
+			{
+				m_TPSTaxAmount = null;
+				m_TVQTaxAmount = null;
+			}
 			m_TotalBeforeTax = null;
 			NotifyPropertyChanged("TPSTaxAmount");
 			NotifyPropertyChanged("TVQTaxAmount");
@@ -1022,13 +1027,14 @@ namespace OBVATO.Business.Model
 		#region IsValid
 		public override bool IsValid()
 		{
-			// The trackers are paused so that copying the date and rebuilding the postings does
-			// not count as a user change. The rebuild must come before the checks, because they
-			// look at the rebuilt postings.
+			// A changed date is copied to the ledger before the trackers are paused, so the ledger
+			// is saved with it. The trackers are paused so that rebuilding the postings does not
+			// count as a user change. The rebuild must come before the checks, because they look
+			// at the rebuilt postings.
+			if(GLTransaction.TransDate != Transaction.TransDate)
+			GLTransaction.TransDate = Transaction.TransDate;
 			GLTransaction.Tracker.Pause();
 			Transaction.Tracker.Pause();
-			if(Transaction.IsNew)
-			GLTransaction.TransDate = Transaction.TransDate;
 			AccountingFromTheInvoice();
 			GLTransaction.Tracker.Resume();
 			Transaction.Tracker.Resume();
@@ -1246,7 +1252,7 @@ namespace OBVATO.Business.Model
 		#region -Tax-
 		private void SetTaxes()
 		{
-			if (SupplierTaxGroup != null)
+			if (SupplierTaxGroup != null && TransDate.HasValue)
 			{
 				TaxGroup taxGroup = SupplierTaxGroup;
 				IEnumerable<TaxDetails> details = taxGroup.Compute(TotalBeforeTax, TransDate.Value);
@@ -1258,7 +1264,7 @@ namespace OBVATO.Business.Model
 						// The computed amounts are overwritten with the cached TPS and TVQ values,
 						// so a tax amount the user typed in is what gets saved. Any tax that is
 						// not GST or HST takes the TVQ amount.
-						detail.ComputedTax = detail.GetTax(Context).SystemId.IsGSTOrHST() ? m_TPSTaxAmount.GetValueOrDefault() : m_TVQTaxAmount.GetValueOrDefault();
+						detail.ComputedTax = detail.GetTax(Context).SystemId.IsGSTOrHST() ? TPSTaxAmount.GetValueOrDefault() : TVQTaxAmount.GetValueOrDefault();
 					}
 
 					// A tax rebate keeps no tax details. SetTaxRebateGLTransactionType also clears
