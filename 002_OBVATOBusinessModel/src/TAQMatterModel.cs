@@ -175,6 +175,9 @@ namespace OBVATO.Business.Model
             NotifyPropertyChanged("CourtNoOne");
             NotifyPropertyChanged("CourtNoTwo");
             NotifyPropertyChanged("CourtNoThree");
+            NotifyPropertyChanged("AppealDate");
+            NotifyPropertyChanged("AppealAmount");
+            NotifyPropertyChanged("SettlementAmount");
         }
 
         protected override void DetachData()
