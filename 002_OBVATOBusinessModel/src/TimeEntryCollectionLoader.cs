@@ -135,9 +135,9 @@ namespace OBVATO.Business.Model
                 {
                     var employees = new EmployeeCollection(m_Context);
                     // The ids come back directly from GetIds; the Count check looks at the
-                    // collection object, not the returned list.
+                    // returned list, not the collection object.
                     List<int> list = employees.GetIds(EmployeeAttributes.ActorId, new Criterion(BusinessEntity.Employee, EmployeeAttributes.InfoBureauId, infoBureau.Id, Criterion.Operators.Equal), true);
-                    if (employees != null && employees.Count > 0)
+                    if (list != null && list.Count > 0)
                     {
                         set.AddRange(list);
                     }
