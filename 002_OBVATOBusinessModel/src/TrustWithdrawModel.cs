@@ -120,10 +120,13 @@ namespace OBVATO.Business.Model
         Check.BankId = this.SelectedTrustAccount;
         Check.Comments = this.GLTransactionRef.Description;
         Check.Date = this.GLTransactionRef.TransDate.GetValueOrDefault(DateTime.Today);
-        // The cheque number is cleared and the cheque marked unprinted on every save; a number is
-        // assigned when printing.
-        Check.Number = "";
-        Check.Printed = false;
+        // The cheque number is cleared and the cheque marked unprinted when the withdrawal is new; a
+        // number is assigned when printing.
+        if (this.IsNew)
+        {
+          Check.Number = "";
+          Check.Printed = false;
+        }
 
         Actor receipt_actor = ActorCreator.Instance.Create(SelectedTo, Context);
         if (receipt_actor != null)
@@ -271,7 +274,10 @@ namespace OBVATO.Business.Model
             if (status != Status.Success)
               return status;       
             else
+            {
               GeneratedPaymentIds.Add(client_payment.Id);
+              HasTrustPayment = true;
+            }
           }
         }
       }
@@ -577,7 +583,7 @@ namespace OBVATO.Business.Model
           string[] matterNumbers = Details
             .Select(x => x.MatterNumber)
             .ToArray();
-          string[] matterDescriptions = Details.Select(x => x.MatterRef.Description)
+          string[] matterDescriptions = Details.Select(x => x.MatterRef != null ? x.MatterRef.Description : string.Empty)
             .ToArray();
 
           for (int i = 0; i < matterNumbers.Length; i++)
@@ -1103,13 +1109,13 @@ namespace OBVATO.Business.Model
       }
     }
 
-    private bool m_ProduceCheckOnSave;
+    private bool m_ProduceCheckOnSave = true;
     public bool ProduceCheckOnSave
     {
       get
       {
-        // Always reports whether a cheque can be produced on save; the stored value is never read.
-        return CanProduceCheckOnSave;
+        // The stored choice, and only while a cheque can be produced on save.
+        return m_ProduceCheckOnSave && CanProduceCheckOnSave;
 
       }
       set
