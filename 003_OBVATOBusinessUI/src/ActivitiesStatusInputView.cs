@@ -182,7 +182,7 @@ namespace OBVATO.Business.UI
         /// <returns></returns>
         private bool CanExecuteCancelCommand()
         {
-            return false;
+            return true;
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         private void ExecuteCancelCommand()
         {
-            ContainerManager.CloseContainer(true);
+            ContainerManager.CloseContainer(false);
         }
 
         #endregion
