@@ -100,6 +100,8 @@ namespace OBVATO.Business.UI
                 // later ones load; 25000 ids give blocks of 10000, 10000 and 5000.
                 foreach (IEnumerable<int> curActivityIdsBock in activityIds.Partition(blockSize))
                 {
+                    if (cancelToken.IsCancellationRequested)
+                        return;
                     ActivityCollection activities = new ActivityCollection(Context);
                     // Sort activities by Id to be sure all updates are taken into account when we will add entry to the
                     // report.
@@ -110,10 +112,13 @@ namespace OBVATO.Business.UI
                     //Load the dependencies for the activity to ensure the fastest load 
                     //when building the report
                     activities.LoadAllDependencies();
-                    // The generator gets its own new progress object and a default token, so the
-                    // dialog is not updated inside a block and cancelling the dialog does not stop
-                    // the generator.
-                    report.AddRange(BTActivityReportGenerator.GetActivityDetailedReport(Context, activities, new JCProgress(), new CancellationToken()));
+                    // The generator gets its own new progress object and the dialog's token, so the
+                    // dialog is not updated inside a block and cancelling the dialog reaches the
+                    // generator, which then returns null.
+                    List<BTActivityDetailedReportItem> blockReport = BTActivityReportGenerator.GetActivityDetailedReport(Context, activities, new JCProgress(), cancelToken);
+                    if (blockReport == null)
+                        return;
+                    report.AddRange(blockReport);
                     // Advances by the full block size, so after the last, shorter block the value
                     // can pass Maximum; with 25000 ids and blocks of 10000 it reads 10000, 20000,
                     // then 30000 against a maximum of 25000.
