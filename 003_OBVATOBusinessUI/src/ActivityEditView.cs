@@ -139,7 +139,7 @@ namespace OBVATO.Business.UI
 
         public StatutoryHolidaysCollection StatutoryHolidays { get { if (m_StatutoryHolidays == null) { m_StatutoryHolidays = new StatutoryHolidaysCollection(Context); m_StatutoryHolidays.Load(); } return m_StatutoryHolidays; } }
 
-        public ActivityAssigneeCollectionView Assignees { get { if (m_Assignees == null) { m_Assignees = new ActivityAssigneeCollectionView(Activity.Assignees, m_Matters.Select(x => x.Id).ToArray(), Context, ContainerManager); } return m_Assignees; } }
+        public ActivityAssigneeCollectionView Assignees { get { if (m_Assignees == null) { m_Assignees = new ActivityAssigneeCollectionView(Activity.Assignees, m_Matters.Select(x => x == null ? 0 : x.Id).ToArray(), Context, ContainerManager); } return m_Assignees; } }
 
         public ClassificationItemLinkCollectionView Classifications { get { if (m_Classifications == null) { m_Classifications = new ClassificationItemLinkCollectionView(Activity.Classifications, Context, ContainerManager); } return m_Classifications; } }
 
