@@ -55,9 +55,9 @@ namespace OBVATO.Business.UI
 
             // A null id list means all matters, and several ids leave the target matter to be
             // picked later, so adding stays enabled. With exactly one id, adding depends on that
-            // matter being alive now. An empty array also takes this branch and would make First()
-            // throw.
-            if (matterIds == null || matterIds.Length > 1)
+            // matter being alive now. An empty array takes the first branch and keeps adding
+            // enabled.
+            if (matterIds == null || matterIds.Length != 1)
             {
                 CanAddItems = true;
             } else
@@ -699,7 +699,10 @@ namespace OBVATO.Business.UI
             // The count is taken with the active-only restriction turned off. The toggle is shown
             // only when at least one activity exists for the preset under either state, and it is
             // hidden when there is nothing to switch between.
-            if(ActivityReport.GetRealCount(BTActivity.GetIndexedActivityAdditionalCriteria(PresetCriteria, false, Context)) > 0)
+            VirtualizedActivityReport activityReport = ActivityReport;
+            if (activityReport == null)
+                return;
+            if(activityReport.GetRealCount(BTActivity.GetIndexedActivityAdditionalCriteria(PresetCriteria, false, Context)) > 0)
             {
                 ToggleFilterActiveVisible = Visibility.Visible;
             }
@@ -998,17 +1001,30 @@ namespace OBVATO.Business.UI
                 using (ActivityReport.DeferRefresh())
                 {
                     IsLoading++;
+                    var status = Status.Success;
 
                     // Setting the completion flags and saving run off the UI thread. Only the
                     // awaited continuation below touches bound properties.
-                    await Task.Factory.StartNew(() =>
+                    try
                     {
-                        foreach (Activity activity in activityCollection)
+                        await Task.Factory.StartNew(() =>
                         {
-                            activity.IsCompleted = valueToSet;
+                            foreach (Activity activity in activityCollection)
+                            {
+                                activity.IsCompleted = valueToSet;
+                            }
+                            status = activityCollection.Save();
+                        });
+
+                        if (status != Status.Success)
+                        {
+                            JCMsgBox.ShowError(String.Format(UIStrings.ErrSaveStatus, CoreStringsHelper.GetStatusString(status)));
                         }
-                        activityCollection.Save();
-                    });
+                    }
+                    catch (Exception ex)
+                    {
+                        JCMsgBox.ShowError(ex.Message);
+                    }
 
                     IsLoading--;
                 }
