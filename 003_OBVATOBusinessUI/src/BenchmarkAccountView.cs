@@ -52,8 +52,8 @@ namespace OBVATO.Business.UI
 		{
 			get
 			{
-				// Built lazily over the current model's actors. Note that cancelling replaces the
-				// model without resetting this field.
+				// Built lazily over the current model's actors. Cancelling replaces the model and
+				// resets this field.
 				if(m_Actors == null)
 				{
 					m_Actors = new BenchmarkActorCollectionView(m_Model.Actors, base.Context);
@@ -159,6 +159,7 @@ namespace OBVATO.Business.UI
 			// Cancelling discards edits by swapping in a fresh, empty model and re-raising both
 			// bound properties. The window stays open.
 			m_Model = new BenchmarkAccountModel(Context);
+			m_Actors = null;
 			NotifyPropertyChanged("Model");
 			NotifyPropertyChanged("Actors");
 		}
