@@ -184,8 +184,7 @@ namespace OBVATO.Business.UI
 
         public void Logout()
         {
-            // m_Logged stays true after logout, so a later Login returns without subscribing
-            // again.
+            // m_Logged is cleared after logout, so a later Login subscribes again.
             if (m_Logged)
             {
                 if (m_SubscriptionService != null)
@@ -197,6 +196,7 @@ namespace OBVATO.Business.UI
                     m_SubscriptionService.Remove();
                     m_SubscriptionService = null;
                 }
+                m_Logged = false;
             }
         }
 
