@@ -420,10 +420,13 @@ namespace OBVATO.Business.UI
         /// <param name="parameter"></param>
         private void ExecuteCalculatorCommand(object parameter)
         {
-            // A new view is built on each click, but ShowDialog only brings forward an existing
-            // calculator window, so this reference may point to a view that was never shown.
-            m_calculatorView = new LedgerCalculatorView(Invoice.MatterRef, Context);
-            m_calculatorView.ShowDialog();
+            // ShowDialog only brings forward an existing calculator window (and returns false), so
+            // the reference is kept only on a view whose window was opened.
+            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Invoice.MatterRef, Context);
+            if (calculatorView.ShowDialog())
+            {
+                m_calculatorView = calculatorView;
+            }
         }
         /// <summary>
         /// Determines if calculator command can be executed
