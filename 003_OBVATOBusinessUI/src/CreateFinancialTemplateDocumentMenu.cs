@@ -41,6 +41,7 @@ namespace OBVATO.Business.UI
             // Reset first so a result from an earlier opening of the same menu is not reported as
             // a new selection.
             base.CreatedObject = null;
+            TilesViewItems.Clear();
 
             JCTileItemModel item1 = new JCTileItemModel();
             item1.TileControl = new JCValriRioTileControl();
