@@ -58,8 +58,8 @@ namespace OBVATO.Business.UI
         protected override void AttachModel()
         {
             base.AttachModel();
-            // Raises a property name this class does not declare.
-            NotifyPropertyChanged("PostingCollectionView");
+            // Refreshes bindings to the distribution collection view.
+            NotifyPropertyChanged(nameof(DistributionCollectionView));
         }
 
         protected override void DetachModel()
