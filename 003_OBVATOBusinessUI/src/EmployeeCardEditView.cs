@@ -301,9 +301,9 @@ namespace OBVATO.Business.UI
         /// <returns></returns>
         protected override bool ExecuteSaveCommand(object parameter)
         {
-            // The yes/no warning only appears when the employee is valid; an invalid employee
+            // The yes/no warning only appears when the employee is not valid; a valid employee
             // skips it and goes on to the login step and the base save.
-            if (this.Employee.IsValid())
+            if (!this.Employee.IsValid())
             {
                 string errorMsg = Employee.GetErrorMsg();
                 // Answering anything other than Yes cancels the save before any login is created.
