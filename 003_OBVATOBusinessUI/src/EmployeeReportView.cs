@@ -378,7 +378,10 @@ namespace OBVATO.Business.UI
         {
             // The toggle is shown only when the criteria built with false match at least one
             // employee; otherwise the button would have no effect and is hidden.
-            if (EmployeeReport.GetRealCount(OBVATO.Core.BusinessTools.BTEmployee.GetEmployeeReportAdditionalCriteria(false, Context)) > 0)
+            VirtualizedEmployeeReport employeeReport = EmployeeReport;
+            if (employeeReport == null)
+                return;
+            if (employeeReport.GetRealCount(OBVATO.Core.BusinessTools.BTEmployee.GetEmployeeReportAdditionalCriteria(false, Context)) > 0)
                 this.ToggleFilterActiveVisible = Visibility.Visible;
             else
                 this.ToggleFilterActiveVisible = Visibility.Collapsed;
