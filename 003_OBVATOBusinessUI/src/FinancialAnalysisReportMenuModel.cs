@@ -78,6 +78,8 @@ namespace OBVATO.Business.UI
                                 ExcelApplicationHelper.OpenDocument(tempFile);
 
                             m_Progress.End();
+                            if (x.IsFaulted)
+                                JCMsgBox.ShowError(x.Exception.GetBaseException().Message);
                         });
                     };
                     m_Progress.Start();
