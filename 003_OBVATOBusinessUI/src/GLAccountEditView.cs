@@ -122,9 +122,9 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteCommand(object parameter)
         {
-            // Delete is checked against the general finance token even for trust accounts, unlike
-            // the write checks, which switch tokens.
-            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(FinanceAccountToken, DeleteRight, Context);
+            // Delete is checked against the trust token for trust accounts and the general finance
+            // token otherwise, like the write checks.
+            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(Account.IsTrustAccount ? FinanceTrustAccountToken : FinanceAccountToken, DeleteRight, Context);
         }
 
         protected override bool CanExecuteSaveAndCreateCommand(object parameter)
