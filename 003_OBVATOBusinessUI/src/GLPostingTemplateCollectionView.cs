@@ -24,6 +24,7 @@ namespace OBVATO.Business.UI
 		public GLPostingTemplateCollectionView(PostingTemplateCollectionModel postings, TransactionTemplateModel template, Context context = null, JCContainerManager containerManager = null) :
 			base(postings, context, containerManager)
         {
+			m_Template = template;
 			// A new template starts with one empty general-ledger line so the grid is never empty
 			// on first display.
 			if (template.IsNew)
@@ -32,7 +33,7 @@ namespace OBVATO.Business.UI
 			}
 		}
 		/// <summary>
-		/// m_Template is never assigned in this class, so this stays false unless set elsewhere.
+		/// True when the view was constructed with a template.
 		/// </summary>
 		public bool CanAddItem
         {
