@@ -647,6 +647,10 @@ namespace OBVATO.Business.UI
                     }).ContinueWith((x) =>
                     {
                         m_Progress.End();
+                        if (x.IsFaulted)
+                        {
+                            Application.Current.Dispatcher.BeginInvoke(new Action(() => JCMsgBox.ShowError(x.Exception.GetBaseException().Message)));
+                        }
                     });
                 };
                 m_Progress.Start();
