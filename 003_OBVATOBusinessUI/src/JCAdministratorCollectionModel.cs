@@ -58,7 +58,8 @@ namespace OBVATO.Business.UI
                     // ListCollectionView's custom sort takes precedence; in this class the
                     // comparer is null.
                     CollectionView.SortDescriptions.Add(new SortDescription("Actor.DisplayName", ListSortDirection.Ascending));
-                    (CollectionView as ListCollectionView).CustomSort = GetPositionSortComparer();
+                    DelegateComparer<Administrator> positionComparer = GetPositionSortComparer();
+                    if (positionComparer != null) (CollectionView as ListCollectionView).CustomSort = positionComparer;
                 }
             }
         }
