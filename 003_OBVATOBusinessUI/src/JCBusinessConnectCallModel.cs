@@ -299,10 +299,10 @@ namespace OBVATO.Business.UI
                     if (eventBody.ActiveCalls != null && eventBody.ActiveCalls.Any())
                     {
 
-                        // UserParticipant.PhoneNumber is set to null in GetUserParticipant, so
-                        // this lookup depends on it being assigned elsewhere before a notification
-                        // arrives.
-                        var activeCall = eventBody.ActiveCalls.FirstOrDefault(x => x.Direction == Direction.Inbound && x.To.Contains(UserParticipant.PhoneNumber.NationalNumber) && x.From.Contains(ThirdPartyParticipant.PhoneNumber.NationalNumber));
+                        // UserParticipant.PhoneNumber is set to null in GetUserParticipant; while
+                        // it is null, any inbound call on the user's own extension matches on the
+                        // user side.
+                        var activeCall = eventBody.ActiveCalls.FirstOrDefault(x => x.Direction == Direction.Inbound && (UserParticipant.PhoneNumber == null || x.To.Contains(UserParticipant.PhoneNumber.NationalNumber)) && x.From.Contains(ThirdPartyParticipant.PhoneNumber.NationalNumber));
 
                         if (activeCall != null)
                         {
@@ -321,10 +321,13 @@ namespace OBVATO.Business.UI
                             }
                             else if (activeCall.TelephonyStatus == TelephonyStatus.NoCall)
                             {
-                                m_Timer.Stop();
-                                // Final length comes from the server timestamps and replaces the
-                                // value counted up by the timer ticks.
-                                CallTotalTime = (payload.Timestamp - m_ConnectionStartTime);
+                                if (m_Timer.Enabled)
+                                {
+                                    m_Timer.Stop();
+                                    // Final length comes from the server timestamps and replaces the
+                                    // value counted up by the timer ticks.
+                                    CallTotalTime = (payload.Timestamp - m_ConnectionStartTime);
+                                }
                             }
                             // Saved after every matching event, including ones that change
                             // nothing, so the Ringing check sees the latest status.
