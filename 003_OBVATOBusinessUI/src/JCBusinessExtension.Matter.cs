@@ -215,10 +215,17 @@ namespace OBVATO.Business.UI
                 var sort = new SortDescriptor();
                 sort.Add(IndexedDataEntity.Matter, StandardAttributes.Number,
                     SortOrder.Ascending, SortNullOptions.Default);
+                // The supplier-type and active-only restrictions of the picker below apply to the
+                // direct searches too.
+                Criteria restrictions = new Criteria();
+                if (supplierMatterOnly)
+                    restrictions.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Type, matterTypeItemSupplier.Id));
+                if (activeOnly)
+                    restrictions.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.End, null, Criterion.Operators.IsNull));
                 // Only 2 rows are requested. That is enough to tell "exactly one match" apart from
                 // "several", which is all this step needs.
                 var matters = BTMatter.SearchMatters(context, sort,
-                    string.IsNullOrEmpty(searchText) ? null : new string[] { searchText }, null, null,
+                    string.IsNullOrEmpty(searchText) ? null : new string[] { searchText }, null, restrictions.IsEmpty ? null : restrictions,
                     null, 2);
                 // An exact single hit is returned without showing any dialog.
                 if (matters.Count == 1)
@@ -234,6 +241,8 @@ namespace OBVATO.Business.UI
                     criteria1.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Number, searchText, Criterion.Operators.Like));
                     if (supplierMatterOnly)
                         criteria1.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.Type, matterTypeItemSupplier.Id));
+                    if (activeOnly)
+                        criteria1.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.End, null, Criterion.Operators.IsNull));
                     matters2.Load(criteria1);
                     if (matters2.Count == 1)
                         return Singleton<MatterCreator>.Instance.Create(matters2[0].Id, context);
