@@ -40,7 +40,15 @@ namespace OBVATO.Business.UI
                         loginError = true;
 
                     warningfile = BTSoquij.GetOperationServiceHtmlFile(context);
-                }).ContinueWith(x => m_Progress.End());
+                }).ContinueWith(x =>
+                {
+                    if (x.IsFaulted)
+                    {
+                        errorMsg = x.Exception.GetBaseException().Message;
+                        versionError = true;
+                    }
+                    m_Progress.End();
+                });
             };
 
             m_Progress.Start();
@@ -71,7 +79,7 @@ namespace OBVATO.Business.UI
                     // The warning file is fetched a second time for display, and only its
                     // non-empty content is shown.
                     JCSoquijHtmlFile htmlServiceFile = BTSoquij.GetOperationServiceHtmlFile(context);
-                    if (!string.IsNullOrEmpty(htmlServiceFile.Content))
+                    if (htmlServiceFile != null && !string.IsNullOrEmpty(htmlServiceFile.Content))
                     {
                         var response = new JCSoquijResponse(htmlServiceFile);
                         SoquijServiceWarningView wSoquijService = new SoquijServiceWarningView(response, context);
