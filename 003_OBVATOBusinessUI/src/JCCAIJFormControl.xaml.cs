@@ -28,9 +28,9 @@ namespace OBVATO.Business.UI
 
         private void TextBlock_KeyDown(object sender, KeyEventArgs e)
         {
-            // Any key press submits, not only Enter, and the code is read from the box as it
+            // Only Enter submits, and the code is read from the box as it
             // stands when the key goes down.
-            if(this.DataContext is CAIJFormView && sender is TextBox)
+            if(e.Key == Key.Enter && this.DataContext is CAIJFormView && sender is TextBox)
             {
                 (this.DataContext as CAIJFormView).Model.CodeArticleSelected = (sender as TextBox).Text;
                 (this.DataContext as CAIJFormView).SubmitCommand.Execute(null);
