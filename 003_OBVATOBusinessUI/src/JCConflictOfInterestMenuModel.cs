@@ -322,6 +322,10 @@ namespace OBVATO.Business.UI
 
         private void SynchronizeConflict()
         {
+            if (IsSynchronizing)
+            {
+                return;
+            }
             // A key with no API address configured cannot be synchronized, so an error is shown
             // instead.
             if (!string.IsNullOrEmpty(m_Module.ConflictRegistrationKey) && API == null)
