@@ -89,7 +89,7 @@ namespace OBVATO.Business.UI
                     };
                     m_ShareCategoryCollectionModel.InitializeAsync();
                 }
-                else if (m_ShareCategoryCollectionModel.Collection == null)
+                else if (m_ShareCategoryCollectionModel.Collection == null || m_ShareCategoryCollectionModel.CorpoRef != Data)
                 {
                     m_ShareCategoryCollectionModel.CorpoRef = Data;
                     m_ShareCategoryCollectionModel.InitializeAsync();
@@ -110,7 +110,7 @@ namespace OBVATO.Business.UI
                     };
                     m_ShareTransactionCollectionModel.InitializeAsync();
                 }
-                else if (m_ShareTransactionCollectionModel.Collection == null)
+                else if (m_ShareTransactionCollectionModel.Collection == null || m_ShareTransactionCollectionModel.CorpoRef != Data)
                 {
                     m_ShareTransactionCollectionModel.CorpoRef = Data;
                     m_ShareTransactionCollectionModel.InitializeAsync();
@@ -290,8 +290,8 @@ namespace OBVATO.Business.UI
         public bool IsCorpoTypeAndStatusVisible { get { return false; } }
 
         public JCCorpoActorCollectionModel AdministratorCollectionModel { get {
-                // Built once from the administrators of the first Data it sees; it is not rebuilt
-                // when Data changes, so a new record needs the setter.
+                // Built from the administrators of Data; AttachData clears it so it is rebuilt
+                // when Data changes or is refreshed.
                 if (Data != null && m_AdministratorCollectionModel == null) m_AdministratorCollectionModel = new JCCorpoActorCollectionModel(BTCorpo.GetAdministrators(Data)); return m_AdministratorCollectionModel; }
             set { if (m_AdministratorCollectionModel != value) { m_AdministratorCollectionModel = value; NotifyPropertyChanged(nameof(AdministratorCollectionModel)); } }
         }
@@ -305,6 +305,7 @@ namespace OBVATO.Business.UI
             // bound views fetch and rebind them.
             NotifyPropertyChanged("ActorModel");
             NotifyPropertyChanged("AccountantsModel");
+            m_AdministratorCollectionModel = null;
             NotifyPropertyChanged("AdministratorCollectionModel");
             NotifyPropertyChanged("BankInfosModel");
             NotifyPropertyChanged("DirectorCollectionModel");
@@ -361,10 +362,11 @@ namespace OBVATO.Business.UI
             string errorMsgs = string.Empty;
             string tabChar = Environment.NewLine + "  • ";
             string subTab = "      • ";
-            // Reads each child model through its getter, so OtherNamesModel must not be null here,
-            // which needs Data.OtherNames to be set.
+            // Reads each child model through its getter; OtherNamesModel is skipped when null,
+            // which happens while Data.OtherNames is not set.
             List<string> dataErrors = Data.ValidationManager.GetMessages(errorLevel).ToList();
-            dataErrors.Add(OtherNamesModel.GetCollectionErrorMsg(OtherNamesModel.Name, subTab, errorLevel));
+            if (OtherNamesModel != null)
+                dataErrors.Add(OtherNamesModel.GetCollectionErrorMsg(OtherNamesModel.Name, subTab, errorLevel));
             dataErrors.Add(BankInfosModel.GetCollectionErrorMsg(BankInfosModel.Name, subTab, errorLevel));
             dataErrors.Add(AccountantsModel.GetCollectionErrorMsg(AccountantsModel.Name, subTab, errorLevel));
             // Child models can return empty strings when valid; those are dropped so no blank
