@@ -56,6 +56,7 @@ namespace OBVATO.Business.UI
             // Clears the previous result so the return value reflects only this run.
             this.CreatedObject = null;
             this.CreatedObjects = null;
+            this.TilesViewItems.Clear();
 
             // Without display rights on actors no tile is built and the call returns false.
             if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, BTFeaturePermission.Actions.Read, this.Context))
