@@ -141,6 +141,11 @@ namespace OBVATO.Business.UI
             // stale tiles and returns no earlier result.
             CreatedObject = null;
             TilesViewItems.Clear();
+            // Matters picked in an earlier run are dropped, so only preset matters carry over.
+            if (!m_IsFromMatter)
+            {
+                m_MatterIds = null;
+            }
 
             // Facturation
             if (FacturationSectionAvailable && PermissionManager.Instance.HasAccess(-1334, 1, Context))
@@ -410,10 +415,15 @@ namespace OBVATO.Business.UI
                 transaction.TransType = SubLedgerTransactionType.TrustAdvance;
                 transaction.TransDate = DateTime.Today;
                 transaction.MatterRef = MatterCreator.Instance.Create(m_MatterIds.First(), Context);
-                // This takes the first client intervenor without a count check, so a matter with
-                // no client intervenor makes First() throw. If there are several, the first one is
-                // used.
-                transaction.ActorRef = BTMatter.GetIntervenorFromMatterBySystemId(transaction.MatterRef, IntervenorRoleSystemIds.ClientsRoleIds).First().Actor;
+                // This takes the first client intervenor. A matter with no client intervenor shows
+                // a warning and opens nothing. If there are several, the first one is used.
+                var intervenors = BTMatter.GetIntervenorFromMatterBySystemId(transaction.MatterRef, IntervenorRoleSystemIds.ClientsRoleIds);
+                if (intervenors.Count == 0)
+                {
+                    JCMsgBox.ShowWarning("Aucun client n'est associé à ce dossier.");
+                    return;
+                }
+                transaction.ActorRef = intervenors.First().Actor;
                 transaction.Tracker.Clear();
 
                 var view = new TrustDepositEditView(new TrustDepositModel(transaction), Context);
