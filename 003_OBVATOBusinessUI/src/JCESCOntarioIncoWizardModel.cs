@@ -384,7 +384,7 @@ namespace OBVATO.Business.UI
 
             // The state only moves back to Names while nothing has been created, so a created
             // incorporation keeps its later state.
-            if (!this.IncorporationModel.IsCreated)
+            if (!IncoIsCreated)
             {
                 State = JCIncorporationState.Names;
             }
@@ -419,7 +419,7 @@ namespace OBVATO.Business.UI
 
         private void ExecuteCreateIncorporation(object parameter)
         {
-            if (IncorporationModel.ValidateIncorporation())
+            if (IncorporationModel != null && IncorporationModel.ValidateIncorporation())
             {
                 if (IncorporationModel != null)
                 {
@@ -450,7 +450,7 @@ namespace OBVATO.Business.UI
                 };
                 DisplayedStep = frameworkElement;
                 // As for the name-search step, a created incorporation keeps its later state.
-                if (!IncorporationModel.IsCreated)
+                if (!IncoIsCreated)
                 {
                     State = JCIncorporationState.CreateIncorporation;
                 }
@@ -494,7 +494,7 @@ namespace OBVATO.Business.UI
         protected virtual void ExecuteSentIncorporationCommand(object parameter)
         {
             // An empty or null order number means nothing was submitted, so nothing is saved.
-            string order = IncorporationModel.SubmitIncorporation();
+            string order = IncorporationModel != null ? IncorporationModel.SubmitIncorporation() : null;
       
             if (!string.IsNullOrEmpty(order) && IncorporationModel != null)
             {
@@ -553,11 +553,14 @@ namespace OBVATO.Business.UI
         protected virtual void ExecuteGetStatusCommand(object parameter)
         {
             JCESCIncoResult iCIRslt = BTESCIncorporation.GetIncoStatus(CorpoRequest, m_RENBEDORService, Context);
-            IncorporationModel.GetIncorporationStatus(iCIRslt);
+            if (IncorporationModel != null)
+            {
+                IncorporationModel.GetIncorporationStatus(iCIRslt);
+            }
          
             // Files are fetched only when the status call succeeded and the request has reached
             // invoicing.
-            if (!iCIRslt.HasError && CorpoRequest.RequestStatus == JCRequestStatus.Invoice)
+            if (!iCIRslt.HasError && CorpoRequest.RequestStatus == JCRequestStatus.Invoice && IncorporationModel != null)
             {
                 this.IncorporationModel.GetFilesFromInvoicedInco(CorpoRequest);
             }
