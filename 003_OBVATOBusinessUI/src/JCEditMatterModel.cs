@@ -93,6 +93,7 @@ namespace OBVATO.Business.UI
             set
             {
                 m_IsReadOnly = value;
+                NotifyPropertyChanged("IsReadOnly");
             }
         }
 
