@@ -58,6 +58,7 @@ namespace OBVATO.Business.UI
         int m_FinishStepIndex;
 
         int m_CurrentDCFilter;
+        bool m_ImportStarted;
         string m_FinalStepMessage;
         string m_FinalStepTitle;
 
@@ -160,16 +161,26 @@ namespace OBVATO.Business.UI
         }
 
         /// <summary>
-        /// async void: exceptions from Initialize are not observed by any caller. CreateSteps runs
+        /// async void: no caller observes it, so an exception from Initialize is shown here as an
+        /// error and no step is created. CreateSteps runs
         /// after the await because it reads m_DataContainer, which Initialize fills in.
         /// </summary>
         public async void InitializeAsync()
         {
             IsComputingFilter = true;
-            await Task.Factory.StartNew(() =>
+            try
             {
-                Initialize();
-            });
+                await Task.Factory.StartNew(() =>
+                {
+                    Initialize();
+                });
+            }
+            catch (Exception e)
+            {
+                IsComputingFilter = false;
+                JCMsgBox.ShowError(e.Message);
+                return;
+            }
 
             CreateSteps();
 
@@ -712,10 +723,10 @@ namespace OBVATO.Business.UI
 
         async void DoImportStep(int step)
         {
-            // Runs once per wizard. Once the import step is current, re-selecting it does nothing,
+            // Runs once per wizard. Once the import has started, re-selecting it does nothing,
             // and CanDoNextStep and the review-step guards keep the user from leaving it while the
             // import is running.
-            if (m_CurrentStepIndex != m_ImportStepIndex)
+            if (m_CurrentStepIndex != m_ImportStepIndex && !m_ImportStarted)
             {
                 // Any error blocks the import outright and lists every message. Warnings only ask
                 // for confirmation, and answering anything but Yes leaves the wizard on the
@@ -732,6 +743,7 @@ namespace OBVATO.Business.UI
                     }
 
                     SetStep(step);
+                    m_ImportStarted = true;
 
                     JCProgress progress = (Steps[m_ImportStepIndex] as JCProgressWizardItemModel).Progress;
 
