@@ -56,6 +56,10 @@ namespace OBVATO.Business.UI
                         // collection is empty.
                         var item = itemsControl.Items.GetItemAt(0);
                         var childControl = itemsControl.ItemContainerGenerator.ContainerFromItem(item) as JCBusinessObjectContainerControl;
+                        if (childControl == null)
+                        {
+                            return;
+                        }
                         // The first JCFilteredComboBox found under the first container is taken as
                         // the role box.
                         var roleCombo = childControl.GetVisualChildren<JCFilteredComboBox>();
