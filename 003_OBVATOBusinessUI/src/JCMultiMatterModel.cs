@@ -88,6 +88,7 @@ namespace OBVATO.Business.UI
                 // Done after ShowNonModal, which sets up the container manager's container that
                 // the menu pages will render into.
                 MenuContainerModel.Container = ContainerManager.ContainerModel.Container;
+                DataObjectNotifier.AddHandler(DataObjectNotifier_MatterChanged);
                 // On close the key is freed, so the next call opens a fresh window, and the views
                 // are detached from their collections and change notifications.
                 window.Closed += (x, y) =>
