@@ -109,6 +109,7 @@ namespace OBVATO.Business.UI
                     if (notification != null)
                     {
                         RefreshItem(notification);
+                        m_RelatedObjects = null;
                         AddItem(notification);
                     }
                 }
@@ -158,7 +159,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         Dictionary<int, BusinessObject> m_RelatedObjects;
         /// <summary>
-        /// Builds the map once, on the first call, from the notifications present at that time,
+        /// Builds the map on the first call after it is cleared, from the notifications present at that time,
         /// keyed by notification Id. Only physical and moral actors are loaded. Any other class, or
         /// an actor that no longer loads, yields null.
         /// </summary>
