@@ -156,7 +156,7 @@ namespace OBVATO.Business.UI
         protected override void ExecuteOpenItem(object parameter)
         {
             Phone phone = parameter as Phone;
-            if (phone != null)
+            if (phone != null && phone.Number != null)
             {
                 JCPhoneNumber number = phone.Number;
                 string newNumber = null;
