@@ -216,7 +216,10 @@ namespace OBVATO.Business.UI
                     Progress.IncrementValue(BUIStrings.WizardVMBGeneratedError, "");
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                Progress.IncrementValue(BUIStrings.WizardVMBGeneratedError, "");
+            }
             #endregion
 
 
