@@ -37,7 +37,7 @@ namespace OBVATO.Business.UI
             var model = DataContext as SoquijUserSettingsModel;
             if (model != null)
             {
-                soquijPassword.Password = model.SoquijPassword;
+                model.SoquijPassword = soquijPassword.Password;
                 model.PropertyChanged -= SoquijUserSettings_PropertyChanged;
             }
         }
