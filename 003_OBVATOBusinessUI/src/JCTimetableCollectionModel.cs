@@ -388,6 +388,7 @@ namespace OBVATO.Business.UI
                 }
                 NotifyPropertyChanged(nameof(IsActive));
                 NotifyPropertyChanged(nameof(ToggleActiveButtonToolTip));
+                NotifyPropertyChanged(nameof(ToggleActiveInactiveIconStyle));
                 return Singleton<PermissionManager>.Instance.HasAccess(OBVATO.Classes.FeatureIds.ActivitiesTemplateFeature, BTFeaturePermission.Actions.Modify, Context);
             }
 
