@@ -94,9 +94,13 @@ namespace OBVATO.Business.UI
                 trust.TransType = SubLedgerTransactionType.TrustAdvance;
                 trust.TransDate = DateTime.Today;
                 trust.MatterRef = Singleton<MatterCreator>.Instance.Create(MatterIds.First(), Context);
-                // Takes the first intervenor that holds a client role. First() throws when the
-                // matter has no such intervenor.
-                trust.ActorRef = BTMatter.GetIntervenorFromMatterBySystemId(trust.MatterRef, IntervenorRoleSystemIds.ClientsRoleIds).First().Actor;
+                // Takes the first intervenor that holds a client role. The actor is left unset
+                // when the matter has no such intervenor.
+                var clientIntervenor = BTMatter.GetIntervenorFromMatterBySystemId(trust.MatterRef, IntervenorRoleSystemIds.ClientsRoleIds).FirstOrDefault();
+                if (clientIntervenor != null)
+                {
+                    trust.ActorRef = clientIntervenor.Actor;
+                }
                 TrustDepositEditView view = new TrustDepositEditView(new TrustDepositModel(trust), Context);
                 // Cleared after the view is constructed and just before it is shown.
                 trust.Tracker.Clear();
