@@ -21,9 +21,9 @@ namespace OBVATO.Business.UI
 			AllowSelectionMultiple = true;
 			PreviewModel.IsEditable = false;
 			CloseOnSelect = true;
-			// This throws when no container manager is passed, because the parameter defaults to
-			// null.
-			containerManager.CanCloseParentWindow = true;
+			// Set through the property, because the parameter defaults to null and the view then
+			// makes its own container manager.
+			ContainerManager.CanCloseParentWindow = true;
 		}
 
 		public JaltetroOpenDocumentCollectionView(OBVATO.Core.DataObjects.Context context, OBVATO.Core.UI.JCContainerManager containerManager = null)
