@@ -42,6 +42,8 @@ namespace OBVATO.Business.UI
             }
 
             int originalId = Data.Id;
+            var originalClassId = Data.ObjectClassId;
+            var originalObjectId = Data.ObjectId;
             string oldkey = Data.PhysicalKey;
             // A blank folder gives a key that is the bare file name; "A" with "b.pdf" gives
             // "A\b.pdf".
@@ -100,6 +102,8 @@ namespace OBVATO.Business.UI
                 Data.IsNew = (originalId == 0);
                 Data.Name = m_OriginalFileName;
                 Data.PhysicalKey = oldkey;
+                Data.ObjectClassId = originalClassId;
+                Data.ObjectId = originalObjectId;
                 Data.Folder = !string.IsNullOrEmpty(m_OriginalFolder) ? OBVATO.Core.BusinessTools.BTJaltetroFolder.GetOrCreateFolder(Context, m_OriginalFolder, Data.ObjectClassId, Data.ObjectId, false) : null;
                 JaltetroStorage = m_OriginalJaltetroStorage;
                 FileName = m_OriginalFileName;
