@@ -382,9 +382,9 @@ namespace OBVATO.Business.UI
 
 
         /// <summary>
-        /// async void: exceptions from the retry are not observed by callers. On first failure it
-        /// waits 1 s, clears cached metadata so it is re-read, and tries once more, assuming the
-        /// file may still have been locked.
+        /// async void, so callers observe nothing, and a retry that fails again is dropped. On
+        /// first failure it waits 1 s, clears cached metadata so it is re-read, and tries once
+        /// more, assuming the file may still have been locked.
         /// </summary>
         private async void TryCheckReferenceDate(JaltetroDocumentView model)
         {
@@ -403,9 +403,13 @@ namespace OBVATO.Business.UI
             if (error)
             {
                 await Task.Delay(1000);
-                model.MetaDataModel = null;
-                CheckReferenceDate(model, new List<JaltetroDocumentView>());
-                model.ForceIsDirty(false);
+                try
+                {
+                    model.MetaDataModel = null;
+                    CheckReferenceDate(model, new List<JaltetroDocumentView>());
+                    model.ForceIsDirty(false);
+                }
+                catch { }
             }
         }
 
