@@ -44,9 +44,9 @@ namespace OBVATO.Business.UI
 
 			if (defData != null)
 			{
-				// If no classification definition matches the selected id, classificationDef is
-				// null and the loop below throws on its Items.
+				// If no classification definition matches the selected id, no sections are loaded.
 				classificationDef = BTClassification.GetClassificationDef(Context, new Type[] { typeof(JaltetroDoc) }).FirstOrDefault(x => x.Id == defData.SelectedClassificationDefId);
+				if (classificationDef == null) return;
 				// Sections are added in ascending Rank order, and links whose item no longer
 				// exists in the definition are skipped.
 				foreach (var classEntry in defData.ClassificationItemLinks.OrderBy(x => x.Rank))
@@ -151,6 +151,7 @@ namespace OBVATO.Business.UI
 			}
 			catch
 			{
+				this.Progress?.IncrementValue(BUIStrings.WizardVMBGeneratedError, "");
 			}
 			// This is reached even when production throws, because the catch swallows the
 			// exception, so the producing flag is always cleared.
