@@ -82,7 +82,7 @@ namespace OBVATO.Business.UI
 
             UpdateIsDirty();
 
-            return true;
+            return res == Status.NoError;
         }
 
 
