@@ -270,7 +270,8 @@ namespace OBVATO.Business.UI
                         matchResults.SortDescriptor.Add(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, SortOrder.Asc);
 
                         subCriter = new Criteria();
-                        subCriter.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Number, searchString, Criterion.Operators.Like));
+                        subCriter.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, types, Criterion.Operators.IsIn));
+                        subCriter.Add(new Criterion(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Number, searchString, Criterion.Operators.Like), Criteria.LogicalOperartors.And);
 
                         // A Like match on the number, sorted by ascending Id and limited to one
                         // row, so the lowest Id wins when several numbers match.
