@@ -77,6 +77,7 @@ namespace OBVATO.Business.UI
                     {
                         Singleton<Contexts>.Instance.CurrentContext[strId] = null;
                     }
+                    m_CancelTokenSource.Cancel();
                     DetachModel();
                 };
                 return true;
@@ -379,6 +380,7 @@ namespace OBVATO.Business.UI
                 m_matterDocumentsCollectionModel.DetachCollection();
                 m_matterDocumentsCollectionModel = null;
             }
+            m_matterFinanceModel = null;
             // Clearing the backing fields lets the lazy getters rebuild both menus on the next
             // AttachModel notification, which picks up permission or child changes.
             m_BottomTreeViewItems = null;
