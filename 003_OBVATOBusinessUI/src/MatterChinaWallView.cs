@@ -235,6 +235,16 @@ namespace OBVATO.Business.UI
         m_AuthorizedPersonCollectionView.DetachCollection();
         m_AuthorizedPersonCollectionView = null;
       }
+      if (m_AuthorizedByUserCollectionView != null)
+      {
+        m_AuthorizedByUserCollectionView.DetachCollection();
+        m_AuthorizedByUserCollectionView = null;
+      }
+      if (m_ExcludedByUserCollectionView != null)
+      {
+        m_ExcludedByUserCollectionView.DetachCollection();
+        m_ExcludedByUserCollectionView = null;
+      }
       if (m_ActivityCollectionView != null)
       {
         m_ActivityCollectionView.DetachCollection();
