@@ -674,6 +674,8 @@ namespace OBVATO.Business.UI
                     }).ContinueWith(x =>
                     {
                         m_Progress.End();
+                        if (x.IsFaulted)
+                            Application.Current.Dispatcher.Invoke(() => JCMsgBox.ShowError(x.Exception.GetBaseException().Message));
                     });
                 };
                 m_Progress.Start();
@@ -894,7 +896,7 @@ namespace OBVATO.Business.UI
         {
             OBVATO.Core.DataObjects.MatterCollection matters = LoadMatters(OBVATO.Core.UI.UIStrings.ToolTipGenerateDocActors);
             // Documents are only generated when at least one matter was loaded.
-            if (matters.Count >= 1)
+            if (matters != null && matters.Count >= 1)
             {
                 JDocGenerateCommand.ExecuteGenerateDocFromList(Context, matters);
             }
