@@ -230,6 +230,11 @@ namespace OBVATO.Business.UI.Model.Ledger
 
     private void pivot_Drop(object sender, DragEventArgs e)
     {
+      if (!JCReportingHelper.AllowDesign)
+      {
+        return;
+      }
+
       // Only file-drop data is read; any other drop leaves the list empty, and the collection
       // below is still loaded.
       List<string> files = new List<string>();
