@@ -122,7 +122,7 @@ namespace OBVATO.Business.UI
         {
             base.OnCollectionChanged(sender, e);
 
-            if (e.NewItems != null)
+            if (e.NewItems != null && m_OutputActivityItems != null)
             {
                 // A view is added for each new model so the displayed list matches the collection.
                 foreach (OutputActivityCodeCollectionItemModel item in e.NewItems)
