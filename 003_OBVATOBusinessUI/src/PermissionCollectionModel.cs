@@ -414,6 +414,24 @@ namespace OBVATO.Business.UI
                     IsDirty = false;
                 }
             }
+            else
+            {
+                // Rows saved before the failure can no longer be saved, so the rows are rebuilt
+                // from the stored state and the edited flags are carried over to them.
+                var edits = Collection.OfType<PermissionModel>().ToList();
+                BuildPermissionCollection();
+                foreach (var item in Collection.OfType<PermissionModel>())
+                {
+                    var edit = edits.FirstOrDefault(x => x.Definition.FeatureId == item.Definition.FeatureId);
+                    if (edit != null)
+                    {
+                        item.ReadAllowed = edit.ReadAllowed;
+                        item.WriteAllowed = edit.WriteAllowed;
+                        item.AddAllowed = edit.AddAllowed;
+                        item.DeleteAllowed = edit.DeleteAllowed;
+                    }
+                }
+            }
         }
 
         private bool CanExecuteSaveCommand(object parameter)
