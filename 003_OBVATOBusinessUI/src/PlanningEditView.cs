@@ -546,17 +546,16 @@ namespace OBVATO.Business.UI
                         }
                     }
 
-                    // Any exception from the generation is swallowed, so the user gets no message
-                    // from this method.
+                    // Any exception from the generation is shown to the user as a warning.
                     try
                     {
 
                         Business.UI.ValriRio.JDocGenerateCommand.ExecuteGenerateDocFromPlanning(Context, Planning);
                         
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        JCMsgBox.ShowWarning(ex.Message);
                     }
                 }
 
