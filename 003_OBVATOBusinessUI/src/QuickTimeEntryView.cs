@@ -401,9 +401,15 @@ namespace OBVATO.Business.UI
                                        select z
                                        select x;
 
+                    if (!selectedDate.Any())
+                    {
+                        ShowSaveErrorMsg(Status.StatusError);
+                        return false;
+                    }
+
                     // A single combined entry, dated on the earliest selected day and holding the
                     // total amount, is validated up front to catch warnings before anything is
-                    // written. If no day qualifies, Min throws on the empty sequence.
+                    // written. If no day qualifies, the save is refused as invalid.
                     TimeEntryModel minEntry = new TimeEntryModel(new ActivityTime(Context));
                     minEntry.InitializeNewEntry(selectedDate.Min(x => x.Date), TimeEntry.ActorId, TimeEntry.MatterId);
                     minEntry.DefinitionId = TimeEntry.DefinitionId;
@@ -438,8 +444,7 @@ namespace OBVATO.Business.UI
 
                     status = Status.Ok;
                     // All per-day entries are saved in one transaction. The first non-Ok status
-                    // breaks out of the current week only; later weeks are still saved, and the
-                    // status returned is the last one assigned.
+                    // stops the loop over all weeks and is the status returned.
                     Context.Storage.Transaction(() =>
                     {
                         foreach (var weekModel in MultiEntries)
@@ -461,7 +466,7 @@ namespace OBVATO.Business.UI
                                         entry.ElapsedTime = model.Amount;
                                     status = entry.Save();
                                     if (status != Status.Ok)
-                                        break;
+                                        return status;
                                 }
                             }
                         }
