@@ -41,6 +41,7 @@ namespace OBVATO.Business.UI
         private ICollectionView m_CollectionView;
         private ICollectionView m_AvailableTransferrors;
         private ICollectionView m_NewCertificatesCollectionView;
+        private Action m_UnhookTransferrors;
 
         #endregion
         #region Constructor
@@ -117,11 +118,8 @@ namespace OBVATO.Business.UI
                     m_Model = value;
 
                     if (m_Model != null)
-                    {
                         m_Model.PropertyChanged += m_Model_PropertyChanged;
-                        m_Model.Transferrors.Changed += Transferrors_Changed;
-                        m_Model.Transferrors.CollectionChanged += Transferrors_CollectionChanged;
-                    }
+                    HookTransferrors();
 
                     NotifyPropertyChanged(nameof(Model));
                 }
@@ -148,12 +146,32 @@ namespace OBVATO.Business.UI
                 Model.UpdateNewCertificates();
         }
 
+        private void HookTransferrors()
+        {
+            if (m_UnhookTransferrors != null)
+                m_UnhookTransferrors();
+            m_UnhookTransferrors = null;
+
+            if (m_Model != null)
+            {
+                var transferrors = m_Model.Transferrors;
+                transferrors.Changed += Transferrors_Changed;
+                transferrors.CollectionChanged += Transferrors_CollectionChanged;
+                m_UnhookTransferrors = () =>
+                {
+                    transferrors.Changed -= Transferrors_Changed;
+                    transferrors.CollectionChanged -= Transferrors_CollectionChanged;
+                };
+            }
+        }
+
         private void m_Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // A whole new Transferrors list on the model is handled the same way as an add or a
             // remove.
             if (e.PropertyName == "Transferrors")
             {
+                HookTransferrors();
                 LoadTransferrors();
                 AvailableTransferrors.Refresh();
             }
