@@ -277,7 +277,10 @@ namespace OBVATO.Business.UI
             CheckInfo info = Payment.GetCheck();
             if (info != null)
             {
-                Payment.Save();
+                if (Payment.Save() != Status.OK)
+                {
+                    return;
+                }
 
                 LedgerHelper.PrintSupplierPaymentCheck(info, Payment.GetData() as SubLedgerTransaction, Payment.SelectedBank, Context);
 
