@@ -1030,7 +1030,7 @@ namespace OBVATO.Business.UI
             tabColumnOrder.Add(new JCDecimalColumnDefinition(ColumnStrings.Col_OutlayF, "DebourFacturable"));
             tabColumnOrder.Add(new JCDecimalColumnDefinition(ColumnStrings.Col_OutlayNF, "DebourNonFacturable"));
             tabColumnOrder.Add(new JCDecimalColumnDefinition(ColumnStrings.Col_HonF, "HonoraireFacturable"));
-            tabColumnOrder.Add(new JCDecimalColumnDefinition(ColumnStrings.Col_HonF, "HonoraireNonFacturable"));
+            tabColumnOrder.Add(new JCDecimalColumnDefinition(ColumnStrings.Col_HonNF, "HonoraireNonFacturable"));
             tabColumnOrder.Add(new JCDecimalColumnDefinition(ColumnStrings.Col_TimeF, "TempFacturable"));
             tabColumnOrder.Add(new JCDecimalColumnDefinition(ColumnStrings.Col_TimeNF, "TempNonFacturable"));
             tabColumnOrder.Add(new JCDecimalColumnDefinition(BUIStrings.ActivityTotal, "TotalValue"));
