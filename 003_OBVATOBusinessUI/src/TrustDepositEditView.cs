@@ -161,9 +161,8 @@ namespace OBVATO.Business.UI
         /// </summary>
         private bool CanExecuteReceiptCommand(object parameter)
         {
-            // The receipt can print for a new deposit, or for an existing one only when it has no
-            // unsaved changes.
-            return Model.IsNew || !Model.IsDirty;
+            // The receipt can print only for a saved deposit that has no unsaved changes.
+            return !Model.IsNew && !Model.IsDirty;
         }
     }
 }
