@@ -264,7 +264,7 @@ namespace OBVATO.Business.UI.ValriRio
                 {
                     // TutorialHelpId is expected as "collection/id"; any other shape leaves the
                     // collection empty and no code is looked up.
-                    string[] tutorialparts = Data.TutorialHelpId.Split('/');
+                    string[] tutorialparts = (Data.TutorialHelpId ?? "").Split('/');
                     string collection = "";
                     if (tutorialparts.Length == 2)
                         collection = tutorialparts[0];
@@ -401,10 +401,10 @@ namespace OBVATO.Business.UI.ValriRio
                         // Assign the response object of HttpWebRequest to a HttpWebResponse variable.
                         HttpWebResponse myHttpWebResponse = myRequest.GetResponse() as HttpWebResponse;
 
+                        m_WebLink.IsValid = myHttpWebResponse.StatusCode == HttpStatusCode.OK;
+
                         // Close and dispose all objects.
                         myHttpWebResponse.Close();
-
-                        m_WebLink.IsValid = myHttpWebResponse.StatusCode == HttpStatusCode.OK;
                     }
                     catch
                     {
