@@ -116,9 +116,10 @@ namespace OBVATO.Business.UI.ValriRio
                         selected = (selection as ContentChain).Parts.Select(x => x.ContentRef).OfType<ContentTemplate>();
                     }
 
+                    Matter matter = null;
                     if (planning.Activities.Any())
                     {
-                        Matter matter = planning.Activities.First().Matter;
+                        matter = planning.Activities.First().Matter;
                     }
                     foreach (ContentTemplate template in selected)
                     {
@@ -129,7 +130,7 @@ namespace OBVATO.Business.UI.ValriRio
                             // question and preview handlers. The matter of the first planning
                             // activity is passed as the related object.
                             ValriRioWordHelper.InitFusionEntente(x, planning);
-                        }, planning.Activities.First().Matter);
+                        }, matter);
                     }
                 });
             }
