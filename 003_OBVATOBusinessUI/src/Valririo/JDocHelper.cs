@@ -55,8 +55,7 @@ namespace OBVATO.Business.UI.ValriRio
             // The permission check and lazy storage setup must run before any template window is
             // built; a refused check shows an error and leaves isinitialized false on a first
             // call.
-            CheckDocGeneratorContext();
-            if (!isinitialized)
+            if (!CheckDocGeneratorContext())
             {
                 return;
             }
@@ -117,8 +116,7 @@ namespace OBVATO.Business.UI.ValriRio
         {
             ContentBase result = null;
 
-            CheckDocGeneratorContext();
-            if (!isinitialized)
+            if (!CheckDocGeneratorContext(context))
             {
                 return result;
             }
