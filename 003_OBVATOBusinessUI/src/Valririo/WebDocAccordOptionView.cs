@@ -125,10 +125,21 @@ namespace OBVATO.Business.UI.ValriRio {
       set {
         if (m_FieldSelected != value) {
           m_FieldSelected = value;
-          if(m_FieldSelected != null)
+          if(m_FieldSelected != null) {
             Data = BusinessTools.BTAccordOption.CreateJDAccordOptionFromJDField(m_FieldSelected);
+            m_IntervenorSelection = null;
+            m_IntervenorRepSelection = null;
+            m_CorpoTitleSelection = null;
+            m_CorpoFunctionSelection = null;
+            m_CorpoFunctionSelectionAvailable = null;
+          }
 
           NotifyPropertyChanged("FieldSelected");
+          NotifyPropertyChanged("IntervenorSelection");
+          NotifyPropertyChanged("IntervenorRepSelection");
+          NotifyPropertyChanged("CorpoTitleSelection");
+          NotifyPropertyChanged("CorpoFunctionSelection");
+          NotifyPropertyChanged("CorpoFunctionSelectionAvailable");
           NotifyPropertyChanged("IsIntervenorSelectionRepAvailableVisible");
           NotifyPropertyChanged("IsIntervenorSelectionAvailableVisible");
         }
