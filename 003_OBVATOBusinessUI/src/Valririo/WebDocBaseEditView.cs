@@ -661,8 +661,14 @@ namespace OBVATO.Business.UI.ValriRio
 					// Counted as loading, which keeps the open-tutorial command disabled until the
 					// lookup ends.
 					StartLoading();
-					this.TutorialURL = AlvoBex.Client.ATDocGenerator.GetTutorialURL(API as AlvoBexClient, this.Id, this.Library, this.TutorialHelpId);
-					EndLoading();
+					try
+					{
+						this.TutorialURL = AlvoBex.Client.ATDocGenerator.GetTutorialURL(API as AlvoBexClient, this.Id, this.Library, this.TutorialHelpId);
+					}
+					finally
+					{
+						EndLoading();
+					}
 				});
 			}
 		}
