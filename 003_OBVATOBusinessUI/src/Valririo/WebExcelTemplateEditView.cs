@@ -259,16 +259,22 @@ namespace OBVATO.Business.UI.ValriRio
                         // Data.FilePath is read here because model has just been replaced by the
                         // server result, which may not carry the local path. FileShare.ReadWrite
                         // lets the file be read while Excel still holds it open.
-                        using (FileStream fs = new FileStream(Data.FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        try
                         {
-                            rc = ATExcelTemplate.SaveExcelTemplateFile(this.API as AlvoBexClient, model.Id, fs);
+                            using (FileStream fs = new FileStream(Data.FilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                            {
+                                rc = ATExcelTemplate.SaveExcelTemplateFile(this.API as AlvoBexClient, model.Id, fs);
+                            }
                         }
-                        // A failed upload deletes the record just created, so no template is left
-                        // without a file; success is cleared so the UI keeps the unsaved data.
-                        if (!rc)
+                        finally
                         {
-                            success = false;
-                            ATExcelTemplate.DeleteTemplate(this.API as AlvoBexClient, model.Id);
+                            // A failed upload deletes the record just created, so no template is left
+                            // without a file; success is cleared so the UI keeps the unsaved data.
+                            if (!rc)
+                            {
+                                success = false;
+                                ATExcelTemplate.DeleteTemplate(this.API as AlvoBexClient, model.Id);
+                            }
                         }
                     }
                 }
