@@ -569,7 +569,12 @@ namespace OBVATO.Business.UI.Views.Ledger
                         // The preview is built from AvailablesMatters, so the grid selection must
                         // be copied in before ShowStep; with no selection the earlier list stays.
                         if (m_StepMattersView.SelectedItems != null && m_StepMattersView.SelectedItems.Any())
+                        {
+                            // The files view is kept so going back still offers every file.
+                            AccountStatementMattersView mattersView = m_StepMattersView;
 							this.WizardModel.AvailablesMatters = m_StepMattersView.SelectedItems.Cast<AccountStatementMatterModel>().ToList();
+                            m_StepMattersView = mattersView;
+                        }
                     }
                     this.ShowStep(this.WizardModel.CurrentStepIndex);
                 }
