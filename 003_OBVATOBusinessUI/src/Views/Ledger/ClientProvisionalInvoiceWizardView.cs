@@ -474,8 +474,9 @@ namespace OBVATO.Business.UI.Views.Ledger
                     return;
 
             }
-            // Step 3 is the commit step, and only Yes proceeds. Both No and Cancel abort.
-            if (WizardModel.CurrentStepIndex == 3 && JCMsgBox.ShowYesNoCancel(BUIStrings.ClientinvoiceWizardConfirm) != MessageBoxResult.Yes)
+            // Leaving step 2, the preview, commits the invoice, and only Yes proceeds. Both No and
+            // Cancel abort.
+            if (WizardModel.CurrentStepIndex == 2 && JCMsgBox.ShowYesNoCancel(BUIStrings.ClientinvoiceWizardConfirm) != MessageBoxResult.Yes)
             {
                 return;
             }
