@@ -115,15 +115,15 @@ namespace OBVATO.Business.UI
             var contents = SelectContents();
             if (contents != null)
             {
-                // Each new part gets the current count as its Rank, so with three parts the next
-                // ones get 3, 4 and so on in selection order.
+                // Each new part gets one above the highest existing Rank, so with ranks 0, 1 and 2
+                // the next ones get 3, 4 and so on in selection order.
                 foreach (var content in contents)
                 {
                     Collection.Add(new ContentPartViewModel()
                     {
                         ContentId = content.Id,
                         ContentName = content.Name,
-                        Rank = Collection.Count,
+                        Rank = Collection.OfType<ContentPartViewModel>().Select(p => p.Rank).DefaultIfEmpty(-1).Max() + 1,
                     });
                 }
             }
@@ -136,7 +136,7 @@ namespace OBVATO.Business.UI
 
         /// <summary>
         /// Ranks of the remaining parts are not renumbered after a removal, so gaps can appear; new
-        /// parts still append at the count.
+        /// parts still append after the highest Rank.
         /// </summary>
         private void ExecuteRemoveItem(object parameter)
         {
