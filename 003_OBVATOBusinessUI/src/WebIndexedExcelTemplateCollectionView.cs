@@ -364,7 +364,7 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteCreateCopy(object param)
         {
-            return SelectedItem != null;
+            return SelectedItem != null && CanExecuteAddItem(param);
         }
         /// <summary>
         /// The dialog permits multiple selection, but only FileName, the first chosen file, is
