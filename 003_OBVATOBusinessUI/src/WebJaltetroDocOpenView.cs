@@ -121,7 +121,7 @@ namespace OBVATO.Business.UI
         {
             // Path.GetExtension returns an empty string when the name has no extension, and that
             // matches no filter, so the first filter is chosen.
-            string ext = Path.GetExtension(SelectedDoc.Name);
+            string ext = Path.GetExtension(SelectedDoc.Name) ?? string.Empty;
             FileExtensionFilter extension = Extensions.FirstOrDefault(x => x.Extensions.Any(y => ext.Equals(y, StringComparison.OrdinalIgnoreCase)));
             if (extension == null)
             {
@@ -379,7 +379,7 @@ namespace OBVATO.Business.UI
 
             if (!string.IsNullOrEmpty(jaltetroDocForm.Name) && OnOpenFile != null)
             {
-                string path = Path.Combine(Path.GetTempPath(), SelectedDoc.Name);
+                string path = Path.Combine(Path.GetTempPath(), Path.GetFileName(SelectedDoc.Name));
                 // Asks for a name that is not yet in use, so an earlier download of the same name
                 // in the temp folder stays in place.
                 path = FileHelper.GetUniqueName(path, false);
