@@ -30,8 +30,8 @@ namespace OBVATO.ConflictClient
         private bool CanHandle(MergeActorEvent arg)
         {
             var module = ConflictModule.ConflictModule.GetConflictModule(arg.Context);
-            // A missing module throws here instead of returning false.
-            if (!module.IsEnabled) return false;
+            // A missing module returns false.
+            if (module == null || !module.IsEnabled) return false;
             if (arg.Context.IsImportOrMigration()) return false;
             return true;
         }
