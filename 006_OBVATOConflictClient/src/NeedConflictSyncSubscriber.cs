@@ -30,8 +30,8 @@ namespace OBVATO.ConflictClient
         private bool CanHandle(NeedConflictSyncEvent arg)
         {
             ConflictModule.ConflictModule module = ConflictModule.ConflictModule.GetConflictModule(arg.BusinessObject.Context);
-            // A missing module throws here instead of returning false.
-            if (!module.IsEnabled)return false;
+            // A missing module returns false.
+            if (module == null || !module.IsEnabled)return false;
             if (arg.BusinessObject.Context.IsImportOrMigration()) return false;
             return true;
         }
