@@ -145,9 +145,9 @@ namespace OBVATO.Consigno
 
             WorkflowResponse wkflResponse = null;
 
-            // MatterId is copied from the stored project on every refresh. A null project makes it
-            // null, but the project is already read above for ForConsignoNotaire.
-            request.MatterId = cm.SigningProject?.MatterId;
+            // MatterId is copied from the stored project on every refresh. A project without a
+            // matter (0) makes it null, as at creation.
+            request.MatterId = cm.SigningProject == null || cm.SigningProject.MatterId == 0 ? (int?)null : cm.SigningProject.MatterId;
 
             status = api.GetWorkflow(cm.Workflow.id, out wkflResponse);
             if (status == Status.Ok)
@@ -205,7 +205,11 @@ namespace OBVATO.Consigno
                 Directory.CreateDirectory(tempPath);
 
                 string zipPath;
-                api.DownloadFinalDocument(cm.Workflow.id, tempPath, out zipPath);
+                status = api.DownloadFinalDocument(cm.Workflow.id, tempPath, out zipPath);
+                if (status != Status.Ok)
+                {
+                    return status;
+                }
 
                 // Only a multi-document workflow is unzipped here; a single document stays as the
                 // downloaded file, and only *.pdf files directly in tempPath are imported below.
