@@ -273,7 +273,10 @@ namespace OBVATO.Consigno
                         result = Status.Success;
                     }
                     else if (response.StatusCode == HttpStatusCode.Unauthorized)
+                    {
+                        m_Token = null;
                         result = Status.ErrorFailedAuthentication;
+                    }
                    
                     else
                     {
@@ -338,7 +341,10 @@ namespace OBVATO.Consigno
                         result = Status.ErrorIDNotFound;
                     }
                     else if (response.StatusCode == HttpStatusCode.Unauthorized)
+                    {
+                        m_Token = null;
                         result = Status.ErrorFailedAuthentication;
+                    }
 
                     else
                     {
@@ -404,7 +410,10 @@ namespace OBVATO.Consigno
                         result = Status.ErrorIDNotFound;
                     }
                     else if (response.StatusCode == HttpStatusCode.Unauthorized)
+                    {
+                        m_Token = null;
                         result = Status.ErrorFailedAuthentication;
+                    }
 
                     else
                     {
@@ -470,7 +479,10 @@ namespace OBVATO.Consigno
                         result = Status.Success;
                     }
                     else if (response.StatusCode == HttpStatusCode.Unauthorized)
-                        result = Status.ErrorFailedAuthentication;                    
+                    {
+                        m_Token = null;
+                        result = Status.ErrorFailedAuthentication;
+                    }
                     else
                     {
                         result = Status.ErrorUnspecified;
