@@ -188,6 +188,7 @@ namespace OBVATO.Core
                 catch (Exception ex)
                 {
                     method.Error("Unable to convert config file! {0}", ex.Message);
+                    applicationConfig = null;
                 }
             }
 
