@@ -99,9 +99,9 @@ namespace OBVATO.Core.BusinessTools
                 // The city is the text before the division name found in the second line.
                 result = secondLine.Substring(0, foundDivision.FirstFoundCharacter);
             }
-            else if ((postalCodeFirstFoundCharacter != -1) && (secondLine.Length >= postalCodeFirstFoundCharacter))
+            else if ((postalCodeFirstFoundCharacter > firstLine.Length) && (secondLine.Length >= postalCodeFirstFoundCharacter - firstLine.Length - 1))
             {
-                result = secondLine.Substring(0, postalCodeFirstFoundCharacter);
+                result = secondLine.Substring(0, postalCodeFirstFoundCharacter - firstLine.Length - 1);
             }
             else
             {
