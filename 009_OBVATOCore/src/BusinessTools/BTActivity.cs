@@ -793,8 +793,11 @@ namespace OBVATO.Core.BusinessTools
             }
 
             var statutoryHolidays = Singleton<StatutoryHolidaysCreator>.Instance.Create(statutoryHolidayId.Value, activity.Context);
-            // When there is no metadata, dateCalcOverride must be supplied, because metaData is
-            // dereferenced otherwise.
+            // When there is no metadata and no dateCalcOverride, no date can be computed.
+            if (!dateCalcOverride.HasValue && metaData == null)
+            {
+                return null;
+            }
             var adjustedEventDate = BTEventTemplate.Calculate(fromDate, delay.GetValueOrDefault(), delayTimeUnits,
                 dateCalcOverride.HasValue ? dateCalcOverride.Value : metaData.DateCalculation, statutoryHolidays);
             return adjustedEventDate;
@@ -1062,8 +1065,8 @@ namespace OBVATO.Core.BusinessTools
                 reason = CoreStrings.ErrorCantEditMatter;
                 return false;
             }
-            // Runs even when the matter could not be loaded.
-            if (!matter.IsAlive(System.DateTime.Now))
+            // Skipped when the matter could not be loaded.
+            if (matter != null && !matter.IsAlive(System.DateTime.Now))
             {
                 reason = CoreStrings.ErrorChangeActivityMatterClosedMatter;
                 return false;
@@ -1533,17 +1536,15 @@ namespace OBVATO.Core.BusinessTools
             DbStorage.MethodInTransaction updateAssigneesMethod = () =>
             {
                 Status status = Status.Success;
-                // Invoiced activities (InvoiceId other than 0) are skipped and keep their
+                // Invoiced activities (InvoiceId set and other than 0) are skipped and keep their
                 // assignees.
-                foreach (var activity in activities.Where(x => x.InvoiceId == 0))
+                foreach (var activity in activities.Where(x => x.InvoiceId.GetValueOrDefault() == 0))
                 {
                     List<ActivityAssignee> assigneesToBeRemoved = new List<ActivityAssignee>();
                     foreach (var assignee in activity.Assignees.Where(x => assigneesIdsChanged.Contains(x.ActorId)).ToList())
                     {
-                        // Every changed assignee is replaced by the target of the first pair only,
-                        // whatever its own pair says. With pairs (5→9) and (6→7), actors 5 and 6
-                        // both become 9.
-                        var newActorId = assigneesChanged.First().Item2;
+                        // Each changed assignee is replaced by the target of its own pair.
+                        var newActorId = assigneesChanged.First(x => x.Item1 == assignee.ActorId).Item2;
                         // If the activity already has the target actor, the old assignee is
                         // removed rather than renamed, so the same actor never appears twice.
                         if (activity.Assignees.Any(x => x.ActorId == newActorId))
