@@ -22,7 +22,7 @@ namespace OBVATO.Core.BusinessTools
 
         /// <summary>
         /// Builds a LEDES mapping from the stream and returns it only when saving gives Status.OK,
-        /// otherwise null.
+        /// otherwise throws with the save status or validation messages.
         /// </summary>
         public static ActivityCodeMapping ImportCSV(System.IO.Stream stream, string name, Context context)
         {
@@ -86,11 +86,11 @@ namespace OBVATO.Core.BusinessTools
                     // + m2".
                     msg = msg + separator + string.Join(separator, validation_messages);
                 }
-                string.Format(CoreStrings.ErrSaveStatus, msg);
+                throw new Exception(string.Format(CoreStrings.ErrSaveStatus, msg));
             }
             else
             {
-                string.Format(CoreStrings.ErrSaveStatus, CoreStringsHelper.GetStatusString(status));
+                throw new Exception(string.Format(CoreStrings.ErrSaveStatus, CoreStringsHelper.GetStatusString(status)));
             }
 
             return null;
