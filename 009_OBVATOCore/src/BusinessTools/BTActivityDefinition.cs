@@ -37,6 +37,7 @@ namespace OBVATO.Core.BusinessTools
 
 
                 List<int> allActDefsExludable = new List<int>();
+                bool isFirstMatterType = true;
 
 
                 foreach (int matterType in matterTypes)
@@ -60,11 +61,13 @@ namespace OBVATO.Core.BusinessTools
                     List<int> actDefsExcludable = linkCollection.GetIds(ClassificationItemLinkAttributes.ObjectId, criteria, true);
 
                     // The first matter type seeds the list, and each later type keeps only the ids
-                    // found for every type. When the list is empty, the next result is taken whole
-                    // instead of being intersected.
-                    if (allActDefsExludable.Count == 0)
+                    // found for every type.
+                    if (isFirstMatterType)
+                    {
                         //first time only, fill the list
                         allActDefsExludable.AddRange(actDefsExcludable);
+                        isFirstMatterType = false;
+                    }
                     else
                         // les codes d'activités ne doen retenir que les codes sélectionnés :
                         allActDefsExludable = allActDefsExludable.Intersect(actDefsExcludable).ToList();
@@ -145,14 +148,14 @@ namespace OBVATO.Core.BusinessTools
         {
             Status ret = Status.Success;
             // The loop stops at the first status that is not Success, so definitions processed
-            // before it remain saved and later ones are not tried. An AlreadyExists result also
-            // stops the loop.
+            // before it remain saved and later ones are not tried. An AlreadyExists result does
+            // not stop the loop.
             foreach (SystemActivityDef def in defs)
             {
                 // Each definition's SetPropsFunc is passed as the initializer, and it may be null.
                 ret = CreateSystemActivityDefinition(def.SystemId, context, def.SetPropsFunc);
 
-                if (ret != Status.Success)
+                if (ret != Status.Success && ret != Status.AlreadyExists)
                     return ret;                
             }
             return ret;
