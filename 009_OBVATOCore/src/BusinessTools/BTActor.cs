@@ -2239,9 +2239,9 @@ namespace OBVATO.Core.BusinessTools
 
 					if (acteurs.Count > 0)
 					{
-						// Here only domicile addresses with an end date after now are picked. An
-						// address with no end date does not count.
-						Address dom = director.Actor.Addresses.Where(x => x.Type.SystemId == PhysicalActorAddressSystemIds.Domicile && x.End > DateTime.Now).FirstOrDefault();
+						// Here only current domicile addresses are picked, meaning one with no end
+						// date or an end date after now.
+						Address dom = director.Actor.Addresses.Where(x => x.Type.SystemId == PhysicalActorAddressSystemIds.Domicile && (x.End == null || x.End > DateTime.Now)).FirstOrDefault();
 						if (dom != null && !FindSimilarAddressPhysicalActor(dom, acteurs))
 						{
 							return true;
