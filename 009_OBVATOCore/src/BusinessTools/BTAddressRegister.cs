@@ -88,9 +88,9 @@ namespace OBVATO.Core.BusinessTools
                     }).ToArray();
                 }
 
-                // With fewer than two candidates nothing is generated, and GeneratedAddresses
-                // stays empty even when one address qualifies.
-                if (possibleAddresses.Length >= 2)
+                // With no candidates nothing is generated, and GeneratedAddresses
+                // stays empty.
+                if (possibleAddresses.Length >= 1)
                 {
                     foreach (Address address in possibleAddresses)
                     {
