@@ -69,14 +69,15 @@ namespace OBVATO.Core.BusinessTools
                 return false;
 
             IEnumerable<int> roleIds = intervenor.Context.GetAttributionLogRoles();
-            // Only the first classification is examined. The method returns inside the loop, so an
-            // intervenor with no classifications yields false.
+            // The first classification whose role is in the list is logged, so an
+            // intervenor with no qualifying classification yields false.
             foreach (var classification in intervenor.Classifications)
             {
-                // A missing role list or a role not in it means no log is written.
-                if (roleIds == null
-                    || !roleIds.Any(x => x == classification.ClassificationItemId))
+                // A missing role list means no log is written; a role not in it is skipped.
+                if (roleIds == null)
                     return false;
+                if (!roleIds.Any(x => x == classification.ClassificationItemId))
+                    continue;
 
                 var attributionLog = new AttributionLog(intervenor.Context)
                 {
