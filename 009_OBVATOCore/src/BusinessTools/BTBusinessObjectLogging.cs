@@ -214,9 +214,9 @@ namespace OBVATO.Core.BusinessTools
                     if (iEnumerableInterface.IsAssignableFrom(propertyInfo.PropertyType))
                         continue;
 
-                    // When the types differ, reading a property of the new type from initialObject
-                    // through reflection can throw.
-                    Object value1 = initialObject != null ? propertyInfo.GetValue(initialObject) : null;
+                    // When the types differ, a property of the new type that initialObject does not
+                    // have is read as null.
+                    Object value1 = initialObject != null && propertyInfo.DeclaringType.IsInstanceOfType(initialObject) ? propertyInfo.GetValue(initialObject) : null;
                     Object value2 = propertyInfo.GetValue(newObject);
 
                     String newParentPath = String.IsNullOrEmpty(parentPath) ? propertyInfo.Name : parentPath + "." + propertyInfo.Name;
@@ -432,10 +432,9 @@ namespace OBVATO.Core.BusinessTools
         public static Dictionary<Int32, String> GetAvailaibleEntities()
         {
             Dictionary<Int32, String> available = null;
-            // This switch reads CurrentCulture, while the label tables are built by overriding the
-            // UI culture. Callers that override only the UI culture still get the table for the
-            // formatting culture.
-            switch (CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower())
+            // This switch reads CurrentUICulture, matching the label tables, which are built by
+            // overriding the UI culture.
+            switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower())
             {
                 case "fr":
                     available = m_AvailiableEntitiesFR.Value;
@@ -516,8 +515,7 @@ namespace OBVATO.Core.BusinessTools
         }
 
         /// <summary>
-        /// Changes only the UI culture, which does not change which table GetAvailaibleEntities
-        /// picks.
+        /// Changes only the UI culture, which decides which table GetAvailaibleEntities picks.
         /// </summary>
         public static String GetEntityName(Context context, Int32 classId, String lang = "en")
         {
