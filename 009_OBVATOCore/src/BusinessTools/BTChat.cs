@@ -341,8 +341,8 @@ namespace OBVATO.Core.BusinessTools
 		{
 			if (selectedIds != null && selectedIds.Length > 0)
 			{
-				if(useReportAttributes) return new Criterion(null, StandardAttributes.Id, selectedIds, (exclude) ? Criterion.Operators.In : Criterion.Operators.NotIn);
-				else return new Criterion(BusinessEntity.Chat, StandardAttributes.Id, selectedIds, (exclude) ? Criterion.Operators.In : Criterion.Operators.NotIn);
+				if(useReportAttributes) return new Criterion(null, StandardAttributes.Id, selectedIds, (exclude) ? Criterion.Operators.NotIn : Criterion.Operators.In);
+				else return new Criterion(BusinessEntity.Chat, StandardAttributes.Id, selectedIds, (exclude) ? Criterion.Operators.NotIn : Criterion.Operators.In);
 			}
 			return null;
 		}
