@@ -71,7 +71,7 @@ namespace OBVATO.Tests.BM
 
         private static PostingCollectionItemModel Expense(Matter matter, decimal debit, decimal credit = 0m)
         {
-            return new PostingCollectionItemModel(new GLPosting(matter.Context) { AccountId = BTGL.GetAccount("5110", matter.Context).Id, InfoBureauId = matter.InfoBureauId }) { AsDebit = debit, AsCredit = credit };
+            return new PostingCollectionItemModel(new GLPosting(matter.Context) { AccountId = BTGL.GetAccount("5110", matter.Context).Id, InfoBureauId = matter.InfoBureauId }) { AsDebit = debit - credit };
         }
 
         [Fact]
@@ -122,6 +122,22 @@ namespace OBVATO.Tests.BM
             Assert.Equal(0m, Reread(payment.GetTransaction()).Balance);
             Assert.True(Reread(purchase.GetSubLedgerTransaction()).IsPaid);
             Assert.True(Reread((SubLedgerTransaction)credit.GetData()).IsPaid);
+        }
+
+        [Fact]
+        public void APurchaseLineCorrectedCountsOnlyItsNewAmount()
+        {
+            Matter matter = SaveSupplierMatter();
+            SupplierPurchaseModel purchase = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter), false) { InvoiceNumber = "FAC-887" };
+            PostingCollectionItemModel line = Expense(matter, 200m);
+            purchase.Postings.Add(line);
+            purchase.Postings.Add(Expense(matter, 100m));
+
+            // The line of 200 becomes a return of 50, then is cleared.
+            line.AsDebit = -50m;
+            Assert.Equal(50m, purchase.TotalBeforeTax);
+            line.AsDebit = 0m;
+            Assert.Equal(100m, purchase.TotalBeforeTax);
         }
 
         [Fact]
