@@ -120,6 +120,24 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
+        public void TheNextInvoiceNumberRaisedOnTheOfficeIsKeptAndGiven()
+        {
+            Context context = CreateContext();
+            PhysicalActor client = NewFirm.NewPerson(context, "Marie", "Roy");
+            Assert.Equal(Status.Success, BTActor.GetClientBO(client, true).Save());
+            Matter matter = NewFirm.NewMatter(context, client, NewFirm.NewPerson(context, "Luc", "Gagnon"));
+            Assert.NotEqual(CoreStrings.TxtInvoiceTempNo, SaveInvoice(context, matter, out int cashingTypeId).Number);
+
+            // The office's card, after its invoices have taken numbers: the next one is raised.
+            InfoSuccursaleModel office = new InfoSuccursaleModel(BTInfoBureau.GetDefaultInfoBureau(context));
+            int next = office.InvoiceSequence + 10;
+            office.InvoiceSequence = next;
+            Assert.Equal(Status.Success, office.Save());
+            Assert.Equal(next, office.InvoiceSequence);
+            Assert.Equal(next.ToString("00000"), SaveInvoice(context, matter, out cashingTypeId).Number);
+        }
+
+        [Fact]
         public void WhatAPaymentLeavesOverIsRefunded()
         {
             Context context = CreateContext();
