@@ -232,8 +232,10 @@ namespace OBVATO.Business.UI
         LedgerCalculatorView m_calculatorView;
         private void ExecuteCalculatorCommand(object parameter)
         {
-            m_calculatorView = new LedgerCalculatorView(PaymentModel.MatterRef, Context);
-            m_calculatorView.ShowDialog();
+            // Kept only when a new window was opened; ShowDialog only brings forward an open one.
+            LedgerCalculatorView calculatorView = new LedgerCalculatorView(PaymentModel.MatterRef, Context);
+            if (calculatorView.ShowDialog())
+                m_calculatorView = calculatorView;
         }
 
         private bool CanExecuteCalculatorCommand(object parameter)
