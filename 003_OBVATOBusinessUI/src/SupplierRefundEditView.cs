@@ -257,8 +257,10 @@ namespace OBVATO.Business.UI
         LedgerCalculatorView m_calculatorView;
         void ExecuteCalculatorCommand(object parameter)
         {
-            m_calculatorView = new LedgerCalculatorView(Payment.MatterRef, Context);
-            m_calculatorView.ShowDialog();
+            // Kept only when a new window was opened; ShowDialog only brings forward an open one.
+            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Payment.MatterRef, Context);
+            if (calculatorView.ShowDialog())
+                m_calculatorView = calculatorView;
         }
 
         bool CanExecuteCalculatorCommand(object parameter)
