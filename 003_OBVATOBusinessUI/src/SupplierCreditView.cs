@@ -475,8 +475,10 @@ namespace OBVATO.Business.UI
         /// </summary>
         void ExecuteCalculatorCommand(object parameter)
         {
-            m_calculatorView = new LedgerCalculatorView(Purchase.MatterRef, Context);
-            m_calculatorView.ShowDialog();
+            // Kept only when a new window was opened; ShowDialog only brings forward an open one.
+            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Purchase.MatterRef, Context);
+            if (calculatorView.ShowDialog())
+                m_calculatorView = calculatorView;
         }
 
         bool CanExecuteCalculatorCommand(object parameter)
