@@ -389,7 +389,10 @@ namespace OBVATO.Business.UI
         {
             // Counts with the active-only restriction off, so the toggle stays visible whenever
             // any entry exists, even if every entry is inactive and the filtered list is empty.
-            if (ActivityDefinitionReport.GetRealCount(BTActivityDefinition.GetActDefReportAdditionalCriteria(false, Context)) > 0)
+            VirtualizedActivityDefinitionReport activityDefinitionReport = ActivityDefinitionReport;
+            if (activityDefinitionReport == null)
+                return;
+            if (activityDefinitionReport.GetRealCount(BTActivityDefinition.GetActDefReportAdditionalCriteria(false, Context)) > 0)
             {
                 ToggleFilterActiveVisible = Visibility.Visible;
                 return;
