@@ -297,6 +297,21 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
+        public void TheReceiptOfADepositPrintsOnlyOnceItIsSaved()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            TrustDepositModel deposit = new TrustDepositModel(new TrustTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.TrustAdvance });
+            deposit.Amount = 1000m;
+            var screen = new OBVATO.Business.UI.TrustDepositEditView(deposit, context);
+            // The receipt of a deposit not yet saved would be for no stored transaction, and the
+            // reload after it would drop what the user typed.
+            Assert.False(screen.ReceiptCommand.CanExecute(null));
+            Assert.Equal(Status.Success, deposit.Save());
+            Assert.True(screen.ReceiptCommand.CanExecute(null));
+        }
+
+        [Fact]
         public void AnEntryDatedInTheClosedPeriodIsRefused()
         {
             Context context = CreateContext();
