@@ -508,7 +508,10 @@ namespace OBVATO.Business.UI
             if (check != null)
             {
                 // Sauvegarde pour recalculer le compte à payer avérée 
-                Purchase.Save();
+                if (Purchase.Save() != Status.OK)
+                {
+                    return;
+                }
 
                 LedgerHelper.PrintSupplierPaymentCheck(check, Purchase.GetData() as SubLedgerTransaction, Purchase.SelectedBank, Context);
                 Model.Load();
