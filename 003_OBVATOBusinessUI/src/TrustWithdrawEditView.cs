@@ -365,9 +365,8 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteReceiptCommand(object parameter)
         {
-            // The receipt and cheque commands are blocked while there are unsaved edits on an
-            // existing withdrawal.
-            return this.Model.IsNew || !this.Model.IsDirty;
+            // The receipt prints only for a saved withdrawal that has no unsaved edits.
+            return !this.Model.IsNew && !this.Model.IsDirty;
         }
 
         public ICommand CheckCommand
