@@ -212,9 +212,8 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteReceiptCommand(object parameter)
         {
-            // Available for a new refund or an unmodified one, so it never acts on unsaved edits
-            // to an existing refund.
-            return Model.IsNew || !Model.IsDirty;
+            // Available only for a saved refund with no unsaved edits.
+            return !Model.IsNew && !Model.IsDirty;
         }
 
         public ICommand CheckCommand
