@@ -592,9 +592,12 @@ namespace OBVATO.Business.UI
         {
             // Counts with the active-only flag passed as false, so the total includes closed
             // matters. The toggle button is shown only when that count is above zero; with no
-            // matters at all it stays collapsed. MatterReport must not be null here, because this
-            // call is made without a null check.
-            var closedMatterCount = MatterReport.GetRealCount(BTMatter.BuildIndexedMatterPresetCriteria(PresetCriteria, false, Context, true));
+            // matters at all it stays collapsed. The collection is null once the window has
+            // closed, and then nothing is counted.
+            OBVATO.Core.DataObjects.VirtualizedMatterReport matterReport = MatterReport;
+            if (matterReport == null)
+                return;
+            var closedMatterCount = matterReport.GetRealCount(BTMatter.BuildIndexedMatterPresetCriteria(PresetCriteria, false, Context, true));
             ToggleFilterActiveVisible = closedMatterCount > 0
                 ? Visibility.Visible
                 : Visibility.Collapsed;
