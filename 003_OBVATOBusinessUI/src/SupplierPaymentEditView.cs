@@ -399,8 +399,11 @@ namespace OBVATO.Business.UI
 
         private void ExecuteCalculatorCommand(object parameter)
         {
-            m_calculatorView = new LedgerCalculatorView(Payment.MatterRef, Context);
-            m_calculatorView.ShowDialog();
+            // ShowDialog only brings forward an existing calculator window (and returns false), so
+            // the reference is kept only on a view whose window was opened.
+            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Payment.MatterRef, Context);
+            if (calculatorView.ShowDialog())
+                m_calculatorView = calculatorView;
         }
 
         private bool CanExecuteCalculatorCommand(object parameter)
