@@ -1200,8 +1200,11 @@ namespace OBVATO.Business.UI
         private void ExecuteCalculatorCommand(object parameter)
         {
             Matter matter = QuickTimeEntry != null ? Singleton<MatterCreator>.Instance.Create(QuickTimeEntry.GetTimeEntry().MatterId, Context) : null;
-            m_Calculator = new LedgerCalculatorView(matter, Context);
-            m_Calculator.ShowDialog();
+            // ShowDialog only brings forward an existing calculator window (and returns false), so
+            // the reference is kept only on a view whose window was opened.
+            LedgerCalculatorView calculator = new LedgerCalculatorView(matter, Context);
+            if (calculator.ShowDialog())
+                m_Calculator = calculator;
         }
 
         private bool CanExecuteCalculatorCommand(object parameter)
