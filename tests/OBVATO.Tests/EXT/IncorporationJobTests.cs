@@ -94,6 +94,22 @@ namespace OBVATO.Tests.EXT
             }
         }
 
+        [Fact]
+        public void TheQuebecWizardStaysOnTheCompanyStepWhenItsLegalFormCannotBeIncorporated()
+        {
+            using (var db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                var wizard = new IncorporationQuebecWizardModel(context, 0);
+                wizard.MoralActor.Name = "Entraide inc.";
+                wizard.CorpoInfo.LegalForm = LocalizableStringManager.Instance.GetStringList("corpo_legal_form", context).First(x => x.SystemId == CorporateLegalFormSystemIds.NonProfit);
+
+                Assert.False(wizard.ExecuteNext());
+                Assert.Equal(0, wizard.CurrentStepIndex);
+                Assert.Equal(SYRANORStrings.InvalidLegalFormIncorporationError, wizard.GetErrorMsg());
+            }
+        }
+
         private static T WithAddress<T>(Context context, T actor, int type) where T : Actor
         {
             Country canada = BTAddress.GetFromCode("CA", context);
