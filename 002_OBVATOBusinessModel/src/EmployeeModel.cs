@@ -59,7 +59,7 @@ namespace OBVATO.Business.Model
                 UserLogin copyFromUserLogin = new UserLogin(Context);
                 if (copyFromUserLogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.ActorId, copyFromActorId)) == Status.Ok)
                 {
-                    UserLogin.IsEnabled = copyFromUserLogin.IsEnabled;
+                    HasAccessControl = copyFromUserLogin.IsEnabled;
                     UserLogin.Restriction = copyFromUserLogin.Restriction;
                     UserLogin.RestrictionActivity = copyFromUserLogin.RestrictionActivity;
                     UserLogin.RestrictionBureauIds = copyFromUserLogin.RestrictionBureauIds;
