@@ -165,6 +165,19 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
+        public void TwoNewCashingTypesOfOneNameAreRefused()
+        {
+            Context context = CreateContext();
+            CashingTypeCollectionModel types = new CashingTypeCollectionModel(context);
+            types.Load();
+            foreach (string name in new[] { "Virement", "virement" })
+                types.Items.Add(new CashingTypeCollectionItemModel(context) { AccountId = BTGL.GetBanks(context).First().Key,
+                    Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("classification_item_value", new Dictionary<string, string> { { "fr", name }, { "en", name } }, context) });
+            Assert.False(types.IsValid());
+            Assert.Contains(ModelStrings.ErrNameUsedCashingTypes, string.Join(" ", types.GetErrorMessages()));
+        }
+
+        [Fact]
         public void AFeeAdjustmentLowersTheInvoiceTaxes()
         {
             Context context = CreateContext();
