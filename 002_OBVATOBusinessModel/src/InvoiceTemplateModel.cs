@@ -818,9 +818,10 @@ namespace OBVATO.Business.Model
                                                         MappingBehaviors.Select(x => x.GetBehavior()));
 
             // On va linker les documents à la template de facture.
+            var documents = DocumentsCollection;
             InvoiceTemplateMetaData.ReportTemplateIds.Clear();
             InvoiceTemplateMetaData.ContentBaseIds.Clear();
-            foreach (FinancialTemplateDocumentModel document in DocumentsCollection)
+            foreach (FinancialTemplateDocumentModel document in documents)
             {
                 if (document.IsContentBase == false)
                     InvoiceTemplateMetaData.ReportTemplateIds.Add(document.DocumentId);
