@@ -191,5 +191,46 @@ namespace OBVATO.Tests.BM
             Assert.Equal(0m, wizard.TVQTax.PaidGLAccount.GetBalance(period));
             Assert.Equal(report.TPSPaidBalance + report.TVQPaidBalance, wizard.ParametersData.GLAccountTaxRefund.GetBalance(period, GLBalanceKind.Debit));
         }
+
+        [Fact]
+        public void APurchaseTaxesTheLinesAddedAndARedatedPurchaseMovesItsEntry()
+        {
+            Matter matter = SaveSupplierMatter();
+            SupplierPurchaseModel purchase = new SupplierPurchaseModel(BTLedgerSupplier.CreatePurchaseTransaction(matter), false) { InvoiceNumber = "FAC-889" };
+            purchase.Postings.Add(Expense(matter, 200m));
+            // The screen shows the taxes of the first line before the second is added.
+            Assert.Equal(229.95m, purchase.TotalWithTax);
+            purchase.Postings.Add(Expense(matter, 200m));
+            Assert.Equal(459.90m, purchase.TotalWithTax);
+            Assert.Equal(Status.Success, purchase.Save());
+
+            SupplierPurchaseModel edited = new SupplierPurchaseModel(Reread(purchase.GetSubLedgerTransaction()), false);
+            edited.TransDate = DateTime.Today.AddDays(-1);
+            Assert.Equal(Status.Success, edited.Save());
+            SupplierTransaction read = Reread(edited.GetSubLedgerTransaction());
+            Assert.Equal(new DateTime?[] { DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1) }, new[] { read.TransDate, read.GLTransactionRef.TransDate });
+        }
+
+        [Fact]
+        public void ACreditIsTaxedOnTheLinesLeftAndARedatedCreditMovesItsEntry()
+        {
+            Matter matter = SaveSupplierMatter();
+            SupplierCreditModel credit = new SupplierCreditModel(BTLedgerSupplier.CreateCreditTransaction(matter, false), false) { InvoiceNumber = "CR-14" };
+            PostingCollectionItemModel removed = Expense(matter, 0m, 200m);
+            credit.Postings.Add(Expense(matter, 0m, 200m));
+            credit.Postings.Add(removed);
+            Assert.Equal(459.90m, credit.TotalWithTax);
+            credit.Postings.Remove(removed);
+            Assert.Equal(Status.Success, credit.Save());
+            SupplierTransaction read = Reread((SubLedgerTransaction)credit.GetData());
+            Assert.Equal(-229.95m, read.Balance);
+            Assert.Equal(-29.95m, read.Taxes.Taxes.Sum(x => x.ComputedTax));
+
+            SupplierCreditModel edited = new SupplierCreditModel(read, false);
+            edited.TransDate = DateTime.Today.AddDays(-1);
+            Assert.Equal(Status.Success, edited.Save());
+            read = Reread(read);
+            Assert.Equal(new DateTime?[] { DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1) }, new[] { read.TransDate, read.GLTransactionRef.TransDate });
+        }
     }
 }
