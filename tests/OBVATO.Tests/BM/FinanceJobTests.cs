@@ -284,6 +284,27 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
+        public void AWithdrawalToTheOfficeSavedTwicePaysTheClientOnce()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            MoralActor firm = new MoralActor(context) { Name = "Cabinet" };
+            Assert.Equal(Status.Success, firm.Save());
+            Assert.Equal(Status.Success, new InfoBureau(context) { ActorId = firm.Id, IsMaster = true }.Save());
+            TrustDepositModel deposit = new TrustDepositModel(new TrustTransaction(context) { MatterRef = matter, TransType = SubLedgerTransactionType.TrustAdvance });
+            deposit.Amount = 1000m;
+            Assert.Equal(Status.Success, deposit.Save());
+
+            // The cheque to the office, with the client's payment made from it.
+            TrustWithdrawModel withdrawal = new TrustWithdrawModel(new TrustTransaction(context) { TransType = SubLedgerTransactionType.TrustWithdraw });
+            withdrawal.AddDetail(matter).FeeAmount = 300m;
+            withdrawal.AutoCreateMatterPayment = true;
+            Assert.Equal(Status.Success, withdrawal.Save());
+            Assert.Equal(Status.Success, withdrawal.Save());
+            Assert.Single(BTSubLedgerTransaction.GetChildTransactions(withdrawal.GetTransaction()));
+        }
+
+        [Fact]
         public void ADepositOfNothingOrWhoseFeePartExceedsItsAmountIsRefused()
         {
             Context context = CreateContext();
