@@ -97,6 +97,28 @@ namespace OBVATO.Tests.REP
             Assert.Contains("Anne Roy|Marc Roy|40", ReportExport.Pdf(m_firm, transfers));
         }
 
+        [Fact]
+        public void ATransferDatedBackOffersOnlyTheHoldersOfThatDay()
+        {
+            MoralActor company = WithAddress(new MoralActor(m_context) { Name = "Immeubles Roy inc." }, "3000 rue Peel", "Montréal", "H3A 2W6");
+            PhysicalActor anne = WithAddress(new PhysicalActor(m_context) { FirstName = "Anne", LastName = "Roy" }, "12 rue Laval", "Québec", "G1R 4T2");
+            PhysicalActor marc = WithAddress(new PhysicalActor(m_context) { FirstName = "Marc", LastName = "Roy" }, "5 rue Cartier", "Laval", "H7N 2Y5");
+            CorporationInfo corporation = new CorporationInfo(company, m_context);
+            corporation.ShareCategories.Add(new ShareCategory(m_context) { Name = "A" });
+            CorpoActor holder = BTCorpoActor.CreateNewShareholder(anne, corporation);
+            CorpoActor newcomer = BTCorpoActor.CreateNewShareholder(marc, corporation);
+            newcomer.Start = new DateTime(2024, 7, 1);
+            corporation.CorpoActors.Add(holder);
+            corporation.CorpoActors.Add(newcomer);
+            Assert.Equal(Status.Success, corporation.Save());
+
+            // The transfer screen opens on today's date, then the date of the transfer is entered.
+            STMultiTransferModel transfer = new STMultiTransferModel(m_context) { CorporationId = corporation.Id, Date = DateTime.Today };
+            Assert.Equal(2, transfer.AvailableShareholders.Count);
+            transfer.Date = new DateTime(2024, 6, 1);
+            Assert.Equal(new[] { holder.Id }, transfer.AvailableShareholders.Select(x => x.Item1));
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
