@@ -82,31 +82,7 @@ namespace OBVATO.Business.Model
             // IncoStatus.
             if (IncorporationData.RequestStatus == JCRequestStatus.Waiting && !String.IsNullOrEmpty(IncorporationData.ServiceRefNumber))
             {
-                var response = OBVATO.SYRANOR.BTCRACIncoFed.GetStatusOfIncorporation(IncorporationData, MoralActor, CorpoInfo, Service, m_Context);
-                if (response.HasError)
-                {
-                    throw new Exception(string.Join(Environment.NewLine, response.Messages.Select(x => x.FullErrorMessage)));
-                }
-
-                var data = response.Data as OBVATO.SYRANOR.JCCRACIncoStatus;
-
-                // RequestStatus is updated before the switch. For any status other than the three
-                // below, it changes only in memory and nothing is saved here.
-                IncorporationData.RequestStatus = data.IncoStatus;
-
-                switch (data.IncoStatus)
-                {
-                    // Approved maps to Request, Cancelled to RefusedRequest and Refused to
-                    // Refusedincorpo.
-                    case JCRequestStatus.Approved:
-                        return SaveIncorporation(JCIncorporationState.Request);
-
-                    case JCRequestStatus.Cancelled:
-                        return SaveIncorporation(JCIncorporationState.RefusedRequest);
-
-                    case JCRequestStatus.Refused:
-                        return SaveIncorporation(JCIncorporationState.Refusedincorpo);
-                }
+                return PollRequestStatus() ?? Status.OK;
             }
             else
             {
@@ -543,6 +519,15 @@ namespace OBVATO.Business.Model
 
         private OBVATO.Core.DataObjects.Status GetIncorpoStatusStep()
         {
+            return PollRequestStatus() ?? SaveIncorporation(IncorporationData.IncoStatus);
+        }
+
+        /// <summary>
+        /// Asks the service for the request's status and saves the state it maps to; null when
+        /// nothing was saved.
+        /// </summary>
+        private OBVATO.Core.DataObjects.Status? PollRequestStatus()
+        {
             var response = OBVATO.SYRANOR.BTCRACIncoFed.GetStatusOfIncorporation(IncorporationData, MoralActor, CorpoInfo, Service, m_Context);
             if (response.HasError)
             {
@@ -550,10 +535,15 @@ namespace OBVATO.Business.Model
             }
 
             var data = response.Data as OBVATO.SYRANOR.JCCRACIncoStatus;
+
+            // RequestStatus is updated before the switch. For any status other than the three
+            // below, it changes only in memory and nothing is saved here.
             IncorporationData.RequestStatus = data.IncoStatus;
 
             switch (data.IncoStatus)
             {
+                // Approved maps to Request, Cancelled to RefusedRequest and Refused to
+                // Refusedincorpo.
                 case JCRequestStatus.Approved:
                     return SaveIncorporation(JCIncorporationState.Request);
 
@@ -564,7 +554,7 @@ namespace OBVATO.Business.Model
                     return SaveIncorporation(JCIncorporationState.Refusedincorpo);
             }
 
-            return SaveIncorporation(IncorporationData.IncoStatus);
+            return null;
         }
 
         private void DoActorStep()
