@@ -1591,8 +1591,8 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
-        /// Writes the invoice number the user chose as the sequence's initial value. Single-office
-        /// mode only. When the value is unchanged, nothing is written.
+        /// Makes the invoice number the user chose the next one given. Single-office mode only.
+        /// When the value is unchanged, nothing is written.
         /// </summary>
         private Status SaveSequence()
         {
@@ -1629,10 +1629,14 @@ namespace OBVATO.Business.Model
                 }
                 else
                 {
-                    // The existing definition keeps its increment. Only the starting value moves
-                    // to the chosen number.
+                    // The existing definition keeps its increment. The starting value moves to the
+                    // chosen number, and so does a sequence that has already issued numbers.
                     sequenceDef.InitialValue = InvoiceSequence;
                     status = sequenceDef.Save();
+                    if (status == Status.OK)
+                    {
+                        status = BTSequenceDef.SetNextValue(sequenceDef, InvoiceSequence);
+                    }
                 }
             }
             return status;

@@ -687,16 +687,7 @@ namespace OBVATO.Business.Model
                 result = seqDef.Save();
                 if (result == Status.Ok)
                 {
-                    SequenceCollection seqColl = BTSequenceDef.GetNonDiscriminatedSequences(seqDef);
-                    if (seqColl != null && seqColl.Count == 1)
-                    {
-                        Sequence seq = seqColl.First();
-                        if (seq.CurrentValue != 0)
-                        {
-                            seq.CurrentValue = InvoiceSequence - seqDef.IncrementValue;
-                            result = seq.Save();
-                        }
-                    }
+                    result = BTSequenceDef.SetNextValue(seqDef, InvoiceSequence);
                 }
             }
 

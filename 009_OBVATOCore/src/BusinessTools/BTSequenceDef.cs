@@ -133,5 +133,20 @@ namespace OBVATO.Core.BusinessTools
             return col;
 
         }
+
+        /// <summary>
+        /// Moves the definition's single non-discriminated sequence, once it has issued numbers, so
+        /// that nextValue is the next number it gives; an unused sequence starts at InitialValue.
+        /// </summary>
+        public static Status SetNextValue(SequenceDef sequenceDef, int nextValue)
+        {
+            SequenceCollection col = GetNonDiscriminatedSequences(sequenceDef);
+            if (col == null || col.Count != 1 || col.First().CurrentValue == 0)
+                return Status.Success;
+
+            OBVATO.Core.DataObjects.Sequence sequence = col.First();
+            sequence.CurrentValue = nextValue - sequenceDef.IncrementValue;
+            return sequence.Save();
+        }
     }
 }
