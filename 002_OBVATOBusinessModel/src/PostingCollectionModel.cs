@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 
@@ -106,6 +107,15 @@ namespace OBVATO.Business.Model
             {
                 Remove(item);
             }
+        }
+
+        /// <summary>
+        /// True when a change of the list can change its amounts: a reset, or a line that carries
+        /// an amount added or removed. Empty lines, as ClearEmptyItems removes them, do not count.
+        /// </summary>
+        public static bool ChangesAmounts(NotifyCollectionChangedEventArgs e)
+        {
+            return e.Action == NotifyCollectionChangedAction.Reset || new[] { e.NewItems, e.OldItems }.Where(x => x != null).SelectMany(x => x.Cast<PostingCollectionItemModel>()).Any(x => !x.DoesntHaveCreditAndDebit);
         }
 
         public override bool IsValid()

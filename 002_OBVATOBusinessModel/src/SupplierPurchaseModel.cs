@@ -683,7 +683,7 @@ namespace OBVATO.Business.Model
 		{
 			// Adding or removing a line that carries an amount resets the cached taxes; an empty
 			// line (ClearEmptyItems on save) leaves taxes typed by hand.
-			if (e.Action == NotifyCollectionChangedAction.Reset || new[] { e.NewItems, e.OldItems }.Where(x => x != null).SelectMany(x => x.Cast<PostingCollectionItemModel>()).Any(x => !x.DoesntHaveCreditAndDebit))
+			if (PostingCollectionModel.ChangesAmounts(e))
 			{
 				m_TPSTaxAmount = null;
 				m_TVQTaxAmount = null;
