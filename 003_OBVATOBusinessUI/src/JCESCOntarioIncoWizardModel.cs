@@ -421,10 +421,7 @@ namespace OBVATO.Business.UI
         {
             if (IncorporationModel != null && IncorporationModel.ValidateIncorporation())
             {
-                if (IncorporationModel != null)
-                {
-                    BTESCIncorporation.CreateIncorporationWizardStep(IncorporationModel.Data, CorpoRequest);
-                }
+                BTESCIncorporation.CreateIncorporationWizardStep(IncorporationModel.Data, CorpoRequest);
                 SelectStep(c_SentIncorporationStepNumber, true);
                 ShowSentIncorporation();
             }
@@ -496,7 +493,7 @@ namespace OBVATO.Business.UI
             // An empty or null order number means nothing was submitted, so nothing is saved.
             string order = IncorporationModel != null ? IncorporationModel.SubmitIncorporation() : null;
       
-            if (!string.IsNullOrEmpty(order) && IncorporationModel != null)
+            if (!string.IsNullOrEmpty(order))
             {
                 BTESCIncorporation.SaveSentIncoWizardStep(IncorporationModel.Data, CorpoRequest, order);
             }
