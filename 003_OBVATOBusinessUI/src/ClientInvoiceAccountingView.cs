@@ -420,13 +420,7 @@ namespace OBVATO.Business.UI
         /// <param name="parameter"></param>
         private void ExecuteCalculatorCommand(object parameter)
         {
-            // ShowDialog only brings forward an existing calculator window (and returns false), so
-            // the reference is kept only on a view whose window was opened.
-            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Invoice.MatterRef, Context);
-            if (calculatorView.ShowDialog())
-            {
-                m_calculatorView = calculatorView;
-            }
+            m_calculatorView = LedgerCalculatorView.Show(Invoice.MatterRef, Context, m_calculatorView);
         }
         /// <summary>
         /// Determines if calculator command can be executed

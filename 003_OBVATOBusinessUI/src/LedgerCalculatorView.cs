@@ -99,6 +99,17 @@ namespace OBVATO.Business.UI
             }
         }
 
+        /// <summary>
+        /// Shows a calculator for the matter and returns the view to keep for later matter
+        /// changes: the new view when its window opened, else current, as an open calculator
+        /// window is only brought forward.
+        /// </summary>
+        public static LedgerCalculatorView Show(Matter matterRef, Context context, LedgerCalculatorView current)
+        {
+            LedgerCalculatorView view = new LedgerCalculatorView(matterRef, context);
+            return view.ShowDialog() ? view : current;
+        }
+
         #endregion method
 
         #region Properties

@@ -232,10 +232,7 @@ namespace OBVATO.Business.UI
         LedgerCalculatorView m_calculatorView;
         private void ExecuteCalculatorCommand(object parameter)
         {
-            // Kept only when a new window was opened; ShowDialog only brings forward an open one.
-            LedgerCalculatorView calculatorView = new LedgerCalculatorView(PaymentModel.MatterRef, Context);
-            if (calculatorView.ShowDialog())
-                m_calculatorView = calculatorView;
+            m_calculatorView = LedgerCalculatorView.Show(PaymentModel.MatterRef, Context, m_calculatorView);
         }
 
         private bool CanExecuteCalculatorCommand(object parameter)

@@ -475,10 +475,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         void ExecuteCalculatorCommand(object parameter)
         {
-            // Kept only when a new window was opened; ShowDialog only brings forward an open one.
-            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Purchase.MatterRef, Context);
-            if (calculatorView.ShowDialog())
-                m_calculatorView = calculatorView;
+            m_calculatorView = LedgerCalculatorView.Show(Purchase.MatterRef, Context, m_calculatorView);
         }
 
         bool CanExecuteCalculatorCommand(object parameter)

@@ -399,11 +399,7 @@ namespace OBVATO.Business.UI
 
         private void ExecuteCalculatorCommand(object parameter)
         {
-            // ShowDialog only brings forward an existing calculator window (and returns false), so
-            // the reference is kept only on a view whose window was opened.
-            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Payment.MatterRef, Context);
-            if (calculatorView.ShowDialog())
-                m_calculatorView = calculatorView;
+            m_calculatorView = LedgerCalculatorView.Show(Payment.MatterRef, Context, m_calculatorView);
         }
 
         private bool CanExecuteCalculatorCommand(object parameter)

@@ -596,12 +596,7 @@ namespace OBVATO.Business.UI
 
         private void ExecuteCalculatorCommand(object parameter)
         {
-            // A new calculator view is created each time. The field keeps the last one whose window
-            // was opened (ShowDialog only brings forward an open one) so a later change of matter can
-            // update its division.
-            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Purchase.MatterRef, Context);
-            if (calculatorView.ShowDialog())
-                m_calculatorView = calculatorView;
+            m_calculatorView = LedgerCalculatorView.Show(Purchase.MatterRef, Context, m_calculatorView);
         }
 
         private bool CanExecuteCalculatorCommand(object parameter)

@@ -257,10 +257,7 @@ namespace OBVATO.Business.UI
         LedgerCalculatorView m_calculatorView;
         void ExecuteCalculatorCommand(object parameter)
         {
-            // Kept only when a new window was opened; ShowDialog only brings forward an open one.
-            LedgerCalculatorView calculatorView = new LedgerCalculatorView(Payment.MatterRef, Context);
-            if (calculatorView.ShowDialog())
-                m_calculatorView = calculatorView;
+            m_calculatorView = LedgerCalculatorView.Show(Payment.MatterRef, Context, m_calculatorView);
         }
 
         bool CanExecuteCalculatorCommand(object parameter)

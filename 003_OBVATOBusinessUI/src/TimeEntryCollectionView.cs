@@ -1200,11 +1200,7 @@ namespace OBVATO.Business.UI
         private void ExecuteCalculatorCommand(object parameter)
         {
             Matter matter = QuickTimeEntry != null ? Singleton<MatterCreator>.Instance.Create(QuickTimeEntry.GetTimeEntry().MatterId, Context) : null;
-            // ShowDialog only brings forward an existing calculator window (and returns false), so
-            // the reference is kept only on a view whose window was opened.
-            LedgerCalculatorView calculator = new LedgerCalculatorView(matter, Context);
-            if (calculator.ShowDialog())
-                m_Calculator = calculator;
+            m_Calculator = LedgerCalculatorView.Show(matter, Context, m_Calculator);
         }
 
         private bool CanExecuteCalculatorCommand(object parameter)
