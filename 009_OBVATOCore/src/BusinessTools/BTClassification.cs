@@ -902,7 +902,7 @@ namespace OBVATO.Core.BusinessTools
             retVal.AddRange(allDefinitionItems.Where(x => !itemWithDependency.Contains(x.Id)));
 
             // On obtient les classifications qui font partie des critères de dépendances
-            HashSet<int> itemsIds = dependencies.GetIds(ClassificationItemDependencyAttributes.ClassificationItemId,
+            HashSet<int> itemsIds = dependsOnItem == null ? new HashSet<int>() : dependencies.GetIds(ClassificationItemDependencyAttributes.ClassificationItemId,
                             new Criterion(ListEntity.ClassificationItemDependency, ClassificationItemDependencyAttributes.DependsOnItemId, dependsOnItem.Id, Criterion.Operators.Equal)).ToHashSet();
             if (itemsIds.Count > 0)
             {
