@@ -313,9 +313,11 @@ namespace OBVATO.Core.BusinessTools
 
                 foreach (string searchWord in (searchWords.Where(x => !string.IsNullOrWhiteSpace(x))))
                 {
-                    searchCriteria.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Name, searchWord, Criterion.Operators.Like), Criteria.LogicalOperartors.Or);
-                    searchCriteria.Add(new Criterion(null, null, GetCorpoActorClassificationLitteral(searchWord, DataObjects.CorpoActorAttributes.TitleId, context), Criterion.Operators.Literal), Criteria.LogicalOperartors.Or);
-                    searchCriteria.Add(new Criterion(null, null, GetCorpoActorClassificationLitteral(searchWord, DataObjects.CorpoActorAttributes.FunctionId, context), Criterion.Operators.Literal), Criteria.LogicalOperartors.Or);
+                    Criteria wordCriteria = new Criteria();
+                    wordCriteria.Add(new Criterion(IndexedDataEntity.Actor, IndexedActorAttributes.Name, searchWord, Criterion.Operators.Like), Criteria.LogicalOperartors.Or);
+                    wordCriteria.Add(new Criterion(null, null, GetCorpoActorClassificationLitteral(searchWord, DataObjects.CorpoActorAttributes.TitleId, context), Criterion.Operators.Literal), Criteria.LogicalOperartors.Or);
+                    wordCriteria.Add(new Criterion(null, null, GetCorpoActorClassificationLitteral(searchWord, DataObjects.CorpoActorAttributes.FunctionId, context), Criterion.Operators.Literal), Criteria.LogicalOperartors.Or);
+                    searchCriteria.Add(wordCriteria, Criteria.LogicalOperartors.And);
 
                 }
 
