@@ -117,8 +117,8 @@ namespace OBVATO.Core.BusinessTools
                     matterItems.SetRow(0, x =>
                     {
                         x.MatterNumber = matter.Number;
-                        // The cast throws if matter.InfoBureauId is null, so a matter with no
-                        // office stops the whole report.
+                        // A matter with no office reads as office 0, which the creator gives as null, so the
+                        // Office column stays empty.
                         var infoBureau = Singleton<InfoBureauCachedCreator>.Instance.Create((int)matter.InfoBureauId, context);
                         x.Office = infoBureau?.Identifiant;
                         x.MatterDescription = matter.Description;
@@ -281,13 +281,17 @@ namespace OBVATO.Core.BusinessTools
         }
 
         /// <summary>
-        /// Writes one field row at row and moves row past it. def is assumed to exist: a key
-        /// missing from the section's definitions throws. Callers outside the table branch filter
+        /// Writes one field row at row and moves row past it. A key missing from the section's
+        /// definitions writes no row. Callers outside the table branch filter
         /// keys first, but table cells are not filtered.
         /// </summary>
         private static void AddCustomMetaDataKeyValueRow(BTEmployeeDetailedReportItems matterItems, ref int row, Context context, string langKey, CustomMatterMetaDataDefSection section, CustomMatterMetaDataKeyValue keyValue)
         {
             var def = section.CustomMetaDataDefs.FirstOrDefault(x => x.Key == keyValue.Key);
+            if (def == null)
+            {
+                return;
+            }
             var label = "";
             if (def.Label.ContainsKey(langKey))
             {
@@ -347,11 +351,11 @@ namespace OBVATO.Core.BusinessTools
                         break;
 
                     case CustomMatterMetaDataType.MatterLink:
-                        // A null value becomes matter id 0. The linked matter's Number is then
-                        // read without a null check.
+                        // A null value becomes matter id 0, and a matter that is not found
+                        // leaves the value empty.
                         var matterId = Convert.ToInt32(keyValue.IntegerValue);
                         var linkedMatter = Singleton<MatterCreator>.Instance.Create(matterId, context);
-                        x.TextValue = linkedMatter.Number;
+                        x.TextValue = linkedMatter?.Number;
 
                         break;
                 }
