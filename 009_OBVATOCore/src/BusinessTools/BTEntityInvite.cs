@@ -79,11 +79,11 @@ namespace OBVATO.Core.BusinessTools
             {
                 var physicalActor = actor as PhysicalActor;
                 url = String.Format("https://guide.academy.example/academie/je/jelogin.php?entity={0}&firstname={1}&lastname={2}&title={3}&email={4}",
-                            Uri.EscapeUriString(entityKey ?? " "),
-                            Uri.EscapeUriString(physicalActor.FirstName ?? " "),
-                            Uri.EscapeUriString(physicalActor.LastName ?? " "),
-                            Uri.EscapeUriString(physicalActor.Title?.Value ?? " "),
-                            Uri.EscapeUriString(loginEmail ?? " "));
+                            Uri.EscapeDataString(entityKey ?? " "),
+                            Uri.EscapeDataString(physicalActor.FirstName ?? " "),
+                            Uri.EscapeDataString(physicalActor.LastName ?? " "),
+                            Uri.EscapeDataString(physicalActor.Title?.Value ?? " "),
+                            Uri.EscapeDataString(loginEmail ?? " "));
             }
             return url;
         }
