@@ -431,7 +431,7 @@ namespace OBVATO.Core.BusinessTools
         /// <returns>True if different</returns>
         public static bool CompareExternalActor(ExternalActor externalActor, Actor actor)
         {
-            return UpdateExternalActor(externalActor, actor);
+            return UpdateExternalActor(externalActor, actor, false);
         }
 
         /// <summary>
@@ -441,6 +441,11 @@ namespace OBVATO.Core.BusinessTools
         /// <param name="actor"></param>
         /// <returns>True if the actors are different</returns>
         public static bool UpdateExternalActor(ExternalActor externalActor, Actor actor)
+        {
+            return UpdateExternalActor(externalActor, actor, true);
+        }
+
+        private static bool UpdateExternalActor(ExternalActor externalActor, Actor actor, bool update)
         {
             bool isChanged = false;
 
@@ -458,11 +463,11 @@ namespace OBVATO.Core.BusinessTools
             // not copied.
             if (!convertedActor.DisplayName.Equals(actor.DisplayName, StringComparison.OrdinalIgnoreCase))
             {
-                if (actor is MoralActor)
+                if (update && actor is MoralActor)
                 {
                     actor.CastTo<MoralActor>().Name = convertedActor.CastTo<MoralActor>().Name;
                 }
-                else
+                else if (update)
                 {
                     actor.CastTo<PhysicalActor>().FirstName = convertedActor.CastTo<PhysicalActor>().FirstName;
                     actor.CastTo<PhysicalActor>().LastName = convertedActor.CastTo<PhysicalActor>().LastName;
@@ -477,8 +482,11 @@ namespace OBVATO.Core.BusinessTools
                 // link.
                 if (actor.CastTo<PhysicalActor>().CompanyId != convertedActor.CastTo<PhysicalActor>().CompanyId)
                 {
-                    actor.CastTo<PhysicalActor>().Company = convertedActor.CastTo<PhysicalActor>().Company;
-                    actor.CastTo<PhysicalActor>().CompanyId = convertedActor.CastTo<PhysicalActor>().CompanyId;
+                    if (update)
+                    {
+                        actor.CastTo<PhysicalActor>().Company = convertedActor.CastTo<PhysicalActor>().Company;
+                        actor.CastTo<PhysicalActor>().CompanyId = convertedActor.CastTo<PhysicalActor>().CompanyId;
+                    }
                     isChanged = true;
                 }
             }
@@ -489,7 +497,8 @@ namespace OBVATO.Core.BusinessTools
             {
                 if (!actor.Addresses.Any(x => x.FormatedAddress.Equals(address.FormatedAddress, StringComparison.OrdinalIgnoreCase)))
                 {
-                    actor.Addresses.Add(address);
+                    if (update)
+                        actor.Addresses.Add(address);
                     isChanged = true;
                 }
             }
@@ -498,7 +507,8 @@ namespace OBVATO.Core.BusinessTools
             {
                 if (!actor.Phones.Any(x => x.Number.CompareTo(phone.Number) == 0))
                 {
-                    actor.Phones.Add(phone);
+                    if (update)
+                        actor.Phones.Add(phone);
                     isChanged = true;
                 }
             }
@@ -507,7 +517,8 @@ namespace OBVATO.Core.BusinessTools
             {
                 if (!actor.Emails.Any(x => x.Address.Equals(email.Address, StringComparison.OrdinalIgnoreCase)))
                 {
-                    actor.Emails.Add(email);
+                    if (update)
+                        actor.Emails.Add(email);
                     isChanged = true;
                 }
             }
@@ -516,7 +527,8 @@ namespace OBVATO.Core.BusinessTools
             {
                 if (!actor.Classifications.Any(x => x.ClassificationItemId == classificationItemLink.ClassificationItemId))
                 {
-                    actor.Classifications.Add(classificationItemLink);
+                    if (update)
+                        actor.Classifications.Add(classificationItemLink);
                     isChanged = true;
                 }
             }
@@ -531,13 +543,15 @@ namespace OBVATO.Core.BusinessTools
                 {
                     if (matchIdNumber.Value != idNumber.Value)
                     {
-                        matchIdNumber.Value = idNumber.Value;
+                        if (update)
+                            matchIdNumber.Value = idNumber.Value;
                         isChanged = true;
                     }
                 }
                 else
                 {
-                    actor.IdNumbers.Add(idNumber);
+                    if (update)
+                        actor.IdNumbers.Add(idNumber);
                     isChanged = true;
                 }
             }
