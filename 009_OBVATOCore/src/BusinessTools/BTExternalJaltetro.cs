@@ -630,12 +630,12 @@ namespace OBVATO.Core.BusinessTools
                     externalJaltetroDoc.MatterId = jaltetroDocMatter.Id;
                     externalJaltetroDoc.FileName = jaltetroDoc.Name;
 
-                    // The save status is not checked, so a failed update still lets the
-                    // transaction return success.
-                    externalJaltetroDoc.Save();
+                    // A failed update is returned as the transaction status, and the source
+                    // file is then kept.
+                    status = externalJaltetroDoc.Save();
 
 					// Delete physical file
-					if (File.Exists(externalDocPhysicalFilePath))
+					if (status == Status.Success && File.Exists(externalDocPhysicalFilePath))
 						File.Delete(externalDocPhysicalFilePath);
 				}
 
