@@ -383,9 +383,12 @@ namespace OBVATO.Core.BusinessTools
                 foreach (var item in outlays.Where(x => x.MatterId != 0))
                 {
                     item.MatterId = 0;
-                    // Only the last save's status is returned, so an earlier failure can be masked
-                    // by a later success.
+                    // The first failing save's status is returned.
                     status = item.Save();
+                    if (status != Status.Success)
+                    {
+                        return status;
+                    }
                 }
 
                 return status;
