@@ -328,11 +328,10 @@ namespace OBVATO.Core.BusinessTools
                     ExistingIntervenor.Relations.Clear();
 
 
-                    // The role is copied only when the incoming intervenor has exactly one. With
-                    // zero or several, the existing intervenor is left without a role.
-                    if (intervenant.Classifications.Count() == 1)
+                    // Every role of the incoming intervenor is copied to the existing intervenor.
+                    foreach (ClassificationItemLink role in intervenant.Classifications.ToList())
                     {
-                        AddRoleToIntervenor(ExistingIntervenor, intervenant.Classifications.First());
+                        AddRoleToIntervenor(ExistingIntervenor, role);
                     }
 
                     ExistingIntervenor.Relations.AddRange(intervenant.Relations);
