@@ -712,6 +712,7 @@ namespace OBVATO.Core.BusinessTools
                 
                 string oldComment = string.Empty;
                 long oldSize = 0;
+                JaltetroDoc replacedDoc = null;
 
                 // The lookup for a duplicate name and the first save happen under the same lock.
                 // This stops two uploads in this process from both seeing no conflict and ending
@@ -732,20 +733,21 @@ namespace OBVATO.Core.BusinessTools
                                 jaltetroDoc.Name = name + " (" + jaltetroDocCol.Count.ToString() + ")" + extension;
                                 break;
                             case JaltetroDocSavingMethod.Replace:
-                                // Replace reuses the existing row. Its old file is deleted first,
-                                // and if that deletion fails the result is ObjectInUse.
+                                // Replace reuses the existing row. Its old file is deleted once the
+                                // new file is saved, and if that deletion fails the result is ObjectInUse.
                                 jaltetroDoc = Singleton<JaltetroDocCreator>.Instance.Create(jaltetroDocCol.First().Id, context);
                                 if(!CanModifyLock(jaltetroDoc))
                                 {
                                     st = Status.InvalidRight;
                                 }
-                                else if (DeletePhysicalFile(jaltetroDoc))
-                                {
-                                    InitializeDocForUpload(jaltetroDoc, id, classid, fileName, null, vdrId);                                    
-                                }
                                 else
                                 {
-                                    st = Status.ObjectInUse;
+                                    replacedDoc = new JaltetroDoc(jaltetroDoc.Id, context);
+                                    st = replacedDoc.Load();
+                                    if (st == Status.Success)
+                                    {
+                                        InitializeDocForUpload(jaltetroDoc, id, classid, fileName, null, vdrId);
+                                    }
                                 }
                                 break;
                             case JaltetroDocSavingMethod.NewVersion:
@@ -812,6 +814,10 @@ namespace OBVATO.Core.BusinessTools
                         jaltetroDoc.Classifications.DisableObligatoryRule = true;
                         SetActiveBucket(jaltetroDoc);
                         st = jaltetroDoc.Save();
+                        if (st == Status.Success && replacedDoc != null && !DeletePhysicalFile(replacedDoc))
+                        {
+                            st = Status.ObjectInUse;
+                        }
                         if (st == Status.Success)
                         {
                             localCreatedDoc = jaltetroDoc;
@@ -913,8 +919,8 @@ namespace OBVATO.Core.BusinessTools
                         }
                         else
                         {
-                            // The second save failed, so the file just written is removed to avoid
-                            // leaving orphans on disk.
+                            // The second save or the removal of the replaced file failed, so the
+                            // file just written is removed to avoid leaving orphans on disk.
                             DeletePhysicalFile(jaltetroDoc);
                         }
                     }
@@ -1045,7 +1051,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 string realFile = null;
                 string realFileName = null;
-                bool bIsError = CopyPhysicalFile(jaltetroDoc, existingDoc, deleteSource, out realFile, out realFileName);
+                bool bIsError = CopyPhysicalFile(jaltetroDoc, existingDoc, false, out realFile, out realFileName);
                 if (bIsError)
                 {
                     IntializeDocUploaded(jaltetroDoc, realFile, realFileName, existingDoc.VirtualType);
@@ -1057,7 +1063,10 @@ namespace OBVATO.Core.BusinessTools
                         {
                             // The source is deleted only after the copy has been saved
                             // successfully.
-                            existingDoc.Delete();
+                            if (existingDoc.Delete() == Status.Success)
+                            {
+                                DeletePhysicalFile(existingDoc);
+                            }
                         }
                         createdDoc = jaltetroDoc;                        
                     }
@@ -1180,7 +1189,7 @@ namespace OBVATO.Core.BusinessTools
                 // The stream has already been read to its end by the copy, so it is rewound before
                 // parsing. This requires a seekable stream.
                 stream.Position = 0;
-                if (jaltetroMsg.SyncMsg(stream))
+                if (extension.Equals(".eml", StringComparison.OrdinalIgnoreCase) ? jaltetroMsg.SyncEML(realFile) : jaltetroMsg.SyncMsg(stream))
                 {
                     jaltetroMsg.Save();
                     if(!jaltetroDoc.UserDefinedDate.HasValue && jaltetroMsg.SentOn.HasValue && !(jaltetroMsg.SentOn == jaltetroDoc.UserDefinedDate))
