@@ -120,15 +120,17 @@ namespace OBVATO.Core.BusinessTools
 
             if (result == Status.Success)
             {
-                // The per-district saves run in one storage transaction. Only the last district's
-                // status is returned from it, and that status is not passed back to the caller.
-                context.Storage.Transaction(() =>
+                // The per-district saves run in one storage transaction. The first failing status,
+                // or success, is returned from it and passed back to the caller.
+                result = context.Storage.Transaction(() =>
                 {
                     var r = Status.Success;
 
                     foreach (var districtCSV in csvDistrict)
                     {                       
                         r = SaveDistrictAndCourtHouse(districtCSV, canada);
+                        if (r != Status.Success)
+                            break;
                     }
 
                     return r;
