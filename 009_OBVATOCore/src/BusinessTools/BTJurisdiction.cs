@@ -134,9 +134,10 @@ namespace OBVATO.Core.BusinessTools
             // never matches itself, since the languages must differ.
             jurisReaded.Add(jurisCSV);
 
-            // Two rows with the same code and the same language both take the create branch, so a
-            // duplicate jurisdiction is added.
-            if(jurisReaded.FirstOrDefault(x=> x.Code == jurisCSV.Code && x.Langue != jurisCSV.Langue) != null)
+            // A row whose code already exists in the collection, loaded or added earlier in this
+            // import, updates that jurisdiction instead of creating another.
+            if(jurisReaded.FirstOrDefault(x=> x.Code == jurisCSV.Code && x.Langue != jurisCSV.Langue) != null
+                || jurisdictions.FirstOrDefault(x => x.Code == jurisCSV.Code) != null)
             {
                 // This search covers the loaded collection, including jurisdictions added earlier
                 // in this import; a code found in no existing entry is ignored.
