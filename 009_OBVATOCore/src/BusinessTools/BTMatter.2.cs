@@ -460,7 +460,7 @@ namespace OBVATO.Core.BusinessTools
             {
                 foreach (var word in description.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    descriptionCriteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.IndexedDataEntity.Matter, OBVATO.Core.DataObjects.StandardIndexedAttributes.SearchString, word, OBVATO.Core.Filter.Criterion.Operators.Like));
+                    descriptionCriteria.Add(new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.IndexedDataEntity.Matter, OBVATO.Core.DataObjects.StandardIndexedAttributes.SearchString, word, OBVATO.Core.Filter.Criterion.Operators.Like), OBVATO.Core.Filter.Criteria.LogicalOperartors.Or);
                 }
                 // Each description word is ORed into the group, and the number is ORed with it
                 // too, so a match on any one word or on the number is enough.
