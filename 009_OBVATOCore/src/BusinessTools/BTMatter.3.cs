@@ -359,13 +359,13 @@ namespace OBVATO.Core.BusinessTools
                     {
                         return false;
                     }
-                    // When an employee restriction is active, the answer depends only on whether
-                    // the matter's employee is among the allowed actors. In that case the
-                    // matter-type right is never checked.
+                    // When an employee restriction is active, the matter's employee must be among
+                    // the allowed actors. The matter-type right is still checked afterwards.
                     RestrictionLevel matterEmpRestrLevel = matter.Context.GetCurrentRestrictionEmployee();
-                    if (matterEmpRestrLevel != RestrictionLevel.None)
+                    if (matterEmpRestrLevel != RestrictionLevel.None
+                        && !PermissionManager.Instance.GetActorIdsFromRestriction(matterEmpRestrLevel, matter.Context).Contains(employeeMatter.EmployeeActorId))
                     {
-                        return PermissionManager.Instance.GetActorIdsFromRestriction(matterEmpRestrLevel, matter.Context).Contains(employeeMatter.EmployeeActorId);
+                        return false;
                     }
                 }
                 return PermissionManager.Instance.HasAccess(GetMatterTypePermissionId(matter.MatterTypeRef), (byte)BTFeaturePermission.Actions.Read, matter.Context);
