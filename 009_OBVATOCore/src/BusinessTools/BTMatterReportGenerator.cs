@@ -165,9 +165,9 @@ namespace OBVATO.Core.BusinessTools
                     var metaCollection = new MetaDataCollection(context);
 
                     Criteria filingBoxMeta = new Criteria();
-                    // The Keys of activityMatterMapping are matter ids, while the ObjectClassId
+                    // The Values of activityMatterMapping are activity ids, and the ObjectClassId
                     // filter below restricts the results to Activity objects.
-                    filingBoxMeta.Add(new Criterion(BusinessEntity.MetaData, MetaDataAttributes.ObjectId, activityMatterMapping.Keys.ToArray(), Criterion.Operators.In));
+                    filingBoxMeta.Add(new Criterion(BusinessEntity.MetaData, MetaDataAttributes.ObjectId, activityMatterMapping.Values.ToArray(), Criterion.Operators.In));
                     filingBoxMeta.Add(new Criterion(BusinessEntity.MetaData, MetaDataAttributes.ObjectClassId, ClassIds.Get(typeof(Activity)), Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
 
                     metaCollection.Load(filingBoxMeta, 0, 0);
@@ -177,7 +177,7 @@ namespace OBVATO.Core.BusinessTools
                     // its matter id. ToDictionary throws if two FilingBox metadata rows belong to
                     // the same activity.
                     matterMetas = metaCollection.Where(x => x.MetaDataObject is FilingBoxMetaData)
-                        .ToDictionary(x => activityMatterMapping[x.ObjectId], x => x.MetaDataObject as FilingBoxMetaData);
+                        .ToDictionary(x => activityMatterMapping.First(p => p.Value == x.ObjectId).Key, x => x.MetaDataObject as FilingBoxMetaData);
                 }
             }
 
@@ -783,7 +783,7 @@ namespace OBVATO.Core.BusinessTools
                             //Gettting LEDES params
                             if (isLEDESIsEnabled)
                             {
-                                var ledesParam = clientBo.MetaDataCollection.Select(y => y.MetaDataObject).OfType<LEDESParamsMetaData>().FirstOrDefault();
+                                var ledesParam = clientBo?.MetaDataCollection.Select(y => y.MetaDataObject).OfType<LEDESParamsMetaData>().FirstOrDefault();
                                 x.HasLEDES = (trackerNames.Contains(ledesParam?.Tracker) && !string.IsNullOrEmpty(ledesParam?.Tracker)) ? CoreStrings.TxtYes : CoreStrings.TxtNo;
                             }
                         }
@@ -839,7 +839,7 @@ namespace OBVATO.Core.BusinessTools
                             if (matterParam.InvoiceTemplateId != 0)
                             {
                                 var invoiceTemplate = Singleton<FinancialTemplateCreator>.Instance.Create((int)matterParam.InvoiceTemplateId, context);
-                                x.InvoicingTemplate = invoiceTemplate.Name.Value;
+                                x.InvoicingTemplate = invoiceTemplate?.Name?.Value;
                             }
                         }
                     }
