@@ -307,9 +307,9 @@ namespace OBVATO.Core.BusinessTools {
 			
 			}, true);
 	
-			// This is published even when the transaction fails, because result is not checked. It
+			// This is published only when the transaction succeeds. It
 			// uses the caller's ids, not the reloaded objects.
-			if(!context.IsImportOrMigration()) {
+			if(result == Status.Success && !context.IsImportOrMigration()) {
 				Singleton<EventBus>.Instance.Publish(new MergeActorEvent(param_master.Id, param_slaves.Select(x => x.Id).ToArray(), context));
 			}
 
