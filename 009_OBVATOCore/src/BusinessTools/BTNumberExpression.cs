@@ -139,6 +139,8 @@ namespace OBVATO.Core.BusinessTools
             if (matterTypeBasedExpression == null)
                 matterTypeBasedExpression = Get(ClassIds.Get(typeof(Matter)), context);
 
+            if (matterTypeBasedExpression == null) return Status.InvalidArguments;
+
             
             // The comment names the source rule, preferring its case-type label when the source is
             // tied to a specific case type.
