@@ -554,12 +554,12 @@ namespace OBVATO.Core.BusinessTools
                         FeaturePermissionDefinitionCollection featureDefColl = new FeaturePermissionDefinitionCollection(context);
                         filter = new Criterion(DataObjects.CoreLoginEntity.FeaturePermissionDefinition, FeaturePermissionDefinitionAttributes.FeatureId, 0, Criterion.Operators.GreaterThan);
                         // Next custom feature id is the highest positive FeatureId plus one. For
-                        // example, a maximum of 10042 gives 10043, and a maximum of 0 starts the
-                        // sequence at c_FirstCustomFeatureId. The id is read and then saved in a
+                        // example, a maximum of 10042 gives 10043, and a maximum below 10000 starts
+                        // the sequence at c_FirstCustomFeatureId. The id is read and then saved in a
                         // later transaction, so two runs at the same time can compute the same
                         // value.
                         int newFeatureId = featureDefColl.QueryAggregate<int>(DataObjects.AggregateFunctions.Max, DataObjects.FeaturePermissionDefinitionAttributes.FeatureId, filter, -1);
-                        if (newFeatureId == 0) {
+                        if (newFeatureId < BTRole.c_FirstCustomFeatureId) {
                             newFeatureId = BTRole.c_FirstCustomFeatureId;
                         } else {
                             newFeatureId = newFeatureId + 1;
@@ -618,6 +618,9 @@ namespace OBVATO.Core.BusinessTools
                             }
                             return status;
                         });
+                        if (status != Status.Success) {
+                            return status;
+                        }
                     }
                 }
             }
@@ -716,9 +719,10 @@ namespace OBVATO.Core.BusinessTools
                         FeaturePermissionDefinitionCollection featureDefColl = new FeaturePermissionDefinitionCollection(context);
                         filter = new Criterion(DataObjects.CoreLoginEntity.FeaturePermissionDefinition, FeaturePermissionDefinitionAttributes.FeatureId, 0, Criterion.Operators.GreaterThan);
                         // Same id rule as CreateCustomMatterTypePermission: the highest positive
-                        // FeatureId plus one, or c_FirstCustomFeatureId when the query yields 0.
+                        // FeatureId plus one, or c_FirstCustomFeatureId when the query yields a
+                        // value below it.
                         int newFeatureId = featureDefColl.QueryAggregate<int>(DataObjects.AggregateFunctions.Max, DataObjects.FeaturePermissionDefinitionAttributes.FeatureId, filter, -1);
-                        if (newFeatureId == 0) {
+                        if (newFeatureId < BTRole.c_FirstCustomFeatureId) {
                             newFeatureId = BTRole.c_FirstCustomFeatureId;  // 1 to 9999 is used by core builtin features.
                         } else {
                             newFeatureId = newFeatureId + 1;
@@ -786,6 +790,10 @@ namespace OBVATO.Core.BusinessTools
 
                 FeaturePermissionDefinition permissionDef = new FeaturePermissionDefinition(context);
                 status = permissionDef.Load(criteria);
+                if (status == Status.NotFound) {
+                    status = Status.Success;
+                    continue;
+                }
                 if (status == Status.Success) {
 
                     // Any existing permission on the feature counts, so actions missing from a
@@ -837,7 +845,9 @@ namespace OBVATO.Core.BusinessTools
                         Singleton<JCCache>.Instance.Remove(key);
 
                         // Invalidate the cache in roles.
-                        BTRole.ForceRefreshSystemId(role.SystemId, context);
+                        if (role.SystemId != 0) {
+                            BTRole.ForceRefreshSystemId(role.SystemId, context);
+                        }
                     }
                 }
             }
