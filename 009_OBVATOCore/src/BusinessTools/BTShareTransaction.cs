@@ -4,6 +4,7 @@ namespace OBVATO.Core.BusinessTools
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Runtime.CompilerServices;
     using OBVATO.Core.Corporate.DataObjects;
     using OBVATO.Core.DataObjects;
     using OBVATO.Core.DataAccess;
@@ -293,6 +294,7 @@ namespace OBVATO.Core.BusinessTools
         {
             // Removing pass: clears the list first, so only the operations removed by the latest
             // removing pass can be restored.
+            List<CertificateOperation> nonCertificateOperation = nonCertificateOperations.GetOrCreateValue(shareTransaction);
             if (byRemoving)
             {
                 if (shareTransaction.CertificateOperations.Count > 0)
@@ -518,12 +520,11 @@ namespace OBVATO.Core.BusinessTools
         };
 
         /// <summary>
-        /// Shared static list of every caller and thread: AdjustCertificateOperation fills it with
-        /// the zero-quantity operations it removes, and a later call with byRemoving false puts
-        /// them back. Two transactions edited in turn share this list, so removals from one can be
-        /// re-added to the other.
+        /// Zero-quantity operations removed by AdjustCertificateOperation, kept per transaction so
+        /// that a later call with byRemoving false puts them back on the same transaction.
         /// </summary>
-        private static List<CertificateOperation> nonCertificateOperation = new List<CertificateOperation>();
+        private static readonly ConditionalWeakTable<ShareTransaction, List<CertificateOperation>> nonCertificateOperations =
+            new ConditionalWeakTable<ShareTransaction, List<CertificateOperation>>();
 
         /// <summary>
         /// Operations that return shares to the category's own account.
