@@ -236,11 +236,11 @@ namespace OBVATO.Core.BusinessTools
                             // alias.
                             if (reportSystemId == 256 || reportSystemId == 1041 || reportSystemId == 1050)
                             {
-                                tempCriteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ClientActorId, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+                                tempCriteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ClientActorId, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal), exclude ? Criteria.LogicalOperartors.Or : Criteria.LogicalOperartors.And);
                             }
                             else
                             {
-                                tempCriteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal, "client_actor"), Criteria.LogicalOperartors.And);
+                                tempCriteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal, "client_actor"), exclude ? Criteria.LogicalOperartors.Or : Criteria.LogicalOperartors.And);
                             }
                             break;
                         case TECAgingReportType.Employee:
@@ -257,26 +257,26 @@ namespace OBVATO.Core.BusinessTools
                             // The trailing ';' is trimmed because the text is embedded as a
                             // literal fragment inside a larger WHERE clause.
                             Litteral empMatterReportEmployeeIdRestiction = new Litteral(qb.CommandText.TrimEnd(new char[] { ';' }));
-                            tempCriteria.Add(new Criterion(null, null, empMatterReportEmployeeIdRestiction, Criterion.Operators.Literal), Criteria.LogicalOperartors.And);
+                            tempCriteria.Add(new Criterion(null, null, empMatterReportEmployeeIdRestiction, Criterion.Operators.Literal), exclude ? Criteria.LogicalOperartors.Or : Criteria.LogicalOperartors.And);
                             break;
                         case TECAgingReportType.ERC:
                             if (reportSystemId == 256 || reportSystemId == 1041 || reportSystemId == 1050)
                             {
-                                tempCriteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ERCActorId, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
+                                tempCriteria.Add(new Criterion(IndexedDataEntity.Matter, IndexedMatterAttributes.ERCActorId, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal), exclude ? Criteria.LogicalOperartors.Or : Criteria.LogicalOperartors.And);
                             }
                             else
                             {
-                                tempCriteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal, "erc_actor"), Criteria.LogicalOperartors.And);
+                                tempCriteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal, "erc_actor"), exclude ? Criteria.LogicalOperartors.Or : Criteria.LogicalOperartors.And);
                             }
                             break;
                         case TECAgingReportType.ERD:
-                            tempCriteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal, "erd_actor"), Criteria.LogicalOperartors.And);
+                            tempCriteria.Add(new Criterion(IndexedDataEntity.Actor, StandardAttributes.Id, actorId, exclude ? Criterion.Operators.NotEqual : Criterion.Operators.Equal, "erd_actor"), exclude ? Criteria.LogicalOperartors.Or : Criteria.LogicalOperartors.And);
                             break;
                     }
                     // Included pairs are ORed together, so a row matches if it equals any selected
                     // pair. Excluded pairs are ANDed, so a row must differ from every pair. Inside
-                    // each pair the criteria are always ANDed, including in exclude mode, where
-                    // both parts use NotEqual.
+                    // each pair the criteria are ANDed when including. In exclude mode both parts
+                    // use NotEqual and are ORed, so only the exact pair is dropped.
                     criteria.Add(tempCriteria, exclude ? Criteria.LogicalOperartors.And : Criteria.LogicalOperartors.Or);
                 }
             }
