@@ -210,7 +210,8 @@ namespace OBVATO.Core.BusinessTools
         }
         /// <summary>
         /// Time entries and outlays are ORed, so a row matches if it is in either list. With
-        /// exclude each list becomes NotIn. Null or empty lists add nothing, and the criteria may
+        /// exclude each list becomes NotIn and the lists are ANDed; an outlay row's missing time entry
+        /// then passes the time entry list. Null or empty lists add nothing, and the criteria may
         /// be returned empty.
         /// </summary>
         public static ICriteria GetTimeSheetSelectionCriteria(int[] selectedActivityTimeIds, int[] selectedOutlayIds, bool exclude, bool useReportAttributes = false)
@@ -219,17 +220,22 @@ namespace OBVATO.Core.BusinessTools
 
             if (selectedActivityTimeIds != null && selectedActivityTimeIds.Length > 0)
             {
+                Criteria timeCriteria = new Criteria();
                 if (useReportAttributes)
-                    criteria.Add(new Criterion(null, TimeSheetReportAttributes.TimeEntryId, selectedActivityTimeIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In), Criteria.LogicalOperartors.Or);
+                    timeCriteria.Add(new Criterion(null, TimeSheetReportAttributes.TimeEntryId, selectedActivityTimeIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In));
                 else
-                    criteria.Add(new Criterion(EventEntity.ActivityTime, StandardAttributes.Id, selectedActivityTimeIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In), Criteria.LogicalOperartors.Or);
+                    timeCriteria.Add(new Criterion(EventEntity.ActivityTime, StandardAttributes.Id, selectedActivityTimeIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In));
+                // Outlay rows have no time entry, so NOT IN alone would drop them all.
+                if (exclude)
+                    timeCriteria.Add(useReportAttributes ? new Criterion(null, TimeSheetReportAttributes.TimeEntryId, null, Criterion.Operators.IsNull) : new Criterion(EventEntity.ActivityTime, StandardAttributes.Id, null, Criterion.Operators.IsNull), Criteria.LogicalOperartors.Or);
+                criteria.Add(timeCriteria, exclude ? Criteria.LogicalOperartors.And : Criteria.LogicalOperartors.Or);
             }
             if (selectedOutlayIds != null && selectedOutlayIds.Length > 0)
             {
                 if (useReportAttributes)
-                    criteria.Add(new Criterion(null, TimeSheetReportAttributes.ActivityId, selectedOutlayIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In), Criteria.LogicalOperartors.Or);
+                    criteria.Add(new Criterion(null, TimeSheetReportAttributes.ActivityId, selectedOutlayIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In), exclude ? Criteria.LogicalOperartors.And : Criteria.LogicalOperartors.Or);
                 else
-                    criteria.Add(new Criterion(IndexedDataEntity.Activity, StandardAttributes.Id, selectedOutlayIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In), Criteria.LogicalOperartors.Or);
+                    criteria.Add(new Criterion(IndexedDataEntity.Activity, StandardAttributes.Id, selectedOutlayIds, exclude ? Criterion.Operators.NotIn : Criterion.Operators.In), exclude ? Criteria.LogicalOperartors.And : Criteria.LogicalOperartors.Or);
             }
             return criteria;
         }
