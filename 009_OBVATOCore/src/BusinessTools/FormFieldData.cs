@@ -164,13 +164,17 @@ namespace OBVATO.Core.BusinessTools
             FormActorData actor = null;
             if(field.Contains("."))
             {
-                // Only the first segment, which selects the actor by Link, and the last segment,
-                // which names the property, are used. For "Client.Spouse.FirstName" this reads
-                // FirstName on the top-level actor "Client", not on the child.
+                // The first segment selects the actor by Link, and the last segment names the
+                // property. With three or more segments the second selects the child by Link, so
+                // "Client.Spouse.FirstName" reads FirstName on the child "Spouse" of "Client".
                 string[] parts = field.Split('.');
                 if(parts.Length > 1)
                 {
                     actor = Actors.FirstOrDefault(x => parts[0].Equals(x.Link, StringComparison.OrdinalIgnoreCase));
+                    if(actor != null && parts.Length > 2)
+                    {
+                        actor = actor.Children?.FirstOrDefault(x => parts[1].Equals(x.Link, StringComparison.OrdinalIgnoreCase));
+                    }
                     field = parts[parts.Length-1];
                 }
             }
@@ -330,11 +334,14 @@ namespace OBVATO.Core.BusinessTools
                                         actor = new FormActorData() { Link = parts[1] };
                                     }
                                 }
-                                // The actor found or created is added as a child only when the
-                                // intervenor has no child list yet.
+                                // The actor found or created is added as a child when the
+                                // intervenor doesn't hold it yet.
                                 if(v.Children == null)
                                 {
                                     v.Children = new List<FormActorData>();
+                                }
+                                if(!v.Children.Contains(actor))
+                                {
                                     v.Children.Add(actor);
                                 }
                             }
