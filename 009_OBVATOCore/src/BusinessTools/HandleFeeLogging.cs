@@ -22,6 +22,7 @@ namespace OBVATO.Core.BusinessTools
         public void StartAudit(Fee fee)
         {
             m_Fee = fee;
+            m_Details = null;
             if (CanHandle() == false)
             {
                 return;
@@ -44,6 +45,11 @@ namespace OBVATO.Core.BusinessTools
         /// </summary>
         public Status EndAudit()
         {
+            if (m_Details == null)
+            {
+                return Status.Success;
+            }
+
             int? entityId;
             string entityName = string.Empty;
             string entityValue = string.Empty;
@@ -53,7 +59,7 @@ namespace OBVATO.Core.BusinessTools
             int? entityObjectId = m_Fee.ObjectId;
 
             // m_Details is only set when CanHandle passed in StartAudit. If that check failed,
-            // this line reads a null list.
+            // EndAudit has already returned above without logging.
             if (m_Action == LoggingActions.GenericUpdate && m_Details.Count == 0)
             {
                 return Status.Success;
