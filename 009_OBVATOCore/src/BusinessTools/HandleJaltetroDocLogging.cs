@@ -26,9 +26,10 @@ namespace OBVATO.Core.BusinessTools
         public void StartAudit(JaltetroDoc jaltetroDoc)
         {
             m_JaltetroDoc = jaltetroDoc;
+            m_Details = null;
 
-            // When this returns early, m_Details stays as it was, so EndAudit after a skipped
-            // start reads whatever the previous audit left or null.
+            // When this returns early, m_Details stays null, so EndAudit after a skipped
+            // start writes no entry.
             if (!CanHandle())
             {
                 return;
@@ -50,6 +51,11 @@ namespace OBVATO.Core.BusinessTools
 
         public Status EndAudit()
         {
+            if (m_Details == null)
+            {
+                return Status.Success;
+            }
+
             string objectClassIdValue = string.Empty;
             string objectValue = string.Empty;
 
