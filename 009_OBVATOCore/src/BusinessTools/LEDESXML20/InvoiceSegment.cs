@@ -75,7 +75,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
                 decimal tmp = 0;
                 // A text that cannot be parsed leaves TotalTax unchanged, and for a fresh object
                 // that value is 0.
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalTax = tmp;
                 }
@@ -101,7 +101,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalTaxISO = tmp;
                 }
@@ -128,7 +128,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             {
                 decimal tmp = 0;
                 // When the parse fails, nothing is reported and the earlier value stays.
-                if (decimal.TryParse(value, out tmp))
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalNetDue = tmp;
                 }
@@ -152,7 +152,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if (decimal.TryParse(value, out tmp))
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalNetDueISO = tmp;
                 }
