@@ -104,9 +104,9 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                // Setting the Str property from text depends on the current culture, while reading
-                // it always produces invariant text.
-                if(decimal.TryParse(value, out tmp))
+                // Setting the Str property from text reads invariant text, the same format that
+                // reading it always produces.
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalDetailsFees = tmp;
                 }
@@ -130,7 +130,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalDetailExpenses = tmp;
                 }
@@ -154,7 +154,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.DiscFees = tmp;
                 }
@@ -178,7 +178,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.DiscExpenses = tmp;
                 }
@@ -204,7 +204,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.DiscTotal = tmp;
                 }
@@ -229,7 +229,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.DiscPercentFees = tmp;
                 }
@@ -253,7 +253,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.DiscPercentExpenses = tmp;
                 }
@@ -278,7 +278,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TaxFees = tmp;
                 }
@@ -299,7 +299,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TaxExpenses = tmp;
                 }
@@ -323,7 +323,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.NetFees = tmp;
                 }
@@ -347,7 +347,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.NetExpenses = tmp;
                 }
@@ -373,7 +373,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalDue = tmp;
                 }
