@@ -47,9 +47,9 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                // Parsing uses the current culture, so a round trip is guaranteed only when that
-                // culture uses a dot decimal separator.
-                if(decimal.TryParse(value, out tmp))
+                // Parsing uses the invariant culture, matching the format used when writing,
+                // so a round trip does not depend on the current culture.
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.Rate = tmp;
                 }
