@@ -43,10 +43,10 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                // The parse uses the current culture, so in a comma-decimal culture a text like
-                // 8.2500 may be read wrongly or rejected; when the parse fails, the earlier Rate
-                // is kept.
-                if(decimal.TryParse(value, out tmp))
+                // The parse uses the invariant culture, matching the written format, so 8.2500
+                // is read the same whatever the thread culture is; when the parse fails, the
+                // earlier Rate is kept.
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.Rate = tmp;
                 }
