@@ -33,7 +33,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalDetailsFees = tmp;
                 }
@@ -54,7 +54,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TaxFees = tmp;
                 }
@@ -78,7 +78,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalDetailsExpenses = tmp;
                 }
@@ -101,7 +101,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
                 decimal tmp = 0;
                 // A value that cannot be parsed leaves the previous amount unchanged, without any
                 // error.
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TaxExpenses = tmp;
                 }
