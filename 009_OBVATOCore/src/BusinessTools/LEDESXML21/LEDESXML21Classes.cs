@@ -88,12 +88,12 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             // does not depend on the machine locale. Example: 12.5 becomes "12.5000" and 3.14159
             // becomes "3.1416".
             get { return Math.Round(TotalDetailsFees, 4).ToString("0.0000", CultureInfo.InvariantCulture); }
-            // Uses the current culture on read, not the invariant culture used on write. Text that
+            // Uses the invariant culture on read, matching the invariant culture used on write. Text that
             // does not parse leaves the previous value unchanged and raises no error.
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TotalDetailsFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TotalDetailsFees = temp;
             }
         }
         [XmlIgnore]
@@ -105,7 +105,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TotalDetailExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TotalDetailExpenses = temp;
             }
         }
         [XmlIgnore]
@@ -117,7 +117,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscFees = temp;
             }
         }
         [XmlIgnore]
@@ -129,7 +129,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscExpenses = temp;
             }
         }
         [XmlIgnore]
@@ -141,7 +141,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscTotal = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscTotal = temp;
             }
         }
         [XmlIgnore]
@@ -153,7 +153,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscPercentFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscPercentFees = temp;
             }
         }
         [XmlIgnore]
@@ -165,7 +165,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscPercentExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscPercentExpenses = temp;
             }
         }
         [XmlIgnore]
@@ -177,7 +177,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscBillPercentFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscBillPercentFees = temp;
             }
         }
         [XmlIgnore]
@@ -189,7 +189,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscBillPercentExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscBillPercentExpenses = temp;
             }
         }
         [XmlIgnore]
@@ -201,7 +201,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TaxFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TaxFees = temp;
             }
         }
         [XmlIgnore]
@@ -213,7 +213,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TaxExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TaxExpenses = temp;
             }
         }
         [XmlIgnore]
@@ -225,7 +225,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) NetFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) NetFees = temp;
             }
         }
         [XmlIgnore]
@@ -237,7 +237,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) NetExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) NetExpenses = temp;
             }
         }
         [XmlIgnore]
@@ -249,7 +249,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) FundsApplied = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) FundsApplied = temp;
             }
         }
         [XmlIgnore]
@@ -261,7 +261,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TotalDue = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TotalDue = temp;
             }
         }
         [XmlElement(ElementName = "associated_line_items")]
@@ -376,7 +376,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TotalDetailsFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TotalDetailsFees = temp;
             }
         }
         [XmlIgnore]
@@ -388,7 +388,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TaxFees = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TaxFees = temp;
             }
         }
         [XmlIgnore]
@@ -400,7 +400,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TotalDetailsExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TotalDetailsExpenses = temp;
             }
         }
         [XmlIgnore]
@@ -412,7 +412,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TaxExpenses = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TaxExpenses = temp;
             }
         }
         [XmlElement(ElementName = "file_item_nbr")]
@@ -450,7 +450,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) Rate = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) Rate = temp;
             }
         }
         [XmlElement(ElementName = "file_item_nbr")]
@@ -496,7 +496,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) Unit = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) Unit = temp;
             }
         }
         [XmlIgnore]
@@ -508,7 +508,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) Rate = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) Rate = temp;
             }
         }
         [XmlIgnore]
@@ -520,7 +520,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) BaseAmount = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) BaseAmount = temp;
             }
         }
         [XmlIgnore]
@@ -532,7 +532,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscAmount = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscAmount = temp;
             }
         }
         [XmlIgnore]
@@ -544,7 +544,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TotalAmount = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TotalAmount = temp;
             }
         }
         [XmlElement(ElementName = "file_item_nbr")]
@@ -628,7 +628,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) Unit = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) Unit = temp;
             }
         }
         [XmlIgnore]
@@ -640,7 +640,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) Rate = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) Rate = temp;
             }
         }
         [XmlIgnore]
@@ -652,7 +652,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) BaseAmount = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) BaseAmount = temp;
             }
         }
         [XmlIgnore]
@@ -664,7 +664,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) DiscAmount = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) DiscAmount = temp;
             }
         }
         [XmlIgnore]
@@ -676,7 +676,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML21
             set
             {
                 decimal temp = 0m;
-                if (decimal.TryParse(value, out temp)) TotalAmount = temp;
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out temp)) TotalAmount = temp;
             }
         }
         [XmlElement(ElementName = "payee_name")]
