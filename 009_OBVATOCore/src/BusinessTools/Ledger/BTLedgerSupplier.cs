@@ -124,6 +124,13 @@ namespace OBVATO.Core.BusinessTools.Ledger
 
 			supCredit.GLTransactionRef.Description = supCredit.GetGLEntryDescription(withPayment);
 
+			if (withPayment)
+			{
+				SystemAccount account = matter.Context.GetSystemAccounts(matter.InfoBureauId).FirstOrDefault(x => x.SystemId == 101);
+				if (account != null && account.AccountId != null && account.AccountRef != null && !account.AccountRef.IsInactive && (account.AccountRef.SubCategory != GLAccountSubCategory.NotDefined))
+					supCredit.MainAccountId = account.AccountId.Value;
+			}
+
 			var supplier = BTActor.GetSupplierBO(intervenor.Actor, false);
 
 			if (supplier != null)
