@@ -228,8 +228,9 @@ namespace OBVATO.Core.BusinessTools.Ledger
                     using (TextWriter writer = new StreamWriter(mstream, Encoding.GetEncoding(1252)))
                     {
                         writer.Write(fileContent);
-                        // The stream is rewound without flushing the writer first, so the document
-                        // may only get what the StreamWriter has already pushed into the stream.
+                        writer.Flush();
+                        // The writer is flushed before the stream is rewound, so the document gets
+                        // the whole content.
                         mstream.Position = 0;
                         BTJaltetro.CreateJALTETRODoc(out result, matter, name, mstream, "", JaltetroDocSavingMethod.LocalCopy, "WEB");
                     }
@@ -523,6 +524,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
                     using (TextWriter writer = new StreamWriter(mstream, Encoding.GetEncoding(1252)))
                     {
                         writer.Write(fileContent);
+                        writer.Flush();
                         mstream.Position = 0;
                         BTJaltetro.CreateJALTETRODoc(out result, matter, name, mstream, "", JaltetroDocSavingMethod.LocalCopy, "WEB");
                     }
