@@ -120,6 +120,7 @@ namespace OBVATO.Core.BusinessTools.Ledger {
                 // This total excludes the adjustment, since it was removed from the activities
                 // above.
                 decimal taxableTotal = activities.Sum(x => x.InvoicableAmount);
+                taxGroup = GetActivityTaxGroup(clientTaxGroup, division, adjustement.Definition);
                 foreach (var taxDetail in adjustDetails) {
                     var tt = details.FirstOrDefault(x => x.GetTax(context).Id == taxDetail.GetTax(context).Id);
                     if (tt == null) {
