@@ -333,9 +333,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
 						{
 							doc.Name = doc.Name.Replace(StrNo, transaction.Number);
 							toSave.Add(doc);
-							// Saving the LEDES document name overwrites FilePath, not
-							// LEDESFilePath, so it replaces the name set from JaltetroDocId above.
-							transaction.Invoice.FilePath = doc.Name;
+							transaction.Invoice.LEDESFilePath = doc.Name;
 						}
 					}
 					else if (!string.IsNullOrEmpty(transaction.Invoice.LEDESFilePath))
