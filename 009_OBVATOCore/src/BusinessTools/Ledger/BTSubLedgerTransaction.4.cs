@@ -626,7 +626,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         {
             Preconditions.Create()
                 .Requires(trans != null, "SubLedgerTransaction is not defined")
-                .Requires(trans.TransType == SubLedgerTransactionType.Payment, "SubLedgerTransaction type is invalid")
+                .Requires(trans.TransType == SubLedgerTransactionType.Payment || trans.TransType == SubLedgerTransactionType.MultiPayment, "SubLedgerTransaction type is invalid")
                 .Check();
 
             GLTransaction glTransaction = new GLTransaction(trans.Context);
