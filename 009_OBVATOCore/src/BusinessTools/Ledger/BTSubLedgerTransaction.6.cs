@@ -207,19 +207,22 @@ namespace OBVATO.Core.BusinessTools.Ledger
 
                 if (amountToAjustedTimHour.AmountIsNotZero())
                 {
-                    // The ERD is taken from the first activity's matter. It is used without a null
-                    // check here.
+                    // The ERD is taken from the first activity's matter. A matter with no ERD
+                    // leaves the pool unassigned.
                     var erd = BTIntervenor.GetERD(activitiesByMatter.First().Matter);
-                    var toAjustedDist = timeDistributions.FirstOrDefault(x => x.ActorId == erd.ActorId);
-                    if (toAjustedDist == null)
+                    if (erd != null)
                     {
-                        toAjustedDist = new SubLedgerDistribution(invoice.Context);
-                        toAjustedDist.ActorId = erd.ActorId;
-                        toAjustedDist.TransactionRef = invoice;
-                        timeDistributions.Add(toAjustedDist);
-                    }
+                        var toAjustedDist = timeDistributions.FirstOrDefault(x => x.ActorId == erd.ActorId);
+                        if (toAjustedDist == null)
+                        {
+                            toAjustedDist = new SubLedgerDistribution(invoice.Context);
+                            toAjustedDist.ActorId = erd.ActorId;
+                            toAjustedDist.TransactionRef = invoice;
+                            timeDistributions.Add(toAjustedDist);
+                        }
 
-                    toAjustedDist.BilledAjustementMnt += amountToAjustedTimHour;
+                        toAjustedDist.BilledAjustementMnt += amountToAjustedTimHour;
+                    }
                 }
 
                 foreach (var item in timeDistributions)
@@ -360,10 +363,10 @@ namespace OBVATO.Core.BusinessTools.Ledger
             // 1000 puts 0.01 on the ERD.
             temp_amount = Math.Abs(trans.AllFees) - distrib.Sum(x => x.Value);
 
-            if (temp_amount.AmountIsNotZero() && erdActorId > 0 && distrib.Any())
+            if (temp_amount.AmountIsNotZero() && distrib.Any())
             {
-                // The ERD may have no row if everything was applied to invoices, so the first
-                // actor in the dictionary absorbs the gap.
+                // When the ERD has no row (no ERD, or everything was applied to invoices), the
+                // first actor in the dictionary absorbs the gap.
                 if (!distrib.Keys.Contains(erdActorId))
                     erdActorId = distrib.First().Key;
 
