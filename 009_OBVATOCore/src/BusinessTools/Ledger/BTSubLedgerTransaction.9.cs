@@ -203,6 +203,8 @@ namespace OBVATO.Core.BusinessTools.Ledger
                     // The clear has to run first: otherwise the old links would still count toward
                     // what each open item has left to pay, and the amounts would be applied twice.
                     status = ClearTransactionsAppliedDetails(context, transIds, includeRadiation);
+                    if (status != Status.Success)
+                        return status;
 
                     SubLedgerTransactionCollection trans = new SubLedgerTransactionCollection(context);
                     Criteria criteria = new Criteria();
