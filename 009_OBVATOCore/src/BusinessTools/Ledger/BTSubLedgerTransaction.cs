@@ -413,10 +413,9 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 }
                 else if (categoryMatterIds.Count == 1)
                 {
-                    // This lookup and the assignment below use matterIds.First(), not
-                    // categoryMatterIds[0]. The remainder goes to the first requested matter, even
-                    // if the single category matter is a different one.
-                    Activity adjustment = result.FirstOrDefault(x => isAdjustement(x) && x.MatterId == matterIds.First() &&
+                    // This lookup and the assignment below use categoryMatterIds[0]. The remainder
+                    // goes to the single matter that holds the originals of this category.
+                    Activity adjustment = result.FirstOrDefault(x => isAdjustement(x) && x.MatterId == categoryMatterIds[0] &&
                         x.Definition.IsOutlay == outlay && x.Definition.IsLegalFees == legal);
 
                     if (adjustment == null)
@@ -426,7 +425,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
                         result.Add(adjustment);
                     }
 
-                    adjustment.MatterId = matterIds.First();
+                    adjustment.MatterId = categoryMatterIds[0];
                     adjustment.InvoicableAmount += remaining;
                     adjustment.Amount = adjustment.InvoicableAmount;
                 }
