@@ -401,6 +401,8 @@ namespace OBVATO.Core.BusinessTools
                 {
                     ((ICourtNumberMetaData)metaDataInstance.MetaDataObject).CourtNumber = "";
                 }
+
+                matter.MatterTypeMetaData = metaDataInstance;
             }
 
             var parameterMetaData = oldMatter.MatterParameterMetaData;
@@ -409,6 +411,7 @@ namespace OBVATO.Core.BusinessTools
                 var metaDataInstance = new OBVATO.Core.DataObjects.MetaData(context);
                 metaDataInstance.MetaDataObject = new MatterParameterBaseMetaData();
                 metaDataInstance.CopyFrom(parameterMetaData);
+                matter.MatterParameterMetaData = metaDataInstance;
             }
 
             //Let's clone the intervenors
