@@ -180,7 +180,7 @@ namespace OBVATO.Core.BusinessTools {
 			if (context.CurrentLoginId == 0 || this.HasAccess(-1107, 1, context)) {  // l'utilisation de la licence Actor Restricted interdit complétement l'utilisation de l'AdvBase en Standard. Immédiate mais pas très élégant
 				return true;
 			}
-			bool restricted = isRestricted ?? BTMatter.IsRestricted(actorId, context);
+			bool restricted = isRestricted ?? BTActor.IsRestricted(actorId, context);
 			if (!restricted) {
 				//Si mon matter n'est pas restricted je skip le check de restriction
 				return true;
