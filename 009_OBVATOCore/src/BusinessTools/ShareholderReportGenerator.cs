@@ -385,9 +385,9 @@ namespace OBVATO.Core.BusinessTools
                 {
                     VotesPerCategoryPerShareholderForDate sh = this.Results.FirstOrDefault(x => x.Shareholder.ActorId == actorId);
 
-                    if (sh != null)
+                    if (sh != null && this.GetTotalVotes() != 0)
                     {
-                        // A total of zero with a matching holder raises DivideByZeroException.
+                        // A total of zero leaves the percentage at zero.
                         // Rounding decimals come from core module settings.
                         votePourcentage = Math.Round(100m * sh.VotesPerCategory.Sum(x => x.VoteQuantity) / this.GetTotalVotes(), CoreModule.GetCoreModule(sh.Shareholder.Context).GetShareholdersVotePercentageDecimals());
                     }
@@ -415,10 +415,10 @@ namespace OBVATO.Core.BusinessTools
 
                 foreach (OBVATO.Core.DataObjects.CorpoActor actor in actors)
                 {
-                    // Filter uses the actor's current votes, so a holder who lost all votes after
-                    // the report date is left out.
-                    if (actor.Votes > 0)
-                        results.Add(new VotesPerCategoryPerShareholderForDate(actor, date));
+                    // Filter uses the actor's votes as of the report date.
+                    VotesPerCategoryPerShareholderForDate votesForDate = new VotesPerCategoryPerShareholderForDate(actor, date);
+                    if (votesForDate.VotesPerCategory.Sum(x => x.VoteQuantity) > 0)
+                        results.Add(votesForDate);
                 }
 
                 foreach (var groups in results.GroupBy(x => x.Shareholder.ActorId).ToList())
