@@ -116,7 +116,7 @@ namespace OBVATO.Core
 
             qb += $"SELECT ";
             bool isFirst = true;
-            // Each requested attribute gets a separator before it, but only the six attributes
+            // Each requested attribute gets a separator before it, but only the attributes
             // below produce a column; any other attribute leaves a dangling comma.
             foreach (Enum attr in attributes)
             {
@@ -153,6 +153,21 @@ namespace OBVATO.Core
                 if (attr.Equals(ClassificationReportAttributes.Color))
                 {
                     qb += $"{Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Color)} AS {Column(ClassificationReportAttributes.Color)}";
+                }
+
+                if (attr.Equals(ClassificationReportAttributes.IsSelectable))
+                {
+                    qb += $"{Column(ListEntity.ClassificationItem, HierarchicalAttributes.IsSelectable)} AS {Column(ClassificationReportAttributes.IsSelectable)}";
+                }
+
+                if (attr.Equals(ClassificationReportAttributes.IsSystem))
+                {
+                    qb += $"CASE WHEN {Column(ListEntity.ClassificationItem, ClassificationItemAttributes.SystemId)} IS NOT NULL THEN 1 ELSE 0  END {As(ClassificationReportAttributes.IsSystem)}";
+                }
+
+                if (attr.Equals(ClassificationReportAttributes.Name))
+                {
+                    qb += $"CASE WHEN {Column(ListEntity.ClassificationItem, ClassificationItemAttributes.SystemId)} IS NOT NULL AND {Column(ListEntity.ClassificationItem, ClassificationItemAttributes.SystemId)} != 15 THEN {Column(c_SystemClassificationStringAlias, ListEntity.SystemString, SystemStringAttributes.Value)} ELSE {Column(c_UserClassificationStringAlias, ListEntity.UserString, UserStringAttributes.Value)} END {As(ClassificationReportAttributes.Name)} ";
                 }
             }
             qb += $"FROM ";
