@@ -52,7 +52,10 @@ namespace OBVATO.Core.DataAccess
             // The interval columns must come first so their order matches IntervalEnumList.
             AppendIntervalGroupSums(queryBuilder);
 
-            queryBuilder += ", ";
+            if (Intervals != null && Math.Min(Intervals.Count, IntervalEnumList.Count) > 0)
+            {
+                queryBuilder += ", ";
+            }
             queryBuilder += "SUM(" + Column(AccountAgingAggregateAttributes.AgingTotal) + ") AS " + Column(AccountAgingAggregateAttributes.AgingTotal);
 
             queryBuilder += ", ";
