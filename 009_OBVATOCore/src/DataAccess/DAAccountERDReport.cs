@@ -116,6 +116,10 @@ namespace OBVATO.Core.DataAccess
                     AppendIntervalsSums(queryBuilder);
                 else if (attribute.Equals(AccountAgingReportAttributes.AgingTotal))
                     AppendAccountSum(queryBuilder, null, null, AccountAgingReportAttributes.AgingTotal);
+                else if (attribute.Equals(AccountAgingReportAttributes.ProvBadDebt))
+                    AppendProvisionSum(queryBuilder, AccountAgingReportAttributes.ProvBadDebt);
+                else if (attribute.Equals(AccountAgingReportAttributes.BalanceCount))
+                    AppendCurrentBalanceCount(queryBuilder, AccountAgingReportAttributes.BalanceCount);
             }
 
             queryBuilder += " FROM ";
@@ -132,18 +136,6 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += Column(c_ERDActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id) + ", ";
             queryBuilder += Column("erdi", BusinessEntity.InfoBureau, StandardAttributes.Id);
 
-            if (sortDescriptor != null)
-            {
-                if (sortDescriptor.Count == 0)
-                {
-                    queryBuilder += "ORDER BY " + Column(c_ERDActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name);
-                }
-                else
-                {
-                    AppendSortExpression(queryBuilder, null, sortDescriptor);
-                }
-            }
-
             queryBuilder += " ) as grp";
 
             //Applying summary criteria
@@ -151,6 +143,19 @@ namespace OBVATO.Core.DataAccess
             {
                 queryBuilder += " WHERE ";
                 queryBuilder += summaryCriteria.ToString(this);
+            }
+
+            if (sortDescriptor != null)
+            {
+                if (sortDescriptor.Count == 0)
+                {
+                    queryBuilder += " ORDER BY " + Column(AccountAgingReportAttributes.ERDName);
+                }
+                else
+                {
+                    queryBuilder += " ";
+                    AppendSortExpression(queryBuilder, null, sortDescriptor);
+                }
             }
 
             // Paging applies to the outer query, after the summary filter, so offset and limit
