@@ -36,7 +36,8 @@ namespace OBVATO.Core.DataAccess
 			queryBuilder += "(SELECT ";
 			AppendIntervalsSums(queryBuilder);
 
-			queryBuilder += ", ";
+			if (Intervals != null && Intervals.Count > 0)
+				queryBuilder += ", ";
 			AppendAccountSum(queryBuilder, null, null, AgingTotal);
 
 			// COALESCE makes a missing provision count as zero, so it does not turn the group's
@@ -98,7 +99,11 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += Column(SubLedgerTransaction, Date, true) + ",";
             queryBuilder += Column(SubLedgerTransaction, Type, true) + ",";
             queryBuilder += Column(SubLedgerTransaction, Balance, true) + ",";
-            queryBuilder += Column(SubLedgerTransaction, Provision, true) + ",";
+            // The provision is split across the payers in proportion to each payer's share.
+            queryBuilder += "(" + Column(SubLedgerTransaction, Provision, true) + " * COALESCE(" +
+                            Column(SubLedgerTransactionPayor, SubLedgerTransactionPayorAttributes.Amount, true) + ", 0) / NULLIF(SUM(COALESCE(" +
+                            Column(SubLedgerTransactionPayor, SubLedgerTransactionPayorAttributes.Amount, true) + ", 0)) OVER (PARTITION BY " +
+                            Column(SubLedgerTransaction, Id, true) + "), 0)) AS " + Column(Provision) + ",";
             queryBuilder += Column(SubLedgerTransactionPayor, SubLedgerTransactionPayorAttributes.ActorId, true) + ",";
 
             // The running balance "cu" is this payer's share of the transaction adjusted by its
