@@ -82,11 +82,15 @@ namespace OBVATO.Core.DataAccess
             sb += "SELECT * FROM ";
             sb += "(SELECT ";
 
-            // The comma goes before every attribute except the first, so an unrecognized attribute
-            // still adds a separator without adding a column.
+            // The comma goes before every attribute except the first, and an unrecognized attribute
+            // is passed over without adding a separator.
             bool skip = true;
             foreach (var attribute in attributes)
             {
+                if (!HasColumn(attribute))
+                {
+                    continue;
+                }
                 if (!skip)
                 {
                     sb += ", ";
@@ -139,6 +143,14 @@ namespace OBVATO.Core.DataAccess
                 {
                     AppendAccountSum(sb, null, null, AccountAgingReportAttributes.AgingTotal);
                 }
+                else if (attribute.Equals(AccountAgingReportAttributes.ProvBadDebt))
+                {
+                    AppendProvisionSum(sb, AccountAgingReportAttributes.ProvBadDebt);
+                }
+                else if (attribute.Equals(AccountAgingReportAttributes.BalanceCount))
+                {
+                    AppendCurrentBalanceCount(sb, AccountAgingReportAttributes.BalanceCount);
+                }
             }
             sb += " FROM ";
             sb += BuildVirtualTableQuery();
@@ -171,6 +183,22 @@ namespace OBVATO.Core.DataAccess
             AppendOffsetLimit(sb, offset, limit, false);
 
             return sb;
+        }
+
+        private static bool HasColumn(Enum attribute)
+        {
+            return attribute.Equals(AccountAgingReportAttributes.TransactionId)
+                || attribute.Equals(AccountAgingReportAttributes.MatterId)
+                || attribute.Equals(AccountAgingReportAttributes.MatterNumber)
+                || attribute.Equals(AccountAgingReportAttributes.MatterDescription)
+                || attribute.Equals(AccountAgingReportAttributes.PayerId)
+                || attribute.Equals(AccountAgingReportAttributes.PayerName)
+                || attribute.Equals(AccountAgingReportAttributes.InfoBureauId)
+                || attribute.Equals(AccountAgingReportAttributes.InfoBureauIdentifiant)
+                || attribute.Equals(AccountAgingReportAttributes.Aging_0)
+                || attribute.Equals(AccountAgingReportAttributes.AgingTotal)
+                || attribute.Equals(AccountAgingReportAttributes.ProvBadDebt)
+                || attribute.Equals(AccountAgingReportAttributes.BalanceCount);
         }
 
         public override string BuildVirtualTableQuery()
