@@ -169,6 +169,14 @@ namespace OBVATO.Core.DataAccess
                 {
                     AppendAccountSum(queryBuilder, null, null, AccountAgingReportAttributes.AgingTotal);
                 }
+                else if (attr.Equals(AccountAgingReportAttributes.ProvBadDebt))
+                {
+                    AppendProvisionSum(queryBuilder, AccountAgingReportAttributes.ProvBadDebt);
+                }
+                else if (attr.Equals(AccountAgingReportAttributes.BalanceCount))
+                {
+                    AppendCurrentBalanceCount(queryBuilder, AccountAgingReportAttributes.BalanceCount);
+                }
             }
 
             queryBuilder += " FROM ";
