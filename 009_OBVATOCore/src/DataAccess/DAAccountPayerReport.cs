@@ -105,7 +105,15 @@ namespace OBVATO.Core.DataAccess
                 else if (att.Equals(AccountAgingReportAttributes.AgingTotal))
                 {
                     AppendAccountSum(queryBuilder, null, null, AccountAgingReportAttributes.AgingTotal);
-                }                            
+                }
+                else if (att.Equals(AccountAgingReportAttributes.ProvBadDebt))
+                {
+                    AppendProvisionSum(queryBuilder, AccountAgingReportAttributes.ProvBadDebt);
+                }
+                else if (att.Equals(AccountAgingReportAttributes.BalanceCount))
+                {
+                    AppendCurrentBalanceCount(queryBuilder, AccountAgingReportAttributes.BalanceCount);
+                }
             }
             queryBuilder += " FROM ";
             queryBuilder += BuildVirtualTableQuery();
