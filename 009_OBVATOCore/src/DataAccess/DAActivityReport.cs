@@ -167,10 +167,15 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += "SELECT ";
 
             Boolean first = true;
-            // Only Id and Description produce a column. Any other attribute adds no column. A
-            // separator is written before every item except the first.
+            // Only Id and Description produce a column; any other attribute is skipped, so a
+            // separator is written only between columns.
             foreach (Enum attr in attributes)
             {
+                if (!attr.Equals(StandardAttributes.Id) && !attr.Equals(ActivityReportAttributes.Description))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     queryBuilder += ", ";
