@@ -81,6 +81,13 @@ namespace OBVATO.Core.DataAccess
 			var first = true;
 			foreach (var attribute in attributes)
 			{
+				// Only Id and the full name are supported; other attributes are skipped, separator
+				// included.
+				if (!attribute.Equals(StandardAttributes.Id) && !attribute.Equals(AssigneeActorReportAttributes.FullName))
+				{
+					continue;
+				}
+
 				if (!first)
 				{
 					queryBuilder += ", ";
@@ -92,8 +99,6 @@ namespace OBVATO.Core.DataAccess
 
 				if (attribute.Equals(StandardAttributes.Id))
 				{
-					// Only Id and the full name are supported; other attributes still add a
-					// separator, leaving a dangling comma.
 					queryBuilder += Column(FiltersEntity.AssigneeActor, StandardAttributes.Id) + " AS " + Column(StandardAttributes.Id);
 				}
 				else if (attribute.Equals(AssigneeActorReportAttributes.FullName))
@@ -113,9 +118,9 @@ namespace OBVATO.Core.DataAccess
 
 			if (sortDescriptor.Count == 0)
 			{
-				// This default sort also uses the name alias, so it works only when the name
-				// attribute was requested; otherwise the alias does not exist in the select list.
-				queryBuilder += " ORDER BY " + Column(AssigneeActorReportAttributes.FullName);
+				// This default sort uses the actor name column itself, so it works whether or not
+				// the name attribute was requested.
+				queryBuilder += " ORDER BY " + Column(IndexedDataEntity.Actor, IndexedActorAttributes.Name);
 			}
 			else
 			{
