@@ -130,7 +130,7 @@ namespace OBVATO.Core.DataAccess
             qb += "           FULL JOIN " + TableName(BusinessEntity.InternationalAddress) + " iad";
             qb += "                   ON " + Column("iad", BusinessEntity.Address, StandardAttributes.Id);
             qb += "                      = " + Column("ad", BusinessEntity.Address, StandardAttributes.Id);
-            qb += "           JOIN " + TableName(BusinessEntity.Division) + " di";
+            qb += "           LEFT JOIN " + TableName(BusinessEntity.Division) + " di";
             qb += "                   ON " + Column("di", BusinessEntity.Division, StandardAttributes.Id);
             qb += "                      = " + Column("nad", BusinessEntity.NorthAmericaAddress, NorthAmericaAddressAttributes.DivisionId);
             qb += "           JOIN " + TableName(BusinessEntity.Country) + " cn";
