@@ -374,9 +374,11 @@ namespace OBVATO.Core.DataAccess
         {
             if (sortDescriptor.Count == 0)
             {
-                // The default order uses the GroupName alias, since the label is a CASE expression
-                // and not a single column.
-                queryBuilder += "ORDER BY " + Column(ClientStatsAggregateAttributes.GroupName) + " ASC ";
+                // The default order repeats the label's CASE expression, so it does not depend on
+                // GroupName being among the selected columns.
+                queryBuilder += "ORDER BY (CASE WHEN " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value) + " < 0 THEN " +
+                                Column(ListEntity.SystemString, SystemStringAttributes.Value) + " ELSE " +
+                                Column(ListEntity.UserString, UserStringAttributes.Value) + " END) ASC ";
             }
             else
             {
