@@ -82,9 +82,9 @@ namespace OBVATO.Core.DataAccess
                 }
                 else if (attribute.Equals(ClientStatsAggregateAttributes.GroupName))
                 {
-                    // This test uses the item id, while BuildLoadQuery tests the item value; both
+                    // This test uses the item value, as BuildLoadQuery does; both
                     // decide the same CASE.
-                    queryBuilder += "(CASE WHEN " + Column(ListEntity.ClassificationItem, StandardAttributes.Id) + " < 0 THEN " + Column(ListEntity.SystemString, SystemStringAttributes.Value) + " ELSE " + Column(ListEntity.UserString, UserStringAttributes.Value) + " END) AS " + Column(ClientStatsAggregateAttributes.GroupName);
+                    queryBuilder += "(CASE WHEN " + Column(ListEntity.ClassificationItem, ClassificationItemAttributes.Value) + " < 0 THEN " + Column(ListEntity.SystemString, SystemStringAttributes.Value) + " ELSE " + Column(ListEntity.UserString, UserStringAttributes.Value) + " END) AS " + Column(ClientStatsAggregateAttributes.GroupName);
                 }
                 else if (attribute.Equals(ClientStatsAggregateAttributes.NbrClient))
                 {
