@@ -97,7 +97,7 @@ namespace OBVATO.Core.DataAccess
 
         /// <summary>
         /// Selects only the requested attributes from the same grouped source. Attributes other
-        /// than ClientId and Fee add nothing, but the separator logic still runs for them.
+        /// than ClientId and Fee add nothing and are skipped before the separator logic.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(IEnumerable<Enum> attributes, ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
         {
@@ -109,6 +109,11 @@ namespace OBVATO.Core.DataAccess
 
             foreach (Enum attribute in attributes)
             {
+                if (!attribute.Equals(ClientStatsDetailedAttributes.ClientId) && !attribute.Equals(ClientStatsDetailedAttributes.Fee))
+                {
+                    continue;
+                }
+
                 // A comma is written before every selected item except the first.
                 if (!first)
                 {
