@@ -112,6 +112,11 @@ namespace OBVATO.Core.DataAccess
 
             foreach (Enum attribute in attributes)
             {
+                if (!attribute.Equals(ClientStatsDetailedAttributes.MatterId) && !attribute.Equals(ClientStatsDetailedAttributes.ClientId) && !attribute.Equals(ClientStatsDetailedAttributes.Fee))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     queryBuilder += ", ";
