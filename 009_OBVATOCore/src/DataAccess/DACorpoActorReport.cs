@@ -86,9 +86,8 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Handles only Id, ActorId, CorpoId and FunctionId; any other attribute adds just a comma.
-        /// The default sort names the ActorName alias, which this select list never produces, so it
-        /// depends on how that name resolves against the joined tables.
+        /// Handles the same columns as the load query, each under the same alias. The default sort
+        /// uses the joined actor's name column, so it holds whether or not ActorName is requested.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(System.Collections.Generic.IEnumerable<Enum> attributes, ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
         {
@@ -114,6 +113,24 @@ namespace OBVATO.Core.DataAccess
 
                 else if (attr.Equals(CorpoActorReportAttributes.FunctionId))
                     query += Column(CorporateEntities.CorpoActor, CorpoActorAttributes.FunctionId, true) + " AS " + Column(CorpoActorReportAttributes.FunctionId);
+
+                else if (attr.Equals(CorpoActorReportAttributes.TitleId))
+                    query += Column(CorporateEntities.CorpoActor, CorpoActorAttributes.TitleId, true) + " AS " + Column(CorpoActorReportAttributes.TitleId);
+
+                else if (attr.Equals(CorpoActorReportAttributes.StartDate))
+                    query += Column(CorporateEntities.CorpoActor, LifetimeAttributes.Start, true) + " AS " + Column(CorpoActorReportAttributes.StartDate);
+
+                else if (attr.Equals(CorpoActorReportAttributes.EndDate))
+                    query += Column(CorporateEntities.CorpoActor, LifetimeAttributes.End, true) + " AS " + Column(CorpoActorReportAttributes.EndDate);
+
+                else if (attr.Equals(CorpoActorReportAttributes.ActorName))
+                    query += Column(IndexedDataEntity.Actor, IndexedActorAttributes.Name, true) + " AS " + Column(CorpoActorReportAttributes.ActorName);
+
+                else if (attr.Equals(CorpoActorReportAttributes.TitleName))
+                    AppendClassificationValueQuery(query, CorpoActorAttributes.TitleId, CorpoActorReportAttributes.TitleName);
+
+                else if (attr.Equals(CorpoActorReportAttributes.FunctionName))
+                    AppendClassificationValueQuery(query, CorpoActorAttributes.FunctionId, CorpoActorReportAttributes.FunctionName);
             }
 
             query += "FROM ";
@@ -125,7 +142,7 @@ namespace OBVATO.Core.DataAccess
             }
 
             if (sortDescriptor.Count == 0)
-                query += "ORDER BY " + Column(CorpoActorReportAttributes.ActorName) + " ASC ";
+                query += "ORDER BY " + Column(IndexedDataEntity.Actor, IndexedActorAttributes.Name, true) + " ASC ";
             else
                 AppendSortExpression(query, null, sortDescriptor);
 
