@@ -121,9 +121,7 @@ namespace OBVATO.Core.DataAccess
 
         /// <summary>
         /// Only the listed id attributes produce a column. Any other attribute, such as a name or a
-        /// date, adds nothing. A comma has already been written for it, though, so a skipped
-        /// attribute after the first one leaves a dangling separator. An empty list leaves the
-        /// SELECT list empty.
+        /// date, adds nothing, not even a separator. An empty list leaves the SELECT list empty.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(
             IEnumerable<Enum> attributes, 
@@ -139,6 +137,16 @@ namespace OBVATO.Core.DataAccess
             bool first = true;
             foreach (var attribute in attributes)
             {
+                if (!(attribute.Equals(StandardAttributes.Id) ||
+                    attribute.Equals(CorpoAgentReportAttributes.ActorId) ||
+                    attribute.Equals(CorpoAgentReportAttributes.CorpoId) ||
+                    attribute.Equals(CorpoAgentReportAttributes.JurisdictionId) ||
+                    attribute.Equals(CorpoAgentReportAttributes.FunctionId) ||
+                    attribute.Equals(CorpoAgentReportAttributes.ResponsibleId)))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     query += ", ";
@@ -189,12 +197,11 @@ namespace OBVATO.Core.DataAccess
                 query += criteria.ToString(this);
             }
 
-            // Sorting falls back to actor name, as in the load query. The ActorName alias is not
-            // selected here, so this relies on the database resolving it from the joined actor
-            // column.
+            // Sorting falls back to actor name, as in the load query, read from the joined actor
+            // column since the ActorName alias is not selected here.
             if (sortDescriptor.Count == 0)
             {
-                query += "ORDER BY " + Column(CorpoAgentReportAttributes.ActorName) + " ASC ";
+                query += "ORDER BY " + Column(c_ActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name) + " ASC ";
             }
             else
             {
