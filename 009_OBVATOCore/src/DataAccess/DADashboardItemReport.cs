@@ -158,7 +158,7 @@ namespace OBVATO.Core.DataAccess
 
             if (sortDescriptor.Count == 0)
             {
-                queryBuilder += "ORDER BY " + Column(DashboardItemReportAttributes.Name) + " ASC ";
+                queryBuilder += "ORDER BY " + Column(ListEntity.UserString, UserStringAttributes.Value, true) + " ASC ";
             }
             else
             {
