@@ -68,7 +68,7 @@ namespace OBVATO.Core.DataAccess
             if (criteria != null && !criteria.IsEmpty)
             {
                 queryBuilder += " AND ";
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += "(" + criteria.ToString(this) + ")";
             }
             // Without an explicit sort, the newest activities come first, which keeps paging
             // stable for the default view.
@@ -99,7 +99,7 @@ namespace OBVATO.Core.DataAccess
             if (criteria != null && !criteria.IsEmpty)
             {
                 queryBuilder += " AND ";
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += "(" + criteria.ToString(this) + ")";
             }
             return queryBuilder;
         }
@@ -115,8 +115,8 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += "SELECT ";
             bool first = true;
             // Only the listed attributes are mapped; any other attribute adds a separator but no
-            // column. Private is never selected here, so ReadRecord does no masking for this
-            // query.
+            // column. Private is selected together with Description, so ReadRecord can mask it
+            // for this query.
             foreach (Enum attribute in attributes)
             {
                 if (!first)
@@ -132,6 +132,8 @@ namespace OBVATO.Core.DataAccess
                 else if (attribute.Equals(DisponibilityReportAttributes.Description))
                 {
                     queryBuilder += Column(IndexedDataEntity.Activity, IndexedActivityAttributes.Description, true) + " AS " + Column(DisponibilityReportAttributes.Description);
+                    queryBuilder += ", ";
+                    AppendPrivate(queryBuilder, DisponibilityReportAttributes.Private);
                 }
                 else if (attribute.Equals(DisponibilityReportAttributes.AssigneeActorId))
                 {
@@ -145,6 +147,22 @@ namespace OBVATO.Core.DataAccess
                 {
                     queryBuilder += Column(BusinessEntity.Employee, EmployeeAttributes.Color, true) + " AS " + Column(DisponibilityReportAttributes.EmployeeColor);
                 }
+                else if (attribute.Equals(DisponibilityReportAttributes.Start))
+                {
+                    queryBuilder += Column(IndexedDataEntity.Activity, IndexedActivityAttributes.StartTime, true) + " AS " + Column(DisponibilityReportAttributes.Start);
+                }
+                else if (attribute.Equals(DisponibilityReportAttributes.End))
+                {
+                    queryBuilder += Column(IndexedDataEntity.Activity, IndexedActivityAttributes.EndTime, true) + " AS " + Column(DisponibilityReportAttributes.End);
+                }
+                else if (attribute.Equals(DisponibilityReportAttributes.AllDay))
+                {
+                    queryBuilder += Column(IndexedDataEntity.Activity, IndexedActivityAttributes.AllDay, true) + " AS " + Column(DisponibilityReportAttributes.AllDay);
+                }
+                else if (attribute.Equals(DisponibilityReportAttributes.Complete))
+                {
+                    queryBuilder += Column(IndexedDataEntity.Activity, IndexedActivityAttributes.IsCompleted, true) + " AS " + Column(DisponibilityReportAttributes.Complete);
+                }
             }
             queryBuilder += "FROM ";
             queryBuilder += BuildVirtualTableQuery();
@@ -152,7 +170,7 @@ namespace OBVATO.Core.DataAccess
             if (criteria != null && !criteria.IsEmpty)
             {
                 queryBuilder += " AND ";
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += "(" + criteria.ToString(this) + ")";
             }
             if (sortDescriptor.Count == 0)
             {
@@ -215,7 +233,7 @@ namespace OBVATO.Core.DataAccess
             if (criteria != null && !criteria.IsEmpty)
             {
                 queryBuilder += " AND ";
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += "(" + criteria.ToString(this) + ")";
             }
             return queryBuilder;
         }
