@@ -143,8 +143,8 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Only the id attribute produces a column. Other attributes still add a separator but no
-        /// expression.
+        /// Only the id attribute produces a column. Other attributes are skipped, separator
+        /// included.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(
             IEnumerable<Enum> attributes,
@@ -160,6 +160,11 @@ namespace OBVATO.Core.DataAccess
             bool first = true;
             foreach (var attribute in attributes)
             {
+                if (!attribute.Equals(StandardAttributes.Id))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     query += ", ";
