@@ -101,6 +101,23 @@ namespace OBVATO.Core.DataAccess
                 {
                     queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date, true) + " AS " + Column(ExpenseAccountReportAttributes.TransactionDate);
                 }
+                else if (att.Equals(ExpenseAccountReportAttributes.Type))
+                {
+                    queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) + " AS " + Column(ExpenseAccountReportAttributes.Type);
+                }
+                else if (att.Equals(ExpenseAccountReportAttributes.Reference))
+                {
+                    queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Reference, true) + " AS " + Column(ExpenseAccountReportAttributes.Reference);
+                }
+                else if (att.Equals(ExpenseAccountReportAttributes.TypeText))
+                {
+                    queryBuilder += "CASE WHEN " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) +
+                        " = " + (int)SubLedgerTransactionType.ExpenseAccountDraft + " THEN 'Draft' ELSE 'Submitted' END  AS " + Column(ExpenseAccountReportAttributes.TypeText);
+                }
+                else if (att.Equals(ExpenseAccountReportAttributes.IsPaid))
+                {
+                    queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.IsPaid, true) + " AS " + Column(ExpenseAccountReportAttributes.IsPaid);
+                }
             }
             queryBuilder += "FROM ";
             queryBuilder += BuildVirtualTableQuery();
