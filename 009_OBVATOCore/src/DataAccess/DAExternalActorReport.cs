@@ -70,8 +70,8 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Only Id is recognised; every other attribute adds just a comma, so a request for
-        /// anything other than Id alone gives an invalid select list.
+        /// Id and the report columns of the load query are recognised; any other attribute adds
+        /// just a comma, so a request for it gives an invalid select list.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(System.Collections.Generic.IEnumerable<Enum> attributes, ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
         {
@@ -88,6 +88,16 @@ namespace OBVATO.Core.DataAccess
 
                 if (attr.Equals(StandardAttributes.Id))
                     query += Column(BusinessEntity.ExternalActor, StandardAttributes.Id, true) + " AS " + Column(StandardAttributes.Id);                    
+                else if (attr.Equals(ExternalActorReportAttributes.ActorId))
+                    query += Column(BusinessEntity.ExternalActor, ExternalActorAttributes.ActorId, true) + " AS " + Column(ExternalActorReportAttributes.ActorId);
+                else if (attr.Equals(ExternalActorReportAttributes.ActorName))
+                    query += Column(BusinessEntity.ExternalActor, ExternalActorAttributes.ActorName, true) + " AS " + Column(ExternalActorReportAttributes.ActorName);
+                else if (attr.Equals(ExternalActorReportAttributes.ExternalId))
+                    query += Column(BusinessEntity.ExternalActor, ExternalActorAttributes.ExternalId, true) + " AS " + Column(ExternalActorReportAttributes.ExternalId);
+                else if (attr.Equals(ExternalActorReportAttributes.Source))
+                    query += Column(BusinessEntity.ExternalActor, ExternalActorAttributes.Source, true) + " AS " + Column(ExternalActorReportAttributes.Source);
+                else if (attr.Equals(ExternalActorReportAttributes.SearchString))
+                    query += Column(BusinessEntity.ExternalActor, ExternalActorAttributes.SearchString, true) + " AS " + Column(ExternalActorReportAttributes.SearchString);
             }
 
             query += "FROM ";
