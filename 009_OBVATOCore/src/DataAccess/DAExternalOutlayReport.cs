@@ -111,17 +111,18 @@ namespace OBVATO.Core.DataAccess
             bool first = true;
             foreach (Enum attribute in attributes)
             {
+                string source = SourceColumn(attribute);
+                if (source == null)
+                    continue;
+
                 if (!first)
                     queryBuilder += ", ";
 
                 else
                     first = false;
 
-                // Only Id is mapped here; any other requested attribute yields only a separator.
-                if (attribute.Equals(StandardAttributes.Id))
-                {
-                    queryBuilder += Column(IndexedDataEntity.ExternalOutlay, StandardAttributes.Id, true) + " AS " + Column(StandardAttributes.Id);
-                }
+                // Each requested attribute is read from the same source column as in the load query.
+                queryBuilder += source + " AS " + Column(attribute);
             }
             queryBuilder += "FROM ";
             queryBuilder += BuildVirtualTableQuery();
@@ -237,6 +238,31 @@ namespace OBVATO.Core.DataAccess
             {
                 queryBuilder += As(asAttribute);
             }
+        }
+
+        /// <summary>
+        /// Returns the source column of a report attribute as used by the load query, or null if unknown.
+        /// </summary>
+        private string SourceColumn(Enum attribute)
+        {
+            if (attribute.Equals(StandardAttributes.Id)) return Column(IndexedDataEntity.ExternalOutlay, StandardAttributes.Id, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.ActivityId)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.ActivityId, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.MatterNumber)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.MatterNumber, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.ExternalId)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.ExternalId, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.ActivityCode)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.ActivityCode, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.ActivityDescription)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.ActivityDescription, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.OccurredOn)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.OccurredOn, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.Quantity)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.Quantity, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.Price)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.Price, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.Amount)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.Amount, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.Note)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.Note, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.Source)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.Source, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.MatterId)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.MatterId, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.Inactive)) return Column(IndexedDataEntity.ExternalOutlay, IndexedExternalOutlayAttributes.Inactive, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.ExistingMatterNumber)) return Column(IndexedDataEntity.Matter, IndexedMatterAttributes.Number, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.ActorId)) return Column(IndexedDataEntity.Actor, StandardAttributes.Id, true);
+            if (attribute.Equals(ExternalOutlayReportAttributes.ActorName)) return Column(IndexedDataEntity.Actor, IndexedActorAttributes.Name, true);
+            return null;
         }
     }
 }
