@@ -424,7 +424,7 @@ namespace OBVATO.Core.DataAccess
         {
             // Granting the owner role to the group gives the group's members the owner's
             // privileges through inheritance.
-            return new PostgresQueryBuilder() + "GRANT " + owner + " TO \"" + EscapeIdentifier(groupName) + "\";";
+            return new PostgresQueryBuilder() + "GRANT \"" + EscapeIdentifier(owner) + "\" TO \"" + EscapeIdentifier(groupName) + "\";";
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace OBVATO.Core.DataAccess
         /// <returns>Query.</returns>
         private QueryBuilder BuildRevokeCommand(string groupName, string database, string owner)
         {
-            return new PostgresQueryBuilder() + "REVOKE " + owner + " FROM \"" + EscapeIdentifier(groupName) + "\";";
+            return new PostgresQueryBuilder() + "REVOKE \"" + EscapeIdentifier(owner) + "\" FROM \"" + EscapeIdentifier(groupName) + "\";";
         }
 
         /// <summary>
