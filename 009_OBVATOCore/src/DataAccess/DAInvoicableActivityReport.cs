@@ -138,9 +138,10 @@ namespace OBVATO.Core.DataAccess
             var first = true;
             foreach(var c in attributes)
             {
-                // The separator is written before every attribute after the first, including
-                // skipped ones, so an unsupported attribute that is not first leaves a dangling
-                // comma.
+                // Unsupported attributes are skipped before any separator is written, so the
+                // separator only precedes a column that is actually emitted.
+                if(!c.Equals(StandardAttributes.Id) && !c.Equals(InvoicableActivityReportAttributes.Description) && !c.Equals(InvoicableActivityReportAttributes.State))
+                    continue;
                 if(!first)
                 {
                     queryBuilder += ", ";
