@@ -135,8 +135,6 @@ namespace OBVATO.Core.DataAccess
                     first = false;
                 }
 
-                // Only these attributes emit a column. Client, status name, pricing mode and
-                // description are selected by the full load query alone.
                 if (attribute.Equals(StandardAttributes.Id))
                 {
                     query += Column(LedgerEntity.InvoiceDraft, StandardAttributes.Id, true) + " AS " + Column(StandardAttributes.Id);
@@ -180,6 +178,22 @@ namespace OBVATO.Core.DataAccess
                 else if (attribute.Equals(InvoiceDraftReportAttributes.StatusId))
                 {
                     query += Column(LedgerEntity.InvoiceDraft, InvoiceDraftAttributes.StatusId, true) + " AS " + Column(InvoiceDraftReportAttributes.StatusId);
+                }
+                else if (attribute.Equals(InvoiceDraftReportAttributes.PricingMode))
+                {
+                    query += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, true) + " AS " + Column(InvoiceDraftReportAttributes.PricingMode);
+                }
+                else if (attribute.Equals(InvoiceDraftReportAttributes.Description))
+                {
+                    query += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.Description, true) + " AS " + Column(InvoiceDraftReportAttributes.Description);
+                }
+                else if (attribute.Equals(InvoiceDraftReportAttributes.Client))
+                {
+                    query += Column(c_ClientActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name) + " AS " + Column(InvoiceDraftReportAttributes.Client);
+                }
+                else if (attribute.Equals(InvoiceDraftReportAttributes.StatusName))
+                {
+                    AppendClassificationValueQuery(query, InvoiceDraftAttributes.StatusId, InvoiceDraftReportAttributes.StatusName);
                 }
             }
 
