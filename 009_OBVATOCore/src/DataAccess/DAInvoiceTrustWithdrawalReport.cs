@@ -202,6 +202,18 @@ namespace OBVATO.Core.DataAccess
                 {
                     qb += Column(c_ERDActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name) + " AS " + Column(InvoiceTrustWithdrawalReportAttributes.ERDActorName);
                 }
+                else if (att.Equals(InvoiceTrustWithdrawalReportAttributes.PricingMode))
+                {
+                    qb += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.PricingMode, true) + " AS " + Column(InvoiceTrustWithdrawalReportAttributes.PricingMode);
+                }
+                else if (att.Equals(InvoiceTrustWithdrawalReportAttributes.Description))
+                {
+                    qb += Column(IndexedDataEntity.Matter, IndexedMatterAttributes.Description, true) + " AS " + Column(InvoiceTrustWithdrawalReportAttributes.Description);
+                }
+                else if (att.Equals(InvoiceTrustWithdrawalReportAttributes.Client))
+                {
+                    qb += Column(c_ClientActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name) + " AS " + Column(InvoiceTrustWithdrawalReportAttributes.Client);
+                }
                 else if (att.Equals(InvoiceTrustWithdrawalReportAttributes.InfoBureauId))
                 {
                     qb += Column(BusinessEntity.InfoBureau, StandardAttributes.Id, true) + " AS " + Column(InvoiceTrustWithdrawalReportAttributes.InfoBureauId);
@@ -268,7 +280,7 @@ namespace OBVATO.Core.DataAccess
             + " = "
             + Column(IndexedDataEntity.Matter, IndexedMatterAttributes.ClientActorId, true)
 
-            + "LEFT JOIN "
+            + " LEFT JOIN "
             + TableName(IndexedDataEntity.Actor)
             + " AS "
             + c_ClientActorAlias
@@ -277,7 +289,7 @@ namespace OBVATO.Core.DataAccess
             + " = "
             + Column(c_ClientActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id)
 
-            + "LEFT JOIN "
+            + " LEFT JOIN "
             + TableName(IndexedDataEntity.Actor)
             + " AS "
             + c_ERDActorAlias
@@ -286,7 +298,7 @@ namespace OBVATO.Core.DataAccess
             + " = "
             + Column(c_ERDActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id)
 
-             + "LEFT JOIN "
+             + " LEFT JOIN "
             + TableName(IndexedDataEntity.SubLedgerTransaction)
             + " AS "
             + c_WithdrawalAlias
@@ -295,7 +307,7 @@ namespace OBVATO.Core.DataAccess
             + " = "
             + Column(LedgerEntity.InvoiceTrustWithdrawal, InvoiceTrustWithdrawalAttributes.WithdrawalId, true)
 
-            + "JOIN "
+            + " JOIN "
             + TableName(BusinessEntity.InfoBureau)
             + " ON "
             + Column(BusinessEntity.InfoBureau, StandardAttributes.Id, true)
