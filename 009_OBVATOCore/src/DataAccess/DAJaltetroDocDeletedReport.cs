@@ -259,6 +259,11 @@ namespace OBVATO.Core.DataAccess
 				{
 					queryBuilder += Column(IndexedJaltetroEntity.DocDeleted, IndexedJaltetroDocDeletedAttributes.DeletedBy) + As(JaltetroDocDeletedReportAttributes.DeletedBy);
 				}
+				else if (attribute.Equals(JaltetroDocDeletedReportAttributes.ActivityId))
+				{
+					// The activity table is joined only with activity access, as in the load query.
+					queryBuilder += (HasActivityAccess ? Column(IndexedDataEntity.Activity, StandardAttributes.Id) : "NULL") + As(JaltetroDocDeletedReportAttributes.ActivityId);
+				}
 				else
 				{
 					// Any attribute not listed above is assumed to be a column of the indexed
