@@ -53,7 +53,6 @@ namespace OBVATO.Core.DataAccess
 			}
 			query += " FROM ";
 			query += BuildVirtualTableQuery();
-			if (criteria != null && !criteria.IsEmpty)
 			{
 				query += " WHERE ";
 
@@ -83,14 +82,13 @@ namespace OBVATO.Core.DataAccess
 							}
 							query += Column(IndexedDataEntity.Activity, StandardAttributes.Id, true)+ " IS NOT NULL ";
 						}
-						// The trailing AND expects criteria.ToString to supply the rest of the
-						// condition, so this block is only valid inside the non-empty criteria
-						// branch.
+						// The trailing AND expects the final condition appended below to supply
+						// the rest of the condition.
 						query += " ) AND ";
 					}
 				}
 				
-				query += criteria.ToString(this);
+				query += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
 			}
 
 			AppendSortExpression(query, null, sortDescriptor);
@@ -109,9 +107,8 @@ namespace OBVATO.Core.DataAccess
 
 			query += " FROM ";
 			query += BuildVirtualTableQuery();
-			// With empty criteria neither the chat restriction nor the access filter is added, in
-			// the count as well as in the load.
-			if (criteria != null && !criteria.IsEmpty)
+			// The chat restriction and the access filter are added whether or not criteria are
+			// given, in the count as well as in the load.
 			{
 				query += " WHERE ";
 
@@ -138,7 +135,7 @@ namespace OBVATO.Core.DataAccess
 					}
 				}
 				
-				query += criteria.ToString(this);
+				query += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
 			}
 			
 			return query;
@@ -320,12 +317,35 @@ namespace OBVATO.Core.DataAccess
 
 			query += " FROM ";
 			query += BuildVirtualTableQuery();
-			// Unlike the load and count queries, this one adds no chat restriction and no
+			// Like the load and count queries, this one adds the chat restriction and the
 			// matter-access filter to the WHERE clause.
-			if (criteria != null && !criteria.IsEmpty)
 			{
 				query += " WHERE ";
-				query += criteria.ToString(this);
+
+				AppendChatRestrictedActorIds(query);
+
+				if (!HasMatterAccess)
+				{
+					if (HasClavardageAccess || HasActivityAccess)
+					{
+						query += " ( ";
+						if (HasClavardageAccess)
+						{
+							query += Column(IndexedDataEntity.Chat, StandardAttributes.Id, true) + " IS NOT NULL";
+						}
+						if (HasActivityAccess)
+						{
+							if (HasClavardageAccess)
+							{
+								query += " OR ";
+							}
+							query += Column(IndexedDataEntity.Activity, StandardAttributes.Id, true) + " IS NOT NULL ";
+						}
+						query += " ) AND ";
+					}
+				}
+
+				query += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
 			}
 
 			AppendSortExpression(query, null, sortDescriptor);
