@@ -63,9 +63,8 @@ namespace OBVATO.Core.DataAccess
             // against its table names and aliases.
             queryBuilder += $"{BuildVirtualTableQuery()}";
 
-            // With null or empty criteria, no WHERE is written. The chat restriction and the
-            // linked-entity filter below are then not applied either.
-            if (criteria != null && !criteria.IsEmpty)
+            // The chat restriction and the linked-entity filter below are applied whether or not
+            // criteria are given.
             {
                 queryBuilder += @" WHERE ";
 
@@ -108,7 +107,7 @@ namespace OBVATO.Core.DataAccess
                     }
                 }
 
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
             }
             
             AppendSortExpression(queryBuilder, null, sortDescriptor);
@@ -130,9 +129,7 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += @" FROM ";
             queryBuilder += $"{BuildVirtualTableQuery()}";
 
-            // Same rule as in the load query: empty criteria means no restriction or access
-            // filter.
-            if (criteria != null && !criteria.IsEmpty)
+            // Same rule as in the load query: the restriction and access filter are always applied.
             {
                 queryBuilder += @" WHERE ";
 
@@ -169,7 +166,7 @@ namespace OBVATO.Core.DataAccess
                     }
                 }
 
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
             }
 
             return queryBuilder;
@@ -355,9 +352,8 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Selects only the requested attributes over the same virtual table. Unlike the load and
-        /// count queries, it adds no chat restriction and no linked-entity filter to the WHERE
-        /// clause.
+        /// Selects only the requested attributes over the same virtual table, with the same chat
+        /// restriction and linked-entity filter as the load and count queries.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(IEnumerable<Enum> attributes, ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
         {
@@ -416,11 +412,37 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += $"{BuildVirtualTableQuery()}";
 
             // Append criteria
-            if (criteria != null && !criteria.IsEmpty)
             {
                 queryBuilder += @" WHERE ";
-                // The criteria are the only filter in this query.
-                queryBuilder += criteria.ToString(this);
+
+                AppendChatRestrictedActorIds(queryBuilder);
+
+                if (!HasMatterAccess)
+                {
+                    if (HasClavardageAccess || HasActivityAccess)
+                    {
+                        queryBuilder += " ( ";
+
+                        if (HasClavardageAccess)
+                        {
+                            queryBuilder += $"{Column(IndexedDataEntity.Chat, StandardAttributes.Id)} IS NOT NULL";
+                        }
+
+                        if (HasActivityAccess)
+                        {
+                            if (HasClavardageAccess)
+                            {
+                                queryBuilder += " OR ";
+                            }
+
+                            queryBuilder += $"{Column(EventEntity.Activity, StandardAttributes.Id)} IS NOT NULL ";
+                        }
+
+                        queryBuilder += " ) AND ";
+                    }
+                }
+
+                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
             }
 
             AppendSortExpression(queryBuilder, null, sortDescriptor);
@@ -491,9 +513,12 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += $@"   WHEN {Column(IndexedJaltetroEntity.Doc, IndexedJaltetroDocAttributes.ObjectClassId)} = {ClassIds.Get(typeof(EmployeeMatter))} THEN NULL";
 
             queryBuilder += $@" END {As(JaltetroDocReportAttributes.ObjectStartDate)}";
-            // This block ends with a comma, so the chat or activity columns in BuildLoadQuery must
-            // follow directly.
-            queryBuilder += $@",";
+            // With chat or activity access this block ends with a comma, so the chat or activity
+            // columns in BuildLoadQuery must follow directly.
+            if (HasClavardageAccess || HasActivityAccess)
+            {
+                queryBuilder += $@",";
+            }
 
         }
 
