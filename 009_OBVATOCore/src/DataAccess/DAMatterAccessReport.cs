@@ -113,6 +113,13 @@ namespace OBVATO.Core.DataAccess
 
 			foreach (Enum attribute in attributes)
 			{
+				if (!attribute.Equals(StandardAttributes.Id) &&
+					!attribute.Equals(MatterAccessReportAttributes.MatterNumber) &&
+					!attribute.Equals(MatterAccessReportAttributes.UserLoginId) &&
+					!attribute.Equals(MatterAccessReportAttributes.UserName))
+				{
+					continue;
+				}
 				if (!isFirstIteration)
 				{
 					query += ", ";
@@ -156,8 +163,8 @@ namespace OBVATO.Core.DataAccess
 			}
 			if (sortDescriptor.Count == 0)
 			{
-				query += "ORDER BY " + Column(MatterEntity.Matter,
-					StandardAttributes.Id, true) + ", " + Column(MatterAccessReportAttributes.UserLoginId) + " ASC ";
+				query += "ORDER BY " + Column(c_matterCTEName, MatterEntity.Matter,
+					StandardAttributes.Id) + ", " + Column(MatterAccessReportAttributes.UserLoginId) + " ASC ";
 			}
 			else
 			{
