@@ -19,6 +19,16 @@ namespace OBVATO.Core.DataAccess
         #region constant
 
         public const string c_Prefix = "matinterrep";
+
+        // Attributes that BuildAttributeQuery has a select branch for.
+        private static readonly System.Enum[] s_SelectableAttributes =
+        {
+            StandardAttributes.Id, MatterIntervenorConflictReportItemAttributes.ActorId, MatterIntervenorConflictReportItemAttributes.ActorName,
+            MatterIntervenorConflictReportItemAttributes.ActorType, MatterIntervenorConflictReportItemAttributes.Gender, MatterIntervenorConflictReportItemAttributes.LawyerId,
+            MatterIntervenorConflictReportItemAttributes.EndDate, MatterIntervenorConflictReportItemAttributes.RelationsIds, MatterIntervenorConflictReportItemAttributes.RelationsTypes,
+            MatterIntervenorConflictReportItemAttributes.RelationsClassDefIds, MatterIntervenorConflictReportItemAttributes.MatterId, MatterIntervenorConflictReportItemAttributes.ConflictStatus,
+            MatterIntervenorConflictReportItemAttributes.ConflictId, MatterIntervenorConflictReportItemAttributes.LastModification
+        };
         
         #endregion
 
@@ -133,8 +143,8 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Selects only the requested attributes. An attribute with no branch below adds nothing to
-        /// the list, but its comma is still written, which leaves an empty slot in the SQL.
+        /// Selects only the requested attributes. An attribute with no branch below is skipped and
+        /// adds nothing to the list.
         /// NoteCount and GedCount are never selectable here.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(IEnumerable<System.Enum> attributes, ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
@@ -145,6 +155,11 @@ namespace OBVATO.Core.DataAccess
             bool first = true;
             foreach (var attr in attributes)
             {
+                if (!s_SelectableAttributes.Contains(attr))
+                {
+                    continue;
+                }
+
                 // Append comma for all attributes unless it's the first one.
                 if (!first)
                 {
@@ -214,8 +229,14 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += "FROM ";
             queryBuilder += BuildVirtualTableQuery();
 
-            // The criteria parameter is not applied in this method; only the matter filter is.
+            // The matter filter comes first, then the criteria, as in the load query.
             AddDefaultWhere(queryBuilder);
+
+            if (criteria != null && !criteria.IsEmpty)
+            {
+                queryBuilder.AppendWhereOrAnd();
+                queryBuilder += criteria.ToString(this);
+            }
 
             if (sortDescriptor.Count == 0)
             {
@@ -276,9 +297,9 @@ namespace OBVATO.Core.DataAccess
 
 		public void AddDefaultWhere(QueryBuilder queryBuilder)
         {
-            // A null list is replaced with a single zero id. This gives "IN (0)", which keeps the
-            // SQL valid; an empty array would give "IN ()".
-            if (MatterIds == null) MatterIds = new int[1];
+            // A null or empty list is replaced with a single zero id. This gives "IN (0)", which
+            // keeps the SQL valid rather than "IN ()".
+            if (MatterIds == null || MatterIds.Length == 0) MatterIds = new int[1];
             // The ids are ints joined into the text, not sent as parameters.
             queryBuilder += " WHERE " + Column(IndexedDataEntity.MatterActor, IndexedMatterActorAttributes.MatterId, true) + " IN (" + string.Join(",", MatterIds)+ ")";
         }
