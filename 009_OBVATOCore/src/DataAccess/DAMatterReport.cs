@@ -136,6 +136,11 @@ namespace OBVATO.Core.DataAccess
 
             foreach (Enum curAttr in attributes)
             {
+                if (!(curAttr.Equals(StandardAttributes.Id) || curAttr.Equals(MatterReportAttributes.Description) ||
+                      curAttr.Equals(MatterReportAttributes.Number) || curAttr.Equals(MatterReportAttributes.InfoBureauId) ||
+                      curAttr.Equals(MatterReportAttributes.ClientName) || curAttr.Equals(MatterReportAttributes.Color)))
+                    continue;
+
                 if (!firstAttribute)
                     queryBuilder += ", ";
                 else
