@@ -92,9 +92,9 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Selects only the requested columns. Attributes outside the handled set add nothing but
-        /// their separating comma, which leaves an empty select item. The default ordering uses the
-        /// Name alias, so it relies on the select list or the table holding that name.
+        /// Selects only the requested columns, each as the load query selects it. The default
+        /// ordering uses the Name alias, so it relies on the select list or the table holding that
+        /// name.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(System.Collections.Generic.IEnumerable<Enum> attributes, ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
         {
@@ -123,6 +123,21 @@ namespace OBVATO.Core.DataAccess
 
                 else if (attr.Equals(OtherNameReportAttributes.TypeId))
                     query += Column(CorporateEntities.OtherName, OtherNameAttributes.Type, true) + " AS " + Column(OtherNameReportAttributes.TypeId);
+
+                else if (attr.Equals(OtherNameReportAttributes.JurisdictionId))
+                    query += Column(CorporateEntities.OtherName, OtherNameAttributes.JurisdictionId, true) + " AS " + Column(OtherNameReportAttributes.JurisdictionId);
+
+                else if (attr.Equals(OtherNameReportAttributes.StartDate))
+                    query += Column(CorporateEntities.OtherName, LifetimeAttributes.Start, true) + " AS " + Column(OtherNameReportAttributes.StartDate);
+
+                else if (attr.Equals(OtherNameReportAttributes.EndDate))
+                    query += Column(CorporateEntities.OtherName, LifetimeAttributes.End, true) + " AS " + Column(OtherNameReportAttributes.EndDate);
+
+                else if (attr.Equals(OtherNameReportAttributes.TypeName))
+                    AppendLocalizableStringValueQuery(query, OtherNameAttributes.Type, OtherNameReportAttributes.TypeName);
+
+                else if (attr.Equals(OtherNameReportAttributes.JurisdictionName))
+                    AppendClassificationValueQuery(query, OtherNameAttributes.JurisdictionId, OtherNameReportAttributes.JurisdictionName);
             }
 
             query += "FROM ";
