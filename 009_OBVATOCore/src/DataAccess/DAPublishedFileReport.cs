@@ -167,6 +167,22 @@ namespace OBVATO.Core.DataAccess
         {
           sql += Column(PublishingEntity.PublishedFile, TrackingAttributes.ModifiedBy, true) + " AS " + Column(PublishedFileReportAttributes.ModifiedBy);
         }
+        else if (attribute.Equals(PublishedFileReportAttributes.FileFormat))
+        {
+          sql += Column(PublishingEntity.PublishedFile, PublishedFileAttributes.FileFormat, true) + " AS " + Column(PublishedFileReportAttributes.FileFormat);
+        }
+        else if (attribute.Equals(PublishedFileReportAttributes.MatterClientName))
+        {
+          sql += Column("client_actor", IndexedDataEntity.Actor, IndexedActorAttributes.Name) + " AS " + Column(PublishedFileReportAttributes.MatterClientName);
+        }
+        else if (attribute.Equals(PublishedFileReportAttributes.Comments))
+        {
+          sql += Column(PublishingEntity.PublishedFile, PublishedFileAttributes.Comments, true) + " AS " + Column(PublishedFileReportAttributes.Comments);
+        }
+        else if (attribute.Equals(PublishedFileReportAttributes.ExpirationDate))
+        {
+          sql += Column(PublishingEntity.PublishedFile, PublishedFileAttributes.ExpirationDate, true) + " AS " + Column(PublishedFileReportAttributes.ExpirationDate);
+        }
       }
       sql += " FROM ";
       sql += BuildVirtualTableQuery();
