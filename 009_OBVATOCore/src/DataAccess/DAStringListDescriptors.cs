@@ -261,9 +261,9 @@ namespace OBVATO.Core.DataAccess
                 sequenceStart = 1;
                 sequenceName = $"list.{typeName}_user_string_id";
             }
-            // Plain CREATE SEQUENCE fails if the sequence already exists, and it runs on every
-            // save of the item, new or updated.
-            queryBuilder += $"CREATE SEQUENCE {sequenceName}";
+            // IF NOT EXISTS lets this run on every save of the item, new or updated, without
+            // failing when the sequence already exists.
+            queryBuilder += $"CREATE SEQUENCE IF NOT EXISTS {sequenceName}";
             queryBuilder += $"   START WITH {sequenceStart}";
             queryBuilder += $"   INCREMENT BY {sequenceStart}";
             if (isSystem)
