@@ -492,8 +492,9 @@ namespace OBVATO.Core.DataAccess
                 query += "      ," + ColumnName(ClientTransactionAttributes.MntBeforeTax) + "=" + query.FormatParam(attributes[ClientTransactionAttributes.MntBeforeTax]);
                 query += "      ," + ColumnName(ClientTransactionAttributes.MntTotalTax) + "=" + query.FormatParam(attributes[ClientTransactionAttributes.MntTotalTax]);
                 query += "      ," + ColumnName(ClientTransactionAttributes.Taxes) + "=" + query.FormatParam(FromAttribute(ClientTransactionAttributes.Taxes, attributes[ClientTransactionAttributes.Taxes]));
-                // Unlike create, ByPayor is written here without a null or schema check.
-                query += "      ," + ColumnName(ClientTransactionAttributes.ByPayor) + "=" + query.FormatParam(attributes[ClientTransactionAttributes.ByPayor]);
+                // Unlike create, ByPayor is written here without a null check; it is only written on schema 1.24 or later.
+                if (Storage.IsSchemaCreated(DALedgerSchema_1_0.c_name, "1.24"))
+                    query += "      ," + ColumnName(ClientTransactionAttributes.ByPayor) + "=" + query.FormatParam(attributes[ClientTransactionAttributes.ByPayor]);
                 query += "WHERE  " + ColumnName(StandardAttributes.Id) + "=" + query.FormatParam(attributes[StandardAttributes.Id]);
                 query += ";";
             }
