@@ -50,9 +50,12 @@ namespace OBVATO.Core.DataAccess
 			QueryBuilder cmdTxt = Storage.CreateQueryBuilder();
 
 			cmdTxt += "SELECT ";
-			AppendIntervalsSums(cmdTxt);
+			if (Intervals != null && Intervals.Count > 0)
+			{
+				AppendIntervalsSums(cmdTxt);
+				cmdTxt += ", ";
+			}
 
-			cmdTxt += ", ";
 			AppendTecSum(cmdTxt, null, null, TECAgingAggregateAttributes.AgingTotal);
 
 			cmdTxt += ", ";
@@ -292,9 +295,9 @@ namespace OBVATO.Core.DataAccess
 				Column(c_ERDInfobureauAlias, BusinessEntity.InfoBureau, StandardAttributes.Id) + " AS " + Column(TECAgingReportAttributes.InfoBureauId) + ", " +
 				Column(c_ERDInfobureauAlias, BusinessEntity.InfoBureau, InfoBureauAttributes.Identifiant) + " AS " + Column(TECAgingReportAttributes.InfoBureauIdentifiant) + ", ";
 
-			// The separator is written only when interval columns exist, so a null Intervals still
-			// gives a valid select list.
-			if (Intervals != null)
+			// The separator is written only when interval columns exist, so a null or empty Intervals
+			// still gives a valid select list.
+			if (Intervals != null && Intervals.Count > 0)
 			{
 				AppendIntervalsSums(cmdTxt);
 				cmdTxt += ", ";
@@ -339,9 +342,8 @@ namespace OBVATO.Core.DataAccess
 		{
 			QueryBuilder cmdTxt = Storage.CreateQueryBuilder();
 
-			// The count is of distinct lawyers, which can be fewer than the grouped rows when a
-			// lawyer has several offices.
-			cmdTxt += "SELECT COUNT(DISTINCT " + Column(c_ERDActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id) + ") ";
+			// The count is of the lawyer and office groups, matching the rows of the load query.
+			cmdTxt += "SELECT COUNT(*) FROM (SELECT 1 ";
 			cmdTxt += " FROM ";
 			cmdTxt += BuildVirtualTableQuery();
 
@@ -350,6 +352,11 @@ namespace OBVATO.Core.DataAccess
 				cmdTxt += " AND ";
 				cmdTxt += criteria.ToString(this);
 			}
+
+			cmdTxt += " GROUP BY ";
+			cmdTxt += Column(c_ERDActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id) + ", ";
+			cmdTxt += Column(c_ERDInfobureauAlias, BusinessEntity.InfoBureau, StandardAttributes.Id);
+			cmdTxt += ") AS erd_groups";
 
 			return cmdTxt;
 		}
