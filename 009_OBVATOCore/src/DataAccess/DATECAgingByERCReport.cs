@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
@@ -27,7 +28,7 @@ namespace OBVATO.Core.DataAccess {
             queryBuilder += $"{Column( c_ERCInfobureauAlias, BusinessEntity.InfoBureau, InfoBureauAttributes.Identifiant )} AS {Column( TECAgingReportAttributes.InfoBureauIdentifiant )}, ";
             // The comma is added only when brackets were written. AppendIntervalsSums writes
             // nothing when Intervals is empty.
-            if ( Intervals != null ) {
+            if ( Intervals != null && Intervals.Any() ) {
                 AppendIntervalsSums( queryBuilder );
                 queryBuilder += ", ";
             }
