@@ -37,7 +37,7 @@ namespace OBVATO.Core.DataAccess
 
             // Interval columns appear only when intervals are set. The comma stays inside the
             // branch to keep the select list valid.
-            if (Intervals != null)
+            if (Intervals != null && Intervals.Count > 0)
             {
                 AppendIntervalsSums(builder);
                 builder += ", ";
@@ -87,14 +87,14 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Counts distinct employee ids, not employee and definition pairs.
+        /// Counts distinct employee and definition pairs, matching the rows of the load query.
         /// </summary>
         public override QueryBuilder BuildCountQuery(ICriteria criteria)
         {
             QueryBuilder builder = Storage.CreateQueryBuilder(); ;
-            builder += "SELECT Count(DISTINCT ";
+            builder += "SELECT Count(DISTINCT (";
             AppendEmployeeId(builder);
-            builder += " )";
+            builder += ", " + Column(EventEntity.ActivityDefinition, StandardAttributes.Id, true) + "))";
 
             builder += " FROM ";
             builder += BuildVirtualTableQuery();
