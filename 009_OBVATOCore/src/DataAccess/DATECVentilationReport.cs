@@ -7,8 +7,8 @@ using OBVATO.Core.Storage;
 namespace OBVATO.Core.DataAccess
 {
     /// <summary>
-    /// Report rows group recorded time by employee and fee code, so each row is one employee/fee
-    /// pair with its summed elapsed time.
+    /// Report rows group recorded time by employee, fee code and fee rate, so each row is one
+    /// employee/fee/rate combination with its summed elapsed time.
     /// </summary>
     internal class DATECVentilationReport : DataAccessCollector
     {
@@ -32,8 +32,8 @@ namespace OBVATO.Core.DataAccess
             qb += Column(EventEntity.ActivityTime, ActivityTimeAttributes.FeeId, true) + " AS " + Column(TECVentilationReportAttributes.FeeId) + ", ";
             qb += Column(IndexedDataEntity.Actor, IndexedActorAttributes.Name, true) + " AS " + Column(TECVentilationReportAttributes.EmployeeName) + ", ";
             qb += Column(BusinessEntity.Fee, FeeAttributes.Code, true) + " AS " + Column(TECVentilationReportAttributes.FeeCode) + ", ";
-            // The fee rate is selected but is not in the GROUP BY, so the query only runs when the
-            // database treats it as depending on a grouped key.
+            // The fee rate is part of the GROUP BY, so entries with differing rates stay in
+            // separate rows.
             qb += Column(EventEntity.ActivityTime, ActivityTimeAttributes.FeeRate, true) + " AS " + Column(TECVentilationReportAttributes.FeeRate) + ", ";
             // The select list ends here with no trailing space, and the FROM keyword is appended
             // right after it, so how the two pieces are joined is decided by the query builder.
@@ -102,6 +102,7 @@ namespace OBVATO.Core.DataAccess
         {
             queryBuilder += "GROUP BY " + Column(EventEntity.ActivityTime, ActivityTimeAttributes.ActorId, true);
             queryBuilder += ", " + Column(EventEntity.ActivityTime, ActivityTimeAttributes.FeeId, true);
+            queryBuilder += ", " + Column(EventEntity.ActivityTime, ActivityTimeAttributes.FeeRate, true);
             // The actor and fee ids are grouped as well as the time entry's ids, so selected
             // columns from those tables are valid under grouping.
             queryBuilder += ", " + Column(IndexedDataEntity.Actor, StandardAttributes.Id, true);
