@@ -185,6 +185,10 @@ namespace OBVATO.Core.DataAccess
 					query += $"{Column(IndexedDataEntity.Matter, StandardAttributes.Id, true)} AS {Column(TimeSheetReportAttributes.MatterId)}";
 				} else if (attribute.Equals(TimeSheetReportAttributes.MatterNumber)) {
 					query += $"{Column(IndexedDataEntity.Matter, IndexedMatterAttributes.Number, true)} AS {Column(TimeSheetReportAttributes.MatterNumber)}";
+				} else if (attribute.Equals(TimeSheetReportAttributes.ClientActorId)) {
+					query += $"{Column(IndexedDataEntity.Matter, IndexedMatterAttributes.ClientActorId, true)} AS {Column(TimeSheetReportAttributes.ClientActorId)}";
+				} else if (attribute.Equals(TimeSheetReportAttributes.ClientNumber)) {
+					query += $"{Column(IndexedDataEntity.Client, IndexedClientAttributes.Number, true)} AS {Column(TimeSheetReportAttributes.ClientNumber)}";
 				} else if (attribute.Equals(TimeSheetReportAttributes.MatterFullDescription)) {
 					AppendMatterFullDescription(query, TimeSheetReportAttributes.MatterFullDescription);
 				} else if (attribute.Equals(TimeSheetReportAttributes.DefinitionId)) {
@@ -203,6 +207,10 @@ namespace OBVATO.Core.DataAccess
 					query += $"{Column(c_TimeEntryActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id)} AS {Column(TimeSheetReportAttributes.ActorId)}";
 				} else if (attribute.Equals(TimeSheetReportAttributes.ActorName)) {
 					query += $"{Column(c_TimeEntryActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name)} AS {Column(TimeSheetReportAttributes.ActorName)}";
+				} else if (attribute.Equals(TimeSheetReportAttributes.UserLoginId)) {
+					query += $"{Column(CoreLoginEntity.UserLogin, StandardAttributes.Id, true)} AS {Column(TimeSheetReportAttributes.UserLoginId)}";
+				} else if (attribute.Equals(TimeSheetReportAttributes.UserLoginIdentifier)) {
+					query += $"{Column(CoreLoginEntity.UserLogin, UserLoginAttributes.Identifiant, true)} AS {Column(TimeSheetReportAttributes.UserLoginIdentifier)}";
 				} else if (attribute.Equals(TimeSheetReportAttributes.TotalValue)) {
 					AppendTotalValue(query, TimeSheetReportAttributes.TotalValue);
 				} else if (attribute.Equals(TimeSheetReportAttributes.Note)) {
