@@ -79,25 +79,30 @@ namespace OBVATO.Core.DataAccess
             Boolean first = true;
             foreach (Enum attribute in attributes)
             {
+                // Attributes that are not listed here add no column and no separator.
+                String column = null;
+                if (attribute.Equals(StandardAttributes.Id))
+                    column = (Column(EventEntity.ToDoTask, StandardAttributes.Id, true) + " AS " + Column(StandardAttributes.Id));
+                else if (attribute.Equals(ToDoTaskReportAttributes.ActorId))
+                    column = (Column(EventEntity.ToDoTask, ToDoTaskAttributes.ActorId, true) + " AS " + Column(ToDoTaskReportAttributes.ActorId));
+                else if (attribute.Equals(ToDoTaskReportAttributes.Content))
+                    column = (Column(EventEntity.ToDoTask, ToDoTaskAttributes.Content, true) + " AS " + Column(ToDoTaskReportAttributes.Content));
+                else if (attribute.Equals(ToDoTaskReportAttributes.Deadline))
+                    column = (Column(EventEntity.ToDoTask, ToDoTaskAttributes.Deadline, true) + " AS " + Column(ToDoTaskReportAttributes.Deadline));
+                else if (attribute.Equals(ToDoTaskReportAttributes.EndDate))
+                    column = (Column(EventEntity.ToDoTask, ToDoTaskAttributes.End, true) + " AS " + Column(ToDoTaskReportAttributes.EndDate));
+                else if (attribute.Equals(ToDoTaskReportAttributes.ActorName))
+                    column = (Column(c_ActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name) + " AS " + Column(ToDoTaskReportAttributes.ActorName));
+
+                if (column == null)
+                    continue;
+
                 if (!first)
                     queryBuilder += ", ";
                 else
                     first = false;
 
-                // Attributes that are not listed here add no column, but a separator was already
-                // written for them, which leaves a stray comma in the query.
-                if (attribute.Equals(StandardAttributes.Id))
-                    queryBuilder += (Column(EventEntity.ToDoTask, StandardAttributes.Id, true) + " AS " + Column(StandardAttributes.Id));
-                else if (attribute.Equals(ToDoTaskReportAttributes.ActorId))
-                    queryBuilder += (Column(EventEntity.ToDoTask, ToDoTaskAttributes.ActorId, true) + " AS " + Column(ToDoTaskReportAttributes.ActorId));
-                else if (attribute.Equals(ToDoTaskReportAttributes.Content))
-                    queryBuilder += (Column(EventEntity.ToDoTask, ToDoTaskAttributes.Content, true) + " AS " + Column(ToDoTaskReportAttributes.Content));
-                else if (attribute.Equals(ToDoTaskReportAttributes.Deadline))
-                    queryBuilder += (Column(EventEntity.ToDoTask, ToDoTaskAttributes.Deadline, true) + " AS " + Column(ToDoTaskReportAttributes.Deadline));
-                else if (attribute.Equals(ToDoTaskReportAttributes.EndDate))
-                    queryBuilder += (Column(EventEntity.ToDoTask, ToDoTaskAttributes.End, true) + " AS " + Column(ToDoTaskReportAttributes.EndDate));
-                else if (attribute.Equals(ToDoTaskReportAttributes.ActorName))
-                    queryBuilder += (Column(c_ActorAlias, IndexedDataEntity.Actor, IndexedActorAttributes.Name) + " AS " + Column(ToDoTaskReportAttributes.ActorName));
+                queryBuilder += column;
             }
 
             queryBuilder += "FROM ";
@@ -111,7 +116,7 @@ namespace OBVATO.Core.DataAccess
 
             //sorting must be explicitly set, it can't be set as a default value
             if (sortDescriptor.Count == 0)
-                queryBuilder += ("ORDER BY " + Column(EventEntity.ToDoTask, TrackingAttributes.CreatedOn, true) + "ASC ");
+                queryBuilder += ("ORDER BY " + Column(EventEntity.ToDoTask, TrackingAttributes.CreatedOn, true) + " ASC ");
             else
                 this.AppendSortExpression(queryBuilder, null, sortDescriptor);
 
