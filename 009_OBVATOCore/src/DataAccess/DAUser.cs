@@ -154,7 +154,7 @@ namespace OBVATO.Core.DataAccess
                             queryBuilder.EscapeName(GetIdentifier(user)),
                             DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                         command.ExecuteNonQuery();
-                        command.CommandText = string.Format("SELECT pg_terminate_backend(procpid) FROM pg_stat_activity where usename={0}",
+                        command.CommandText = string.Format("SELECT pg_terminate_backend(pid) FROM pg_stat_activity where usename={0}",
                             queryBuilder.FormatParam(GetIdentifier(user), false));
                         command.ExecuteNonQuery();
                     }
@@ -275,6 +275,8 @@ namespace OBVATO.Core.DataAccess
                     DbStorageRef storageRef = m_storage.NewReference();
 
                     storageRef.Open(true);
+                    try
+                    {
 
                     using (DbCommand command = m_storage.CreateCommand())
                     {
@@ -293,8 +295,11 @@ namespace OBVATO.Core.DataAccess
                             user.CanManageUsers = reader.GetBoolean(1);
                         }
                     }
-
-                    storageRef.Close();
+                    }
+                    finally
+                    {
+                        storageRef.Close();
+                    }
 
                 }
                 catch (Exception e)
@@ -402,7 +407,7 @@ namespace OBVATO.Core.DataAccess
                 {
                     command.CommandType = CommandType.Text;
                     QueryBuilder queryBuilder = m_storage.CreateQueryBuilder();
-                    command.CommandText = string.Format(@"SELECT actor_oid FROM business.""user"" WHERE user_name = {0}", queryBuilder.FormatParam(GetIdentifier(user), false));
+                    command.CommandText = string.Format(@"SELECT actor_id FROM business.""user"" WHERE user_name = {0}", queryBuilder.FormatParam(GetIdentifier(user), false));
                     int actorId = command.ExecuteScalar().CastTo<int>(0);
                     if (actorId > 0)
                     {
@@ -417,7 +422,7 @@ namespace OBVATO.Core.DataAccess
             using (DbCommand command = m_storage.CreateCommand())
             {
                 command.CommandType = CommandType.Text;
-                command.CommandText = @"SELECT true FROM information_schema.tables WHERE table_catalog = current_catalog and table_schema = 'public'" +
+                command.CommandText = @"SELECT true FROM information_schema.tables WHERE table_catalog = current_catalog and table_schema = 'business' " +
                                       @"and table_name = 'user'";
 
                 isTableExist = command.ExecuteScalar().CastTo<bool>(false);
