@@ -1540,8 +1540,8 @@ namespace OBVATO.Core.DataAccess
         /// <summary>
         /// Builds SELECT EXISTS over a UNION of one subquery per dependency, each matching
         /// non-deleted rows whose text column contains "\"&lt;PropertyName&gt;\":&lt;id&gt;", e.g.
-        /// property "classId" and id 12 gives ILIKE '%"classId":12%'. Such a pattern also matches
-        /// ids that start with the same digits, like 123. An empty dependency list yields "SELECT
+        /// property "classId" and id 12 gives ~* '"classId":12([^0-9]|$)'. A following digit is
+        /// not accepted, so ids like 123 do not match. An empty dependency list yields "SELECT
         /// EXISTS ()", which is invalid SQL.
         /// </summary>
         private QueryBuilder CreateIsUsedInMetaDataQuery(
@@ -1565,7 +1565,7 @@ namespace OBVATO.Core.DataAccess
                 query += " FROM " + this.Storage.TableName(dependency.Entity);
                 query += " WHERE not " + ColumnName(dependency.Entity, TrackingAttributes.Deleted);
                 query += " AND " + ColumnName(dependency.Entity, dependency.Attribute) +
-                    " ILIKE " + string.Format("'%\"{0}\":{1}%'", dependency.PropertyName, id);
+                    " ~* " + string.Format("'\"{0}\":{1}([^0-9]|$)'", dependency.PropertyName, id);
                 // The class filter is only added when both the attribute and a non-empty id list
                 // are present.
                 if (dependency.ClassIdsAttribute != null && dependency.ClassIdsFilter != null &&
