@@ -338,7 +338,7 @@ namespace OBVATO.Core.DataAccess
 			query += "                 = " + query.FormatParam(groupId, false);
 			query += "                 AND " + Column("kwdl", ListEntity.KeywordLink, TrackingAttributes.Deleted);
 			query += "                 = " + query.FormatParam(false, false);
-			query += "           ORDER BY " + Column("kwd", ListEntity.KeywordLink, StandardAttributes.Id);
+			query += "           ORDER BY " + Column("kwdl", ListEntity.KeywordLink, StandardAttributes.Id);
 			query += "       )";
 			query += ")" + As(reportAttribute);
 			// A trailing semicolon is trimmed so the text can be embedded in a larger SELECT.
