@@ -76,11 +76,10 @@ namespace OBVATO.Core.DataObjects
                     // Deleted documents are loaded too, so history of removed documents is still
                     // copied.
                     docObj.DataAccessInstance.LoadDeletedObject = true;
-                    status = docObj.Load(docCriteria);
+                    var docStatus = docObj.Load(docCriteria);
 
-                    // Entries whose document cannot be loaded are skipped, but their failure
-                    // status is kept and returned when nothing later replaces it.
-                    if (status == Status.Succeed)
+                    // Entries whose document cannot be loaded are skipped.
+                    if (docStatus == Status.Succeed)
                     {
                         var propChanges = (List<BOLoggingDetailData>)null;
                         var action = LoggingActions.Undefined;
@@ -150,8 +149,7 @@ namespace OBVATO.Core.DataObjects
                 }
             }
 
-            // This is the status of the last load, so one failing document at the end reports
-            // failure even when earlier entries were copied.
+            // This is the status of loading the history entries.
             return status;
         }
         #endregion
