@@ -416,6 +416,7 @@ namespace OBVATO.Core.DataObjects
                     if (status == Status.Success && m_parent == null)
                     {                        
                         m_changeTracker.Clear();
+                        IsDirty = false;
                     }
                 }
             }
@@ -464,6 +465,7 @@ namespace OBVATO.Core.DataObjects
                 if (status == Status.Success && m_parent == null)
                 {
                     m_changeTracker.Clear();
+                    IsDirty = false;
                 }
             }
             return status;
@@ -1351,10 +1353,13 @@ namespace OBVATO.Core.DataObjects
                 if( status != Status.Success )
                     return status;
 
-                // The tracker is cleared here, inside the transaction. Save clears it again only
-                // when there is no parent; a child collection relies on this call instead.
-                Tracker.Clear();
-                IsDirty = false;
+                // A child collection's tracker is cleared here, inside the transaction. A root
+                // collection is cleared by Save or Delete only after the transaction succeeds.
+                if (m_parent != null)
+                {
+                    Tracker.Clear();
+                    IsDirty = false;
+                }
             }
             return status;
         }
