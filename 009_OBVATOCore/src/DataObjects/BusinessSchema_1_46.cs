@@ -86,7 +86,7 @@ namespace OBVATO.Core.DataObjects
 			{
 				// Maps each matter classification item id to its classification definition id, for
 				// grouping the NumberOfMatters selections by definition. An item id that is
-				// missing from this map throws KeyNotFoundException in the GroupBy below.
+				// missing from this map is skipped in the GroupBy below.
 				List<ClassificationDef> classDefs = BTClassification.GetClassificationDef(context, typeof(Matter));
 				Dictionary<int, int> classDefDictionary = new Dictionary<int, int>();
 
@@ -273,7 +273,7 @@ namespace OBVATO.Core.DataObjects
 								{
 									//On grpup par classDef pour supporter la sélection d'autre item de la mm classDef
 
-									IEnumerable<IGrouping<int, int>> groupedByClassDef = dataParams.MatterClassificationItemIds.GroupBy(x => classDefDictionary[x]);
+									IEnumerable<IGrouping<int, int>> groupedByClassDef = dataParams.MatterClassificationItemIds.Where(x => classDefDictionary.ContainsKey(x)).GroupBy(x => classDefDictionary[x]);
 
 									// One selection per definition, keyed "classdef" plus the
 									// definition id. Example: items 5 and 6 of definition 3 become
@@ -544,7 +544,7 @@ namespace OBVATO.Core.DataObjects
 									{
 										//On grpup par classDef pour supporter la sélection d'autre item de la mm classDef
 
-										IEnumerable<IGrouping<int, int>> groupedByClassDef = dataParams.MatterClassificationItemIds.GroupBy(x => classDefDictionary[x]);
+										IEnumerable<IGrouping<int, int>> groupedByClassDef = dataParams.MatterClassificationItemIds.Where(x => classDefDictionary.ContainsKey(x)).GroupBy(x => classDefDictionary[x]);
 
 										foreach (IGrouping<int, int> group in groupedByClassDef)
 										{
