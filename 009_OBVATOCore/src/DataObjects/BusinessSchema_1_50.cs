@@ -75,9 +75,9 @@ namespace OBVATO.Core.DataObjects
                     }
                 }
             }
-            // All items are saved at once. The save status is kept in res and never returned, so
-            // this step always reports Success.
+            // All items are saved at once. The save status is returned as the result of this step.
             var res = col.Save();
+            result = res;
             
             return result;
         }
