@@ -203,7 +203,7 @@ namespace OBVATO.Core.DataObjects
                 string certNumbers = "";
                 // Lists certificates issued from this one to the same holder as the credit
                 // account, skipping any without a number.
-                foreach (var cert in transaction.CertificateIssued.CertificateOperationsFromCertificate.Where(x=>x.Transaction.CreditAccountId>0 && x.Transaction.CreditAccount!=null && x.Transaction.CreditAccount.CorpoActorId== transaction.CreditAccount.CorpoActorId && !string.IsNullOrEmpty(x.Transaction.CertificateIssued.Number)))
+                foreach (var cert in transaction.CertificateIssued.CertificateOperationsFromCertificate.Where(x=>x.Transaction.CreditAccountId>0 && x.Transaction.CreditAccount!=null && transaction.CreditAccount!=null && x.Transaction.CreditAccount.CorpoActorId== transaction.CreditAccount.CorpoActorId && !string.IsNullOrEmpty(x.Transaction.CertificateIssued.Number)))
                 {
                     // Joins the numbers with commas, so 12 and 15 give "12, 15".
                     if (!string.IsNullOrEmpty(certNumbers))
