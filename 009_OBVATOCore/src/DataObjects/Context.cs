@@ -56,6 +56,7 @@ namespace OBVATO.Core.DataObjects
                     // reset cached values that are depentent of the current login
                     m_CurrentAccessType = null;
                     m_CurrentUserLogin = null;
+                    m_IsAlrodorZone = null;
                     m_CurrentLoginId = value;
                 }
             }
@@ -103,8 +104,7 @@ namespace OBVATO.Core.DataObjects
         {
             get
             {
-                // Computed once per context. The cache is not cleared when CurrentLoginId changes,
-                // so a context reused for another login keeps the first answer.
+                // Computed once per login. The cache is cleared when CurrentLoginId changes.
                 if (m_IsAlrodorZone == null)
                 {
                     UserLogin userLogin = GetCurrentUserLogin();
