@@ -190,12 +190,15 @@ namespace OBVATO.Core.DataObjects
                 fpMigration.Access = fp.Access;
                 fpMigration.RoleId = fp.RoleId;
                 fpMigration.FeatureId = -727;
-                // The return status of Save is ignored, so a failure on one row does not stop the
-                // loop or change the result.
-                fpMigration.Save();
+                // A failed save on any row stops the loop and its status is returned.
+                Status saveStatus = fpMigration.Save();
+                if (saveStatus != Status.Success)
+                {
+                    return saveStatus;
+                }
             }
 
-            // This returns success whatever the individual saves reported.
+            // This returns success once every individual save has succeeded.
             return Status.Success;
         }
 
