@@ -51,6 +51,7 @@ namespace OBVATO.Core.DataObjects
             // Runs only when the company is new to this book: either the matter is new or the
             // company does not yet point to this matter's Id. The checks use IsNew and Id as they
             // were before base.DoSave.
+            MoralActor i_OldMoralActor = null;
             if ((ForActor != null) && (IsNew || ForActor.MinuteBookId != this.Id))
             {
                 var i_CorporationInfo = new CorporationInfo(ForActor, Context);
@@ -72,18 +73,26 @@ namespace OBVATO.Core.DataObjects
                 
                 // An existing matter whose company changed must release the company it was linked
                 // to before. That company is reached through a separate instance created from
-                // this.Id, and its MinuteBookId is reset to 0.
+                // this.Id, and its MinuteBookId is reset to 0 once base.DoSave succeeds.
                 if (!IsNew)
                 {
                     // Need to unset the Minute book id for the current ForActor
                     CorporateBookMatter i_OldMinuteBookMatter = Singleton<MatterCreator>.Instance.Create(this.Id, Context) as CorporateBookMatter;
-                    MoralActor i_OldMoralActor = i_OldMinuteBookMatter.ForActor;
-                    i_OldMoralActor.MinuteBookId = 0;
-                    i_OldMoralActor.Save();
+                    i_OldMoralActor = i_OldMinuteBookMatter.ForActor;
                 }
             }
 
             var i_Status = base.DoSave();
+            if (i_Status != Status.Success)
+            {
+                return i_Status;
+            }
+
+            if (i_OldMoralActor != null)
+            {
+                i_OldMoralActor.MinuteBookId = 0;
+                i_OldMoralActor.Save();
+            }
             
             // This link is written after base.DoSave, so a new matter's saved Id is the one stored
             // on the company. When the link is already in place, no company save or sync happens.
