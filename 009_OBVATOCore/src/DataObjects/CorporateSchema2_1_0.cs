@@ -64,15 +64,17 @@ namespace OBVATO.Core.DataObjects
                     change = true;
                 }
 
-                // Only changed records are saved. The returned status is that of the last save, so
-                // an earlier failure can be hidden by a later success.
+                // Only changed records are saved. The returned status is that of the first failed
+                // save, if any.
                 if(change)
                 {
                     // The record is marked dirty and the tracker is forced, so the save writes the
                     // metadata even if the list change itself was not detected.
                     lf.IsDirty = true;
                     lf.Tracker.ForceHasChanged();
-                    status = lf.Save();
+                    var saveStatus = lf.Save();
+                    if (status == Status.Success)
+                        status = saveStatus;
                 }
             }
 
