@@ -93,9 +93,13 @@ namespace OBVATO.Core.DataObjects
             caseNE.Parent = dossierNE;
             caseNE.Comment = "Même que Dossier";
             caseNE.InfoBureauRef = context.GetCurrentInfoBureau();
-            // The status of Save is ignored. The result of the step comes from the intervenor role
-            // sync below.
-            caseNE.Save();
+            // If the numbering rule cannot be saved, the step stops and returns that status.
+            Status status = caseNE.Save();
+            if (status != Status.Success)
+            {
+                Log.Error("Unable to create the DossierTravail NumberExpression");
+                return status;
+            }
 
             // Once the data changes are made, the system intervenor role definitions are
             // synchronised, and their status becomes the result of the step.
