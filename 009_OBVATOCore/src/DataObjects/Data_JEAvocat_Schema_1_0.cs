@@ -401,9 +401,13 @@ namespace OBVATO.Core.DataObjects
                 )
             };
 
-            // The creation status is overwritten by the save below, so a failure here is not
-            // returned.
+            // A failure of the creation is returned before the code types are assigned; a
+            // definition that already exists is no failure.
             Status result = BTActivityDefinition.CreateSystemActivityDefinitions(systemDefs, context);
+            if (result != Status.Ok && result != Status.AlreadyExists)
+            {
+                return result;
+            }
 
             // Classification item 8 of the activity definition types is assigned as the code type
             // of the listed definitions. If the lookup returns null, the loop throws.
