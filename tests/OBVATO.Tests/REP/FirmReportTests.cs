@@ -9,7 +9,9 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.MetaData;
 using OBVATO.Core.Storage;
+using OBVATO.Core.Types;
 using OBVATO.Core.Utils;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
@@ -188,6 +190,32 @@ namespace OBVATO.Tests.REP
             RpARMatterAgingItem owed = Assert.Single(aging.AgingItems);
             Assert.Equal("2024-0201", owed.MatterMatterNumber);
             Assert.Equal(330m, owed.AgingTotal);
+        }
+
+        [Fact]
+        public void TheEmployeeReportListsAMatterLinkFieldLeftEmpty()
+        {
+            // The employee files' type gets a matter link field (the matter type's settings).
+            ClassificationItem type = BTMatter.GetMatterTypeFromSystemId(18, m_context, true);
+            CustomMatterMetaDataDef link = new CustomMatterMetaDataDef { Key = "suivi", Label = new Dictionary<string, string> { { "fr", "Dossier suivi" } }, DataType = CustomMatterMetaDataType.MatterLink };
+            type.MatterTypeDef = new MatterTypeDefMetaData { CustomMetaDataDefSections = new List<CustomMatterMetaDataDefSection> { new CustomMatterMetaDataDefSection {
+                Key = "rh", SectionName = new Dictionary<string, string> { { "fr", "RH" } }, CustomMetaDataDefs = new List<CustomMatterMetaDataDef> { link } } } };
+            Assert.Equal(Status.Success, type.Save());
+
+            // An employee (the employee screen makes the file), the field left empty on the file.
+            PhysicalActor clerk = new PhysicalActor(m_context) { FirstName = "Julie", LastName = "Côté" };
+            Assert.Equal(Status.Success, clerk.Save());
+            Employee employee = new Employee(clerk, m_context);
+            Assert.Equal(Status.Success, employee.Save());
+            EmployeeMatter file;
+            Assert.Equal(Status.Success, BTMatter.CreateOrGetEmployeeMatter(employee, out file));
+            file.CustomMetaData = new CustomMatterMetaData { CustomMatterMetaDataKeyValues = new List<CustomMatterMetaDataKeyValue> { new CustomMatterMetaDataKeyValue { Key = "suivi" } } };
+            Assert.Equal(Status.Success, file.Save());
+
+            List<BTEmployeeDetailedReportItem> rows = BTEmployeeReportGenerator.GetJCEmployeeDetailedReport(new GLAndActivityReportService(m_context).UnrestrictedContext,
+                new[] { file.Id }, new JCProgress(), default(System.Threading.CancellationToken));
+            BTEmployeeDetailedReportItem row = Assert.Single(rows, x => x.Key == "suivi");
+            Assert.Equal(new[] { "Dossier suivi", null }, new[] { row.Field, row.TextValue });
         }
     }
 }
