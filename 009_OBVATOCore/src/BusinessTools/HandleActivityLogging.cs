@@ -29,8 +29,8 @@ namespace OBVATO.Core.BusinessTools
         public void StartAudit(Activity activity)
         {
             m_Activity = activity;
-            // When the activity is not handled, m_Details stays as it was, which is null on a
-            // fresh instance.
+            // When the activity is not handled, m_Details stays null, so EndAudit writes no entry.
+            m_Details = null;
             if (CanHandle() == false)
             {
                 return;
@@ -55,6 +55,11 @@ namespace OBVATO.Core.BusinessTools
         /// </summary>
         public Status EndAudit()
         {
+            if (m_Details == null)
+            {
+                return Status.Success;
+            }
+
             int? classId = ClassIds.Get(typeof(Matter));
             return BTBusinessObjectLogging.LogAction(m_Action, m_Activity, m_Details, classId, m_Activity.MatterId, BTBusinessObjectLogging.GetEntityName(m_Activity.Context, classId.Value), this.m_Activity.Matter.Number);
         }
