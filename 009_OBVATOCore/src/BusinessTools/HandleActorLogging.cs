@@ -23,8 +23,9 @@ namespace OBVATO.Core.BusinessTools
         public void StartAudit(Actor actor)
         {
             m_Actor = actor;
-            // When logging is refused, this returns before m_Details and m_Action are set, so both
-            // keep whatever values they already held.
+            m_Details = null;
+            // When logging is refused, this returns with m_Details null, so EndAudit writes no
+            // entry.
             if (!CanHandle())
             {
                 return;
@@ -49,6 +50,11 @@ namespace OBVATO.Core.BusinessTools
 
         public Status EndAudit()
         {
+            if (m_Details == null)
+            {
+                return Status.Success;
+            }
+
             return BTBusinessObjectLogging.LogAction(
                                                     m_Action,
                                                     m_Actor,
