@@ -8,11 +8,13 @@ using DocumentFormat.OpenXml.Spreadsheet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using OBVATO.Business.Model;
+using OBVATO.Classes;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Types;
 using OBVATO.Core.Utils;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
@@ -110,6 +112,20 @@ namespace OBVATO.Tests.REP
                 Assert.Contains("4.5", cells);
                 Assert.Contains("2.5", cells);
             }
+        }
+
+        [Fact]
+        public void TheDetailedMatterReportShowsTheBoxAndStorageOfAClosedMatter()
+        {
+            Context context = m_firm.Context;
+            Matter closed = NewFirm.NewMatter(context, NewFirm.NewPerson(context, "Anne", "Roy"), m_firm.Lawyer);
+            // Done (its state on the matter card), then closed with the box and storage typed on the closing screen.
+            closed.MatterStateClassificationId = BTClassification.GetClassification(context, ClassificationSystemIds.MatterStatus, 2).Id;
+            Assert.Equal(Status.Success, closed.Save());
+            Assert.Equal(Status.Success, new MatterClosingModel(closed) { ClosingDate = DateTime.Today, Box = "B-12", Filing = "Sous-sol" }.Save());
+
+            var report = BTMatterReportGenerator.GetJCMatterDetailedReport(context, new[] { closed.Id }, new JCProgress(), CancellationToken.None);
+            Assert.Contains(report, x => x.Box == "B-12" && x.Storage == "Sous-sol");
         }
 
         [Fact]
