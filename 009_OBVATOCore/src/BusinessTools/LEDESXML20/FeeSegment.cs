@@ -73,7 +73,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.Unit = tmp;
                 }
@@ -97,7 +97,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.Rate = tmp;
                 }
@@ -123,7 +123,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.BaseAmount = tmp;
                 }
@@ -147,7 +147,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             set
             {
                 decimal tmp = 0;
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.DiscAmount = tmp;
                 }
@@ -174,7 +174,7 @@ namespace OBVATO.Core.BusinessTools.LEDESXML20
             {
                 decimal tmp = 0;
                 // Text that cannot be parsed leaves TotalAmount unchanged.
-                if(decimal.TryParse(value, out tmp))
+                if(decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out tmp))
                 {
                     this.TotalAmount = tmp;
                 }
