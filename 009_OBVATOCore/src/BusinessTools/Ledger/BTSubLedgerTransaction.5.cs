@@ -400,10 +400,11 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 }
             }
 
-            if (adminTotal.AmountIsNotZero())
+            if (adminTotal.AmountIsNotZero() && BTIntervenor.GetERD(invoice.MatterRef) != null)
             {
                 // The administrative amount goes to the actor returned by BTIntervenor.GetERD, and
-                // a distribution line is created for that actor if missing.
+                // a distribution line is created for that actor if missing. A matter with no ERD
+                // leaves it unassigned.
                 int erActorId = BTIntervenor.GetERD(invoice.MatterRef).ActorId;
 
                 var actor = invoice.Distribution.FirstOrDefault(x => x.ActorId == erActorId);
