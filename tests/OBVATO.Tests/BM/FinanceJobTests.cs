@@ -192,6 +192,23 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
+        public void AFeeAdjustmentOfAFixedFeeIsInvoicedOnAMatterWithNoResponsibleLawyer()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            // No time entry to weight by: the adjustment would go to the matter's responsible
+            // lawyer, which this matter has not.
+            Activity activity = new Activity(context) { Matter = matter, Definition = BTActivityDefinition.GetActivityDefinition("RED", context),
+                Description = "Forfait", StartTime = DateTime.Today.AddHours(9), IsFixedFee = true, Amount = 300m };
+            Assert.Equal(Status.Success, activity.Save());
+            ClientInvoiceWizardModel wizard = new ClientInvoiceWizardModel(context, new[] { matter.Id }, matter.Id) { InvoicedActivities = new List<Activity> { activity } };
+            wizard.AdjustementData.AdjustFee = -20m;
+            Assert.True(wizard.ExecuteStepSummary());
+            Assert.Equal(Status.Success, context.Storage.Transaction(() => wizard.CreatedInvoice.Save(), true));
+            Assert.Equal(280m, ((ClientTransaction)Singleton<SubLedgerTransactionCreator>.Instance.Create(wizard.CreatedInvoice.Id, context)).AllFees);
+        }
+
+        [Fact]
         public void ACreditNoteLowersTheInvoiceByItsFeesAndTaxes()
         {
             Context context = CreateContext();
