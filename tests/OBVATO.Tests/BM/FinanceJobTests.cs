@@ -209,6 +209,29 @@ namespace OBVATO.Tests.BM
         }
 
         [Fact]
+        public void TheInvoicePreviewOfTwoMattersPutsTheFeeAdjustmentOnTheOneWithFees()
+        {
+            Context context = CreateContext();
+            Matter main = SaveClientMatter(context);
+            Matter other = SaveClientMatter(context);
+            PhysicalActor lawyer = new PhysicalActor(context) { FirstName = "Luc", LastName = "Gagnon" };
+            Assert.Equal(Status.Success, lawyer.Save());
+            Activity activity = new Activity(context) { Matter = other, Definition = BTActivityDefinition.GetActivityDefinition("RED", context),
+                Description = "Rédaction", StartTime = DateTime.Today.AddHours(9), EndTime = DateTime.Today.AddHours(11) };
+            activity.TimeEntries.Add(new ActivityTime(context) { ActorId = lawyer.Id, ElapsedTime = 2m, FeeRate = 200m });
+            Assert.Equal(Status.Success, activity.Save());
+            ClientInvoiceWizardModel wizard = new ClientInvoiceWizardModel(context, new[] { main.Id, other.Id }, main.Id) { InvoicedActivities = new List<Activity> { activity } };
+            wizard.AdjustementData.AdjustFee = -20m;
+            Assert.True(wizard.ExecuteStepSummary());
+
+            // What the preview of the unsaved invoice lists, as the invoice report takes it.
+            Activity adjustment = Assert.Single(BTSubLedgerTransaction.GetInvoiceAdjustedActivities(main, new[] { main.Id, other.Id },
+                new[] { activity, wizard.AdjustFeeActivity }), x => x.IsNew);
+            Assert.Equal(other.Id, adjustment.MatterId);
+            Assert.Equal(-20m, adjustment.Amount);
+        }
+
+        [Fact]
         public void ACreditNoteLowersTheInvoiceByItsFeesAndTaxes()
         {
             Context context = CreateContext();
