@@ -18,9 +18,11 @@ namespace OBVATO.Core.DataAccess
         {
             queryBuilder += "(SELECT ";
             AppendIntervalsSums(queryBuilder);
+            if (Intervals != null && Intervals.Count > 0)
+                queryBuilder += ", ";
             // Unlike AppendProvisionSum, this adds up provisions from every transaction type,
             // reading null as 0.
-            queryBuilder += ", " + "SUM(COALESCE(" + Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision) + ",0))";
+            queryBuilder += "SUM(COALESCE(" + Column(c_TransactionsWithCurrentBalance, IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision) + ",0))";
             queryBuilder += " AS " + Column(AccountAgingAggregateAttributes.ProvBadDebt);
             queryBuilder += ", ";
             // With null bounds this is the total of all non-provision balances up to the cut-off.
