@@ -17,7 +17,8 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += "(SELECT ";
 
             AppendIntervalsSums(queryBuilder);
-            queryBuilder += ", ";
+            if (Intervals != null && Intervals.Count > 0)
+                queryBuilder += ", ";
 
             AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingAggregateAttributes.AgingTotal);
             queryBuilder += ", ";
