@@ -26,7 +26,8 @@ namespace OBVATO.Core.DataAccess
         {
             queryBuilder += "(SELECT ";
             AppendIntervalsSums(queryBuilder);
-            queryBuilder += ", ";
+            if (Intervals != null && Intervals.Count > 0)
+                queryBuilder += ", ";
             AppendAccountSum(queryBuilder, null, null, AccountAgingAggregateAttributes.AgingTotal);
             // COALESCE makes a transaction with a null provision count as zero instead of dropping
             // it from the sum.
