@@ -29,7 +29,8 @@ namespace OBVATO.Core.DataAccess
         {
             queryBuilder += "(SELECT ";
             AppendIntervalsSums(queryBuilder);
-            queryBuilder += ", ";
+            if (Intervals != null && Intervals.Count > 0)
+                queryBuilder += ", ";
             AppendAccountSum(queryBuilder, null, null, AccountAgingAggregateAttributes.AgingTotal);
             queryBuilder += ", SUM(COALESCE(" + Column("tr", IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision) + ",0)) AS " + Column(AccountAgingAggregateAttributes.ProvBadDebt);
             queryBuilder += "FROM ";
