@@ -13,7 +13,8 @@ namespace OBVATO.Core.DataAccess {
         protected override void AppendFromTable(QueryBuilder queryBuilder, ICriteria criteria) {
             queryBuilder += "(SELECT ";
             AppendIntervalsSums(queryBuilder);
-            queryBuilder += ", ";
+            if (Intervals != null && Intervals.Count > 0)
+                queryBuilder += ", ";
             AppendAccountSum(queryBuilder, null, null, AccountAgingAggregateAttributes.AgingTotal);
             // A NULL provision counts as zero, so a transaction without a provision still adds to
             // the row.
