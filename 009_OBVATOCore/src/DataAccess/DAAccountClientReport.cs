@@ -169,6 +169,14 @@ namespace OBVATO.Core.DataAccess
                 {
                     AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
                 }
+                else if (attribute.Equals(AccountAgingReportAttributes.ProvBadDebt))
+                {
+                    AppendProvisionSum(queryBuilder, AccountAgingReportAttributes.ProvBadDebt);
+                }
+                else if (attribute.Equals(AccountAgingReportAttributes.BalanceCount))
+                {
+                    AppendCurrentBalanceCount(queryBuilder, AccountAgingReportAttributes.BalanceCount);
+                }
                 else if (attribute.Equals(AccountAgingReportAttributes.HasOpenCollection))
                 {
                     AppendHasOpenCollection(queryBuilder, AccountAgingReportAttributes.HasOpenCollection);
