@@ -126,6 +126,14 @@ namespace OBVATO.Core.DataAccess
                 {
                     AppendAccountSum(queryBuilder: queryBuilder, start: null, end: null, asAttribute: AccountAgingReportAttributes.AgingTotal);
                 }
+                else if (attribute.Equals(AccountAgingReportAttributes.ProvBadDebt))
+                {
+                    AppendProvisionSum(queryBuilder, AccountAgingReportAttributes.ProvBadDebt);
+                }
+                else if (attribute.Equals(AccountAgingReportAttributes.BalanceCount))
+                {
+                    AppendCurrentBalanceCount(queryBuilder, AccountAgingReportAttributes.BalanceCount);
+                }
             }
 
             queryBuilder += " FROM ";
