@@ -31,7 +31,7 @@ namespace OBVATO.Core.DataAccess
 				;
 
 			// Intervals
-			if (this.Intervals != null)
+			if (this.Intervals != null && this.Intervals.Count > 0)
 			{
 				// Each sum helper writes no trailing separator, so the comma is added only when
 				// interval columns were written.
