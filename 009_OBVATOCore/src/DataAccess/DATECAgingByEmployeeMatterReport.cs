@@ -41,7 +41,7 @@ namespace OBVATO.Core.DataAccess
 
             // Interval columns appear only when intervals are set. The comma stays inside the
             // branch.
-            if (Intervals != null)
+            if (Intervals != null && Intervals.Count > 0)
             {
                 AppendIntervalsSums(builder);
                 builder += ", ";
