@@ -43,7 +43,7 @@ namespace OBVATO.Core.DataAccess
 
             // The interval columns are emitted only when intervals are set. The trailing comma is
             // added inside the branch so the list stays well formed either way.
-            if (Intervals != null)
+            if (Intervals != null && Intervals.Count > 0)
             {
                 AppendIntervalsSums(builder);
                 builder += ", ";
