@@ -47,7 +47,7 @@ namespace OBVATO.Core.DataAccess
 				;
 
 			// Intervals
-			if(this.Intervals != null)
+			if(this.Intervals != null && this.Intervals.Count > 0)
 			{
 				// Each sum helper writes no trailing separator, so the comma is added here only
 				// when interval columns were written, keeping the list valid when Intervals is
