@@ -139,6 +139,15 @@ namespace OBVATO.Tests.REP
         }
 
         [Fact]
+        public void TheWorkInProgressByEmployeeGivesTheUnbilledTimeAtItsRate()
+        {
+            var tec = (OBVATO.Reporting.Data.RpTecByEmployees)new ARTecByEmployee(m_firm.Context, Year) { MatterIds = new[] { m_firm.Matter.Id } }.FetchData();
+            var ventilation = Assert.Single(Assert.Single(tec.Ventilations).EmployeeVentilations);
+            Assert.Equal(120m, ventilation.FeeRate);
+            Assert.Equal(4.5m, ventilation.Time);
+        }
+
+        [Fact]
         public void TheSummaryAndTheWorkInProgressAgingOweTheMattersBalanceAfterItsPayments()
         {
             // A second client's matter, worked after the year: 2.5 h at 120 invoiced (300), 1 h unbilled.
