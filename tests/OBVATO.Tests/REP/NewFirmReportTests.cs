@@ -148,6 +148,12 @@ namespace OBVATO.Tests.REP
         }
 
         [Fact]
+        public void TheAuthorizedAdvancesReportOpensOnAFirmWithoutAny()
+        {
+            Assert.Empty((System.Collections.IEnumerable)new OBVATO.Reporting.Builder.InvoiceTrustWithdrawalReport(m_firm.Context) { Dates = Year }.FetchData());
+        }
+
+        [Fact]
         public void TheSummaryAndTheWorkInProgressAgingOweTheMattersBalanceAfterItsPayments()
         {
             // A second client's matter, worked after the year: 2.5 h at 120 invoiced (300), 1 h unbilled.
