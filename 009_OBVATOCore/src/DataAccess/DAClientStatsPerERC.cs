@@ -87,6 +87,12 @@ namespace OBVATO.Core.DataAccess
             var first = true;
             foreach (var attr in attributes)
             {
+                // Unrecognised attributes add no column and are skipped before their comma.
+                if (!attr.Equals(ClientStatsDetailedAttributes.ERCId) && !attr.Equals(ClientStatsDetailedAttributes.ERCName) && !attr.Equals(ClientStatsDetailedAttributes.NbrClient) && !attr.Equals(ClientStatsDetailedAttributes.NbrMatter) && !attr.Equals(ClientStatsDetailedAttributes.Fee))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     queryBuilder += ", ";
@@ -96,7 +102,6 @@ namespace OBVATO.Core.DataAccess
                     first = false;
                 }
 
-                // Unrecognised attributes add no column, but their comma is still written.
                 if (attr.Equals(ClientStatsDetailedAttributes.ERCId))
                 {
                     queryBuilder += Column(c_ERCActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id) + " AS " + Column(ClientStatsDetailedAttributes.ERCId);
