@@ -85,6 +85,13 @@ namespace OBVATO.Core.DataAccess
             var first = true;
             foreach (var attr in attributes)
             {
+                // Attributes not listed below add nothing to the select list and are skipped
+                // before their separator.
+                if (!attr.Equals(ClientStatsDetailedAttributes.ERDId) && !attr.Equals(ClientStatsDetailedAttributes.ERDName) && !attr.Equals(ClientStatsDetailedAttributes.NbrMatter) && !attr.Equals(ClientStatsDetailedAttributes.Fee))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     queryBuilder += ", ";
@@ -94,9 +101,6 @@ namespace OBVATO.Core.DataAccess
                     first = false;
                 }
 
-                // Attributes not listed below add nothing to the select list. A separator is still
-                // written for them, though, so an unknown attribute leaves an empty slot between
-                // commas.
                 if (attr.Equals(ClientStatsDetailedAttributes.ERDId))
                 {
                     queryBuilder += Column(c_ERDActorAlias, IndexedDataEntity.Actor, StandardAttributes.Id) + " AS " + Column(ClientStatsDetailedAttributes.ERDId);
