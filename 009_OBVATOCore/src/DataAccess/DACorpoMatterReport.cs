@@ -139,7 +139,7 @@ namespace OBVATO.Core.DataAccess
 
         /// <summary>
         /// Only Id, Description, Number, InfoBureauId and ClientName produce columns. Any other
-        /// attribute adds nothing but its separating comma, so it is limited to these.
+        /// attribute is skipped, separating comma included.
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(IEnumerable<Enum> attributes, ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
         {
@@ -149,6 +149,9 @@ namespace OBVATO.Core.DataAccess
             var isFirst = true;
             foreach (var attribute in attributes)
             {
+                if (!attribute.Equals(StandardAttributes.Id) && !attribute.Equals(CorpoMatterReportAttributes.Description) && !attribute.Equals(CorpoMatterReportAttributes.Number) && !attribute.Equals(CorpoMatterReportAttributes.InfoBureauId) && !attribute.Equals(CorpoMatterReportAttributes.ClientName))
+                    continue;
+
                 if (!isFirst)
                     queryBuilder += ", ";
                 else
