@@ -128,8 +128,7 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// Selects only Id and ActorId. Any other requested attribute contributes only its
-        /// preceding ", ".
+        /// Selects only Id and ActorId. Any other requested attribute is skipped, with its ", ".
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(
             IEnumerable<Enum> attributes, 
@@ -146,6 +145,11 @@ namespace OBVATO.Core.DataAccess
             bool first = true;
             foreach (var attribute in attributes)
             {
+                if (!attribute.Equals(StandardAttributes.Id) && !attribute.Equals(AddressReportAttributes.ActorId))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     query += ", ";
@@ -178,8 +182,9 @@ namespace OBVATO.Core.DataAccess
             // Add sort
             if (sortDescriptor.Count == 0)
             {
-                // Uses the same default order as BuildLoadQuery so both queries page identically.
-                query += "ORDER BY " + Column(AddressReportAttributes.Rank) + " ASC ";
+                // Uses the same default order as BuildLoadQuery so both queries page identically,
+                // on the rank column itself since the Rank alias is not selected here.
+                query += "ORDER BY " + Column(BusinessEntity.Address, RankAttributes.Rank, fullName: true) + " ASC ";
             }
             else
             {
