@@ -42,6 +42,23 @@ namespace OBVATO.Tests.REP
         }
 
         [Fact]
+        public void APersonWithAnAddressInTheFreeFormIsOfferedWithItAsAShareholderToAdd()
+        {
+            // The list of persons on file that the shareholder screen offers to add
+            // (JCShareholderCollectionModel), for a person whose address is in the free form.
+            PhysicalActor paul = new PhysicalActor(m_context) { FirstName = "Paul", LastName = "Roy" };
+            InternationalAddress address = new InternationalAddress(paul, m_context) { FirstLine = "1200 rue King Ouest", SecondLine = "Sherbrooke J1W 2R5", ThirdLine = "Estrie",
+                Rank = 1, CountryId = BTAddress.GetFromCode("CA", m_context).Id };
+            address.Type = LocalizableStringManager.Instance.GetLocalizableString(address.ListTypeName, PhysicalActorAddressSystemIds.Domicile, m_context, true);
+            paul.Addresses.Add(address);
+            Assert.Equal(Status.Success, paul.Save());
+
+            PhysicalActorReport persons = new PhysicalActorReport(m_context);
+            Assert.Equal(Status.Success, persons.Load());
+            Assert.Contains("1200 rue King Ouest", Assert.Single(persons.Single(x => x.Id == paul.Id).Addresses));
+        }
+
+        [Fact]
         public void FortySharesTransferredShowInTheRegistersAndTheirExport()
         {
             MoralActor company = WithAddress(new MoralActor(m_context) { Name = "Gestion Roy inc." }, "1000 rue Sherbrooke", "Montréal", "H3A 1G1");
