@@ -46,9 +46,7 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += this.BuildVirtualTableQuery();
 
 
-            // A null or empty criteria adds no WHERE clause, so the chat restriction below is not
-            // applied either and every chat document is returned.
-            if (criteria != null && !criteria.IsEmpty)
+            // The chat restriction below is applied whether or not criteria are given.
             {
                 queryBuilder += " WHERE ";
 
@@ -56,7 +54,7 @@ namespace OBVATO.Core.DataAccess
                 // it writes becomes the start of the condition.
                 this.AppendChatRestrictedActorIds(queryBuilder);
 
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
             }
 
             // Sorting and paging come last so they apply to the filtered rows; with offset and
@@ -78,13 +76,12 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += " FROM ";
             queryBuilder += this.BuildVirtualTableQuery();
 
-            if (criteria != null && !criteria.IsEmpty)
             {
                 queryBuilder += " WHERE ";
 
                 this.AppendChatRestrictedActorIds(queryBuilder);
 
-                queryBuilder += criteria.ToString(this);
+                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
             }
 
             return queryBuilder;
@@ -207,12 +204,11 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += " FROM ";
             queryBuilder += this.BuildVirtualTableQuery();
 
-            // Unlike the load and count queries, no chat actor restriction is added before the
-            // criteria here.
-            if (criteria != null && !criteria.IsEmpty)
+            // As in the load and count queries, the chat actor restriction comes before the criteria.
             {
                 queryBuilder += " WHERE ";
-                queryBuilder += criteria.ToString(this);
+                this.AppendChatRestrictedActorIds(queryBuilder);
+                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
             }
 
             this.AppendSortExpression(queryBuilder, null, sortDescriptor);
