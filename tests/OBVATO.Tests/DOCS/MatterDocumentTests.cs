@@ -112,6 +112,22 @@ namespace OBVATO.Tests.DOCS
         }
 
         [Fact]
+        public void TheDocumentsViewListsAMattersDocumentForAUserWithoutChatOrActivityRights()
+        {
+            // A role made by the firm, with no right yet: the view reads neither chat nor activity columns.
+            Role clerks = new Role(m_context) { Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("role_name", new Dictionary<string, string> { { "fr", "Commis" }, { "en", "Clerks" }, { "sys", "Clerks" } }, m_context, false, 0) };
+            Assert.Equal(Status.Success, clerks.Save());
+            Matter matter = NewMatter();
+            JaltetroDoc doc = Upload(m_context, matter, "Bonjour");
+            Context clerk = new Context { Storage = m_context.Storage, CurrentLoginId = SavedLogin(clerks) };
+            clerk.SetCurrentProfileIds();
+
+            JaltetroDocBaseReport report = BTJaltetro.GetReportFromView(JaltetroDocViewType.All, clerk);
+            Assert.Equal(Status.Success, report.Load(BTJaltetro.BuildJaltetroDocReportCriteria(clerk, null, JaltetroDocViewType.All, null, null)));
+            Assert.Contains(doc.Id, report.Select(x => x.Id));
+        }
+
+        [Fact]
         public void ADocumentsSavesAreAnnouncedWithTheirChanges()
         {
             // What the document's audit waits for (JaltetroAuditSubscriber), once each save is committed.
