@@ -128,6 +128,23 @@ namespace OBVATO.Tests.DOCS
         }
 
         [Fact]
+        public void TheDocumentsViewHidesAMattersDocumentFromAUserWithChatButWithoutMatterRights()
+        {
+            // Without search words nor filters the view loads with no criteria; the matter's
+            // document is in no chat, so a user who may read chats but not matters doesn't see it.
+            Role chatters = new Role(m_context) { Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("role_name", new Dictionary<string, string> { { "fr", "Clavardage" }, { "en", "Chat" }, { "sys", "Chat" } }, m_context, false, 0) };
+            PermissionManager.Instance.AddFeaturePermission(chatters, FeatureIds.ChatCRUDFeature, BTFeaturePermission.Actions.Read);
+            Assert.Equal(Status.Success, chatters.Save());
+            JaltetroDoc doc = Upload(m_context, NewMatter(), "Bonjour");
+            Context chatter = new Context { Storage = m_context.Storage, CurrentLoginId = SavedLogin(chatters) };
+            chatter.SetCurrentProfileIds();
+
+            JaltetroDocBaseReport report = BTJaltetro.GetReportFromView(JaltetroDocViewType.All, chatter);
+            Assert.Equal(Status.Success, report.Load(BTJaltetro.BuildJaltetroDocReportCriteria(chatter, null, JaltetroDocViewType.All, null, null)));
+            Assert.DoesNotContain(doc.Id, report.Select(x => x.Id));
+        }
+
+        [Fact]
         public void ADocumentsSavesAreAnnouncedWithTheirChanges()
         {
             // What the document's audit waits for (JaltetroAuditSubscriber), once each save is committed.
