@@ -2594,7 +2594,7 @@ namespace OBVATO.ValriRio.Fields
                             string certs = "";
                             // This lists the numbered certificates among this certificate's
                             // operations whose credit goes to the same holder, joined with ", ".
-                            foreach(var audit in trans.CertificateIssued.CertificateOperationsFromCertificate.Where(x => x.Transaction.CreditAccountId > 0 && x.Transaction.CreditAccount != null && x.Transaction.CreditAccount.CorpoActorId == trans.CreditAccount.CorpoActorId && !string.IsNullOrEmpty(x.Transaction.CertificateIssued.Number)))
+                            foreach(var audit in trans.CertificateIssued.CertificateOperationsFromCertificate.Where(x => x.Transaction.CreditAccountId > 0 && x.Transaction.CreditAccount != null && trans.CreditAccount != null && x.Transaction.CreditAccount.CorpoActorId == trans.CreditAccount.CorpoActorId && !string.IsNullOrEmpty(x.Transaction.CertificateIssued.Number)))
                             {
                                 if(!string.IsNullOrEmpty(certs))
                                     certs += ", ";
