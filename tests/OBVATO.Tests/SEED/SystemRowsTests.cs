@@ -49,5 +49,28 @@ namespace OBVATO.Tests.SEED
             Assert.Equal(Status.Success, list.Load(BTMatter.BuildIndexedMatterPresetCriteria(null, null, context, true)));
             Assert.Equal(matterIds.OrderBy(x => x), list.Select(x => x.Id).OrderBy(x => x));
         }
+
+        [Fact]
+        public void AContextSwitchedToAnotherLoginAsksThatLoginsJurisZoneRole()
+        {
+            PostgresDbStorage storage = m_db.CreateStorage(new JCDb(m_db.DatabaseName));
+            Assert.True(storage.Initialize(null, true));
+            Context context = new Context { Storage = storage };
+
+            // The virtual minute book's role, as publishing to JurisZone makes it (FileSharingWeb).
+            Role jurisZone = BTRole.CreateNew("JurisZone", context);
+            jurisZone.SystemId = RoleSystemId.VirutalMinuteBookUsers;
+            Assert.Equal(Status.Success, jurisZone.Save());
+            UserLogin visitor = new UserLogin(context) { UserCode = "ZONE", UserName = "zone", Password = "s3cret-pass", IsEnabled = true };
+            visitor.RoleLinks.Add(new RoleLink(context) { RoleId = jurisZone.Id });
+            Assert.Equal(Status.Success, visitor.Save());
+            UserLogin lawyer = new UserLogin(context) { UserCode = "LAW", UserName = "lawyer", Password = "s3cret-pass", IsEnabled = true };
+            Assert.Equal(Status.Success, lawyer.Save());
+
+            context.CurrentLoginId = visitor.Id;
+            Assert.True(context.IsAlrodorZone);
+            context.CurrentLoginId = lawyer.Id;
+            Assert.False(context.IsAlrodorZone);
+        }
     }
 }
