@@ -53,43 +53,7 @@ namespace OBVATO.Core.DataAccess
 			}
 			query += " FROM ";
 			query += BuildVirtualTableQuery();
-			{
-				query += " WHERE ";
-
-				// The chat actor restriction is written as the first WHERE condition instead of in
-				// a join, so the index on the id join can still be used.
-				AppendChatRestrictedActorIds(query);		//AppendChatRestriction  containing "WHERE" in the statement , for optimized use of the index (because only way to use the index is to put the join condition on id), if condition on the join for permission in the joint, the index is not used because it hide the restriction containing "Where"   
-				
-				// Without matter access a row is kept only if it reached a chat or an activity the
-				// user may see. For example, with only chat access, the condition is "chat id IS
-				// NOT NULL".
-				if(!HasMatterAccess)
-				{
-					// If the user has neither chat nor activity access, no restriction is added
-					// here.
-					if (HasClavardageAccess || HasActivityAccess)
-					{
-						query += " ( ";
-						if (HasClavardageAccess)
-						{
-							query += Column(IndexedDataEntity.Chat, StandardAttributes.Id, true)+ " IS NOT NULL";
-						}
-						if (HasActivityAccess)
-						{
-							if (HasClavardageAccess)
-							{
-								query += " OR ";
-							}
-							query += Column(IndexedDataEntity.Activity, StandardAttributes.Id, true)+ " IS NOT NULL ";
-						}
-						// The trailing AND expects the final condition appended below to supply
-						// the rest of the condition.
-						query += " ) AND ";
-					}
-				}
-				
-				query += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
-			}
+			AppendRestrictedWhere(query, criteria);
 
 			AppendSortExpression(query, null, sortDescriptor);
 			AppendOffsetLimit(query, offset, limit, false /*no rownumber*/);
@@ -97,8 +61,8 @@ namespace OBVATO.Core.DataAccess
 			return query;
 		}
 		/// <summary>
-		/// Must apply the same restrictions as BuildLoadQuery so that counts match the loaded rows;
-		/// the two copies need to be changed together.
+		/// Applies the same restrictions as BuildLoadQuery (AppendRestrictedWhere), so counts match
+		/// the loaded rows.
 		/// </summary>
 		public override QueryBuilder BuildCountQuery(ICriteria criteria)
 		{
@@ -107,38 +71,52 @@ namespace OBVATO.Core.DataAccess
 
 			query += " FROM ";
 			query += BuildVirtualTableQuery();
-			// The chat restriction and the access filter are added whether or not criteria are
-			// given, in the count as well as in the load.
-			{
-				query += " WHERE ";
-
-				AppendChatRestrictedActorIds(query);     //AppendChatRestriction  containing "WHERE" in the statement , for optimized use of the index (because only way to use the index is to put the join condition on id), if condition on the join for permission in the joint, the index is not used because it hide the restriction containing "Where"  
-
-				if (!HasMatterAccess)
-				{
-					if (HasClavardageAccess || HasActivityAccess)
-					{
-						query += " ( ";
-						if (HasClavardageAccess)
-						{
-							query += Column(IndexedDataEntity.Chat, StandardAttributes.Id, true) + " IS NOT NULL";
-						}
-						if (HasActivityAccess)
-						{
-							if (HasClavardageAccess)
-							{
-								query += " OR ";
-							}
-							query += Column(IndexedDataEntity.Activity, StandardAttributes.Id, true) + " IS NOT NULL ";
-						}
-						query += " ) AND ";
-					}
-				}
-				
-				query += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
-			}
+			AppendRestrictedWhere(query, criteria);
 			
 			return query;
+		}
+
+		/// <summary>
+		/// The WHERE clause of the load, count and attribute queries: the chat restriction, the
+		/// access filter of a user without matter access, then the criteria (or 1 = 1).
+		/// </summary>
+		private void AppendRestrictedWhere(QueryBuilder query, ICriteria criteria)
+		{
+			query += " WHERE ";
+
+			// The chat actor restriction is written as the first WHERE condition instead of in
+			// a join, so the index on the id join can still be used.
+			AppendChatRestrictedActorIds(query);		//AppendChatRestriction  containing "WHERE" in the statement , for optimized use of the index (because only way to use the index is to put the join condition on id), if condition on the join for permission in the joint, the index is not used because it hide the restriction containing "Where"   
+			
+			// Without matter access a row is kept only if it reached a chat or an activity the
+			// user may see. For example, with only chat access, the condition is "chat id IS
+			// NOT NULL".
+			if(!HasMatterAccess)
+			{
+				// If the user has neither chat nor activity access, no restriction is added
+				// here.
+				if (HasClavardageAccess || HasActivityAccess)
+				{
+					query += " ( ";
+					if (HasClavardageAccess)
+					{
+						query += Column(IndexedDataEntity.Chat, StandardAttributes.Id, true)+ " IS NOT NULL";
+					}
+					if (HasActivityAccess)
+					{
+						if (HasClavardageAccess)
+						{
+							query += " OR ";
+						}
+						query += Column(IndexedDataEntity.Activity, StandardAttributes.Id, true)+ " IS NOT NULL ";
+					}
+					// The trailing AND expects the final condition appended below to supply
+					// the rest of the condition.
+					query += " ) AND ";
+				}
+			}
+			
+			query += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
 		}
 
 		public override string BuildVirtualTableQuery()
@@ -317,36 +295,7 @@ namespace OBVATO.Core.DataAccess
 
 			query += " FROM ";
 			query += BuildVirtualTableQuery();
-			// Like the load and count queries, this one adds the chat restriction and the
-			// matter-access filter to the WHERE clause.
-			{
-				query += " WHERE ";
-
-				AppendChatRestrictedActorIds(query);
-
-				if (!HasMatterAccess)
-				{
-					if (HasClavardageAccess || HasActivityAccess)
-					{
-						query += " ( ";
-						if (HasClavardageAccess)
-						{
-							query += Column(IndexedDataEntity.Chat, StandardAttributes.Id, true) + " IS NOT NULL";
-						}
-						if (HasActivityAccess)
-						{
-							if (HasClavardageAccess)
-							{
-								query += " OR ";
-							}
-							query += Column(IndexedDataEntity.Activity, StandardAttributes.Id, true) + " IS NOT NULL ";
-						}
-						query += " ) AND ";
-					}
-				}
-
-				query += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
-			}
+			AppendRestrictedWhere(query, criteria);
 
 			AppendSortExpression(query, null, sortDescriptor);
 			AppendOffsetLimit(query, offset, limit, false /*no rownumber*/);

@@ -63,52 +63,7 @@ namespace OBVATO.Core.DataAccess
             // against its table names and aliases.
             queryBuilder += $"{BuildVirtualTableQuery()}";
 
-            // The chat restriction and the linked-entity filter below are applied whether or not
-            // criteria are given.
-            {
-                queryBuilder += @" WHERE ";
-
-                // Emitted first in both the load and count queries, so both restrict rows the same
-                // way.
-                AppendChatRestrictedActorIds(queryBuilder);
-
-                // When receive a request with no defined matter guid under Matter entity it means that we want to see all jaltetro docs reports without any filter.
-                // When the user does not have matter access we must prevent jaltetro docs reports without any linked entity (activity or chat message).
-                // By default an inner join on the other jaltetro doc report entities (activity and chat message entity) is executed.
-                // To have all jaltetro doc reports we must add a left join on activity and chat message entity.
-                // Thus the system have access to all jaltetro doc reports with or without linked entities.
-                // Then we must filter on the Id in the following query to prevent getting jaltetro doc reports without linked entities (activity or chat message entity).
-                if (!HasMatterAccess)
-                {
-                    // With neither chat nor activity access, no linked-entity filter is added for
-                    // users without matter access.
-                    if (HasClavardageAccess || HasActivityAccess)
-                    {
-                        // The alternatives are put in parentheses so their OR does not bind with
-                        // the criteria joined by the trailing AND.
-                        queryBuilder += " ( ";
-
-                        if (HasClavardageAccess)
-                        {
-                            queryBuilder += $"{Column(IndexedDataEntity.Chat, StandardAttributes.Id)} IS NOT NULL";
-                        }
-
-                        if (HasActivityAccess)
-                        {
-                            if (HasClavardageAccess)
-                            {
-                                queryBuilder += " OR ";
-                            }
-
-                            queryBuilder += $"{Column(EventEntity.Activity, StandardAttributes.Id)} IS NOT NULL ";
-                        }
-
-                        queryBuilder += " ) AND ";
-                    }
-                }
-
-                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
-            }
+            AppendRestrictedWhere(queryBuilder, criteria);
             
             AppendSortExpression(queryBuilder, null, sortDescriptor);
 
@@ -118,8 +73,8 @@ namespace OBVATO.Core.DataAccess
         }
 
         /// <summary>
-        /// The WHERE clause must stay identical to the one in BuildLoadQuery, or the total will not
-        /// match the rows that are loaded.
+        /// It shares BuildLoadQuery's WHERE clause (AppendRestrictedWhere), so the total matches the
+        /// rows that are loaded.
         /// </summary>
         public override QueryBuilder BuildCountQuery(ICriteria criteria)
         {
@@ -129,47 +84,58 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += @" FROM ";
             queryBuilder += $"{BuildVirtualTableQuery()}";
 
-            // Same rule as in the load query: the restriction and access filter are always applied.
-            {
-                queryBuilder += @" WHERE ";
-
-                AppendChatRestrictedActorIds(queryBuilder);
-
-                // When receive a request with no defined matter guid under Matter entity it means that we want to see all jaltetro docs reports without any filter.
-                // When the user does not have matter access we must prevent jaltetro docs reports without any linked entity (activity or chat message).
-                // By default an inner join on the other jaltetro doc report entities (activity and chat message entity) is executed.
-                // To have all jaltetro doc report we must add a left join on activity and chat message entity.
-                // Thus the system have access to all jaltetro doc reports with or without linked entities.
-                // Then we must filter on the Id in the following query to prevent getting jaltetro doc reports without linked entities (activity or chat message entity).
-                if (!HasMatterAccess)
-                {
-                    if (HasClavardageAccess || HasActivityAccess)
-                    {
-                        queryBuilder += " ( ";
-
-                        if (HasClavardageAccess)
-                        {
-                            queryBuilder += $"{Column(IndexedDataEntity.Chat, StandardAttributes.Id)} IS NOT NULL";
-                        }
-
-                        if (HasActivityAccess)
-                        {
-                            if (HasClavardageAccess)
-                            {
-                                queryBuilder += " OR ";
-                            }
-
-                            queryBuilder += $"{Column(EventEntity.Activity, StandardAttributes.Id)} IS NOT NULL ";
-                        }
-
-                        queryBuilder += " ) AND ";
-                    }
-                }
-
-                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
-            }
+            AppendRestrictedWhere(queryBuilder, criteria);
 
             return queryBuilder;
+        }
+
+        /// <summary>
+        /// The WHERE clause of the load, count and attribute queries: the chat restriction, the
+        /// linked-entity filter of a user without matter access, then the criteria (or 1 = 1).
+        /// </summary>
+        private void AppendRestrictedWhere(QueryBuilder queryBuilder, ICriteria criteria)
+        {
+            queryBuilder += @" WHERE ";
+
+            // Emitted first, so the load, count and attribute queries restrict rows the same way.
+            AppendChatRestrictedActorIds(queryBuilder);
+
+            // When receive a request with no defined matter guid under Matter entity it means that we want to see all jaltetro docs reports without any filter.
+            // When the user does not have matter access we must prevent jaltetro docs reports without any linked entity (activity or chat message).
+            // By default an inner join on the other jaltetro doc report entities (activity and chat message entity) is executed.
+            // To have all jaltetro doc reports we must add a left join on activity and chat message entity.
+            // Thus the system have access to all jaltetro doc reports with or without linked entities.
+            // Then we must filter on the Id in the following query to prevent getting jaltetro doc reports without linked entities (activity or chat message entity).
+            if (!HasMatterAccess)
+            {
+                // With neither chat nor activity access, no linked-entity filter is added for
+                // users without matter access.
+                if (HasClavardageAccess || HasActivityAccess)
+                {
+                    // The alternatives are put in parentheses so their OR does not bind with
+                    // the criteria joined by the trailing AND.
+                    queryBuilder += " ( ";
+
+                    if (HasClavardageAccess)
+                    {
+                        queryBuilder += $"{Column(IndexedDataEntity.Chat, StandardAttributes.Id)} IS NOT NULL";
+                    }
+
+                    if (HasActivityAccess)
+                    {
+                        if (HasClavardageAccess)
+                        {
+                            queryBuilder += " OR ";
+                        }
+
+                        queryBuilder += $"{Column(EventEntity.Activity, StandardAttributes.Id)} IS NOT NULL ";
+                    }
+
+                    queryBuilder += " ) AND ";
+                }
+            }
+
+            queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
         }
 
         public override string BuildVirtualTableQuery()
@@ -411,39 +377,7 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += @" FROM ";
             queryBuilder += $"{BuildVirtualTableQuery()}";
 
-            // Append criteria
-            {
-                queryBuilder += @" WHERE ";
-
-                AppendChatRestrictedActorIds(queryBuilder);
-
-                if (!HasMatterAccess)
-                {
-                    if (HasClavardageAccess || HasActivityAccess)
-                    {
-                        queryBuilder += " ( ";
-
-                        if (HasClavardageAccess)
-                        {
-                            queryBuilder += $"{Column(IndexedDataEntity.Chat, StandardAttributes.Id)} IS NOT NULL";
-                        }
-
-                        if (HasActivityAccess)
-                        {
-                            if (HasClavardageAccess)
-                            {
-                                queryBuilder += " OR ";
-                            }
-
-                            queryBuilder += $"{Column(EventEntity.Activity, StandardAttributes.Id)} IS NOT NULL ";
-                        }
-
-                        queryBuilder += " ) AND ";
-                    }
-                }
-
-                queryBuilder += (criteria != null && !criteria.IsEmpty) ? criteria.ToString(this) : " 1 = 1 ";
-            }
+            AppendRestrictedWhere(queryBuilder, criteria);
 
             AppendSortExpression(queryBuilder, null, sortDescriptor);
 
