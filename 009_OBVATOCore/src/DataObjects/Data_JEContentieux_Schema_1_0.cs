@@ -113,6 +113,7 @@ namespace OBVATO.Core.DataObjects
             if (status == Status.Success)
             {
                 status = CreateColleagueRoles(context);
+                if (status != Status.Success) return status;
             }
             #endregion
 
@@ -132,9 +133,12 @@ namespace OBVATO.Core.DataObjects
                 return status;
             }
 
-            // The status from the non-juridical set flows into the Success checks that gate the
-            // steps after it.
+            // If the non-juridical set fails to save, migration stops and returns that status.
             status = AddNonJuridicalDays(context, holidays);
+            if (status != Status.Success)
+            {
+                return status;
+            }
 
 
 
