@@ -103,7 +103,12 @@ namespace OBVATO.Core.DataObjects
                 l_activity.CodeTypeId = l_item.Id;
             }
 
-            l_activityList.Save();
+            l_st = l_activityList.Save();
+            if (l_st != Status.Success)
+            {
+                Log.Error("Unable to save the activity definitions for system id " + l_sId);
+                return l_st;
+            }
 
             l_sId = 5;
             // A new collection is loaded for the second system id, so the first batch is not saved
@@ -116,7 +121,12 @@ namespace OBVATO.Core.DataObjects
                 l_activity.CodeTypeId = l_item1.Id;
             }
 
-            l_activityList.Save();
+            l_st = l_activityList.Save();
+            if (l_st != Status.Success)
+            {
+                Log.Error("Unable to save the activity definitions for system id " + l_sId);
+                return l_st;
+            }
 
             // Reaching here means both entries were saved successfully.
             return l_st;
