@@ -80,8 +80,9 @@ namespace OBVATO.Core.DataObjects
 
                         if (s != Status.Success)
                         {
-                            // Failures are logged but not returned, so the migration goes on.
+                            // Failures are logged and returned, so the duplicates are not deleted.
                             Log.Error("Failed to update classifications item link.");
+                            return s;
                         }
 
                         attributes = new JCAttributeCollection();
