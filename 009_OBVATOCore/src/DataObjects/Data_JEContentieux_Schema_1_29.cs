@@ -92,12 +92,17 @@ namespace OBVATO.Core.DataObjects
                     associatePartner.NotifyPropertyChanged("LinkedTitles");
 
                     status = associatePartner.Save();
+
+                    if (status != Status.Success)
+                    {
+                        return status;
+                    }
                 }
             }
 
             CorpoLegalSystemCollection systems = new CorpoLegalSystemCollection(context);
             // The status from the earlier saves is overwritten here. The method returns the load
-            // status, or the legal form save if that ran last.
+            // status, since a failed legal form save has already returned.
             status = systems.Load();
 
             foreach (CorpoLegalSystem item in systems)
