@@ -76,12 +76,15 @@ namespace OBVATO.Core.DataObjects
             {
                 if(save.Contains(corpoSystem.Name.SystemId))
                 {
+                    // The row is deleted first; a failed delete stops the migration.
+                    Status deleteStatus = corpoSystem.Delete();
+                    if (deleteStatus != Status.Success)
+                    {
+                        return deleteStatus;
+                    }
                     // The duplicate's name string is removed too, so no orphan is left in the
                     // string list.
                     strings.Remove(corpoSystem.Name);
-                    // The result of Delete is not checked. The returned status only reflects the
-                    // load.
-                    corpoSystem.Delete();
                 }
                 else
                 {
