@@ -85,9 +85,10 @@ namespace OBVATO.Core.DataObjects
                     if (defLink != null)
                     {
                         defActivity.DefLinks.Remove(defLink);
-                        // A failed save here leaves result set, but the activity loop below still
-                        // runs and can overwrite it.
+                        // A failed save here stops the migration before the activity loop runs.
                         result = defActivity.Save();
+                        if (result != Status.Success)
+                            return result;
                     }
                 }
             }
