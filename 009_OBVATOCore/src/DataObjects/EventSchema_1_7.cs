@@ -94,8 +94,8 @@ namespace OBVATO.Core.DataObjects
       Criterion filter = new Criterion(EventEntity.Activity, ActivityAttributes.EventTemplateId, 0, Criterion.Operators.GreaterThan);
       ActivityCollection activities = new ActivityCollection(context);
       activities.SortDescriptor.Add(EventEntity.Activity, StandardAttributes.Id, SortOrder.Ascending);
-      // The same skip value is used on every pass; the loop relies on converted rows dropping out
-      // of the filter rather than on paging.
+      // The skip value only steps past activities that failed to save; the loop relies on
+      // converted rows dropping out of the filter rather than on paging.
       activities.Load(filter, skip, take);
 
       // Always take the first items since we update them in place removing them from working 
@@ -118,9 +118,10 @@ namespace OBVATO.Core.DataObjects
           // This will ensure that the activity is removed from our working 
           // set at each iteration. 
           activity.EventTemplateId_Deprecated = 0;
-          // If this save does not persist the zeroed id, the activity matches the filter again and
-          // the loop never ends.
-          activity.Save();
+          // An activity that fails to save still matches the filter ahead of the unread rows, so
+          // the skip steps past it.
+          if (activity.Save() != Status.Success)
+            skip++;
         }
 
         // Refetch the first of the collection.
@@ -129,7 +130,7 @@ namespace OBVATO.Core.DataObjects
         // parameters
         activities = new ActivityCollection(context);
         activities.SortDescriptor.Add(EventEntity.Activity, StandardAttributes.Id, SortOrder.Ascending);
-        // Reloading with the same skip and take returns the next unconverted rows; the loop stops
+        // Reloading with the skip and take returns the next unconverted rows; the loop stops
         // when none remain.
         activities.Load(filter, skip, take);
       }
