@@ -74,7 +74,7 @@ namespace OBVATO.Core.DataObjects
     protected override Status Migrate(DbStorage storage, IJCProgress progress)
     {
       Status status;
-      // The base status is kept only if no planning is saved below, since each save overwrites it.
+      // The base status is kept unless it succeeded and a planning save fails below.
       status = base.Migrate(storage, progress);
 
       Context context = new Context();
@@ -107,6 +107,7 @@ namespace OBVATO.Core.DataObjects
       // One extra batch is always run; for example 1998 plannings with a batch size of 999 gives
       // 1998 / 999 + 1 = 3 batches, the last empty.
       int pc = (int)(totalCount / batchSize) + 1;
+      uint deleted = 0;
       for (int i = 0; i < pc; i++)
       {
         // We need to clear the collection because of the re-assignment of
@@ -115,9 +116,9 @@ namespace OBVATO.Core.DataObjects
         // Sorting by Id gives stable paging, so each skip value addresses the same order of rows
         // on every pass.
         plannings.SortDescriptor.Add(EventEntity.Planning, StandardAttributes.Id, SortOrder.Ascending);
-        // Deleted plannings shift later rows toward the front, so a skip computed from the
-        // original count can step past rows that have not been read yet.
-        plannings.Load((uint)i * batchSize, batchSize);
+        // Deleted plannings shift later rows toward the front, so the skip is reduced by the
+        // number of plannings deleted so far.
+        plannings.Load((uint)i * batchSize - deleted, batchSize);
 
         // Assign all activities
         ActivityCollection activities = plannings.LoadActivities();
@@ -130,23 +131,29 @@ namespace OBVATO.Core.DataObjects
           {
             // Set the MatterId of the planning 
             planning.MatterId = planning.Activities.First().MatterId;
-            // The planning takes the matter of its first activity; a later failed save overwrites
-            // the status returned by this method.
-            status = planning.Save();
+            // The planning takes the matter of its first activity; the first failed status is
+            // returned by this method.
+            Status saveStatus = planning.Save();
 
             // If secured save failed, we should not save a faulted object, because
             // there is no validation in the save. Delete it.
-            if (status != Status.Success)
+            if (saveStatus != Status.Success)
             {
+              if (status == Status.Success)
+              {
+                status = saveStatus;
+              }
               // A planning that cannot be saved is removed instead of being left in an invalid
               // state.
               planning.Delete();
+              ++deleted;
             }
           }
           else
           {
             // Delete the planning
             planning.Delete();
+            ++deleted;
           }
 
           if (progress != null)
