@@ -77,10 +77,12 @@ namespace OBVATO.Core.DataObjects
       // The base migration runs before the data step so the 1.9 structure is in place when
       // activity definitions are updated.
       status = base.Migrate(storage, progress);
-      // The status returned here is not checked; only the base migration status is returned to the
-      // caller.
-      LedgerTestData.AssignTaxGroupToActivityDefs(new Context() { Storage = storage, CurrentUserCode = "jctest", Mode = ContextMode.Migration });
-      return status;
+      if (status != Status.Success)
+      {
+        return status;
+      }
+      // The status of the tax group assignment is passed back to the caller.
+      return LedgerTestData.AssignTaxGroupToActivityDefs(new Context() { Storage = storage, CurrentUserCode = "jctest", Mode = ContextMode.Migration });
     }
 
     #endregion

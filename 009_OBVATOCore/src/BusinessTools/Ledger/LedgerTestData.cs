@@ -867,20 +867,24 @@ namespace OBVATO.Core.BusinessTools.Ledger
         /// Function to update activity definiton with tax group type parameter
         /// </summary>
         /// <param name="context"><see cref="Context"/></param>
-	    public static void AssignTaxGroupToActivityDefs(Context context)
+	    public static Status AssignTaxGroupToActivityDefs(Context context)
         {
             // Every activity definition receives the GST+PST group type. If that type item is
             // missing, FirstOrDefault gives null, and null is assigned and saved.
             var taxGroupType = BTClassification.GetClassificationDef(context, ClassificationSystemIds.TaxGroupTypes).Items.FirstOrDefault(
                     x => x.SystemId == TaxGroupTypeId.GSTPSTTaxes);
             var collection = new ActivityDefinitionCollection(context);
-            collection.Load();
-	        // Each definition is saved on its own, overwriting any tax group type it already had.
+            Status status = collection.Load();
+	        // Each definition is saved on its own, overwriting any tax group type it already had;
+	        // the first failed save is returned.
 	        foreach (var item in collection)
 	        {
 	            item.TaxGroupType = taxGroupType;
-	            item.Save();
+	            status = item.Save();
+	            if (status != Status.Success)
+	                return status;
 	        }
+	        return status;
         }
         #endregion
     }
