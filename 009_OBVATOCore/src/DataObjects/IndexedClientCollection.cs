@@ -87,9 +87,8 @@ namespace OBVATO.Core.DataObjects
 					query += ColumnName(TableName(), attribute);
 			}
 
-			// Only the indexed table is named here, so joined attributes depend on joins supplied
-			// elsewhere.
-			query += "FROM " + TableName();
+			// The FROM text must declare all three person aliases referenced above.
+			query += "FROM " + DataAccessInstance.BuildFromTableQuery(query);
 
 			AddDefaultWhere(query);
 			return query;
