@@ -78,7 +78,8 @@ namespace OBVATO.Core.DataObjects
                     criteria2.Add(new Criterion(EventEntity.Activity, ActivityAttributes.MatterId, indexedMatters.Select(x => x.Id).ToArray(), Criterion.Operators.In), Criteria.LogicalOperartors.And);
                     criteria2.Add(new Criterion(EventEntity.Activity, ActivityAttributes.DefinitionId, itemType.Id, Criterion.Operators.Equal), Criteria.LogicalOperartors.And);
                     activities.SortDescriptor.Add(EventEntity.Activity, StandardAttributes.Id, SortOrder.Ascending);
-                    activities.Load(criteria2, 0, 0);
+                    status = activities.Load(criteria2, 0, 0);
+                    if (status != Status.Success) return status;
 
                     foreach (IndexedMatter indexedMatter in indexedMatters)
                     {
