@@ -88,9 +88,9 @@ namespace OBVATO.Core.DataObjects
 					query += ColumnName(TableName(), attribute);
 			}
 
-			// Only the indexed table is named here, so requesting a joined attribute relies on
-			// AddDefaultWhere or the caller to supply the joins for the aliases.
-			query += "FROM " + TableName();
+			// The FROM text comes from the data access object, which declares both person
+			// aliases and the ledger account table that joined attributes refer to.
+			query += "FROM " + DataAccessInstance.BuildFromTableQuery(query);
 
 			AddDefaultWhere(query);
 			return query;
