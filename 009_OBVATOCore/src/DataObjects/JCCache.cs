@@ -129,9 +129,8 @@ namespace OBVATO.Core.DataObjects
         /// <returns>The cache key for this entry</returns>
         public string ComputeKey(Type type, object identifier, DbStorage storage, string extra = "")
         {
-            // The key is the string hash of the joined parts, so different inputs can collide, and
-            // string hashes on .NET Framework can differ between processes.
-            return (type.FullName + "_" + identifier + "_" + storage.ConnectionString + "_" + extra).GetHashCode().ToString();
+            // The key is the joined parts themselves, so that different objects get different keys.
+            return type.FullName + "_" + identifier + "_" + storage.ConnectionString + "_" + extra;
         }
 
         /// <summary>
@@ -145,7 +144,7 @@ namespace OBVATO.Core.DataObjects
         {
             // This overload adds no extra or read-only part, so its keys differ from those of the
             // storage overloads for the same object.
-            return (type.FullName + "_" + identifier + "_" + databaseName).GetHashCode().ToString();
+            return type.FullName + "_" + identifier + "_" + databaseName;
         }
 
         /// <summary>
