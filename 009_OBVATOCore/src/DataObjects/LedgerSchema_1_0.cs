@@ -78,9 +78,12 @@ namespace OBVATO.Core.DataObjects
     /// <returns><see cref="Status.Success"/> if migration succeeded, another <see cref="Status"/> otherwise.</returns>
     protected override Status Migrate(DbStorage storage, IJCProgress progress)
     {
-      // This status is replaced by the first sequence save below, so a base failure is not
-      // returned.
+      // A base failure stops the migration before any sequence is saved.
       Status status = base.Migrate(storage, progress);
+      if (status != Status.Success)
+      {
+        return status;
+      }
 
       // Always Jurisdiction context belonging to law firm's jurisdiction
       Context jurisdictionContext = new Context() { Storage = storage, CurrentUserCode = "jctest", Mode = ContextMode.Migration };
