@@ -31,6 +31,8 @@ namespace OBVATO.Core.DataObjects
         protected override Status Migrate(DbStorage storage, IJCProgress progress)
         {
             var ret = base.Migrate(storage, progress);
+            if (ret != Status.Ok)
+                return ret;
 
             var context = new Context();
             context.Storage = storage;
