@@ -42,10 +42,10 @@ namespace OBVATO.Core.DataObjects
       context.Storage = storage;
       context.CurrentUserCode = "jcupdate";
 
-      // This call returns no status, so the step always reports success.
-      BTIntervenor.SyncSystemIntervenorRoleDefs(context);
+      // The step reports the status that this call returns.
+      Status status = BTIntervenor.SyncSystemIntervenorRoleDefs(context);
 
-      return Status.Success;
+      return status;
     }
 
     //----------------------------------------------------------------------
