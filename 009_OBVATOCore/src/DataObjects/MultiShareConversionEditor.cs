@@ -710,7 +710,13 @@ namespace OBVATO.Core.DataObjects
 
                         // Certificate operations are added only after the first save has given the
                         // cancellation an Id, so a second save is needed to persist them.
-                        trans.Save();
+                        result = trans.Save();
+
+                        if (result != Status.Success)
+                        {
+                            ErrorMsg = trans.ValidationManager.GetErrorMessages();
+                            return result;
+                        }
                     }
                 }
 
@@ -754,7 +760,7 @@ namespace OBVATO.Core.DataObjects
                                     }
                                 }
                                 else
-                                    continue;
+                                    return result;
                             }
                         }
                         else
@@ -829,7 +835,12 @@ namespace OBVATO.Core.DataObjects
                                 trans.Tracker.ForceHasChanged();
                                 trans.IsDirty = true;
                                 result = trans.Save();
+                                if (result != Status.Success)
+                                    ErrorMsg = trans.ValidationManager.GetErrorMessages();
                             }
+
+                            if (result != Status.Success)
+                                return result;
                         }
                     }
                     else
