@@ -959,6 +959,8 @@ namespace OBVATO.Core.DataObjects
                 }
                 return status;
             }));
+            if (status != Status.Success)
+                return status;
 
             // A fresh collection and fresh criteria are used for the second copy, so results of
             // the first query cannot leak into it.
