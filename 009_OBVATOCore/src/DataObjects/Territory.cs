@@ -39,7 +39,7 @@ namespace OBVATO.Core.DataObjects
 
         public override string ToString()
         {
-            return this.Name.Value;
+            return this.Name == null ? string.Empty : this.Name.Value;
         }
 
         #region Properties
