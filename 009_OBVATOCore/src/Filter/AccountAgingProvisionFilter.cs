@@ -25,10 +25,10 @@ namespace OBVATO.Core.Filter
 
             Criteria criteria = new Criteria();
 
-            // Id 0 maps to ProvBadDebt equal to 0, and any other id maps to not equal to 0.
+            // Id 0 maps to ProvBadDebt not equal to 0, and any other id maps to equal to 0.
             // Selecting both items ORs the two conditions, which covers every row.
             foreach (int id in (from item in Items where item.IsSelected == true select item.Id).ToArray())
-                criteria.Add(new Criterion(null, AccountAgingReportAttributes.ProvBadDebt, 0, id == 0 ? Criterion.Operators.Equal : Criterion.Operators.NotEqual), Criteria.LogicalOperartors.Or);
+                criteria.Add(new Criterion(null, AccountAgingReportAttributes.ProvBadDebt, 0, id == 0 ? Criterion.Operators.NotEqual : Criterion.Operators.Equal), Criteria.LogicalOperartors.Or);
 
             return criteria;
         }
