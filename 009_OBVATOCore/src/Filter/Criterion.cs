@@ -103,7 +103,7 @@ namespace OBVATO.Core.Filter
             {
                 right = "";
             }
-            else if (m_operator == Operators.Like || m_operator == Operators.Similar)
+            else if (m_operator == Operators.Like || m_operator == Operators.NotLike || m_operator == Operators.Similar)
             {
                 // The value is wrapped in wildcards before becoming a parameter; wildcard
                 // characters inside it are not escaped.
