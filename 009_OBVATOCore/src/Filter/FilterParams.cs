@@ -109,9 +109,8 @@ namespace OBVATO.Core.Filter
                                     filteritem.HasMatches = true;
                                 }
 
-                                // Matching here is on Id only, so items told apart only by
-                                // StringId all match the first saved item.
-                                FilterItem addedFilterItem = optionalAddedFilterItems.FirstOrDefault(x => x.Id == filteritem.Id);
+                                // Items with a StringId match on it, the rest on the numeric Id.
+                                FilterItem addedFilterItem = optionalAddedFilterItems.FirstOrDefault(x => string.IsNullOrEmpty(filteritem.StringId) ? x.Id == filteritem.Id : x.StringId == filteritem.StringId);
                                 if (addedFilterItem != null)
                                 {
                                     //If the filter is is part of the initial selection select it
