@@ -39,6 +39,8 @@ namespace OBVATO.Core.Filter
                 .Where(item => item.IsSelected)
                 .Select(item => item.Id)
                 .ToArray();
+            if (allIds.Length == 0)
+                return null;
 
             // The literal path builds the array inline from integer ids instead of a parameter.
             if (AttributeLitteral != null)
