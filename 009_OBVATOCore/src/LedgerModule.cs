@@ -301,7 +301,7 @@ namespace OBVATO.Core
             var setting = this.Settings.GetSetting("FiscalYearHistory", 0, 0);
             // A value that is not LedgerYears, including null, gives an empty list rather than
             // null.
-            LedgerYears years = setting.Value as LedgerYears;
+            LedgerYears years = setting != null ? setting.Value as LedgerYears : null;
             if (years != null)
                 return years.ToDateRanges();
             else
