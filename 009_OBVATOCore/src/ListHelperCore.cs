@@ -192,7 +192,7 @@ namespace OBVATO.Core
             dateRangeFilter.Min = filterForm.Values[0] as DateTime?;
             dateRangeFilter.Max = filterForm.Values[1] as DateTime?;
           }
-          else if (filterForm.Values != null)
+          else if (!string.IsNullOrEmpty(filterForm.Value))
           {
             // Expects "min,max" with each part in "yyyy-MM-dd HH:mm:ss"; a part that is
             // "undefined" or fails to parse keeps the current bound.
