@@ -77,10 +77,10 @@ namespace OBVATO.Core.MetaData
             // tolerated, and any later separators stay inside the folio, so "30000 815 12-34"
             // gives Folio "12-34". A null accountNumber throws.
             string[] numbers = accountNumber.Split(new char[] { '-', ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            // The first two parts must total 8 characters, as with a 3-character bank number and a
-            // 5-character branch number. On failure, BankNumber and SuccursalNumber are left
+            // The first two parts must be a 3-character bank number and a 5-character branch
+            // number, in either order. On failure, BankNumber and SuccursalNumber are left
             // untouched.
-            if (numbers.Length < 3 || numbers[0].Length + numbers[1].Length != 8)
+            if (numbers.Length < 3 || numbers[0].Length + numbers[1].Length != 8 || (numbers[0].Length != 3 && numbers[0].Length != 5))
             {
                 // With folioOnError, the raw unparsed text is kept in Folio so the input is not
                 // lost.
