@@ -24,8 +24,8 @@ namespace OBVATO.Core.MetaData
                     // Clears the cached split so the next read of JurisdictionCodeArray rebuilds
                     // it from the new string.
                     m_JurisdictionCodeArray = null;
-                    NotifyPropertyChanged("JuridictionCodes");
-                    NotifyPropertyChanged("JuridictionCodeList");
+                    NotifyPropertyChanged("JurisdictionCodes");
+                    NotifyPropertyChanged("JurisdictionCodeArray");
                 }
             }
         }
@@ -61,7 +61,7 @@ namespace OBVATO.Core.MetaData
                 // Splits on ',' with no trimming. "QC,ON" gives ["QC","ON"], "QC, ON" gives
                 // ["QC"," ON"], and an empty string gives one empty element.
                 if (m_JurisdictionCodeArray == null)
-                    m_JurisdictionCodeArray = m_JurisdictionCodes.Split(',');
+                    m_JurisdictionCodeArray = (m_JurisdictionCodes ?? string.Empty).Split(',');
 
                 return m_JurisdictionCodeArray;
             }
