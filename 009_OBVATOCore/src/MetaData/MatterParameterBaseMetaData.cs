@@ -40,7 +40,7 @@ namespace OBVATO.Core.MetaData
                     {
                         m_CreditLimitInfo.PropertyChanged += m_CreditLimitInfo_PropertyChanged;
                     }
-                    
+                    NotifyPropertyChanged("CreditLimitInfo");
                 } 
             } 
         }
