@@ -255,18 +255,11 @@ namespace OBVATO.JaltetroBucket
                 {
                     string completeName = GetCompleteName(relativeName);
 
-                    // As in Delete, a missing key still returns true.
-                    if (Exists(relativeName))
+                    // As in Delete, a missing folder still returns true.
+                    S3DirectoryInfo dir = new S3DirectoryInfo(client, m_Definition.BucketName, completeName);
+                    if (dir.Exists)
                     {
-                        var request = new DeleteObjectRequest()
-                        {
-                            BucketName = m_Definition.BucketName,
-                            Key = EncodeKey(completeName)
-                        };
-
-                        ((Amazon.Runtime.Internal.IAmazonWebServiceRequest)request).AddBeforeRequestHandler(FileIORequestEventHandler);
-
-                        var response = client.DeleteObjectAsync(request).Result;
+                        dir.Delete(recursive);
                     }
 
                     result = true;
