@@ -1123,10 +1123,9 @@ namespace OBVATO.Core.Storage
                 {
                     Status schemaStatus = s.Create(this, progress);
 
-                    // Each schema overwrites the status. AlreadyExists only counts as success when
-                    // it comes from the last schema.
-                    status = schemaStatus;
-                    if (schemaStatus != Status.Success && status != Status.AlreadyExists)
+                    // Each schema overwrites the status. AlreadyExists counts as success.
+                    status = (schemaStatus == Status.AlreadyExists) ? Status.Success : schemaStatus;
+                    if (status != Status.Success)
                         break;
                 }
             }
