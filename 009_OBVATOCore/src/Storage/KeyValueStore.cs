@@ -232,6 +232,7 @@ namespace OBVATO.Core.Storage
                 }
                 catch (Exception exception)
                 {
+                    dbStorageRef.Close(exception);
                     methodLogger.Error("an exception occurred when trying to find a value entry. {0}", exception.Message);
                     // Null means failure; an empty sequence means no match.
                     values = null;
@@ -257,6 +258,7 @@ namespace OBVATO.Core.Storage
                 }
                 catch (Exception exception)
                 {
+                    dbStorageRef.Close(exception);
                     methodLogger.Error("an exception occurred when trying to count a value entry. {0}", exception.Message);
                     // On failure the count is 0, the same as an empty match.
                     count = 0;
