@@ -25,7 +25,7 @@ namespace OBVATO.Core.Types
                 ObjectLabel = businessObjectLogging.ObjectLabel,
                 ActionId = (int)businessObjectLogging.Action,
                 ActionLabel = businessObjectLogging.ActionLabel,
-                TimestampUTC = ExtractTimeStampe(businessObjectLogging.ActionTimestamp.ToString("yyyy-MM-dd HH:mm:ss.fff")),
+                TimestampUTC = ExtractTimeStampe(businessObjectLogging.ActionTimestamp.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)),
                 UserName = businessObjectLogging.UserName,
                 ParentObjectClassId = businessObjectLogging.ParentObjectClassId,
                 ParentObjectClassLabel = businessObjectLogging.ParentObjectClassLabel,
