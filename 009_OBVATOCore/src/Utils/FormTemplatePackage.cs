@@ -223,6 +223,7 @@ namespace OBVATO.Core.Utils
                 }
                 catch (Exception ex)
                 {
+                    status = Status.InvalidArguments;
                     ml.Error(ex.Message);
                 }
             }
@@ -270,6 +271,7 @@ namespace OBVATO.Core.Utils
                 }
                 catch (Exception ex)
                 {
+                    status = Status.InvalidArguments;
                     ml.Error(ex.Message);
                 }
             }
