@@ -93,7 +93,7 @@ namespace OBVATO.Core.Utils
         public static string GetJcSrvPathFromContext(Context context, string subPath = "")
         {
             string jcSrvPath = "";
-            if (context != null && context.Configuration != null)
+            if (context != null && context.Configuration != null && !String.IsNullOrEmpty(context.Configuration.FileName))
             {
                 jcSrvPath = JCPathHelper.GetJcSrvPathFromConfig(context.Configuration.FileName, subPath);
             }
