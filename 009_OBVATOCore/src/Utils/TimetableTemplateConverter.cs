@@ -92,7 +92,7 @@ namespace OBVATO.Core.Utils
             etConverted.Length = eventTemplate.Length;
             etConverted.LengthUnit = eventTemplate.LengthUnit;
             etConverted.Rank = eventTemplate.Rank;
-            // StatutoryHolidays and ActivityDefinition are dereferenced without null checks.
+            // StatutoryHolidays is dereferenced without a null check.
             etConverted.StatutoryHolidaysId = eventTemplate.StatutoryHolidays.SystemId;
             etConverted.EventCode = eventTemplate.EventCode;
             // 0 stands for "no default activity state"; the importer only looks a state up for
@@ -101,11 +101,11 @@ namespace OBVATO.Core.Utils
 
             // The system id is preferred; the code is exported only when there is no system id, so
             // exactly one of the two, or neither, is written.
-            if(eventTemplate.ActivityDefinition.SystemId.GetValueOrDefault() != 0)
+            if(eventTemplate.ActivityDefinition != null && eventTemplate.ActivityDefinition.SystemId.GetValueOrDefault() != 0)
             {
                 etConverted.ActivityDefSystemId = eventTemplate.ActivityDefinition.SystemId;
             }
-            else if(!string.IsNullOrWhiteSpace(eventTemplate.ActivityDefinition.Code))
+            else if(eventTemplate.ActivityDefinition != null && !string.IsNullOrWhiteSpace(eventTemplate.ActivityDefinition.Code))
             {
                 etConverted.ActivityDefCode = eventTemplate.ActivityDefinition.Code;
             }
