@@ -192,6 +192,7 @@ namespace OBVATO.Core.Benchmark
                 // Saves the month end as the last send date, which GetDateRanges reads to pick the
                 // next month.
                 this.SetPreviousEnvoyDate(LimitDate.HasValue ? LimitDate.Value : DateTime.Now);
+                CleanOffices();
             }
         }
 
