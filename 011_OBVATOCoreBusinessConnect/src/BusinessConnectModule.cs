@@ -552,9 +552,9 @@ namespace OBVATO.Core.BusinessConnect
             }
 
 
-            // Unlike call logs, the token is saved even when a message save failed, and that
-            // status is then overwritten by the save of the sync record.
-            if (messageSyncResponse.SyncInfo != null)
+            // As with call logs, the token advances only after every message saved, so a failed
+            // save repeats the same range next time.
+            if (status == Status.Success && messageSyncResponse.SyncInfo != null)
             {
                 syncInfo.SyncToken = messageSyncResponse.SyncInfo.SyncToken;
                 syncInfo.SyncTime = messageSyncResponse.SyncInfo.SyncTime;
