@@ -262,6 +262,15 @@ namespace OBVATO.Core.DataAccess
             queryBuilder += string.Join(" AND ", entities.Select(x => " NOT " + Column(x, TrackingAttributes.IsDeleted, true)));
         }
 
+        /// <summary>
+        /// An empty list of search names matches no row, as BTConflictPersonSearch gives none for it.
+        /// </summary>
+        private static string AndAll(IEnumerable<string> conditions)
+        {
+            var list = conditions.ToList();
+            return list.Count == 0 ? "FALSE" : string.Join(" AND ", list);
+        }
+
         private void AppendMatterSelect(QueryBuilder queryBuilder)
         {
             // A row is labelled caseworker only when both its entity id and its external actor id
@@ -331,16 +340,18 @@ namespace OBVATO.Core.DataAccess
             {
                 // Example: names "ann" and "lee" give two ILIKE conditions, on '%ann%' and
                 // '%lee%', and a row matches only if both hold. An empty SearchNames sequence
-                // joins to an empty condition after WHERE.
-                queryBuilder += string.Join(" AND ", SearchNames.Select(x =>
+                // gives the condition FALSE.
+                queryBuilder += AndAll(SearchNames.Select(x =>
                     Column(ConflictEntities.Actor, ConflictActorAttributes.SearchString, true) +
                     " ILIKE unaccent(" + queryBuilder.FormatParam("%" + x + "%", false) + ")"));
             }
             else if (ConflictActorIds != null)
             {
                 // The ids are ints, so they are written straight into the SQL text rather than
-                // passed as parameters. An empty array gives "IN ()".
-                queryBuilder += Column(ConflictEntities.Actor, StandardAttributes.Id, true) + " IN (" + string.Join(",", ConflictActorIds) + ")";
+                // passed as parameters. An empty array gives the condition FALSE.
+                queryBuilder += ConflictActorIds.Any()
+                    ? Column(ConflictEntities.Actor, StandardAttributes.Id, true) + " IN (" + string.Join(",", ConflictActorIds) + ")"
+                    : "FALSE";
             }
             else
             {
@@ -379,7 +390,7 @@ namespace OBVATO.Core.DataAccess
             {
                 // Each term needs two parameters, because the same value is bound once for each
                 // ILIKE.
-                queryBuilder += string.Join(" AND ", SearchNames.Select(x =>
+                queryBuilder += AndAll(SearchNames.Select(x =>
                 "(" + Column(ConflictEntities.Actor, ConflictActorAttributes.SearchString, true) +
                     " ILIKE unaccent(" + queryBuilder.FormatParam("%" + x + "%", false) + ")" +
                     " OR " + Column(c_ClientRespondantAlias, ConflictEntities.Actor, ConflictActorAttributes.Name) +
@@ -491,7 +502,7 @@ namespace OBVATO.Core.DataAccess
         private void AppendDescriptionWhere(QueryBuilder queryBuilder)
         {
             queryBuilder += "WHERE ";
-            queryBuilder += string.Join(" AND ", SearchNames.Select(x =>
+            queryBuilder += AndAll(SearchNames.Select(x =>
                 Column(ConflictEntities.Matter, ConflictMatterAttributes.SearchString, true) +
                 " ILIKE unaccent(" + queryBuilder.FormatParam("%" + x + "%", false) + ")"));
 
