@@ -633,6 +633,7 @@ namespace OBVATO.Core.CRM.DataObjects
                     {
                         planItem = item.Clone();
                         planItem.PlanRef = newPlan;
+                        newPlan.PlanItems.Add(planItem);
                     }
                     else
                     {
