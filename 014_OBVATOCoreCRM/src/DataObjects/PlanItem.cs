@@ -194,9 +194,9 @@ namespace OBVATO.Core.CRM.DataObjects
         {
 
 
-            // This must be checked before ProductItemRef is touched. Without a plan there is no
-            // price at all.
-            if (PlanRef == null)
+            // This must be checked before ProductItemRef is touched. Without a plan or a product
+            // there is no price at all.
+            if (PlanRef == null || ProductItemRef == null)
                 return null;
 
             // A price is returned only when the product has an active setting for this type, even
