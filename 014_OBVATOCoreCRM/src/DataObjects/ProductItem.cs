@@ -464,7 +464,29 @@ namespace OBVATO.Core.CRM.DataObjects
                     return ParentRef.CompareTo(value);
             }
             else
+            {
+                // Only the deeper side climbs, so that items at different depths meet at the
+                // same level.
+                if (thisParentId == value.Id)
+                    return 1;
+                if (itemParentId == Id)
+                    return -1;
+                int thisDepth = GetDepth();
+                int valueDepth = value.GetDepth();
+                if (thisDepth > valueDepth)
+                    return ParentRef.CompareTo(value);
+                if (thisDepth < valueDepth)
+                    return CompareTo(value.ParentRef);
                 return ParentRef.CompareTo(value.ParentRef);
+            }
+        }
+
+        private int GetDepth()
+        {
+            int depth = 0;
+            for (ProductItem item = this; item.ParentId != 0; item = item.ParentRef)
+                depth++;
+            return depth;
         }
 
         //
