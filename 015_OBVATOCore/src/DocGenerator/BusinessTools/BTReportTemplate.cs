@@ -535,11 +535,10 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
 
         public static void UpdateCustomReportDataFromCsv(Context context, int reportTemplateId, Stream csvStream, string userFilterColumnName = "", string encoding = "UTF-8", char delimiter = ';')
         {
-            // Delete existing data first
-            DeleteExternalReportData(reportTemplateId, context);
+            List<ExternalReportData> newData = new List<ExternalReportData>();
 
             // The encoding name must be one Encoding.GetEncoding knows, or it throws before any
-            // row is read but after the delete above.
+            // row is read and before the existing data is deleted.
             using (Utilities.CsvReader csv = new Utilities.CsvReader(csvStream, true, Encoding.GetEncoding(encoding), delimiter))
             {
                 Utilities.CsvHeader headerRecord = csv.ReadHeader();
@@ -577,11 +576,19 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
                     {
                         externalReportData.UserFilter = userFilter;
                     }
-                    // Each row is saved on its own, outside any shared transaction.
-                    externalReportData.Save();
+                    newData.Add(externalReportData);
 
                     row = csv.ReadRow();
                 }
+            }
+
+            // Delete existing data only once the whole file has been read
+            DeleteExternalReportData(reportTemplateId, context);
+
+            foreach (ExternalReportData externalReportData in newData)
+            {
+                // Each row is saved on its own, outside any shared transaction.
+                externalReportData.Save();
             }
         }
 
