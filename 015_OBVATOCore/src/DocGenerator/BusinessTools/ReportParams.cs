@@ -153,11 +153,10 @@ namespace OBVATO.Core.DocGenerator.BusinessTools
             if (builderParams.HasFlag(ReportBuilderParams.DateRangeComparative))
             {
                 var dateRange = GetComparativeDateRange(context);
-                // When the comparative flag is set, this overwrites the StartDate and EndDate just
-                // computed from the main range, so the main range is lost; ComparativeStartDate
-                // and ComparativeEndDate themselves are left unchanged.
-                StartDate = dateRange.Start;
-                EndDate = dateRange.End;
+                // When the comparative flag is set, the comparative range is resolved into
+                // ComparativeStartDate and ComparativeEndDate, leaving the main range intact.
+                ComparativeStartDate = dateRange.Start;
+                ComparativeEndDate = dateRange.End;
             }
             if (builderParams.HasFlag(ReportBuilderParams.InfoBureauChoice))
             {
