@@ -299,7 +299,10 @@ namespace OBVATO.Core.DocGenerator.DataAccess
                 sb += "SELECT " + ColumnName(StandardAttributes.Id);
                 sb += "      ," + sb.FormatParam(false);
                 sb += "      ," + sb.FormatParam(attributes[ContentEmailAttributes.EmailText]);
-                sb += "      ," + sb.FormatParam(attributes[ContentEmailAttributes.EmailSubject]);
+                if (Storage.IsSchemaCreated(DADocGeneratorSchema_1_0.c_name, "1.13"))
+                {
+                    sb += "      ," + sb.FormatParam(attributes[ContentEmailAttributes.EmailSubject]);
+                }
             }
 
             // Reads the id produced by the CTE. With RETURNING, the statement yields the new id to
@@ -443,11 +446,14 @@ namespace OBVATO.Core.DocGenerator.DataAccess
             }
             else if ((ContentType)attributes[ContentBaseAttributes.ContentType] == ContentType.Email)
             {
-                // EmailSubject is always written here, even though loading checks the schema
-                // version before reading it.
+                // EmailSubject is only written once the schema has reached "1.13", matching the
+                // check made when loading.
                 sb += "UPDATE " + ContentEmailTableName;
                 sb += "SET    " + ColumnName(ContentEmailAttributes.EmailText) + "=" + sb.FormatParam(attributes[ContentEmailAttributes.EmailText]);
-                sb += "      ," + ColumnName(ContentEmailAttributes.EmailSubject) + "=" + sb.FormatParam(attributes[ContentEmailAttributes.EmailSubject]);
+                if (Storage.IsSchemaCreated(DADocGeneratorSchema_1_0.c_name, "1.13"))
+                {
+                    sb += "      ," + ColumnName(ContentEmailAttributes.EmailSubject) + "=" + sb.FormatParam(attributes[ContentEmailAttributes.EmailSubject]);
+                }
                 sb += "WHERE  " + ColumnName(StandardAttributes.Id) + "=" + sb.FormatParam(attributes[StandardAttributes.Id]);
             }
                 
