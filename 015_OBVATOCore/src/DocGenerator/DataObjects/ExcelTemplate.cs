@@ -59,7 +59,7 @@ namespace OBVATO.Core.DocGenerator.DataObjects
         {
             base.Initialize();
             m_Classifications = CreateLazyDependency<ClassificationItemLinkCollection>(Singleton<ClassificationItemLinkCollectionCreator>.Instance,
-                                                                                       ClassificationItemLinkAttributes.ClassificationItemId);
+                                                                                       ClassificationItemLinkAttributes.ObjectId);
             m_Guides = CreateLazyDependency<GuideCollection>(Singleton<GuideCollectionCreator>.Instance,
                                                                    GuideAttributes.BOInternalId);
         }
