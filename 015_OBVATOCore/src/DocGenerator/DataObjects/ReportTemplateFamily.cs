@@ -93,7 +93,7 @@ public class ReportTemplateFamily : BusinessObject
             status = Name.Save(Context, "report_template_family_name");
         }
 
-        if (Description != null)
+        if (status == Status.Ok && Description != null)
         {
             status = Description.Save(Context, "report_template_family_description");
         }
