@@ -110,7 +110,7 @@ public class ReportTemplateLink : BusinessObject
             status = Name.Save(Context, "report_template_link_name");
         }
 
-        if (Description != null)
+        if (status == Status.Ok && Description != null)
         {
             status = Description.Save(Context, "report_template_link_description");
         }
