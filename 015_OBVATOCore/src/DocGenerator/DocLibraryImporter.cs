@@ -254,6 +254,7 @@ namespace OBVATO.Core.DocGenerator
                                 }
                                 if (mail == null) mail = new ContentEmail(Context);
                                 mail.Text = item.Text;
+                                mail.Subject = item.Subject;
                                 baseCon = mail;
                                 baseCon.ElemType = ContentType.Email;
                                 break;
