@@ -21,6 +21,7 @@ namespace OBVATO.Core.DocGenerator
 	 public class ReportLibraryImporter : LibraryImporter
 	 {
 		  ReportTemplateCollection m_ItemCollection = null;
+		  Status m_LoadStatus = Status.Ok;
 
 		  public ReportLibraryImporter(Library_2_0 library, Context context) : base(library, context)
 		  {
@@ -53,6 +54,10 @@ namespace OBVATO.Core.DocGenerator
 				foreach (var template in lib.Templates)
 				{
 					 ReportTemplate t = this.Get(template, lib.LibraryName);
+					 if (t == null)
+					 {
+						  return m_LoadStatus;
+					 }
 
 					 // An empty library version clears the template version; a malformed one
 					 // throws from Version.Parse.
@@ -184,8 +189,8 @@ namespace OBVATO.Core.DocGenerator
 					 var status = m_ItemCollection.Load();
 					 if (status != Status.Ok)
 					 {
-						  // A failed load returns null, which the caller dereferences straight
-						  // away.
+						  // A failed load returns null and keeps the load status for the caller.
+						  m_LoadStatus = status;
 						  return null;
 					 }
 				}
