@@ -118,7 +118,7 @@ namespace OBVATO.Core.DocGenerator
                                 replaceWith = $"{sltext}{text[indexb]}{srtext}";
                             }
                             else
-                                replaceWith = $"{sltext}{text[index]}{srtext}";
+                                replaceWith = $"{sltext}{text[indexb]}{srtext}";
                         }
                         else
                             replaceWith = $"{sltext}{text[index]}{srtext}";
