@@ -413,20 +413,12 @@ namespace OBVATO.Core.GoogleCalendar
 
             EventsResource.InsertRequest request = null;
 
-            // The mapping is saved before the insert is sent, so a failed insert leaves a mapping
-            // behind and the next save takes the update path.
-            if (mapping.Save() == Status.Ok)
-            {
-                request = m_Service.Events.Insert(eventDto, calId);
-                // Both flags are set so that attendees are invited.
-                request.SendNotifications = true;
-                request.SendUpdates = EventsResource.InsertRequest.SendUpdatesEnum.All;
-            }
-            else
-            {
-                Log.Error($"{c_ModuleName}: Could not save Google calendar mapping.");
-                return null;
-            }
+            // The mapping is saved by the caller only after the insert succeeds, so a failed
+            // insert is retried as a new event on the next save.
+            request = m_Service.Events.Insert(eventDto, calId);
+            // Both flags are set so that attendees are invited.
+            request.SendNotifications = true;
+            request.SendUpdates = EventsResource.InsertRequest.SendUpdatesEnum.All;
 
             return request;
         }
@@ -442,6 +434,10 @@ namespace OBVATO.Core.GoogleCalendar
                 try
                 {
                     await request.ExecuteAsync();
+                    if (mapping.Save() != Status.Ok)
+                    {
+                        Log.Error($"{c_ModuleName}: Could not save Google calendar mapping.");
+                    }
                 }
                 catch (Exception exception)
                 {
@@ -458,6 +454,10 @@ namespace OBVATO.Core.GoogleCalendar
                 try
                 {
                     request.Execute();
+                    if (mapping.Save() != Status.Ok)
+                    {
+                        Log.Error($"{c_ModuleName}: Could not save Google calendar mapping.");
+                    }
                 }
                 catch (Exception exception)
                 {
@@ -588,10 +588,10 @@ namespace OBVATO.Core.GoogleCalendar
             eventDto.Location = activity.Location;
             if (activity.AllDay)
             {
-                // For all-day events both start and end use the start date, so a multi-day all-day
-                // activity is sent as one day.
+                // For all-day events the exclusive end is the day after the start date, so a
+                // multi-day all-day activity is sent as one day.
                 eventDto.Start = new EventDateTime() { Date = getDateFormat(activity.StartTime) };
-                eventDto.End = new EventDateTime() { Date = getDateFormat(activity.StartTime) };
+                eventDto.End = new EventDateTime() { Date = getDateFormat(activity.StartTime.AddDays(1)) };
             }
             else
             {
