@@ -116,7 +116,7 @@ namespace OBVATO.Core.Incorporation
             if (request == null) return;
 
             var RENBEDORGetStatusResults = RENBEDORClient.getResults(request.ServiceRefNumber);
-            if (RENBEDORGetStatusResults.errors != null) return;
+            if (RENBEDORGetStatusResults == null || RENBEDORGetStatusResults.errors != null) return;
             // An answer with no order number leaves RequestStatus as it was loaded. The comparison
             // below then finds no change.
             if (RENBEDORGetStatusResults.orderNumber != null)
@@ -134,7 +134,7 @@ namespace OBVATO.Core.Incorporation
             if (request == null) return;
 
             var RENBEDORGetStatusResults = RENBEDORClient.getResults(request.ServiceRefNumber);
-            if (RENBEDORGetStatusResults.errors != null) return;
+            if (RENBEDORGetStatusResults == null || RENBEDORGetStatusResults.errors != null) return;
             if (RENBEDORGetStatusResults.orderNumber != null)
                 request.RequestStatus = ConvertRENBEDORStatusToCorpoRequestStatus(RENBEDORClient.GetRENBEDOROrderStatus(RENBEDORGetStatusResults.orderStatus));
             // This follows the same rule as the data-extract refresh: only a change to Completed
@@ -514,7 +514,17 @@ namespace OBVATO.Core.Incorporation
                                 // leaves the file where the request's record points.
                                 if (doc.Save() == Status.NoError)
                                 {
-                                    File.Move(source, destination);
+                                    try
+                                    {
+                                        File.Move(source, destination);
+                                    }
+                                    catch
+                                    {
+                                        doc.ObjectId = requestId;
+                                        doc.ObjectClassId = requestClassId;
+                                        doc.Save();
+                                        throw;
+                                    }
                                 }
                             }
                             catch(Exception ex)
@@ -602,7 +612,7 @@ namespace OBVATO.Core.Incorporation
                 if (incorporationData.IncoStatus == JCIncorporationState.Incorporated)
                 {
                     var Result = SYRANORClient.GetIncoStatus(incorporationData.ServiceRefNumber, false);
-                    status = Result.Data as JCCRACIncoStatus;
+                    status = Result != null ? Result.Data as JCCRACIncoStatus : null;
                 }
             }
             else
