@@ -592,12 +592,12 @@ namespace OBVATO.Core.Incorporation
 
 
         /// <summary>
-        /// True when the actor has no federal, Ontario or Quebec enterprise number; throws if the
+        /// True when the actor has a federal, Ontario or Quebec enterprise number; throws if the
         /// actor is null.
         /// </summary>
         public static bool IsIncorporated (MoralActor actor)
         {
-            return !actor.IdNumbers.Any(x => x.Descriptor.SystemId == MoralActorIdNumbersSystemIds.FederalEnterpriseNumber
+            return actor.IdNumbers.Any(x => x.Descriptor.SystemId == MoralActorIdNumbersSystemIds.FederalEnterpriseNumber
                       || x.Descriptor.SystemId == MoralActorIdNumbersSystemIds.OntarioEnterpriseNumber
                       || x.Descriptor.SystemId == MoralActorIdNumbersSystemIds.QuebecEnterpriseNumber);
         }
