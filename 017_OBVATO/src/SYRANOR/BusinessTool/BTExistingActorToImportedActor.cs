@@ -609,11 +609,11 @@ namespace OBVATO.SYRANOR.BusinessTool
 
                             Address REQaddress = incorporator.Actor.Addresses.Where(x => x.Type.SystemId == PhysicalActorAddressSystemIds.Domicile && (x.End == null || x.End > DateTime.Now)).FirstOrDefault();
                             similarAddress = FindSimilarAddressPhysicalActor(REQaddress, similarPhysical, context);
-                            // First() assumes at least one existing physical actor shares the
-                            // name. A name match with only moral actors would throw here. Gender
+                            // FirstOrDefault() gives null when no existing physical actor shares
+                            // the name, and then nothing is copied. Gender
                             // is copied from that existing person onto the imported actor, not the
                             // other way round.
-                            AssignActor(similarPhysical.First(), incorporator.Actor);
+                            AssignActor(similarPhysical.FirstOrDefault(), incorporator.Actor);
                         }
 
                     }
@@ -723,9 +723,9 @@ namespace OBVATO.SYRANOR.BusinessTool
 
                 if (director.Actor is PhysicalActor)
                 {
-                    // Actor kind is not filtered here. An existing moral actor with the same name
-                    // and function ends up as null in this list after the 'as' cast.
-                    List<PhysicalActor> similarPhysicalActors = existingDirectors.Where(x => x.Actor.DisplayName == director.Actor.DisplayName && x.FunctionRef != null && x.FunctionRef.SystemId == director.FunctionRef.SystemId)
+                    // Only existing directors of the same actor kind, name and function are
+                    // candidates.
+                    List<PhysicalActor> similarPhysicalActors = existingDirectors.Where(x => x.Actor is PhysicalActor && x.Actor.DisplayName == director.Actor.DisplayName && x.FunctionRef != null && x.FunctionRef.SystemId == director.FunctionRef.SystemId)
                           .Select(x => x.Actor as PhysicalActor).ToList();
                     if (similarPhysicalActors.Count > 0)
                     {
@@ -737,7 +737,7 @@ namespace OBVATO.SYRANOR.BusinessTool
                 }
                 else
                 {
-                    List<MoralActor> similarMoralActors = existingDirectors.Where(x => x.Actor.DisplayName == director.Actor.DisplayName && x.FunctionRef != null && x.FunctionRef.SystemId == director.FunctionRef.SystemId)
+                    List<MoralActor> similarMoralActors = existingDirectors.Where(x => x.Actor is MoralActor && x.Actor.DisplayName == director.Actor.DisplayName && x.FunctionRef != null && x.FunctionRef.SystemId == director.FunctionRef.SystemId)
                            .Select(x => x.Actor as MoralActor).ToList();
                     if (similarMoralActors.Count > 0)
                     {
@@ -949,10 +949,10 @@ namespace OBVATO.SYRANOR.BusinessTool
                             List<PhysicalActor> similarPhysical = similaActor.Where(x => x.Actor is PhysicalActor)
                                 .Select(x => x.Actor as PhysicalActor).ToList();
                             similarAddress = FindSimilarAddressPhysicalActor(shareholder.Actor.Addresses.Where(x => x.Type.SystemId == PhysicalActorAddressSystemIds.Domicile && (x.End == null || x.End > DateTime.Now)).FirstOrDefault(), similarPhysical, context);
-                            // First() assumes a same-named physical shareholder exists whenever
-                            // any same-named shareholder does. Gender flows from the existing
+                            // FirstOrDefault() gives null when no same-named physical shareholder
+                            // exists, and then nothing is copied. Gender flows from the existing
                             // person onto the imported one.
-                            AssignActor(similarPhysical.First(), shareholder.Actor);
+                            AssignActor(similarPhysical.FirstOrDefault(), shareholder.Actor);
                         }
 
 
@@ -970,9 +970,9 @@ namespace OBVATO.SYRANOR.BusinessTool
             }
         }
         /// <summary>
-        /// Returns true if any existing North American Headquarters address has a different postal
-        /// code. With two existing head offices, one matching and one not, the result is still
-        /// true. An imported address with no postal code, or a null address, gives false.
+        /// Returns true unless some existing North American Headquarters address has the same postal
+        /// code. With two existing head offices, one matching and one not, the result is
+        /// false. An imported address with no postal code, or a null address, gives false.
         /// </summary>
         public static bool CompareHeadOfficeAddress(NorthAmericanAddress REQAddresse, MoralActor existing)
         {
@@ -982,7 +982,7 @@ namespace OBVATO.SYRANOR.BusinessTool
             {
                 // The cast and Equals assume every existing North American head office has a
                 // postal code.
-                return existing.Addresses.Any(x => x is NorthAmericanAddress && x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && !((NorthAmericanAddress)x).PostalCode.Equals(REQPostalCode));
+                return !existing.Addresses.Any(x => x is NorthAmericanAddress && x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && ((NorthAmericanAddress)x).PostalCode.Equals(REQPostalCode));
             }
 
             return false;
