@@ -169,6 +169,26 @@ namespace OBVATO.Core.DataAccess
                 {
                     query += Column(MultiEntitiesEnum.Entity, EntityAttributes.State, true) + " AS " + Column(EntityReportAttributes.EntityState);
                 }
+                else if (attribute.Equals(EntityReportAttributes.ParentId))
+                {
+                    query += Column(MultiEntitiesEnum.Entity, EntityAttributes.ParentId, true) + " AS " + Column(EntityReportAttributes.ParentId);
+                }
+                else if (attribute.Equals(EntityReportAttributes.IsManagingEntity))
+                {
+                    query += Column(MultiEntitiesEnum.Entity, EntityAttributes.IsManagingEntity, true) + " AS " + Column(EntityReportAttributes.IsManagingEntity);
+                }
+                else if (attribute.Equals(EntityReportAttributes.ParentName))
+                {
+                    BuildRecursiveEntityPath(query, EntityReportAttributes.ParentName);
+                }
+                else if (attribute.Equals(EntityReportAttributes.Start))
+                {
+                    query += Column(MultiEntitiesEnum.Entity, LifetimeAttributes.Start, true) + " AS " + Column(EntityReportAttributes.Start);
+                }
+                else if (attribute.Equals(EntityReportAttributes.End))
+                {
+                    query += Column(MultiEntitiesEnum.Entity, LifetimeAttributes.End, true) + " AS " + Column(EntityReportAttributes.End);
+                }
             }
 
             query += "FROM ";
@@ -201,11 +221,12 @@ namespace OBVATO.Core.DataAccess
             var columns = new HashSet<System.Enum>();
             var query = Storage.CreateQueryBuilder();
             query += "SELECT DISTINCT ";
+            bool anyColumn = false;
 
             foreach (var filter in filters)
             {
                 // Date ranges, filters without an attribute and editable multi filters add no
-                // column, so if every filter is skipped the SELECT DISTINCT list is empty.
+                // column; if every filter is skipped a NULL placeholder column is selected.
                 if ((filter is DateRangeFilter || filter is MultiDateRangeFilter) || filter.Attribute == null ||
                     filter is MultiFilter multiFilterTest && multiFilterTest.IsEditable)
                 {
@@ -215,6 +236,7 @@ namespace OBVATO.Core.DataAccess
                 else
                 {
                     AddFilterColumn(query, filter, filter.Entity, filter.Attribute, columns, filter.AsAlias, filter.TableAlias);
+                    anyColumn = true;
 
                     if (filter is MultiFilter multiFilter)
                     {
@@ -227,6 +249,11 @@ namespace OBVATO.Core.DataAccess
                         }
                     }
                 }
+            }
+
+            if (!anyColumn)
+            {
+                query += "NULL ";
             }
 
             query += "FROM " + BuildVirtualTableQuery();
