@@ -77,14 +77,16 @@ namespace OBVATO.Core.DataAccess
             return query;
         }
         /// <summary>
-        /// Because of the GROUP BY, this returns one COUNT(*) row for each batch, holding that
-        /// batch's row count, rather than a single total.
+        /// The grouped batches are counted in an outer query, so this returns a single total: the
+        /// number of batches.
         /// </summary>
         public override QueryBuilder BuildCountQuery(ICriteria criteria)
         {
             QueryBuilder query = Storage.CreateQueryBuilder();
 
-            query += "SELECT COUNT(*) FROM ";
+            query += "SELECT COUNT(*) FROM (SELECT ";
+            query += Column(MultiEntitiesEnum.ScheduledUpdate, ScheduledUpdateAttributes.UpdateBatchKey);
+            query += " FROM ";
             query += BuildVirtualTableQuery();
             query += " WHERE ";
             query += Column(MultiEntitiesEnum.ScheduledUpdate, TrackingAttributes.IsSystem) + " = " + query.FormatParam(false, false);
@@ -99,6 +101,7 @@ namespace OBVATO.Core.DataAccess
 
             query += " GROUP BY ";
             query += Column(MultiEntitiesEnum.ScheduledUpdate, ScheduledUpdateAttributes.UpdateBatchKey);
+            query += ") AS batches";
 
             return query;
         }
