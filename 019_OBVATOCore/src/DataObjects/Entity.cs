@@ -505,6 +505,7 @@ namespace OBVATO.Core.DataObjects
       // Registered under "Id" so that creating a new entity is refused when the context runs on
       // remote infrastructure.
       ValidationManager.Register("Id", ValidateNew);
+      ValidationManager.Register("Host", ValidateHost);
     }
 
     /// <summary>
