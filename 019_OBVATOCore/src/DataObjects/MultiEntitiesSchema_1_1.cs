@@ -49,6 +49,7 @@ namespace OBVATO.Core.DataObjects
 				catch (Exception ex)
 				{
 					methodLogger.Error(ex.Message);
+					result = Status.Bug;
 				}
 			}
 			return result;
@@ -138,7 +139,7 @@ namespace OBVATO.Core.DataObjects
 			using (MethodLogger logger = LoggerHelper.CreateMethodLogger(Log, nameof(AssignRestrictedRole)))
 			{
 				UserLoginCollection users = new UserLoginCollection(context);
-				users.Load();
+				result = users.Load();
 				if (result != Status.Ok)
 				{
 					logger.Error("Unable to get user login collection!");
