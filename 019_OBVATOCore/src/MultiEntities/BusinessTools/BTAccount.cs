@@ -784,15 +784,14 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                         CurrentUserName = currentUserName,
                         NewUserName = newUserName,
                         ChangeInCurrentEntityOnly = changeInCurrentEntityOnly,
-                        IsFirstStep = isFirstStep,
+                        IsFirstStep = isFirstStep && !singleStepMode,
                         ChangeUserNameUrl = changeUserNameUrl,
                         EntityKey = entityKey
                         
                     };
 
-                    // This runs after the action has been built, so the stored action keeps the
-                    // caller's isFirstStep value. Only the template choice and the flag passed to
-                    // the email job see false.
+                    // In single-step mode, the stored action, the template choice and the flag
+                    // passed to the email job all see false.
                     if (singleStepMode)
                     {
                         isFirstStep = false;
@@ -1054,7 +1053,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                     return null;
                 }
 
-                entityContext.Storage.Transaction(() =>
+                Status txStatus = entityContext.Storage.Transaction(() =>
                 {
                     Status s = Status.Succeeded;
                     Role jurisMandatVisitorProfile = BTRole.GetBySystemId(RoleSystemId.InvitedUsers, entityContext);
@@ -1105,6 +1104,12 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                     
                     
                 }, false);
+
+                if (txStatus != Status.Succeeded)
+                {
+                    mLog.Error("Unable to activate the visitor user!");
+                    return null;
+                }
             }
 
             return userLogin;
@@ -1470,7 +1475,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         {
             // Pending actions are found by a substring of their serialised JSON value, for example
             // "UserId":42. Only deleted items are excluded, and the first AccountActivationAction
-            // found is reused together with its existing key.
+            // found for this user is reused together with its existing key.
             Criteria criteria = new Criteria();
             criteria.Add(new Criterion(BaseEntity.KeyValue, KeyValueAttributes.Value, string.Format("\"UserId\":{0}", userLogin.Id), Criterion.Operators.Contains), Criteria.LogicalOperartors.And);
             criteria.Add(new Criterion(BaseEntity.KeyValue, TrackingAttributes.IsDeleted, false), Criteria.LogicalOperartors.And);
@@ -1491,7 +1496,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                     continue;
                 }
 
-                if (baseAction is AccountActivationAction)
+                if (baseAction is AccountActivationAction && baseAction.CastTo<AccountActivationAction>().UserId == userLogin.Id)
                 {
                     action = baseAction.CastTo<AccountActivationAction>();
                     actionKey = item.Key;
