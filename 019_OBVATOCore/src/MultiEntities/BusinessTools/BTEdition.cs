@@ -50,7 +50,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 
             editions.SortDescriptor = sortDescriptor;
 
-            return editions.GetIds(MultiEntitiesEnum.AppEnvironment, idAttribute, criteria: finalCriteria);
+            return editions.GetIds(MultiEntitiesEnum.Edition, idAttribute, criteria: finalCriteria);
         }
 
         public static long GetEditionReportCount(Context context, string[] searchWords = null, FilterCollection filters = null, Filter.ICriteria additionalCritria = null)
