@@ -252,7 +252,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 
                         // The sender's title is taken in the invitee's language, since the mail is
                         // written for the invitee.
-                        info.FromTitle = currentActor.Title.Values[contextActor.Language.Code];
+                        info.FromTitle = currentActor.Title != null ? currentActor.Title.Values[contextActor.Language.Code] : string.Empty;
                         info.FromFirstName = currentActor.FirstName;
                         info.FromLastName = currentActor.LastName;
                     }
