@@ -77,6 +77,8 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
             });
 
             status = actor.Save();
+            if (status != Status.OK)
+                return status;
 
             var userLogin = new UserLogin(context)
             {
