@@ -373,10 +373,15 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                     };
                 }
 
-                // The Register status is overwritten below without being checked. The database
+                // A failed Register stops the creation. The database
                 // name and connection info have to be set before the DB user and database can be
                 // created on the host.
                 status = entity.Register();
+                if (status != Status.Ok)
+                {
+                    log.Error("Unable to register entity.");
+                    return null;
+                }
                 //on crée les informations de connexion et on les affecte à l'enité.
                 entity.SetDatabaseName();
                 SetNewDBinfo(entity);
