@@ -672,7 +672,7 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
             // Make sure the owner has the rights to granting access and the link to the user.
             if (!owner.RoleLinks.Any())
             {
-                BTRole.AddUser(restrictedUser, owner.Id, context);
+                BTRole.AddUser(restrictedUser, owner.Id, multiDBcontext);
             }
 
             // The owner id is set before access is granted; the caller saves the entity.
