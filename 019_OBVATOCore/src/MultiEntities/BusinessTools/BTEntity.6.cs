@@ -244,13 +244,6 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                 string toolsBinPath = ConfigurationManager.AppSettings["PgtoolsBinPath"];
                 string programFilePathPgRestore = string.IsNullOrEmpty(toolsBinPath) ? "pg_restore.exe" : Path.Combine(toolsBinPath, "pg_restore.exe");
 
-                // Connection settings go to pg_restore through environment variables of this whole
-                // process, so concurrent backups or restores on other hosts can overwrite them.
-                Environment.SetEnvironmentVariable("PGUSER", context.Storage.User.Name);
-                Environment.SetEnvironmentVariable("PGPASSWORD", context.Storage.User.Password.ToPlainTextString());
-                Environment.SetEnvironmentVariable("PGHOST", ((PostgresHostDescriptor)context.Storage.ConnectionDescriptor.HostDescr).IpAddress);
-                Environment.SetEnvironmentVariable("PGPORT", ((PostgresHostDescriptor)context.Storage.ConnectionDescriptor.HostDescr).Port.ToString());
-
                 using (Process process = new Process())
                 {
                     ProcessStartInfo processStartInfo = new ProcessStartInfo(programFilePathPgRestore, $"-d {QuoteArgument(dbName)} {QuoteArgument(backupFilename)}")
@@ -258,11 +251,17 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                         UseShellExecute = false,
                         CreateNoWindow = true,
                     };
+                    // Connection settings go to pg_restore through the environment of the started
+                    // process only.
+                    processStartInfo.EnvironmentVariables["PGUSER"] = context.Storage.User.Name;
+                    processStartInfo.EnvironmentVariables["PGPASSWORD"] = context.Storage.User.Password.ToPlainTextString();
+                    processStartInfo.EnvironmentVariables["PGHOST"] = ((PostgresHostDescriptor)context.Storage.ConnectionDescriptor.HostDescr).IpAddress;
+                    processStartInfo.EnvironmentVariables["PGPORT"] = ((PostgresHostDescriptor)context.Storage.ConnectionDescriptor.HostDescr).Port.ToString();
                     process.StartInfo = processStartInfo;
                     process.Start();
-                    // The exit code is not checked, so success only means the process started and
-                    // ended without an exception.
+                    // Only a zero exit code counts as a successful restore.
                     process.WaitForExit();
+                    success = process.ExitCode == 0;
                 }
             }
             catch (Exception exception)
@@ -306,13 +305,8 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                 }
 
                 // The dump connects with the host's "postgres" credentials, not the entity's own
-                // database user, and writes them into this process's environment, where later
-                // started tools and other threads also see them.
+                // database user, given to pg_dump through the environment of the started process only.
                 var sourceContext = BTHost.CreateContext(hostId, "postgres");
-                Environment.SetEnvironmentVariable("PGUSER", sourceContext.Storage.User.Name);
-                Environment.SetEnvironmentVariable("PGPASSWORD", sourceContext.Storage.User.Password.ToPlainTextString());
-                Environment.SetEnvironmentVariable("PGHOST", ((PostgresHostDescriptor)sourceContext.Storage.ConnectionDescriptor.HostDescr).IpAddress);
-                Environment.SetEnvironmentVariable("PGPORT", ((PostgresHostDescriptor)sourceContext.Storage.ConnectionDescriptor.HostDescr).Port.ToString());
 
                 using (Process process = new Process())
                 {
@@ -321,6 +315,10 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
                         UseShellExecute = false,
                         CreateNoWindow = true,
                     };
+                    processStartInfo.EnvironmentVariables["PGUSER"] = sourceContext.Storage.User.Name;
+                    processStartInfo.EnvironmentVariables["PGPASSWORD"] = sourceContext.Storage.User.Password.ToPlainTextString();
+                    processStartInfo.EnvironmentVariables["PGHOST"] = ((PostgresHostDescriptor)sourceContext.Storage.ConnectionDescriptor.HostDescr).IpAddress;
+                    processStartInfo.EnvironmentVariables["PGPORT"] = ((PostgresHostDescriptor)sourceContext.Storage.ConnectionDescriptor.HostDescr).Port.ToString();
                     process.StartInfo = processStartInfo;
                     process.Start();
                     process.WaitForExit();
