@@ -213,8 +213,8 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 
                         }
                         // innerUserLogin can be null when no login with userName is found, and the
-                        // next line dereferences it.
-                        userlogin = innerUserLogin;
+                        // mapped login is then kept.
+                        userlogin = innerUserLogin ?? userlogin;
                     }
                     return userlogin.UserName;
 
