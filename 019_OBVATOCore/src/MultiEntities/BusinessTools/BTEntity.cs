@@ -518,12 +518,24 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
 					//create new database
 					if (!CreateDatabase(entity.DatabaseName, null, ctxtPostgres))
 					{
+						//rename database to previous name
+						ctxtPostgres.Storage.RenameDatabase(newDbName, entity.DatabaseName, 12);
+						entity.IsActive = true;
+						entity.Save();
+						InfraSynchHelper.Synchronize(entity, true);
 						return Status.ErrorError;
 					}
 
 					//restore backup to new database  
 					if (!Restore(backup, entity.DatabaseName, ctxtPostgres))
 					{
+						//drop new database
+						DeleteDatabase(entity.DatabaseName, ctxtPostgres, 12);
+						//rename database to previous name
+						ctxtPostgres.Storage.RenameDatabase(newDbName, entity.DatabaseName, 12);
+						entity.IsActive = true;
+						entity.Save();
+						InfraSynchHelper.Synchronize(entity, true);
 						return Status.ErrorError;
 					}
 
