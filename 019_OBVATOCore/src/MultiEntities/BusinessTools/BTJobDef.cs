@@ -1010,10 +1010,11 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
         }
 
         /// <summary>
-        /// Shared by all callers of the static class. It is written only by
+        /// Held per thread, so each thread sees only its own value. It is written only by
         /// ScheduleSendInvitationEmail and read only by ScheduleSendEmail(SendEmailJobParams,
         /// Context).
         /// </summary>
+        [ThreadStatic]
         private static DateTime? c_scheduleLater = null;
         /// <summary>
         /// Minutes before the update window opens at which a notice is queued, one job per value.
