@@ -306,9 +306,9 @@ namespace OBVATO.Core.MultiEntities.BusinessTools
             su.DependsOnUpdateBatchKey = dependsOnBatchKey;
             su.UpdateState = UpdateStates.Scheduled;
             // The check runs one hour after the latest window end of the batch. Example: last =
-            // today 23:30 gives a start of 24:30, a TimeSpan past one day, which the SQL window
-            // test adds to current_date.
-            su.StartHourUpdateWindow = (last - last.Date).Add(TimeSpan.FromHours(1));
+            // today 23:30 gives a start of 00:30, kept as a time of day below 24h, which the SQL
+            // window test adds to current_date.
+            su.StartHourUpdateWindow = last.AddHours(1).TimeOfDay;
             su.UpdateWindowLength = TimeSpan.FromHours(1);
 
             return su.Save();
