@@ -73,6 +73,8 @@ namespace OBVATO.Core.MultiEntities
 
             m_Entity.EntityState = EntityState.Updating;
             m_Entity.Save();
+            try
+            {
 
             InfraSynchHelper.Synchronize(m_Entity, true, null);
             // if entity is already up to date, just set the new AppEnvironment
@@ -143,9 +145,13 @@ namespace OBVATO.Core.MultiEntities
                 }
             }
 
-            m_Entity.EntityState = currentState;
-            m_Entity.Save();
-            InfraSynchHelper.Synchronize(m_Entity, true, null);
+            }
+            finally
+            {
+                m_Entity.EntityState = currentState;
+                m_Entity.Save();
+                InfraSynchHelper.Synchronize(m_Entity, true, null);
+            }
             return status;
         }
 
