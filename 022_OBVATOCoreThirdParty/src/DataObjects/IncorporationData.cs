@@ -102,7 +102,7 @@ namespace OBVATO.Core.ThirdParty.DataObjects
 			set
 			{
 				IncoMetaData.IncoStatus = (int)value;
-				NotifyPropertyChanged(nameof(RequestType));
+				NotifyPropertyChanged(nameof(IncoStatus));
 			}
 		}
 		public void RefreshIncorporationData()
