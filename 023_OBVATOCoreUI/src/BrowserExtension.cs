@@ -31,7 +31,8 @@ namespace OBVATO.Core.UI
             WebBrowser webBrowser = d as WebBrowser;
             if (webBrowser != null)
             {
-                webBrowser.NavigateToString(e.NewValue as string);
+                string html = e.NewValue as string;
+                webBrowser.NavigateToString(string.IsNullOrEmpty(html) ? "<html></html>" : html);
             }
         }
     }
