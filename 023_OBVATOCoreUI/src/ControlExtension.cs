@@ -477,19 +477,28 @@ namespace OBVATO.Core.UI
             typeof(ControlExtension),
             new FrameworkPropertyMetadata((ICommand)null, new PropertyChangedCallback(CanExecuteCommandChanged)));
 
+        private static readonly DependencyProperty CanExecuteHandlerProperty
+            = DependencyProperty.RegisterAttached
+            ("CanExecuteHandler", typeof(EventHandler),
+            typeof(ControlExtension),
+            new PropertyMetadata(null));
+
         private static void CanExecuteCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is FrameworkElement)
             {
                 FrameworkElement control = d as FrameworkElement;
-                // The removed handler is a new lambda instance, so it never matches the one added
-                // earlier; the old command keeps its subscription.
+                // The handler added earlier is kept on the control so it can be removed here.
                 if (e.OldValue != null)
-                    (e.OldValue as ICommand).CanExecuteChanged -= new EventHandler((x, y) => ControlExtension_CanExecuteChanged(x, y, control));
+                    (e.OldValue as ICommand).CanExecuteChanged -= control.GetValue(CanExecuteHandlerProperty) as EventHandler;
+                control.ClearValue(CanExecuteHandlerProperty);
 
                 if (e.NewValue != null) 
                 {
-                    (e.NewValue as ICommand).CanExecuteChanged += new EventHandler((x, y) => ControlExtension_CanExecuteChanged(x, y, control));
+                    ICommand command = e.NewValue as ICommand;
+                    EventHandler handler = new EventHandler((x, y) => ControlExtension_CanExecuteChanged(command, y, control));
+                    control.SetValue(CanExecuteHandlerProperty, handler);
+                    command.CanExecuteChanged += handler;
                     // Enabled state is synced right away, not only on the next CanExecuteChanged,
                     // and always with a null parameter.
                     control.IsEnabled = (e.NewValue as ICommand).CanExecute(null);
