@@ -169,11 +169,12 @@ namespace OBVATO.Core.UI
             typeof(JCBusinessObjectCollectionControl), new PropertyMetadata(true));
 
         /// <summary>
-        /// The attached setter takes a Visibility, but the property is registered as bool.
+        /// The attached setter takes a Visibility; the property is registered as bool, so it
+        /// stores whether the value is Visible.
         /// </summary>
         public static void SetAddItemVisibility(UIElement element, Visibility value)
         {
-            element.SetValue(AddItemVisibilityProperty, value);
+            element.SetValue(AddItemVisibilityProperty, value == Visibility.Visible);
         }
 
         public static bool GetAddItemVisibility(UIElement element)
