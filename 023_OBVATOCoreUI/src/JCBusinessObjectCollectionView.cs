@@ -243,12 +243,12 @@ namespace OBVATO.Core.UI
 
       protected override void ExecuteDeleteItem(object parameter)
       {
-         // Asks for confirmation only when deletion is possible. With a null parameter, the
-         // selected item is deleted.
+         // Asks for confirmation only when deletion is possible. With a null or non-BusinessObject
+         // parameter, the selected item is deleted.
          if (CanExecuteDeleteItem(parameter) &&
              JCMsgBox.ShowYesNo(UIStrings.TxtDeleteConfirm, MessageBoxYesNoAction.Delete) == MessageBoxResult.Yes)
          {
-            if (parameter == null)
+            if (!(parameter is BusinessObject))
             {
                parameter = SelectedItem;
             }
@@ -295,7 +295,7 @@ namespace OBVATO.Core.UI
       protected override bool CanExecuteDeleteItem(object parameter)
       {
          // Accepts either a selected T or an explicit T parameter, because ExecuteDeleteItem falls
-         // back to SelectedItem only when the parameter is null.
+         // back to SelectedItem when the parameter is not a BusinessObject.
          return (SelectedItem != null && SelectedItem is T) ||
                 (parameter != null && parameter is T);
       }
