@@ -103,7 +103,7 @@ namespace OBVATO.Core.UI
 
         public static void SetAddItemVisibility(UIElement element, Visibility value)
         {
-            element.SetValue(AddItemVisibilityProperty, value);
+            element.SetValue(AddItemVisibilityProperty, value == Visibility.Visible);
         }
         public static bool GetAddItemVisibility(UIElement element)
         {
@@ -255,7 +255,7 @@ namespace OBVATO.Core.UI
                         // same area the row takes in the layout.
                         m_DragPopup.Width = draggedRow.ActualWidth + draggedRow.Margin.Left + draggedRow.Margin.Right;
                         m_DragPopup.Height = draggedRow.ActualHeight + draggedRow.Margin.Top + draggedRow.Margin.Bottom;
-                        m_DragPopup.Child = CreateVisualCopy(draggedRow, m_DragPopup.Width, m_DragPopup.Height);
+                        m_DragPopup.Child = CreateVisualCopy(draggedRow, m_DragPopup.Height, m_DragPopup.Width);
                         // Subtracting the press offset within the row keeps the ghost under the
                         // cursor at the same point it was grabbed, e.g. row grabbed 10 px from its
                         // top with the cursor at Y=130 puts the popup at 120.
@@ -1292,16 +1292,17 @@ namespace OBVATO.Core.UI
         private void m_dataGrid_PreparingCellForEdit(object sender, DataGridPreparingCellForEditEventArgs e)
         {
             DataGridCellsPresenter cellsPresenter = e.Row.GetVisualChild<DataGridCellsPresenter>();            
-            // Cells are looked up by DisplayIndex, the position shown on screen, so the lookup
-            // also holds once the user has reordered columns.
-            DataGridCell cell = cellsPresenter.ItemContainerGenerator.ContainerFromIndex(e.Column.DisplayIndex) as DataGridCell;
+            // Cells are looked up by the column's index in the Columns collection, the order the
+            // cells presenter generates them in, so the lookup also holds once the user has
+            // reordered columns.
+            DataGridCell cell = cellsPresenter.ItemContainerGenerator.ContainerFromIndex(Columns.IndexOf(e.Column)) as DataGridCell;
             if(cell == null)
             {
                 // A virtualized cell may not exist until its column is scrolled into view, so the
                 // lookup is done again after the scroll; the next line assumes the second lookup
                 // finds a cell.
-                ScrollIntoView(e.Row, Columns[e.Column.DisplayIndex]);
-                cell = cellsPresenter.ItemContainerGenerator.ContainerFromIndex(e.Column.DisplayIndex) as DataGridCell;
+                ScrollIntoView(e.Row, e.Column);
+                cell = cellsPresenter.ItemContainerGenerator.ContainerFromIndex(Columns.IndexOf(e.Column)) as DataGridCell;
             }
             cell.ApplyTemplate();
             // Focusable is switched off only while searching so the cell itself is not returned as
