@@ -152,9 +152,13 @@ namespace OBVATO.Core.UI
 
             if ( parameter != null && parameter is ClassificationItemDependency)
             {
-                // A dependency as parameter means another one for its definition; any other
-                // parameter is always allowed.
+                // A dependency as parameter means another one for its definition; a definition
+                // must be available, and any other parameter is always allowed.
                 bCanAdd = CanAddSubItem((parameter as ClassificationItemDependency).DependsOnItem.Definition);           
+            }
+            else if (parameter != null && parameter is ClassificationDef)
+            {
+                bCanAdd = IsAvailableDefinition(parameter as ClassificationDef);
             }
 
             return bCanAdd;
