@@ -45,7 +45,7 @@ namespace OBVATO.Core.UI
         {
             get
             {
-                if (m_FlatenedItems == null && m_CollectionModel != null)
+                if (m_FlatenedItems == null && m_CollectionModel != null && m_ClassificationItemLink.ClassificationItem != null)
                 {
                     // TryGetValue leaves the field null when the definition is missing, so the
                     // lookup is tried again on the next read.
@@ -76,7 +76,7 @@ namespace OBVATO.Core.UI
             set
             {
                 // Null is ignored, and choosing the same item by Id raises no change.
-                if(value != null && m_ClassificationItemLink.ClassificationItem.Id != value.Id)
+                if(value != null && (m_ClassificationItemLink.ClassificationItem == null || m_ClassificationItemLink.ClassificationItem.Id != value.Id))
                 {
                     m_ClassificationItemLink.ClassificationItem = value;
                     NotifyPropertyChanged("SelectedItem");
