@@ -19,7 +19,7 @@ namespace OBVATO.Core.UI
 
         public override object Convert(object? value, Type? targetType, object? parameter, CultureInfo? culture)
         {
-            return value.Equals(parameter);
+            return object.Equals(value, parameter);
         }
     }
 
@@ -49,6 +49,10 @@ namespace OBVATO.Core.UI
                 // With a single bound value there is no format, so this is empty.
                 string formatFinalDecimal = values.Count() > 1 ? values.Last().ToString() : string.Empty;
                 if (string.IsNullOrEmpty(formatFinalDecimal) && parameter != null && !string.IsNullOrEmpty(parameter.ToString()))
+                {
+                    formatFinalDecimal = parameter.ToString();
+                }
+                if (!string.IsNullOrEmpty(formatFinalDecimal))
                 {
                     return value.ToCorporativeNumber(CultureInfo.CurrentUICulture, formatFinalDecimal);
                 }
@@ -132,7 +136,7 @@ namespace OBVATO.Core.UI
         /// </summary>
         public override object Convert(object?[]? values, Type? targetType, object? parameter, CultureInfo? culture)
         {
-            if (values != null && values.Length == 2)
+            if (values != null && values.Length == 2 && values[0] is double && values[1] is double)
             {
                 double contentWidth = (double)values[0];
                 double availableWidth = (double)values[1];
@@ -206,7 +210,7 @@ namespace OBVATO.Core.UI
                     // Parsing uses the same "g" format and culture as Convert so edited text
                     // round-trips.
                     if (TimeSpan.TryParseExact(timeSpanText, "g", culture, System.Globalization.TimeSpanStyles.None, out TimeSpan time))
-                        return time;
+                        return (int)time.TotalSeconds;
                 }
             }
             return null;
