@@ -423,15 +423,17 @@ namespace OBVATO.Core.UI
 
             SugCtrl.Suggestions = resultList;
 
-            if (VisibleSuggestions)
+            if (VisibleSuggestions && resultList.Count > 0)
                 SugPopup.IsOpen = true;
+            else
+                SugPopup.IsOpen = false;
 
             // A date that the extension reports as fully valid becomes the preselected suggestion;
             // otherwise the first suggestion is chosen.
             if (resultValidDate != DateTime.MinValue)
                 SugCtrl.SelectedSuggestion = resultValidDate.ToString(dateFormat + (AllowTime ? TimeFormat : string.Empty), cultureInfo);
             else
-                if (SugCtrl.Suggestions != null)
+                if (SugCtrl.Suggestions != null && SugCtrl.Suggestions.Count > 0)
                 SugCtrl.SelectedSuggestion = SugCtrl.Suggestions[0].ToString();
             else
                 SugCtrl.SelectedSuggestion = null;
