@@ -61,8 +61,14 @@ namespace OBVATO.Core.UI
                 {
                     DateTime result = DateTime.Today;
                     // The parameter is tried first as an exact format with the binding culture,
-                    // then a general parse with the current culture as fallback.
+                    // then the context's date format and culture, then a general parse with the
+                    // current culture as fallback.
                     if (parameter is string && DateTime.TryParseExact(stringValue, parameter as string, culture, DateTimeStyles.None, out result))
+                    {
+                            return result;
+                    }
+                    Context context = parameter as Context ?? (parameter == null ? Singleton<Contexts>.Instance.CurrentContext : null);
+                    if (context != null && DateTime.TryParseExact(stringValue, context.ApplicationSettings.DateFormat, context.Culture, DateTimeStyles.None, out result))
                     {
                             return result;
                     }
