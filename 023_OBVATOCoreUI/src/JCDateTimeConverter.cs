@@ -63,6 +63,10 @@ namespace OBVATO.Core.UI
 				{
 					return date.ToString((parameter as Context).ApplicationSettings.DateTimeFormat, (parameter as Context).Culture);
 				}
+				else if (parameter is string)
+				{
+					return date.ToString(parameter as string, culture);
+				}
 				else if (m_Context != null)
 				{
 					return date.ToString(m_Context.ApplicationSettings.DateTimeFormat, m_Context.Culture);
@@ -91,13 +95,21 @@ namespace OBVATO.Core.UI
 				if (!string.IsNullOrEmpty(sDate))
 				{
 					DateTime date;
+					Context context = parameter as Context ?? m_Context;
 					// Check if there is a parameter and use it for specific pattern
 					if (parameter is string
 						&& DateTime.TryParseExact(sDate, parameter as string, culture, DateTimeStyles.None, out date))
 					{
 						return date;
 					}
-					else if (DateTime.TryParse(sDate, out date))
+					// Then the context's format and culture, as Convert writes them, then any
+					// text in that culture.
+					else if (context != null
+						&& DateTime.TryParseExact(sDate, context.ApplicationSettings.DateTimeFormat, context.Culture, DateTimeStyles.None, out date))
+					{
+						return date;
+					}
+					else if (DateTime.TryParse(sDate, context != null ? context.Culture : CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
 					{
 						return date;
 					}
