@@ -68,6 +68,7 @@ namespace OBVATO.Core.UI
             this.AdornerRect.Height = dragGuide.Height;
             this.AdornerRect.X = itemPostion.X;
             this.AdornerRect.Y = itemPostion.Y;
+            this.InvalidateArrange();
         }
 
         protected override int VisualChildrenCount
