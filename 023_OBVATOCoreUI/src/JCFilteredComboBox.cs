@@ -54,6 +54,7 @@ namespace OBVATO.Core.UI
             PreviewKeyDown += JCFilteredComboBox_PreviewKeyDown;
             GotFocus += JCFilteredComboBox_GotFocus;
             Loaded += JCFilteredComboBox_Loaded;
+            Unloaded += JCFilteredComboBox_Unloaded;
         }
         /// <summary>
         /// The template part exists only after ApplyTemplate; detaching first keeps repeated Loaded
@@ -67,7 +68,22 @@ namespace OBVATO.Core.UI
                 EditableTextBox.TextChanged -= EditableTextBox_TextChanged;
                 EditableTextBox.TextChanged += EditableTextBox_TextChanged;
             }
+            if (ItemsSource != null)
+            {
+                ICollectionView view = CollectionViewSource.GetDefaultView(ItemsSource);
+                view.Filter -= Filter;
+                view.Filter += Filter;
+            }
 
+        }
+
+        void JCFilteredComboBox_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (ItemsSource != null)
+            {
+                ICollectionView view = CollectionViewSource.GetDefaultView(ItemsSource);
+                view.Filter -= Filter;
+            }
         }
 
         protected override void OnIsKeyboardFocusWithinChanged(DependencyPropertyChangedEventArgs e)
@@ -103,8 +119,9 @@ namespace OBVATO.Core.UI
         void JCFilteredComboBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // When all the text is selected, a typed character starts a fresh filter instead of
-            // being appended; Tab, Return and arrow or paging keys leave the text alone.
-            if (IsEditable && e.Key != Key.Tab && e.Key != Key.Return && !IsNavigationKey(e.Key) && EditableTextBox != null && EditableTextBox.SelectedText == EditableTextBox.Text)
+            // being appended; Tab, Return, arrow or paging keys, modifier keys and Ctrl or Alt
+            // shortcuts leave the text alone.
+            if (IsEditable && e.Key != Key.Tab && e.Key != Key.Return && !IsNavigationKey(e.Key) && !IsModifierKey(e.Key) && (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Alt)) == 0 && EditableTextBox != null && EditableTextBox.SelectedText == EditableTextBox.Text)
             {
                 EditableTextBox.Text = string.Empty;
             }
@@ -315,6 +332,12 @@ namespace OBVATO.Core.UI
                 return true;
 
             return false;
+        }
+
+        private bool IsModifierKey(Key key)
+        {
+            return key == Key.LeftCtrl || key == Key.RightCtrl || key == Key.LeftShift || key == Key.RightShift
+                || key == Key.LeftAlt || key == Key.RightAlt || key == Key.System || key == Key.LWin || key == Key.RWin;
         }
 
     }
