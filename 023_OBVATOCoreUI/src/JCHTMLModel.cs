@@ -107,9 +107,11 @@ namespace OBVATO.Core.UI
     private void ExecuteCopyCommand(object parameter)
     {
       // Selects the whole document, then copies it to the clipboard through the browser's own
-      // editing commands; this relies on ControlView being a JCHTMLControl that has loaded a
-      // document.
+      // editing commands; this relies on ControlView being a JCHTMLControl, and does nothing
+      // until a document has loaded.
       dynamic doc = (ControlView as JCHTMLControl).WebBrowser.Document;
+      if ((object)doc == null)
+        return;
       doc.ExecCommand("SelectAll", false, null);
       doc.ExecCommand("Copy", false, null);
     }
