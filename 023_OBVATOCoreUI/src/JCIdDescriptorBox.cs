@@ -41,6 +41,7 @@ namespace OBVATO.Core.UI
                     // A null Descriptors value leaves the previous ItemsSource in place. The list
                     // is a snapshot, so later changes to the source are not shown.
                     thisBox.ItemsSource = thisBox.Descriptors.ToList<IdNumberDescriptor>();
+                    thisBox.Resfresh();
                 }
             }
         }
@@ -80,9 +81,9 @@ namespace OBVATO.Core.UI
 
         private void Resfresh()
         {
-            // This is the default view of Descriptors, which is not ItemsSource. ItemsSource holds
-            // a separate list, so sorting here may not reorder the items shown.
-            ICollectionView v = CollectionViewSource.GetDefaultView(Descriptors);
+            // This is the default view of ItemsSource, the list the box shows, so sorting here
+            // reorders the items shown.
+            ICollectionView v = CollectionViewSource.GetDefaultView(ItemsSource);
             if (v == null)
             {
                 return;
