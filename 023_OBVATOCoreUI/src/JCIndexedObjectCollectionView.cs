@@ -225,7 +225,7 @@ namespace OBVATO.Core.UI
             var customFilters = ReCreateFilters(Context);
             customFilters.EnableUIThreadSafety();
 
-            m_UpdateFilterThrottler.Queue(new Action(() =>
+            m_ReloadFiltersThrottler.Queue(new Action(() =>
             {
                 lock (m_TaskSync)
                 {
