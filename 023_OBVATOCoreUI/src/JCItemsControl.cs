@@ -139,8 +139,9 @@ namespace OBVATO.Core.UI
             }
 
             var scrollviewer = uccontrol.GetVisualParent<ScrollViewer>();
-            if (scrollviewer != null
-                && uccontrol.CheckIfIsVisibleFromScrollViewer(scrollviewer, uccontrol))
+            if (scrollviewer == null
+                ? uccontrol.IsLoaded
+                : uccontrol.CheckIfIsVisibleFromScrollViewer(scrollviewer, uccontrol))
             {
                 uccontrol.InitiateItemsSource();
             }
