@@ -94,12 +94,12 @@ namespace OBVATO.Core.UI
 		private void logEventTarget_EventReceived(LogEventInfo obj)
 		{
 			// Log events arrive on the logging thread, while the bound collection may only change
-			// on the UI thread, so the add is marshalled there and waits until it is done.
-			Singleton<JCUIDispatcher>.Instance.Current.Invoke(
-				() =>
+			// on the UI thread, so the add is queued there without waiting for it to run.
+			Singleton<JCUIDispatcher>.Instance.Current.BeginInvoke(
+				new Action(() =>
 				{
 					LogEvents.Add(obj);
-				});
+				}));
 		}
 		#endregion
 	}
