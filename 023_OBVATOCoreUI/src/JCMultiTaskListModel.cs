@@ -101,6 +101,9 @@ namespace OBVATO.Core.UI
             m_Tasks.Changed += m_Tasks_Changed;
             m_Tasks.CollectionItemModified += m_Tasks_CollectionItemModified;
           }
+
+          NotifyPropertyChanged("Tasks");
+          m_Tasks_Changed(Tasks, EventArgs.Empty);
         }
       }
     }
