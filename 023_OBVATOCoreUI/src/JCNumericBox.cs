@@ -252,6 +252,11 @@ namespace OBVATO.Core.UI
                     // The key is consumed here, so the base class never sees the period.
                     e.Handled = true;
 
+                    if (!Validate(CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator))
+                    {
+                        return;
+                    }
+
                     if (string.IsNullOrEmpty(SelectedText))
                     {
                         int index = this.CaretIndex; //Obtain our caret index
@@ -328,7 +333,7 @@ namespace OBVATO.Core.UI
             }
 
             // Cancel the "paste" command
-            if (!string.IsNullOrEmpty(pasteData) && !Validate(pasteData))
+            if (!string.IsNullOrEmpty(pasteData) && !Validate(pasteData.Replace(".", CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator)))
             {
                 e.CancelCommand();
             }
