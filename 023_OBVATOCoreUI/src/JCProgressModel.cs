@@ -248,7 +248,11 @@ namespace OBVATO.Core.UI
       {
         // The start action runs on a worker task so the modal window stays responsive; it is
         // cleared so a second Loaded cannot run it twice.
-        Task.Run(OnStartAction);
+        Task.Run(OnStartAction).ContinueWith(t =>
+        {
+          t.Exception.Handle(ex => true);
+          End();
+        }, TaskContinuationOptions.OnlyOnFaulted);
         OnStartAction = null;
       }
 
