@@ -177,7 +177,7 @@ namespace OBVATO.Core.UI
             button.ToolTip = UIStrings.ToolTipSearch;
             // Binding by name to DoCommand means the button follows later changes to the command
             // through the property change notice.
-            button.SetBinding(Button.CommandProperty, new Binding("DoCommand"));
+            button.SetBinding(Button.CommandProperty, new Binding("DoCommand") { Source = this });
             button.Style = JCCoreControl.ResourceDictionary["SearchButton"] as Style;
             return button;
         }
