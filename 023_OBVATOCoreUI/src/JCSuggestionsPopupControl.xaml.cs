@@ -180,9 +180,10 @@ namespace OBVATO.Core.UI
 		private static void SuggestionsChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
 		{
 			JCSuggestionsPopupControl control = element as JCSuggestionsPopupControl;
-			// A null or empty list returns early, so the list keeps the items it already had.
+			// A null or empty list clears the items the list already had and returns early.
 			if (control.Suggestions == null || control.Suggestions.Count == 0)
 			{
+				control.PART_ItemsPresenter.ItemsSource = control.Suggestions;
 				return;
 			}
 			control.PART_ItemsPresenter.ItemsSource = control.Suggestions;
