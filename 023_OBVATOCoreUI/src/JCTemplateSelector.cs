@@ -11,16 +11,22 @@ namespace OBVATO.Core.UI
     {
         /// <summary>
         /// Registered as inherited, so a collection set on an ancestor applies to all descendants.
-        /// The default instance is shared by every element that has no value of its own.
+        /// The default is null; GetTemplates gives an element without a value its own collection.
         /// </summary>
         public static readonly DependencyProperty TemplatesProperty =
             DependencyProperty.RegisterAttached("Templates", typeof(TemplateCollection),
             typeof(JCTemplateSelector),
-            new FrameworkPropertyMetadata(new TemplateCollection(), FrameworkPropertyMetadataOptions.Inherits));                 
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));                 
 
         public static TemplateCollection GetTemplates(UIElement element)
         {
-            return (TemplateCollection)element.GetValue(TemplatesProperty);
+            var collection = (TemplateCollection)element.GetValue(TemplatesProperty);
+            if (collection == null)
+            {
+                collection = new TemplateCollection();
+                element.SetValue(TemplatesProperty, collection);
+            }
+            return collection;
         }
 
         public static void SetTemplates(UIElement element, TemplateCollection collection)
@@ -38,7 +44,7 @@ namespace OBVATO.Core.UI
             if (!(container is UIElement))
                 return base.SelectTemplate(item, container);
 
-            TemplateCollection templates = GetTemplates(container as UIElement);
+            TemplateCollection templates = (TemplateCollection)container.GetValue(TemplatesProperty);
 
             if (templates == null || templates.Count == 0)
                 return base.SelectTemplate(item, container);
