@@ -27,7 +27,18 @@ namespace OBVATO.Core.UI
             Size desiredSize = new Size();
             List<bool[]> bColmuns = new List<bool[]>();
             // Column count truncates: a width of 420 gives 8 columns and leaves 20 pixels unused.
-            int iNumOfCols = (int)constraint.Width / iPad;
+            int iNumOfCols = 0;
+            if (double.IsInfinity(constraint.Width))
+            {
+                // Unbounded width: make room for every child side by side.
+                foreach (UIElement child in InternalChildren)
+                {
+                    child.Measure(constraint);
+                    iNumOfCols += (int)child.DesiredSize.Width / iPad;
+                }
+            }
+            else
+                iNumOfCols = (int)constraint.Width / iPad;
 
             UIElementCollection children = InternalChildren;
 
@@ -115,7 +126,7 @@ namespace OBVATO.Core.UI
                 }
             }
 
-            desiredSize.Width = constraint.Width;
+            desiredSize.Width = double.IsInfinity(constraint.Width) ? iNumOfCols * iPad : constraint.Width;
             // Height is every row touched, including rows grown for tall children, times 50; an
             // empty panel still reports one row.
             desiredSize.Height = bColmuns.Count * iPad;
