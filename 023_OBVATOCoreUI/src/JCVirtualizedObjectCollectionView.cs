@@ -659,6 +659,7 @@ namespace OBVATO.Core.UI
                         {
                             return filter is IFilter && ((IFilter)filter).HasMatches;
                         };
+                        this.MultiFiltersCollectionViews.Add(collectionView);
                     }
 
                     foreach (MultiFilter multiFilter in filters.Where(x => x is MultiFilter))
