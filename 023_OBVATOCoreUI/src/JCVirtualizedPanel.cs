@@ -137,6 +137,10 @@ namespace OBVATO.Core.UI
       }
 
       lMeasuredSize.Height = lTotalHeight;
+      if (double.IsInfinity(lMeasuredSize.Width))
+      {
+        lMeasuredSize.Width = m_Children.Cast<UIElement>().Select(c => c.DesiredSize.Width).DefaultIfEmpty(0).Max();
+      }
 
       return lMeasuredSize;
     }
@@ -366,9 +370,25 @@ namespace OBVATO.Core.UI
           }
         }
 
+        CleanUpItems(firstVisibleItemIndex, lastVisibleItemIndex, children, generator);
+
         m_IsGeneratingItems = false;
       }
 
+    }
+
+    private void CleanUpItems(int firstVisibleItemIndex, int lastVisibleItemIndex, UIElementCollection children, IItemContainerGenerator generator)
+    {
+      for (int i = children.Count - 1; i >= 0; i--)
+      {
+        var position = new GeneratorPosition(i, 0);
+        var itemIndex = generator.IndexFromGeneratorPosition(position);
+        if (itemIndex < firstVisibleItemIndex || itemIndex > lastVisibleItemIndex)
+        {
+          generator.Remove(position, 1);
+          RemoveInternalChildRange(i, 1);
+        }
+      }
     }
 
     private bool IsElementVisibleFromViewPort(Size desiredSize, double offset = 0)
