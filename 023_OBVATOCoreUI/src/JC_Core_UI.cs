@@ -446,8 +446,9 @@ namespace OBVATO.Core.UI
                         var data = new DataObject();
                         data.SetData(TYPE_NAME, AssociatedObject.DataContext);
                         // DoDragDrop blocks until the drop completes or is cancelled. isMouseDown
-                        // is reset only by a button-up seen on this element.
+                        // is reset when it returns, as well as by a button-up seen on this element.
                         DragDrop.DoDragDrop(AssociatedObject, data, DragDropEffects.Move);
+                        isMouseDown = false;
                     }
                 }
             }
