@@ -22,6 +22,13 @@ namespace OBVATO.Core.UI
             base.AssociatedObject.PreviewKeyDown += AssociatedObject_PreviewKeyDown;
             DataObject.AddPastingHandler(base.AssociatedObject, OnClipboardPaste);
         }
+        protected override void OnDetaching()
+        {
+            base.AssociatedObject.PreviewTextInput -= OnPreviewTextInput;
+            base.AssociatedObject.PreviewKeyDown -= AssociatedObject_PreviewKeyDown;
+            DataObject.RemovePastingHandler(base.AssociatedObject, OnClipboardPaste);
+            base.OnDetaching();
+        }
         void AssociatedObject_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // When the culture's decimal separator is not a period, pressing the period key
