@@ -306,7 +306,7 @@ namespace OBVATO.REQ.ServiceContract
 
 					// The first address found for a person wins; later roles only fill the address
 					// when the current one prints as empty.
-					l_Address = oActionnaire.Adresse.ToAddress();
+					l_Address = oActionnaire.Adresse != null ? oActionnaire.Adresse.ToAddress() : null;
 					if (l_Address != null && string.IsNullOrEmpty(entity.Address.ToString()))
 					{
 						entity.Address = l_Address;
@@ -355,7 +355,7 @@ namespace OBVATO.REQ.ServiceContract
 					// ListeFonctions must be present; the Select runs without a null check.
 					entity.Director.Functions.AddRange(oAdministrateur.ListeFonctions.Select(x => x.Fonction));
 
-					l_Address = oAdministrateur.Adresse.ToAddress();
+					l_Address = oAdministrateur.Adresse != null ? oAdministrateur.Adresse.ToAddress() : null;
 					if (l_Address != null && string.IsNullOrEmpty(entity.Address.ToString()))
 					{
 						entity.Address = l_Address;
@@ -402,7 +402,7 @@ namespace OBVATO.REQ.ServiceContract
 					// functions the service lists.
 					entity.AdministratorProperty.Functions.AddRange(oAdministrateurAutrui.ListeFonctions.Select(x => x.Fonction));
 
-					l_Address = oAdministrateurAutrui.Adresse.ToAddress();
+					l_Address = oAdministrateurAutrui.Adresse != null ? oAdministrateurAutrui.Adresse.ToAddress() : null;
 					if (l_Address != null && string.IsNullOrEmpty(entity.Address.ToString()))
 					{
 						entity.Address = l_Address;
@@ -448,7 +448,7 @@ namespace OBVATO.REQ.ServiceContract
 					// Officers get functions only; no effective date is recorded for this role.
 					entity.Officer.Functions.AddRange(oDirigeant.ListeFonctions.Select(x => x.Fonction));
 
-					l_Address = oDirigeant.Adresse.ToAddress();
+					l_Address = oDirigeant.Adresse != null ? oDirigeant.Adresse.ToAddress() : null;
 					if (l_Address != null && string.IsNullOrEmpty(entity.Address.ToString()))
 					{
 						entity.Address = l_Address;
