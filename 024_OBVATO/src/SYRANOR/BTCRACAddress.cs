@@ -57,7 +57,7 @@ namespace OBVATO.SYRANOR
                 StreetName = NAAddress.CivicAddress.Remove(0, NAAddress.CivicAddress.IndexOf(' ') + 1);
                 // With only two words, the second word is taken as the street name and the type
                 // defaults to "rue".
-                if (StreetName.IndexOf(' ') == -1)
+                if (StreetName.Trim().IndexOf(' ') == -1)
                 {
                     Streettype = "rue";
                 }
@@ -182,10 +182,13 @@ namespace OBVATO.SYRANOR
             {
                 InternationalAddress intAddr = new InternationalAddress(addressOwner, context);
                 intAddr.FirstLine = syranorAddress.CompletedAddress;
+                Country foundCtry = ctry;
                 ctry = new OBVATO.Core.DataObjects.Country(context);
-                // The fallback country is the US when the text named it, otherwise Canada; if both
-                // loads fail, no country is set.
-                if (bUSACityException && ctry.Load("US") == OBVATO.Core.DataObjects.Status.Ok)
+                // When no country was found, the fallback country is the US when the text named it,
+                // otherwise Canada; if both loads fail, no country is set.
+                if (foundCtry != null)
+                    intAddr.Country = foundCtry;
+                else if (bUSACityException && ctry.Load("US") == OBVATO.Core.DataObjects.Status.Ok)
                     intAddr.Country = ctry;
                 else if (ctry.Load("CA") == OBVATO.Core.DataObjects.Status.Ok)
                     intAddr.Country = ctry;
