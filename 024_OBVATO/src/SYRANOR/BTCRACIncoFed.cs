@@ -301,6 +301,7 @@ namespace OBVATO.SYRANOR
             // The status is read from the stored reference number. The name and corporation number
             // are recorded only when the request is Accepted.
             response = Service.GetIncoStatus((Data.Incorporation as JCCRACFederalIncorporation).SYRANORRefNumber, false);
+            if (response.HasError || !(response.Data is JCCRACIncoStatus)) return response;
             Data.RequestStatus = (response.Data as JCCRACIncoStatus).IncoStatus;
             if (Data.RequestStatus == JCRequestStatus.Accepted)
             {
