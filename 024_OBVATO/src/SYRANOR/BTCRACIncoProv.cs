@@ -149,7 +149,7 @@ namespace OBVATO.SYRANOR
                 incorporation.MailingAddress.Address = null;
                 incorporation.MailingAddress.EntrepriseName = null;
 
-                var address = addresses.FirstOrDefault(x => x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && (x.End == null || x.End > DateTime.Now));
+                var address = addresses.FirstOrDefault(x => x.Type != null && x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && (x.End == null || x.End > DateTime.Now));
                 if (address != null)
                 {
                     incorporation.MailingAddress.Address = BTCRACAddress.ConvertToSYRANOR(address);
@@ -390,7 +390,7 @@ namespace OBVATO.SYRANOR
             incorporation.Establishment.Add(SiegeSocial);
 
             // Only branch addresses that have no end date or end in the future.
-            var addresses = actor.Addresses.Where(x => x.Type.SystemId == MoralActorAddressSystemIds.Sucursale && (x.End == null || x.End > DateTime.Now)).ToList();
+            var addresses = actor.Addresses.Where(x => x.Type != null && x.Type.SystemId == MoralActorAddressSystemIds.Sucursale && (x.End == null || x.End > DateTime.Now)).ToList();
             getEstablishementsAdressesSuccursale(addresses, incorporation, oldEstablishements);
 
             return incorporation.Establishment;
@@ -523,7 +523,7 @@ namespace OBVATO.SYRANOR
             incorpo.AvailableAddresses = BTCRACAddress.ConvertToSYRANOR(actor.Addresses.Where(x => x.Type != null && (x.End == null || x.End > DateTime.Now))).ToList();
             if (incorpo.HeadOfficeAddress == null || !incorpo.AvailableAddresses.Any(x => x.Equals(incorpo.HeadOfficeAddress)))
             {
-                var address = actor.Addresses.FirstOrDefault(x => x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && (x.End == null || x.End > DateTime.Now));
+                var address = actor.Addresses.FirstOrDefault(x => x.Type != null && x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && (x.End == null || x.End > DateTime.Now));
                 incorpo.HeadOfficeAddress = address != null ? BTCRACAddress.ConvertToSYRANOR(address) : null;
             }
         }
@@ -617,7 +617,7 @@ namespace OBVATO.SYRANOR
             JCCRACResponseMessage response = null;
 
             response = Service.GetIncoStatus(Data.SYRANORRefNumber, true);
-            if ((response.Data as JCCRACIncoStatus).IncoStatus == JCRequestStatus.Completed)
+            if (response.Data is JCCRACIncoStatus && (response.Data as JCCRACIncoStatus).IncoStatus == JCRequestStatus.Completed)
             {
                 Data.CorporateName.NEQReceived = (response.Data as JCCRACIncoStatus).EnterpriseNumber;
                 Data.CorporateName.NameReceived = (response.Data as JCCRACIncoStatus).Name;
