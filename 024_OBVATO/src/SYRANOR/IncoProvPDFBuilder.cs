@@ -20,8 +20,7 @@ namespace OBVATO.SYRANOR
         private const string c_FileName = "incorporation_quebec_sample.pdf";
 
         /// <summary>
-        /// A random number from 0 to 99 plus ".pdf" is appended, so only 100 distinct names exist
-        /// and two runs can pick the same file.
+        /// A unique identifier plus ".pdf" is appended, so each run gets its own file.
         /// </summary>
         private const string c_TemporaryFileName = "incorporation_quebec_sample_temp";
 
@@ -65,10 +64,9 @@ namespace OBVATO.SYRANOR
         /// <returns>The PDF generated path</returns>
         public string GeneratePDF()
         {
-            Random random = new Random();
-            // Random.Next(100) gives a value from 0 to 99, for example
-            // "incorporation_quebec_sample_temp42.pdf".
-            string temporaryFileName = IncoProvPDFBuilder.c_TemporaryFileName + random.Next(100) + ".pdf";
+            // A new GUID makes the name unique, for example
+            // "incorporation_quebec_sample_temp3f2a...pdf".
+            string temporaryFileName = IncoProvPDFBuilder.c_TemporaryFileName + Guid.NewGuid().ToString("N") + ".pdf";
             string path = System.IO.Path.Combine(JCPathHelper.GetJcSrvPathFromContext(this.m_Context, ""), JCPathHelper.c_Modele, IncoProvPDFBuilder.c_FileName);
 
             // Fails early with the full path in the message when the template is absent.
