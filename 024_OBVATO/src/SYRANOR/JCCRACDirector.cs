@@ -46,7 +46,7 @@ namespace OBVATO.SYRANOR
         public void ValidateFunctions(ValidationResult result)
         {
             // An excluded director needs no function. Otherwise at least one must be selected.
-            if (!REQExclude && SelectedFunctions.Count == 0)
+            if (!REQExclude && (SelectedFunctions == null || SelectedFunctions.Count == 0))
             {
                 result.ErrorMessage = SYRANORStrings.Functions + " " + SYRANORStrings.IsMandatory;
             }
@@ -56,7 +56,7 @@ namespace OBVATO.SYRANOR
         {
             // OtherDescription is required only when a function named "AU" is selected, and it is
             // capped at 50 characters. For example, 51 characters fails.
-            if (!REQExclude && SelectedFunctions.Where(x => x.Name == "AU").FirstOrDefault() != null)
+            if (!REQExclude && SelectedFunctions != null && SelectedFunctions.Where(x => x.Name == "AU").FirstOrDefault() != null)
             {
                 if (string.IsNullOrEmpty(OtherDescription))
                 {
