@@ -86,9 +86,9 @@ namespace OBVATO.SYRANOR
 
         void MinMaxDirector_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // The name raised here is "MinMaxDirector", while the validation rule is registered
-            // under "MinMaxAdmin".
-            NotifyPropertyChanged("MinMaxDirector");
+            // The name raised here is "MinMaxAdmin", the name the validation rule is registered
+            // under.
+            NotifyPropertyChanged("MinMaxAdmin");
         }
 
        
@@ -417,9 +417,9 @@ namespace OBVATO.SYRANOR
             set
             {
                 m_MinMaxAdmin = value;
-                // Raised as "MinMaxDirector", the same name the child's changes are forwarded
+                // Raised as "MinMaxAdmin", the same name the child's changes are forwarded
                 // under.
-                NotifyPropertyChanged("MinMaxDirector");
+                NotifyPropertyChanged("MinMaxAdmin");
             }
         }
 
