@@ -470,8 +470,8 @@ namespace OBVATO.SYRANOR
         {
             get
             {
-                // CheckWarnings appends each time it runs, so every read of HasWarning can add the
-                // same warning again and grow the list.
+                // CheckWarnings skips warnings already present, so repeated reads of HasWarning do
+                // not grow the list.
                 this.CheckWarnings();
                 return this.Warnings.Count > 0;
             }
@@ -510,7 +510,8 @@ namespace OBVATO.SYRANOR
                 {
                     if (name.InvalidDateFormatBySYRANOR)
                     {
-                        this.Warnings.Add("Invalide format de date pour les noms utilisés");
+                        if (!this.Warnings.Contains("Invalide format de date pour les noms utilisés"))
+                            this.Warnings.Add("Invalide format de date pour les noms utilisés");
                         break;
                     }
                 }
@@ -522,7 +523,8 @@ namespace OBVATO.SYRANOR
                 {
                     if (name.InvalidDateFormatBySYRANOR)
                     {
-                        this.Warnings.Add("Invalide format de date pour les autres noms");
+                        if (!this.Warnings.Contains("Invalide format de date pour les autres noms"))
+                            this.Warnings.Add("Invalide format de date pour les autres noms");
                         break;
                     }
                 }
