@@ -195,7 +195,8 @@ namespace OBVATO.CRM.UI
       worker.DoWork += worker_DoWork;
       worker.RunWorkerCompleted += worker_RunWorkerCompleted;
       worker.ProgressChanged += worker_ProgressChanged;
-      worker.RunWorkerAsync();
+      IsProcessing = true;
+      worker.RunWorkerAsync(SelectedItems.OfType<Plan>().ToList());
     }
     private void worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
     {
@@ -203,6 +204,11 @@ namespace OBVATO.CRM.UI
     }
     private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+      if (e.Error != null)
+      {
+        IsProcessing = false;
+        return;
+      }
       // Replacing the collection drops the earlier sort descriptions, so they are added again
       // here, by date and then by case number.
       Collection = (PlanCollection)e.Result;
@@ -219,12 +225,9 @@ namespace OBVATO.CRM.UI
     }
     private void worker_DoWork(object sender, DoWorkEventArgs e)
     {
-      // Set from the worker thread, so the change notification is raised off the UI thread.
-      IsProcessing = true;
-
       // Plans are handled oldest due date first; a selected plan with no LastInvoiceDate throws
       // here and ends the run.
-      var plans = SelectedItems.OfType<Plan>().OrderBy(x => x.LastInvoiceDate.Value).ToList();
+      var plans = ((List<Plan>)e.Argument).OrderBy(x => x.LastInvoiceDate.Value).ToList();
       var i = plans.Count;
       if (i > 0)
       {
