@@ -183,7 +183,7 @@ namespace OBVATO.CRM.UI
 							this.CurrentItem.ProductItems.CurrentView.MoveCurrentTo(item);
 							this.NotifyPropertyChanged("CurrentData");
 						},
-						p => true
+						p => this.CurrentItem != null
 						);
 				}
 				return m_AddOptionCommand;
