@@ -58,7 +58,7 @@ namespace OBVATO.DataImporter
         {
             Boolean value = true;
 
-            contacts.AsParallel().ForAll((x) =>
+            contacts.ForEach((x) =>
             {
                 ImportActor(x);
             });
@@ -446,6 +446,11 @@ namespace OBVATO.DataImporter
 
         public Boolean ImportActor(MaitreUsager usager)
         {
+            int mappedid = GetMappedActorId("MaitreUsager", usager.ID.ToString(), false);
+            if (mappedid != 0 && Singleton<ActorCreator>.Instance.Create(mappedid, Context) != null)
+            {
+                return true;
+            }
 
             PhysicalActor actor = new PhysicalActor(Context);
 
@@ -1313,11 +1318,6 @@ namespace OBVATO.DataImporter
         public Boolean ImportClient(List<MaitreClient> clients)
         {
             Boolean value = true;
-
-            clients.AsParallel().ForAll((x) =>
-            {
-                ImportClient(x);
-            });
 
             foreach (var client in clients)
             {
