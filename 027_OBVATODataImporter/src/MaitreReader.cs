@@ -567,6 +567,8 @@ namespace OBVATO.DataImporter
       ct.IsCompany = (byte)reader["IsCompany"];
       ct.Title = reader["Title"].ToString();
       ct.MiddleName = reader["MiddleName"].ToString();
+      ct.prefixID = reader["prefixID"].CastTo<int>();
+      ct.pMMSuffixID = reader["pMMSuffixID"].CastTo<int>();
       ct.prefix = getSalutationMaitre(ct.prefixID);
       ct.suffix = getSuffixMaitre(ct.pMMSuffixID);
       ct.pMMGenderID = (int)reader["pMMGenderID"];
