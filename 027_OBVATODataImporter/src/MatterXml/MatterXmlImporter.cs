@@ -70,7 +70,7 @@ namespace OBVATO.DataImporter.MatterXml
 		{
 			try
 			{
-				using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.ReadWrite))
+				using (FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read))
 				{
 					return ImportMatter(fs, context);
 				}
