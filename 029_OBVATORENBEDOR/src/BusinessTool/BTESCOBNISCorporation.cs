@@ -229,8 +229,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
                 else if (title.SystemId == 2)
                 {
                     CorpoActor entityOfficier = BTCorpoActor.CreateNewOfficer(entityActor, enterpriseCorpo, title);
-                    // "DIRECTOR" has title 2 but no case here, so it always gets a null position
-                    // and becomes a contact.
+                    // Title 2 roles get their position from ConvertDirectorPosition.
                     entityOfficier.FunctionRef = ConvertDirectorPosition(entity.FunctionName, context);
 
                     if (entityOfficier.FunctionRef is not null)
@@ -299,7 +298,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
         }
 
         /// <summary>
-        /// Looks up positions for the title 2 roles. "DIRECTOR" is not handled and returns null.
+        /// Looks up positions for the title 2 roles. Any other text returns null.
         /// </summary>
         private static ClassificationItem ConvertDirectorPosition(string fonction, Context context)
         {
@@ -307,6 +306,7 @@ namespace OBVATO.RENBEDOR.BusinessTool
             switch (fonction)
             {
                 case "FIRST DIRECTOR":
+                case "DIRECTOR":
                     position = BTClassification.GetClassificationItemBySystemId((int)DirectorPositionEnum.Director, ClassificationSystemIds.TitlesAndFunctions, context);
                     break;
                 case "CHAIRMAN":
