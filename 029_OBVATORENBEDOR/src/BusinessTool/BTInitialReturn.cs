@@ -50,6 +50,8 @@ namespace OBVATO.RENBEDOR.BusinessTool
 
                     return result;
                 }
+
+                return result;
             }
 
             return null;
