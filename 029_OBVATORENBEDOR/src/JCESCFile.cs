@@ -42,7 +42,7 @@ namespace OBVATO.RENBEDOR
         }
         /// <summary>
         /// Overwrites an existing file of that name. Errors are logged, not rethrown, so callers
-        /// get no sign of failure; when Data is null the write fails and is only logged.
+        /// get no sign of failure; when Data is null nothing is written and this is only logged.
         /// </summary>
         public void SaveFile(String FileName)
         {
@@ -50,6 +50,8 @@ namespace OBVATO.RENBEDOR
             {
                 try
                 {
+                    if (Data == null)
+                        throw new InvalidOperationException("No file data to save.");
                     using (Stream fs = new FileStream(FileName, FileMode.Create))
                     {
                         // WriteTo copies the whole buffer whatever the current Position.
