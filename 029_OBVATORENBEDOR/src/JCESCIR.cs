@@ -279,13 +279,13 @@ namespace OBVATO.RENBEDOR
         private ESCIRMailingChoice m_MailingChoice;
 
         /// <summary>
-        /// Returns false when an address is present and reports itself valid, and true when it is
-        /// absent or invalid.
+        /// Returns false when the mailing choice calls for an address and the address given fails
+        /// its own rules; a missing one is reported by ValidateAddress.
         /// </summary>
         protected override bool ValidateDependencies()
         {
             bool valid = true;
-            if (Address != null && Address.IsValid())
+            if (MailingChoice == ESCIRMailingChoice.AddressAsSpecified && Address != null && !Address.IsValid())
             {
                 valid = false;
             }
