@@ -2,6 +2,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace OBVATO.RENBEDOR
@@ -480,44 +481,44 @@ namespace OBVATO.RENBEDOR
                 List<string> texts = new List<string>();
                 if (DirectorStartDate.HasValue)
                 {
-                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnDirector, DirectorStartDate.Value.Date.ToString("MM/dd/yyyy")));
+                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnDirector, DirectorStartDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     // A cease date appears only when its start date is set. A cease date without a
                     // start date is left out of the text.
                     if (DirectorCeaseDate.HasValue)
                     {
-                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnDirector, DirectorCeaseDate.Value.Date.ToString("MM/dd/yyyy")));
+                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnDirector, DirectorCeaseDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     }
                 }
                 if (PresidentStartDate.HasValue)
                 {
-                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnPresident, PresidentStartDate.Value.Date.ToString("MM/dd/yyyy")));
+                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnPresident, PresidentStartDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     if (PresidentCeaseDate.HasValue)
                     {
-                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnPresident, PresidentCeaseDate.Value.Date.ToString("MM/dd/yyyy")));
+                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnPresident, PresidentCeaseDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     }
                 }
                 if (SecretaryStartDate.HasValue)
                 {
-                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnSecretary, SecretaryStartDate.Value.Date.ToString("MM/dd/yyyy")));
+                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnSecretary, SecretaryStartDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     if (SecretaryCeaseDate.HasValue)
                     {
-                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnSecretary, SecretaryCeaseDate.Value.Date.ToString("MM/dd/yyyy")));
+                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnSecretary, SecretaryCeaseDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     }
                 }
                 if (TreasurerStartDate.HasValue)
                 {
-                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnTreasurer, TreasurerStartDate.Value.Date.ToString("MM/dd/yyyy")));
+                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnTreasurer, TreasurerStartDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     if (TreasurerCeaseDate.HasValue)
                     {
-                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnTreasurer, TreasurerCeaseDate.Value.Date.ToString("MM/dd/yyyy")));
+                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnTreasurer, TreasurerCeaseDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     }
                 }
                 if (OtherStartDate.HasValue)
                 {
-                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnOther, OtherStartDate.Value.Date.ToString("MM/dd/yyyy")));
+                    texts.Add(string.Format(RENBEDORStrings.InitialReturnStartDate, RENBEDORStrings.InitialReturnOther, OtherStartDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     if (OtherCeaseDate.HasValue)
                     {
-                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnOther, OtherCeaseDate.Value.Date.ToString("MM/dd/yyyy")));
+                        texts.Add(string.Format(RENBEDORStrings.InitialReturnCeaseDate, RENBEDORStrings.InitialReturnOther, OtherCeaseDate.Value.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture)));
                     }
                 }
 
