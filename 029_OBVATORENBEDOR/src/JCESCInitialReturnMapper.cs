@@ -153,9 +153,9 @@ namespace OBVATO.RENBEDOR
                 TypeOfCorporation = Utils.RENBEDORValue(1, c_TypeOfCorporation, c_ProfitCie);
                 ExtraProvisions = Utils.RENBEDORValue(1, c_Share, c_ProfitCieShareLetter);
             }
-            // No provider is passed, so the "/" in the format becomes the current thread culture's
-            // date separator.
-            RENBEDORValue IncoDate = Utils.RENBEDORValue(1, c_DateInco, CorporationName.DateOfIncorporation.ToString(c_EffectiveFilingDateFormat));
+            // The invariant culture is passed, so the "/" in the format stays a slash whatever the
+            // thread culture is.
+            RENBEDORValue IncoDate = Utils.RENBEDORValue(1, c_DateInco, CorporationName.DateOfIncorporation.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
             RENBEDORValue Juris = Utils.RENBEDORValue(1, c_Jurisdiction, c_Ontario);
 
             // Values go in this array order, with the share letter placed last, after
@@ -266,61 +266,61 @@ namespace OBVATO.RENBEDOR
             // nothing to the group.
             if (Director.DirectorStartDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_DirectorStartDate, Director.DirectorStartDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_DirectorStartDate, Director.DirectorStartDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.DirectorCeaseDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_DirectorCeaseDate, Director.DirectorCeaseDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_DirectorCeaseDate, Director.DirectorCeaseDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.PresidentStartDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_PresidentStartDate, Director.PresidentStartDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_PresidentStartDate, Director.PresidentStartDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.PresidentCeaseDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_PresidentCeaseDate, Director.PresidentCeaseDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_PresidentCeaseDate, Director.PresidentCeaseDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.SecretaryStartDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_SecretaryStartDate, Director.SecretaryStartDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_SecretaryStartDate, Director.SecretaryStartDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.SecretaryCeaseDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_SecretaryCeaseDate, Director.SecretaryCeaseDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_SecretaryCeaseDate, Director.SecretaryCeaseDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.TreasurerStartDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_TreasurerStartDate, Director.TreasurerStartDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_TreasurerStartDate, Director.TreasurerStartDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.TreasurerCeaseDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_TreasurerEndDate, Director.TreasurerCeaseDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_TreasurerEndDate, Director.TreasurerCeaseDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.OtherStartDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_OtherStartDate, Director.OtherStartDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_OtherStartDate, Director.OtherStartDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
             if (Director.OtherCeaseDate != null)
             {
-                RENBEDORValue Date = Utils.RENBEDORValue(1, c_OtherEndDate, Director.OtherCeaseDate.Value.ToString(c_EffectiveFilingDateFormat));
+                RENBEDORValue Date = Utils.RENBEDORValue(1, c_OtherEndDate, Director.OtherCeaseDate.Value.ToString(c_EffectiveFilingDateFormat, CultureInfo.InvariantCulture));
                 list.Add(Date);
             }
 
