@@ -257,8 +257,7 @@ namespace OBVATO.RENBEDOR.Mapper
         }
 
         /// <summary>
-        /// Inverse of MapAdministrator, without the address. DateBegan.Value throws when DateBegan
-        /// is null.
+        /// Inverse of MapAdministrator, without the address. A null DateBegan gives a null value.
         /// </summary>
         public static RENBEDORValue[] MapAdministrators(JCESCOBNISAdministrator administrator)
         {
@@ -266,7 +265,7 @@ namespace OBVATO.RENBEDOR.Mapper
             values.Add(new RENBEDORValue { instance = 1, name = c_Name1, value = administrator.FirstName });
             values.Add(new RENBEDORValue { instance = 1, name = c_Name2, value = administrator.MiddleName });
             values.Add(new RENBEDORValue { instance = 1, name = c_Name3, value = administrator.LastName });
-            values.Add(new RENBEDORValue { instance = 1, name = c_DateBegan, value = administrator.DateBegan.Value.ToString(c_CorporateDocumentDateFormat) });
+            values.Add(new RENBEDORValue { instance = 1, name = c_DateBegan, value = administrator.DateBegan.HasValue ? administrator.DateBegan.Value.ToString(c_CorporateDocumentDateFormat) : null });
             values.Add(new RENBEDORValue { instance = 1, name = c_FirstDirector, value = administrator.FirstDirector });
             values.Add(new RENBEDORValue { instance = 1, name = c_Designation, value = administrator.Designation });
             values.Add(new RENBEDORValue { instance = 1, name = c_OfficerType, value = administrator.OfficerType });
