@@ -144,7 +144,7 @@ namespace OBVATO.RENBEDOR.Mapper
                 lo_Date = Utils.RENBEDORValue(1, "Date Today", "T");
             else
             {
-                string FD = FilingDate.Value.Date.ToString(c_EffectiveFilingDateFormat);
+                string FD = FilingDate.Value.Date.ToString(c_EffectiveFilingDateFormat, System.Globalization.CultureInfo.InvariantCulture);
                 // ToString on a DateTime does not return null, so the else branch below is not
                 // reached.
                 if(FD != null)
