@@ -356,7 +356,7 @@ namespace OBVATO.RENBEDOR
 				// Client Reference is added before Language. Both go into Parameters, which
 				// processSearchOrder forwards unchanged.
 				searchByNameParameters.AddParameter(c_Client_Reference, clientReference);
-				if (context.Culture.Name == "EN")
+				if (context.Culture.TwoLetterISOLanguageName == "en")
 				{
 					searchByNameParameters.AddParameter("Language", "E");
 				}
@@ -411,14 +411,14 @@ namespace OBVATO.RENBEDOR
 				{
 					Family = RENBEDOR.Families["NameSearchAccess"],
 					Product = "NUANS Report",
-					SubProduct = RENBEDOR.SubProducts["NameReservationNUANSReportOnly"],
+					SubProduct = WithSummary ? RENBEDOR.SubProducts["NameReservationNUANSReportWithSummary"] : RENBEDOR.SubProducts["NameReservationNUANSReportOnly"],
 					Jurisdiction = jurisdiction,
 					AdditionalInfo = RENBEDOR.c_NotApplicable,
 					PsData = null,
 					Criteria = criteria
 				};
 				nuansReserveName.AddParameter(c_Client_Reference, clientReference);
-				if (context.Culture.Name == "en")
+				if (context.Culture.TwoLetterISOLanguageName == "en")
 				{
 					nuansReserveName.AddParameter("Language", "E");
 				}
