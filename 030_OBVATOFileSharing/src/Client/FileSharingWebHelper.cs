@@ -924,9 +924,10 @@ namespace OBVATO.FileSharing.Client
             // email; it is empty only when the remote lookup failed, in which case the first
             // trimmed address is used.
             login.LoginName = !string.IsNullOrEmpty(oldLoginName) ? oldLoginName : newEmailAddress;
-            // CreateLogin is called on every sync, even when a valid key was found above, so its
-            // result always replaces the stored key.
-            login.LoginKey = webClient.CreateLogin(login.LoginName, actorContent, actor.Id, notify);
+            // CreateLogin is called only when no valid key was found above, and its result then
+            // becomes the stored key.
+            if (string.IsNullOrEmpty(login.LoginKey))
+                login.LoginKey = webClient.CreateLogin(login.LoginName, actorContent, actor.Id, notify);
 
             return login.Save();
         }
