@@ -517,7 +517,7 @@ namespace OBVATO.FileSharing.WebEntity
 			{
 				try
 				{
-					int publishedByClassificationID = Singleton<JCCache>.Instance.AddOrGetExisting<int>("ClassificationDef.JZPublishedBy", 6000.0, () => GetPublishedByClassificationId(context));
+					int publishedByClassificationID = Singleton<JCCache>.Instance.AddOrGetExisting<int>("ClassificationDef.JZPublishedBy." + context.GetEntityKey(), 6000.0, () => GetPublishedByClassificationId(context));
 					if (publishedByClassificationID > 0)
 					{
 						ClassificationItem classiticationItem = new ClassificationItem(context);
