@@ -197,7 +197,7 @@ namespace OBVATO.Jaltetro.Common {
         /// <param name="onSingleDownload">The on single download.</param>
         /// <returns>List&lt;JaltetroDoc&gt;.</returns>
         public List<JaltetroDoc> DownloadFiles(List<JaltetroDoc> docs, List<string> filenames, bool checkout = false, Action<JaltetroDoc, string> onSingleDownload = null) {
-            var result = new List<JaltetroDoc>();
+            var result = docs != null ? new List<JaltetroDoc>(docs) : new List<JaltetroDoc>();
 
             using (var logScope = LoggerHelper.CreateMethodLogger(Log, "DownloadFiles")) {
                 try {
