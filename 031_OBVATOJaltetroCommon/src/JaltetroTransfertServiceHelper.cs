@@ -157,6 +157,8 @@ namespace OBVATO.Jaltetro.Common
                            break; // End of transfert
                         }
                      }
+                     // An older, longer file is cut after the new data; a failed start leaves it whole.
+                     tSrc.SetLength(tSrc.Position);
 
 
                      if (progress != null)
