@@ -325,9 +325,10 @@ namespace OBVATO.Jaltetro.Common
                             {
                                 // Paths of 260 characters or more are collected and reported
                                 // together after the loop, instead of stopping the batch. The
-                                // document is not queued because destName stays set but is never
+                                // document is not queued because destName is cleared after being
                                 // added. The do loop then exits because riterate is false.
                                 notRestored.Add(destName);
+                                destName = "";
                             }
                             else if (System.IO.File.Exists(destName))
                             {
@@ -712,9 +713,10 @@ namespace OBVATO.Jaltetro.Common
         public System.Collections.Generic.List<OBVATO.Core.DataObjects.BusinessObject> SecureSelectedDocs(System.Collections.Generic.List<string> fullnames, System.Collections.Generic.List<string> subfolders, System.Collections.Generic.List<string> remoteNames, OBVATO.Core.DataObjects.BusinessObject matter, bool deleteOriginalFile = true, System.Action<OBVATO.Core.DataObjects.JaltetroDoc> OnSingleSecure = null)
         {
             bool? yna1 = null;
+            if (matter == null) return new System.Collections.Generic.List<OBVATO.Core.DataObjects.BusinessObject>();
             OBVATO.Core.Utils.JCJaltetroPathBuilder builder = new OBVATO.Core.Utils.JCJaltetroPathBuilder(this.Context);
-            // Used only to derive subfolders when none are given. It is computed before the null
-            // check on matter, as is the query below.
+            // Used only to derive subfolders when none are given. It is computed after the early
+            // return for a null matter, as is the query below.
             var matterBase = builder.GetBusinessObjectPath(matter, null);
             System.Collections.Generic.List<OBVATO.Core.DataObjects.BusinessObject> resultList = new System.Collections.Generic.List<OBVATO.Core.DataObjects.BusinessObject>();
             OBVATO.Core.DataObjects.JaltetroDocCollection existingDocs = new OBVATO.Core.DataObjects.JaltetroDocCollection(this.Context);
