@@ -252,11 +252,14 @@ namespace OBVATO.ImportExport
             {
                 newActivity.Periodicity = new Periodicity(m_Context) { StartingDate = newActivity.StartTime, EndingDate = GetPeriodicityEndingDate(activityRow), Definition = PeriodicityDefinition.Create(m_Context, periodicityType.Value) };
 
-                // .Value throws if frequency or calculation method is empty or invalid while a
-                // periodicity type is set. The exception leaves this method instead of returning
-                // Failled.
-                newActivity.Periodicity.Definition.Frequencies = GetPeriodicityFrequency(activityRow).Value;
-                newActivity.Periodicity.Definition.CalculationMethod = GetPeriodicityCalcMethods(activityRow).Value;
+                // An empty or invalid frequency or calculation method while a periodicity type is
+                // set makes the row return Failled.
+                int? frequency = GetPeriodicityFrequency(activityRow);
+                DateCalculationMethods? calcMethod = GetPeriodicityCalcMethods(activityRow);
+                if (frequency == null || calcMethod == null)
+                    return Status.Failled;
+                newActivity.Periodicity.Definition.Frequencies = frequency.Value;
+                newActivity.Periodicity.Definition.CalculationMethod = calcMethod.Value;
                 // Returns 0 when the column is empty, invalid or unknown, so a recurrence is still
                 // created without holidays.
                 newActivity.Periodicity.Definition.StatutoryHolidaysId = GetPeriodicityStatutoryHolidaysId(activityRow);
