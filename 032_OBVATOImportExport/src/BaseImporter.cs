@@ -135,6 +135,15 @@ namespace OBVATO.ImportExport
             {
                 //Lets load the items needed to be imported
                 sourceItems = LoadSourceItems(i * Context.MaxItemsPerIterations);
+                if (sourceItems == null)
+                {
+                    Context.HasError = true;
+
+                    if (!Context.ContinueOnError)
+                        return Status.Error;
+
+                    continue;
+                }
 
                 if (m_ImportInParallel)
                 {
