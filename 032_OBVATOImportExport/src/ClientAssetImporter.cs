@@ -101,9 +101,14 @@ namespace OBVATO.ImportExport
                         tot.ToActorId = toId;
                 }
 
-                // A failed transaction save does not stop the import or change the returned
-                // status.
+                // A failed transaction save is logged and makes the returned status a failure;
+                // the remaining transactions are still saved.
                 var s = tot.Save();
+                if (s != Status.OK)
+                {
+                    Log.Error("Unable to import a transaction of client asset id {0} from matter number {1}", assetFrom.Id, assetFrom.Matter.Number);
+                    status = s;
+                }
             }
 
             return status;
