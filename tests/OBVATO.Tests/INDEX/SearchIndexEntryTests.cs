@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Corporate.DataObjects;
@@ -79,6 +80,22 @@ namespace OBVATO.Tests.INDEX
             UserSession session = new UserSession(context) { UserCode = "jtremblay", AppName = "OBVATO", LoginTime = DateTime.Now, LastTouch = DateTime.Now };
             Assert.Equal(Status.Success, session.Save());
             Assert.Equal("jtremblay", Singleton<IndexedUserSessionCreator>.Instance.Create(session.Id, context).UserCode);
+        }
+
+        [Fact]
+        public void ClientSearchOfChosenColumnsReadsTheClientsName()
+        {
+            Context context = CreateContext();
+            MoralActor company = new MoralActor(context) { Name = "Lavoie ltée" };
+            Assert.Equal(Status.Success, company.Save());
+            ClientBO client = company.GetClientBO(true);
+            client.Number = "C-200";
+            Assert.Equal(Status.Success, client.Save());
+
+            // The name is a column of the client's joined actor row.
+            IndexedClientCollection clients = BTClient.SearchClients(context, attributes: new Enum[] { StandardAttributes.Id, IndexedClientAttributes.ActorName });
+            Assert.NotNull(clients);
+            Assert.Equal("Lavoie ltée", clients.Cast<IndexedClient>().Single(x => x.Id == client.Id).ActorName);
         }
 
         [Fact]
