@@ -86,8 +86,8 @@ namespace OBVATO.Core.Utils
             return result;
         }
         /// <summary>
-        /// Starts at InvalidArguments, so if anything throws before serialization finishes, that
-        /// value is what the caller gets.
+        /// Starts at InvalidArguments, and anything that throws, saving the zip included, gives
+        /// that value to the caller.
         /// </summary>
         public Status Package(SerializableObject timetable)
         {
@@ -117,7 +117,7 @@ namespace OBVATO.Core.Utils
                     }
                 }
                 catch (Exception ex)
-                { logger.Error(ex.Message); }
+                { status = Status.InvalidArguments; logger.Error(ex.Message); }
             }
             return status;
         }
