@@ -240,7 +240,7 @@ namespace OBVATO.Core.Types
             {
                 value = "";
             }
-            else if (criterion.Operator == Criterion.Operators.Like || criterion.Operator == Criterion.Operators.Similar)
+            else if (criterion.Operator == Criterion.Operators.Like || criterion.Operator == Criterion.Operators.NotLike || criterion.Operator == Criterion.Operators.Similar)
             {
                 value = queryBuilder.FormatParam("%" + criterion.Value.ToString() + "%");
             }
