@@ -260,10 +260,10 @@ namespace OBVATO.Core.Types
             {
                 // Date values are cut to whole seconds and read as local time, then sent as a
                 // quoted ISO UTC string, e.g. local 10:00 at UTC-5 becomes '...T15:00:00.000Z'.
-                DateTime.TryParseExact(DateTime.Parse(criterion.Value.ToString()).ToString("yyyy-MM-ddTHH:mm:ss"), "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var localTime);
+                DateTime.TryParseExact(DateTime.Parse(criterion.Value.ToString()).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture), "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var localTime);
                 var utc = TimeZoneInfo.ConvertTimeToUtc(localTime, TimeZoneInfo.Local);
 
-                value = "'" + utc.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff'Z'") + "'";
+                value = "'" + utc.ToString("yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fff'Z'", CultureInfo.InvariantCulture) + "'";
             }
             else
             {
