@@ -49,6 +49,24 @@ namespace OBVATO.Tests.Framework
             Assert.Equal(new[] { "b", "c", "a" }, notes.Select(x => x.Value).ToArray());
         }
 
+        [Fact]
+        public void TheProvisionFilterYesKeepsTheAccountsWithAProvision()
+        {
+            var provision = new AccountAgingProvisionFilter("Provision", "bad_dept", null);
+            provision.Items.First(x => x.Id == 0).IsSelected = true; // Yes
+            Criterion criterion = (Criterion)((Criteria)provision.ToCriteria()).Criterions.Single().Item1;
+            Assert.Equal(Criterion.Operators.NotEqual, criterion.Operator);
+        }
+
+        [Fact]
+        public void AnOverlapFilterWithNothingSelectedAddsNoCondition()
+        {
+            var assignees = new IntArrayOVERLAPFilter("Assignees", "assignees", IndexedDataEntity.Matter, IndexedMatterAttributes.AssigneeIds);
+            assignees.Add(new FilterItem(1, "1") { HasMatches = true });
+            assignees.Add(new FilterItem(2, "2") { HasMatches = true });
+            Assert.Null(assignees.ToCriteria());
+        }
+
         private static void Save(Context context, int classId, string value, DateTime date)
         {
             Assert.Equal(Status.Success, new Note(context) { ObjectClassId = classId, ObjectId = 1, Date = date, Value = value }.Save());
