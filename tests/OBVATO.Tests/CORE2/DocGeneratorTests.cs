@@ -1,6 +1,13 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator;
+using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
@@ -52,6 +59,33 @@ namespace OBVATO.Tests.CORE2
             string result;
             Assert.True(new TextAccord(m_context).AccordText("Le client", TextAccord.c_FemininPlurielCode, out result));
             Assert.Equal("Les clientes", result);
+        }
+
+        [Fact]
+        public void ATextWhosePartAfterACommaAgreesKeepsItsComma()
+        {
+            var form = Singleton<PluralFormCreator>.Instance.Create(0, m_context);
+            form.MasculineSingular = "le notaire";
+            form.FeminineSingular = "la notaire";
+            form.MasculinePlural = "les notaires";
+            form.FemininePlural = "les notaires";
+            Assert.Equal(Status.Success, form.Save());
+
+            string result;
+            new TextAccord(m_context).AccordText("Laval, le notaire", TextAccord.c_MasculinPlurielCode, out result);
+            Assert.Equal("Laval, les notaires", result);
+        }
+
+        [Fact]
+        public void AReportDataFileThatCannotBeReadKeepsTheDataImportedBefore()
+        {
+            BTReportTemplate.UpdateCustomReportDataFromCsv(m_context, 7, new MemoryStream(Encoding.UTF8.GetBytes("Client;Amount\nAcme;12\n")));
+            // The second row lacks its amount.
+            Assert.ThrowsAny<Exception>(() => BTReportTemplate.UpdateCustomReportDataFromCsv(m_context, 7, new MemoryStream(Encoding.UTF8.GetBytes("Client;Amount\nBeta;5\nGamma\n"))));
+
+            var rows = new ExternalReportDataCollection(m_context);
+            Assert.Equal(Status.Success, rows.Load(new Criterion(DocGeneratorEntity.ExternalReportData, ExternalReportDataAttributes.ReportTemplateId, 7)));
+            Assert.Equal("Acme", (string)JObject.Parse(rows.Single().ReportData)["Client"]);
         }
     }
 }
