@@ -4,8 +4,10 @@ using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.BusinessTools;
+using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
+using OBVATO.Utilities;
 using Xunit;
 
 namespace OBVATO.Tests.CORE2
@@ -75,6 +77,19 @@ namespace OBVATO.Tests.CORE2
             {
                 m_storage.Close();
             }
+        }
+
+        [Fact]
+        public void AnExcelTemplateKeepsTheClassificationGivenToIt()
+        {
+            int civil = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, m_context).Id;
+            var template = new ExcelTemplate(0, m_context) { Name = "Budget" };
+            template.Classifications.Add(new ClassificationItemLink(m_context) { ClassificationItemId = civil, Rank = 1 });
+            Assert.Equal(Status.Success, template.Save());
+
+            var link = Assert.Single(Singleton<ExcelTemplateCreator>.Instance.Create(template.Id, m_context).Classifications);
+            Assert.Equal(civil, link.ClassificationItemId);
+            Assert.Equal(template.Id, link.ObjectId);
         }
     }
 }
