@@ -70,6 +70,15 @@ namespace OBVATO.Tests.Storage
         }
 
         [Fact]
+        public void APersonSearchOnANameThatNoActorBearsGivesAnEmptyReport()
+        {
+            int[] actorIds = BTConflictOfInterest.GetConflictActorIds("Zacharie", m_context);
+            ConflictPersonReport report = BTConflictPersonSearch.LoadConflictReport(m_context, 0, null, null, ConflictActorIds: actorIds);
+            Assert.NotNull(report);
+            Assert.Empty(report);
+        }
+
+        [Fact]
         public void ActorAndEmployeeLookUpsFindTheNameThatHoldsTheText()
         {
             PhysicalActor lawyer = new PhysicalActor(m_context) { FirstName = "Jeanne", LastName = "Tremblay" };
