@@ -89,6 +89,31 @@ namespace OBVATO.Tests.CORE2
         }
 
         [Fact]
+        public void ADisabledUserAskingForANewPasswordIsNotSentAnotherUsersActivation()
+        {
+            Context hub = MultiEntitiesConfig.CreateContext(m_configFile, null);
+            Func<UserLogin> newUser = () =>
+            {
+                string name = Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+                UserLogin user = new UserLogin(hub) { UserName = name, UserCode = name, IsEnabled = false };
+                Assert.Equal(Status.Success, user.Save());
+                return user;
+            };
+            // A later user whose id begins with the first one's (4 and 42) awaits its activation.
+            UserLogin first = newUser(), later;
+            do later = newUser(); while (!later.Id.ToString().StartsWith(first.Id.ToString()));
+            Assert.NotNull(BTAction.Add(new AccountActivationAction { UserId = later.Id }, hub));
+
+            Assert.Equal(Status.AccountKeyNotFound, BTAccount.SendResetPasswordEmail(first.UserName, "https://app/reset?k=" + BTAccount.c_ResetKeyField, hub));
+        }
+
+        [Fact]
+        public void AFirmWithoutAHostIsNotSaved()
+        {
+            Assert.NotEqual(Status.Success, new Entity(MultiEntitiesConfig.CreateContext(m_configFile, null)) { Name = "Firm" }.Save());
+        }
+
+        [Fact]
         public void TwoFirmsMadeOnTheHubOpenTheirContexts()
         {
             Context hub = MultiEntitiesConfig.CreateContext(m_configFile, null);
