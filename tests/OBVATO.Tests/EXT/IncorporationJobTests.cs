@@ -11,6 +11,7 @@ using OBVATO.Core.Incorporation;
 using OBVATO.Core.ThirdParty.DataObjects;
 using OBVATO.Core.Types;
 using OBVATO.SYRANOR;
+using OBVATO.SYRANOR.BusinessTool;
 using OBVATO.Tests.LIC;
 using OBVATO.Tests.Support;
 using Xunit;
@@ -107,6 +108,20 @@ namespace OBVATO.Tests.EXT
                 Assert.False(wizard.ExecuteNext());
                 Assert.Equal(0, wizard.CurrentStepIndex);
                 Assert.Equal(SYRANORStrings.InvalidLegalFormIncorporationError, wizard.GetErrorMsg());
+            }
+        }
+
+        [Fact]
+        public void AnEnterpriseSearchSeesTheHeadOfficeAsADifferenceOnlyWhenTheExistingCompanyHasNoneAtItsPostalCode()
+        {
+            using (var db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                MoralActor found = WithAddress(context, new MoralActor(context) { Name = "Acme inc." }, MoralActorAddressSystemIds.Headquarters);
+                var headOffice = (NorthAmericanAddress)found.Addresses.First();
+
+                Assert.False(BTExistingActorToImportedActor.CompareHeadOfficeAddress(headOffice, WithAddress(context, new MoralActor(context) { Name = "Acme inc." }, MoralActorAddressSystemIds.Headquarters)));
+                Assert.True(BTExistingActorToImportedActor.CompareHeadOfficeAddress(headOffice, new MoralActor(context) { Name = "Acme inc." }));
             }
         }
 
