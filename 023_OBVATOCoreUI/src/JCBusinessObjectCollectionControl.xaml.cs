@@ -1017,18 +1017,18 @@ namespace OBVATO.Core.UI
         private void m_dataGrid_PreparingCellForEdit(object sender, DataGridPreparingCellForEditEventArgs e)
         {
             DataGridCellsPresenter presenter = e.Row.GetVisualChild<DataGridCellsPresenter>();
+            // The presenter's containers follow the order in Columns, not the display order, so
+            // the cell is looked up by the column's index there.
             DataGridCell cell =
                 (DataGridCell)presenter.ItemContainerGenerator.
-                       ContainerFromIndex(e.Column.DisplayIndex);
+                       ContainerFromIndex(m_dataGrid.Columns.IndexOf(e.Column));
             // A cell that is off-screen has no container yet; scrolling it into view creates one.
             // The cell is then assumed non-null.
             if (cell == null)
             {
-                // Uses DisplayIndex to match the presenter's container order, which follows
-                // display order, not the order in Columns.
-                m_dataGrid.ScrollIntoView(e.Row, m_dataGrid.Columns[e.Column.DisplayIndex]);
+                m_dataGrid.ScrollIntoView(e.Row, e.Column);
                 cell = (DataGridCell)presenter.ItemContainerGenerator.
-                      ContainerFromIndex(e.Column.DisplayIndex);
+                      ContainerFromIndex(m_dataGrid.Columns.IndexOf(e.Column));
             }
             cell.ApplyTemplate();
             // The cell is made non-focusable during the search so FindFirstFocusableElement skips
