@@ -16,10 +16,8 @@ namespace OBVATO.Core.UI
         /// <inheritdoc />
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Throws on a null bound value; the result is true only for the radio button whose
-            // parameter equals the value.
-            value.Equals(parameter);
-            return value.Equals(parameter);
+            // The result is true only for the radio button whose parameter equals the value.
+            return object.Equals(value, parameter);
         }
 
         /// <inheritdoc />
