@@ -85,7 +85,7 @@ namespace OBVATO.Business.UI.ValriRio
 
         protected override void ExecuteDeleteItem(object parameter)
         {
-            parameter = parameter ?? this.SelectedItem;
+            parameter = parameter as BusinessObject ?? this.SelectedItem;
             // Items that were never saved are just removed from the list; only saved items go
             // through the base delete.
             if ((parameter as BusinessObject).IsNew)
