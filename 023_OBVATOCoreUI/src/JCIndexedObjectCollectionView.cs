@@ -608,6 +608,7 @@ namespace OBVATO.Core.UI
                         {
                             return filter is IFilter && ((IFilter)filter).HasMatches;
                         };
+                        MultiFiltersCollectionViews.Add(filterCv);
                     }
 
                     foreach (var f in filters.Where(x => x is MultiFilter))
