@@ -173,7 +173,7 @@ namespace OBVATO.Business.UI
         {
             FrameworkElement buttonControl = new JCButton();
             buttonControl.ToolTip = UIStrings.ToolTipSearchActor;
-            buttonControl.SetBinding(JCButton.CommandProperty, new System.Windows.Data.Binding("DoCommand"));
+            buttonControl.SetBinding(JCButton.CommandProperty, new System.Windows.Data.Binding("DoCommand") { Source = this });
             buttonControl.Style = JCCoreControl.ResourceDictionary["SearchButton"] as Style;
             return buttonControl;
         }
