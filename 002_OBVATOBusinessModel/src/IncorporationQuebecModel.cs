@@ -876,9 +876,7 @@ namespace OBVATO.Business.Model
         protected override JCCRACResponseMessage GetStatusOfIncorporation()
         {
             JCCRACResponseMessage result = BTCRACIncoProv.GetStatusOfIncorporation(QuebecIncorporationInfo, Service);
-            // This assumes Data is a JCCRACIncoStatus. A null result, or null Data, would throw
-            // here.
-            if ((result.Data as JCCRACIncoStatus).IncoStatus == JCRequestStatus.Realized)
+            if (result.Data is JCCRACIncoStatus && (result.Data as JCCRACIncoStatus).IncoStatus == JCRequestStatus.Realized)
             {
                 // GRC F4695 Les rendre disponible de suite à la fin de l'incorporation pour que l'AR puisse les consulter.
                 List<JCCRACFinalDocument> finalDocument = this.GetFinalsDocuments();
