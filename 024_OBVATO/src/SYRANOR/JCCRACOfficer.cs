@@ -33,7 +33,7 @@ namespace OBVATO.SYRANOR {
 
         public void ValidateFunctions(ValidationResult result) {
             // Excluded officers pass without checks. At least one function is required.
-            if (!REQExclude && SelectedFunctions.Count == 0) {
+            if (!REQExclude && (SelectedFunctions == null || SelectedFunctions.Count == 0)) {
                 result.ErrorMessage = SYRANORStrings.Functions +" " + SYRANORStrings.IsMandatory;
             } else if (!REQExclude && SelectedFunctions.Any(x => x.Name == SYRANORDirigeantFunction.Undefined.ToString())) {
                 result.ErrorMessage = SYRANORStrings.InvalidFunctionsOfficer;
@@ -43,7 +43,7 @@ namespace OBVATO.SYRANOR {
         public void ValidateOtherDescription(ValidationResult result) {
             // A description is only required when PD is among the selected functions. It may be at
             // most 50 characters: 50 passes, 51 fails.
-            if (!REQExclude && SelectedFunctions.Where(x => x.Name == SYRANORDirigeantFunction.PD.ToString()).FirstOrDefault() != null) {
+            if (!REQExclude && SelectedFunctions != null && SelectedFunctions.Where(x => x.Name == SYRANORDirigeantFunction.PD.ToString()).FirstOrDefault() != null) {
                 if (string.IsNullOrEmpty(OtherDescription)) {
                     result.ErrorMessage = SYRANORStrings.OtherDescriptionOfPrincipalDirector +" " + SYRANORStrings.IsMandatory;
                 } else if (OtherDescription.Length > 50) {
