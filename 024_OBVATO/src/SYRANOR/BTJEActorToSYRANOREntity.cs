@@ -245,7 +245,7 @@ namespace OBVATO.SYRANOR
             JCCRACSignatory signatory = new JCCRACSignatory();
             signatory.SignatoryTypeName = SYRANORSignatory.Personne;
 
-            Address jeAdress = actor.Addresses.FirstOrDefault(x => x.Type.SystemId == PhysicalActorAddressSystemIds.Office && (x.End > DateTime.Now || x.End == null) );
+            Address jeAdress = actor.Addresses.FirstOrDefault(x => x.Type != null && x.Type.SystemId == PhysicalActorAddressSystemIds.Office && (x.End > DateTime.Now || x.End == null) );
             if (jeAdress != null)
                 entity.Address = BTCRACAddress.ConvertToSYRANOR(jeAdress);
             entity.Signatory = signatory;
@@ -313,8 +313,7 @@ namespace OBVATO.SYRANOR
 
             if (entity.Address == null || !entity.AvailableAddresses.Any(x => x.Equals(entity.Address)))
             {
-                // This assumes every address has a type. An untyped address would throw here.
-                Address siegeSocial = actor.Addresses.FirstOrDefault(x => x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && (x.End == null || x.End > DateTime.Now));
+                Address siegeSocial = actor.Addresses.FirstOrDefault(x => x.Type != null && x.Type.SystemId == MoralActorAddressSystemIds.Headquarters && (x.End == null || x.End > DateTime.Now));
                 entity.Address = siegeSocial != null ? BTCRACAddress.ConvertToSYRANOR(siegeSocial) : null;
             }
             
