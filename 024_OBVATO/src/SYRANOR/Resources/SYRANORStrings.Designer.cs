@@ -107,7 +107,7 @@ namespace OBVATO.SYRANOR {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The date of ceasing to exist cannot be in the future.
+        ///   Looks up a localized string similar to The date of ceasing to exist cannot be in the past.
         /// </summary>
         public static string CeaseToExistDateGreatherThanNow {
             get {
@@ -458,7 +458,7 @@ namespace OBVATO.SYRANOR {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The incorporation date cannot be in the future.
+        ///   Looks up a localized string similar to The incorporation date cannot be in the past.
         /// </summary>
         public static string IncorporationDateGreatherThanNow {
             get {
