@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Newtonsoft.Json;
+using OBVATO.Core.DataObjects;
 using OBVATO.REQ.ServiceContract;
 using OBVATO.SYRANOR;
 using Xunit;
@@ -50,6 +51,29 @@ namespace OBVATO.Tests.EXT
         }
 
         [Fact]
+        public void APersonTheRegistryListsWithoutAnAddressKeepsItsRole()
+        {
+            var answer = JsonConvert.DeserializeObject<REQServiceCompanyProfileDC>(@"{ ""Entreprise"": { ""NEQ"": ""1170000001"",
+                ""ListeAdministrateurs"": [ { ""NumeroPersonneLiee"": ""7"", ""Nom"": ""Roy"", ""Prenom"": ""Anne"", ""ListeFonctions"": [ { ""Fonction"": ""PR"" } ] } ] } }");
+
+            REQEntity anne = answer.GetProfile().Entities.Single();
+
+            Assert.Equal("Roy", anne.LastName);
+            Assert.Equal(new[] { "AD", "PR" }, anne.Director.Functions);
+        }
+
+        [Fact]
+        public void ANewDirectorOrOfficerWithoutFunctionsIsReportedAsMissingThem()
+        {
+            var director = new JCCRACDirector();
+            var officer = new JCCRACOfficer();
+
+            Assert.False(director.IsValid());
+            Assert.False(officer.IsValid());
+            Assert.EndsWith(SYRANORStrings.Functions + " " + SYRANORStrings.IsMandatory, officer["Functions"]);
+        }
+
+        [Fact]
         public void RegistrySearchListIsOrderedByTheRegistrysNumbering()
         {
             var list = JsonConvert.DeserializeObject<REQServiceCompanyListDC>(@"{ ""listeEntreprises"": [
@@ -81,6 +105,19 @@ namespace OBVATO.Tests.EXT
             Assert.Equal("Nom non conforme", refused.Messages.Single().FullErrorMessage);
             Assert.Null(refused.Data);
             Assert.True(JCCRAC.ReadResponse("", null).HasError);
+        }
+
+        [Fact]
+        public void ACivicAddressTypedWithTwoSpacesIsFiledWithItsStreet()
+        {
+            var context = new Context();
+            var address = new NorthAmericanAddress(context) { CivicAddress = "12  Laval", City = "Québec", Country = new Country(context) { Abbreviation = "CA" } };
+
+            REQAddress filed = BTCRACAddress.ConvertToSYRANOR(address);
+
+            Assert.Equal("12", filed.Number);
+            Assert.Equal("rue", filed.StreetType);
+            Assert.Equal("Laval", filed.Street);
         }
 
         [Fact]
