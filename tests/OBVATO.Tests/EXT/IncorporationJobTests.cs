@@ -125,6 +125,19 @@ namespace OBVATO.Tests.EXT
             }
         }
 
+        [Fact]
+        public void AnErrorAnswerToTheStatusRequestIsReturnedAsTheError()
+        {
+            using (var db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                var service = new JCCRAC(context, true, false);
+
+                Assert.True(BTCRACIncoProv.GetStatusOfIncorporation(new JCCRACQuebecIncorporation(), service).HasError);
+                Assert.True(BTCRACIncoFed.GetStatusOfIncorporation(BTIncorporation.CreateIncorporation("CA", context), null, null, service, context).HasError);
+            }
+        }
+
         private static T WithAddress<T>(Context context, T actor, int type) where T : Actor
         {
             Country canada = BTAddress.GetFromCode("CA", context);
