@@ -265,7 +265,7 @@ namespace OBVATO.RENBEDOR.Mapper
             values.Add(new RENBEDORValue { instance = 1, name = c_Name1, value = administrator.FirstName });
             values.Add(new RENBEDORValue { instance = 1, name = c_Name2, value = administrator.MiddleName });
             values.Add(new RENBEDORValue { instance = 1, name = c_Name3, value = administrator.LastName });
-            values.Add(new RENBEDORValue { instance = 1, name = c_DateBegan, value = administrator.DateBegan.HasValue ? administrator.DateBegan.Value.ToString(c_CorporateDocumentDateFormat) : null });
+            values.Add(new RENBEDORValue { instance = 1, name = c_DateBegan, value = administrator.DateBegan.HasValue ? administrator.DateBegan.Value.ToString(c_CorporateDocumentDateFormat, provider) : null });
             values.Add(new RENBEDORValue { instance = 1, name = c_FirstDirector, value = administrator.FirstDirector });
             values.Add(new RENBEDORValue { instance = 1, name = c_Designation, value = administrator.Designation });
             values.Add(new RENBEDORValue { instance = 1, name = c_OfficerType, value = administrator.OfficerType });
