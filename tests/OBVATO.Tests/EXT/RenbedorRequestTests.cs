@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using OBVATO.RENBEDOR;
 using OBVATO.RENBEDOR.Mapper;
@@ -86,6 +87,33 @@ namespace OBVATO.Tests.EXT
         }
 
         [Fact]
+        public void DatesAreSentMonthFirstWithSlashesOnAFrenchCanadianMachine()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-CA");
+            try
+            {
+                var inco = new JCESCOntarioIncorporation();
+                inco.EffectiveFilingDate = new DateTime(2031, 7, 4);
+                inco.CoverLetter = new JCESCCoverLetter { Address = Address("") };
+                inco.RegisteredOfficeAddress.Address = Address();
+                inco.TermsConditions = new JCESCTermCondition();
+                Assert.Equal("07/04/2031", Value(JCESCOntarioArticlesIncorporationMapper.Convert(inco, "X").groups[1], "Date Future"));
+
+                var initialReturn = new JCESCInitialReturn();
+                initialReturn.CorporationName.DateOfIncorporation = new DateTime(2020, 3, 15);
+                initialReturn.DirectorOfficers.Add(new JCESCIRDirectorOfficer(null) { DirectorStartDate = new DateTime(2021, 5, 1) });
+                RENBEDORData form = JCESCInitialReturnMapper.ConvertBack(initialReturn, "X");
+                Assert.Equal("03/15/2020", Value(form.groups[0], "Date of Incorporation"));
+                Assert.Equal("05/01/2021", Value(form.groups.Single(x => x.name == "Director/Officer Information"), "Director Start Date"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void SearchParametersNumberRepeatedNamesAndFollowTheJurisdiction()
         {
             var parameters = new JCESCSearchParameters();
@@ -118,5 +146,6 @@ namespace OBVATO.Tests.EXT
             Assert.Single(inco.CoverLetter.ValidationManager.GetErrorMessages());
             Assert.True(inco.CoverLetter.Address.IsValid());
         }
+
     }
 }
