@@ -147,5 +147,12 @@ namespace OBVATO.Tests.EXT
             Assert.True(inco.CoverLetter.Address.IsValid());
         }
 
+        [Fact]
+        public void AMailingAddressIsCheckedOnlyWhenTheReturnSpecifiesOne()
+        {
+            Assert.True(new JCESCIRMailingAddress { MailingChoice = ESCIRMailingChoice.AddressAsSpecified, Address = Address() }.IsValid());
+            Assert.False(new JCESCIRMailingAddress { MailingChoice = ESCIRMailingChoice.AddressAsSpecified, Address = new JCESCIncoAddress() }.IsValid());
+            Assert.True(new JCESCIRMailingAddress { MailingChoice = ESCIRMailingChoice.SameAsRegisteredOffice }.IsValid());
+        }
     }
 }
