@@ -1,0 +1,43 @@
+using System.IO;
+using System.Text;
+using OBVATO.Core.DataObjects;
+using OBVATO.ImportExport;
+using OBVATO.Tests.Support;
+using Xunit;
+
+namespace OBVATO.Tests.IMP
+{
+    /// <summary>
+    /// The activity import of part 032 (ActivityCSV: a semicolon file of activities to plan, one a
+    /// row) on a new firm.
+    /// </summary>
+    public class ActivityCsvTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture m_db;
+
+        public ActivityCsvTests(DatabaseFixture db)
+        {
+            m_db = db;
+        }
+
+        [Fact]
+        public void ARecurringRowWithoutItsFrequencyFailsAloneAndTheNextRowIsStillRead()
+        {
+            Context context = NewFirm.Open(m_db);
+            PhysicalActor lawyer = NewFirm.NewPerson(context, "Luc", "Roy");
+            lawyer.Emails.Add(new Email(lawyer, context) { Address = "luc@cabinet.example" });
+            Assert.Equal(Status.Success, lawyer.Save());
+            Matter matter = NewFirm.NewMatter(context, NewFirm.NewPerson(context, "Anne", "Côté"), lawyer);
+            ActivityCSV import = new ActivityCSV(context);
+            string file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { import.CsvHeader,
+                matter.Number + ";luc@cabinet.example;RED;;2024-03-05 9:30;;Daily;;;;",
+                matter.Number + ";luc@cabinet.example;RED;;2024-03-06 9:30;;;;;;" }, Encoding.GetEncoding(1252));
+
+            Assert.Equal(Status.Failled, import.Import(file, null, true));
+            File.Delete(file);
+            Assert.Equal(1, import.NumberFailedImport);
+            Assert.Equal(1, import.NumberSucceededImport);
+        }
+    }
+}
