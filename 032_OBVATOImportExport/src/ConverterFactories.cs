@@ -39,7 +39,14 @@ namespace OBVATO.ImportExport
                             x => x.FullName.StartsWith("OBVATO.ImportExport") || x == typeof(ConverterFactories).Assembly).ToArray();
                 foreach (var assembly in assemblies)
                 {
-                    RegisterConverters(assembly);
+                    try
+                    {
+                        RegisterConverters(assembly);
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.TraceError("Failed to register converters from {0}: {1}", assembly.FullName, ex);
+                    }
                 }
 
                 string dir = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
