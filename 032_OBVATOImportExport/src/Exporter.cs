@@ -277,7 +277,7 @@ namespace OBVATO.ImportExport
       // of the definitions that follow.
       dataContainer.ClassificationItems = usedClassificationItems.Values.Where(x => x != null).Select(x => itemConverter.Convert(x)).ToList();
 
-      Dictionary<int, ClassificationDef> usedClassificationDefs = GetUsedClassificationDefs(usedClassificationItems.Values);
+      Dictionary<int, ClassificationDef> usedClassificationDefs = GetUsedClassificationDefs(usedClassificationItems.Values.Where(x => x != null));
       ClassificationDefConverter defConverter = new ClassificationDefConverter(m_Context);
       dataContainer.ClassificationDefs = usedClassificationDefs.Values.Select(x => defConverter.Convert(x)).ToList();
     }
