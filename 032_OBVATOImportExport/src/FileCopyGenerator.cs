@@ -136,9 +136,12 @@ namespace OBVATO.ImportExport
                 // pages.
                 jaltetroDocuments.SortDescriptor.Add(JaltetroEntity.JaltetroDoc, StandardAttributes.ID, SortOrder.Ascending);
                 var status = jaltetroDocuments.Load(criteria, i * m_Context.MaxItemsPerIterations, m_Context.MaxItemsPerIterations);
-                // A failed page stops the remaining pages silently, leaving the list short.
+                // A failed page stops the remaining pages and is logged, leaving the list short.
                 if (status != Status.ok)
+                {
+                    Log.Error($"Loading documents page {i} failed with status {status}; remaining pages were skipped.");
                     return;
+                }
 
                 // Tracking is switched off, presumably to avoid holding every loaded document in
                 // memory across pages.
