@@ -52,12 +52,14 @@ namespace OBVATO.ImportExport
                                     + " SET gl_account_id = NULL;";
                     cmd.ExecuteNonQuery();
                 }
+                reference.Close();
             }
             catch (Exception e)
             {
-                // The reference is closed only when the update throws, and the error is not
-                // returned; the deletes below still run.
-                reference.Close(e);
+                // The reference is closed and the error is returned, so the deletes below do not run.
+                status = reference.Close(e);
+                Log.Error("Unable to clear GL account references on destinaton DB: " + e.Message);
+                return status;
             }
 
             //Remove all account on the destination DB
