@@ -212,7 +212,10 @@ namespace OBVATO.ImportExport
         {
             // Only the bureau's own address is transferred. The code then takes the last address
             // on the shared actor as the one just added.
-            BTActor.TransfertAddresses(m_InfoBurreauActor, from.ActorRef.Addresses.Where(x => x.Id == from.AddressId),
+            var sourceAddresses = from.ActorRef.Addresses.Where(x => x.Id == from.AddressId).ToList();
+            if (!sourceAddresses.Any())
+                return;
+            BTActor.TransfertAddresses(m_InfoBurreauActor, sourceAddresses,
                                        true);
             string fromDivision = null;
             // The division abbreviation is read before the country is swapped, because the
