@@ -44,13 +44,9 @@ namespace OBVATO.ImportExport
 			{
 				matter.Number = dcMatter.Number;
 				matter.Description = dcMatter.Description;
-				// The classification is resolved from the numeric matter type. An undefined type
+				// The classification is resolved from the numeric matter type or the key. An undefined type
 				// aborts the import with an exception instead of returning false.
 				ClassificationItem classification = BTClassification.GetClassification(Context, ClassificationSystemIds.MatterTypes, dcMatter.MatterType, true);
-                if (classification == null)
-                {
-                    throw new XMLImportFailedException(dcMatter, "Undefined matter type.");
-                }
 
                 // A key, when present, overrides the numeric type. It is used only if it maps to a
                 // positive id and that id loads a classification.
@@ -63,6 +59,10 @@ namespace OBVATO.ImportExport
                         ClassificationItem newClassification = Singleton<ClassificationItemCreator>.Instance.Create(id, Context);
                         if (newClassification != null) classification = newClassification;
                     }
+                }
+                if (classification == null)
+                {
+                    throw new XMLImportFailedException(dcMatter, "Undefined matter type.");
                 }
 				// By this point classification is never null, because of the throw above.
 				matter.MatterTypeId = classification.Id;
