@@ -51,11 +51,11 @@ namespace OBVATO.ImportExport
         {
             m_ClientRoleId = BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.Client, ClassificationSystemIds.IntervenorRole, Context.ContextTo).Id;
             m_SupplierRoleId = BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.Supplier, ClassificationSystemIds.IntervenorRole, Context.ContextTo).Id;
-            m_ErcRoleId = BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.ClientResponsible, ClassificationSystemIds.IntervenorRole, Context.ContextTo).Id;
+            m_ErcRoleId = BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.ClientResponsible, ClassificationSystemIds.IntervenorRole, Context.ContextFrom).Id;
             m_SourceReferenceRoleIds = new int[]
             {
-                m_ClientRoleId,
-                m_SupplierRoleId,
+                BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.Client, ClassificationSystemIds.IntervenorRole, Context.ContextFrom).Id,
+                BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.Supplier, ClassificationSystemIds.IntervenorRole, Context.ContextFrom).Id,
                 m_ErcRoleId,
                 BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.MatterResponsible, ClassificationSystemIds.IntervenorRole, Context.ContextFrom).Id,
                 BTClassification.GetClassificationItemBySystemId(IntervenorRoleSystemIds.Employee, ClassificationSystemIds.IntervenorRole, Context.ContextFrom).Id,
@@ -111,7 +111,7 @@ namespace OBVATO.ImportExport
                     ClassificationSystemIds.MatterTypes, Context.ContextFrom);
             ClassificationItem newItem = BTClassification.GetClassificationItemBySystemId(DependencyMatterTypeSystemId,
                     ClassificationSystemIds.MatterTypes, Context.ContextTo);
-            if (oldItem != null)
+            if (oldItem != null && newItem != null)
             {
                 ClassificationItemDependencyCollection from = new ClassificationItemDependencyCollection(Context.ContextFrom);
                 Criteria criteria = new Criteria();
