@@ -79,7 +79,7 @@ namespace OBVATO.ImportExport
             {
                 // An existing destination entry of the same metadata type is overwritten instead
                 // of duplicated.
-                var metaDataTo = to.FirstOrDefault(x => x.MetaDataObject.TypeName == metaDataFrom.MetaDataObject.TypeName);
+                var metaDataTo = to.FirstOrDefault(x => x.MetaDataObject != null && x.MetaDataObject.TypeName == metaDataFrom.MetaDataObject.TypeName);
                 if (metaDataTo == null)
                 {
                     metaDataTo = new MetaData(to.Context);
