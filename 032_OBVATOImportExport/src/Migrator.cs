@@ -170,8 +170,8 @@ namespace OBVATO.ImportExport
 
                 Log.Info("Transferring {0} ({1}/{2})...", importer.Description,++counter, count);
 
-                // The first failing importer ends the run; later importers are not attempted and
-                // indexes are not recreated, because AfterMigrating() is skipped by the jump.
+                // The first failing importer ends the run; later importers are not attempted, and
+                // AfterMigrating() still runs after the jump so the dropped indexes are recreated.
                 if (!importer.Import())
                 {
                     Context.HasError = true;
@@ -182,9 +182,9 @@ namespace OBVATO.ImportExport
                 AfterMigrating(importer);
             }
 
+        Finalize:
             AfterMigrating();
 
-        Finalize:
             // Resume AssigneeActorSync
             BTFilterAssigneeActor.ResumeAssigneeActorSync(Context.ContextTo);
 
