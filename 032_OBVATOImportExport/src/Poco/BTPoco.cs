@@ -797,9 +797,9 @@ namespace OBVATO.ImportExport.Poco
                             contactItem.End = contactData.End;
                         }
 
-                        // The duplicate check reads contactItem.Role.Id, which is null when no
-                        // role was given or the role list is missing.
-                        if (!actor.Contacts.Any(x => x.ActorId == contactActor.Id && x.Role.Id == contactItem.Role.Id))
+                        // The duplicate check compares role ids; a contact without a role matches
+                        // an existing contact without a role.
+                        if (!actor.Contacts.Any(x => x.ActorId == contactActor.Id && x.Role?.Id == contactItem.Role?.Id))
                         {
                             actor.Contacts.Add(contactItem);
                         }
@@ -834,18 +834,18 @@ namespace OBVATO.ImportExport.Poco
             // The search string is "LastName, FirstName", for example "Smith, Anna".
             var employees = BTEmployee.GetEmployees(actorData.LastName + ", " + actorData.FirstName, EmployeeViewType.All, context);
 
-            // The loop returns null at the first employee whose first or last name differs, so
-            // later results in the list are never checked.
+            // Employees whose first or last name differs are skipped, so later results in the
+            // list are still checked.
             foreach(var employee in employees.Select(x=> x.Actor).OfType<PhysicalActor>())
             {
                 if(!actorData.FirstName.Equals(employee.FirstName, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    return null;
+                    continue;
                 }
 
                 if (!actorData.LastName.Equals(employee.LastName, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    return null;
+                    continue;
                 }
 
                 // An employee matches only when at least one of its e-mail addresses equals one
@@ -946,8 +946,8 @@ namespace OBVATO.ImportExport.Poco
                 }
                 else
                 {
-                    // This compares against addressBO, which is always null at this point, so this
-                    // branch never matches an existing address.
+                    // addressBO is still null here; an equivalent stored address is looked up
+                    // once the new address is built below.
                     addressBO = actor.Addresses.FirstOrDefault(x => x.IsEquivalent(addressBO));
                     existsFromId = addressBO != null;
                 }
@@ -964,15 +964,18 @@ namespace OBVATO.ImportExport.Poco
 
                         nAaddressBO.CivicAddress = address.Address;
                         nAaddressBO.City = address.City;
-                        // A missing country defaults to "CA" before lookup; GetCountry returns
-                        // null for an unknown name, which the next line then dereferences.
+                        // A missing country defaults to "CA" before lookup; an unknown name
+                        // leaves the address to the international fallback below.
                         nAaddressBO.Country = GetCountry(address.Country.Coalesce("CA").RemoveDiatrics(), actor.Context);
-                        nAaddressBO.PostalCode = new JCPostalCode(address.PostalCode, nAaddressBO.Country.Abbreviation);
-                        nAaddressBO.Division = GetDivision(address.Province.RemoveDiatrics(), nAaddressBO.Country.Divisions);
+                        if (nAaddressBO.Country != null)
+                        {
+                            nAaddressBO.PostalCode = new JCPostalCode(address.PostalCode, nAaddressBO.Country.Abbreviation);
+                            nAaddressBO.Division = GetDivision(address.Province.RemoveDiatrics(), nAaddressBO.Country.Divisions);
 
-                        addressBO = nAaddressBO;
+                            addressBO = nAaddressBO;
 
-                        addressBO.Type = type;
+                            addressBO.Type = type;
+                        }
                     }
 
                     if (addressBO == null || !addressBO.IsValid())
@@ -998,6 +1001,18 @@ namespace OBVATO.ImportExport.Poco
 
                         addressBO = intAddressBO;
                     }
+
+                    // Without an identifier, an equivalent address already stored is reused.
+                    if (string.IsNullOrWhiteSpace(applicationName) || string.IsNullOrWhiteSpace(address.UniqueIdentifier))
+                    {
+                        addressBO.Type = type;
+                        var equivalent = actor.Addresses.FirstOrDefault(x => x.IsEquivalent(addressBO));
+                        if (equivalent != null)
+                        {
+                            addressBO = equivalent;
+                            existsFromId = true;
+                        }
+                    }
                 }
                 else
                 {
@@ -1007,7 +1022,8 @@ namespace OBVATO.ImportExport.Poco
 
                         nAAddressBO.CivicAddress = address.Address;
                         nAAddressBO.City = address.City;
-                        nAAddressBO.Country = GetCountry(address.Country.Coalesce("CA").RemoveDiatrics(), actor.Context);
+                        // An unknown country name keeps the stored country.
+                        nAAddressBO.Country = GetCountry(address.Country.Coalesce("CA").RemoveDiatrics(), actor.Context) ?? nAAddressBO.Country;
                         nAAddressBO.PostalCode = new JCPostalCode(address.PostalCode, nAAddressBO.Country.Abbreviation);
                         nAAddressBO.Division = GetDivision(address.Province.RemoveDiatrics(), nAAddressBO.Country.Divisions);
                     }
