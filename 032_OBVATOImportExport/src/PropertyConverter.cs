@@ -99,7 +99,7 @@ namespace OBVATO.ImportExport
 			dcProperty.DefinitionSystemId = property.Definition.SystemId;
 			// The value is written with culture-dependent ToString, so it is parsed back under the
 			// same culture rules.
-			dcProperty.Value = property.Value.ToString();
+			dcProperty.Value = property.Value == null ? null : property.Value.ToString();
 		}
 
 		private Logger Log
