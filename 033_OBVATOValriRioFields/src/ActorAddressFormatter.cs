@@ -149,7 +149,10 @@ namespace OBVATO.ValriRio.Fields
                             break;
                         case "POSTAL":
                             if (address is NorthAmericanAddress)
-                                result = (address as NorthAmericanAddress).PostalCode.Format();
+                            {
+                                var postal = (address as NorthAmericanAddress).PostalCode;
+                                result = postal != null ? postal.Format() : "";
+                            }
                             else
                                 result = JDFieldHelper.FormatAddress(address, culture, true);
                             break;
