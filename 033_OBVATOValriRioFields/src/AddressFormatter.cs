@@ -122,7 +122,10 @@ namespace OBVATO.ValriRio.Fields
                             break;
                         case "POSTAL":
                             if (xAddress is NorthAmericanAddress)
-                                xResult = ((NorthAmericanAddress)xAddress).CastTo<NorthAmericanAddress>().PostalCode.Format();
+                            {
+                                NorthAmericanAddress xPostalAddress = ((NorthAmericanAddress)xAddress).CastTo<NorthAmericanAddress>();
+                                xResult = xPostalAddress.PostalCode != null ? xPostalAddress.PostalCode.Format() : "";
+                            }
                             else
                                 xResult = JDFieldHelper.FormatAddress(xAddress, xCountry, true);
                             break;
