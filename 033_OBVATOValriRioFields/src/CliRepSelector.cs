@@ -37,15 +37,18 @@ namespace OBVATO.ValriRio.Fields
                         rel = m_Intervenor.Relations.FirstOrDefault(x => x.Classifications.Any(y => y.ClassificationItemId == itemREL.Id));
                         // If the client has no relation of the "Represents" kind, a relation to
                         // the actor of the matter responsible is made up for the loading step. If
-                        // the matter has no responsible person, this throws.
+                        // the matter has no responsible person, no relation is made up.
                         if (rel == null && m_Loader.MatterRef != null && itemREL.SystemId == IntervenorRelationSystemIds.Represents)
                         {
                             Intervenor matterResponsible = m_Loader.MatterRef.Intervenors.FirstOrDefault(x => x.Classifications.Any(y => y.ClassificationItem.SystemId == IntervenorRoleSystemIds.MatterResponsible));
-                            rel = new IntervenorRelation(m_Loader.Context);
-                            rel.Intervenor = m_Intervenor;
-                            rel.RelatedTo = matterResponsible.Actor;
-                            rel.RelationId = itemREL.Id;
-                            rel.ReferenceNumber = m_Loader.MatterRef.Number;
+                            if (matterResponsible != null)
+                            {
+                                rel = new IntervenorRelation(m_Loader.Context);
+                                rel.Intervenor = m_Intervenor;
+                                rel.RelatedTo = matterResponsible.Actor;
+                                rel.RelationId = itemREL.Id;
+                                rel.ReferenceNumber = m_Loader.MatterRef.Number;
+                            }
                         }
                     }
                     // Runs even when no relation was found, with rel null.
