@@ -107,7 +107,7 @@ namespace OBVATO.ValriRio.Fields
                 {
                     // The current selector is saved so it can be restored once iteration ends.
                     oldSelector = m_Loader.SelectCorpoActor;
-                    m_Loader.SelectIntervenor = null;
+                    m_Loader.SelectCorpoActor = null;
                 }
             }
             m_currentIndex = 0;
