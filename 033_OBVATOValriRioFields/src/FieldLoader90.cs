@@ -83,6 +83,12 @@ namespace OBVATO.ValriRio.Fields
 
                 // Every group is unloaded, so the next read loads it again from the new matter.
                 m_LoadedGroups.Clear();
+                m_SelectIntervenor = null;
+                m_SelectIntervenorRep = null;
+                m_SelectIntervenorContact = null;
+                m_SelectCLIRep = null;
+                m_SelectAVPRep = null;
+                m_SelectClientContact = null;
                 
                 if(m_MatterRef is CorporateBookMatter)
                 {
@@ -844,6 +850,7 @@ namespace OBVATO.ValriRio.Fields
             {
                 foreach(var x in Objs)
                 {
+                    sGroup = "";
                     if(x is Matter)
                     {
                         sGroup = JDFieldGroup.MAT.ToString();
@@ -891,7 +898,7 @@ namespace OBVATO.ValriRio.Fields
                 }
             }
 
-            // Only the group of the last forced object is returned.
+            // Only the group of the last object is returned, or an empty string when it matched no group.
             return sGroup;
         }
         #endregion
@@ -899,7 +906,7 @@ namespace OBVATO.ValriRio.Fields
         public void LoadValue(string group, JDFieldOption fieldOption = null)
         {
             JDFieldGroup fggry = JDFieldHelper.GroupAsEnum(group);
-            if(fggry != JDFieldGroup.None && !IsLoaded(fggry))
+            if(fggry != JDFieldGroup.None && (!IsLoaded(fggry) || (fggry == JDFieldGroup.MAT && fieldOption != null && !string.IsNullOrEmpty(fieldOption.SelectedRegistry))))
             {
                 // The group is marked as loaded before it is filled. Loaders that read their own
                 // fields back through GetStringValue (for example LWC_Occupation) therefore do not
@@ -1738,7 +1745,7 @@ namespace OBVATO.ValriRio.Fields
 
                         if(repRelation != null)
                         {
-                            act = client.Actor;
+                            act = repRelation.RelatedTo;
                         }
                     }
                        
@@ -2076,7 +2083,7 @@ namespace OBVATO.ValriRio.Fields
                     DateTime fye = CorpoRef.FinancialYearEnd.Value;
                     // The financial year end is moved to the year of CorpoDateRef. For example, an
                     // end of 2015-06-30 with a reference date in 2024 prints as 2024-06-30.
-                    fye = new DateTime(CorpoDateRef.Year, fye.Month, fye.Day);
+                    fye = new DateTime(CorpoDateRef.Year, fye.Month, Math.Min(fye.Day, DateTime.DaysInMonth(CorpoDateRef.Year, fye.Month)));
 
                     SetObjectValue("CRP_YearEndDate", new DateFormatter(fye, "", null));
                 }
@@ -2241,7 +2248,7 @@ namespace OBVATO.ValriRio.Fields
 
         private CorpoActor GetAdministrator(IEnumerable<CorpoActor> collection, int position)
         {
-            return collection.FirstOrDefault(x => x.FunctionRef.SystemId == position && x.Lifetime.IsTouching(CorpoDateRange));
+            return collection.FirstOrDefault(x => x.FunctionRef != null && x.FunctionRef.SystemId == position && x.Lifetime.IsTouching(CorpoDateRange));
         }
 
         private string GetAdministratorGN(IEnumerable<CorpoActor> collection, int position)
@@ -3090,9 +3097,9 @@ namespace OBVATO.ValriRio.Fields
 
                             if(string.IsNullOrEmpty(ask.SelectedCorpoTitle))
                             {
-                                // This path needs TitleRef on every actor, because no title filter
-                                // was applied.
-                                choice.Description = item.TitleRef.Value + (!string.IsNullOrEmpty(ci) ? " - " + ci : "");
+                                // No title filter was applied on this path, so an actor may have
+                                // no TitleRef.
+                                choice.Description = (item.TitleRef != null ? "" + item.TitleRef.Value : "") + (!string.IsNullOrEmpty(ci) ? " - " + ci : "");
                             }
                             else
                             {
@@ -3105,7 +3112,7 @@ namespace OBVATO.ValriRio.Fields
                             choice.End = item.End.HasValue && item.End.Value <= CorpoDateRef ? item.End : null;
 
                             //On peut filtrer en sur le Titre, la fonction serra le même pour tous. Il y a aussi un filtre sur les actionnaire, de quelle catégorie qui/qui ne peut pas voter.
-                            choice.Filters = new string[] { item.TitleRef.Value.ToString() };
+                            choice.Filters = new string[] { item.TitleRef != null ? item.TitleRef.Value.ToString() : "" };
 
                             options.Add(choice);
                         }
