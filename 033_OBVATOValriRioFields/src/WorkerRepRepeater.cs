@@ -67,12 +67,13 @@ namespace OBVATO.ValriRio.Fields
         ResultList.AddRange(relations);
         if (ResultList.Count == 0)
         {
+          oldSelector = m_Loader.SelectIntervenor;
           m_Loader.ForceValue("WKA", null);
         }
         else
         {
           // The selector is saved so it can be put back after the last record; on an empty result
-          // it is neither saved nor cleared.
+          // it is saved but not cleared.
           oldSelector = m_Loader.SelectIntervenor;
           m_Loader.SelectIntervenor = null;
         }
