@@ -44,6 +44,7 @@ namespace OBVATO.ValriRio.Fields
         ResultList.AddRange(intervenants.OrderBy(x => x.Id));
         if (ResultList.Count == 0)
         {
+          oldSelector = m_Loader.SelectIntervenor;
           m_Loader.ForceValue("WRK", null);
         }
         else
