@@ -113,7 +113,13 @@ namespace OBVATO.ValriRio.Excel
                 }
                 catch
                 {
-                    Application xl = ExcelApplication;
+                    try
+                    {
+                        Application xl = ExcelApplication;
+                    }
+                    catch
+                    {
+                    }
                 }
             }
             return ret;
