@@ -116,14 +116,14 @@ namespace OBVATO.ValriRio.Outlook
         }
 
         /// <summary>
-        /// The duplicate check is a plain substring test, so a category whose name is contained in
-        /// an existing one is treated as already present and is not added.
+        /// The duplicate check compares whole trimmed entries, so a category is treated as already
+        /// present only when an existing entry equals it.
         /// </summary>
         public static String AddCategorie(String existing, String newCateg)
         {
             if (String.IsNullOrEmpty(existing))
                 return newCateg;
-            else if (!existing.Contains(newCateg))
+            else if (!existing.Split(new char[] { ListDelimiter[0] }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).Contains(newCateg))
                 return existing + ListDelimiter + newCateg;
             else
                 return existing;
