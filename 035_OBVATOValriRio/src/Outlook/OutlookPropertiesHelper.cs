@@ -215,12 +215,13 @@ namespace OBVATO.ValriRio.Outlook
             try
             {
                 string search = GetSqlSearchString(prop, value);
-                dynamic item = folder.Items.Find(search);
+                Outl.Items items = folder.Items;
+                dynamic item = items.Find(search);
                 // Each added item is a live Outlook object owned by the caller.
                 while (item != null)
                 {
                     list.Add(item);
-                    item = folder.Items.FindNext();
+                    item = items.FindNext();
                 }
             }
             catch
@@ -236,11 +237,12 @@ namespace OBVATO.ValriRio.Outlook
             try
             {
                 string search = GetSqlSearchInt(prop, value);
-                dynamic item = folder.Items.Find(search);
+                Outl.Items items = folder.Items;
+                dynamic item = items.Find(search);
                 while (item != null)
                 {
                     list.Add(item);
-                    item = folder.Items.FindNext();
+                    item = items.FindNext();
                 }
             }
             catch
