@@ -237,6 +237,7 @@ namespace OBVATO.ValriRio.Word
                         catch (Exception e)
                         {
                             var sMessage = e.Message;
+                            JCMsgBox.ShowError(template.Name + " : " + sMessage);
                         }
                     }
 
@@ -346,8 +347,8 @@ namespace OBVATO.ValriRio.Word
             monControle.SetPlaceholderText(null, null, texte);
             monControle.Range.Font.ColorIndex = WdColorIndex.wdAuto;
             monControle.Range.HighlightColorIndex = WdColorIndex.wdYellow;
-            //Masque son aspect transparent 
-            monControle.Range.Font.Hidden = 1;
+            //Laisse le contrôle visible
+            monControle.Range.Font.Hidden = 0;
 
 
             // The cursor then moves to the end of the document and starts a new paragraph.
