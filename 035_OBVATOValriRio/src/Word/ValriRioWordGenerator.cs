@@ -219,19 +219,31 @@ namespace OBVATO.ValriRio.Word
                 // Every story (main text, headers, footers and so on) is merged, and so is the
                 // text in the shapes anchored in each story. A shape without a text frame throws,
                 // and that shape is skipped.
-                foreach (Range storyRange in m_Doc.StoryRanges)
+                foreach (Range firstStoryRange in m_Doc.StoryRanges)
                 {
-                    FusionRange(storyRange);
-
-                    foreach (Shape shape in storyRange.ShapeRange)
+                    Range storyRange = firstStoryRange;
+                    while (storyRange != null)
                     {
+                        FusionRange(storyRange);
+
                         try
                         {
-                            FusionRange(shape.TextFrame.ContainingRange);
+                            foreach (Shape shape in storyRange.ShapeRange)
+                            {
+                                try
+                                {
+                                    FusionRange(shape.TextFrame.ContainingRange);
+                                }
+                                catch
+                                {
+                                }
+                            }
                         }
                         catch
                         {
                         }
+
+                        storyRange = storyRange.NextStoryRange;
                     }
                 }
 

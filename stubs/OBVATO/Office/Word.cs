@@ -116,6 +116,7 @@ namespace Microsoft.Office.Interop.Word
         ParagraphFormat ParagraphFormat { get; }
         WdParagraphAlignment ParagraphAlignment { get; set; }
         Cells Cells { get; }
+        Range NextStoryRange { get; }
         void Select();
         int Delete([Optional] ref object Unit, [Optional] ref object Count);
         void Collapse([Optional] ref object Direction);
