@@ -508,7 +508,7 @@ namespace OBVATO.ValriRio.Word
                         {
                             if (mapper == "N/A")
                             {
-                                old_field = old_field.Substring(0, pos_op);
+                                old_field = old_field.Replace("MERGEFIELD".ToUpper() + " ", "ACCORD_");
                             }
                             else
                             {
@@ -520,7 +520,7 @@ namespace OBVATO.ValriRio.Word
                         }
                         else
                         {
-                            old_field = txt.Substring(pos + 1, pos_close - pos - 1).TrimStart();
+                            old_field = old_field.Replace("MERGEFIELD".ToUpper() + " ", "ACCORD_");
                         }
 
                         string new_field = "{" + old_field + " " + UpgradeText(tag_text, mappings) + "}";
@@ -530,7 +530,7 @@ namespace OBVATO.ValriRio.Word
                         txt = txt.Replace(txt.Substring(pos, pos_close - pos + 1), new_field);
                         // Moves past the inserted marker so the text just written is not scanned
                         // again.
-                        pos += new_field.Length;
+                        pos += new_field.Length - 1;
                     }
                 }
                 else
@@ -545,6 +545,7 @@ namespace OBVATO.ValriRio.Word
                         if (mapper == "N/A")
                         {
                             txt = txt.Replace(txt.Substring(pos, pos_close - pos + 1), "");
+                            pos--;
                         }
                         else
                         {
@@ -553,7 +554,7 @@ namespace OBVATO.ValriRio.Word
                             txt = txt.Replace(txt.Substring(pos, pos_close - pos + 1), mapper);
                             // Moves past the rewritten marker for the same reason. Mapped names
                             // that still contain braces are not reparsed.
-                            pos += mapper.Length;
+                            pos += mapper.Length - 1;
                         }
                     }
                     else
@@ -586,7 +587,7 @@ namespace OBVATO.ValriRio.Word
             // callers outside a try pass that on.
             if (m_FieldMappings90 == null)
             {
-                m_FieldMappings90 = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                var mappings90 = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 string sPath = Core.Utils.JCPathHelper.GetJcSrvPathFromContext(Singleton<Contexts>.Instance.CurrentContext, Core.Utils.JCPathHelper.c_Modele);
                 sPath = Path.Combine(sPath, @"Field90Mapping.csv");
                 FileStream fs = new FileStream(sPath, FileMode.Open, FileAccess.Read);
@@ -599,11 +600,12 @@ namespace OBVATO.ValriRio.Word
                         row = cr.ReadRow();
                         if (row != null && row.Count >= 2 && !string.IsNullOrEmpty(row[0]) && !string.IsNullOrEmpty(row[1]))
                         {
-                            m_FieldMappings90[row[0]] = row[1];
+                            mappings90[row[0]] = row[1];
                         }
                     }
                     while (row != null);
                 }
+                m_FieldMappings90 = mappings90;
             }
 
             return m_FieldMappings90;
