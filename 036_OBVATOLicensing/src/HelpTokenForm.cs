@@ -88,9 +88,10 @@ namespace OBVATO.Licensing
                     {
                         // The French title is used unless the language code is "en" in any case;
                         // both dictionary lookups throw if that key is missing.
-                        ActorTitle = phyActor.Title.Values["fr"];
                         if (LangageCode.ToLower() == "en")
                             ActorTitle = phyActor.Title.Values["en"];
+                        else
+                            ActorTitle = phyActor.Title.Values["fr"];
                     }
                 }
                 else
