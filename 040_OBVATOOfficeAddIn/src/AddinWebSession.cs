@@ -603,6 +603,10 @@ namespace OBVATO.Office.AddIn
 
                                         wc.MatterDescription = string.Empty;
                                         wc.MatterId = 0;
+                                        if (!string.IsNullOrEmpty(entity.Key) && !string.IsNullOrEmpty(wc.DefaultEntity) && entity.Key != wc.DefaultEntity)
+                                        {
+                                            wc.JaltetroDocId = 0;
+                                        }
 
                                         onModlessMFAComplete();
                                     }
