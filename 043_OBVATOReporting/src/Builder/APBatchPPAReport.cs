@@ -44,7 +44,11 @@ namespace OBVATO.Reporting.Builder
             var crit = new Criteria();
             crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransType, SubLedgerTransactionType.SupplierPayment));
             crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.TransMode, SubLedgerTransactionMode.Undefined));
-            crit.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Voided, null, Criterion.Operators.IsNotNull));
+            // A batch not voided has its flag false or null; the OR group is ANDed as one unit.
+            var notVoided = new Criteria();
+            notVoided.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Voided, false), Criteria.LogicalOperartors.And);
+            notVoided.Add(new Criterion(LedgerEntity.SubLedgerTransaction, SubLedgerTransactionAttributes.Voided, null, Criterion.Operators.IsNull), Criteria.LogicalOperartors.Or);
+            crit.Add(notVoided);
             // Sorting by id descending with MaxCount 1 selects only the newest matching batch.
             ppaCol.SortDescriptor.Add(LedgerEntity.SubLedgerTransaction, StandardAttributes.Id, SortOrder.Descending);
             ppaCol.MaxCount = 1;
