@@ -237,6 +237,7 @@ namespace OBVATO.Reporting.Builder
 				result.Add(res);
 			}
 			catch { 
+				throw;
 			}
 			return result;
 		}
