@@ -264,7 +264,7 @@ namespace OBVATO.Reporting.Builder
 					var implication = new RpMatterImplication() { IsOther = true };
 					implication.Title = CoreStrings.AccountantFirmTag;
 					implication.Function = "";
-					implication.RelatedTo = item.Corporation.Actor.DisplayName;
+					implication.RelatedTo = item.AccountantFirm?.DisplayName;
 					actorRpData.Implications.Add(implication);
 				}
 
@@ -291,7 +291,7 @@ namespace OBVATO.Reporting.Builder
 					var implication = new RpMatterImplication() { IsOther = true };
 					implication.Title = CoreStrings.BankTag;
 					implication.Function = "";
-					implication.RelatedTo = item.Corporation.Actor.DisplayName;
+					implication.RelatedTo = item.Bank?.DisplayName;
 					actorRpData.Implications.Add(implication);
 				}
 
