@@ -98,8 +98,8 @@ namespace OBVATO.Reporting.Builder
 
             AdministratorReport administrators = new AdministratorReport(CorpoId, LanguageCode, Context)
             {
-                StartDate = Dates.Start,
-                EndDate = Dates.End
+                StartDate = dateRange.Start,
+                EndDate = dateRange.End
             };
             if (administrators.Load() == Status.OK && administrators.Count > 0)
             {
