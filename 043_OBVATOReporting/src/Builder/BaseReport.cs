@@ -499,7 +499,7 @@ namespace OBVATO.Reporting.Builder
 			ReportBuilderParams result = ReportBuilderParams.FormatChoice;
 
 			// Choosing a variant is offered only when more than one template exists.
-			if (this.AvailableTemplates.Count > 1)
+			if (this.AvailableTemplates != null && this.AvailableTemplates.Count > 1)
 			{
 				result |= ReportBuilderParams.VariantChoice;
 			}
@@ -579,13 +579,14 @@ namespace OBVATO.Reporting.Builder
 			var ret = convertor.ConvertBusinessObjectToDataSet(this.DataName, data.CastTo<object>());
 
 			// set logo
-			data.Logo = logo;
+			if (data != null)
+				data.Logo = logo;
 			string tableName = this.DataName;
 			var datatable = ret.Tables.OfType<DataTable>().FirstOrDefault(x => x.TableName == tableName);
-			if(datatable != null)
+			if(datatable != null && datatable.Rows.Count > 0)
 			{
-				// The logo goes into the first row of the table named after DataName, so that
-				// table must hold at least one row.
+				// The logo goes into the first row of the table named after DataName; null data
+				// gives no row, and so no logo.
 				datatable.Rows[0].SetField("Logo", logo);
 			}
 
