@@ -40,6 +40,7 @@ namespace OBVATO.Reporting.Builder
             {
                 // The path is resolved once and cached until ExcelTemplate reloads. Without a
                 // chosen template, the report's default template is used.
+                var excelTemplate = this.ExcelTemplate;
                 if (String.IsNullOrEmpty(m_TemplateFileName))
                 {
                     m_TemplateFileName = this.ExcelTemplate != null ? BTExcelTemplate.GetExcelTemplateFullFilePath(this.ExcelTemplate) : BTExcelTemplate.GetDefaultTemplateFullFilePath(Context, GetReportSystemId());
