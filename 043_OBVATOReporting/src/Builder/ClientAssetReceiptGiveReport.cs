@@ -69,7 +69,8 @@ namespace OBVATO.Reporting.Builder
             // loaded. Otherwise the default bureau is taken, and if there is none, 0 is passed to
             // SetLogo.
             int infobureauId = 0;
-            if (transaction.ClientAsset != null &&
+            if (transaction != null &&
+                transaction.ClientAsset != null &&
                 transaction.ClientAsset.Matter != null &&
                 transaction.ClientAsset.Matter.InfoBureauRef != null)
             {
