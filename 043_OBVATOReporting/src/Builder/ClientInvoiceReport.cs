@@ -468,10 +468,10 @@ namespace OBVATO.Reporting.Builder
                     else
                     {
                         // With no positive fixed amount, the payer's share is InvoicedMnt *
-                        // percent / 100, and a missing percent counts as 1. Example: 1,000.00 at
-                        // 40 gives "40.00%" and 400.00, while a null percent gives "1.00%" and
-                        // 10.00.
-                        sbPayerAddress.AppendLine(string.Format(template, t.Actor.FirstAndLastName, t.PayPercent.GetValueOrDefault(1).ToString("0.00") + "%", ((this.m_Data.InvoicedMnt * t.PayPercent.GetValueOrDefault(1)) / 100).AmountToString(false)));
+                        // percent / 100, and a missing percent counts as 100. Example: 1,000.00 at
+                        // 40 gives "40.00%" and 400.00, while a null percent gives "100.00%" and
+                        // 1,000.00.
+                        sbPayerAddress.AppendLine(string.Format(template, t.Actor.FirstAndLastName, t.PayPercent.GetValueOrDefault(100).ToString("0.00") + "%", ((this.m_Data.InvoicedMnt * t.PayPercent.GetValueOrDefault(100)) / 100).AmountToString(false)));
                     }
                 }
                 loader.ForceFieldValue("RIN_PayerDist", sbPayerAddress.ToString().TrimEnd(Environment.NewLine.ToArray()));
