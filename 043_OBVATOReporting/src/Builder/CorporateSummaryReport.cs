@@ -51,9 +51,9 @@ namespace OBVATO.Reporting.Builder
                 if (MatterIds == null || MatterIds.Length == 0) { return summary; }
                 matter = Singleton<MatterCreator>.Instance.Create(MatterIds[0], Context) as CorporateBookMatter;
                 if (matter == null) { return summary; }
-                // With a matter, the range end is used as is, while the CorpoId branch subtracts a
-                // day; e.g. an end of 2024-03-01 gives 2024-03-01 here and 2024-02-29 there.
-                if (Dates.End != null) toDate = Dates.End.Value;
+                // With a matter, as in the CorpoId branch, a day is subtracted from the range end;
+                // e.g. an end of 2024-03-01 gives 2024-02-29 in both branches.
+                if (Dates.End != null) toDate = Dates.End.Value.AddDays(-1);
             } else
             { 
                 CorporationInfo corpo = Singleton<CorporationInfoCreator>.Instance.Create(CorpoId, Context);
