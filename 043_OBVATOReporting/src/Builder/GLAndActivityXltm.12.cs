@@ -95,18 +95,18 @@ namespace OBVATO.Reporting.Builder
         protected void PopulateF360GeneralLedgerSheet(ExcelFileCreator s, string sheetName, string tmpPath)
         {
             int total = 0, done = 0;
-            SortDescriptor sortDescriptor = new SortDescriptor();
+            GLTransactionCollection allTransactions = new GLTransactionCollection(Context);
+            SortDescriptor sortDescriptor = allTransactions.SortDescriptor;
             // Rows follow the date, then Id, so transactions sharing a date still come out in a
             // fixed order.
-            sortDescriptor.Add(IndexedDataEntity.GLTransaction, IndexedGLTransactionAttributes.TransDate, SortOrder.Ascending);
-            sortDescriptor.Add(IndexedDataEntity.GLTransaction, StandardAttributes.Id, SortOrder.Ascending);
+            sortDescriptor.Add(LedgerEntity.GLTransaction, GLTransactionAttributes.TransDate, SortOrder.Ascending);
+            sortDescriptor.Add(LedgerEntity.GLTransaction, StandardAttributes.Id, SortOrder.Ascending);
             string[] loadingProperties = null;
 
             Criteria filterCriteria = new Criteria();
 
             this.AddDateRangeCriteria(filterCriteria, LedgerEntity.GLTransaction, GLTransactionAttributes.TransDate);
 
-            GLTransactionCollection allTransactions = new GLTransactionCollection(Context);
             // Loads every transaction in the date range at once; zero arguments are passed for
             // both paging values.
             allTransactions.Load(filterCriteria, 0, 0);
