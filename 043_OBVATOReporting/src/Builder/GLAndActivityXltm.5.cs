@@ -38,7 +38,7 @@ namespace OBVATO.Reporting.Builder
                 activities = new ActivityCollection(Context);
                 // The id is added as a sort key so that every batch takes its offset within the
                 // same row order. Without a fixed order, batches could skip or repeat rows.
-                activities.SortDescriptor.Add(EventEntity.Activity, StandardAttributes.StandardId, SortOrder.None);
+                activities.SortDescriptor.Add(EventEntity.Activity, StandardAttributes.StandardId, SortOrder.Ascending);
                 // The casts keep values in range only while the offset and count fit in a uint.
                 activities.Load(filter, (uint)currentChunk, (uint)chunkSize);
                 // Dependencies are loaded before the generator runs because the generated items
