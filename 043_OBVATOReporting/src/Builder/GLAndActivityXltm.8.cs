@@ -100,10 +100,9 @@ namespace OBVATO.Reporting.Builder
                             foreach (Referencement clRef in clientbo.Referencements.Where(x => x.IsAlive(daterange)))
                             {
                                 bool found = false;
-                                // A client referrer is skipped when the same actor appears in any
-                                // loaded referencement of the whole batch of up to 100 matters,
-                                // not only this matter's, and whether or not it is current.
-                                foreach (var re in allrefs)
+                                // A client referrer is skipped when the same actor already has a
+                                // current referencement on this matter.
+                                foreach (var re in allrefs.Where(x => x.ObjectId == id && x.IsAlive(daterange)))
                                 {
                                     if (clRef.ActorId == re.ActorId)
                                     {
