@@ -66,7 +66,7 @@ namespace OBVATO.Reporting.Builder
 			offices.Load();
 
 			var accounts = new GLAccountCollection(Context);
-			accounts.Load(new Criterion(LedgerEntity.GLAccount, GLAccountAttributes.Category, GLAccountCategory.Asset, Criterion.Operators.NotEqual));
+			accounts.Load();
 
 			RPGLMonthlyVarValue rpAccount;
 
