@@ -149,11 +149,10 @@ namespace OBVATO.Reporting.Builder
                 closeDateBetween.Add(new Criterion(MatterEntity.MatterInfo, LifetimeAttributes.CloseDate,
                                    Dates.Start.Value, Criterion.Operators.GreaterThanOrEqual));
             }
-            // Open date uses <= end while close date uses < end + 1 day, so a close at any time on
-            // the end day counts: end 2020-03-31 00:00 admits closes up to 2020-03-31 23:59:59,
-            // but an open at 10:00 that day is excluded.
+            // Open date and close date both use < end + 1 day, so an open or close at any time on
+            // the end day counts: end 2020-03-31 00:00 admits dates up to 2020-03-31 23:59:59.
             openDateBeetween.Add(new Criterion(MatterEntity.MatterInfo, LifetimeAttributes.OpenDate,
-                        Dates.End.Value, Criterion.Operators.LessThanOrEqual));
+                        Dates.End.Value.AddDays(1), Criterion.Operators.LessThan));
             closeDateBetween.Add(new Criterion(MatterEntity.MatterInfo, LifetimeAttributes.CloseDate,
                                 Dates.End.Value.AddDays(1), Criterion.Operators.LessThan));
             var finalMatterRanges = new Criteria();
