@@ -66,6 +66,7 @@ namespace OBVATO.Reporting.Builder
                 this.AddDateRangeCriteria(criteria, EventEntity.ActivityTime, ActivityTimeAttributes.OccurredOn);
                 // The matter filter reaches time entries through their activity: only activities
                 // in the selected matters that the user is allowed to see are kept.
+                bool matterHasActivities = true;
                 if (this.MatterIds != null)
                     {
                     var newMatters = new ActivityCollection(null);
@@ -73,16 +74,17 @@ namespace OBVATO.Reporting.Builder
                     this.AddMatterCriteria(final_criteria, EventEntity.Activity, ActivityAttributes.MatterId);
                     ICriteria auth_criteria = BTMatter.GetAllowedMatterIdsCriteria(EventEntity.Activity, ActivityAttributes.MatterId, Context);
                     newMatters.Query(new Enum[] { StandardAttributes.Id }, BTCriteria.JoinCriteria(final_criteria, auth_criteria), 0, 0);
-                    if (newMatters.Any())
+                    matterHasActivities = newMatters.Any();
+                    if (matterHasActivities)
                         {
                         outlayRemove = newMatters.Select(x => x.Id).ToArray();
                         criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, outlayRemove, Criterion.Operators.In));
                         }
                     }
                 // With no date range and no matter filter, every time entry is loaded.
-                if (!criteria.IsEmpty)
+                if (matterHasActivities && !criteria.IsEmpty)
                     data_time.Load(criteria);
-                else
+                else if (matterHasActivities)
                     data_time.Load();
                 }
             else
