@@ -83,10 +83,11 @@ namespace OBVATO.Reporting.Builder
             // Matters are processed in batches of 500 so that each IN list sent to the data source
             // stays bounded. Totals for a matter build up in variations across all of these
             // queries.
+            var callerMatterIds = this.MatterIds;
             foreach (var ms in matters.Partition(500))
             {
                 // MatterIds is overwritten with each batch because AddMatterCriteria reads it.
-                // After the loop it holds only the last batch, not the caller's filter.
+                // The caller's filter is put back after the loop.
                 this.MatterIds = ms.ToArray();
 
                 // Get the start point
@@ -295,6 +296,8 @@ namespace OBVATO.Reporting.Builder
                     }
                 }
             }
+
+            this.MatterIds = callerMatterIds;
 
             foreach (var var in variations.Values)
             {
