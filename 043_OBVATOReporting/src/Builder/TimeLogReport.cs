@@ -204,9 +204,10 @@ namespace OBVATO.Reporting.Builder
 				// Gestion des activités
 				ActivityCollection col = new ActivityCollection(Context);
 				col.Query(new Enum[] { StandardAttributes.Id }, new Criterion(EventEntity.Activity, StandardAttributes.Id, ActivityIds, Criterion.Operators.In, null));
-				// If none of the requested activities is found, no activity criterion is added, so
-				// the report is not narrowed by activity at all.
-				if (col.Any()) criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, col.Select(x => x.Id).ToArray(), Criterion.Operators.In, null), Criteria.LogicalOperartors.And);
+				// If none of the requested activities is found, the empty collection is returned at
+				// once rather than loading entries of every activity.
+				if (!col.Any()) return result;
+				criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, col.Select(x => x.Id).ToArray(), Criterion.Operators.In, null), Criteria.LogicalOperartors.And);
 			}
 			else if (MatterIds != null)
 			{
@@ -215,9 +216,10 @@ namespace OBVATO.Reporting.Builder
 				Criteria cMatter = new Criteria();
 				AddMatterCriteria(cMatter, EventEntity.Activity, ActivityAttributes.MatterId);
 				col.Query(new Enum[] { StandardAttributes.Id }, cMatter);
-				// As with activities, matters that have no activity add no criterion and leave the
-				// report unfiltered by matter.
-				if (col.Any()) criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, col.Select(x => x.Id).ToArray(), Criterion.Operators.In, null), Criteria.LogicalOperartors.And);
+				// As with activities, matters that have no activity return the empty collection
+				// at once.
+				if (!col.Any()) return result;
+				criteria.Add(new Criterion(EventEntity.ActivityTime, ActivityTimeAttributes.ActivityId, col.Select(x => x.Id).ToArray(), Criterion.Operators.In, null), Criteria.LogicalOperartors.And);
 			}
 
 			// This adds the same person criterion a second time when people were requested; both
