@@ -84,7 +84,7 @@ namespace OBVATO.Reporting.BusinessTools
 						}
 					}
 
-					return FormatAddress(naAddress.CivicAddress, naAddress.City, province, sCountry, naAddress.PostalCode.ToString(), oneLine);
+					return FormatAddress(naAddress.CivicAddress, naAddress.City, province, sCountry, naAddress.PostalCode?.ToString(), oneLine);
 				}
 				else if (address is InternationalAddress)
 				{
@@ -121,9 +121,9 @@ namespace OBVATO.Reporting.BusinessTools
 				return adrString;
 
 			var lst = new string[4];
-			// Throws when address is null but city or postal code is set, since Trim is called
-			// directly.
-			lst[0] = address.Trim();
+			// A null street leaves the first line empty, so it is dropped with the other empty
+			// lines.
+			lst[0] = address == null ? null : address.Trim();
 			lst[1] = city;
 			if (!String.IsNullOrEmpty(province))
 			{
@@ -136,7 +136,7 @@ namespace OBVATO.Reporting.BusinessTools
 			{
 				// The postal code joins the city line with two spaces while that line is under 33
 				// characters; longer lines push it to its own line.
-				if (lst[1].Length == 0)
+				if (String.IsNullOrEmpty(lst[1]))
 					lst[1] = cp;
 				else if (lst[1].Length < 33)
 					lst[1] += "  " + cp;
