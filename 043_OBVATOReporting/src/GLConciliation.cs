@@ -135,9 +135,9 @@ namespace OBVATO.Reporting
             {
                 foreach (GLPosting posting in postings)
                 {
-                    // TransactionRef is read here before the null check in the older-posting
-                    // branch, so every posting must have a transaction.
-                    if (posting.TransactionRef.TransDate >= StartDate)
+                    // A posting with no transaction falls to the older-posting branch, where its
+                    // null check skips it.
+                    if (posting.TransactionRef != null && posting.TransactionRef.TransDate >= StartDate)
                     {
                         // A posting with a non-zero credit is a credit; every other one, a zero
                         // posting included, is treated as a debit.
@@ -182,9 +182,9 @@ namespace OBVATO.Reporting
                             // skipped. An entry with no reconciliation is also skipped.
                             if (compostings.Load(critPostingCon) == Status.Ready)
                             {
-                                // EndDate.Value throws if the linked reconciliation has no end
-                                // date.
-                                if (compostings.ConciliationRef == null || compostings.ConciliationRef.EndDate.Value < conciliation.StartDate.Value)
+                                // A linked reconciliation with no end date does not count as
+                                // ended before this one.
+                                if (compostings.ConciliationRef == null || (compostings.ConciliationRef.EndDate.HasValue && compostings.ConciliationRef.EndDate.Value < conciliation.StartDate.Value))
                                 {
                                     cont = true;
                                 }
