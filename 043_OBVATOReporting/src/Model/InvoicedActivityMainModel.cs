@@ -51,6 +51,7 @@ namespace OBVATO.Reporting.Model
     public void Reset()
     {
       Data = null;
+      m_ims = null;
     }
 
     public Context Context { get; set; }
@@ -116,8 +117,8 @@ namespace OBVATO.Reporting.Model
         case InvoicedActivityViewType.Matters:
           var matterids = from y in Data group y by y.MatterMatterId;
           var ds1 = (from y in matterids select new RpInvoicedActivityMatterModel(y.AsEnumerable())).ToList();
-          // m_ims is loaded only on the first Matters view. Reset does not clear it, so later
-          // calls reuse the matters loaded then.
+          // m_ims is loaded only on the first Matters view after construction or Reset. Reset
+          // clears it, so later calls reuse the matters loaded then until the next Reset.
           if (m_ims == null)
           {
             m_ims = new OBVATO.Core.DataObjects.IndexedMatterCollection(Context);
