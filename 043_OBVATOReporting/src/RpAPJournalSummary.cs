@@ -31,20 +31,22 @@ namespace OBVATO.Reporting
                     // tax -15, so InvoiceTotal gives back -115.
                     int sign = trans.TotalTransAmount.AmountIsNegative() ? -1 : 1;
                     // Only the absolute value of the summed tax is removed. Mixed-sign tax lines
-                    // therefore net against each other here, while each line is made absolute when
-                    // added to GST or PST below.
-                    Invoiced -= sign * Math.Abs(trans.Taxes.Taxes.Sum(x => x.ComputedTax));
+                    // therefore net against each other here, and each line keeps its sign relative
+                    // to that sum when added to GST or PST below.
+                    decimal taxSum = trans.Taxes.Taxes.Sum(x => x.ComputedTax);
+                    int taxSign = taxSum < 0 ? -1 : 1;
+                    Invoiced -= sign * Math.Abs(taxSum);
                     foreach (TaxDetails taxes in trans.Taxes.Taxes)
                     {
                         // The HST is counted with the GST in the federal column. Every other tax
                         // goes to PST.
                         if (BTTax.IsGSTOrHST(taxes.GetTax(context).SystemId))
                         {
-                            TaxGST += sign * Math.Abs(taxes.ComputedTax);
+                            TaxGST += sign * taxSign * taxes.ComputedTax;
                         }
                         else
                         {
-                            TaxPST += sign * Math.Abs(taxes.ComputedTax);
+                            TaxPST += sign * taxSign * taxes.ComputedTax;
                         }
                     }
                 }
