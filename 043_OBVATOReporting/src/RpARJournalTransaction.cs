@@ -78,10 +78,9 @@ namespace OBVATO.Reporting
         /// </summary>
         public static RpARJournalTransaction CreateWithCache(DataObjects.SubLedgerTransaction trans)
         {
-            // The key is computed with typeof(RpActor), while the id-based overload uses
-            // typeof(RpARJournalTransaction). The two overloads therefore do not share cache
-            // entries for the same id.
-            var key = Singleton<DataObjects.JCCache>.Instance.ComputeKey(typeof(RpActor), trans.Id.ToString(), trans.Context);
+            // The key is computed with typeof(RpARJournalTransaction), as in the id-based overload,
+            // so the two overloads share cache entries for the same id.
+            var key = Singleton<DataObjects.JCCache>.Instance.ComputeKey(typeof(RpARJournalTransaction), trans.Id.ToString(), trans.Context);
             var subcat = Singleton<DataObjects.JCCache>.Instance.AddOrGetExisting(key, 5, () => new RpARJournalTransaction(trans));
             return subcat;
         }
