@@ -128,7 +128,7 @@ namespace OBVATO.Reporting
                 // read PriceModeSystemId, so this must run after the invoice's pricing mode has
                 // been applied.
                 decimal amt = ((Hour_FA_HO + Hour_FA_FO + Hour_FA_PB) * FeeRate.GetValueOrDefault());
-                this.IsFixed = amt.AmountEqual(this.Amount);
+                this.IsFixed = !amt.AmountEqual(this.Amount);
             }
         }
 
