@@ -160,10 +160,10 @@ namespace OBVATO.Reporting
             }
 
             //For legal fees flag
-            IsLegalFees = data.Definition.IsLegalFees;
+            IsLegalFees = data.Definition != null && data.Definition.IsLegalFees;
 
             //For tax flag
-            IsFacturable = data.Definition.IsFacturable;
+            IsFacturable = data.Definition != null && data.Definition.IsFacturable;
 
 
             // The activity's own tax group wins; otherwise the name of the system "no tax" entry
