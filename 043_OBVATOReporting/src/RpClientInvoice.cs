@@ -954,7 +954,7 @@ namespace OBVATO.Reporting
                             var employee = entry.Fee.Employee?.Actor ?? entry.Actor;
                             if (employee != null)
                             {
-                                ventilation.ActorId = employee.Id;
+                                ventilation.ActorId = entry.ActorId;
                                 ventilation.LawyerCode = employee.GetInitial();
                                 ventilation.LawyerName = employee.DisplayName;
                                 ventilation.LawyerName_FL = employee.GetFirstAndLastName();
@@ -1467,7 +1467,8 @@ namespace OBVATO.Reporting
             }
 
             //2011-12-15 : Afficher la date de l'ajustement **************************************-09-15 13:59 pour pas être à cheval sur deux dates
-            result.DetailDate = result.DetailDate.Value.Date.AddHours(23);
+            if (result.DetailDate.HasValue)
+                result.DetailDate = result.DetailDate.Value.Date.AddHours(23);
             result.LawyerCode = "";
             result.LawyerName = "";
             result.IsAdjustement = true;
