@@ -388,7 +388,7 @@ namespace OBVATO.Reporting
                                          trans.Operation == ShareOperations.Consolidation
                                          || trans.Operation == ShareOperations.ShareholderRedemption)
                     {
-                        kv = detailItems.FirstOrDefault(x=> x.Key != share.CategoryId.ToString());
+                        kv = detailItems.FirstOrDefault(x=> x.Key == share.CategoryId.ToString());
                     }
                     else if (trans.Operation == ShareOperations.Transfert ||
                             trans.Operation == ShareOperations.Transmission ||
