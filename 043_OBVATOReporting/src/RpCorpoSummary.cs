@@ -176,6 +176,7 @@ namespace OBVATO.Reporting
                         // changed its name shows the name it had then.
                         this.ActorName = OBVATO.Core.BusinessTools.BTCorpo.GetCorporationName(corpo, reportEnd);
 
+                        if (corpo.LegalForm != null)
                         switch (corpo.LegalForm.SystemId)
                         {
                             case CorporationInfoLegalFormSystemIds.Association:
