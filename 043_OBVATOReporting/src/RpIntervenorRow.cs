@@ -136,8 +136,8 @@ namespace OBVATO.Reporting
 
                 this.Societe = p.Company.DisplayName;
 
-                if (p.Phones.Count > 0)
-                    this.SocietePhone = p.Phones.OrderBy(x => x.Rank).First().ToString();
+                if (p.Company.Phones.Count > 0)
+                    this.SocietePhone = p.Company.Phones.OrderBy(x => x.Rank).First().ToString();
             }
 
         }
