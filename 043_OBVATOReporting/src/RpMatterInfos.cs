@@ -313,7 +313,7 @@ namespace OBVATO.Reporting
         /// </summary>
         public static RpMatterInfos CreateWithCache(int id, Context context, Context unrestrictedContext)
         {
-            String dependId = id.ToString() + "_" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower();
+            String dependId = id.ToString() + "_" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower() + "_checked";
             String key = Singleton<JCCache>.Instance.ComputeKey(typeof(RpMatterInfos), dependId, context, string.Empty);
             return Singleton<JCCache>.Instance.AddOrGetExisting(key, 5, () =>
             {
