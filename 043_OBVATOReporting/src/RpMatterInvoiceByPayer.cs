@@ -12,8 +12,8 @@ namespace OBVATO.Reporting
 
 	{
 		/// <summary>
-		/// Starts the group with a single case file holding the first invoice. Unlike
-		/// UpdateByInvoice, this does not narrow the invoice's Payers list.
+		/// Starts the group with a single case file holding the first invoice. Like
+		/// UpdateByInvoice, this keeps only this payer on the invoice.
 		/// </summary>
 		public RpMatterInvoiceByPayer(RpInvoicePayer payer, RpMatterInfos matter, RpBasicInvoice invoice)
 		{
@@ -24,15 +24,23 @@ namespace OBVATO.Reporting
         		Invoices = new List<RpBasicInvoice>(),
 
         	};
-			rp.Invoices.Add(invoice);
+			rp.Invoices.Add(ForPayer(invoice));
 			Matters.Add(rp);
+		}
+
+		/// <summary>
+		/// A copy of the invoice whose Payers list holds only this payer's entry, so the report
+		/// shows this payer's share while the invoice shared by every payer keeps all of them.
+		/// </summary>
+		private RpBasicInvoice ForPayer(RpBasicInvoice invoice)
+		{
+			return new RpBasicInvoice { InvoiceDate = invoice.InvoiceDate, InvoiceNumber = invoice.InvoiceNumber, InvoiceTotal = invoice.InvoiceTotal,
+				IsSolidarityPayers = invoice.IsSolidarityPayers, Payers = invoice.Payers.Where(x => x.ActorId == Payer.ActorId).ToList() };
 		}
 
         public void UpdateByInvoice(RpMatterInfos matter, RpBasicInvoice invoice)
         {
-			// Keeps only this payer's entry on the invoice so the report shows this payer's share.
-			// This replaces the Payers list on the shared invoice object.
-			invoice.Payers = invoice.Payers.Where(x => x.ActorId == Payer.ActorId).ToList();
+			invoice = ForPayer(invoice);
             // Groups by MatterId. A second invoice for the same file joins the existing group
             // instead of adding a new one.
             RpMatterInvoices rp = Matters.FirstOrDefault(x => x.MatterMatterId == matter.MatterId);
