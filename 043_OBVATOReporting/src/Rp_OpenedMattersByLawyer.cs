@@ -33,13 +33,13 @@ namespace OBVATO.Reporting
 
                     var newItem = new RpOpenedMattersByLawyerItem();
                     newItem.Month = BTRpBenchmark.FormatTimeToYearMonth(item.Time);
-                    // The average is a whole number, so the column shows no fractional part.
+                    // The average keeps its fractional part; a month with no lawyers shows 0.
                     newItem.OfficeOpenedFilesPerLawyerAverage = ComputeOpenedFileAverage(item);
 
                     var elem = Items.FirstOrDefault(x => x.Month == newItem.Month);
 
                     if (elem != null)
-                        elem = newItem;
+                        elem.OfficeOpenedFilesPerLawyerAverage = newItem.OfficeOpenedFilesPerLawyerAverage;
                     else
                         Items.Add(newItem);
                 }
@@ -47,13 +47,13 @@ namespace OBVATO.Reporting
         }
 
         /// <summary>
-        /// Divides opened files by number of lawyers. If both are integer types, the division
-        /// truncates: 7 files and 2 lawyers give 3. A lawyer count of 0 would then throw
-        /// DivideByZeroException.
+        /// Divides opened files by number of lawyers, keeping the fraction: 7 files and 2 lawyers
+        /// give 3.5. A lawyer count of 0 gives 0.
         /// </summary>
-        private long ComputeOpenedFileAverage(BenchmarkResult item)
+        private double ComputeOpenedFileAverage(BenchmarkResult item)
         {
-            return item.Data.DiffOpenedFiles.OpenedFiles / item.Data.DiffOpenedFiles.NumberOfLawyer;
+            var lawyers = item.Data.DiffOpenedFiles.NumberOfLawyer;
+            return lawyers == 0 ? 0 : (double)item.Data.DiffOpenedFiles.OpenedFiles / lawyers;
         }
 
         public List<RpOpenedMattersByLawyerItem> Items { get; private set; }
@@ -150,7 +150,7 @@ namespace OBVATO.Reporting
     }
 
     /// <summary>
-    /// Row of the opened-files report. The long average is stored widened to double.
+    /// Row of the opened-files report. The per-lawyer averages are stored as double.
     /// </summary>
     public class RpOpenedMattersByLawyerItem : RpBenchmark
     {
