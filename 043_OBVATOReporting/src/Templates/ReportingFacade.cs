@@ -228,12 +228,14 @@ namespace OBVATO.Reporting.Templates
             if (renderMethod == StimulsoftRenderMethod.Wpf)
             {
                 // WPF rendering runs on a dedicated STA thread, and the caller blocks until it
-                // finishes. Exceptions thrown on this thread are not caught here, unlike in
+                // finishes. Exceptions thrown on this thread are rethrown here wrapped, as in
                 // RunInNewThread.
-                System.Threading.Thread thread = new System.Threading.Thread(() => RunExportPDFDocument(context, builder, stream, renderMethod, progress, cancellationToken));
+                Exception exception = null;
+                System.Threading.Thread thread = new System.Threading.Thread(() => { try { RunExportPDFDocument(context, builder, stream, renderMethod, progress, cancellationToken); } catch (Exception ex) { exception = ex; } });
                 thread.SetApartmentState(System.Threading.ApartmentState.STA);
                 thread.Start();
                 thread.Join();
+                if (exception != null) throw new Exception(exception.Message, exception);
             }
             else
             {
@@ -269,10 +271,12 @@ namespace OBVATO.Reporting.Templates
             //- cannot customize MVC implementation with error on image that doesn't exist, always JCLib stamp
             if (renderMethod == StimulsoftRenderMethod.Wpf)
             {
-                System.Threading.Thread thread = new System.Threading.Thread(() => RunExportPDFDocument(context, builder, fileName, renderMethod, progress, cancellationToken));
+                Exception exception = null;
+                System.Threading.Thread thread = new System.Threading.Thread(() => { try { RunExportPDFDocument(context, builder, fileName, renderMethod, progress, cancellationToken); } catch (Exception ex) { exception = ex; } });
                 thread.SetApartmentState(System.Threading.ApartmentState.STA);
                 thread.Start();
                 thread.Join();
+                if (exception != null) throw new Exception(exception.Message, exception);
             }
             else
             {
