@@ -73,13 +73,13 @@ namespace OBVATO.Utilities
                 {
                     return Output;
                 }
-                if (csvRow.ExtractedLineStartedWithQuote == false)
+                if (csvRow.ExtractedLineStartedWithQuote == false && Output.Count > 0)
                 {
                     // Go to the last element of output and adding the columns of this csv line
                     Output[Output.Count - 1].AddRange(csvRow);
                 }
                 // A new line in csv, add it on the output
-                if (csvRow.ExtractedLineStartedWithQuote == true)
+                if (csvRow.ExtractedLineStartedWithQuote == true || Output.Count == 0)
                 {
                     Output.Add(csvRow);
                 }
