@@ -51,6 +51,8 @@ namespace OBVATO.Utilities
                 return Decrypt(cryptedText);
 
             string crypedText = Decrypt(cryptedText);
+            if (crypedText == null)
+                return null;
             return UnsaltText(crypedText, salt);
         }
 
@@ -232,6 +234,9 @@ namespace OBVATO.Utilities
             }
             catch
             {
+                if (rVal != null)
+                    rVal.Dispose();
+                throw;
             }
 
             return rVal;
