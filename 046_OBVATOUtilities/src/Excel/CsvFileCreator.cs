@@ -69,11 +69,11 @@ namespace OBVATO.Utilities.Excel
                                     // Date columns must hold an OLE Automation double; any other
                                     // boxed type makes the cast throw, and this overload does not
                                     // catch it.
-                                    row_value = DateTime.FromOADate((double)value).ToShortDateString();
+                                    row_value = DateTime.FromOADate((double)value).ToString(DateFormat, CultureInfo.InvariantCulture);
                                 }
                                 else if (columns[i].Format == CellFormatting.DateHour)
                                 {
-                                    row_value = DateTime.FromOADate((double)value).ToString();
+                                    row_value = DateTime.FromOADate((double)value).ToString(DateFormat + " " + TimeFormat, CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
@@ -134,11 +134,11 @@ namespace OBVATO.Utilities.Excel
                             {
                                 if (formatting[i] == CellFormatting.Date)
                                 {
-                                    row_value = DateTime.FromOADate((double)value).ToShortDateString();
+                                    row_value = DateTime.FromOADate((double)value).ToString(DateFormat, CultureInfo.InvariantCulture);
                                 }
                                 else if (formatting[i] == CellFormatting.DateHour)
                                 {
-                                    row_value = DateTime.FromOADate((double)value).ToString();
+                                    row_value = DateTime.FromOADate((double)value).ToString(DateFormat + " " + TimeFormat, CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
@@ -199,11 +199,11 @@ namespace OBVATO.Utilities.Excel
                                 string row_value = "";
                                 if (formatting[i] == CellFormatting.Date)
                                 {
-                                    row_value = DateTime.FromOADate((double)value).ToShortDateString();
+                                    row_value = DateTime.FromOADate((double)value).ToString(DateFormat, CultureInfo.InvariantCulture);
                                 }
                                 else if (formatting[i] == CellFormatting.DateHour)
                                 {
-                                    row_value = DateTime.FromOADate((double)value).ToString();
+                                    row_value = DateTime.FromOADate((double)value).ToString(DateFormat + " " + TimeFormat, CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
@@ -266,11 +266,11 @@ namespace OBVATO.Utilities.Excel
                                     string row_value = "";
                                     if (formatting[i] == CellFormatting.Date)
                                     {
-                                        row_value = DateTime.FromOADate((double)value).ToShortDateString();
+                                        row_value = DateTime.FromOADate((double)value).ToString(DateFormat, CultureInfo.InvariantCulture);
                                     }
                                     else if (formatting[i] == CellFormatting.DateHour)
                                     {
-                                        row_value = DateTime.FromOADate((double)value).ToString();
+                                        row_value = DateTime.FromOADate((double)value).ToString(DateFormat + " " + TimeFormat, CultureInfo.InvariantCulture);
                                     }
                                     else
                                     {
@@ -323,11 +323,8 @@ namespace OBVATO.Utilities.Excel
                                 {
                                     // Write new row to file, file row is bigger than the new row
                                     writer.Write(data_row);
-                                    // The file row is written now, and read_next_line false keeps
-                                    // it as file_row for the next data row. If that next data row
-                                    // sorts before it, the file row appears twice and out of
-                                    // order.
-                                    writer.Write(file_row);    // row from file with bigger key
+                                    // The file row is not written yet; read_next_line false keeps
+                                    // it as file_row for the next data row.
                                     skip = true;
                                     read_next_line = false;
                                 }
@@ -338,6 +335,10 @@ namespace OBVATO.Utilities.Excel
                             }
                         }
                         // Complete file till the end
+                        if (!finish_file && !read_next_line)
+                        {
+                            writer.Write(file_row);
+                        }
                         while (!finish_file)
                         {
                             CsvRow row = reader.ReadRow();
