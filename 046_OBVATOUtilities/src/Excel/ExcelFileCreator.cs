@@ -418,9 +418,12 @@ namespace OBVATO.Utilities.Excel
                 }
 
                 // Force workbook calculation on load of the document
+                if (workbookPart.Workbook.CalculationProperties == null)
+                    workbookPart.Workbook.CalculationProperties = new CalculationProperties();
                 workbookPart.Workbook.CalculationProperties.ForceFullCalculation = true;
                 workbookPart.Workbook.CalculationProperties.FullCalculationOnLoad = true;
-                workbookPart.DeletePart(workbookPart.CalculationChainPart);
+                if (workbookPart.CalculationChainPart != null)
+                    workbookPart.DeletePart(workbookPart.CalculationChainPart);
 
             }
         }
@@ -489,6 +492,10 @@ namespace OBVATO.Utilities.Excel
                     {
                         if (table.Columns[i].DataType == typeof(double))
                             val = ((double)v).ToString(CultureInfo.InvariantCulture);
+                        else if (formatting[i] != CellFormatting.Normal && v is DateTime)
+                            val = ((DateTime)v).ToOADate().ToString(CultureInfo.InvariantCulture);
+                        else if (formatting[i] != CellFormatting.Normal && v is decimal)
+                            val = ((decimal)v).ToString(CultureInfo.InvariantCulture);
                         else
                             val = v.ToString();
                     }
@@ -546,6 +553,10 @@ namespace OBVATO.Utilities.Excel
                     {
                         if (table.Columns[i].DataType == typeof(double))
                             val = ((double)v).ToString(CultureInfo.InvariantCulture);
+                        else if (formatting[i] != CellFormatting.Normal && v is DateTime)
+                            val = ((DateTime)v).ToOADate().ToString(CultureInfo.InvariantCulture);
+                        else if (formatting[i] != CellFormatting.Normal && v is decimal)
+                            val = ((decimal)v).ToString(CultureInfo.InvariantCulture);
                         else
                             val = v.ToString();
                     }
@@ -663,11 +674,14 @@ namespace OBVATO.Utilities.Excel
             {
                 // The offset is the count before appending, so with 3 existing formats the def
                 // style lands at index 3 and percent at index 9.
-                StyleIndexOffset = (uint)stylesheet.CellFormats.Count;
+                StyleIndexOffset = (uint)stylesheet.CellFormats.Elements<CellFormat>().Count();
                 stylesheet.CellFormats.Append(def, integers,bignumbers, date, dateTime, amount,percent);
             }
             else // must be inserted after the numbering list. if not we get a yellow message at opening the file
+            {
+                StyleIndexOffset = 0;
                 stylesheet.CellFormats = new CellFormats(def, integers, bignumbers, date, dateTime, amount,percent);
+            }
 
 
         }
