@@ -116,18 +116,18 @@ namespace OBVATO.Utilities.Extensions
             // values. The default rightFormat keeps 2 to 12 decimals, so 1.5 gives "1.50".
             int[] numGroup = culture.NumberFormat.NumberGroupSizes;
             if (numGroup.Count() > 2)
-                stringAnswer = value.ToString("### ### ### ### ##0." + rightFormat);
+                stringAnswer = value.ToString("### ### ### ### ##0." + rightFormat, CultureInfo.InvariantCulture);
             else if (numGroup.Count() > 1)
-                stringAnswer = value.ToString("### ### ### #####0." + rightFormat);
+                stringAnswer = value.ToString("### ### ### #####0." + rightFormat, CultureInfo.InvariantCulture);
             else
-                stringAnswer = value.ToString("0." + rightFormat);
+                stringAnswer = value.ToString("0." + rightFormat, CultureInfo.InvariantCulture);
 
             // Convert.ToChar needs a one-character string and throws on a longer separator.
             char decimalSeparator = Convert.ToChar(culture.NumberFormat.NumberDecimalSeparator);
 
-            // The text was formatted with the current culture, so a comma in it becomes the chosen
+            // The text was formatted with the invariant culture, so the period in it becomes the chosen
             // culture's separator. Trim drops the spaces left where high groups are empty.
-            return stringAnswer.Replace(',', decimalSeparator).Trim();
+            return stringAnswer.Replace('.', decimalSeparator).Trim();
         }
 
         /// <summary>
