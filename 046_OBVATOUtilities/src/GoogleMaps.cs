@@ -68,7 +68,7 @@ namespace OBVATO.Utilities
 				.Split(new[] { ",", "(", ")", "+", " " }, StringSplitOptions.RemoveEmptyEntries);
 			// Example: "Main St, (Unit 4)" becomes main+st+unit+4. Commas, brackets, plus signs
 			// and spaces only split words, so none of them reach the service.
-			var sRequestString = GOOGLE_GEOCODING_URI + string.Join("+", address) + GOOGLE_GEOCODING_KEY;
+			var sRequestString = GOOGLE_GEOCODING_URI + string.Join("+", address.Select(a => Uri.EscapeDataString(a))) + GOOGLE_GEOCODING_KEY;
 
 			// fetch
 			var strJson = string.Empty;
@@ -100,7 +100,7 @@ namespace OBVATO.Utilities
 			var geodoceResp = GetGeocodeResponse(formatedAddress);
 
 			// process geometry->bounds, geometry->components
-			foreach (GeocodingResult result in geodoceResp.results)
+			foreach (GeocodingResult result in geodoceResp.results ?? new GeocodingResult[0])
 			{
                 // iterate through address components of this result
 				JCAddress address = new JCAddress();
