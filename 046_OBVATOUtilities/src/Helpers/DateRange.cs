@@ -154,6 +154,12 @@ namespace OBVATO.Utilities.Helpers
                     if (year == ComputedStart.Year)
                     {
                         result.Add(new DateRange(ComputedStart, followingYear));
+                        if (End == null)
+                        {
+                            // An open end gives one open piece after the first year.
+                            result.Add(new DateRange(followingYear, null));
+                            break;
+                        }
                     }
                     else if (year == ComputedEnd.Year && ComputedEnd != nextYear)
                     {
