@@ -83,8 +83,8 @@ namespace OBVATO.Utilities.Helpers
             try
             {
                 //Creating and intializing excel application / hiding app
-                ExcelApp = ExcelApplicationHelper.ExcelApplication;
-                // The export runs hidden, even when the instance came from the user's own session.
+                ExcelApp = new Application();
+                // The export runs hidden in its own instance, separate from any session the user has open.
                 ExcelApp.Visible = false;
 
                 //Collecting open workbooks
@@ -95,12 +95,6 @@ namespace OBVATO.Utilities.Helpers
                 // With the CSV format only the active sheet is written.
                 wb.SaveAs(outputPath, XlFileFormat.xlCSV);
 
-                //closing excel app
-                wb.Close(false);
-                // Quit runs even when the instance was attached rather than started here, which
-                // closes the user's running session too.
-                ExcelApp.Quit();
-
                 // Any exception before this point leaves the result false, and nothing tells the
                 // caller why.
                 operationSuccess = true;
@@ -110,6 +104,17 @@ namespace OBVATO.Utilities.Helpers
             }
             finally
             {
+                //closing excel app
+                if (wb != null)
+                {
+                    try { wb.Close(false); } catch { }
+                }
+                // Quit only affects the instance started here.
+                if (ExcelApp != null)
+                {
+                    try { ExcelApp.Quit(); } catch { }
+                }
+
                 //cleaning
                 ReleaseObject(wb);
                 // Every COM wrapper, including the intermediate Workbooks collection, is released
