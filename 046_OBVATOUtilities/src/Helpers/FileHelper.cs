@@ -399,10 +399,12 @@ namespace OBVATO.Utilities.Helpers
                 ManagementObjectSearcher mosShares = new ManagementObjectSearcher(scope, query);
                 string path = string.Empty;
 
-                // When no share matches, path stays empty and the segments are appended to
-                // nothing, which gives a relative result such as "a\b".
+                // When no share matches, path stays empty and the input path is returned.
                 foreach (ManagementObject mo in mosShares.Get())
                     path = mo["path"].ToString();
+
+                if (string.IsNullOrEmpty(path))
+                    return inputPath;
 
                 if (parts.Length > 2)
                 {
@@ -545,7 +547,7 @@ namespace OBVATO.Utilities.Helpers
             {
                 IEnumerable<string> files = Directory.EnumerateFiles(path, searchPattern, recurse ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
 
-                // With no filters requested this returns false, even when the folder has files.
+                // With no filters requested, any file found is enough.
                 if (!inclueHiddenFile || validFunc != null)
                 {
                     foreach (string strFile in files)
@@ -589,7 +591,7 @@ namespace OBVATO.Utilities.Helpers
                 }
                 else
                 {
-                    return false;
+                    return files.Any();
                 }
             }
             catch (Exception)
@@ -732,9 +734,8 @@ namespace OBVATO.Utilities.Helpers
 
                 if (!nextTargetSubDir.Exists) nextTargetSubDir.Create();
 
-                // Exclusions are passed only at the top level. Subfolders get null, so their files
-                // are all copied.
-                CopyAll(diSourceSubDir, nextTargetSubDir, null);
+                // Exclusions are passed down to every subfolder.
+                CopyAll(diSourceSubDir, nextTargetSubDir, fileExclusions);
             }
         }
 
@@ -800,9 +801,12 @@ namespace OBVATO.Utilities.Helpers
                 byte[] fileFirst = File.ReadAllBytes(firstFilename);
                 byte[] fileSecond = File.ReadAllBytes(secondFilename);
 
-                // The loop uses the first file's length. When length checks are skipped and the
-                // second file is shorter, the index goes out of range and the exception reaches
-                // the caller.
+                // The contents are compared by length first, since the size check above may be
+                // skipped for reparse points.
+                if (fileFirst.Length != fileSecond.Length)
+                {
+                    return false;
+                }
                 for (int i = 0; i < fileFirst.Length; i++)
                 {
                     if (fileFirst[i] != fileSecond[i])
