@@ -148,9 +148,11 @@ namespace OBVATO.Utilities.Helpers
                     
                     if (handle != IntPtr.Zero)
                     {
-                        // The returned Icon wraps the native handle directly, without the
-                        // copy-and-destroy step used above.
-                        return System.Drawing.Icon.FromHandle(handle);
+                        // The returned Icon is a managed copy; the native handle is destroyed
+                        // right after, as above.
+                        Icon icon = (Icon)System.Drawing.Icon.FromHandle(handle).Clone();
+                        User32.DestroyIcon(handle);
+                        return icon;
                     }
                 }
                 else
