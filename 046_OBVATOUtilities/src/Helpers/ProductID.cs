@@ -88,7 +88,7 @@ namespace OBVATO.Utilities.Helpers
             else
             {
                 //look for in the enum: Environment
-                m_EnvironmentManajix = m_Products.FirstOrDefault(x => String.Equals(x.Value.Item1, name)).Key;
+                m_EnvironmentManajix = m_Products.Where(x => String.Equals(x.Value.Item1, name)).Select(x => (Product?)x.Key).FirstOrDefault() ?? Product.undefined;
             }
             return m_EnvironmentManajix;
         }
