@@ -85,6 +85,7 @@ namespace OBVATO.Utilities
         public void Load(String fileInfoFilePath)
         {
             InitializeIndexList();
+            m_PathMappings = null;
             m_Reader = new JCFileTreeReader();
             m_Reader.Open(fileInfoFilePath);
         }
