@@ -28,7 +28,7 @@ namespace OBVATO.Utilities
         /// <summary>
         /// Date Time Format
         /// </summary>
-        protected const string c_DateTimeFormat = "yyyy-MM-dd hh:mm:ss";
+        protected const string c_DateTimeFormat = "yyyy-MM-dd HH:mm:ss";
 
         /// <summary>
         /// Version 2 Header
