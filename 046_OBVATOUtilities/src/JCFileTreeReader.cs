@@ -220,7 +220,7 @@ namespace OBVATO.Utilities
 
         private JCFileTreeIndex ReadCurrentIndex()
         {
-            Byte[] fileSegment = new Byte[(sizeof(Int32) * 3) + sizeof(bool) + sizeof(Int64)];
+            Byte[] fileSegment = new Byte[(sizeof(Int32) * 4) + sizeof(bool) + sizeof(Int64)];
             m_Stream.Read(fileSegment, 0, fileSegment.Length);
 
             return new JCFileTreeIndex()
