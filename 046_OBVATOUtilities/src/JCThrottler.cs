@@ -34,6 +34,9 @@ namespace OBVATO.Utilities
 
             return m_ThrottleActions.WaitAsync(cancel.Value).ContinueWith(t =>
             {
+                if (t.IsCanceled)
+                    return;
+
                 try
                 {
                     m_ThrottlePeriods.Wait(cancel.Value);
