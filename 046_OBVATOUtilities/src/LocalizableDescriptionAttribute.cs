@@ -15,16 +15,18 @@ namespace OBVATO.Utilities
 	{
 		private Type m_resourcesType;
 		private bool m_isLocalized = false;
+		private readonly string m_resourceKey;
 
 		public LocalizableDescriptionAttribute(string description, Type resourcesType) : base(description)
 		{
 			m_resourcesType = resourcesType;
+			m_resourceKey = description;
 		}
 
 		public string GetDescription(CultureInfo cultureInfo)
 		{
 			// Reads the static ResourceManager property of the resources class, public or not.
-			// DescriptionValue is used as the resource key.
+			// The description passed to the constructor is used as the resource key.
 			var resourceManager = m_resourcesType.InvokeMember("ResourceManager", BindingFlags.GetProperty | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public, null, null, new object[0]) as ResourceManager;
 			if (resourceManager == null)
 			{
@@ -32,7 +34,7 @@ namespace OBVATO.Utilities
 				return DescriptionValue;
 			}
 			// Can return null when the key is missing for that culture and its fallbacks.
-			return resourceManager.GetString(DescriptionValue, cultureInfo);
+			return resourceManager.GetString(m_resourceKey, cultureInfo);
 		}
 
 		public override string Description
