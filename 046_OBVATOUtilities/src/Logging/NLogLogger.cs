@@ -24,7 +24,7 @@ namespace OBVATO.Utilities.Logging
                 // we don't know what the application should be; so we will check a registry key and see if this app was set up to use an NLog file.
                 String key = FenmeRoRegistry.ProductKey() + "\\NLogConfig";
 
-                Microsoft.Win32.RegistryKey root = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key, true);
+                Microsoft.Win32.RegistryKey root = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(key, false);
                 if (root != null)
                 {
                     try
