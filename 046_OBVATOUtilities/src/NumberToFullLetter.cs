@@ -91,7 +91,12 @@ namespace OBVATO.Utilities
                         case 6: outputString += "soixante "; break;
                         case 7: et = true; outputString += "soixante "; break;
                         case 8:
-                            outputString += "quatre-vingt ";
+                            // "quatre-vingts" when nothing follows in the number or a million or
+                            // milliard follows, but "quatre-vingt mille".
+                            if (u == 0 && i != 1000)
+                                outputString += "quatre-vingts ";
+                            else
+                                outputString += "quatre-vingt ";
                             break;
                         case 9: et = true; outputString += "quatre-vingt "; break;
                         case 0: break;
