@@ -414,10 +414,14 @@ namespace OBVATO.Utilities
                 throw new ArgumentOutOfRangeException(nameof(position));
             }
 
-            // The same position, or a cancelled CurrentChanging, leaves the state untouched, but
-            // the method still returns true.
-            if ((position != _currentPosition) && OnCurrentChanging())
+            // The same position, or a cancelled CurrentChanging, leaves the state untouched. A
+            // cancelled move returns false; otherwise the result tells whether a current item exists.
+            if (position != _currentPosition)
             {
+                if (!OnCurrentChanging())
+                {
+                    return false;
+                }
                 if ((position == -1) || (position == this.Count))
                 {
                     SetCurrent(null, position);
@@ -430,7 +434,7 @@ namespace OBVATO.Utilities
                 }
             }
 
-            return true;
+            return (_currentPosition >= 0) && (_currentPosition < this.Count);
         }
         // set to the previous item
         bool System.ComponentModel.ICollectionView.MoveCurrentToPrevious()
@@ -597,7 +601,7 @@ namespace OBVATO.Utilities
                     m_List = null;
                 }
 
-                SetCurrent(null, -1);
+                FireCollectionReset();
                 // Forgetting page 0 lets the reload be queued even while an earlier load of page 0
                 // is still running, so the fresh request is not swallowed.
                 workItems.Remove(0);
@@ -701,11 +705,17 @@ namespace OBVATO.Utilities
 
             // Sort descriptions are passed so the subclass can return rows already in order. They
             // are null when CanSort is false.
-            IList<T> result = LoadRange(startIndex, count, SortDescriptions, out overallCount);
-
-            lock (m_LoadingLock)
+            IList<T> result;
+            try
             {
-                Loading--;
+                result = LoadRange(startIndex, count, SortDescriptions, out overallCount);
+            }
+            finally
+            {
+                lock (m_LoadingLock)
+                {
+                    Loading--;
+                }
             }
 
             if (result != null)
@@ -746,10 +756,20 @@ namespace OBVATO.Utilities
         {
             // The page number is removed only after the load and merge finish, so requests for it
             // that arrive meanwhile are ignored.
-            LoadPage((int)args);
-            lock (workItemsLock)
+            try
             {
-                workItems.Remove((int)args);
+                LoadPage((int)args);
+            }
+            catch (Exception)
+            {
+                // A page that fails to load stays unloaded and can be requested again.
+            }
+            finally
+            {
+                lock (workItemsLock)
+                {
+                    workItems.Remove((int)args);
+                }
             }
         }
 
