@@ -21,9 +21,9 @@ namespace OBVATO.Utilities.Word
             string retVal = "";
             try
             {
-                // Opened for editing even though this only reads; the file must not be read-only
-                // or locked, or the warning path is taken.
-                using (PresentationDocument document = PresentationDocument.Open(m_FileName, true))
+                // Opened read-only since this only reads; if the file cannot be opened,
+                // the warning path is taken.
+                using (PresentationDocument document = PresentationDocument.Open(m_FileName, false))
                 {
                     retVal = GetCustomStringProperty(document.CustomFilePropertiesPart, propertyName);
                 }
