@@ -84,10 +84,10 @@ namespace OBVATO.Utilities
                 switch (xamlReader.Name)
                 {
                     case "FontStyle":
-                        cssStyle = "i";
+                        cssStyle = xamlReader.Value != "Normal" ? "i" : null;
                         break;
                     case "FontWeight":
-                        cssStyle = "b";
+                        cssStyle = xamlReader.Value != "Normal" ? "b" : null;
                         break;
                     case "TextAlignment":
                         if (xamlReader.Value == "Right")
@@ -259,10 +259,14 @@ namespace OBVATO.Utilities
 
                 case "Bold":
                     htmlElementName = ("b");
+                    prefixe.Append("<b>");
+                    suffixe.Insert(0, "</b>");
                     break;
 
                 case "Italic":
                     htmlElementName = ("i");
+                    prefixe.Append("<i>");
+                    suffixe.Insert(0, "</i>");
                     break;
 
                 case "Paragraph":
