@@ -194,9 +194,12 @@ namespace OBVATO.WebApi.Client
                     };
 
                     var request = new JsonRequest(c_BackupEntityURL, JsonConvert.SerializeObject(form));
-                    // The response status is not checked; a failing reply only ends in Failed if
-                    // its body cannot be parsed.
+                    // A failing reply ends in Failed before its body is parsed.
                     var response = api.Post(request);
+                    if (!response.OK)
+                    {
+                        return Core.DataObjects.Status.Failed;
+                    }
 
                     // The server replies with a temporary file descriptor; the actual backup bytes
                     // come from a second request.
@@ -370,8 +373,7 @@ namespace OBVATO.WebApi.Client
             catch (ApiException apiEx)
             {
                 retVal = Core.DataObjects.Status.Failed;
-                // If this parse throws inside the catch block, the exception escapes the method.
-                errorMsg = JsonConvert.DeserializeObject<ErrorViewModel>(apiEx.Response.Body).GetErrorMsg();
+                errorMsg = GetApiErrorMsg(apiEx);
             }
             catch (Exception e)
             {
@@ -412,7 +414,7 @@ namespace OBVATO.WebApi.Client
             catch (ApiException apiEx)
             {
                 retVal = Core.DataObjects.Status.Failed;
-                errorMsg = JsonConvert.DeserializeObject<ErrorViewModel>(apiEx.Response.Body).GetErrorMsg();
+                errorMsg = GetApiErrorMsg(apiEx);
             }
             catch (Exception e)
             {
@@ -455,7 +457,7 @@ namespace OBVATO.WebApi.Client
             catch (ApiException apiEx)
             {
                 retVal = Core.DataObjects.Status.Failed;
-                errorMsg = JsonConvert.DeserializeObject<ErrorViewModel>(apiEx.Response.Body).GetErrorMsg();
+                errorMsg = GetApiErrorMsg(apiEx);
             }
             catch (Exception e)
             {
@@ -497,7 +499,7 @@ namespace OBVATO.WebApi.Client
             catch (ApiException apiEx)
             {
                 retVal = Core.DataObjects.Status.Failed;
-                errorMsg = JsonConvert.DeserializeObject<ErrorViewModel>(apiEx.Response.Body).GetErrorMsg();
+                errorMsg = GetApiErrorMsg(apiEx);
             }
             catch (Exception e)
             {
@@ -625,6 +627,22 @@ namespace OBVATO.WebApi.Client
             }
 
             return retVal;
+        }
+
+        /// <summary>
+        /// The message of the API's JSON error body, or the exception's own message when the body
+        /// is empty, missing or not an error model.
+        /// </summary>
+        private static string GetApiErrorMsg(ApiException apiEx)
+        {
+            try
+            {
+                return JsonConvert.DeserializeObject<ErrorViewModel>(apiEx.Response.Body).GetErrorMsg();
+            }
+            catch (Exception)
+            {
+                return apiEx.Message;
+            }
         }
     }
 }
