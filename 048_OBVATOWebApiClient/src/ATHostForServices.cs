@@ -14,8 +14,8 @@ namespace OBVATO.WebApi.Client
         public const string c_DeleteHostURL = "api/host-management/delete";
 
         /// <summary>
-        /// Null on disconnect or exception; the response status is not checked before the body is
-        /// parsed.
+        /// Null on disconnect, a non-OK reply or an exception; the body is parsed only for an OK
+        /// reply.
         /// </summary>
         public static HostModel InitializeNewHost(Client.WebAPIClient api, SynchHostForm initializeNewHostForm)
         {
@@ -28,7 +28,10 @@ namespace OBVATO.WebApi.Client
                     var request = new JsonRequest(c_InitializeNewHostURL, JsonConvert.SerializeObject(initializeNewHostForm));
                     var response = api.Post(request);
 
-                    retVal = JsonConvert.DeserializeObject<HostModel>(response.Body);
+                    if (response.OK)
+                    {
+                        retVal = JsonConvert.DeserializeObject<HostModel>(response.Body);
+                    }
                 }
             }
             catch (Exception)
