@@ -96,9 +96,10 @@ namespace OBVATO.WebApi.Client
             Dictionary<string, string> data = new Dictionary<string, string>();
             data["token_type"] = TokenType;
             data["access_token"] = AccessToken;
-            // Only the lifetime is kept, not ExpireTime, so reloading this data restarts the
-            // countdown from the time of loading.
-            data["expires_in"] = ExpiresIn.ToString();
+            // The remaining lifetime in seconds is kept, so reloading this data keeps the
+            // original expiry time.
+            long timeNow = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
+            data["expires_in"] = ((ExpireTime - timeNow) / 1000).ToString();
             data["refresh_token"] = RefreshToken;
 
             return data;
