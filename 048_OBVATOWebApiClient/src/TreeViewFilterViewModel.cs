@@ -31,7 +31,7 @@ namespace OBVATO.WebApi.Client
                         m_Items.Changed += m_Items_Changed;
                     // A list swapped in while the filter is open is expanded at once, the same as
                     // opening it.
-                    if (IsOpen)
+                    if (IsOpen && m_Items != null)
                         ExpendAll();
                     NotifyPropertyChanged("Items");
                 }
