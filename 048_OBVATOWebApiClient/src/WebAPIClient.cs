@@ -56,6 +56,8 @@ namespace OBVATO.WebApi.Client
                 return;
             if (WebClient != null)
                 WebClient.Dispose();
+            if (m_PauseResumeEvent != null)
+                m_PauseResumeEvent.Dispose();
             _disposed = true;
         }
 
@@ -95,12 +97,20 @@ namespace OBVATO.WebApi.Client
             // HttpClient doesn't return the ResponseStream on its response object (!?)
             // and WebClient returns the entire response instead of the result as a stream!
             string url = this.ServerURL + request.ComputedURL;
-            // The URL is ServerURL and ComputedURL joined as text. Only the proxy is applied here;
-            // AddHeaders is not called.
+            // The URL is ServerURL and ComputedURL joined as text. The proxy and the Language and
+            // AppKey headers are applied here; AddHeaders is not called.
             HttpWebRequest req = HttpWebRequest.Create(url) as HttpWebRequest;
             req.Proxy = this.Proxy;
             req.Method = "GET";
             req.KeepAlive = true;
+            if (!string.IsNullOrEmpty(this.LanguageCode))
+            {
+                req.Headers.Add("Language", this.LanguageCode);
+            }
+            if (!string.IsNullOrEmpty(this.AppKey))
+            {
+                req.Headers.Add("AppKey", this.AppKey);
+            }
             
             using (WebResponse response = req.GetResponse())
             {
@@ -375,12 +385,12 @@ namespace OBVATO.WebApi.Client
 
         private void WaitForResume()
         {
-            if (m_PauseResumeEvent != null)
+            ManualResetEvent pauseEvent = m_PauseResumeEvent;
+            if (pauseEvent != null)
             {
-                m_PauseResumeEvent.WaitOne();
+                pauseEvent.WaitOne();
                 // After the wait the event is dropped, so a later DoPause starts from a new one.
-                m_PauseResumeEvent.Dispose();
-                m_PauseResumeEvent = null;
+                Interlocked.CompareExchange(ref m_PauseResumeEvent, null, pauseEvent);
             }
         }
         #endregion
