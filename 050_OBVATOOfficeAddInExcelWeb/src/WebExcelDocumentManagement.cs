@@ -334,8 +334,10 @@ namespace OBVATO.Office.AddIn.Excel.Web
 
                         object o = GetFormatFromFilename(path);
                         // Alerts are turned off so overwrite and format prompts do not block the
-                        // write. They are turned back on only after the write returns.
+                        // write. They are turned back on once the write ends, even if it fails.
                         Globals.ThisAddIn.Application.DisplayAlerts = false;
+                        try
+                        {
 
                         if (o is Microsoft.Office.Interop.Excel.XlFixedFormatType)
                         {
@@ -350,7 +352,11 @@ namespace OBVATO.Office.AddIn.Excel.Web
                             workbook.SaveAs(path, o);
                         }
 
-                        Globals.ThisAddIn.Application.DisplayAlerts = true;
+                        }
+                        finally
+                        {
+                            Globals.ThisAddIn.Application.DisplayAlerts = true;
+                        }
 
                         return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     });
@@ -633,6 +639,7 @@ namespace OBVATO.Office.AddIn.Excel.Web
                 }
                 finally
                 {
+                    Globals.ThisAddIn.Application.DisplayAlerts = true;
                     wc.Saving = false;
                 }
             }
