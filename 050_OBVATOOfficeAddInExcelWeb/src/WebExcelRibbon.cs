@@ -206,6 +206,8 @@ namespace OBVATO.Office.AddIn.Excel.Web
             using (LoggerHelper.CreateMethodLogger(Log, "GetPressed"))
             {
                 var ws = GetRibbonContext(control, false);
+                if (ws == null)
+                    return false;
                 switch (control.Id)
                 {
                     // Any format other than the two PDF ones counts as the plain workbook format,
