@@ -196,7 +196,7 @@ namespace OBVATO.Office.Addin.PowerPoint.Web
                     if (wc.JaltetroDocId == 0 ||
                         wc.CurrentDocName != presentation.FullName)
                     {
-                        this.SaveAs();
+                        this.SaveAs(presentation);
                     }
                     else
                     {
@@ -204,7 +204,7 @@ namespace OBVATO.Office.Addin.PowerPoint.Web
 
                         if (jaltetroDocView == null)
                         {
-                            this.SaveAs();
+                            this.SaveAs(presentation);
                         }
                         else
                         {
@@ -481,7 +481,7 @@ namespace OBVATO.Office.Addin.PowerPoint.Web
                     if (wc.JaltetroDocId == 0 ||
                         wc.CurrentDocName != presentation.FullName)
                     {
-                        this.SaveAs();
+                        this.SaveAs(presentation);
                     }
                     else
                     {
@@ -489,7 +489,7 @@ namespace OBVATO.Office.Addin.PowerPoint.Web
 
                         if (jaltetroDocView == null)
                         {
-                            this.SaveAs();
+                            this.SaveAs(presentation);
                         }
                         else
                         {
@@ -573,6 +573,11 @@ namespace OBVATO.Office.Addin.PowerPoint.Web
                                         wc.DocSaved = true;
 
                                         JCMsgBox.ShowTimedInfo(OBVATO.Office.Addin.PowerPoint.Web.Properties.Resources.TxtFileSaved, "", 1000);
+                                    }
+
+                                    if (urResult != null && !urResult.Success)
+                                    {
+                                        JCMsgBox.ShowError(urResult.Error);
                                     }
                                 }
                             }
