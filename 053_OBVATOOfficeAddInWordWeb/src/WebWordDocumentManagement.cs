@@ -473,6 +473,10 @@ namespace OBVATO.Office.AddIn.Word.Web
                                         wc.DocSaved = true;
                                         OBVATO.Core.UI.JCMsgBox.ShowTimedInfo(Properties.Resources.TxtFileSaved, Properties.Resources.SaveButtonLabel, 1000);
                                     }
+                                    if (uploadResult != null && !uploadResult.Success)
+                                    {
+                                        OBVATO.Core.UI.JCMsgBox.ShowError(uploadResult.Error);
+                                    }
                                 }
                             }
                         }
@@ -619,10 +623,12 @@ namespace OBVATO.Office.AddIn.Word.Web
                     {
                         res = ATDocGenerator.SaveTemplateFile(wc.Api, wc.TemplateId, docStream);
                     }
-                    wc.DocSaved = true;
-                    wordDoc.Saved = true;
                     if (res)
+                    {
+                        wc.DocSaved = true;
+                        wordDoc.Saved = true;
                         OBVATO.Core.UI.JCMsgBox.ShowTimedInfo(Properties.Resources.TxtFileSaved, Properties.Resources.SaveButtonLabel, 1000);
+                    }
                 }
                 catch (Exception ex)
                 {
