@@ -34,7 +34,7 @@ namespace AlvoBex.Client.APITools
             if (m_authenticationClientApi != null)
             {
                 // Signs in before StartAsync so the first token request can find a live session.
-                m_authenticationClientApi.LoginAPIKey("", entity);
+                m_authenticationClientApi.LoginAPIKey(appKey, entity);
             }
 
             // Blocks until the hub connects, so the constructor throws if the server can't be
