@@ -49,10 +49,10 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception) { }
+                catch (Exception) { return false; }
             }
-            // Errors are swallowed without logging, so a file left over from an earlier run makes
-            // this return true even though the download failed.
+            // Only reached when not connected, so a file left over from an earlier run makes
+            // this return true.
             return File.Exists(destinationPath);
         }
 
@@ -79,10 +79,10 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception) { }
+                catch (Exception) { return false; }
             }
-            // As above, a stale file at the destination is reported as success after a failed
-            // request.
+            // As above, when not connected a stale file at the destination is reported as
+            // success.
             return File.Exists(destinationPath);
         }
 
@@ -109,7 +109,7 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception) { }
+                catch (Exception) { return false; }
             }
             // A true result does not prove this call wrote the file.
             return File.Exists(destinationPath);
