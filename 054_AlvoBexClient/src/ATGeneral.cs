@@ -59,8 +59,8 @@ namespace AlvoBex.Client
         /// <returns></returns>
         public static bool GetPersonsXlsDetails(AlvoBexClient api, string destinationPath)
         {
-            // Failures are logged, unlike in the corporate helpers, but the result still falls
-            // back to checking whether the destination file exists.
+            // Failures are logged, unlike in the corporate helpers, and reported as false; when not
+            // connected the result falls back to checking whether the destination file exists.
             if (api.IsConnected())
             {
                 try
@@ -77,9 +77,9 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception ex) { Log.Error(ex); }
+                catch (Exception ex) { Log.Error(ex); return false; }
             }
-            // A file left at the destination by an earlier run makes a failed call look
+            // A file left at the destination by an earlier run makes a disconnected call look
             // successful.
             return File.Exists(destinationPath);
         }
@@ -105,7 +105,7 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception ex) { Log.Error(ex); }
+                catch (Exception ex) { Log.Error(ex); return false; }
             }
             return File.Exists(destinationPath);
         }
@@ -133,9 +133,9 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception ex) { Log.Error(ex); }
+                catch (Exception ex) { Log.Error(ex); return false; }
             }
-            // Returns true whenever a file exists at the destination, whether or not it is new.
+            // When not connected, returns true whenever a file exists at the destination.
             return File.Exists(destinationPath);
         }
         /// <summary>
@@ -161,9 +161,9 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception ex) { Log.Error(ex); }
+                catch (Exception ex) { Log.Error(ex); return false; }
             }
-            // Returns true whenever a file exists at the destination, whether or not it is new.
+            // When not connected, returns true whenever a file exists at the destination.
             return File.Exists(destinationPath);
         }
 
@@ -189,9 +189,9 @@ namespace AlvoBex.Client
                     PublicDocViewModel data = JsonConvert.DeserializeObject<PublicDocViewModel>(api.Post(request).Body);
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception ex) { Log.Error(ex); }
+                catch (Exception ex) { Log.Error(ex); return false; }
             }
-            // Returns true whenever a file exists at the destination, whether or not it is new.
+            // When not connected, returns true whenever a file exists at the destination.
             return File.Exists(destinationPath);
         }
         /// <summary>
@@ -217,9 +217,9 @@ namespace AlvoBex.Client
                     // Same flow as the XLS variant, against the CSV endpoint.
                     return ATJaltetro.DownloadPublicDoc(api, data.Filepath, destinationPath);
                 }
-                catch (Exception ex) { Log.Error(ex); }
+                catch (Exception ex) { Log.Error(ex); return false; }
             }
-            // Returns true whenever a file exists at the destination, whether or not it is new.
+            // When not connected, returns true whenever a file exists at the destination.
             return File.Exists(destinationPath);
         }
         #endregion
