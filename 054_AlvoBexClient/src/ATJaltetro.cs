@@ -124,8 +124,8 @@ namespace AlvoBex.Client
         }
 
         /// <summary>
-        /// The result is File.Exists on the destination, so a file already at that path also yields
-        /// true.
+        /// The result is File.Exists on the destination, so when not connected a file already at that
+        /// path yields true; a failed request yields false.
         /// </summary>
         public static bool DownloadJaltetroDoc(this AlvoBexClient api, int jaltetroDocId, string destinationPath)
         {
@@ -134,8 +134,8 @@ namespace AlvoBex.Client
                 try
                 {
                     var req = new Request(string.Format(c_jaltetroDocDownloadURL, jaltetroDocId));
-                    // Blocks on .Result. Any exception here is logged and execution falls through
-                    // to the existence check.
+                    // Blocks on .Result. Any exception here is logged and the method returns
+                    // false.
                     using (var readStream = api.Get(req, true).Response.Content.ReadAsStreamAsync().Result)
                     {
                         // FileMode.Create truncates any existing file at destinationPath.
@@ -148,6 +148,7 @@ namespace AlvoBex.Client
                 catch (Exception e)
                 {
                     Log.Exception(e);
+                    return false;
                 }
             }
 
@@ -199,6 +200,7 @@ namespace AlvoBex.Client
                 catch (Exception e)
                 {
                     Log.Exception(e);
+                    return false;
                 }
             }
 
