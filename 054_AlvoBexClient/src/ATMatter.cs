@@ -78,14 +78,15 @@ namespace AlvoBex.Client
                     JsonRequest req = new JsonRequest(c_MattersXlsDetailURL, JsonConvert.SerializeObject(multiSelection));
                     ApiResponse response = api.Post(req);
                     PublicDocViewModel doc = JsonConvert.DeserializeObject<PublicDocViewModel>(response.Body);
-                    // A null doc throws here and lands in the empty catch below.
+                    // A null doc throws here and lands in the catch below.
                     return ATJaltetro.DownloadPublicDoc(api, doc.Filepath, destinationPath);
                 }
                 catch (Exception)
                 {
+                    return false;
                 }
             }
-            // Reached when not connected or after a failure; the result again depends only on
+            // Reached when not connected; the result then depends only on
             // whether the file exists.
             return File.Exists(destinationPath);
         }
@@ -109,6 +110,7 @@ namespace AlvoBex.Client
                 }
                 catch (Exception)
                 {
+                    return false;
                 }
             }
             return File.Exists(destinationPath);
