@@ -27,8 +27,9 @@ namespace AlvoBex.Client
         public override ContentBaseViewModel Copy()
         {
             var copy = base.Copy() as ContentGroupViewModel;
-            if (copy != null)
+            if (copy != null && PartLinks != null)
             {
+                copy.PartLinks = new ObservableItemCollection<ContentPartViewModel>();
                 foreach (var part in PartLinks)
                 {
                     copy.PartLinks.Add(part.Copy());
