@@ -92,8 +92,7 @@ namespace AlvoBex.Client
         }
 
         /// <summary>
-        /// Every exception, whether network, stream or JSON, ends as a null return or as the result
-        /// of the last chunk that succeeded.
+        /// Every exception, whether network, stream or JSON, ends as a null return.
         /// </summary>
         private UploadResultViewModel Upload(AlvoBexClient api, Dictionary<string, string> parameters, Stream fileStream, string fileName = null)
         {
@@ -135,7 +134,7 @@ namespace AlvoBex.Client
                     }
                 } while (stream != null);
             }
-            catch { }
+            catch { result = null; }
             return result;
         }
     }
