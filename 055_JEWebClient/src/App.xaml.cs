@@ -82,8 +82,8 @@ namespace JEWebClient
                 Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(ProgId_Value, false);
                 Microsoft.Win32.RegistryKey comm_key = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(ProgId_Value).CreateSubKey(command_Key);
                 string exectPath = Assembly.GetExecutingAssembly().Location;
-                // The quotes keep a document path containing spaces together as one argument.
-                comm_key.SetValue(null, exectPath + " \"%1\"", Microsoft.Win32.RegistryValueKind.String);
+                // The quotes keep the executable path and a document path containing spaces whole.
+                comm_key.SetValue(null, "\"" + exectPath + "\" \"%1\"", Microsoft.Win32.RegistryValueKind.String);
                 comm_key.Close();
 
                 //Notify program association change
