@@ -167,7 +167,14 @@ namespace JEWebClient.JobItem
             if (job != null)
             {
                 job.State = JobState.Running;
-                job.Execute();
+                try
+                {
+                    job.Execute();
+                }
+                catch
+                {
+                    job.State = JobState.WithError;
+                }
                 // When a job sets its own final state during Execute, that state is kept.
                 // Otherwise a non-empty ResultInfo marks the job WithError.
                 if (job.State == JobState.Running)
