@@ -153,17 +153,26 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("ScanDocumentFields"))
             {
                 // Merge fields
-                foreach (Range range in Doc.StoryRanges)
+                foreach (Range story in Doc.StoryRanges)
                 {
-                    ScanRangeFields(range);
-
-                    // scan shapes & text frames
-
-                    foreach (Shape shape in range.ShapeRange)
+                    for (Range range = story; range != null; range = range.NextStoryRange)
                     {
+                        ScanRangeFields(range);
+
+                        // scan shapes & text frames
+
                         try
                         {
-                            ScanRangeFields(shape.TextFrame.ContainingRange);
+                            foreach (Shape shape in range.ShapeRange)
+                            {
+                                try
+                                {
+                                    ScanRangeFields(shape.TextFrame.ContainingRange);
+                                }
+                                catch
+                                {
+                                }
+                            }
                         }
                         catch
                         {
@@ -178,17 +187,26 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("ScanDocumentQuestions"))
             {
                 // Merge fields
-                foreach (Range range in Doc.StoryRanges)
+                foreach (Range story in Doc.StoryRanges)
                 {
-                    ScanRangeQuestions(range);
-
-                    // scan shapes & text frames
-
-                    foreach (Shape shape in range.ShapeRange)
+                    for (Range range = story; range != null; range = range.NextStoryRange)
                     {
+                        ScanRangeQuestions(range);
+
+                        // scan shapes & text frames
+
                         try
                         {
-                            ScanRangeQuestions(shape.TextFrame.ContainingRange);
+                            foreach (Shape shape in range.ShapeRange)
+                            {
+                                try
+                                {
+                                    ScanRangeQuestions(shape.TextFrame.ContainingRange);
+                                }
+                                catch
+                                {
+                                }
+                            }
                         }
                         catch
                         {
@@ -203,20 +221,29 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("FusionDocumentFields"))
             {
                 // Merge fields
-                foreach (Range range in Doc.StoryRanges)
+                foreach (Range story in Doc.StoryRanges)
                 {
-                    // replace all MERGEFIELD symbols
-                    // replace all repeaters
-
-                    FusionRangeFields(range);
-
-                    // scan shapes & text frames
-
-                    foreach (Shape shape in range.ShapeRange)
+                    for (Range range = story; range != null; range = range.NextStoryRange)
                     {
+                        // replace all MERGEFIELD symbols
+                        // replace all repeaters
+
+                        FusionRangeFields(range);
+
+                        // scan shapes & text frames
+
                         try
                         {
-                            FusionRangeFields(shape.TextFrame.ContainingRange);
+                            foreach (Shape shape in range.ShapeRange)
+                            {
+                                try
+                                {
+                                    FusionRangeFields(shape.TextFrame.ContainingRange);
+                                }
+                                catch
+                                {
+                                }
+                            }
                         }
                         catch
                         {
@@ -252,20 +279,29 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("FusionDocumentQuestions"))
             {
                 // Merge fields
-                foreach (Range range in Doc.StoryRanges)
+                foreach (Range story in Doc.StoryRanges)
                 {
-                    // replace all MERGEFIELD symbols
-                    // replace all repeaters
-
-                    FusionRangeQuestions(range, false);
-
-                    // scan shapes & text frames
-
-                    foreach (Shape shape in range.ShapeRange)
+                    for (Range range = story; range != null; range = range.NextStoryRange)
                     {
+                        // replace all MERGEFIELD symbols
+                        // replace all repeaters
+
+                        FusionRangeQuestions(range, false);
+
+                        // scan shapes & text frames
+
                         try
                         {
-                            FusionRangeQuestions(shape.TextFrame.ContainingRange, false);
+                            foreach (Shape shape in range.ShapeRange)
+                            {
+                                try
+                                {
+                                    FusionRangeQuestions(shape.TextFrame.ContainingRange, false);
+                                }
+                                catch
+                                {
+                                }
+                            }
                         }
                         catch
                         {
