@@ -67,15 +67,22 @@ namespace OBVATO.ValriRio.Word
                 // Each story, meaning the body, headers, footers and so on, is handled, along with
                 // the text frames of its shapes. Shapes without a text frame throw, and that error
                 // is ignored.
-                foreach (Microsoft.Office.Interop.Word.Range range in doc.StoryRanges)
+                foreach (Microsoft.Office.Interop.Word.Range story in doc.StoryRanges)
                 {
-                    PrepareHtmlRange(range);
-
-                    foreach (Shape shape in range.ShapeRange)
+                    for (Microsoft.Office.Interop.Word.Range range = story; range != null; range = range.NextStoryRange)
                     {
+                        PrepareHtmlRange(range);
+
                         try
                         {
-                            PrepareHtmlRange(shape.TextFrame.ContainingRange);
+                            foreach (Shape shape in range.ShapeRange)
+                            {
+                                try
+                                {
+                                    PrepareHtmlRange(shape.TextFrame.ContainingRange);
+                                }
+                                catch { }
+                            }
                         }
                         catch { }
                     }
@@ -289,26 +296,29 @@ namespace OBVATO.ValriRio.Word
 
             try
             {
-                foreach (Microsoft.Office.Interop.Word.Range range in doc.StoryRanges)
+                foreach (Microsoft.Office.Interop.Word.Range story in doc.StoryRanges)
                 {
-                    try
+                    for (Microsoft.Office.Interop.Word.Range range = story; range != null; range = range.NextStoryRange)
                     {
-                        UpgradeRange(range, mappings);
-                    }
-                    catch { }
-
-                    try
-                    {
-                        foreach (Shape shape in range.ShapeRange)
+                        try
                         {
-                            try
-                            {
-                                UpgradeRange(shape.TextFrame.ContainingRange, mappings);
-                            }
-                            catch { }
+                            UpgradeRange(range, mappings);
                         }
+                        catch { }
+
+                        try
+                        {
+                            foreach (Shape shape in range.ShapeRange)
+                            {
+                                try
+                                {
+                                    UpgradeRange(shape.TextFrame.ContainingRange, mappings);
+                                }
+                                catch { }
+                            }
+                        }
+                        catch { }
                     }
-                    catch { }
                 }
 
                 // With no target path, the open file is saved in place in its current format.
