@@ -1,0 +1,36 @@
+using System;
+using OBVATO.Core.Corporate.DataObjects;
+using OBVATO.Core.DataObjects;
+using OBVATO.Tests.Support;
+using OBVATO.ValriRio.Fields;
+using Xunit;
+
+namespace OBVATO.Tests.DOCS
+{
+    /// <summary>
+    /// A corporation's merge fields (the CRP group of FieldLoader90) on its reference date.
+    /// </summary>
+    public class CorporationFieldTests : IClassFixture<DatabaseFixture>
+    {
+        private readonly DatabaseFixture m_db;
+
+        public CorporationFieldTests(DatabaseFixture db)
+        {
+            m_db = db;
+        }
+
+        [Fact]
+        public void AYearEndOnFebruary29IsTheLastDayOfFebruaryInAnotherYear()
+        {
+            Context context = NewFirm.Open(m_db);
+            MoralActor company = new MoralActor(context) { Name = "Gestion Roy inc." };
+            Assert.Equal(Status.Success, company.Save());
+            CorporationInfo corporation = new CorporationInfo(company, context) { FinancialYearEnd = new DateTime(2024, 2, 29) };
+            Assert.Equal(Status.Success, corporation.Save());
+
+            var loader = new FieldLoader90(context) { CorpoRef = corporation, CorpoDateRef = new DateTime(2025, 6, 1) };
+
+            Assert.Equal("2025-02-28", loader.GetValue(new JDFieldOption { Tag = "CRP_YearEndDate", FormatDateValue = "yyyy-MM-dd" }));
+        }
+    }
+}
