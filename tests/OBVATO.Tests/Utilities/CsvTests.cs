@@ -1,6 +1,10 @@
+using System;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text;
 using OBVATO.Utilities;
+using OBVATO.Utilities.Excel;
 using Xunit;
 
 namespace OBVATO.Tests.Utilities
@@ -56,6 +60,26 @@ namespace OBVATO.Tests.Utilities
             Assert.True(CsvUtils.IsValid(new MemoryStream(Encoding.UTF8.GetBytes(csv)), "Id;Name", ';', Encoding.UTF8));
             Assert.False(CsvUtils.IsValid(new MemoryStream(Encoding.UTF8.GetBytes(csv)), "Id;Label", ';', Encoding.UTF8));
             Assert.False(CsvUtils.IsValid(new MemoryStream(Encoding.UTF8.GetBytes(csv)), "Id;Name", ';', Encoding.UTF8, true, (r, n) => r["Name"] != ""));
+        }
+
+        // New rows go into an export sorted by key: one sorts before a row of the file, the next
+        // replaces that same row.
+        [Fact]
+        public void ReplaceDataRowsWritesEachKeyOnceInOrder()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "Id;Name\r\n1;a\r\n3;c\r\n");
+            var table = new DataTable();
+            table.Columns.Add("Id");
+            table.Columns.Add("Name");
+            table.Rows.Add("2", "b");
+            table.Rows.Add("3", "C");
+
+            new CsvFileCreator().ReplaceDataRows(table.Rows.Cast<DataRow>(), table.Columns.Cast<DataColumn>().ToArray(),
+                new[] { CellFormatting.Normal, CellFormatting.Normal }, (file, data) => Math.Sign(string.CompareOrdinal(data[0], file[0])), path);
+
+            Assert.Equal(new[] { "\"Id\";\"Name\"", "\"1\";\"a\"", "\"2\";\"b\"", "\"3\";\"C\"" }, File.ReadAllLines(path));
+            File.Delete(path);
         }
     }
 }
