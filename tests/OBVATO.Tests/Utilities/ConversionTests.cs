@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using Xunit;
@@ -41,6 +43,22 @@ namespace OBVATO.Tests.Utilities
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        // A share register shows its amounts with the firm's culture, whatever the machine's one.
+        [Fact]
+        public void CorporativeNumberTakesTheDecimalSeparatorOfTheGivenCulture()
+        {
+            CultureInfo machine = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                Assert.Equal("1234,50", 1234.5m.ToCorporativeNumber(new CultureInfo("fr-CA")));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = machine;
             }
         }
     }
