@@ -14,5 +14,13 @@ namespace OBVATO.Tests.Utilities
             Assert.Equal("deux millions", NumberToFullLetter.ConvertFr(2000000));
             Assert.Equal("one thousand two hundred and thirty-four", NumberToFullLetter.ConvertEn(1234));
         }
+
+        [Fact]
+        public void EightyTakesAnSOnlyWhereNoMilleFollows()
+        {
+            Assert.Equal("quatre-vingts", NumberToFullLetter.ConvertFr(80));
+            Assert.Equal("cent quatre-vingts", NumberToFullLetter.ConvertFr(180));
+            Assert.Equal("quatre-vingt mille", NumberToFullLetter.ConvertFr(80000));
+        }
     }
 }
