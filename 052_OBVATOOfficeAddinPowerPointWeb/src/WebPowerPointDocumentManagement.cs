@@ -375,12 +375,16 @@ namespace OBVATO.Office.Addin.PowerPoint.Web
                         var format2 = GetFormatFromFilename(tempFileName);
 
                         // Alerts are turned off so that overwriting an existing temp file does not
-                        // block on a prompt. They are restored right after the export.
+                        // block on a prompt. They are restored once the export ends, even if it fails.
                         Globals.ThisAddIn.Application.DisplayAlerts = PpAlertLevel.ppAlertsNone;
-
-                        presentation.SaveAs(tempFileName, format2, MsoTriState.msoTriStateMixed);
-
-                        Globals.ThisAddIn.Application.DisplayAlerts = PpAlertLevel.ppAlertsAll;
+                        try
+                        {
+                            presentation.SaveAs(tempFileName, format2, MsoTriState.msoTriStateMixed);
+                        }
+                        finally
+                        {
+                            Globals.ThisAddIn.Application.DisplayAlerts = PpAlertLevel.ppAlertsAll;
+                        }
 
                         return new FileStream(tempFileName,
                             FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
@@ -657,17 +661,20 @@ namespace OBVATO.Office.Addin.PowerPoint.Web
                     // As with Save, the file stays dirty until the template upload returns.
                     presentation.Saved = MsoTriState.msoFalse;
 
-                    // Upload file.
-                    wc.Api.SaveExcelTemplateFile(wc.TemplateId, new FileStream(fileName,
-                        FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-
-                    presentation.Saved = MsoTriState.msoTrue;
+                    // Upload file; the presentation is marked saved only when the server took it.
+                    if (wc.Api.SaveExcelTemplateFile(wc.TemplateId, new FileStream(fileName,
+                        FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        presentation.Saved = MsoTriState.msoTrue;
                 }
                 catch (Exception e)
                 {
                     ml.Error(e.Message);
                     if (e.InnerException != null) ml.Error(e.InnerException.Message);
                     ml.Error(e.StackTrace);
+                }
+                finally
+                {
+                    Globals.ThisAddIn.Application.DisplayAlerts = PpAlertLevel.ppAlertsAll;
                 }
             }
         }
