@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using AlvoBex.Client;
+using OBVATO.Tests.LIC;
+using Xunit;
+
+namespace OBVATO.Tests.DOCS
+{
+    /// <summary>
+    /// The web service's document client (part 054): report files downloaded to a path.
+    /// </summary>
+    public class WebDocumentClientTests
+    {
+        [Fact]
+        public void AReportWhoseRequestFailsIsNotReportedAsTheOlderFileAtItsPath()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                using (var server = new LocalHttpServer(call => call.Path == "/token"
+                    ? Tuple.Create(200, "{\"access_token\":\"A1\",\"refresh_token\":\"R1\",\"expires_in\":3600,\"token_type\":\"bearer\"}")
+                    : Tuple.Create(500, "")))
+                {
+                    var api = new AlvoBexClient(server.Url, server.Url);
+                    api.AuthenticationAPI.Login("marie", "s3cret", null);
+
+                    Assert.False(ATGeneral.GetPersonsXlsDetails(api, path));
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
