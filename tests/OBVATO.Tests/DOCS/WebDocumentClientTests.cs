@@ -1,13 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
 using AlvoBex.Client;
 using OBVATO.Tests.LIC;
+using OBVATO.Utilities;
 using Xunit;
 
 namespace OBVATO.Tests.DOCS
 {
     /// <summary>
-    /// The web service's document client (part 054): report files downloaded to a path.
+    /// The web service's document client (part 054): report files downloaded to a path and copies
+    /// of the contents of the template library.
     /// </summary>
     public class WebDocumentClientTests
     {
@@ -31,6 +34,18 @@ namespace OBVATO.Tests.DOCS
             {
                 File.Delete(path);
             }
+        }
+
+        [Fact]
+        public void AGroupIsCopiedWithItsPartLinks()
+        {
+            var group = new ContentGroupViewModel { Name = "Letters", PartLinks = new ObservableItemCollection<ContentPartViewModel>() };
+            group.PartLinks.Add(new ContentPartViewModel { ContentId = 7, Rank = 1 });
+
+            var copy = (ContentGroupViewModel)group.Copy();
+
+            Assert.Equal(7, copy.PartLinks.Single().ContentId);
+            Assert.NotSame(group.PartLinks.Single(), copy.PartLinks.Single());
         }
     }
 }
