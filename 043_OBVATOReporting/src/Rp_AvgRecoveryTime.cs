@@ -44,7 +44,7 @@ namespace OBVATO.Reporting
                     var elem = Items.FirstOrDefault(x => x.Month == newItem.Month);
 
                     if (elem != null)
-                        elem = newItem;
+                        elem.OfficeRecoveryTimeAverage = newItem.OfficeRecoveryTimeAverage;
                     else
                         Items.Add(newItem);
                 }
