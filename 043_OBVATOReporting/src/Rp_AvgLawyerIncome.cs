@@ -41,7 +41,7 @@ namespace OBVATO.Reporting
                     var elem = Items.FirstOrDefault(x => x.Month == newItem.Month);
 
                     if (elem != null)
-                        elem = newItem;
+                        elem.OfficeIncomeAverage = newItem.OfficeIncomeAverage;
                     else
                         Items.Add(newItem);
                 }
