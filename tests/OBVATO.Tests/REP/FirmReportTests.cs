@@ -217,5 +217,21 @@ namespace OBVATO.Tests.REP
             BTEmployeeDetailedReportItem row = Assert.Single(rows, x => x.Key == "suivi");
             Assert.Equal(new[] { "Dossier suivi", null }, new[] { row.Field, row.TextValue });
         }
+
+        [Fact]
+        public void AMatterHiddenFromTheUserShowsNoDetailsOnceAReportHasReadThem()
+        {
+            // An employee's file is left out of the user's matter lists.
+            PhysicalActor clerk = new PhysicalActor(m_context) { FirstName = "Marc", LastName = "Roy" };
+            Assert.Equal(Status.Success, clerk.Save());
+            Employee employee = new Employee(clerk, m_context);
+            Assert.Equal(Status.Success, employee.Save());
+            EmployeeMatter file;
+            Assert.Equal(Status.Success, BTMatter.CreateOrGetEmployeeMatter(employee, out file));
+
+            Assert.NotEqual(CoreStrings.MatterUnauthorisedAcces, RpMatterInfos.CreateWithCache(file.Id, m_context).MatterDescription);
+            Assert.Equal(CoreStrings.MatterUnauthorisedAcces, RpMatterInfos.CreateWithCache(file.Id, m_context, m_context).MatterDescription);
+            Assert.Equal("Dossier Tremblay", RpMatterInfos.CreateWithCache(m_firm.Billed.Id, m_context, m_context).MatterDescription);
+        }
     }
 }
