@@ -14,6 +14,7 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DocGenerator.DataObjects;
+using OBVATO.Core.Filter;
 using OBVATO.Core.Types;
 using OBVATO.Core.Utils;
 using OBVATO.Reporting;
@@ -112,6 +113,20 @@ namespace OBVATO.Tests.REP
                 Assert.Contains("4.5", cells);
                 Assert.Contains("2.5", cells);
             }
+        }
+
+        [Fact]
+        public void TheTimeReportsOfAMatterWithoutActivitiesListNoEntry()
+        {
+            Context context = m_firm.Context;
+            Matter empty = NewFirm.NewMatter(context, NewFirm.NewPerson(context, "Jean", "Roy"), m_firm.Lawyer);
+            // Its opening activity removed, the matter has none left.
+            ActivityCollection opening = new ActivityCollection(context);
+            opening.Load(new Criterion(EventEntity.Activity, ActivityAttributes.MatterId, empty.Id, Criterion.Operators.Equal));
+            Assert.Equal(Status.Success, Assert.Single(opening).Delete());
+            Assert.Empty((System.Collections.IEnumerable)new TimeLogReport(context) { MatterIds = new[] { empty.Id } }.FetchData());
+            Contexts.Instance.CurrentContext = context;
+            Assert.Empty((System.Collections.IEnumerable)new RecordedActivityReport(context, Year) { MatterIds = new[] { empty.Id } }.FetchData());
         }
 
         [Fact]
