@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
@@ -190,6 +191,36 @@ namespace OBVATO.Tests.REP
             RpARMatterAgingItem owed = Assert.Single(aging.AgingItems);
             Assert.Equal("2024-0201", owed.MatterMatterNumber);
             Assert.Equal(330m, owed.AgingTotal);
+        }
+
+        [Fact]
+        public void TheGeneralLedgerSheetListsTheEntriesByDate()
+        {
+            // A journal entry dated before the invoice, saved after it.
+            GLAccount[] accounts = m_firm.Invoice.GLTransactionRef.Postings.Select(x => x.AccountRef).ToArray();
+            GLTransaction entry = new GLTransaction(m_context) { TransType = GLTransactionType.GL_Journal, TransDate = new DateTime(2024, 1, 15), UseCurrentNumber = true, Number = "J-1" };
+            entry.ApplyAmount(accounts[0], 10m, GLBalanceKind.Debit);
+            entry.ApplyAmount(accounts[1], 10m, GLBalanceKind.Credit);
+            Assert.Equal(Status.Success, entry.Save());
+
+            List<DateTime> dates = new GeneralLedger(m_context).Sheet().Tables[0].Rows.Cast<DataRow>().Select(x => Convert.ToDateTime(x[0])).ToList();
+            Assert.Equal(new DateTime(2024, 1, 15), dates.First());
+            Assert.Equal(dates.OrderBy(x => x), dates);
+        }
+
+        /// <summary>The general ledger sheet's rows, as the report hands them to the database export.</summary>
+        private sealed class GeneralLedger : GLAndActivityXltm
+        {
+            public GeneralLedger(Context context) : base(context) { }
+
+            public DataSet Sheet()
+            {
+                DataSet sheet = null;
+                DoNotGenerateXltmFile = true;
+                SheetDataSetFilled += (sender, e) => sheet = e.SheetDataSet;
+                PopulateF360GeneralLedgerSheet(null, c_Tab360JournalGeneral, null);
+                return sheet;
+            }
         }
 
         [Fact]
