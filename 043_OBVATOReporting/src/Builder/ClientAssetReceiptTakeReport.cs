@@ -107,7 +107,7 @@ namespace OBVATO.Reporting.Builder
       int infoBureauId = 0;
 
       // The matter's office id is read only when the matter has an office reference.
-      if (clientAssetTransaction.ClientAsset != null && clientAssetTransaction.ClientAsset.Matter != null && clientAssetTransaction.ClientAsset.Matter.InfoBureauRef != null)
+      if (clientAssetTransaction != null && clientAssetTransaction.ClientAsset != null && clientAssetTransaction.ClientAsset.Matter != null && clientAssetTransaction.ClientAsset.Matter.InfoBureauRef != null)
       {
         infoBureauId = clientAssetTransaction.ClientAsset.Matter.InfoBureauId;
       }
