@@ -224,6 +224,20 @@ namespace OBVATO.Tests.REP
         }
 
         [Fact]
+        public void AClientAssetReceiptMadeWithoutAReceiptIsEmpty()
+        {
+            // As the report list makes them: no receipt, so no client-asset transaction.
+            foreach (BaseReport report in new BaseReport[] { new ClientAssetReceiptGiveReport(m_context), new ClientAssetReceiptTakeReport(m_context) })
+            {
+                RpClientAssetReceipt receipt = Assert.IsType<RpClientAssetReceipt>(report.FetchData());
+                Assert.Null(receipt.Number);
+                Assert.Single(report.ObjectsAsDataset(receipt).Tables["Receipt"].Rows);
+                // Data of another kind reaches the logo step as null: a data set with no row.
+                Assert.Empty(report.ObjectsAsDataset(null).Tables["Receipt"].Rows);
+            }
+        }
+
+        [Fact]
         public void TheEmployeeReportListsAMatterLinkFieldLeftEmpty()
         {
             // The employee files' type gets a matter link field (the matter type's settings).
