@@ -219,33 +219,7 @@ namespace OBVATO.ValriRio.Word
                 // Every story (main text, headers, footers and so on) is merged, and so is the
                 // text in the shapes anchored in each story. A shape without a text frame throws,
                 // and that shape is skipped.
-                foreach (Range firstStoryRange in m_Doc.StoryRanges)
-                {
-                    Range storyRange = firstStoryRange;
-                    while (storyRange != null)
-                    {
-                        FusionRange(storyRange);
-
-                        try
-                        {
-                            foreach (Shape shape in storyRange.ShapeRange)
-                            {
-                                try
-                                {
-                                    FusionRange(shape.TextFrame.ContainingRange);
-                                }
-                                catch
-                                {
-                                }
-                            }
-                        }
-                        catch
-                        {
-                        }
-
-                        storyRange = storyRange.NextStoryRange;
-                    }
-                }
+                ValriRioWordTools.ForEachStoryRange(m_Doc, FusionRange);
 
                 try
                 {

@@ -67,26 +67,7 @@ namespace OBVATO.ValriRio.Word
                 // Each story, meaning the body, headers, footers and so on, is handled, along with
                 // the text frames of its shapes. Shapes without a text frame throw, and that error
                 // is ignored.
-                foreach (Microsoft.Office.Interop.Word.Range story in doc.StoryRanges)
-                {
-                    for (Microsoft.Office.Interop.Word.Range range = story; range != null; range = range.NextStoryRange)
-                    {
-                        PrepareHtmlRange(range);
-
-                        try
-                        {
-                            foreach (Shape shape in range.ShapeRange)
-                            {
-                                try
-                                {
-                                    PrepareHtmlRange(shape.TextFrame.ContainingRange);
-                                }
-                                catch { }
-                            }
-                        }
-                        catch { }
-                    }
-                }
+                ForEachStoryRange(doc, PrepareHtmlRange);
 
                 doc.SaveAs(FileName: htmlPath,
                            FileFormat: Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatFilteredHTML,
@@ -100,6 +81,36 @@ namespace OBVATO.ValriRio.Word
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Calls the action on every story of the document, each story of a type included (the
+        /// headers and footers of later sections are linked to the first), and on the text frame
+        /// of each shape anchored in it. A shape without a text frame throws, and that shape is
+        /// skipped.
+        /// </summary>
+        public static void ForEachStoryRange(Microsoft.Office.Interop.Word.Document doc, Action<Microsoft.Office.Interop.Word.Range> action)
+        {
+            foreach (Microsoft.Office.Interop.Word.Range story in doc.StoryRanges)
+            {
+                for (Microsoft.Office.Interop.Word.Range range = story; range != null; range = range.NextStoryRange)
+                {
+                    action(range);
+
+                    try
+                    {
+                        foreach (Shape shape in range.ShapeRange)
+                        {
+                            try
+                            {
+                                action(shape.TextFrame.ContainingRange);
+                            }
+                            catch { }
+                        }
+                    }
+                    catch { }
+                }
+            }
         }
 
         private static void PrepareHtmlRange(Microsoft.Office.Interop.Word.Range range)
@@ -296,30 +307,14 @@ namespace OBVATO.ValriRio.Word
 
             try
             {
-                foreach (Microsoft.Office.Interop.Word.Range story in doc.StoryRanges)
+                ForEachStoryRange(doc, range =>
                 {
-                    for (Microsoft.Office.Interop.Word.Range range = story; range != null; range = range.NextStoryRange)
+                    try
                     {
-                        try
-                        {
-                            UpgradeRange(range, mappings);
-                        }
-                        catch { }
-
-                        try
-                        {
-                            foreach (Shape shape in range.ShapeRange)
-                            {
-                                try
-                                {
-                                    UpgradeRange(shape.TextFrame.ContainingRange, mappings);
-                                }
-                                catch { }
-                            }
-                        }
-                        catch { }
+                        UpgradeRange(range, mappings);
                     }
-                }
+                    catch { }
+                });
 
                 // With no target path, the open file is saved in place in its current format.
                 // Otherwise it is saved as .docx at the given path.

@@ -153,32 +153,7 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("ScanDocumentFields"))
             {
                 // Merge fields
-                foreach (Range story in Doc.StoryRanges)
-                {
-                    for (Range range = story; range != null; range = range.NextStoryRange)
-                    {
-                        ScanRangeFields(range);
-
-                        // scan shapes & text frames
-
-                        try
-                        {
-                            foreach (Shape shape in range.ShapeRange)
-                            {
-                                try
-                                {
-                                    ScanRangeFields(shape.TextFrame.ContainingRange);
-                                }
-                                catch
-                                {
-                                }
-                            }
-                        }
-                        catch
-                        {
-                        }
-                    }
-                }
+                ValriRioWordTools.ForEachStoryRange(Doc, ScanRangeFields);
             }
         }
 
@@ -187,32 +162,7 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("ScanDocumentQuestions"))
             {
                 // Merge fields
-                foreach (Range story in Doc.StoryRanges)
-                {
-                    for (Range range = story; range != null; range = range.NextStoryRange)
-                    {
-                        ScanRangeQuestions(range);
-
-                        // scan shapes & text frames
-
-                        try
-                        {
-                            foreach (Shape shape in range.ShapeRange)
-                            {
-                                try
-                                {
-                                    ScanRangeQuestions(shape.TextFrame.ContainingRange);
-                                }
-                                catch
-                                {
-                                }
-                            }
-                        }
-                        catch
-                        {
-                        }
-                    }
-                }
+                ValriRioWordTools.ForEachStoryRange(Doc, ScanRangeQuestions);
             }
         }
 
@@ -221,35 +171,9 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("FusionDocumentFields"))
             {
                 // Merge fields
-                foreach (Range story in Doc.StoryRanges)
-                {
-                    for (Range range = story; range != null; range = range.NextStoryRange)
-                    {
-                        // replace all MERGEFIELD symbols
-                        // replace all repeaters
-
-                        FusionRangeFields(range);
-
-                        // scan shapes & text frames
-
-                        try
-                        {
-                            foreach (Shape shape in range.ShapeRange)
-                            {
-                                try
-                                {
-                                    FusionRangeFields(shape.TextFrame.ContainingRange);
-                                }
-                                catch
-                                {
-                                }
-                            }
-                        }
-                        catch
-                        {
-                        }
-                    }
-                }
+                // replace all MERGEFIELD symbols
+                // replace all repeaters
+                ValriRioWordTools.ForEachStoryRange(Doc, FusionRangeFields);
                 
                 // Update fields
                 try
@@ -279,35 +203,9 @@ namespace OBVATO.ValriRio.Word
             using (Log.CreateMethodLogger("FusionDocumentQuestions"))
             {
                 // Merge fields
-                foreach (Range story in Doc.StoryRanges)
-                {
-                    for (Range range = story; range != null; range = range.NextStoryRange)
-                    {
-                        // replace all MERGEFIELD symbols
-                        // replace all repeaters
-
-                        FusionRangeQuestions(range, false);
-
-                        // scan shapes & text frames
-
-                        try
-                        {
-                            foreach (Shape shape in range.ShapeRange)
-                            {
-                                try
-                                {
-                                    FusionRangeQuestions(shape.TextFrame.ContainingRange, false);
-                                }
-                                catch
-                                {
-                                }
-                            }
-                        }
-                        catch
-                        {
-                        }
-                    }
-                }
+                // replace all MERGEFIELD symbols
+                // replace all repeaters
+                ValriRioWordTools.ForEachStoryRange(Doc, range => FusionRangeQuestions(range, false));
 
                 // Update fields
                 try
