@@ -228,14 +228,8 @@ namespace OBVATO.Reporting.Templates
             if (renderMethod == StimulsoftRenderMethod.Wpf)
             {
                 // WPF rendering runs on a dedicated STA thread, and the caller blocks until it
-                // finishes. Exceptions thrown on this thread are rethrown here wrapped, as in
-                // RunInNewThread.
-                Exception exception = null;
-                System.Threading.Thread thread = new System.Threading.Thread(() => { try { RunExportPDFDocument(context, builder, stream, renderMethod, progress, cancellationToken); } catch (Exception ex) { exception = ex; } });
-                thread.SetApartmentState(System.Threading.ApartmentState.STA);
-                thread.Start();
-                thread.Join();
-                if (exception != null) throw new Exception(exception.Message, exception);
+                // finishes.
+                RunInNewThread(() => RunExportPDFDocument(context, builder, stream, renderMethod, progress, cancellationToken), ApartmentState.STA);
             }
             else
             {
@@ -271,12 +265,7 @@ namespace OBVATO.Reporting.Templates
             //- cannot customize MVC implementation with error on image that doesn't exist, always JCLib stamp
             if (renderMethod == StimulsoftRenderMethod.Wpf)
             {
-                Exception exception = null;
-                System.Threading.Thread thread = new System.Threading.Thread(() => { try { RunExportPDFDocument(context, builder, fileName, renderMethod, progress, cancellationToken); } catch (Exception ex) { exception = ex; } });
-                thread.SetApartmentState(System.Threading.ApartmentState.STA);
-                thread.Start();
-                thread.Join();
-                if (exception != null) throw new Exception(exception.Message, exception);
+                RunInNewThread(() => RunExportPDFDocument(context, builder, fileName, renderMethod, progress, cancellationToken), ApartmentState.STA);
             }
             else
             {
@@ -880,7 +869,7 @@ namespace OBVATO.Reporting.Templates
         /// </summary>
         /// <param name="action"></param>
         /// <exception cref="Exception"></exception>
-        private void RunInNewThread(Action action)
+        private void RunInNewThread(Action action, ApartmentState apartmentState = ApartmentState.MTA)
         {
             // Captures the worker's exception so it can be rethrown on the calling thread after
             // Join.
@@ -898,8 +887,9 @@ namespace OBVATO.Reporting.Templates
                     exception = ex;
                 }
             }));
-            // The worker is a default (MTA) thread, not STA, and the caller blocks until it
+            // The worker is an MTA thread unless STA is asked for, and the caller blocks until it
             // finishes.
+            thrd.SetApartmentState(apartmentState);
             thrd.Start();
             thrd.Join();
 
