@@ -39,11 +39,12 @@ namespace OBVATO.Reporting.Builder
             get
             {
                 // The path is resolved once and cached until ExcelTemplate reloads. Without a
-                // chosen template, the report's default template is used.
+                // chosen template, the report's default template is used. ExcelTemplate is read
+                // first, so a changed ExcelTemplateId clears the cached path.
                 var excelTemplate = this.ExcelTemplate;
                 if (String.IsNullOrEmpty(m_TemplateFileName))
                 {
-                    m_TemplateFileName = this.ExcelTemplate != null ? BTExcelTemplate.GetExcelTemplateFullFilePath(this.ExcelTemplate) : BTExcelTemplate.GetDefaultTemplateFullFilePath(Context, GetReportSystemId());
+                    m_TemplateFileName = excelTemplate != null ? BTExcelTemplate.GetExcelTemplateFullFilePath(excelTemplate) : BTExcelTemplate.GetDefaultTemplateFullFilePath(Context, GetReportSystemId());
                 }
                 return m_TemplateFileName;
             }
