@@ -65,16 +65,15 @@ namespace OBVATO.ValriRio.Fields
           relations = BTIntervenorSelector.GetWorkersRelations(m_WorkerRepCode, intervenants, m_Loader.Context);
 
         ResultList.AddRange(relations);
+        // The selector is saved so it can be put back after the last record; on an empty result
+        // it is saved but not cleared.
+        oldSelector = m_Loader.SelectIntervenor;
         if (ResultList.Count == 0)
         {
-          oldSelector = m_Loader.SelectIntervenor;
           m_Loader.ForceValue("WKA", null);
         }
         else
         {
-          // The selector is saved so it can be put back after the last record; on an empty result
-          // it is saved but not cleared.
-          oldSelector = m_Loader.SelectIntervenor;
           m_Loader.SelectIntervenor = null;
         }
       }

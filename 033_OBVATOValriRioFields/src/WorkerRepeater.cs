@@ -42,15 +42,14 @@ namespace OBVATO.ValriRio.Fields
 
         // Sorting by Id keeps the repeat order stable across runs.
         ResultList.AddRange(intervenants.OrderBy(x => x.Id));
+        // The previous selector is saved and put back once iteration runs past the last worker.
+        oldSelector = m_Loader.SelectIntervenor;
         if (ResultList.Count == 0)
         {
-          oldSelector = m_Loader.SelectIntervenor;
           m_Loader.ForceValue("WRK", null);
         }
         else
         {
-          // The previous selector is saved and put back once iteration runs past the last worker.
-          oldSelector = m_Loader.SelectIntervenor;
           m_Loader.SelectIntervenor = null;
         }
       }
