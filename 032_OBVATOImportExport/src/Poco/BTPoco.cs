@@ -944,13 +944,6 @@ namespace OBVATO.ImportExport.Poco
                     addressBO = addressBO != null ? actor.Addresses.FirstOrDefault(x => x.Id == addressBO.Id) : null;
                     existsFromId = addressBO != null;
                 }
-                else
-                {
-                    // addressBO is still null here; an equivalent stored address is looked up
-                    // once the new address is built below.
-                    addressBO = actor.Addresses.FirstOrDefault(x => x.IsEquivalent(addressBO));
-                    existsFromId = addressBO != null;
-                }
 
                 var type = GetAddressType(actor, address.Type);
 
