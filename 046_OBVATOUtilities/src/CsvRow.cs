@@ -100,7 +100,7 @@ namespace OBVATO.Utilities
             if ( field.Contains( "\"" ) )
                 return true;
 
-            if ( field.Contains( Environment.NewLine) || field.IndexOfAny( new[] { '\r', '\n' } ) >= 0 )
+            if ( field.IndexOfAny( new[] { '\r', '\n' } ) >= 0 )
                 return true;
 
             return false;
