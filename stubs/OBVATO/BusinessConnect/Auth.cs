@@ -1,5 +1,5 @@
 // Stand-in for the phone service's client library (its token data): no registry serves it. Written from
-// the calls in 011_OBVATOCoreBusinessConnect.
+// the calls in OBVATO.Core.BusinessConnect.
 using System;
 using Newtonsoft.Json.Linq;
 

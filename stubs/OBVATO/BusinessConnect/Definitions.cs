@@ -1,5 +1,5 @@
 // Stand-in for the phone service's client library (the JSON records of its REST API): no registry serves
-// it. Only the fields that 011_OBVATOCoreBusinessConnect reads, written from its calls; the JSON names
+// it. Only the fields that OBVATO.Core.BusinessConnect reads, written from its calls; the JSON names
 // are those of the fields (matched without regard to case).
 using System;
 

@@ -1,5 +1,5 @@
 // Stand-in for the phone service's client library (its Platform class): no registry serves it. A small
-// working client of the service's REST API, written from the calls in 011_OBVATOCoreBusinessConnect:
+// working client of the service's REST API, written from the calls in OBVATO.Core.BusinessConnect:
 // password sign-in, token refresh and revoke, GET requests with the bearer token; push-notification
 // subscriptions are made by the plain stand-in SubscriptionService (no notification channel).
 using System;

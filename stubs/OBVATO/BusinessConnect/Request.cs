@@ -1,5 +1,5 @@
 // Stand-in for the phone service's client library (its request and response types): no registry serves
-// it. Written from the calls in 011_OBVATOCoreBusinessConnect.
+// it. Written from the calls in OBVATO.Core.BusinessConnect.
 using System;
 using System.Collections.Generic;
 using System.Linq;

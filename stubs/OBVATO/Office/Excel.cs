@@ -1,4 +1,4 @@
-// Stand-in for the Excel object model (Microsoft.Office.Interop.Excel); part 023 declares Range and Font (Microsoft Office, not served): Office is the host program and is not rebuilt.
+// Stand-in for the Excel object model (Microsoft.Office.Interop.Excel); the program declares Range and Font (Microsoft Office, not served): Office is the host program and is not rebuilt.
 // These are declarations of the COM objects that the host hands to the program, with only the members that
 // the program calls; their GUIDs are the stand-in's own. Built into the OBVATO assembly (see stubs/OBVATO).
 using System;

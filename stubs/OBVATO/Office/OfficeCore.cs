@@ -1,4 +1,4 @@
-// Stand-in for the shared Office types (Microsoft.Office.Core); part 051 declares IRibbonControl (Microsoft Office, not served): Office is the host program and is not rebuilt.
+// Stand-in for the shared Office types (Microsoft.Office.Core); the program declares IRibbonControl (Microsoft Office, not served): Office is the host program and is not rebuilt.
 // These are declarations of the COM objects that the host hands to the program, with only the members that
 // the program calls; their GUIDs are the stand-in's own. Built into the OBVATO assembly (see stubs/OBVATO).
 using System;

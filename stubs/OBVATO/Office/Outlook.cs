@@ -1,4 +1,4 @@
-// Stand-in for the Outlook object model (Microsoft.Office.Interop.Outlook); part 051 declares _MailItem, _ReportItem, MAPIFolder, Attachment(s) and a few enums (Microsoft Office, not served): Office is the host program and is not rebuilt.
+// Stand-in for the Outlook object model (Microsoft.Office.Interop.Outlook); the program declares _MailItem, _ReportItem, MAPIFolder, Attachment(s) and a few enums (Microsoft Office, not served): Office is the host program and is not rebuilt.
 // These are declarations of the COM objects that the host hands to the program, with only the members that
 // the program calls; their GUIDs are the stand-in's own. Built into the OBVATO assembly (see stubs/OBVATO).
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the Visual Studio Tools for Office runtime (Microsoft.Office.Tools); part 051 declares Factory and CustomTaskPaneCollection (Microsoft Office, not served): Office is the host program and is not rebuilt.
+// Stand-in for the Visual Studio Tools for Office runtime (Microsoft.Office.Tools); the program declares Factory and CustomTaskPaneCollection (Microsoft Office, not served): Office is the host program and is not rebuilt.
 // These are declarations of the COM objects that the host hands to the program, with only the members that
 // the program calls; their GUIDs are the stand-in's own. Built into the OBVATO assembly (see stubs/OBVATO).
 using System;
