@@ -13,7 +13,7 @@ namespace OBVATO.Start
 {
     /// <summary>
     /// The main program's start. It does what the native host does with the OBVATO assembly: the login of
-    /// part 038 (the instance's settings file, the Context, PostgresDbStorage on the configured host, the
+    /// OBVATO.Licensing.UI (the instance's settings file, the Context, PostgresDbStorage on the configured host, the
     /// login and its licence seat), the working context from the session token (ContextWrapper), the
     /// licensing module as LoadModule loads it, then the main window. Started as
     /// "OBVATO.Start.exe [/instance=NAME]", the form in which LicensingUIHelper.LaunchUpdate restarts it.

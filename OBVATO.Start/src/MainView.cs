@@ -10,9 +10,9 @@ using OBVATO.Utilities.Helpers;
 namespace OBVATO.Start
 {
     /// <summary>
-    /// The main window: the program's menus of part 003 (dashboard, matters, finance, administration) in
-    /// the side tree, each showing its screens in the container beside it, as the menu windows of part
-    /// 003 (OpeningMainView, ManageMatterView) are built.
+    /// The main window: the program's menus of OBVATO.Business.UI (dashboard, matters, finance, administration)
+    /// in the side tree, each showing its screens in the container beside it, as the menu windows of
+    /// OBVATO.Business.UI (OpeningMainView, ManageMatterView) are built.
     /// </summary>
     public class MainView : JCCoreView, IJCTreeViewMenu
     {
