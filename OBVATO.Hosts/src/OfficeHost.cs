@@ -12,8 +12,9 @@ namespace OBVATO.Hosts
 {
     /// <summary>
     /// Office's part for the add-ins (Office itself is not rebuilt): it loads the add-in of an Office program
-    /// with that program's application (the web add-ins of parts 050 to 053 and 051, or the ribbon of part
-    /// 040 alone), asks it for its ribbon and the ribbon for the custom UI of a window kind, hands it the
+    /// with that program's application (the web add-ins of OBVATO.Office.AddIn.Word.Web, .Excel.Web,
+    /// OBVATO.Office.Addin.PowerPoint.Web and OBVATO.Office.AddIn.Outlook.Web, or the ribbon of
+    /// OBVATO.Office.Addin alone), asks it for its ribbon and the ribbon for the custom UI of a window kind, hands it the
     /// ribbon UI through the markup's onLoad callback, then calls, by their names in the markup, the label,
     /// visible and enabled callbacks of each control, as Office does (late binding) when it draws the tab.
     /// The host has no window open, so no control has a document as its context.

@@ -6,7 +6,7 @@ using OBVATO.Utilities;
 namespace OBVATO.Hosts
 {
     /// <summary>
-    /// The host of part 045 (the JCServices Windows service, not in this source) does this: it starts the
+    /// The host of OBVATO.Service.Common (the JCServices Windows service, not in this source) does this: it starts the
     /// services module from its settings file (jcservice.cfg in the common application data unless one is
     /// given), which logs in to the configured PostgreSQL and registers the module, then it reads where its
     /// services are published and which database holds the jobs. The source has no service of its own to

@@ -9,7 +9,7 @@ using OBVATO.WebAPI.Core;
 namespace OBVATO.Hosts
 {
     /// <summary>
-    /// The web API of part 049 (an ASP.NET service, not in this source) receives a CreateAccountInfo as
+    /// The web API of OBVATO.WebAPI.Core (an ASP.NET service, not in this source) receives a CreateAccountInfo as
     /// JSON, checks it, stores the account's actor and login in the database of its settings file and answers
     /// the account as it is stored. This example reads the request from a file and writes the answer out.
     /// </summary>
