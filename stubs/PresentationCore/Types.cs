@@ -2,7 +2,7 @@
 // that the program's own classes derive from, implement, or hold in fields and signatures, for test runs under Mono
 // only: with them the program's assembly loads and lists all its types (Assembly.GetTypes, which Settings.CreateInstance
 // and the other scans of the program use). They hold no members (no screen is shown under Mono) but TextAlignment's
-// values, which the PDF page layouts read outside any screen (034). Written from the
+// values, which the PDF page layouts read outside any screen (OBVATO.ValriRio.Pdf). Written from the
 // names the program's assembly refers to, with the kinds and bases of the framework's reference assemblies.
 using System;
 using System.Reflection;

@@ -1,5 +1,5 @@
 // Stand-in for the phone service's client library (the message of its push notifications): no registry
-// serves it. Only the fields that 003 (BusinessConnectManager, JCBusinessConnectCallModel,
+// serves it. Only the fields that OBVATO.Business.UI (BusinessConnectManager, JCBusinessConnectCallModel,
 // BusinessConnectActiveCallView) reads, written from its calls; the JSON names are those of the fields
 // (matched without regard to case).
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for the phone service's client library (its push-notification subscription): no registry serves
 // it, and the service's notification channel can't be had. A plain stand-in that lets the program's code
-// run, written from the calls in 003 (BusinessConnectManager, JCBusinessConnectCallModel): a subscription to
+// run, written from the calls in OBVATO.Business.UI (BusinessConnectManager, JCBusinessConnectCallModel): a subscription to
 // event filters is registered, renewed and removed here, without a server, and a payload handed to it
 // (Notify) is raised as NotificationEvent when the subscription is registered and one of its filters
 // matches the payload's event.

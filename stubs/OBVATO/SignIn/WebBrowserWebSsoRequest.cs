@@ -1,7 +1,8 @@
 // Stand-in for the single sign-on browser flow (the identity provider's sign-in and sign-out pages shown in a
-// browser window): a sign-in service, not rebuilt. Written from its callers (003 WebLoginView, 040
-// AddinWebSession, 051 WebOutlookAddinHelper, 055 BTWebApiClient). No identity provider can be had here, so a
-// sign-in through it is refused; a sign-out sends the request to the logout address that the server gave.
+// browser window): a sign-in service, not rebuilt. Written from its callers (OBVATO.Business.UI.WebLoginView,
+// OBVATO.Office.AddIn.AddinWebSession, OBVATO.Office.AddIn.Outlook.Web.WebOutlookAddinHelper,
+// JEWebClient.BTWebApiClient). No identity provider can be had here, so a sign-in through it is refused; a
+// sign-out sends the request to the logout address that the server gave.
 using System;
 using System.Net;
 using System.Windows;
