@@ -66,7 +66,7 @@ namespace Microsoft.Exchange.WebServices.Data
                         {
                             break;
                         }
-                        if ((int)response.StatusCode >= 300 && (int)response.StatusCode < 400 && response.Headers.Location != null)
+                        if (response.StatusCode >= HttpStatusCode.MultipleChoices && response.StatusCode < HttpStatusCode.BadRequest && response.Headers.Location != null)
                         {
                             string next = new Uri(new Uri(url), response.Headers.Location).ToString();
                             url = validateRedirectionUrlCallback != null && validateRedirectionUrlCallback(next) ? next : null;
