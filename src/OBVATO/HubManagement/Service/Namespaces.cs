@@ -3,7 +3,7 @@
 // here, empty. Left out: names that would hide a type or namespace that other code uses by its simple
 // name (OBVATO.Logging, OBVATO.Core.Directory, OBVATO.Core.MultiEntities.Filter, OBVATO.ImportExport.CsvUtils):
 // the 019 files that import those drop the import instead. The last two names are the targets of
-// unused aliases of BTEntity.4.cs.
+// unused aliases of BTEntity.JurisZone.cs.
 namespace OBVATO.HubManagement.Service { }
 namespace OBVATO.HubManagement.Tools { }
 namespace OBVATO.WebApi.Common.DataAnnotations { }

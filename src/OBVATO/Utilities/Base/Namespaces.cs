@@ -78,7 +78,7 @@ namespace OBVATO.Utilities.Web { }
 namespace OBVATO.Utilities.Windows { }
 namespace OBVATO.Utilities.Windows.WPF.Dialogs { }
 // Targets of alias using lines that the files never use (003 JCLocalizableStringRelationsModel.cs,
-// 019 BTEntity.4.cs).
+// 019 BTEntity.JurisZone.cs).
 namespace OBVATO.Utilities.Queue { }
 namespace OBVATO.Utilities.BO.Scheduler.Command.CopyFile { }
 namespace OBVATO.Utilities.BO.Process.Command.RunProc { }
