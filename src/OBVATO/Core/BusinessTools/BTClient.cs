@@ -269,7 +269,7 @@ namespace OBVATO.Core.BusinessTools
         }
 
         /// <summary>
-        /// JCWIN-747: Add filter for authorized clients
+        /// Add filter for authorized clients
         /// </summary>
         /// <param name="context"></param>
         /// <returns></returns>
@@ -380,7 +380,7 @@ namespace OBVATO.Core.BusinessTools
                 }
                 // Turns off the required-classification check, so the save does not fail when
                 // those classifications are missing.
-                clientMatter.Classifications.DisableObligatoryRule = true; //JCWIN-3698: "Legacy import" classifications are missing, OBVATO/Desktop displays Identification - Language (and most likely split)
+                clientMatter.Classifications.DisableObligatoryRule = true; //"Legacy import" classifications are missing, OBVATO/Desktop displays Identification - Language (and most likely split)
                 Status status = clientMatter.Save();
                 if (status != Status.Success)
                 {

@@ -67,7 +67,7 @@ namespace OBVATO.Core.BusinessTools
                 Value = statusCancel.Id
             }, Filter.Criteria.LogicalOperartors.And);
 
-            //#11795 : pour les dépôt le PS est rajouté lors de la comptabilisation
+            //pour les dépôt le PS est rajouté lors de la comptabilisation
             var sp = new Filter.Criteria();
             var b1 = new Filter.Criteria();
             b1.Add(new Filter.Criterion { Entity = EventEntity.ActivityDefinition, Attribute = ActivityDefinitionAttributes.IsOutlay, Operator = Filter.Criterion.Operators.Equal, Value = true }, Filter.Criteria.LogicalOperartors.And);
@@ -386,7 +386,7 @@ namespace OBVATO.Core.BusinessTools
             }
 
             if (actor != null && actor is MoralActor)
-            {//#008404 : Pour les dossiers qui n'ont pas le paramètre "ForActor" on ne doit pas la remplir (Ex: Dossiers de facture fournisseur)
+            {//Pour les dossiers qui n'ont pas le paramètre "ForActor" on ne doit pas la remplir (Ex: Dossiers de facture fournisseur)
                 matter.ForActorId = actor.Id;
             }
 

@@ -51,7 +51,7 @@ namespace OBVATO.Core.BusinessTools
         /// <summary>
         /// Fonction qui pré-charges les relations de niveau virtuel 2 d'une collection de dossier,
         /// puis assigne l'information au virtuel de niveau 1 correspondant à la collection.
-        /// Les assignations sont faites en retours des enfants vers le parent (SAV-16 / PR23). 
+        /// Les assignations sont faites en retours des enfants vers le parent. 
         /// </summary>
         /// <param name="mattersCollection">La collection de dossiers</param>
         private static void PreFetchCollection(MatterCollection mattersCollection)
@@ -137,7 +137,7 @@ namespace OBVATO.Core.BusinessTools
             var swatchGenerationTime = DateTime.Now;
             var localisationSetting = context.ApplicationSettings.PhoneNumberFormat;
 
-            // SAV-25 : On pré-charge en mémoire lazy et évite la roundtrip à la base par dossier pour les besoins du rapport
+            // On pré-charge en mémoire lazy et évite la roundtrip à la base par dossier pour les besoins du rapport
             Dictionary<int, FilingBoxMetaData> matterMetas = new Dictionary<int, FilingBoxMetaData>();
 
             // The box and storage lookup is done only for closed matters, as one batch for all of
@@ -215,13 +215,13 @@ namespace OBVATO.Core.BusinessTools
 
                     x.Office = office.Identifiant;
 
-                    // SAV-70 Collecter le type de dossier
+                    // Collecter le type de dossier
                     if (matter.MatterTypeId > 0)
                         matter.MatterTypeRef =
                             Singleton<ClassificationItemCachedCreator>.Instance.Create(matter.MatterTypeId, context);
                     x.MatterType = matter.MatterTypeRef == null ? "" : matter.MatterTypeRef.ToString();
 
-                    // SAV-70 Collecter l'état du dossier
+                    // Collecter l'état du dossier
                     if (matter.MatterStateClassificationId > 0)
                         matter.MatterStateClassification =
                             Singleton<ClassificationItemCachedCreator>.Instance.Create(
@@ -267,7 +267,7 @@ namespace OBVATO.Core.BusinessTools
                         x.ClientNoRef = intervenor.ReferenceNumber;
                     });
 
-                    // SAV-66 Récupérer le régime légal de l'entreprise
+                    // Récupérer le régime légal de l'entreprise
                     if (intervenor.Actor is MoralActor)
                     {
                         var corpo =
@@ -360,7 +360,7 @@ namespace OBVATO.Core.BusinessTools
                         x.IntervenorReferenceNumber = item1.ReferenceNumber;
                     });
 
-                    // SAV-18 : Coordonnées des intervenants
+                    // Coordonnées des intervenants
                     int roleRow = i;
                     int relationRow = i;
                     // The role and relation lambdas each set IntervenorId again, so every extra
@@ -374,7 +374,7 @@ namespace OBVATO.Core.BusinessTools
                         });
                     }
 
-                    // SAV-12 : Rajouter les relations des intervenants
+                    // Rajouter les relations des intervenants
                     foreach (var relation in item1.Relations)
                     {
                         item.SetRow(relationRow++, x =>
@@ -419,7 +419,7 @@ namespace OBVATO.Core.BusinessTools
                     });
                 }
 
-                // SAV-17 : Rajout des renseignements civils, criminels, familiaux et autre
+                // Rajout des renseignements civils, criminels, familiaux et autre
                 i = 0;
                 // Row 0 receives the court fields. The "other date" pairs use their own counter
                 // starting at 0, so the first dated value also lands on row 0, in a different
@@ -595,7 +595,7 @@ namespace OBVATO.Core.BusinessTools
                     }
                 }
 
-                // SAV-30 : Boite / Entreposage
+                // Boite / Entreposage
                 if (matter.End.HasValue && matterMetas.ContainsKey(matter.Id))
                 {
                     var meta = matterMetas[matter.Id];
@@ -608,7 +608,7 @@ namespace OBVATO.Core.BusinessTools
                         });
                 }
 
-                // SAV-35 : Date de la dernière activité
+                // Date de la dernière activité
                 var activities = new ActivityCollection(matter.Context);
                 activities.MaxCount = 1;
                 activities.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.StartTime, SortOrder.Descending,
@@ -762,7 +762,7 @@ namespace OBVATO.Core.BusinessTools
                     var intervenor = BTIntervenor.GetClientOrSupplier(matter);
                     if (intervenor != null && intervenor.Actor != null)
                     {
-                        //SAV-41 : Ajout du numero et à faire des modifications au niveau de l'affichage du nom
+                        //Ajout du numero et à faire des modifications au niveau de l'affichage du nom
                         var clientBo = BTActor.GetClientBO(intervenor.Actor, false);
 
                         x.ClientName = intervenor.Actor.DisplayName;
@@ -844,7 +844,7 @@ namespace OBVATO.Core.BusinessTools
                         }
                     }
 
-                    // SAV-41 Si le dossier est une créance autorisé et que l'utilisateur à la permission de voir le virement bancaire préatorisé
+                    // Si le dossier est une créance autorisé et que l'utilisateur à la permission de voir le virement bancaire préatorisé
                     if (matter.MatterTypeSystemId == (int)MatterTypeSysId.Regulatory && hasAccessPPA)
                     {
                         var collection = new PPAInfo(context);
@@ -860,22 +860,22 @@ namespace OBVATO.Core.BusinessTools
 
                     if (matter.MatterTypeSystemId != (int)MatterTypeSysId.Regulatory)
                     {
-                        // SAV-42 Modèle de facture pour les frais de projet
+                        // Modèle de facture pour les frais de projet
                         x.InvoiceProjectTemplate = "";
 
-                        //SAV-43 : Taxes
+                        //Taxes
                         var tax = BTTax.GetTaxGroup(matter);
                         x.Taxes = tax?.Name.Value;
 
-                        //SAV-44 Il y a des frais
+                        //Il y a des frais
                         x.HasFeeImpositions = BTFee.HasAnyImposition(context, matter.Id) ? CoreStrings.TxtYes : CoreStrings.TxtNo;
 
-                        // SAV-45 Restriction de la génération des frais
+                        // Restriction de la génération des frais
                         x.HasRestrictFeeImposition = matter.RestrictFeeImposition ? CoreStrings.TxtYes : CoreStrings.TxtNo;
 
                         if (!(matter is ClientMatter))
                         {
-                            // SAV-46 Paramètres LEDES inclu
+                            // Paramètres LEDES inclu
                             if (isLEDESIsEnabled)
                             {
                                 var tracker = BTLEDES.GetMatterTracker(matter, true);
@@ -884,7 +884,7 @@ namespace OBVATO.Core.BusinessTools
 
                             if (hasAccessPPA)
                             {
-                                // SAV-47 Virement bancaire préautorisé
+                                // Virement bancaire préautorisé
                                 var collection = new PPAInfo(context);
                                 // A Load result of 0 is treated as a record being found. Any other
                                 // result reports "no".

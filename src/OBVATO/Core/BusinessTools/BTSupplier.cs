@@ -246,7 +246,7 @@ namespace OBVATO.Core.BusinessTools
         }
 
         /// <summary>
-        /// JCWIN-747: Add filter for authorized supplier
+        /// Add filter for authorized supplier
         /// </summary>
         /// <param name="context"></param>
         /// <returns></returns>

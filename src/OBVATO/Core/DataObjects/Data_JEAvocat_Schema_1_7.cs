@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace OBVATO.Core.DataObjects
 {
-    // [03.11.02 - 2021-04-19] AV-3638 - Création de code de taxe, groupe de code de taxe et GLAccount
+    // [03.11.02 - 2021-04-19] Création de code de taxe, groupe de code de taxe et GLAccount
     public sealed class Data_JEAvocat_Schema_1_7 : Schema
     {
         public Data_JEAvocat_Schema_1_7() : base("data_je_avocat")

@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace OBVATO.Core.DataObjects
 {
-    // [03.11.02 - 2021-05-03] AV-3638 - Création de code de taxe, groupe de code de taxe et GLAccount
+    // [03.11.02 - 2021-05-03] Création de code de taxe, groupe de code de taxe et GLAccount
     public sealed class Data_JEAvocat_Schema_1_8 : Schema
     {
         public Data_JEAvocat_Schema_1_8() : base("data_je_avocat")

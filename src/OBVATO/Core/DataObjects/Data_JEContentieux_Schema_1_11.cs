@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace OBVATO.Core.DataObjects
 {
-    // [03.11.02 - 2021-07-19] AV-3854 
+    // [03.11.02 - 2021-07-19]
     public sealed class Data_JEContentieux_Schema_1_11 : Schema
     {
         private Logger m_logger;

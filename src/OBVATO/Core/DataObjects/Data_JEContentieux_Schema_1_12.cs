@@ -9,7 +9,7 @@ using OBVATO.Utilities.Logging;
 
 namespace OBVATO.Core.DataObjects
 {
-    // [03.11.02 - 2021-07-19] AV-3855 
+    // [03.11.02 - 2021-07-19]
     public sealed class Data_JEContentieux_Schema_1_12 : Schema
     {
         /// <summary>

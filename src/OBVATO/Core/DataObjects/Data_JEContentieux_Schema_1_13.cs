@@ -11,7 +11,7 @@ using System.Linq;
 
 namespace OBVATO.Core.DataObjects
 {
-    // [03.11.02 - 2021-07-23] AV-3860 - Rôle tiers au collegue : Code du rôle format ISOnnn 
+    // [03.11.02 - 2021-07-23] Rôle tiers au collegue : Code du rôle format ISOnnn 
     public sealed class Data_JEContentieux_Schema_1_13 : Schema
     {
         private Logger m_logger;

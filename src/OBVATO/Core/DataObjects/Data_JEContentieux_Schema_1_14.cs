@@ -10,7 +10,7 @@ using System.Collections.Generic;
 
 namespace OBVATO.Core.DataObjects
 {
-    // [03.11.02 - 2021-08-10] AV-3862 - Types de dossier, numérotation des dossiers autre que par activités
+    // [03.11.02 - 2021-08-10] Types de dossier, numérotation des dossiers autre que par activités
     public sealed class Data_JEContentieux_Schema_1_14 : Schema
     {
         private Logger m_logger;

@@ -8,7 +8,7 @@ using OBVATO.Utilities.Logging;
 
 namespace OBVATO.Core.DataObjects
 {
-    // [03.11.02 - 2021-05-07] ajout des champs manquant pour le détail dela feuille de temps des rapports AV-3685
+    // [03.11.02 - 2021-05-07] ajout des champs manquant pour le détail dela feuille de temps des rapports
     public sealed class Data_JEContentieux_Schema_1_9 : Schema
     {
         /// <summary>

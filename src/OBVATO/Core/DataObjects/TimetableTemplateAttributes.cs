@@ -21,7 +21,7 @@ namespace OBVATO.Core.DataObjects
 
 		License,
 
-		// version 5.0 - EE-1050
+		// version 5.0
 		ResponsibleType,
 		ResponsibleId,
 	}

@@ -531,7 +531,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
         }
 
         /// <summary>
-        /// DEC15-021 : Return the net outstanding balance at the end of the given date
+        /// Return the net outstanding balance at the end of the given date
         /// </summary>
         /// <param name="transaction"></param>
         /// <param name="atDate"></param>
@@ -549,7 +549,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
                 // subtracted. Example: 1000 - 0 + 0 - 400 applied by Mar 5 gives 600 at Mar 5. A
                 // null source date counts as MinValue, so those applications are always included.
                 amount = transaction.TotalTransAmount - transaction.TotalPayAmount;
-                //DEC15-021 : Add application up to the date
+                //Add application up to the date
                 amount += transaction.AppliedDetails.Where(x => x.SourceTransDate.GetValueOrDefault() <= atDate).Sum(x => x.Amount);
 
                 var appliedDetails = new AppliedDetailCollection(transaction.Context);
