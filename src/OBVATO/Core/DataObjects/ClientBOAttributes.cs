@@ -15,7 +15,7 @@ namespace OBVATO.Core.DataObjects
 		ContactId = RespondantId,
 		// Left out of the copy when clients are imported; no column stores it.
 		CorrespondingAddressId = 6,
-		// The names the migration (032 Migrator) gives the client's contact (its respondent, the
+		// The names the migration (OBVATO.ImportExport.Migrator) gives the client's contact (its respondent, the
 		// attention-of person), whom its invoices and reports go to.
 		BillTo = RespondantId,
 		ReportTo = RespondantId,

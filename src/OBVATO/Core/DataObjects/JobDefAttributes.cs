@@ -21,7 +21,7 @@ namespace OBVATO.Core.DataObjects
     Priority,
     DelayedStartTime,
 
-    // Other names callers give the same values (019: the jobs of an entity by its key).
+    // Other names callers give the same values (BTEntity: the jobs of an entity by its key).
     JOB_TYPE = Type,
     ENTITY_KEY = EntityKey,
     PARAMETERS = Parameters,

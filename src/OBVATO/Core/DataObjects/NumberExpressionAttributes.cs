@@ -19,7 +19,7 @@ namespace OBVATO.Core.DataObjects
     InfoBureauId,
     Version,
     ClassificationItemId,
-    // Column rank (base 1.18); the import (032 NumberExpressionImporter) copies the expressions in its order.
+    // Column rank (base 1.18); the import (OBVATO.ImportExport.NumberExpressionImporter) copies the expressions in its order.
     Rank
   }
 }

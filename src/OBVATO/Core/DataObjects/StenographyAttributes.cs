@@ -13,12 +13,12 @@ namespace OBVATO.Core.DataObjects
 		UserLoginId,
 		ActorId,
 
-		// Not stored (no column): the import (032 StenoImporter) leaves it out of its copies, so
+		// Not stored (no column): the import (OBVATO.ImportExport.StenoImporter) leaves it out of its copies, so
 		// naming it there copies exactly what the other attributes hold.
 		StenographyLedgerSumTotal,
 
 		// Column status (business 1.63). Only the entries that hold one are offered to pick from
-		// (003 EmployeeHelper.SelectStenographyItems).
+		// (OBVATO.Business.UI.EmployeeHelper.SelectStenographyItems).
 		Status,
 	}
 }

@@ -20,7 +20,7 @@ namespace OBVATO.Core.DataObjects
 		DiscussionId,
 		Supersedes,
 		SuppliersClientsRelationId,
-		// The names the migration (032 Migrator) gives the supplier's contact (its respondent).
+		// The names the migration (OBVATO.ImportExport.Migrator) gives the supplier's contact (its respondent).
 		BillTo = RespondantId,
 		ReportTo = RespondantId,
 	}

@@ -1,7 +1,7 @@
 namespace OBVATO.Core.DataObjects
 {
     /// <summary>
-    /// The names the matter copy (032 MatterImporter) gives to system ids of matter types
+    /// The names the matter copy (OBVATO.ImportExport.MatterImporter) gives to system ids of matter types
     /// (ClassificationSystemIds.MatterTypes items): the ids of MatterTypeSystemIds.
     /// </summary>
     public static class SystemClassificationItemIds

@@ -45,7 +45,7 @@ namespace OBVATO.Core.DocGenerator.DataObjects
 		
 		Type = 13, //Type
 
-		// The name 002 gives the system id of the report a template belongs to (e.g. 206, the check card).
+		// The name InitializeEntityModel (OBVATO.Business.Model) gives the system id of the report a template belongs to (e.g. 206, the check card).
 		ParentId = SystemId,
 	}
 }

@@ -1,4 +1,4 @@
-// The namespaces of the DocGenerator part (015) that other files import (using) and that hold none of
+// The namespaces under OBVATO.Core.DocGenerator that other files import (using) and that hold none of
 // the program's types: an import of a namespace that no file declares does not compile, so each is
 // declared here, empty.
 namespace OBVATO.Core.DocGenerator.Helpers { }

@@ -67,7 +67,7 @@ namespace OBVATO.Core.UI.ViewModels { }
 namespace OBVATO.Core.UI.WORD { }
 namespace OBVATO.Core.UI.WPF.Viewer.ReportTemplateViewer { }
 namespace OBVATO.Core.UI.WPF.Viewer.WindowViewer { }
-// Outside OBVATO.Core.UI, imported only by files of this part:
+// Outside OBVATO.Core.UI, imported only by files under OBVATO.Core.UI:
 namespace Common { }
 namespace OBVATO.AddOns { }
 namespace OBVATO.Classifications.Classes.Definitions { }
