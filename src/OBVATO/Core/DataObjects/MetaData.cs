@@ -82,9 +82,9 @@ namespace OBVATO.Core.DataObjects
             if (ReferenceEquals(metaDataObject, m_hookedObject))
                 return;
 
-            RemoveHandler(m_hookedObject as INotifyPropertyChanged, OnMetaDataObjectChanged);
+            RemoveHandler(m_hookedObject, OnMetaDataObjectChanged);
             m_hookedObject = metaDataObject;
-            AddHandler(m_hookedObject as INotifyPropertyChanged, OnMetaDataObjectChanged);
+            AddHandler(m_hookedObject, OnMetaDataObjectChanged);
         }
 
         private void OnMetaDataObjectChanged(object sender, PropertyChangedEventArgs e)
