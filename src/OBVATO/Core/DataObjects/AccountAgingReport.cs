@@ -121,7 +121,7 @@ namespace OBVATO.Core.DataObjects
 
             // The collection code type is the activity definition type of system id 2, as the
             // filters of the report use it (0 when the list has none).
-            ClassificationItem collectionType = BTClassification.GetClassificationItemBySystemId(2, ClassificationSystemIds.ActivityDefTypes, Context);
+            ClassificationItem collectionType = BTClassification.GetClassificationItemBySystemId((int)TimeClassesCodes.CollectionLegalFile, ClassificationSystemIds.ActivityDefTypes, Context);
             dataAccessInstance.CollectionCodeTypeId = collectionType == null ? 0 : collectionType.Id;
             dataAccessInstance.SupplierOnly = m_SupplierOnly;
             dataAccessInstance.LimitDate = m_LimitDate;
