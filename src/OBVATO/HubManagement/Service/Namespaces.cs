@@ -1,8 +1,8 @@
-// The namespaces that files of part 019 import (using) and that hold none of the
+// The namespaces that some files of OBVATO.Core import (using) and that hold none of the
 // program's types: an import of a namespace that no file declares does not compile, so each is declared
 // here, empty. Left out: names that would hide a type or namespace that other code uses by its simple
 // name (OBVATO.Logging, OBVATO.Core.Directory, OBVATO.Core.MultiEntities.Filter, OBVATO.ImportExport.CsvUtils):
-// the 019 files that import those drop the import instead. The last two names are the targets of
+// the files that import those drop the import instead. The last two names are the targets of
 // unused aliases of BTEntity.JurisZone.cs.
 namespace OBVATO.HubManagement.Service { }
 namespace OBVATO.HubManagement.Tools { }

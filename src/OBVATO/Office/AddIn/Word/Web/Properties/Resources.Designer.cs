@@ -5,7 +5,7 @@ namespace OBVATO.Office.AddIn.Word.Web.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
-    // The strings of the Word web add-in (part 053), in Resources.resx beside this file.
+    // The strings of the Word web add-in, in Resources.resx beside this file.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
