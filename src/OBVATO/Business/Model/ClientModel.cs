@@ -533,9 +533,9 @@ namespace OBVATO.Business.Model
                                 // Flat-fee, superficial and administrative matters are left out of
                                 // the count. Those types do not block deletion by themselves.
                                 ICriteria hiddenTypeCrit = BTMatter.BuildIndexedMatterExcludeTypeCriteria(cr, Context
-                                    , (int)MatterTypeSystemIds.FlatFee
-                                    , (int)MatterTypeSystemIds.Superficial
-                                    , (int)MatterTypeSystemIds.AdministrativeFile);
+                                    , MatterTypeSystemIds.FlatFee
+                                    , MatterTypeSystemIds.Superficial
+                                    , MatterTypeSystemIds.AdministrativeFile);
                                 m_AllowDelete = matters.QueryCount(hiddenTypeCrit) == 0;
                                 if (m_AllowDelete == false)
                                 {
@@ -548,9 +548,9 @@ namespace OBVATO.Business.Model
                             // On ne supprime pas les dossiers de type facture flat fee et admnistratif
                             // et barrettage facture pour vérifier si contient des factures 
                             ICriteria hiddenTypeCrit = BTMatter.BuildIndexedMatterExcludeTypeCriteria(cr, Context
-                                , (int)MatterTypeSystemIds.FlatFee
-                                , (int)MatterTypeSystemIds.Superficial
-                                , (int)MatterTypeSystemIds.AdministrativeFile);
+                                , MatterTypeSystemIds.FlatFee
+                                , MatterTypeSystemIds.Superficial
+                                , MatterTypeSystemIds.AdministrativeFile);
                             m_AllowDelete = matters.QueryCount(hiddenTypeCrit) == 0;
                             if (m_AllowDelete == false)
                             {

@@ -22,7 +22,7 @@ namespace OBVATO.Business.Model
             {
                 if (result.Data != null && result.Data is JCESCInitialReturn)
                 {
-                    JCESCInitialReturn data = result.Data as JCESCInitialReturn;
+                    JCESCInitialReturn data = result.Data;
 
                     DataExtractData dataExtract = Singleton<ThirdPartyDataCreator>.Instance.Create(DataExtractId, context) as DataExtractData;                                      
 

@@ -151,7 +151,7 @@ namespace OBVATO.Business.UI
         public ActivityCollection GetSelectedActivities()
         {
             ActivityCollection activityCollection = new ActivityCollection(Context);
-            activityCollection.SortDescriptor.Add(EventEntity.Activity, (Enum)ActivityAttributes.TecDate, SortOrder.Ascending);
+            activityCollection.SortDescriptor.Add(EventEntity.Activity, ActivityAttributes.TecDate, SortOrder.Ascending);
             var activityIds = GetSelectedIds();
             if (activityIds.Length != 0)
             {

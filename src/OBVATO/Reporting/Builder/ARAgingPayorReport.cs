@@ -36,7 +36,7 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARReceivablePayorList;
+            return Classes.ReportSystemIds.ARReceivablePayorList;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -28,7 +28,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.AREmployeOperations;
+            return Classes.ReportSystemIds.AREmployeOperations;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -33,7 +33,7 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARLinkedOutlay;
+            return Classes.ReportSystemIds.ARLinkedOutlay;
         }
 
         public override ReportBuilderParams GetAvailableParams()

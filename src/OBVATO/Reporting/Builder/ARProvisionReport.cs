@@ -37,7 +37,7 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRadiationReport;
+            return Classes.ReportSystemIds.ARRadiationReport;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -19,12 +19,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryEmployeeERD;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryEmployeeERD;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
         }
 
         /// <summary>

@@ -18,12 +18,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryMatter;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryMatter;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesSummaryParent;
         }
 
         /// <summary>

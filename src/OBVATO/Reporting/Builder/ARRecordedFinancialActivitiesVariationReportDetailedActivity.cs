@@ -18,12 +18,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationDetailedActivity;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationDetailedActivity;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationParent;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationParent;
         }
 
         /// <summary>

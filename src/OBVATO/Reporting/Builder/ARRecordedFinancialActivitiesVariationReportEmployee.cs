@@ -17,12 +17,12 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationEmployee;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationEmployee;
         }
 
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationParent;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesVariationParent;
         }
 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

@@ -33,12 +33,12 @@ namespace OBVATO.Reporting.Builder
         //
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingSummaryEmployee;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingSummaryEmployee;
         }
 
         public override int GetParentSystemId()
         {
-            return (int) Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
         }
                 
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

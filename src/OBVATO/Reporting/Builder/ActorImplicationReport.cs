@@ -26,7 +26,7 @@ namespace OBVATO.Reporting.Builder
 
 		public override int GetReportSystemId()
 		{
-			return (int)OBVATO.Classes.ReportSystemIds.ActorImplication;
+			return OBVATO.Classes.ReportSystemIds.ActorImplication;
 		}
 
 		public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

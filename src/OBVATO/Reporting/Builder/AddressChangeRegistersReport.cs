@@ -27,7 +27,7 @@ namespace OBVATO.Reporting.Builder
         }
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.AddressChangeRegistersReport;
+            return Classes.ReportSystemIds.AddressChangeRegistersReport;
         }
         public override ReportBuilderParams GetAvailableParams()
         {

@@ -31,7 +31,7 @@ namespace OBVATO.Reporting.Builder
         /// ID système du rapport 
         /// </summary>
         /// <returns>Rapport Classes.ReportSystemIds.AdminDetailsRegistersReport</returns>
-        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.AdminDetailsRegistersReport); }
+        public override int GetReportSystemId() { return Classes.ReportSystemIds.AdminDetailsRegistersReport; }
 
         public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 

@@ -30,7 +30,7 @@ namespace OBVATO.Reporting.Builder
         /// ID système du rapport 
         /// </summary>
         /// <returns>Rapport Classes.ReportSystemIds.CertificatesRegistersReport</returns>
-        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.CertificatesRegistersReport); }
+        public override int GetReportSystemId() { return Classes.ReportSystemIds.CertificatesRegistersReport; }
 
         public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 

@@ -58,7 +58,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.CheckCard;
+            return Classes.ReportSystemIds.CheckCard;
         }
 
         public override void AssignReportData(Stimulsoft.Report.StiReport report, IJCProgress progress = null, CancellationToken? cancellationToken = null, bool forced=false)

@@ -61,7 +61,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARClientCredit;
+            return Classes.ReportSystemIds.ARClientCredit;
         }
 
         public ClientCreditNoteModel CreditNote { get; set; }

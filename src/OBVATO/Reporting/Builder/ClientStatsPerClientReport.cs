@@ -46,7 +46,7 @@ namespace OBVATO.Reporting.Builder
         #region Methods
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ClientStatsPerClient;
+            return Classes.ReportSystemIds.ClientStatsPerClient;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -37,7 +37,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ClientStatsPerERC;
+            return Classes.ReportSystemIds.ClientStatsPerERC;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -37,7 +37,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ClientStatsPerERD;
+            return Classes.ReportSystemIds.ClientStatsPerERD;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -47,7 +47,7 @@ namespace OBVATO.Reporting.Builder
         #region Methods
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ClientStatsPerMatter;
+            return Classes.ReportSystemIds.ClientStatsPerMatter;
         }
 
         public override ReportBuilderParams GetAvailableParams()

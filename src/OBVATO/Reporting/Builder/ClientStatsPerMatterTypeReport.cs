@@ -30,7 +30,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ClientStatsPerMatterType;
+            return Classes.ReportSystemIds.ClientStatsPerMatterType;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -28,7 +28,7 @@ namespace OBVATO.Reporting.Builder
         /// ID système du rapport 
         /// </summary>
         /// <returns>Rapport Classes.ReportSystemIds.CorporateSummaryReport</returns>
-        public override int GetReportSystemId() { return (int)(Classes.ReportSystemIds.CorporateSummaryReport); }
+        public override int GetReportSystemId() { return Classes.ReportSystemIds.CorporateSummaryReport; }
 
         public override ReportBuilderParams GetAvailableParams() { return base.GetAvailableParams() | ReportBuilderParams.DateEnd; }
 

@@ -83,7 +83,7 @@ namespace OBVATO.Reporting.Builder
             Title = "Journal Général"; SubTitle = "";
         }
 
-        public override int GetReportSystemId() => (int)Classes.ReportSystemIds.GLTransactionList;
+        public override int GetReportSystemId() => Classes.ReportSystemIds.GLTransactionList;
  
         public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.DateRange;
 
@@ -154,7 +154,7 @@ namespace OBVATO.Reporting.Builder
             Title = JCReportingStrings.GLAccountDetailedListReportTitle; SubTitle = "";
         }
 
-        public override int GetReportSystemId() => (int)Classes.ReportSystemIds.GLAccountDetails;
+        public override int GetReportSystemId() => Classes.ReportSystemIds.GLAccountDetails;
 
         public override ReportBuilderParams GetAvailableParams() => base.GetAvailableParams() | ReportBuilderParams.DateRange;
 

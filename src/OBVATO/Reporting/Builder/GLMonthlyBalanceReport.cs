@@ -25,7 +25,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.GLMonthlyBalance;
+            return Classes.ReportSystemIds.GLMonthlyBalance;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -25,7 +25,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int) Classes.ReportSystemIds.FormLink;
+            return Classes.ReportSystemIds.FormLink;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -36,7 +36,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.PlanningList;
+            return Classes.ReportSystemIds.PlanningList;
         }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -40,7 +40,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
             {
-            return (int)Classes.ReportSystemIds.RecordedActivity;
+            return Classes.ReportSystemIds.RecordedActivity;
             }
 
         public override ReportBuilderParams GetAvailableParams()

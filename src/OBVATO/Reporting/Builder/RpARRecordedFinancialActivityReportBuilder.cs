@@ -38,7 +38,7 @@ namespace OBVATO.Reporting.Builder
         // отчет
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivities;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivities;
         }
 
         // вид отчета
@@ -315,13 +315,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -365,13 +365,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedActivityCode;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedActivityCode;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -418,13 +418,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployee;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployee;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -470,13 +470,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployeeMatter;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployeeMatter;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -553,13 +553,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployeeCode;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedEmployeeCode;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -631,13 +631,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedMatter;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedMatter;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesDetailedDefault;
         }
 
         // загрузка
@@ -682,13 +682,13 @@ namespace OBVATO.Reporting.Builder
         // система 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
         }
 
         // система закладки
         public override int GetParentSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
+            return Classes.ReportSystemIds.ARRecordedFinancialActivitiesCostingDetailedEmployee;
         }
 
         // загрузка

@@ -28,7 +28,7 @@ namespace OBVATO.Reporting.Builder
         }
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ShareTransfertRegistersReport;
+            return Classes.ReportSystemIds.ShareTransfertRegistersReport;
         }
         public override ReportBuilderParams GetAvailableParams()
         {

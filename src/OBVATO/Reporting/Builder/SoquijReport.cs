@@ -34,7 +34,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.Soquij;
+            return Classes.ReportSystemIds.Soquij;
         }
         
         public override object FetchData(IJCProgress progress = null, CancellationToken? cancellationToken = null)

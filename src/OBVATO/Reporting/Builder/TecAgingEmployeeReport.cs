@@ -45,7 +45,7 @@ namespace OBVATO.Reporting.Builder
 
 		#region --- IReportBuilder Members ---
 		public override int GetReportSystemId() {
-			return (int)Classes.ReportSystemIds.ARTecAgingEmployee;
+			return Classes.ReportSystemIds.ARTecAgingEmployee;
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.ARTecAging;
+            return Classes.ReportSystemIds.ARTecAging;
         }
 
         /// <summary>

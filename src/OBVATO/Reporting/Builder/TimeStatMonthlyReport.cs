@@ -26,11 +26,11 @@ namespace OBVATO.Reporting.Builder
             }
         public override int GetReportSystemId()
             {
-            return (int)Classes.ReportSystemIds.TimeStatsMonthly;
+            return Classes.ReportSystemIds.TimeStatsMonthly;
             }
         public override int GetParentSystemId()
             {
-            return (int)Classes.ReportSystemIds.TimeStats;
+            return Classes.ReportSystemIds.TimeStats;
             }
         /// <summary>
         /// ajoute un enregistement à la totalisation

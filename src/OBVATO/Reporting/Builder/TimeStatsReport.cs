@@ -40,7 +40,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
             {
-            return (int)Classes.ReportSystemIds.TimeStats;
+            return Classes.ReportSystemIds.TimeStats;
             }
 
         public override ReportBuilderParams GetAvailableParams()

@@ -27,11 +27,11 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
             {
-            return (int)Classes.ReportSystemIds.TimeStatsWeekly;
+            return Classes.ReportSystemIds.TimeStatsWeekly;
             }
         public override int GetParentSystemId()
             {
-            return (int)Classes.ReportSystemIds.TimeStats;
+            return Classes.ReportSystemIds.TimeStats;
             }
         /// <summary>
         /// ajoute un enregistement à la totalisation

@@ -36,7 +36,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.TrustAnnualAccounting;
+            return Classes.ReportSystemIds.TrustAnnualAccounting;
         }
 
         public override ReportBuilderParams GetAvailableParams()

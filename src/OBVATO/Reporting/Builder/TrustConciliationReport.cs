@@ -50,7 +50,7 @@ namespace OBVATO.Reporting.Builder
 
         public override int GetReportSystemId()
         {
-            return (int)Classes.ReportSystemIds.TrustConciliation;
+            return Classes.ReportSystemIds.TrustConciliation;
         }
 
 

@@ -189,8 +189,8 @@ namespace OBVATO.Reporting.UI
                     LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["SaveAsPDFButton"] as Style, this.ExportToPDFCommand, UIStrings.ActionVerbSave));
 
                     if (Singleton<PermissionManager>.Instance.HasAccess(
-                        (int)FeatureIds.GeneralViewPrint, 
-                        (int)BTFeaturePermission.Actions.Read, 
+                        FeatureIds.GeneralViewPrint, 
+                        BTFeaturePermission.Actions.Read, 
                         Context))
                     {
                         m_LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["PrintButton"] as Style, this.PrintCommand, UIStrings.PrintToolTip));
@@ -199,7 +199,7 @@ namespace OBVATO.Reporting.UI
                     // Reports whose system id is in this list never get the Excel button, whatever
                     // the user's permissions.
                     int[] t_Exceptions = { 240, 230, 207 };
-                    if (ReportBuilder != null && !t_Exceptions.Contains(ReportBuilder.GetReportSystemId()) && Singleton<PermissionManager>.Instance.HasAccess((int)FeatureIds.GeneralTransfertExcel, (int)BTFeaturePermission.Actions.Read, Context))
+                    if (ReportBuilder != null && !t_Exceptions.Contains(ReportBuilder.GetReportSystemId()) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.GeneralTransfertExcel, BTFeaturePermission.Actions.Read, Context))
                     {
                         LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["ExportToExcelButton"] as Style, this.ExportToExcelCommand, UIStrings.TxtExportToExcelCommand));
 

@@ -123,7 +123,7 @@ namespace OBVATO.ValriRio.Word
             var loader = new FieldLoader90(context);
             loader.EnumerateBlocField();
 
-            ContentPaper paper = template.PaperRef as ContentPaper;
+            ContentPaper paper = template.PaperRef;
             Document doc = paper != null
                 ? WordApplicationHelper.NewDocument(paper.Path, false, context)
                 : WordApplicationHelper.NewDocument(true);
@@ -155,7 +155,7 @@ namespace OBVATO.ValriRio.Word
         /// </summary>
         private static Document CreateDocument(ContentTemplate template, Context context, out bool withPaper)
         {
-            ContentPaper paper = template.PaperRef as ContentPaper;
+            ContentPaper paper = template.PaperRef;
             withPaper = paper != null;
             return WordApplicationHelper.NewDocument(withPaper ? paper.Path : template.Path, false, context);
         }
