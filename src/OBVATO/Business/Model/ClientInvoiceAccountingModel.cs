@@ -576,7 +576,7 @@ namespace OBVATO.Business.Model
                 result.ErrorMessage = string.Format(ModelStrings.ErrTransReservedAccount, string.Join(", ", invalidAccounts.Select(x => x.AccountNumber)));
 
                 // Users with the permission get error level 1 and the others level 0.
-                if (Singleton<PermissionManager>.Instance.HasAccess(-1351 /* FeatureIds.LedgerUseReservedAccount */, 1, Context))
+                if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerUseReservedAccount, 1, Context))
                 {
                     result.ErrorLevel = 1;
                 }

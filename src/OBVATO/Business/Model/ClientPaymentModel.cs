@@ -148,7 +148,7 @@ namespace OBVATO.Business.Model
         {
             // The header is locked once a numbered receipt exists, and editing also requires
             // client write access.
-            get { return base.ComputeCanEditHeader && (Payment.Receipt == null || string.IsNullOrEmpty(Payment.Receipt.Number)) && Singleton<PermissionManager>.Instance.HasAccess(-1309 /* FeatureIds.LedgerTransactionTypeARPayment */, 2, Context); }
+            get { return base.ComputeCanEditHeader && (Payment.Receipt == null || string.IsNullOrEmpty(Payment.Receipt.Number)) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerTransactionTypeARPayment, 2, Context); }
         }
 
         #region Validation
@@ -383,7 +383,7 @@ namespace OBVATO.Business.Model
         {
             get
             {
-                return IsNew || Singleton<PermissionManager>.Instance.HasAccess(-1309 /* FeatureIds.LedgerTransactionTypeARPayment */, 2, Context);
+                return IsNew || Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerTransactionTypeARPayment, 2, Context);
             }
         }
 

@@ -17,6 +17,7 @@ using OBVATO.Utilities.Helpers;
 using OBVATO.RENBEDOR.DataObjects;
 using OBVATO.Core.MultiEntities;
 using System.Globalization;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.Model
 {
@@ -328,7 +329,7 @@ namespace OBVATO.Business.Model
             {
                 // A saved refund's allocations can be changed only by users with edit rights on
                 // trust transaction administration.
-                return IsNew || PermissionManager.Instance.HasAccess(-1339 /* FeatureIds.LedgerTrustFamily */, 2 /* PermissionActionIds.Modify */, Context);
+                return IsNew || PermissionManager.Instance.HasAccess(FeatureIds.LedgerTrustFamily, PermissionActionIds.Modify, Context);
             }
         }
 

@@ -8,6 +8,7 @@ using OBVATO.Utilities.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.Model
 {
@@ -36,7 +37,7 @@ namespace OBVATO.Business.Model
 
         public bool CanEdit
         {
-            get { return IsNew || !Closed && Singleton<PermissionManager>.Instance.HasAccess(-1321 /* FeatureIds.LedgerBankConciliation */, 2 /* PermissionActionIds.Modify */, Context); }
+            get { return IsNew || !Closed && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerBankConciliation, PermissionActionIds.Modify, Context); }
         }
 
         public int SelectedBank 

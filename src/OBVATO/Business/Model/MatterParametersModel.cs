@@ -36,6 +36,7 @@ using OBVATO.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.Model
 {
@@ -449,7 +450,7 @@ namespace OBVATO.Business.Model
             {
                 // Payment terms are loaded only for users with read access to invoice payments;
                 // for other users this stays null, and Save and IsValid skip it.
-                if (m_PPAInfoModel == null && Singleton<PermissionManager>.Instance.HasAccess(-1358 /* FeatureIds.LedgerPPA */, 1, Context))
+                if (m_PPAInfoModel == null && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerPPA, 1, Context))
                 {
                     var ppa = new PPAInfo(Context);
                     // If there are no stored terms for this matter, a new record is prepared with

@@ -3,6 +3,7 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.BusinessTools.Ledger;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.Model
 {
@@ -42,7 +43,7 @@ namespace OBVATO.Business.Model
         {
             // Edit rights are read once at load time; a permission change is not seen until the
             // model is rebuilt.
-            CanEdit = Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(-1358 /* FeatureIds.LedgerPPA */, (int)AccessRights.Update, m_Context);
+            CanEdit = Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(FeatureIds.LedgerPPA, (int)AccessRights.Update, m_Context);
 
             m_OrganizationId = m_Module.PPAOrganizationId;
             m_CreditOrganizationId = m_Module.PPACreditOrganizationId;

@@ -3,6 +3,7 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.Model
 {
@@ -102,7 +103,7 @@ namespace OBVATO.Business.Model
             get
             {
                 if (m_IsReadOnly == null)
-                    m_IsReadOnly = !Singleton<PermissionManager>.Instance.HasAccess(-1301, 2, Context);
+                    m_IsReadOnly = !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerTransactionTypeGLOpeningBalance, 2, Context);
                 return m_IsReadOnly.Value;
             }
             set { m_IsReadOnly = value; }

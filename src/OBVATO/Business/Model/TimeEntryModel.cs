@@ -5,6 +5,7 @@ using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.Model
 {
@@ -409,7 +410,7 @@ namespace OBVATO.Business.Model
         /// </summary>
         public bool IsCurrentUserAllowedTimeEntries()
         {
-            return Singleton<PermissionManager>.Instance.HasAccess(-1001, AccessRight.Create, Context);
+            return Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesCRUDFeature, AccessRight.Create, Context);
         }
 
         #endregion

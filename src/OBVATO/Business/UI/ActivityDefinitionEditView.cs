@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -82,7 +83,7 @@ namespace OBVATO.Business.UI
                 {
                     // Checked once per instance and cached; later permission changes are not
                     // picked up.
-                    m_IsModeConsultationOnly = !Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(-211 /* FeatureIds.AdminGestionActivityCodes */, 2, Context);
+                    m_IsModeConsultationOnly = !Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(FeatureIds.AdminGestionActivityCodes, 2, Context);
                 }
                 return m_IsModeConsultationOnly.GetValueOrDefault();
             }

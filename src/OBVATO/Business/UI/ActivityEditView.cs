@@ -155,8 +155,8 @@ namespace OBVATO.Business.UI
         {
             get
             {
-                return Singleton<PermissionManager>.Instance.HasAccess(-1201 /* FeatureIds.DocumentCRUDFeature */, 1, Context)
-                       && Singleton<PermissionManager>.Instance.HasAccess(-1207 /* FeatureIds.DocumentInActivityFeature */, 1, Context);
+                return Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentCRUDFeature, 1, Context)
+                       && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentInActivityFeature, 1, Context);
             }
         }
 
@@ -563,7 +563,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteCommand(object parameter)
         {
-            return base.CanExecuteDeleteCommand(parameter) && HasLicensingRights && !IsSigned && Activity.CanEdit && Singleton<PermissionManager>.Instance.HasAccess(-1001 /* FeatureIds.ActivitiesCRUDFeature */, 4, Context);
+            return base.CanExecuteDeleteCommand(parameter) && HasLicensingRights && !IsSigned && Activity.CanEdit && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesCRUDFeature, 4, Context);
         }
 
         #region Model Access Properties
@@ -611,7 +611,7 @@ namespace OBVATO.Business.UI
                     {
                         ChangeStateCommands.Add(new NamedRelayCommand(item.Value.Value, x => { ExecuteChangeActivityStateCommand(item); }, x => { return true; }));
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 2, Context))
                         m_RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["AddReminderButton"] as Style, this.CreateplanningFromActivityCommand, BUIStrings.AddReminder));
                     m_RightToolbarItems.Add(new JCStandardToolbarItemModel(GetChangeActivityStateButton(), null));
                     m_RightToolbarItems.Add(new JCStandardToolbarItemModel(GetToggleAllDayButton(), null));
@@ -897,7 +897,7 @@ namespace OBVATO.Business.UI
             // yet, and with write access to planning events.
             if (Activity != null && !IsModeConsultationOnly && (Activity.PlanningId == null || Activity.PlanningId == 0) && !Activity.IsNew && !Activity.IsDirty)
             {
-                return Singleton<PermissionManager>.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context);
+                return Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 2, Context);
             }
 
             return false;

@@ -28,6 +28,7 @@ using OBVATO.Reporting.UI;
 using OBVATO.Jaltetro.Common;
 using System.Threading.Tasks;
 using OBVATO.Core;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -522,7 +523,7 @@ namespace OBVATO.Business.UI
 
             // The planning toggle is added only for callers that allow it and when planning read
             // rights are held.
-            if (CanShowPlaficiations && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 1, Context))
+            if (CanShowPlaficiations && PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["PlanificationActivityButton"] as Style, new RelayCommand(x => ToggleToPlanningView(), x => CanTogglePlanningView()), BUIStrings.PlanningManagementTitle));
             }
@@ -534,7 +535,7 @@ namespace OBVATO.Business.UI
 
             // The two planning entries are added to the add drop-down only with level-3 planning
             // rights. Their CanExecute checks these rights again.
-            if (PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 3, Context))
             {
                 AddCommands.Add(new NamedRelayCommand(BUIStrings.AddNewPlanning, x => ExecuteAddEventPlanningCommand(x), x => CanExecuteAddEventPlanningCommand(x)));
                 AddCommands.Add(new NamedRelayCommand(BUIStrings.AddNewPlanningFromTemplate, x => ExecuteReminderFromTemplateCommand(x), x => CanExecuteReminderFromTemplateCommand(x)));
@@ -544,27 +545,27 @@ namespace OBVATO.Business.UI
             RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["EditButton"] as Style, OpenItemCommand, UIStrings.ToolTipEdit));
             RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["PlanificationActivityButton"] as Style, ChangePlanningCommand, BUIStrings.TxtChangeActivityPlanning));
 
-            if (PermissionManager.Instance.HasAccess(-1012 /* FeatureIds.ActivitiesCanTransferMatter */, 1, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesCanTransferMatter, 1, Context))
             {
                 RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["ChangeMatterButton"] as Style, ChangeMatterCommand, BUIStrings.TxtChangeActivityMatter));
             }
             // The assignee button is shown if any of three permission levels on the collaborator
             // code is held.
-            if (PermissionManager.Instance.HasAccess(-1013 /* FeatureIds.ActivitiesCanTransferRecipient */, 1, Context) ||
-                PermissionManager.Instance.HasAccess(-1013 /* FeatureIds.ActivitiesCanTransferRecipient */, 2, Context) ||
-                PermissionManager.Instance.HasAccess(-1013 /* FeatureIds.ActivitiesCanTransferRecipient */, 3, Context)
+            if (PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesCanTransferRecipient, 1, Context) ||
+                PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesCanTransferRecipient, 2, Context) ||
+                PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesCanTransferRecipient, 3, Context)
                 )
             {
                 RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["ChangeDestIconButton"] as Style, TransferAssigneeCommand, BUIStrings.TxtChangeActivityRecipient));
             }
             RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["DeleteButton"] as Style, DeleteItemCommand, UIStrings.ToolTipDelete));
 
-            if (PermissionManager.Instance.HasAccess(-106 /* FeatureIds.GeneralViewPrint */, 1, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.GeneralViewPrint, 1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["PrintPreviewButton"] as Style, SendToReportCommand, BUIStrings.ReportConsultList));
             }
 
-            if (PermissionManager.Instance.HasAccess(-104 /* FeatureIds.GeneralTransfertExcel */, 1, Context))
+            if (PermissionManager.Instance.HasAccess(FeatureIds.GeneralTransfertExcel, 1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(GetExportToExcelCommandButton(), null));
             }
@@ -783,12 +784,12 @@ namespace OBVATO.Business.UI
         {
             // CanAddItems carries the single-matter alive check from the constructor, so template
             // plannings cannot be created on a matter that is no longer alive.
-            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context) && PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context);
+            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 3, Context) && PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesTemplateFeature, 1, Context);
         }
 
         private void ExecuteReminderFromTemplateCommand(object parameter)
         {
-            if (!PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context)) return;
+            if (!PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesTemplateFeature, 1, Context)) return;
 
             // Template-based planning is limited to a single matter.
             var matters = GetMatters(single: true);
@@ -833,7 +834,7 @@ namespace OBVATO.Business.UI
 
         private bool CanExecuteAddEventPlanningCommand(object x)
         {
-            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context);
+            return IsLoading == 0 && CanAddItems && PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 3, Context);
         }
         private void ExecuteAddEventPlanningCommand(object x)
         {
@@ -874,7 +875,7 @@ namespace OBVATO.Business.UI
             // With one matter id, that matter is returned directly without a read-rights check.
             if (m_MatterIds == null || m_MatterIds.Length != 1)
             {
-                if (!PermissionManager.Instance.HasAccess(-717 /* FeatureIds.MatterCRUDFeature */, 1, Context))
+                if (!PermissionManager.Instance.HasAccess(FeatureIds.MatterCRUDFeature, 1, Context))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     // On missing read rights an empty list is returned after the error message,
@@ -919,7 +920,7 @@ namespace OBVATO.Business.UI
 
         private void ToggleToPlanningView()
         {
-            bool hasPlanningReadAccess = PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 1, Context);
+            bool hasPlanningReadAccess = PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 1, Context);
 
             if (!hasPlanningReadAccess)
             {
@@ -940,7 +941,7 @@ namespace OBVATO.Business.UI
         {
             // The list cannot be swapped for the planning view while it is acting as a selection
             // dialog or while loading is in progress.
-            return !CloseOnSelect && IsLoading == 0 && PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 1, Context);
+            return !CloseOnSelect && IsLoading == 0 && PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 1, Context);
         }
 
         #region Archivage des activités

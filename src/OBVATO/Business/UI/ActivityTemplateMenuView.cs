@@ -2,6 +2,7 @@ using OBVATO.Core.UI;
 using OBVATO.Core.DataObjects;
 using OBVATO.Utilities;
 using System.Windows.Input;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -16,7 +17,7 @@ namespace OBVATO.Business.UI
          // The tile requires the timetable-template permission, and its action delegates to
          // EventTemplateCommand.
          this.DoCommand = new NamedRelayCommand(BUIStrings.ManagePlanningTemplates, (x) => { EventTemplateCommand.Execute(null); },
-             null, -1002 /* FeatureIds.ActivitiesTemplateFeature */,
+             null, FeatureIds.ActivitiesTemplateFeature,
              1);
       }
 
@@ -26,7 +27,7 @@ namespace OBVATO.Business.UI
          {
             if (m_eventTemplate == null)
             {
-               m_eventTemplate = new NamedRelayCommand("Event Template", ExecuteEventTemplateCommand, CanExecuteEventTemplateCommand, 0 /* FeatureIds.None */,
+               m_eventTemplate = new NamedRelayCommand("Event Template", ExecuteEventTemplateCommand, CanExecuteEventTemplateCommand, FeatureIds.None,
                    1);
             }
             return m_eventTemplate;
@@ -37,7 +38,7 @@ namespace OBVATO.Business.UI
       {
          // The permission is checked again at execution, because EventTemplateCommand itself only
          // requires the general access entry.
-         if (Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context))
+         if (Singleton<Core.BusinessTools.PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesTemplateFeature, 1, Context))
          {
             var timetables = new TimetableTemplateCollection(Context);
             // The manager opens only when the timetables load successfully; on a failed load

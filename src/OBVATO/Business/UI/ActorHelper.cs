@@ -74,7 +74,7 @@ namespace OBVATO.Business.UI
         public static void EditActor(int actorId, Context context)
         {
             // Verify rights
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
@@ -87,9 +87,9 @@ namespace OBVATO.Business.UI
             if (actor != null)
             {
                 // Verify rights
-                if (((actor.Type == ActorType.Physical) && !Singleton<PermissionManager>.Instance.HasAccess(-1102 /* FeatureIds.PhysicalPeopleFeature */, 1, context)) ||
-                    ((actor.Type == ActorType.Moral) && !Singleton<PermissionManager>.Instance.HasAccess(-1103 /* FeatureIds.MoralPeopleFeature */, 1, context)) ||
-                    ((actor.Type == ActorType.Employee) && !Singleton<PermissionManager>.Instance.HasAccess(-209 /* FeatureIds.AdminGestionEmployeeFeature */, 1, context)))
+                if (((actor.Type == ActorType.Physical) && !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PhysicalPeopleFeature, 1, context)) ||
+                    ((actor.Type == ActorType.Moral) && !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MoralPeopleFeature, 1, context)) ||
+                    ((actor.Type == ActorType.Employee) && !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.AdminGestionEmployeeFeature, 1, context)))
                 {
                     JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                     return;
@@ -135,7 +135,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         public static Actor LookForSimilarActor(Context context, Actor actor, CorporationInfo corpo, string windowTitle = null)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
@@ -183,7 +183,7 @@ namespace OBVATO.Business.UI
         {
             Actor selectedActor = null;
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
@@ -251,7 +251,7 @@ namespace OBVATO.Business.UI
             }
 
             // Verify rights
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1102 /* FeatureIds.PhysicalPeopleFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PhysicalPeopleFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return null;
@@ -357,7 +357,7 @@ namespace OBVATO.Business.UI
             ActorCollection items = new ActorCollection(context);
 
             // Verify rights
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return items;

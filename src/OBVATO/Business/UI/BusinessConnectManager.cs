@@ -6,6 +6,7 @@ using OBVATO.Core.Types;
 using OBVATO.Core.UI;
 using OBVATO.DataContracts;
 using OBVATO.Utilities;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -19,7 +20,7 @@ namespace OBVATO.Business.UI
         {
             // Login runs at most once: after m_Logged is set, further calls return at once, even
             // with prompts requested.
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-911 /* FeatureIds.BusinessConnectFeature */, 1, context) || m_Logged)
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.BusinessConnectFeature, 1, context) || m_Logged)
                 return;
 
             // The context is kept before any check passes, so CallPerson can work after a Login
@@ -97,7 +98,7 @@ namespace OBVATO.Business.UI
             if (m_Context == null)
                 return;
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-911 /* FeatureIds.BusinessConnectFeature */, 1, m_Context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.BusinessConnectFeature, 1, m_Context))
                 return;
 
             BusinessConnectModule bc = BusinessConnectModule.GetBusinessConnectModule(m_Context);

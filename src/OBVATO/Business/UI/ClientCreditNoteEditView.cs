@@ -17,6 +17,7 @@ using OBVATO.Core.DocGenerator;
 using OBVATO.Core.Utils;
 using OBVATO.Core.UI.Controls;
 using OBVATO.Reporting;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -197,7 +198,7 @@ namespace OBVATO.Business.UI
 
         public bool IsModeConsultationOnly
         {
-            get { return !Singleton<PermissionManager>.Instance.HasAccess(-1306 /* FeatureIds.LedgerTransactionTypeARCredit */, 3, Context); }
+            get { return !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerTransactionTypeARCredit, 3, Context); }
         }
 
         public ICommand SendToReportCommand
@@ -206,7 +207,7 @@ namespace OBVATO.Business.UI
             {
                 if (m_SendToReportCommand == null)
                 {
-                    m_SendToReportCommand = new NamedRelayCommand(String.Empty, ExecuteSendToReportCommand, CanExecuteSendToReportCommand,-106 /* FeatureIds.GeneralViewPrint */, 1);
+                    m_SendToReportCommand = new NamedRelayCommand(String.Empty, ExecuteSendToReportCommand, CanExecuteSendToReportCommand,FeatureIds.GeneralViewPrint, 1);
                 }
                 return m_SendToReportCommand;
             }

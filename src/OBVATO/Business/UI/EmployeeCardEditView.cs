@@ -11,6 +11,7 @@ using OBVATO.Core.UI;
 using OBVATO.Core.UI.Properties;
 using OBVATO.Licensing.UI;
 using OBVATO.Utilities;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -88,7 +89,7 @@ namespace OBVATO.Business.UI
                 // Computed once and cached; a change in permissions while the card is open is not
                 // picked up until a new view is created.
                 if (!this.m_IsModeConsultationOnly.HasValue)
-                    this.m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(-205 /* FeatureIds.AdminManageProfilFeature */, 2, this.Context);
+                    this.m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.AdminManageProfilFeature, 2, this.Context);
                 return this.m_IsModeConsultationOnly.Value;
             }
         }
@@ -215,7 +216,7 @@ namespace OBVATO.Business.UI
             {
                 // Not cached, unlike IsModeConsultationOnly, so every binding read asks the
                 // permission manager again.
-                return Singleton<PermissionManager>.Instance.HasAccess(-205 /* FeatureIds.AdminManageProfilFeature */, 2, this.Context);
+                return Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.AdminManageProfilFeature, 2, this.Context);
             }
         }
         /// <summary>
@@ -338,8 +339,8 @@ namespace OBVATO.Business.UI
         {
             // Deleting needs delete rights both on user profiles and on employee management, on
             // top of the base rules.
-            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-205 /* FeatureIds.AdminManageProfilFeature */, 4, this.Context) &&
-                                                              Singleton<PermissionManager>.Instance.HasAccess(-209 /* FeatureIds.AdminGestionEmployeeFeature */, 4, this.Context);        
+            return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.AdminManageProfilFeature, 4, this.Context) &&
+                                                              Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.AdminGestionEmployeeFeature, 4, this.Context);        
         }
 
         #endregion

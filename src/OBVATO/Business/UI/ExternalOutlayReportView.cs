@@ -21,6 +21,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -59,8 +60,8 @@ namespace OBVATO.Business.UI
             CanEditPivotColumn = true;
             // Permissions are read once, at construction. Changes made while the view is open are
             // not picked up by the delete and edit checks.
-            m_CanDeleteExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(-1015 /* FeatureIds.ExternalOutlaysFeature */, 4, Context);
-            m_CanEditExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(-1015 /* FeatureIds.ExternalOutlaysFeature */, 2, Context);
+            m_CanDeleteExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ExternalOutlaysFeature, 4, Context);
+            m_CanEditExternalOutlay = Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ExternalOutlaysFeature, 2, Context);
         }
 
         #endregion Constructor
@@ -469,7 +470,7 @@ namespace OBVATO.Business.UI
 
             // The import button is added only for users with create access on the import module.
             // The command itself does not check this again.
-            if (Singleton<PermissionManager>.Instance.HasAccess(-1017 /* FeatureIds.ImportSoquijOutlays */, 3, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ImportSoquijOutlays, 3, Context))
             {
                 RightToolbarItems.Add(new JCStandardToolbarItemModel(
                       Singleton<JCCoreResource>.Instance.Dictionary["ImportSoquijOutlayButton"] as Style,
@@ -526,7 +527,7 @@ namespace OBVATO.Business.UI
         {
             // The command is enabled only with a selection, so the fallback to all rows in
             // ConvertOutlays is not reached through this command.
-            return Singleton<PermissionManager>.Instance.HasAccess(-1001 /* FeatureIds.ActivitiesCRUDFeature */, 3, Context) && SelectedItems.Any();
+            return Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesCRUDFeature, 3, Context) && SelectedItems.Any();
         }
 
         #endregion ConvertOutlaysCommand

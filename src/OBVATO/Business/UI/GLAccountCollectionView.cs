@@ -22,6 +22,7 @@ using OBVATO.Core.DocGenerator.BusinessTools;
 using OBVATO.Core.Utils;
 using OBVATO.Reporting.UI;
 using OBVATO.Utilities.Extensions;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -246,8 +247,8 @@ namespace OBVATO.Business.UI
 			{
 				// Add needs both the base rule and the Add privilege on the trust or the
 				// general-ledger privilege, depending on ForTrustAccounts.
-				return (ForTrustAccounts  ? PermissionManager.Instance.HasAccess(-1330 /* FeatureIds.LedgerTrustAccount */, 3, Context)
-										: PermissionManager.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 3, Context));
+				return (ForTrustAccounts  ? PermissionManager.Instance.HasAccess(FeatureIds.LedgerTrustAccount, 3, Context)
+										: PermissionManager.Instance.HasAccess(FeatureIds.LedgerGLAccountFeature, 3, Context));
 				
 			}
 			return false;
@@ -292,8 +293,8 @@ namespace OBVATO.Business.UI
 			// trust or the general-ledger privilege depending on ForTrustAccounts.
 			if (SelectedItem != null && SelectedItem is GLAccount)
 			{
-				return (ForTrustAccounts ? PermissionManager.Instance.HasAccess(-1330 /* FeatureIds.LedgerTrustAccount */, 4, Context)
-										: PermissionManager.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 4, Context));
+				return (ForTrustAccounts ? PermissionManager.Instance.HasAccess(FeatureIds.LedgerTrustAccount, 4, Context)
+										: PermissionManager.Instance.HasAccess(FeatureIds.LedgerGLAccountFeature, 4, Context));
 			}
 			return false;
 		}

@@ -8,6 +8,7 @@ using OBVATO.Core.UI;
 using OBVATO.Utilities;
 using System.Collections.Generic;
 using System.Windows;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -46,7 +47,7 @@ namespace OBVATO.Business.UI
             {
                 if (!m_IsModeConsultationOnly.HasValue)
                 {
-                    m_IsModeConsultationOnly = !Transaction.CanEdit || !Singleton<PermissionManager>.Instance.HasAccess(-1301 /* FeatureIds.LedgerTransactionTypeGLOpeningBalance */, 2,Context);
+                    m_IsModeConsultationOnly = !Transaction.CanEdit || !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerTransactionTypeGLOpeningBalance, 2,Context);
 				}
                 return m_IsModeConsultationOnly.Value;
             }

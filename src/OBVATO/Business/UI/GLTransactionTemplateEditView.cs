@@ -15,6 +15,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using static OBVATO.Core.DataObjects.IndexedDataEntity;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -71,7 +72,7 @@ namespace OBVATO.Business.UI
 		{
 			get
 			{
-				return !Singleton<PermissionManager>.Instance.HasAccess(-1340 /* FeatureIds.LedgerManageFinanceTemplate */, 2, Context);
+				return !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerManageFinanceTemplate, 2, Context);
 			}
 		}
 		public ICSRHandler CSRHandler
@@ -137,7 +138,7 @@ namespace OBVATO.Business.UI
 		}
 		protected override bool CanExecuteDeleteCommand(object parameter)
 		{
-			return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1340 /* FeatureIds.LedgerManageFinanceTemplate */, 4, Context);
+			return base.CanExecuteDeleteCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerManageFinanceTemplate, 4, Context);
 		}
 		protected override bool CanExecuteSaveAndCreateCommand(object parameter)
 		{

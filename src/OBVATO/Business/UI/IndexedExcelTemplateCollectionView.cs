@@ -189,7 +189,7 @@ namespace OBVATO.Business.UI
         {
             // Only one unsaved new item may exist at a time; adding is blocked until NewItem is
             // cleared by save or delete.
-            return NewItem == null && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(-607 /* FeatureIds.ExcelTemplateCRUDFeature */, 3, Context);
+            return NewItem == null && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ExcelTemplateCRUDFeature, 3, Context);
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace OBVATO.Business.UI
             // Delete is also enabled when only an unsaved new item exists, so the same button
             // cancels an add.
             return ((SelectedItems != null && SelectedItems.Any()) || NewItem != null)
-                && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(-607 /* FeatureIds.ExcelTemplateCRUDFeature */, 4, Context);
+                && OBVATO.Utilities.Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ExcelTemplateCRUDFeature, 4, Context);
         }
 
         /// <summary>

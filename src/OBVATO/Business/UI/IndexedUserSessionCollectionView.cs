@@ -7,6 +7,7 @@ using OBVATO.Utilities;
 using System.Collections;
 using System.Windows;
 using System.Windows.Input;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -213,7 +214,7 @@ namespace OBVATO.Business.UI
                 // rights is not seen until a new view is created.
                 if (!m_HasEditAccess.HasValue)
                 {
-                    m_HasEditAccess = Singleton<PermissionManager>.Instance.HasAccess(-224 /* FeatureIds.AdminUserSessionsManagement */,
+                    m_HasEditAccess = Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.AdminUserSessionsManagement,
                                                                                        2, Context);
 
                 }

@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -134,7 +135,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteAddItem(object parameter)
         {
-            return base.CanExecuteAddItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1101, 3, Context);
+            return base.CanExecuteAddItem(parameter) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, 3, Context);
         }
 
         protected override void ExecuteOpenItem(object parameter)

@@ -24,6 +24,7 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using OBVATO.Licensing;
 using OBVATO.Utilities.Web;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -248,7 +249,7 @@ namespace OBVATO.Business.UI
 			{
 				if (m_CreateDefaultFoldersCommand == null)
 				{
-					m_CreateDefaultFoldersCommand = new RelayCommand(x => GenerateDefaultFoldersAsync(), x => !IsComputingFilter && Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 3, Singleton<Contexts>.Instance.CurrentContext));
+					m_CreateDefaultFoldersCommand = new RelayCommand(x => GenerateDefaultFoldersAsync(), x => !IsComputingFilter && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 3, Singleton<Contexts>.Instance.CurrentContext));
 				}
 				return m_CreateDefaultFoldersCommand;
 			}
@@ -319,7 +320,7 @@ namespace OBVATO.Business.UI
 			return SelectedItem != null
 				&& SelectedItem is JaltetroDirectoryView
 				&& !((JaltetroDirectoryView)SelectedItem).IsDirty
-				&& Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 3, Context);
+				&& Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 3, Context);
 		}
 
 		protected override void ExecuteAddItemCommand(object parameter)
@@ -422,7 +423,7 @@ namespace OBVATO.Business.UI
 				return !model.IsDirty
 					&& !(model.IsRoot && !model.CanEditName)
 					&& (model.FileCount == 0L || model.Parent == null)
-					&& Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 4, Context);
+					&& Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 4, Context);
 			}
 
 			return false;
@@ -659,7 +660,7 @@ namespace OBVATO.Business.UI
 			return SelectedItem != null
 				&& SelectedItem is JaltetroDirectoryView
 				&& ((JaltetroDirectoryView)SelectedItem).IsDirty
-				&& Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 2, Context);
+				&& Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 2, Context);
 		}
 
 		/// <summary>

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using OBVATO.Core;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -108,7 +109,7 @@ namespace OBVATO.Business.UI
         {
             get
             {
-                return !Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 1, Context);
+                return !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 1, Context);
             }
         }
 
@@ -159,7 +160,7 @@ namespace OBVATO.Business.UI
         {
             // Adding needs the Add right. Beyond that, either nothing is selected, or the
             // selection is a folder view with no unsaved edits.
-            return Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 3, Context) && ((SelectedItem == null)
+            return Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 3, Context) && ((SelectedItem == null)
                 || (SelectedItem is JaltetroFolderView
                 && !(SelectedItem as JaltetroFolderView).IsDirty));
         }
@@ -256,7 +257,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteItemCommand(object parameter)
         {
-            return base.CanExecuteDeleteItemCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 2, Context);
+            return base.CanExecuteDeleteItemCommand(parameter) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 2, Context);
         }
 
         public ICommand SaveCommand
@@ -314,7 +315,7 @@ namespace OBVATO.Business.UI
         private bool CanExecuteSaveCancelCommands()
         {
             // Save and cancel need a selected folder view with unsaved edits, plus the Read right.
-            return (SelectedItem != null) && (SelectedItem is JaltetroFolderView) && Singleton<PermissionManager>.Instance.HasAccess(-1203 /* FeatureIds.DocumentDirManagerFeature */, 1, Context) && (SelectedItem as JaltetroFolderView).IsDirty;
+            return (SelectedItem != null) && (SelectedItem is JaltetroFolderView) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.DocumentDirManagerFeature, 1, Context) && (SelectedItem as JaltetroFolderView).IsDirty;
         }
 
         private void BuildCustomFilters()

@@ -98,6 +98,7 @@ using System.IO;
 using OBVATO.Core.Utils;
 using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Business.UI.Control;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -116,7 +117,7 @@ namespace OBVATO.Business.UI
         public static GLAccount LookForSimilarGLAccountNumber(Context context, string searchString, GLAccountCategory[] categories = null, GLAccountSubCategory[] subCategories = null, bool returnSingleResult = true, bool displayDebitCredit = true)
         {
             GLAccount glAccount = null;
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerGLAccountFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return glAccount;
@@ -185,7 +186,7 @@ namespace OBVATO.Business.UI
         public static FinancialTemplate LookForSimilarTemplateName(Context context, FinancialTemplateType? type, string searchString, bool returnSingleResult = true)
         {
             FinancialTemplate template = null;
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-159 /* FeatureIds.MainFinanceTab */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MainFinanceTab, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return template;
@@ -308,7 +309,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         public static void EditSubLedgerTransaction(int clTransId, Context context)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-159 /* FeatureIds.MainFinanceTab */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MainFinanceTab, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
@@ -539,7 +540,7 @@ namespace OBVATO.Business.UI
         /// </summary>
         public static void EditGLAccount(int accountId, Context context)
         {
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-1319 /* FeatureIds.LedgerGLAccountFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerGLAccountFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;
@@ -610,7 +611,7 @@ namespace OBVATO.Business.UI
             if (transactionId <= 0 || context == null)
                 return;
 
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-159 /* FeatureIds.MainFinanceTab */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MainFinanceTab, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return;

@@ -14,6 +14,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -108,36 +109,36 @@ namespace OBVATO.Business.UI
                     // Each entry is added only when the user holds read rights for it, so the list
                     // can be anywhere from empty to six items, and index 0 is whichever entry
                     // passes first.
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-801 /* FeatureIds.MatterSummaryTab */, 1, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterSummaryTab, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new SummaryMatterMenuView(Matter, Context, MenuContainerModel));
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-802 /* FeatureIds.MatterPeopleTab */, 1, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterPeopleTab, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.IntervenorsTitle, new JCIcon("PersonsIcon"), Context, MenuContainerModel, 0)
                         {
                             DefaultControlView = GetActorCollectionControlView
                         });
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-804 /* FeatureIds.MatterActivitiesTab */, 1, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterActivitiesTab, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.ActivityManagementTitle, new JCIcon("ReminderIcon"), Context, MenuContainerModel, 0)
                         {
                             DefaultControlView = GetActivityCollectionControlView
                         });
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-805 /* FeatureIds.MatterDocumentsTab */, 1, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterDocumentsTab, 1, Context))
                     {
                         m_TopTreeViewItems.Add(new JCStandardMenuView(BUIStrings.DocumentsMenuTitle, new JCIcon("DocumentsIcon"), Context, MenuContainerModel, 0)
                         {
                             DefaultControlView = GetDocumentCollectionControlView
                         });
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-806 /* FeatureIds.MatterFunctionTab */, 1, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterFunctionTab, 1, Context))
                     {
                         TopTreeViewItems.Add(new MatterFunctionsMenuView(Matter, Context, MenuContainerModel));
                     }
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-807 /* FeatureIds.MatterReportTab */, 1, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterReportTab, 1, Context))
                     {
                         // The reports menu gets the id array as it stands now, so it must be
                         // rebuilt after m_MatterIds changes, which the reset in DetachModel
@@ -153,7 +154,7 @@ namespace OBVATO.Business.UI
         {
             // The menu-level check only controls whether the entry shows; the view itself checks a
             // second, broader permission and shows a no-rights control if it is missing.
-            if (Singleton<PermissionManager>.Instance.HasAccess(-153 /* FeatureIds.MainMatterTab */, 1, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MainMatterTab, 1, Context))
             {
                 if (m_mattersCollectionModel == null)
                 {
@@ -195,7 +196,7 @@ namespace OBVATO.Business.UI
 
         private FrameworkElement GetDocumentCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess(-155 /* FeatureIds.MainDocumentsTab */, 1, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MainDocumentsTab, 1, Context))
             {
                 if (m_matterDocumentsCollectionModel == null)
                 {
@@ -211,7 +212,7 @@ namespace OBVATO.Business.UI
 
         private FrameworkElement GetActivityCollectionControlView(JCStandardMenuView menuView)
         {
-            if (Singleton<PermissionManager>.Instance.HasAccess(-154 /* FeatureIds.MainActivitiesTab */, 1, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MainActivitiesTab, 1, Context))
             {
                 if (m_activityReportView == null)
                 {
@@ -259,7 +260,7 @@ namespace OBVATO.Business.UI
                     // A finance entry appears only for matters that carry financial data and only
                     // when the user may read consolidated accounting data.
                     var matter = Matter.GetMatter();
-                    if (BTMatter.IsMatterWithFinancial(matter) && Singleton<PermissionManager>.Instance.HasAccess(-812 /* FeatureIds.MatterFinanceTab */, 1, Context))
+                    if (BTMatter.IsMatterWithFinancial(matter) && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterFinanceTab, 1, Context))
                     {
                         m_BottomTreeViewItems.Add(new JCStandardMenuView("Finance", new JCIcon("DollarIcon"), Context, MenuContainerModel, 0)
                         {

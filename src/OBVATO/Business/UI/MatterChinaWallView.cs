@@ -15,6 +15,7 @@ using OBVATO.Business.UI.ValriRio;
 using System.Windows.Input;
 using System.Windows.Data;
 using System.Collections.ObjectModel;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -32,7 +33,7 @@ namespace OBVATO.Business.UI
         {
           // Without modify permission on the China wall, the screen is read-only. Lists are not
           // editable and the toggle command cannot execute.
-          m_IsConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(-718 /* FeatureIds.MatterSetChinaWallFeature */, 2, Context);
+          m_IsConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterSetChinaWallFeature, 2, Context);
         }
         return m_IsConsultationOnly.Value;
       }

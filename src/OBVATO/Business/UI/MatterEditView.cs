@@ -20,6 +20,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -191,12 +192,12 @@ namespace OBVATO.Business.UI
 
         private bool HasSOQUIJAccess()
         {
-            return PermissionManager.Instance.HasAccess(-715 /* FeatureIds.MatterFuncSoquij */, 1, Context);
+            return PermissionManager.Instance.HasAccess(FeatureIds.MatterFuncSoquij, 1, Context);
         }
 
         private bool HasCAIJAccess()
         {
-            return PermissionManager.Instance.HasAccess(-716 /* FeatureIds.MatterFuncCaij */, 1, Context);
+            return PermissionManager.Instance.HasAccess(FeatureIds.MatterFuncCaij, 1, Context);
         }
 
         /// <summary>
@@ -539,7 +540,7 @@ namespace OBVATO.Business.UI
                     m_LeftToolbarItems = new ObservableCollection<IJCExecutableItem>();
 
                     /* JD - Document Sommaire */
-                    if (PermissionManager.Instance.HasAccess(-105 /* FeatureIds.GeneralProductionValriRio */, 1, this.Context))
+                    if (PermissionManager.Instance.HasAccess(FeatureIds.GeneralProductionValriRio, 1, this.Context))
                     {
                         m_LeftToolbarItems.Add(new JCStandardToolbarItemModel(JDocGenerateCommand.JDocCommandIcon, this.GenerateDocCertificatItemCommand, JDUIStrings.SelectProdContentTitle, null));
                     }
@@ -597,7 +598,7 @@ namespace OBVATO.Business.UI
                 {
                     m_RightToolbarItems = new ObservableCollection<IJCExecutableItem>();
                     m_RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["AddTimeEntryButton"] as Style, this.CreateNewTimeEntryCommand, BUIStrings.TxtAddTimeEntry));
-                    if (!MatterModel.IsExternal && BTMatter.IsMatterTypeWithCourtNumber(MatterModel.GetMatter()) && PermissionManager.Instance.HasAccess(-728 /* FeatureIds.MatterInstanceFeature */, 1, this.Context))
+                    if (!MatterModel.IsExternal && BTMatter.IsMatterTypeWithCourtNumber(MatterModel.GetMatter()) && PermissionManager.Instance.HasAccess(FeatureIds.MatterInstanceFeature, 1, this.Context))
                     {
                         m_RightToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreResource.Instance.Dictionary["NewMatterButton"] as Style, this.ChangeMatterInstance, BUIStrings.ChangeMatterInstanceTitle));
                     }
@@ -1168,8 +1169,8 @@ namespace OBVATO.Business.UI
         {
             // Both rights are needed: write on time operations and read on the time tracker.
             return MatterModel is not null &&
-                   PermissionManager.Instance.HasAccess(-1007 /* FeatureIds.ActivitiesTimeSheetFeature */, 2, this.Context) &&
-                   PermissionManager.Instance.HasAccess(-158 /* FeatureIds.MainTimeSheetTab */, 1, this.Context);
+                   PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesTimeSheetFeature, 2, this.Context) &&
+                   PermissionManager.Instance.HasAccess(FeatureIds.MainTimeSheetTab, 1, this.Context);
         }
         
         public ICommand ChangeMatterInstance

@@ -33,6 +33,7 @@ using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.UI;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -262,7 +263,7 @@ namespace OBVATO.Business.UI
             // not enough.
             return base.CanExecuteDeleteItem(parameter) &&
                 OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                                               -717 /* FeatureIds.MatterCRUDFeature */,
+                                               FeatureIds.MatterCRUDFeature,
                                                4, Context);
 
         }
@@ -377,7 +378,7 @@ namespace OBVATO.Business.UI
             }
             
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                           -107 /* FeatureIds.GeneralImportExportXML */,
+                           FeatureIds.GeneralImportExportXML,
                            1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(
@@ -386,7 +387,7 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                            -105 /* FeatureIds.GeneralProductionValriRio */,
+                            FeatureIds.GeneralProductionValriRio,
                             1, Context))
            
             {
@@ -396,7 +397,7 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                           -153 /* FeatureIds.MainMatterTab */,
+                           FeatureIds.MainMatterTab,
                            1, Context))
             {
 
@@ -420,7 +421,7 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                           -104 /* FeatureIds.GeneralTransfertExcel */,
+                           FeatureIds.GeneralTransfertExcel,
                            1, Context))
             {
                 ExportToExcelCommands = new ObservableCollection<NamedRelayCommand>();
@@ -433,7 +434,7 @@ namespace OBVATO.Business.UI
             }
 
             if (OBVATO.Utilities.Singleton<OBVATO.Core.BusinessTools.PermissionManager>.Instance.HasAccess(
-                -153 /* FeatureIds.MainMatterTab */,
+                FeatureIds.MainMatterTab,
                 1, Context))
             {
                 LeftToolbarItems.Add(new JCStandardToolbarItemModel(

@@ -254,7 +254,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyReadAllowedCommand == null)
-                    m_ApplyReadAllowedCommand = new NamedRelayCommand("", ExecuteApplyReadAllowedCommand, CanExecuteApplyReadAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
+                    m_ApplyReadAllowedCommand = new NamedRelayCommand("", ExecuteApplyReadAllowedCommand, CanExecuteApplyReadAllowedCommand, FeatureIds.AdminManageProfilFeature);
                 return m_ApplyReadAllowedCommand;
             }
         }
@@ -284,7 +284,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyWriteAllowedCommand == null)
-                    m_ApplyWriteAllowedCommand = new NamedRelayCommand("", ExecuteApplyWriteAllowedCommand, CanExecuteApplyWriteAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
+                    m_ApplyWriteAllowedCommand = new NamedRelayCommand("", ExecuteApplyWriteAllowedCommand, CanExecuteApplyWriteAllowedCommand, FeatureIds.AdminManageProfilFeature);
                 return m_ApplyWriteAllowedCommand;
             }
         }
@@ -312,7 +312,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyAddAllowedCommand == null)
-                    m_ApplyAddAllowedCommand = new NamedRelayCommand("", ExecuteApplyAddAllowedCommand, CanExecuteApplyAddAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
+                    m_ApplyAddAllowedCommand = new NamedRelayCommand("", ExecuteApplyAddAllowedCommand, CanExecuteApplyAddAllowedCommand, FeatureIds.AdminManageProfilFeature);
                 return m_ApplyAddAllowedCommand;
             }
         }
@@ -340,7 +340,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_ApplyDeleteAllowedCommand == null)
-                    m_ApplyDeleteAllowedCommand = new NamedRelayCommand("", ExecuteApplyDeleteAllowedCommand, CanExecuteApplyDeleteAllowedCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
+                    m_ApplyDeleteAllowedCommand = new NamedRelayCommand("", ExecuteApplyDeleteAllowedCommand, CanExecuteApplyDeleteAllowedCommand, FeatureIds.AdminManageProfilFeature);
                 return m_ApplyDeleteAllowedCommand;
             }
         }
@@ -368,7 +368,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_SaveCommand == null)
-                    m_SaveCommand = new NamedRelayCommand(UIStrings.ToolTipSaveRecord, ExecuteSaveCommand, CanExecuteSaveCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
+                    m_SaveCommand = new NamedRelayCommand(UIStrings.ToolTipSaveRecord, ExecuteSaveCommand, CanExecuteSaveCommand, FeatureIds.AdminManageProfilFeature);
                 return m_SaveCommand;
             }
         }
@@ -446,7 +446,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_CancelCommand == null)
-                    m_CancelCommand = new NamedRelayCommand("", ExecuteCancelCommand, CanExecuteCancelCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
+                    m_CancelCommand = new NamedRelayCommand("", ExecuteCancelCommand, CanExecuteCancelCommand, FeatureIds.AdminManageProfilFeature);
                 return m_CancelCommand;
             }
         }
@@ -469,7 +469,7 @@ namespace OBVATO.Business.UI
             get
             {
                 if (m_SendToReportCommand == null)
-                    m_SendToReportCommand = new NamedRelayCommand("", ExecuteSendToReportCommand, CanExecuteSendToReportCommand, -205 /* FeatureIds.AdminManageProfilFeature */);
+                    m_SendToReportCommand = new NamedRelayCommand("", ExecuteSendToReportCommand, CanExecuteSendToReportCommand, FeatureIds.AdminManageProfilFeature);
                 return m_SendToReportCommand;
             }
         }

@@ -9,6 +9,7 @@ using OBVATO.Business.Model;
 using OBVATO.Utilities;
 using OBVATO.Core.UI.Behaviors;
 using OBVATO.Business.UI.ValriRio;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -96,7 +97,7 @@ namespace OBVATO.Business.UI
                 {
                     if (m_IsModeConsultationOnly == null)
                     {
-                        m_IsModeConsultationOnly = !PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context);
+                        m_IsModeConsultationOnly = !PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 2, Context);
                     }
                     return (bool)m_IsModeConsultationOnly;
                 }
@@ -143,7 +144,7 @@ namespace OBVATO.Business.UI
             {
                 //* Il faut avoir accès à l'agenda et il faut être en création
                 return m_Matters != null && m_Matters.Length > 0 &&
-                       PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context);
+                       PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 3, Context);
             }
 
             /// <summary>
@@ -228,8 +229,8 @@ namespace OBVATO.Business.UI
                     if (m_AddTemplateCommand == null)
                     {
                         m_AddTemplateCommand = new RelayCommand(x => ExecuteAddTemplateCommand(),
-                                                             x => PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context) &&
-                                                                  PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 3, Context));
+                                                             x => PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesTemplateFeature, 1, Context) &&
+                                                                  PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 3, Context));
                     }
                     return m_AddTemplateCommand;
                 }
@@ -242,7 +243,7 @@ namespace OBVATO.Business.UI
             /// </summary>
             private void ExecuteAddTemplateCommand()
             {
-                if (!PermissionManager.Instance.HasAccess(-1002 /* FeatureIds.ActivitiesTemplateFeature */, 1, Context))
+                if (!PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesTemplateFeature, 1, Context))
                 {
                     return;
                 }
@@ -273,7 +274,7 @@ namespace OBVATO.Business.UI
                 if (parameter != null && parameter is ActivityModel)
                 {
                     var activity = parameter as ActivityModel;
-                    return base.CanExecuteRemoveItem(parameter) && (activity.IsNew || PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 4, Context));
+                    return base.CanExecuteRemoveItem(parameter) && (activity.IsNew || PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 4, Context));
                 }
                 return false;
             }

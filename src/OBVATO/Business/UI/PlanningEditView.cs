@@ -18,6 +18,7 @@ using System.Collections.ObjectModel;
 using System.Timers;
 using System.Threading;
 using OBVATO.Core.UI.Services;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -120,7 +121,7 @@ namespace OBVATO.Business.UI
                         {
                             // Any() on an empty activity list is false, so a planning with no
                             // activities stays editable when licence and permission allow it.
-                            m_IsModeConsultationOnly = !HasLicensingRights || !PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 2, Context) ||
+                            m_IsModeConsultationOnly = !HasLicensingRights || !PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 2, Context) ||
                                                         Planning.Activities.Any(x => !x.CanEdit);
                         }
                     }
@@ -260,7 +261,7 @@ namespace OBVATO.Business.UI
 
             protected override bool CanExecuteDeleteCommand(object parameter)
             {
-                return PermissionManager.Instance.HasAccess(-1003 /* FeatureIds.ActivitiesPlanningFeature */, 4, Context);
+                return PermissionManager.Instance.HasAccess(FeatureIds.ActivitiesPlanningFeature, 4, Context);
             }
 
             /// <summary>
@@ -339,7 +340,7 @@ namespace OBVATO.Business.UI
 
                         m_LeftToolbarItems.Add(new JCStandardToolbarItemModel(JCCoreControl.ResourceDictionary["RefreshButton"] as Style, OrderRemindersCommand, UIStrings.RemindersTemplateRefresh));
 
-                        if (PermissionManager.Instance.HasAccess(-105 /* FeatureIds.GeneralProductionValriRio */, 1, Context))
+                        if (PermissionManager.Instance.HasAccess(FeatureIds.GeneralProductionValriRio, 1, Context))
                         {
                             LeftToolbarItems.Add(new JCStandardToolbarItemModel(Business.UI.ValriRio.JDocGenerateCommand.JDocCommandIcon, GenerateDocItemCommand, JDUIStrings.SelectProdContentTitle));
                         }

@@ -11,6 +11,7 @@ using OBVATO.DataContracts;
 using OBVATO.Reporting;
 using OBVATO.Utilities;
 using OBVATO.Business.UI.Model.Ledger;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -79,7 +80,7 @@ namespace OBVATO.Business.UI
         public static ExcelTemplate SelectExcelTemplate(Context context, int? dataType, string searchText, bool returnSingleResult)
         {
             ExcelTemplate template = null;
-            if (!Singleton<PermissionManager>.Instance.HasAccess(-607 /* FeatureIds.ExcelTemplateCRUDFeature */, 1, context))
+            if (!Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ExcelTemplateCRUDFeature, 1, context))
             {
                 JCMsgBox.ShowError(UIStrings.InvalidReadRights);
                 return template;

@@ -6,6 +6,7 @@ using OBVATO.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Input;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -35,7 +36,7 @@ namespace OBVATO.Business.UI
             TilesViewItems.Clear();
             
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(-1101 /* FeatureIds.PeopleCRUDFeature */, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.PeopleCRUDFeature, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 var tileItem = new JCTileItemModel();
                 tileItem.TileControl = new JCPhysicalActorTileControl();
@@ -56,7 +57,7 @@ namespace OBVATO.Business.UI
                 TilesViewItems.Add(tileItem);
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(-717 /* FeatureIds.MatterCRUDFeature */, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.MatterCRUDFeature, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 var tileItem = new JCTileItemModel();
                 tileItem.TileControl = new JCMatterTileControl();
@@ -75,7 +76,7 @@ namespace OBVATO.Business.UI
                 TilesViewItems.Add(tileItem);
             }
 
-            if (Singleton<PermissionManager>.Instance.HasAccess(-1001 /* FeatureIds.ActivitiesCRUDFeature */, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
+            if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesCRUDFeature, OBVATO.Core.BusinessTools.ObjectAction.Display, Context))
             {
                 var tileItem = new JCTileItemModel();
                 tileItem.Name = OBVATO.Core.CoreStrings.ActivityClassTypeName;

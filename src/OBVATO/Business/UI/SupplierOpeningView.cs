@@ -9,6 +9,7 @@ using OBVATO.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Input;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -67,7 +68,7 @@ namespace OBVATO.Business.UI
                 {
                     // View-only when the user lacks data-modification rights on the accounting
                     // initialisation action.
-                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(-1301 /* FeatureIds.LedgerTransactionTypeGLOpeningBalance */, 2, this.Context);
+                    m_IsModeConsultationOnly = !Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.LedgerTransactionTypeGLOpeningBalance, 2, this.Context);
                 }
                 return m_IsModeConsultationOnly.Value;
             }

@@ -50,6 +50,7 @@ using OBVATO.Core.Incorporation;
 using OBVATO.Licensing.UI;
 using OBVATO.SYRANOR;
 using OBVATO.ImportExport;
+using OBVATO.Classes;
 
 namespace OBVATO.Business.UI
 {
@@ -618,7 +619,7 @@ namespace OBVATO.Business.UI
 
         protected override bool CanExecuteDeleteItem(object parameter)
         {
-            return SelectedItem != null && SelectedItem is TimeEntryModel && Singleton<PermissionManager>.Instance.HasAccess(-1007 /* FeatureIds.ActivitiesTimeSheetFeature */, 4, Context);
+            return SelectedItem != null && SelectedItem is TimeEntryModel && Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesTimeSheetFeature, 4, Context);
         }
 
         /// <summary>
@@ -686,7 +687,7 @@ namespace OBVATO.Business.UI
 
                     // Rapports
                     m_LeftToolbarItems.Add(new JCReportsItemModel(SendToReportCommand, ActivityListReportCommand));
-                    if (Singleton<PermissionManager>.Instance.HasAccess(-1007 /* FeatureIds.ActivitiesTimeSheetFeature */, 3, Context))
+                    if (Singleton<PermissionManager>.Instance.HasAccess(FeatureIds.ActivitiesTimeSheetFeature, 3, Context))
                     {
                         m_LeftToolbarItems.Add(Chronometer);
                     }
