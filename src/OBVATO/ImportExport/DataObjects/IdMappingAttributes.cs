@@ -12,7 +12,7 @@ namespace OBVATO.ImportExport.DataObjects
         ExternalId,
         ExternalName,
 
-        // Other names callers give the same columns (019 BTEntity).
+        // Other names callers give the same columns (BTEntity).
         ClassId = ObjectClassId,
         MappingString = ExternalId,
     }

@@ -8,7 +8,7 @@ namespace OBVATO.ImportExport.DataObjects
         IdMapping,
         JaltetroImport,
 
-        // Other names callers give the same tables (019 BTEntity: the id mappings, and the
+        // Other names callers give the same tables (BTEntity: the id mappings, and the
         // mapping of the imported files to their documents).
         ClassId = IdMapping,
         JaltetroIdMapping = JaltetroImport,

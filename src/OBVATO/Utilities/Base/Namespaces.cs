@@ -77,8 +77,8 @@ namespace OBVATO.Utilities.WPF.ViewModels.Attributes { }
 namespace OBVATO.Utilities.Web { }
 namespace OBVATO.Utilities.Windows { }
 namespace OBVATO.Utilities.Windows.WPF.Dialogs { }
-// Targets of alias using lines that the files never use (003 JCLocalizableStringRelationsModel.cs,
-// 019 BTEntity.JurisZone.cs).
+// Targets of alias using lines that the files never use (JCLocalizableStringRelationsModel.cs,
+// BTEntity.JurisZone.cs).
 namespace OBVATO.Utilities.Queue { }
 namespace OBVATO.Utilities.BO.Scheduler.Command.CopyFile { }
 namespace OBVATO.Utilities.BO.Process.Command.RunProc { }
