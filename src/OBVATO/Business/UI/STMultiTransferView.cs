@@ -1,182 +1,264 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.ComponentModel;
+using OBVATO.Utilities;
+using OBVATO.Core.DataObjects;
+using System.Windows.Data;
+using System.Windows.Input;
+using OBVATO.Core.UI;
+using OBVATO.Business.Model;
+using OBVATO.Core.UI.Behaviors;
+
+using OBVATO.Core.Corporate.DataObjects;
+using OBVATO.Business.UI.ValriRio;
+
+using OBVATO.Core.DataContracts.Corporate;
+using OBVATO.Core;
+using OBVATO.Core.Data;
+
+
 namespace OBVATO.Business.UI
 {
-	using System;
-	using System.ComponentModel;
-	using System.Linq;
-	using System.Windows.Data;
+    /// <summary>
+    /// Dialog view for a transfer where several holders' certificates go to one buyer. Each model
+    /// certificate gets a row view, plus a preview of the new certificates sorted by rank.
+    /// </summary>
+    public class STMultiTransferView : JCCoreView
+    {
 
-	using OBVATO.Business.Model;
-	using OBVATO.Core.DataObjects;
-	using OBVATO.Core.UI;
-	using OBVATO.Utilities;
+        #region private variables
 
-	/// <summary>
-	/// View wrapper around one transferror row; it keeps the inverse transfer's new certificates in
-	/// step with this transferror's certificate list.
-	/// </summary>
-	public class STMultiTransferTransferrorView : JCBaseModel
-	{
-		public STMultiTransferTransferrorView( Context context = null )
-		{
-			Context = context;
-		}
+        private ICSRHandler m_CSRHandler;
+        private ICommand m_CancelCommand;
+        private ICommand m_SaveCommand;
 
-		public Context Context { get; set; }
+        private STMultiTransferModel m_Model;
+        private ObservableCollection<STMultiTransferCertificateView> m_Certificates;
+        private ICollectionView m_CollectionView;
+        private ICollectionView m_NewCertificatesCollectionView;
 
-		private STMultiTransferTransferror m_Model;
+        #endregion
+        #region Constructor
 
-		public STMultiTransferTransferror Model
-		{
-			get
-			{
-				return m_Model;
-			}
-			set
-			{
-				// Handlers move from the old model to the new one, so a replaced model never keeps
-				// calling back into this view.
-				if ( !ReferenceEquals( m_Model, value ) )
-				{
-					if ( m_Model != null )
-					{
-						m_Model.Certificates.Changed -= Certificates_Changed;
-					}
+        public STMultiTransferView(int corpoInfoId, Context context = null, JCContainerManager containerManager = null) :
+            base(context, containerManager)
+        {
+            ModelUniqueTag = "STMultiTransferView";
 
-					m_Model = value;
+            this.Model = new STMultiTransferModel(context)
+            {
+                CorporationId = corpoInfoId,
+                Date = DateTime.Today
+            };
+        }
+        #endregion
 
-					if ( m_Model != null )
-					{
-						m_Model.Certificates.Changed += Certificates_Changed;
-					}
 
-					NotifyPropertyChanged( "Model" );
-				}
-			}
-		}
+        // public					//
 
-		private void Certificates_Changed( object sender, System.EventArgs e )
-		{
-			// Any add or remove in the certificate list recomputes the new certificates on the
-			// inverse transfer, when there is one.
-			if ( Model != null && Model.TransferInversed != null )
-			{
-				Model.TransferInversed.UpdateNewCertificates();
-			}
-		}
-	}
+        public bool ShowDialog()
+        {
+            var window = new JCEmptyWindow();
+            window.DataContext = this;
+            window.Title = BUIStrings.ShareTranscationsMultiTransferTitle;
+            ContainerManager.CanCloseParentWindow = true;
+            return ContainerManager.ShowModal(window, window.Title, ControlView, (object)this);
+        }
 
-	/// <summary>
-	/// View wrapper around one certificate; it manages its assignees and the shareholders still
-	/// offered as assignees.
-	/// </summary>
-	public class STMultiTransferCertificateView : JCBaseModel
-	{
-		public STMultiTransferCertificateView( Context context = null )
-		{
-			Context = context;
-		}
+        public ICSRHandler CSRHandler
+        {
+            get
+            {
+                if (m_CSRHandler == null)
+                {
+                    // Created lazily, after the constructor has set Model.CorporationId.
+                    CorporationInfo corpoInfo = Singleton<CorporationInfoCreator>.Instance.Create(Model.CorporationId, Context);
+                    m_CSRHandler = new ValriRio.CSRHandler(Context, corpoInfo);
+                }
 
-		public void AddItem( int shareholderId )
-		{
-			// With no model the call does nothing, so no assignee is created without a certificate
-			// to belong to.
-			if ( Model != null )
-			{
-				Model.Assignees.Add( new STMultiTransferAssignee( Model ) { AssigneeId = shareholderId } );
-			}
-		}
+                return m_CSRHandler;
+            }
+            set
+            {
+                if (m_CSRHandler != value)
+                {
+                    m_CSRHandler = value;
+                    NotifyPropertyChanged(nameof(CSRHandler));
+                }
+            }
+        }
 
-		public Context Context { get; set; }
+        public STMultiTransferModel Model
+        {
+            get
+            {
+                return m_Model;
+            }
 
-		private STMultiTransferCertificate m_Model;
+            set
+            {
+                if (m_Model != value)
+                {
+                    // Only PropertyChanged is tracked. Edits inside Model.Certificates that do not
+                    // replace the list will not rebuild the rows.
+                    if (m_Model != null)
+                        m_Model.PropertyChanged -= m_Model_PropertyChanged;
 
-		public STMultiTransferCertificate Model
-		{
-			get
-			{
-				return m_Model;
-			}
-			set
-			{
-				if ( !ReferenceEquals( m_Model, value ) )
-				{
-					if ( m_Model != null )
-					{
-						m_Model.Assignees.Changed -= Assignees_Changed;
-					}
+                    m_Model = value;
 
-					m_Model = value;
+                    if (m_Model != null)
+                        m_Model.PropertyChanged += m_Model_PropertyChanged;
 
-					if ( m_Model != null )
-					{
-						m_Model.Assignees.Changed += Assignees_Changed;
-					}
+                    NotifyPropertyChanged(nameof(Model));
+                }
+            }
+        }
 
-					NotifyPropertyChanged( "Model" );
-				}
-			}
-		}
+        private void m_Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // Raised when the model swaps its Certificates list, so the row views are rebuilt from
+            // the new list.
+            if (e.PropertyName == nameof(Model.Certificates))
+                LoadCertificates();
+            else if (e.PropertyName == nameof(Model.NewCertificates))
+            {
+                // Drop the view bound to the old collection so the next read wraps the new one and
+                // applies the sort again.
+                m_NewCertificatesCollectionView = null;
+                NotifyPropertyChanged(nameof(NewCertificatesCollectionView));
+            }
+        }
 
-		private void Assignees_Changed( object sender, System.EventArgs e )
-		{
-			// After an assignee change, the transfer recomputes its new certificates and the
-			// picker list is filtered again, so an assignee just added drops out of it.
-			if ( Model != null && Model.TranferModel != null )
-			{
-				Model.TranferModel.UpdateNewCertificates();
-			}
+        public ObservableCollection<STMultiTransferCertificateView> Certificates
+        {
+            get
+            {
+                if (m_Certificates == null)
+                {
+                    m_Certificates = new ObservableCollection<STMultiTransferCertificateView>();
+                    LoadCertificates();
+                }
 
-			AvailableAssignees.Refresh();
-		}
+                return m_Certificates;
+            }
+        }
+        public ICollectionView CollectionView
+        {
+            get
+            {
+                if (m_CollectionView == null)
+                    m_CollectionView = CollectionViewSource.GetDefaultView(Certificates);
 
-		private System.Windows.Input.ICommand m_RemoveItemCommand;
+                return m_CollectionView;
+            }
+        }
 
-		public System.Windows.Input.ICommand RemoveItemCommand
-		{
-			get
-			{
-				if ( m_RemoveItemCommand == null )
-				{
-					m_RemoveItemCommand = new RelayCommand( RemoveItem );
-				}
+        public ICollectionView NewCertificatesCollectionView
+        {
+            get
+            {
+                if (m_NewCertificatesCollectionView == null)
+                {
+                    m_NewCertificatesCollectionView = CollectionViewSource.GetDefaultView(Model.NewCertificates);
+                    m_NewCertificatesCollectionView.SortDescriptions.Add(new SortDescription("Rank", ListSortDirection.Ascending));
+                }
 
-				return m_RemoveItemCommand;
-			}
-		}
+                return m_NewCertificatesCollectionView;
+            }
+        }
 
-		private void RemoveItem( object obj )
-		{
-			if ( obj != null && obj is STMultiTransferAssignee && Model != null )
-			{
-				Model.Assignees.Remove( obj as STMultiTransferAssignee );
-			}
-		}
+        public ICommand SaveCommand
+        {
+            get
+            {
+                if (m_SaveCommand == null)
+                    m_SaveCommand = new RelayCommand(Save, CanSave);
 
-		private ICollectionView m_AvailableAssignees;
+                return m_SaveCommand;
+            }
+        }
 
-		public ICollectionView AvailableAssignees
-		{
-			get
-			{
-				if ( m_AvailableAssignees == null )
-				{
-					// Built on first read and never rebuilt, so Model and its TranferModel must be
-					// set before anything binds to this; a later Model swap keeps the old source
-					// list.
-					m_AvailableAssignees = new ListCollectionView( Model.TranferModel.AvailableShareholders );
-					m_AvailableAssignees.Filter = ( x ) =>
-					{
-						var assigneeId = ( x as Tuple<int, string> ).Item1;
+        public ICommand CancelCommand
+        {
+            get
+            {
+                if (m_CancelCommand == null)
+                    m_CancelCommand = new RelayCommand(Cancel, CanCancel);
 
-						// A shareholder is offered only if it is not yet an assignee of this
-						// certificate and is not the transferror itself. Items must be Tuple<int,
-						// string> with the id first.
-						return !Model.Assignees.Any( y => y.AssigneeId == assigneeId ) && assigneeId != Model.TranferModel.TransferrorId;
-					};
-				}
+                return m_CancelCommand;
+            }
+        }
 
-				return m_AvailableAssignees;
-			}
-		}
-	}
+
+        // protected				//
+
+        protected override FrameworkElement GetDefaultControl()
+        {
+            FrameworkElement view = new STMultiTransferControl();
+            view.DataContext = this;
+            return view;
+        }
+
+
+        // private					//
+
+        private bool CanSave(object obj)
+        {
+            return Model != null;
+        }
+
+        private void Save(object obj)
+        {
+            if (Model != null)
+            {
+                // The result is not checked. This only fills the messages read below.
+                Model.IsValid();
+
+                // A level 1 warning lets the user cancel before saving. An empty string means no
+                // prompt.
+                string warning = Model.GetErrorMsg(1);
+
+                if (!String.IsNullOrEmpty(warning)
+                    && JCMsgBox.ShowYesNo(warning) != System.Windows.MessageBoxResult.Yes)
+                {
+                    return;
+                }
+
+                Status status = Model.Save();
+
+                // FAIL_OTHER shows the model's own message (level 0), other failures a status
+                // string. The dialog closes only on OK.
+                if (status == Status.FAIL_OTHER)
+                    JCMsgBox.ShowError(Model.GetErrorMsg(0));
+                else if (status != Status.OK)
+                    JCMsgBox.ShowError(CoreStringsHelper.GetStatusString(status));
+                else
+                    ContainerManager.CloseContainer(true);
+            }
+        }
+
+        private bool CanCancel(object obj)
+        {
+            return true;
+        }
+
+        private void Cancel(object obj)
+        {
+            ContainerManager.CloseContainer(false);
+        }
+
+        private void LoadCertificates()
+        {
+            if (Model != null)
+            {
+                // Rows are rebuilt from scratch. With no model the current rows are left
+                // unchanged.
+                Certificates.Clear();
+
+                foreach (var item in Model.Certificates)
+                    Certificates.Add(new STMultiTransferCertificateView(Context) { Model = item });
+            }
+        }
+    }
 }

@@ -1,86 +1,149 @@
-using OBVATO.Core.DataObjects;
-using System;
-using System.Collections.Generic;
+using System.Windows;
 using System.Windows.Data;
+using System.Windows.Documents;
+using System.Windows.Media;
 
 namespace OBVATO.Core.UI
 {
-    /// <summary>
-    /// Column definition for a decimal column in a typical view based list. Most of its members are simple
-    /// properties to easy apply this column in a JCTabelView definition. 
-    /// The member <see cref="JCColumnDefinition.CellTemplateObjectID"/> will only be used if <see cref="JCColumnDefinition.CellTemplate"/> is null.
-    /// </summary>
-    public class JCDecimalColumnDefinition : JCColumnDefinition
-    {
-        /// <summary>
-        /// Minimum and maximum are optional; null leaves that side open.
-        /// </summary>
-        public JCDecimalColumnDefinition(string name, string bindingName, bool canBeFiltered = false, bool isCustomFilter = false, IValueConverter converter = null, object converterParameter = null)
-            : base(name, bindingName, JCColumnDefinition.ColumnType.Decimal, canBeFiltered, isCustomFilter, converter, converterParameter)
-        { }
+   /// <summary>
+   /// Describes one grid column: binding, type, filtering, sorting, formatting, footer and
+   /// visibility settings.
+   /// </summary>
+   public abstract class JCColumnDefinition
+   {
+      #region Initialization
 
-        /// <summary>
-        /// Returns/Sets the minValue associated with the Decimal Column
-        /// definition.
-        /// </summary>
-        public decimal? MinValue { get; set; }
+      public JCColumnDefinition(string name, string bindingName, JCColumnDefinition.ColumnType type,
+                        bool canBeFiltered = false, bool isCustomFilter = false, IValueConverter converter = null, object converterParameter = null)
+      {
+         Name = name;
+         BindingName = bindingName;
+         Type = type;
+         CanBeFiltered = canBeFiltered;
+         IsCustomFilter = isCustomFilter;
+         Converter = converter;
+         ConverterParameter = converterParameter;
 
-        /// <summary>
-        /// Returns/Sets the maxValue associated with the Decimal Column
-        /// definition.
-        /// </summary>
-        public decimal? MaxValue { get; set; }
-    }
+         // Default value
+         IsReadOnly = true;
+         HorizontalAlignment = HorizontalAlignment.Stretch;
+         VerticalAlignment = VerticalAlignment.Top;
 
-    /// <summary>
-    /// Column definition for a integer column in a typical view based list. Most of its members are simple
-    /// properties to easy apply this column in a JCTabelView definition. 
-    /// The member <see cref="JCColumnDefinition.CellTemplateObjectID"/> will only be used if <see cref="JCColumnDefinition.CellTemplate"/> is null.
-    /// </summary>
-    public class JCIntegerColumnDefinition : JCColumnDefinition
-    {
-        public JCIntegerColumnDefinition(string name, string bindingName, bool canBeFiltered = false, bool isCustomFilter = false, IValueConverter converter = null, object converterParameter = null)
-            : base(name, bindingName, JCColumnDefinition.ColumnType.Integer, canBeFiltered, isCustomFilter, converter, converterParameter)
-        { }
-        
-        /// <summary>
-        /// Returns/Sets the minValue associated with the Int Column
-        /// definition.
-        /// </summary>
-        public int? MinValue { get; set; }
+         // Null leaves font, brush and name function unset.
+         FontFamily = null;
+         Foreground = null;
+         NameFunc = null;
+      }
+      #endregion
 
-        /// <summary>
-        /// Returns/Sets the maxValue associated with the int Column
-        /// definition.
-        /// </summary>
-        public int? MaxValue { get; set; }        		
-    }
+      #region Public Properties
 
-    /// <summary>
-    /// Column definition for IdNumber Type columns. In addition to its own properties, 
-    /// its members are simple properties to easy apply this column in a JCTabelView definition.
-    /// </summary>
-    public class JCIdNumberDescColumnDefinition : JCColumnDefinition
-    {
-        /// <summary>
-        /// Descriptors and type are kept so the column can resolve id number descriptions for the
-        /// associated object type.
-        /// </summary>
-        public JCIdNumberDescColumnDefinition(string name, string bindingName, IEnumerable<IdNumberDescriptor> descriptors, Type associatedType, bool canBeFiltered = false, bool isCustomFilter = false, IValueConverter converter = null, object converterParameter = null)
-            : base(name, bindingName, JCColumnDefinition.ColumnType.IdNumberDesc, canBeFiltered, isCustomFilter, converter, converterParameter)
-        {
-            Descriptors = descriptors;
-            AssociatedType = associatedType;           
-        }
+      public string Name { get; set; }
 
-        /// <summary>
-        /// Returns/Sets the descriptors associated with the IdNumberDescColumn
-        /// </summary>
-        public IEnumerable<IdNumberDescriptor> Descriptors { get; set; }
-        
-        /// <summary>
-        /// Returns/sets the type associated with
-        /// </summary>
-        public Type AssociatedType { get; set; }        
-    }
+      public JCFilter.GetNameFunc NameFunc { get; set; }
+
+      public string BindingName { get; set; }
+
+      public JCColumnDefinition.ColumnType Type { get; set; }
+
+      public bool CanBeFiltered { get; set; }
+
+      public bool IsCustomFilter { get; set; }
+
+      public IValueConverter Converter { get; set; }
+      public object ConverterParameter { get; set; }
+
+
+      /// <summary>
+      /// Null width limits leave the grid's own sizing in place.
+      /// </summary>
+      public double? Width { get; set; }
+
+      public double? MinWidth { get; set; }
+
+      public double? MaxWidth { get; set; }
+
+      public FontFamily FontFamily { get; set; }
+
+      public Brush Foreground { get; set; }
+      public string ForegroundBindingName { get; set; }
+      public IValueConverter ForegroundConverter { get; set; }
+      public object ForegroundConverterParameter { get; set; }
+      public bool IsReadOnly { get; set; }
+
+      #region Editable Columns
+
+      /// <summary>
+      /// Called with the row's data context and this column definition when editing starts.
+      /// </summary>
+      public StartEditDelegate StartEdit { get; set; }
+
+      public string StringFormat { get; set; }
+
+      #endregion
+      #region Sort
+
+      public bool IsSortable { get; set; }
+
+      /// <summary>
+      /// Sorting path, used separately from BindingName.
+      /// </summary>
+      public string SortPathMember { get; set; }
+
+      public IValueConverter SortConverter { get; set; }
+
+      #endregion
+
+      public bool ValidateOnError { get; set; }
+
+      public string ColumnVisibilityBinding { get; set; }
+      public IValueConverter VisibilityConverter { get; set; }
+
+
+      #region Enums
+
+      public enum ColumnType
+      {
+         Text,
+         Date,
+         Bool,
+         Integer,
+         Decimal,
+         StringList,
+         Array,
+         Command,
+         IdNumberDesc,
+         List,
+         Enum,
+         Phone,
+         Icon,
+         Search
+      }
+
+      #endregion
+
+      public HorizontalAlignment HorizontalAlignment { get; set; }
+      public VerticalAlignment VerticalAlignment { get; set; }
+      public Style HeaderStyle { get; set; }
+
+      public string UniqueTag { get; set; }
+
+      public string ColumnConfigurationTitle { get; set; }
+
+      public bool AlwaysVisible { get; set; }
+
+      public string CellVisibilityBinding { get; set; }
+
+      #region Footer
+      public delegate void StartEditDelegate(object dataContext, JCColumnDefinition columnDefinition);
+
+      public string FooterBindingName { get; set; }
+      public IValueConverter FooterConverter { get; set; }
+      public object FooterConverterParameter { get; set; }
+      public string FooterStringFormat { get; set; }
+
+      #endregion
+
+      #endregion
+   }
 }
