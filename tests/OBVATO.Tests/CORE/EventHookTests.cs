@@ -12,7 +12,6 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Events;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Utils;
-using OBVATO.Tests.LIC;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using AlvoBex.Client;
-using OBVATO.Tests.LIC;
+using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 

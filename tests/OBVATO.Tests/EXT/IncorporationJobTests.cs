@@ -12,7 +12,6 @@ using OBVATO.Core.ThirdParty.DataObjects;
 using OBVATO.Core.Types;
 using OBVATO.SYRANOR;
 using OBVATO.SYRANOR.BusinessTool;
-using OBVATO.Tests.LIC;
 using OBVATO.Tests.Support;
 using Xunit;
 

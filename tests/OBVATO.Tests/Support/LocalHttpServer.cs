@@ -6,7 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
-namespace OBVATO.Tests.LIC
+namespace OBVATO.Tests.Support
 {
     /// <summary>
     /// Test helper: an HTTP server on 127.0.0.1 (a free port) that records each request and

@@ -1,10 +1,11 @@
 using System;
 using System.Linq;
 using OBVATO.AuthenticationApi.Client;
+using OBVATO.Tests.Support;
 using OBVATO.WebApi.Client;
 using Xunit;
 
-namespace OBVATO.Tests.LIC
+namespace OBVATO.Tests.AuthenticationApi
 {
     /// <summary>
     /// The web API sign-in (parts 001 and 048): the password grant posted to the token endpoint, the

@@ -3,7 +3,7 @@ using System.IO;
 using OBVATO.Licensing;
 using Xunit;
 
-namespace OBVATO.Tests.LIC
+namespace OBVATO.Tests.Licensing
 {
     /// <summary>
     /// The local licensing package file (.lic) that LicensingModule reads before asking the
