@@ -17,7 +17,6 @@ using OBVATO.Core.Utils;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.Templates;
-using OBVATO.Tests.PDF;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities.Helpers;
 using Xunit;

@@ -21,7 +21,6 @@ using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.BusinessTools;
 using OBVATO.Reporting.Templates;
-using OBVATO.Tests.PDF;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;

@@ -3,7 +3,7 @@ using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.Templates;
-using OBVATO.Tests.PDF;
+using OBVATO.Tests.Support;
 
 namespace OBVATO.Tests.REP
 {

@@ -5,10 +5,12 @@ using OBVATO.Core;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Utils;
 using OBVATO.SYRANOR;
+using OBVATO.Tests.Support;
 using PdfSharp.Pdf;
+using PdfPages = OBVATO.Tests.Support.PdfPages;
 using Xunit;
 
-namespace OBVATO.Tests.PDF
+namespace OBVATO.Tests.Syranor
 {
     /// <summary>
     /// The sample of a Quebec incorporation is written on the pages of the form kept in the firm's model folder.

@@ -11,7 +11,7 @@ using OBVATO.ValriRio.Fields;
 using OBVATO.ValriRio.Pdf;
 using Xunit;
 
-namespace OBVATO.Tests.PDF
+namespace OBVATO.Tests.ValriRio
 {
     /// <summary>
     /// Documents made from HTML templates (the certificates' and letters' templates, the HTML saved as a

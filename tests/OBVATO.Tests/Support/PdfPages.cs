@@ -8,7 +8,7 @@ using PdfSharp.Pdf.Content;
 using PdfSharp.Pdf.Content.Objects;
 using PdfSharp.Pdf.IO;
 
-namespace OBVATO.Tests.PDF
+namespace OBVATO.Tests.Support
 {
     internal enum Row { Name, Note, Type }
 

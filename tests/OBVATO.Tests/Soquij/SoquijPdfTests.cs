@@ -13,7 +13,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.PDF
+namespace OBVATO.Tests.Soquij
 {
     /// <summary>
     /// A court docket fetched for a matter is kept as a PDF under a header naming the court, the

@@ -10,9 +10,10 @@ using OBVATO.Tests.Support;
 using OBVATO.ValriRio.Fields;
 using OBVATO.ValriRio.Pdf;
 using PdfSharp.Pdf;
+using PdfPages = OBVATO.Tests.Support.PdfPages;
 using Xunit;
 
-namespace OBVATO.Tests.PDF
+namespace OBVATO.Tests.ValriRio
 {
     /// <summary>
     /// Documents made from XML page layouts, as the minute book, the certificates and the share register
