@@ -4,7 +4,7 @@ using OBVATO.Reporting.BusinessTools;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The address lines that the reports print (BTRpData.FormatAddress, part 043) for a North

@@ -9,7 +9,7 @@ using OBVATO.Reporting.Builder;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The report builders of part 043 on the firm database: the list of activity codes (report 29)

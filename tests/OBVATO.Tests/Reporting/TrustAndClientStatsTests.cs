@@ -13,7 +13,7 @@ using OBVATO.Reporting.Builder;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The trust journal and the client statistics per matter (part 043) on the firm's two matters,

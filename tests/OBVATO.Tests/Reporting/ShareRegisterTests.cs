@@ -11,7 +11,7 @@ using OBVATO.Reporting.Builder;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The registers of a corporation's shares (part 043) after 100 shares are issued to one holder

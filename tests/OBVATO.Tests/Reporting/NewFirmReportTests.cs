@@ -26,7 +26,7 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// Reports on a new firm (NewFirm) whose instance folder is the server folder that the program ships

@@ -21,7 +21,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The reports of part 043 on a new firm database (JCDb, with the firm's data), run by its

@@ -10,7 +10,7 @@ using OBVATO.Tests.Support;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The stored report results (part 020): the report result database that the entity host opens

@@ -5,7 +5,7 @@ using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.Templates;
 using OBVATO.Tests.Support;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     internal static class ReportExport
     {

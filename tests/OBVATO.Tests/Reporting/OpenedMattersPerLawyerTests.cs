@@ -5,7 +5,7 @@ using OBVATO.MesuroMaitre.DataContracts;
 using OBVATO.Reporting;
 using Xunit;
 
-namespace OBVATO.Tests.REP
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The opened files per lawyer report (307) on the benchmark service's monthly office results.
