@@ -9,7 +9,7 @@ using OBVATO.Core.ThirdParty.DataObjects;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.INFOB
+namespace OBVATO.Tests.Consigno
 {
     /// <summary>
     /// The requests that the office screen's e-signature check (InfoBureauModel.ValidateConsignoSettings)

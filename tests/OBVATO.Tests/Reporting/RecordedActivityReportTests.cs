@@ -11,7 +11,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
-namespace OBVATO.Tests.INFOB
+namespace OBVATO.Tests.Reporting
 {
     /// <summary>
     /// The recorded activities report (report builder of part 043) on the firm database, run by a
