@@ -9,7 +9,7 @@ using OBVATO.SYRANOR;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.EXT
+namespace OBVATO.Tests.Syranor
 {
     /// <summary>
     /// A company's registry numbers on a new firm: its Quebec enterprise number and its legal

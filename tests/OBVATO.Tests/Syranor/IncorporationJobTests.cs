@@ -15,7 +15,7 @@ using OBVATO.SYRANOR.BusinessTool;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.EXT
+namespace OBVATO.Tests.Syranor
 {
     /// <summary>
     /// The Quebec incorporation wizard on a new firm, its filing service (SYRANOR) pointed by its

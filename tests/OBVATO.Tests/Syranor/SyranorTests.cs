@@ -6,7 +6,7 @@ using OBVATO.REQ.ServiceContract;
 using OBVATO.SYRANOR;
 using Xunit;
 
-namespace OBVATO.Tests.EXT
+namespace OBVATO.Tests.Syranor
 {
     /// <summary>
     /// The Quebec enterprise registry's answers and the filing service's answers, read into the

@@ -4,7 +4,7 @@ using OBVATO.Core.SOQUIJ.REST;
 using Newtonsoft.Json;
 using Xunit;
 
-namespace OBVATO.Tests.EXT
+namespace OBVATO.Tests.Soquij
 {
     /// <summary>
     /// The docket page the court-records service returns is prepared for the embedded browser.

@@ -6,7 +6,7 @@ using OBVATO.RENBEDOR.Mapper;
 using OBVATO.RENBEDOR.RENBEDORSoap;
 using Xunit;
 
-namespace OBVATO.Tests.EXT
+namespace OBVATO.Tests.Renbedor
 {
     /// <summary>
     /// Reading the registry service's answers (name/value forms) into the program's objects.

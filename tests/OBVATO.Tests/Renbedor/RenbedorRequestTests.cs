@@ -7,7 +7,7 @@ using OBVATO.RENBEDOR.Mapper;
 using OBVATO.RENBEDOR.RENBEDORSoap;
 using Xunit;
 
-namespace OBVATO.Tests.EXT
+namespace OBVATO.Tests.Renbedor
 {
     /// <summary>
     /// Building the registry service's requests (name/value forms) from the program's objects.
