@@ -1,7 +1,7 @@
 using OBVATO.ValriRio.Word;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.ValriRio
 {
     /// <summary>
     /// A bloc met again inside its own merged text is not merged a second time.

@@ -1,7 +1,7 @@
 using OBVATO.ValriRio.Fields;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.ValriRio
 {
     /// <summary>
     /// A merge field's options are read from its Word field code and written back to it.

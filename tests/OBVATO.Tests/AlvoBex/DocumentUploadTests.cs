@@ -2,7 +2,7 @@ using System.IO;
 using AlvoBex.Client;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.AlvoBex
 {
     /// <summary>
     /// A document is uploaded to the web service in parts of a fixed size.

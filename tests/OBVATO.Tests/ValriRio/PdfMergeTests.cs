@@ -4,7 +4,7 @@ using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.ValriRio
 {
     /// <summary>
     /// A minute book is assembled from section pages and documents, each section on a right-hand

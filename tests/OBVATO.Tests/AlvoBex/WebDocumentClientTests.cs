@@ -6,7 +6,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.AlvoBex
 {
     /// <summary>
     /// The web service's document client (part 054): report files downloaded to a path and copies

@@ -3,7 +3,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.ValriRio.Fields;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.ValriRio
 {
     /// <summary>
     /// A party's address as a merge field in a chosen format (ActorAddressFormatter, AddressFormatter).

@@ -5,7 +5,7 @@ using OBVATO.Tests.Support;
 using OBVATO.ValriRio.Fields;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.ValriRio
 {
     /// <summary>
     /// A corporation's merge fields (the CRP group of FieldLoader90) on its reference date.

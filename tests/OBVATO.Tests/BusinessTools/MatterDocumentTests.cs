@@ -20,7 +20,7 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using Xunit;
 
-namespace OBVATO.Tests.DOCS
+namespace OBVATO.Tests.BusinessTools
 {
     /// <summary>
     /// The documents of a matter made by the matter wizard on a new firm database: a document
