@@ -15,7 +15,7 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
-namespace OBVATO.Tests.BM
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The finance jobs of a new firm (its chart of accounts, taxes and codes from the data

@@ -6,7 +6,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.BM
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// A kind of activity as the definition screen makes it (ActivityDefinitionModel): a billable

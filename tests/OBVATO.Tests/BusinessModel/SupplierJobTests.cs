@@ -14,7 +14,7 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
-namespace OBVATO.Tests.BM
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The supplier jobs of a new firm (initialised as the program does an empty database: its

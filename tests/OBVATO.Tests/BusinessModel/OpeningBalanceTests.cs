@@ -3,7 +3,7 @@ using OBVATO.Business.Model;
 using OBVATO.Core.DataObjects;
 using Xunit;
 
-namespace OBVATO.Tests.BM
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The rows of the opening balance screens of the sub-ledger (receivables, payables): one

@@ -9,7 +9,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.BM
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The recurring entries of the general ledger: an entry kept as a template (as the entry

@@ -8,7 +8,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.BM
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The trust accounts of the ledger as the account screen makes them (GLAccountModel): the
