@@ -8,7 +8,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessTools
 {
     /// <summary>
     /// The assignees of a matter's activities handed over to others in one request

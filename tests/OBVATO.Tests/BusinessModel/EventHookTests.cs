@@ -16,7 +16,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The events' hooks and the web hooks on a new firm database: a hook defined on an event

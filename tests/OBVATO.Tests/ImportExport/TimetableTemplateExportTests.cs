@@ -8,7 +8,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
     /// A timetable template is exported to a package (TimetableTemplateImportExport.Export), as the

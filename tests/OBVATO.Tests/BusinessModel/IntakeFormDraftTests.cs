@@ -6,7 +6,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// An intake form's draft (MatterFormWizardModel): a form matter whose requester is the person

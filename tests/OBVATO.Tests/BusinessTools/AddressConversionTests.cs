@@ -3,7 +3,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessTools
 {
     /// <summary>
     /// An address entered in the free international form is turned into the North American form

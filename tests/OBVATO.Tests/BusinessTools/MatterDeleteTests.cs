@@ -7,7 +7,7 @@ using OBVATO.Core.Filter;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessTools
 {
     /// <summary>
     /// A matter with no entries (its opening activity removed) is deleted after the matter list's check, and a closed one is

@@ -3,7 +3,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.JobScheduler;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessTools
 {
     /// <summary>
     /// The rules the scheduled jobs (BTScheduledJobDef.ScheduleNextRun) and the screens' validation

@@ -9,7 +9,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The opening list of a bank account's outstanding cheques and deposits (the ledger opening's

@@ -5,7 +5,7 @@ using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The rows of a matter's intervenors and of their relations (IntervenorCollectionItemModel,

@@ -5,7 +5,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The activity card (ActivityModel) saves an activity only when its checks pass.

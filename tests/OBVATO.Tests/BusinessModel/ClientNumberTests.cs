@@ -4,7 +4,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// A new client's number (ClientModel starts it in automatic numbering): the client card checks

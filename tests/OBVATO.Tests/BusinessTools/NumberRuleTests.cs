@@ -5,7 +5,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE
+namespace OBVATO.Tests.BusinessTools
 {
     /// <summary>
     /// On a new firm database, clients, matters and invoices take their numbers from the firm's
