@@ -7,7 +7,7 @@ using OBVATO.ImportExport.Poco;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.IMP
+namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
     /// A matter opening request sent by an outside application (BTPoco.FillMatter, which reads

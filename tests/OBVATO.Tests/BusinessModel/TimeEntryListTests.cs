@@ -8,7 +8,7 @@ using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.COREM
+namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
     /// The time-entry list of the current employee (TimeEntryCollectionLoader): the time the user

@@ -8,7 +8,7 @@ using OBVATO.ImportExport;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.IMP
+namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
     /// The export of part 032 (Exporter, as file sharing and the matter report hand an actor or

@@ -5,7 +5,7 @@ using OBVATO.ImportExport;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.IMP
+namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
     /// The links of part 032 between the program's records and the ids of an external system

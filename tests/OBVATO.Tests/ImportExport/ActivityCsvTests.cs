@@ -5,7 +5,7 @@ using OBVATO.ImportExport;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.IMP
+namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
     /// The activity import of part 032 (ActivityCSV: a semicolon file of activities to plan, one a

@@ -9,7 +9,7 @@ using OBVATO.ImportExport;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.COREM
+namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
     /// The actors a migration of listed matters takes along (Migrator, before its importers run):
