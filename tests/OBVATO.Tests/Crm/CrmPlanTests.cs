@@ -10,7 +10,7 @@ using OBVATO.CRM.UI;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE2
+namespace OBVATO.Tests.Crm
 {
     /// <summary>
     /// The CRM of part 014 (plans of client files, products, dated price lists) on a fresh

@@ -5,7 +5,7 @@ using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CORE2
+namespace OBVATO.Tests.Web
 {
     /// <summary>
     /// The web api's own tables (part 047): refresh tokens and sessions, on a fresh database

@@ -6,7 +6,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE2
+namespace OBVATO.Tests.DocGenerator
 {
     /// <summary>
     /// The content library of the document generator (part 015): items of each kind in the base

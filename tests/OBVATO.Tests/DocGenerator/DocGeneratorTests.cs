@@ -13,7 +13,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE2
+namespace OBVATO.Tests.DocGenerator
 {
     /// <summary>
     /// The document generator of part 015 (the plural forms that texts agree through) on a fresh

@@ -10,7 +10,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.CORE2
+namespace OBVATO.Tests.DocGenerator
 {
     /// <summary>
     /// The matter choice of the report parameters (part 015, read by every report builder of

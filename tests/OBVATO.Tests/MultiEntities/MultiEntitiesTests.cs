@@ -11,7 +11,7 @@ using OBVATO.Utilities;
 using OBVATO.Utilities.Extensions;
 using Xunit;
 
-namespace OBVATO.Tests.CORE2
+namespace OBVATO.Tests.MultiEntities
 {
     /// <summary>
     /// The multi-entities hub of part 019: its database (MultiEntitiesDb) built by the program's
