@@ -4,7 +4,7 @@ using OBVATO.Business.UI;
 using OBVATO.Core.DataObjects;
 using Xunit;
 
-namespace OBVATO.Tests.LIBS
+namespace OBVATO.Tests.UI
 {
     /// <summary>
     /// The message properties of an e-mail kept in a matter's folder, as the document list reads them

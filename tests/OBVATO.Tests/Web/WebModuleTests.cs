@@ -5,7 +5,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Web.CoreContext;
 using Xunit;
 
-namespace OBVATO.Tests.BUI
+namespace OBVATO.Tests.Web
 {
     /// <summary>
     /// The colour themes of the screens (WebModule, read by the employee preferences): the theme

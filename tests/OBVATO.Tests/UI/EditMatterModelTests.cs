@@ -6,7 +6,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.BUI
+namespace OBVATO.Tests.UI
 {
     /// <summary>
     /// The matter editing screen's model (JCEditMatterModel) on a fresh firm database.
