@@ -9,7 +9,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.INDEX
+namespace OBVATO.Tests.DataObjects
 {
     /// <summary>
     /// The lists, filters and conflict searches read the search index (indexed_data...): each

@@ -5,7 +5,7 @@ using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.CoreB
+namespace OBVATO.Tests.DataObjects
 {
     /// <summary>
     /// The result of a web link check kept per object (WebLinkStatus, as the document content

@@ -11,7 +11,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.LEDES
+namespace OBVATO.Tests.BusinessTools
 {
     /// <summary>
     /// An invoice of the firm database exported as a LEDES 1998B file. The LEDES licence stays in
