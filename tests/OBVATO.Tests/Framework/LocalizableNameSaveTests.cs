@@ -6,7 +6,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.LSTR
+namespace OBVATO.Tests.Framework
 {
     /// <summary>
     /// A localizable name that the screen model creates empty (and stores at once) and that the user

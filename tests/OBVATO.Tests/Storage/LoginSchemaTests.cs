@@ -4,7 +4,7 @@ using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.SCHEMA
+namespace OBVATO.Tests.Storage
 {
     /// <summary>
     /// The firm database (JCDb) installs the login schema's last versions (core_login 1.51-1.54

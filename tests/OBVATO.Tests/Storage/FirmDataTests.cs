@@ -12,7 +12,7 @@ using OBVATO.Tests.Support;
 using OBVATO.Utilities;
 using Xunit;
 
-namespace OBVATO.Tests.SEED
+namespace OBVATO.Tests.Storage
 {
     /// <summary>
     /// A new firm database holds the firm's data that the data schemas create (chart of accounts,

@@ -6,7 +6,7 @@ using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using Xunit;
 
-namespace OBVATO.Tests.SEED
+namespace OBVATO.Tests.Storage
 {
     /// <summary>
     /// A fresh firm database holds the system rows that the code reads by system id: the system
