@@ -9,7 +9,7 @@ using Xunit;
 namespace OBVATO.Tests.AlvoBex
 {
     /// <summary>
-    /// The web service's document client (part 054): report files downloaded to a path and copies
+    /// The web service's document client (AlvoBex.Client): report files downloaded to a path and copies
     /// of the contents of the template library.
     /// </summary>
     public class WebDocumentClientTests

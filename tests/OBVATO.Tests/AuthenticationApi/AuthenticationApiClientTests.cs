@@ -8,7 +8,7 @@ using Xunit;
 namespace OBVATO.Tests.AuthenticationApi
 {
     /// <summary>
-    /// The web API sign-in (parts 001 and 048): the password grant posted to the token endpoint, the
+    /// The web API sign-in (OBVATO.AuthenticationApi.Client and OBVATO.WebApi.Client): the password grant posted to the token endpoint, the
     /// tokens kept and sent with later calls, their refresh and a refused sign-in.
     /// </summary>
     public class AuthenticationApiClientTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace OBVATO.Tests.Crm
 {
     /// <summary>
-    /// The CRM of part 014 (plans of client files, products, dated price lists) on a fresh
+    /// The CRM of OBVATO.Core.CRM (plans of client files, products, dated price lists) on a fresh
     /// firm database.
     /// </summary>
     public class CrmPlanTests : IClassFixture<DatabaseFixture>

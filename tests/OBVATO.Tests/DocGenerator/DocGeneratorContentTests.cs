@@ -9,7 +9,7 @@ using Xunit;
 namespace OBVATO.Tests.DocGenerator
 {
     /// <summary>
-    /// The content library of the document generator (part 015): items of each kind in the base
+    /// The content library of the document generator (OBVATO.Core.DocGenerator): items of each kind in the base
     /// table and their detail tables, chains of templates, on a fresh database with the program's
     /// DocGenerator schema.
     /// </summary>

@@ -16,7 +16,7 @@ using Xunit;
 namespace OBVATO.Tests.DocGenerator
 {
     /// <summary>
-    /// The document generator of part 015 (the plural forms that texts agree through) on a fresh
+    /// The document generator of OBVATO.Core.DocGenerator (the plural forms that texts agree through) on a fresh
     /// database with the program's DocGenerator schema.
     /// </summary>
     public class DocGeneratorTests : IClassFixture<DatabaseFixture>

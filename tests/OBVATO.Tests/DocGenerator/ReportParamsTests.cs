@@ -13,8 +13,8 @@ using Xunit;
 namespace OBVATO.Tests.DocGenerator
 {
     /// <summary>
-    /// The matter choice of the report parameters (part 015, read by every report builder of
-    /// part 043): "the matters of which I am the client responsible" on the firm database, through
+    /// The matter choice of the report parameters (OBVATO.Core.DocGenerator, read by every report builder of
+    /// OBVATO.Reporting): "the matters of which I am the client responsible" on the firm database, through
     /// the matter-actor index.
     /// </summary>
     public class ReportParamsTests : IClassFixture<DatabaseFixture>

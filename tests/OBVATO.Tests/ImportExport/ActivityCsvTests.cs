@@ -8,7 +8,7 @@ using Xunit;
 namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
-    /// The activity import of part 032 (ActivityCSV: a semicolon file of activities to plan, one a
+    /// The activity import of OBVATO.ImportExport (ActivityCSV: a semicolon file of activities to plan, one a
     /// row) on a new firm.
     /// </summary>
     public class ActivityCsvTests : IClassFixture<DatabaseFixture>

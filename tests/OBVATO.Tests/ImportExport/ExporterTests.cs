@@ -11,7 +11,7 @@ using Xunit;
 namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
-    /// The export of part 032 (Exporter, as file sharing and the matter report hand an actor or
+    /// The export of OBVATO.ImportExport (Exporter, as file sharing and the matter report hand an actor or
     /// matter to it) and the import of such an export (Importer, as file sharing reads it back)
     /// on the firm's database.
     /// </summary>

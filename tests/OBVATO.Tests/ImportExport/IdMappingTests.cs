@@ -8,7 +8,7 @@ using Xunit;
 namespace OBVATO.Tests.ImportExport
 {
     /// <summary>
-    /// The links of part 032 between the program's records and the ids of an external system
+    /// The links of OBVATO.ImportExport between the program's records and the ids of an external system
     /// (BTIdMapping, as the data importers and the conflict import call it), on a fresh database
     /// with the program's import/export schema.
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace OBVATO.Tests.MultiEntities
 {
     /// <summary>
-    /// The multi-entities hub of part 019: its database (MultiEntitiesDb) built by the program's
+    /// The multi-entities hub of OBVATO.Core.MultiEntities: its database (MultiEntitiesDb) built by the program's
     /// schema classes, reached through the hub's configuration file.
     /// </summary>
     public class MultiEntitiesTests : IClassFixture<DatabaseFixture>

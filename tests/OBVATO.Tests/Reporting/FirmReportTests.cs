@@ -24,7 +24,7 @@ using Xunit;
 namespace OBVATO.Tests.Reporting
 {
     /// <summary>
-    /// The reports of part 043 on a new firm database (JCDb, with the firm's data), run by its
+    /// The reports of OBVATO.Reporting on a new firm database (JCDb, with the firm's data), run by its
     /// administrator: two clients' matters, time entries of the firm's codes, an outlay and an
     /// invoice made by the business tools; each report is created as its screen creates it, and
     /// exported through ReportingFacade with its template from the document generator's tables.

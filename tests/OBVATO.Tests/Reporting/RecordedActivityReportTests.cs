@@ -14,7 +14,7 @@ using Xunit;
 namespace OBVATO.Tests.Reporting
 {
     /// <summary>
-    /// The recorded activities report (report builder of part 043) on the firm database, run by a
+    /// The recorded activities report (report builder of OBVATO.Reporting) on the firm database, run by a
     /// logged-in user of the firm's administrator profile: from the report menu, the time entries
     /// and outlays of the chosen matters in the period; from the time-entry list, exactly the
     /// entries it hands over.

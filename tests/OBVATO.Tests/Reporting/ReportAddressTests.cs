@@ -7,7 +7,7 @@ using Xunit;
 namespace OBVATO.Tests.Reporting
 {
     /// <summary>
-    /// The address lines that the reports print (BTRpData.FormatAddress, part 043) for a North
+    /// The address lines that the reports print (BTRpData.FormatAddress, OBVATO.Reporting) for a North
     /// American address that has no civic address line.
     /// </summary>
     public class ReportAddressTests : IClassFixture<DatabaseFixture>

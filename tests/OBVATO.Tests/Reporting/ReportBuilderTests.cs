@@ -12,7 +12,7 @@ using Xunit;
 namespace OBVATO.Tests.Reporting
 {
     /// <summary>
-    /// The report builders of part 043 on the firm database: the list of activity codes (report 29)
+    /// The report builders of OBVATO.Reporting on the firm database: the list of activity codes (report 29)
     /// gives the chosen codes, with both descriptions and the nature code of each.
     /// </summary>
     public class ReportBuilderTests : IClassFixture<DatabaseFixture>

@@ -13,7 +13,7 @@ using Xunit;
 namespace OBVATO.Tests.Reporting
 {
     /// <summary>
-    /// The stored report results (part 020): the report result database that the entity host opens
+    /// The stored report results (OBVATO.Core.Report): the report result database that the entity host opens
     /// with BTReportResult.CreateContext, a result saved with its sections and rows, read back by its
     /// order number and paged by section.
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace OBVATO.Tests.Reporting
 {
     /// <summary>
-    /// The registers of a corporation's shares (part 043) after 100 shares are issued to one holder
+    /// The registers of a corporation's shares (OBVATO.Reporting) after 100 shares are issued to one holder
     /// and 40 of them are transferred to another (STMultiTransferModel, the transfer screen's model).
     /// </summary>
     public class ShareRegisterTests : IClassFixture<FirmReportTests.Firm>

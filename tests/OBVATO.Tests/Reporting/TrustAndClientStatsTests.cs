@@ -16,7 +16,7 @@ using Xunit;
 namespace OBVATO.Tests.Reporting
 {
     /// <summary>
-    /// The trust journal and the client statistics per matter (part 043) on the firm's two matters,
+    /// The trust journal and the client statistics per matter (OBVATO.Reporting) on the firm's two matters,
     /// one invoiced, with a trust deposit made through its screen's model (TrustDepositModel).
     /// </summary>
     public class TrustAndClientStatsTests : IClassFixture<FirmReportTests.Firm>

@@ -7,7 +7,7 @@ using Xunit;
 namespace OBVATO.Tests.Start
 {
     /// <summary>
-    /// The services host's start (part 045, as OBVATO.Hosts' "services" runs it): the services module
+    /// The services host's start (OBVATO.Service.Common, as OBVATO.Hosts' "services" runs it): the services module
     /// from its settings file logs in to the configured PostgreSQL, registers itself and its settings.
     /// </summary>
     public class ServicesStartTests : IClassFixture<DatabaseFixture>

@@ -9,7 +9,7 @@ using Xunit;
 namespace OBVATO.Tests.Start
 {
     /// <summary>
-    /// The web API core (part 049, as OBVATO.Hosts' "webapi" runs it): an account request becomes a login
+    /// The web API core (OBVATO.WebAPI.Core, as OBVATO.Hosts' "webapi" runs it): an account request becomes a login
     /// saved in the firm database, and the stored login answers as the same account; a user name
     /// already used or empty is refused.
     /// </summary>

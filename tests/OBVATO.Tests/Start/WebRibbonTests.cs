@@ -9,7 +9,7 @@ using Xunit;
 namespace OBVATO.Tests.Start
 {
     /// <summary>
-    /// The web add-ins' tab (WebRibbon, part 040): Office asks for the markup of a window kind, also the Outlook
+    /// The web add-ins' tab (WebRibbon, OBVATO.Office.Addin): Office asks for the markup of a window kind, also the Outlook
     /// explorer that the desktop ribbon leaves without a tab, and calls by name the callbacks that it names on
     /// the ribbon that the add-in's ThisAddIn hands it (Excel: WebExcelRibbon; PowerPoint, Outlook: WebRibbon).
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace OBVATO.Tests.Web
 {
     /// <summary>
-    /// The web api's own tables (part 047): refresh tokens and sessions, on a fresh database
+    /// The web api's own tables (OBVATO.Core.DataObjects): refresh tokens and sessions, on a fresh database
     /// built by the program's schema classes.
     /// </summary>
     public class WebTests : IClassFixture<DatabaseFixture>
