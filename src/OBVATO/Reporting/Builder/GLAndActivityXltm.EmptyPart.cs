@@ -1,6 +1,0 @@
-namespace OBVATO.Reporting.Builder
-{
-    public partial class GLAndActivityXltm : BaseXltmReport, IReportBuilder
-    {
-    }
-}
