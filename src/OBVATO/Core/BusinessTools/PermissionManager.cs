@@ -216,7 +216,7 @@ namespace OBVATO.Core.BusinessTools {
 			}
 
 			if (context.CurrentProfileIds.Any(x => !BTRole.IsSystemRole(x, context)))
-				return FeaturePermissionAccess.Allowed;
+				return GetAccess(GetClassIdForPermission(businessObjectType), actionId, context);
 
 			// Restricted users
 			if (context.CurrentProfileIds.Contains(BTRole.GetId(OBVATO.Classes.RoleSystemId.RestrictedUsers, context))) {
