@@ -2865,7 +2865,8 @@ namespace OBVATO.Core.BusinessTools
 		/// <returns>True si l'acteur est à restreindre</returns>
 		public static bool IsRestricted(int actorId, Context context)
 		{
-			// Any exception during the check yields false, which means not restricted.
+			// Any exception during the check counts as restricted, so a read error hides the actor
+			// rather than exposing it.
 			DbStorageRef connection = context.Storage.NewReference();
 			try
 			{
@@ -2877,7 +2878,7 @@ namespace OBVATO.Core.BusinessTools
 			}
 			catch (Exception)
 			{
-				return false;
+				return true;
 			}
 		}
 
