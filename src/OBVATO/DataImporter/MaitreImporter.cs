@@ -511,6 +511,7 @@ namespace OBVATO.DataImporter
                     UserLogin login = new UserLogin(Context);
                     login.Actor = actor;
                     login.Password = "Bienvenue";
+                    login.PwdIsExpired = true;
 
                     login.UserCode = usager.Code.Trim();
                     login.UserName = usager.Code.Trim();

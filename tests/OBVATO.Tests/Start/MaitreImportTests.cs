@@ -61,5 +61,19 @@ namespace OBVATO.Tests.Start
             // The same Maitre matter imported again is the matter already made (its mapping).
             Assert.Equal(matter.Id, new MaitreImporter(m_context, null).ImportMatter(done.MetaData.Result.Matter));
         }
+
+        [Fact]
+        public void AnImportedUserMustChangeHisFirstPasswordAtHisFirstLogin()
+        {
+            using (var db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                Assert.True(new MaitreImporter(context, null).ImportActor(new MaitreUsager { ID = 5, Nom = "Marie Roy", Code = "MRO", Actif = true }));
+
+                UserLogin login = UserLogin.Load("MRO", context);
+                Assert.NotNull(login);
+                Assert.True(login.PwdIsExpired);
+            }
+        }
     }
 }
