@@ -357,8 +357,8 @@ namespace OBVATO.Business.Model
         
         private void ValidateToActorId(ValidationResult result)
         {
-            // The recipient is also accepted when only a free-text giver name is present.
-            if (String.IsNullOrEmpty(Transaction.ToName) && String.IsNullOrEmpty(Transaction.FromName) && ToActorId == 0)
+            // A free-text name counts as a recipient when no actor id is set.
+            if (String.IsNullOrEmpty(Transaction.ToName) && ToActorId == 0)
             {
                 result.ErrorMessage = ModelStrings.LedgerClientAssetTransactionToActor + " " + ModelStrings.IsMandatory;
             }
