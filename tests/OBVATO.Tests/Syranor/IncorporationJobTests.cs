@@ -111,6 +111,37 @@ namespace OBVATO.Tests.Syranor
         }
 
         [Fact]
+        public void TheMinuteBookOfAnOfficeAbroadGivesTheCompanyItsDefaultNumberOfEmployees()
+        {
+            using (var db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                // The office's address is abroad, on three free lines.
+                InfoBureau office = context.GetCurrentInfoBureau();
+                var abroad = new InternationalAddress(office.ActorRef, context) { FirstLine = "8 rue de Rivoli", SecondLine = "75004 Paris", ThirdLine = "France", Rank = 2 };
+                abroad.Type = LocalizableStringManager.Instance.GetLocalizableString(abroad.ListTypeName, MoralActorAddressSystemIds.Headquarters, context, true);
+                office.ActorRef.Addresses.Add(abroad);
+                Assert.Equal(Status.Success, office.ActorRef.Save());
+                office.AddressRef = abroad;
+                Assert.Equal(Status.Success, office.Save());
+
+                var wizard = new IncorporationQuebecWizardModel(context, 0);
+                wizard.MoralActor.Name = "Acme inc.";
+                wizard.CorpoInfo.LegalForm = LocalizableStringManager.Instance.GetStringList("corpo_legal_form", context).First(x => x.SystemId == CorporateLegalFormSystemIds.BusinessCorporation);
+                Assert.Equal(Status.Ok, wizard.DoStep1());
+                CorporateBookMatterModel book = wizard.Matter;
+                var lawyer = new IntervenorCollectionItemModel(new Intervenor(context) { ActorId = NewFirm.NewPerson(context, "Anne", "Roy").Id });
+                book.ReferencePersonCollectionModel.Add(lawyer);
+                lawyer.RoleId = book.ReferencePersonCollectionModel.Roles.First(x => x.SystemId == IntervenorRoleSystemIds.MatterResponsible).Id;
+                book.LegalFormId = wizard.CorpoInfo.LegalForm.Id;
+                book.CurrentLegalSystemId = LocalizableStringManager.Instance.GetStringList("corpo_legal_system", context).First(x => x.SystemId == 0).Id;
+                Assert.Equal(Status.Ok, wizard.DoStep2());
+
+                Assert.Equal(1, BTCorpo.GetCorpoInfoFromActorId(wizard.MoralActor.Id, context).NumberEmployees?.SystemId);
+            }
+        }
+
+        [Fact]
         public void AnEnterpriseSearchSeesTheHeadOfficeAsADifferenceOnlyWhenTheExistingCompanyHasNoneAtItsPostalCode()
         {
             using (var db = new DatabaseFixture())

@@ -354,9 +354,8 @@ namespace OBVATO.Business.Model
 
             // If the client is in ONTARIO, by default, we set the the CurrenLegalSystem and InitialLegalSystem to ONTARIO 
             InfoBureau infoBureau = Context.GetCurrentInfoBureau();
-            // The legal-system defaults and the save itself happen only when the office address is
-            // a North American address with a division. Otherwise the changes made above are never
-            // saved.
+            // The legal-system defaults are set only when the office address is a North American
+            // address with a division; the defaults are saved in every case.
             if (infoBureau.AddressRef is NorthAmericanAddress
                 && (infoBureau.AddressRef as NorthAmericanAddress).Division != null)
             {
@@ -409,9 +408,9 @@ namespace OBVATO.Business.Model
                 {
                     corpoInfo.IntialLegalSystem = corpoInfo.CurrentLegalSystem;
                 }
-
-                corpoInfo.Save();
             }
+
+            corpoInfo.Save();
         }
         #endregion
 
