@@ -101,6 +101,7 @@ namespace OBVATO.Business.Model
         {
             Status status = Status.Fail;
             UserLogin userLogin = UserLogin;
+            Boolean loginIsNew = userLogin.IsNew;
 
             if (!IsValid())
                 return status;
@@ -170,9 +171,8 @@ namespace OBVATO.Business.Model
                 ConsignoSettings.UserLoginId = userLogin.Id;
                 ConsignoSettings.SaveSettings();
                 // User settings, dashboard items and steno are copied only when the login was new
-                // at the start of this save. LoginCreated reads UserLogin.IsNew, and by this point
-                // userLogin.Save() has run, so the copy depends on how that save updates IsNew.
-                if (!LoginCreated)
+                // at the start of this save and has been saved by it.
+                if (loginIsNew && LoginCreated)
                     CopyUserSettings(userLogin);
                 return status;
             }, true, false);
