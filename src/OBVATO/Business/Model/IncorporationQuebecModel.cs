@@ -855,6 +855,7 @@ namespace OBVATO.Business.Model
             // Clears every cached wrapper so that the next access rebuilds from the newly attached
             // data. AttachData then raises a change for all properties, passing null to mean every
             // property.
+            m_AvailableAddresses = null;
             m_AdministrateurCollection = null;
             m_DirigeantCollection = null;
             m_ActionnaireCollection = null;
