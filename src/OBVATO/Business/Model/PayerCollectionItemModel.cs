@@ -188,8 +188,9 @@ namespace OBVATO.Business.Model
 				if (MetaData.RepondantActorId != value)
 				{
 					MetaData.RepondantActorId = value;
-					// Drops the cached actor so it is loaded again for the new id.
+					// Drops the cached actor and reference number so they are loaded again for the new id.
 					m_RepondantActorRef = null;
+					m_RepondantReferenceNumber = null;
 					this.NotifyPropertyChanged("RepondantActorId");
 
 				}
@@ -205,8 +206,8 @@ namespace OBVATO.Business.Model
 		{
 			get
 			{
-				// The reference number is looked up once and then cached, even if RepondantActorId
-				// changes later.
+				// The reference number is looked up once and then cached until RepondantActorId
+				// changes.
 				if (Intervenor != null && string.IsNullOrEmpty(m_RepondantReferenceNumber) && RepondantActorId.HasValue)
 				{
 					m_RepondantReferenceNumber = BTIntervenor.GetIntervenorReferenceNumber(Context, RepondantActorId.Value, Intervenor.MatterId);
