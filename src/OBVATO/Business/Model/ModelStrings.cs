@@ -2120,6 +2120,12 @@ namespace OBVATO.Business.Model {
             }
         }
         
+        public static string PublishedFileEditCollectionModelName {
+            get {
+                return ResourceManager.GetString("PublishedFileEditCollectionModelName", resourceCulture);
+            }
+        }
+        
         public static string PurchaseActivityReport {
             get {
                 return ResourceManager.GetString("PurchaseActivityReport", resourceCulture);

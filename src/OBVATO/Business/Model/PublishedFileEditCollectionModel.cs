@@ -39,8 +39,7 @@ namespace OBVATO.Business.Model
 		/// </summary>
 		public override String Name
 		{
-			// This returns the activity-time collection name, not one of its own.
-			get { return ModelStrings.ActivityTimeCollectionModelName; }
+			get { return ModelStrings.PublishedFileEditCollectionModelName; }
 		}
 
 		/// <summary>
