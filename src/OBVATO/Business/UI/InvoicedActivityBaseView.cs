@@ -249,16 +249,23 @@ namespace OBVATO.Business.UI
     private void ExecuteSendToReportCommand(object parameter)
     {
       OBVATO.Reporting.IReportBuilder newInstance = OBVATO.Reporting.BusinessTools.BTBuilder.NewInstance(this.ReportSystemId, this.Context);
+      int[] array;
       if (this.SelectedItems.Any<object>())
       {
         // A row may group several activities, and the same activity can appear in more than one
         // row, so the ids are merged and de-duplicated.
-        int[] array = this.SelectedItems.Cast<RpInvoicedActivityBaseModel>().SelectMany<RpInvoicedActivityBaseModel, int>((Func<RpInvoicedActivityBaseModel, IEnumerable<int>>) (x => x.ActivityIds)).Distinct<int>().ToArray<int>();
+        array = this.SelectedItems.Cast<RpInvoicedActivityBaseModel>().SelectMany<RpInvoicedActivityBaseModel, int>((Func<RpInvoicedActivityBaseModel, IEnumerable<int>>) (x => x.ActivityIds)).Distinct<int>().ToArray<int>();
       }
       else
       {
-        int[] array = this.CollectionView.Cast<RpInvoicedActivityBaseModel>().SelectMany<RpInvoicedActivityBaseModel, int>((Func<RpInvoicedActivityBaseModel, IEnumerable<int>>) (x => x.ActivityIds)).Distinct<int>().ToArray<int>();
+        array = this.CollectionView.Cast<RpInvoicedActivityBaseModel>().SelectMany<RpInvoicedActivityBaseModel, int>((Func<RpInvoicedActivityBaseModel, IEnumerable<int>>) (x => x.ActivityIds)).Distinct<int>().ToArray<int>();
       }
+      // The report takes exactly these activities, not the whole period of a fresh builder.
+      OBVATO.Core.Filter.Criterion activityCriterion = new OBVATO.Core.Filter.Criterion(OBVATO.Core.DataObjects.IndexedDataEntity.Activity, OBVATO.Core.DataObjects.StandardAttributes.Id, array, OBVATO.Core.Filter.Criterion.Operators.In);
+      if (newInstance is OBVATO.Reporting.Builder.InvoicedActivityReport)
+        ((OBVATO.Reporting.Builder.InvoicedActivityReport) newInstance).PresetCriteria = activityCriterion;
+      else if (newInstance is OBVATO.Reporting.Builder.ARRecordedFinancialActivityReport)
+        ((OBVATO.Reporting.Builder.ARRecordedFinancialActivityReport) newInstance).PresetCriteria = activityCriterion;
       // The subtitle and report are built under the report's own language culture, so the
       // localized text matches that report.
       using (new OverrideCurrentUICulture(OBVATO.Core.Utils.ContextCultureInfoHelper.CreateCulture(this.Context, newInstance.LanguageCode)))
