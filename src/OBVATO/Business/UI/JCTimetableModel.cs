@@ -704,9 +704,11 @@ namespace OBVATO.Business.UI
             {
                 Data.IsActive = !Data.IsActive;
 
-                // IsActive is raised so the toggle button's style and tooltip bindings, which
-                // derive from it, can refresh.
+                // The toggle button's style and tooltip bindings derive from IsActive, so they are
+                // raised with it.
                 NotifyPropertyChanged("IsActive");
+                NotifyPropertyChanged("ToggleActiveInactiveIconStyle");
+                NotifyPropertyChanged("ToggleActiveButtonToolTip");
             }
 
             /// <summary>
