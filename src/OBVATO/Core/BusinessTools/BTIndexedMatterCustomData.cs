@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
+using System.Text.RegularExpressions;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.DataAccess;
 using OBVATO.Core.DataAccess.Interface;
@@ -417,7 +418,18 @@ namespace OBVATO.Core.BusinessTools
 
             foreach (var indexedMatterCustomData in collection.GetEnumerator())
             {
-                var section = GetSection(indexedMatterCustomData.CustomKey, metadataObject);
+                // A table cell is indexed under "table_column_row" (see SyncMatterCustomMetaData),
+                // and takes the section and label of its column.
+                var key = indexedMatterCustomData.CustomKey;
+                var column = metadataObject.CustomMetaDataDefSections?.Where(x => x.IsTable && x.CustomMetaDataDefs != null)
+                    .SelectMany(x => x.CustomMetaDataDefs.Where(y => Regex.IsMatch(key, "^" + Regex.Escape(x.Key + "_" + y.Key + "_") + "[0-9]+$"))).FirstOrDefault();
+
+                if (column != null)
+                {
+                    key = column.Key;
+                }
+
+                var section = GetSection(key, metadataObject);
 
                 if (section == null)
                 {
@@ -432,7 +444,7 @@ namespace OBVATO.Core.BusinessTools
                     indexedMatterCustomData.Section = section;
                 }
 
-                var label = GetLabel(indexedMatterCustomData.CustomKey, metadataObject);
+                var label = GetLabel(key, metadataObject);
 
 
                 if (!label.Matches(indexedMatterCustomData.Label))
