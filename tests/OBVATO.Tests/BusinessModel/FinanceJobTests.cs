@@ -192,6 +192,20 @@ namespace OBVATO.Tests.BusinessModel
         }
 
         [Fact]
+        public void AnAmountOfAClientWithNoTaxHasNoTaxTakenFromIt()
+        {
+            Context context = CreateContext();
+            Matter matter = SaveClientMatter(context);
+            ClientBO card = BTActor.GetClientBO(matter.Intervenors[0].ActorId, context);
+            card.TaxGroupClassificationItemId = BTClassification.GetClassification(context, ClassificationSystemIds.TaxGroupTypes, TaxGroupTypeId.NoTax).Id;
+            Assert.Equal(Status.Success, card.Save());
+
+            decimal amount = 115m;
+            Assert.Empty(BTSubLedgerTransaction.TaxesFromTotal(ref amount, DateTime.Today, matter));
+            Assert.Equal(115m, amount);
+        }
+
+        [Fact]
         public void AFeeAdjustmentOfAFixedFeeIsInvoicedOnAMatterWithNoResponsibleLawyer()
         {
             Context context = CreateContext();

@@ -225,14 +225,15 @@ namespace OBVATO.Core.BusinessTools.Ledger {
         }        
         /// <summary>
         /// amount is passed in tax-included and is replaced by the pre-tax amount only when the
-        /// matter has a tax group. Without a group it is left unchanged and no taxes are returned.
+        /// matter has a tax group that taxes. Without one it is left unchanged and no taxes are
+        /// returned.
         /// </summary>
         public static IEnumerable<TaxDetails> TaxesFromTotal(ref decimal amount, DateTime date, Matter matter) {
             IEnumerable<TaxDetails> taxCompute = new List<TaxDetails>();
             // Get the corresponding tax group.
             
             TaxGroup taxGroup = BTTax.GetTaxGroup(matter);
-            if (taxGroup != null) {
+            if (taxGroup != null && taxGroup.Type.SystemId != TaxGroupTypeId.NoTax) {
                 decimal amountbeforetaxese;
                 amountbeforetaxese = 0;
                 taxCompute = TaxesFromTotalTaxGroup(amount, ref amountbeforetaxese, taxGroup, date);
