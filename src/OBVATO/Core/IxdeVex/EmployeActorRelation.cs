@@ -22,10 +22,9 @@ namespace OBVATO.Core.IxdeVex
             foreach (Employee e in employees)
             {
                 UserLogin userLogin = new UserLogin(actor.Context);
-                // Loads by employee id first. When that finds a record, it loads again by actor
-                // id, which replaces the first result. The name is read from whichever load ran
-                // last.
-                if (userLogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.EmployeId, e.Id)) != Status.NotFound)
+                // Loads by employee id first. When that finds nothing, it loads by actor id. The
+                // name is read from whichever load ran last.
+                if (userLogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.EmployeId, e.Id)) == Status.NotFound)
                 {
                     userLogin.Load(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.ActorId, actor.Id));
                 }
