@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using OBVATO.Business.Model;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
@@ -49,6 +50,31 @@ namespace OBVATO.Tests.BusinessModel
             // The question is answered once, under the section's answer.
             MatterFormItemLinkCollectionItemModel sectionAnswer = Assert.Single(Assert.Single(reread.MatterForms).Items);
             Assert.Equal(question.Id, Assert.Single(sectionAnswer.Childrens).FormItemLink.FormItemId);
+        }
+
+        [Fact]
+        public void ASubmittedFormDescribesItsMatterByTheFormsTemplate()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                PhysicalActor requester = NewFirm.NewPerson(context, "Julie", "Côté");
+                // A template with no token is the description itself.
+                Form form = new Form(context) { MatterDescription = "Demande d'aide", Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("form_name", new Dictionary<string, string> { { "fr", "Demande" }, { "en", "Request" } }, context) };
+                Assert.Equal(Status.Success, form.Save());
+
+                ClassificationItem draftType = BTMatter.GetMatterTypeFromSystemId(MatterTypeSystemIds.FormDraft, context, true);
+                MatterFormWizardModel wizard = new MatterFormWizardModel(context, context, null, draftType, requester.Id) { FormId = form.Id };
+                Assert.True(wizard.ExecuteNext());
+                Assert.True(wizard.SaveFormDraft(), wizard.GetErrorMsg());
+                Assert.True(wizard.SubmitMatterForm(), wizard.GetErrorMsg());
+                Assert.Equal("Demande d'aide", wizard.MatterModel.Description);
+
+                // The text after the last token is kept.
+                Matter matter = wizard.MatterModel.GetMatter();
+                matter.MatterForms.First().Form.MatterDescription = "[form:Nom] à rappeler";
+                Assert.Equal(" à rappeler", BTFormData.FormatMatterDescription(matter, false));
+            }
         }
     }
 }

@@ -142,9 +142,9 @@ namespace OBVATO.Core.BusinessTools
                         inQuote = !inQuote;
                     }
                 }
-                // Text after the last ']' is never appended, and neither is the text of a '[' left
-                // unclosed. If the template has no '[' at all, this returns an empty string rather
-                // than rawDesc.
+                // The text after the last ']', a '[' left unclosed with its text, or the whole
+                // template when it has no '[', is kept as it is.
+                formattedDescription += !lastCut.HasValue ? rawDesc : rawDesc.Substring(lastCut.Value + (inCut ? 0 : 1));
                 return formattedDescription;
             }
 
