@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using OBVATO.Business.Model;
 using OBVATO.Classes;
 using OBVATO.Core;
@@ -39,6 +40,9 @@ namespace OBVATO.Tests.Storage
             LocalizableStringManager strings = Singleton<LocalizableStringManager>.Instance;
             Assert.NotNull(BTGL.GetAccount("4250", context));
             Assert.NotNull(BTTax.GetBySystemId(TaxSystemId.QcPST, context));
+            TaxGroupCollection taxGroups = new TaxGroupCollection(context);
+            Assert.Equal(Status.Success, taxGroups.Load());
+            Assert.Equal(new[] { "PST only", "GST + PST" }, new[] { TaxGroupSystemId.BcPSTTaxOnlyGroup, TaxGroupSystemId.BcGSTPSTTaxGroup }.Select(x => Assert.Single(taxGroups, y => y.SystemId == x).Name["en"]));
             Assert.Equal("Maître", strings.GetLocalizableString("physical_actor_title", PhysicalActorTitleSystemIds.Maitre, context)["fr"]);
             Assert.Equal("Bureau", strings.GetLocalizableString("physical_email_type", PhysicalActorEmailSystemIds.Office, context)["fr"]);
             Assert.NotNull(BTClassification.GetClassification(context, ClassificationSystemIds.IntervenorRole, IntervenorRoleSystemIds.Client));

@@ -641,7 +641,7 @@ namespace OBVATO.Core.BusinessTools.Ledger
             
             // BRITISH COLUMBIA GSTPST tax pair
             province = DivisionCollection.Get(context).First(x => x.Abbreviation.Equals("BC", StringComparison.InvariantCultureIgnoreCase));
-            CreateTaxGroup("TVP seulement", "PST only", TaxGroupSystemId.BcGSTPSTTaxGroup, 
+            CreateTaxGroup("TVP seulement", "PST only", TaxGroupSystemId.BcPSTTaxOnlyGroup, 
                     new[] { BTTax.GetBySystemId(TaxSystemId.BcPST, context) }, classificationDef.Items.FirstOrDefault(
                     x => x.SystemId == TaxGroupTypeId.PSTTaxOnly), province, context);
 
