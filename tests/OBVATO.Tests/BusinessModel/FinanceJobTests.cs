@@ -246,6 +246,13 @@ namespace OBVATO.Tests.BusinessModel
         }
 
         [Fact]
+        public void TheWorkInProgressOfAllMattersIsTotalledWithoutACriteria()
+        {
+            Context context = CreateContext();
+            Assert.Equal(Status.Success, new TECAggregate(context).Load(null));
+        }
+
+        [Fact]
         public void ACreditNoteLowersTheInvoiceByItsFeesAndTaxes()
         {
             Context context = CreateContext();

@@ -50,9 +50,9 @@ namespace OBVATO.Core.DataAccess
             // being totalled are chosen only by these joins and the criteria.
             this.AppendFromTable(queryBuilder);
 
-            queryBuilder += "WHERE ";
             if (criteria != null && !criteria.IsEmpty)
             {
+                queryBuilder += "WHERE ";
                 queryBuilder += criteria.ToString(this);
             }
 
