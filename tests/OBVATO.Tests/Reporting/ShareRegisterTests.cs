@@ -59,6 +59,19 @@ namespace OBVATO.Tests.Reporting
         }
 
         [Fact]
+        public void TheCompaniesOnFileAreReadOnePageAtATime()
+        {
+            foreach (string name in new[] { "Gestion Côté inc.", "Gestion Dion inc." })
+                Assert.Equal(Status.Success, new MoralActor(m_context) { Name = name }.Save());
+
+            MoralActorReport companies = new MoralActorReport(m_context);
+            Assert.Equal(Status.Success, companies.Load(null, 0, 1));
+            string first = Assert.Single(companies).Name;
+            Assert.Equal(Status.Success, companies.Load(null, 1, 1));
+            Assert.NotEqual(first, Assert.Single(companies).Name);
+        }
+
+        [Fact]
         public void FortySharesTransferredShowInTheRegistersAndTheirExport()
         {
             MoralActor company = WithAddress(new MoralActor(m_context) { Name = "Gestion Roy inc." }, "1000 rue Sherbrooke", "Montréal", "H3A 1G1");

@@ -61,6 +61,7 @@ namespace OBVATO.Core.DataAccess
             }
             // Rows are always sorted by organization name.
             qb += "ORDER BY " + Column(MoralActorReportAttributes.Name);
+            AppendOffsetLimit(qb, offset, limit);
             return qb;
         }
     }
