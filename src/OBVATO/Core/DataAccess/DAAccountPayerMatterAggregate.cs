@@ -60,7 +60,9 @@ namespace OBVATO.Core.DataAccess {
             queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Date, true) + ",";
             queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Type, true) + ",";
             queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Balance, true) + ",";
-            queryBuilder += Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision, true) + ",";
+            // The provision is split across the payers in proportion to each payer's share.
+            queryBuilder += "(" + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision, true) + " * COALESCE(" + Column(LedgerEntity.SubLedgerTransactionPayor, SubLedgerTransactionPayorAttributes.Amount, true) + ", 0) / NULLIF(SUM(COALESCE("
+                         + Column(LedgerEntity.SubLedgerTransactionPayor, SubLedgerTransactionPayorAttributes.Amount, true) + ", 0)) OVER (PARTITION BY " + Column(IndexedDataEntity.SubLedgerTransaction, StandardAttributes.Id, true) + "), 0)) AS " + Column(IndexedDataEntity.SubLedgerTransaction, IndexedSubLedgerTransactionAttributes.Provision, false) + ",";
             queryBuilder += Column(LedgerEntity.SubLedgerTransactionPayor, SubLedgerTransactionPayorAttributes.ActorId, true) + ",";
             // Per payer, the current amount is that payer's share plus applications dated before
             // the query date. When this transaction is the applied-to side the applied payor
