@@ -1,5 +1,6 @@
 using System.Linq;
 using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Storage;
@@ -89,6 +90,19 @@ namespace OBVATO.Tests.DataObjects
             Assert.Equal(CoreStrings.ErrorToActorCorporateBook, book.ValidationManager.GetErrorMessage("MatterTypeMetaData"));
             Assert.Equal(Status.InvalidObject, book.Save());
             Assert.True(book.IsNew);
+        }
+
+        [Fact]
+        public void ActorsIdNumberIsListedWithTheColumnsAsked()
+        {
+            Context context = CreateContext();
+            MoralActor actor = new MoralActor(context) { Name = "Gestion Roy inc." };
+            Assert.True(BTIdNumber.Add(actor.IdNumbers, MoralActorIdNumbersSystemIds.OntarioEnterpriseNumber, "7654321"));
+            Assert.Equal(Status.Success, actor.Save());
+
+            IdNumberReport numbers = BTIdNumber.GetIdNumberReport(context, attributes: new System.Enum[] { IdNumberReportAttributes.Value, IdNumberReportAttributes.ObjectId, StandardAttributes.Id });
+            Assert.NotNull(numbers);
+            Assert.Contains("7654321", numbers.Select(x => x.Value));
         }
     }
 }

@@ -123,7 +123,7 @@ namespace OBVATO.Core.DataAccess
 
         /// <summary>
         /// Selects only the requested attributes. Only Id and Value map to a column here; any other
-        /// attribute adds nothing but its preceding separator.
+        /// attribute is skipped, with its ", ".
         /// </summary>
         public override QueryBuilder BuildAttributeQuery(
             IEnumerable<Enum> attributes,
@@ -141,6 +141,11 @@ namespace OBVATO.Core.DataAccess
             bool first = true;
             foreach (var attribute in attributes)
             {
+                if (!attribute.Equals(StandardAttributes.Id) && !attribute.Equals(IdNumberReportAttributes.Value))
+                {
+                    continue;
+                }
+
                 if (!first)
                 {
                     query += ", ";
