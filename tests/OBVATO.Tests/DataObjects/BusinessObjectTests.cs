@@ -103,6 +103,7 @@ namespace OBVATO.Tests.DataObjects
             IdNumberReport numbers = BTIdNumber.GetIdNumberReport(context, attributes: new System.Enum[] { IdNumberReportAttributes.Value, IdNumberReportAttributes.ObjectId, StandardAttributes.Id });
             Assert.NotNull(numbers);
             Assert.Contains("7654321", numbers.Select(x => x.Value));
+            Assert.Contains("7654321", BTIdNumber.GetIdNumberReport(context, attributes: new System.Enum[] { IdNumberReportAttributes.Value }).Select(x => x.Value));
         }
     }
 }

@@ -178,8 +178,9 @@ namespace OBVATO.Core.DataAccess
             // Add sort
             if (sortDescriptor.Count == 0)
             {
-                // Uses the same default order as BuildLoadQuery so both queries page identically.
-                query += "ORDER BY " + Column(StandardAttributes.Id) + " ASC ";
+                // Uses the same default order as BuildLoadQuery so both queries page identically,
+                // on the id column itself since the Id alias may not be selected here.
+                query += "ORDER BY " + Column(BusinessEntity.IdNumber, StandardAttributes.Id, fullName: true) + " ASC ";
             }
             else
             {
