@@ -500,9 +500,9 @@ namespace OBVATO.DataImporter
                             clientBO.Number = client.Code.Trim();
 
                             OBVATO.Core.DataObjects.Actor avocat;
-                            // The responsible lawyer is looked up with the client's contact ID as
-                            // the key into the lawyer cache.
-                            if (AvocatDictionary.TryGetValue(client.ClientContactID, out avocat))
+                            // The responsible lawyer is looked up with the client's responsible
+                            // lawyer ID as the key into the lawyer cache.
+                            if (AvocatDictionary.TryGetValue(client.AvocatResponsableID, out avocat))
                             {
                                 if (avocat != null)
                                 {

@@ -75,5 +75,20 @@ namespace OBVATO.Tests.Start
                 Assert.True(login.PwdIsExpired);
             }
         }
+
+        [Fact]
+        public void AConvertedClientTakesItsResponsibleLawyer()
+        {
+            using (var db = new DatabaseFixture())
+            {
+                MaitreConverter converter = new MaitreConverter(NewFirm.Open(db));
+                converter.ConvertActor(new MaitreContact { ID = 10, IsCompany = 1, CompanyName = "Roy inc." });
+                Actor lawyer = converter.ConvertActor(new MaitreAvocat { ID = 3, Nom = "Marie Roy", Telephone = "" });
+
+                ClientBO client = converter.ConvertClient(new MaitreClient { ID = 1, Code = "C1 ", ClientContactID = 10, AvocatResponsableID = 3 });
+                Assert.Equal("C1", client.Number);
+                Assert.Same(lawyer, client.Responsible);
+            }
+        }
     }
 }
