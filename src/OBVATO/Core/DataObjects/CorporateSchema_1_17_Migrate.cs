@@ -111,14 +111,12 @@ namespace OBVATO.Core.DataObjects
         }
         /// <summary>
         /// Adds four system legal forms, then gives the existing forms sys codes and links each one
-        /// to its legal systems. The oldLegalForms list is read before the new forms are created,
-        /// so only the pre-existing entries go through the loop below.
+        /// to its legal systems. The oldLegalForms list is read after the new forms are created,
+        /// so the new entries go through the loop below with the pre-existing ones.
         /// </summary>
         private Status MigrateLegalForms(Context context)
         {
             var status = Status.Success;
-
-            var oldLegalForms = Singleton<LocalizableStringManager>.Instance.GetStringList("corpo_legal_form", context);
 
             // Create new system legal forms
             Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form", new Dictionary<string, string> { { "fr", "Fiducie" }, { "en", "Trust" }, { "sys", "TRUST" } }, context, true, 5);
@@ -127,6 +125,8 @@ namespace OBVATO.Core.DataObjects
             Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form", new Dictionary<string, string> { { "fr", "Société en nom collectif (SENC)" }, { "en", "General Partnership" }, { "sys", "SENC" } }, context, true, 3);
             Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form", new Dictionary<string, string> { { "fr", "Société en commandite (SEC)" }, { "en", "Limited Partnership" }, { "sys", "SEC" } }, context, true, 4);
             Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("corpo_legal_form", new Dictionary<string, string> { { "fr", "Association" }, { "en", "Association" }, { "sys", "ASSOCIATION" } }, context, true, 6);
+
+            var oldLegalForms = Singleton<LocalizableStringManager>.Instance.GetStringList("corpo_legal_form", context);
 
             // Existing forms with system ids 0, 1 and 2 get the sys codes CORPORATION, OSBL and
             // COOP. Other ids keep their current sys value.
