@@ -41,7 +41,7 @@ namespace OBVATO.Core.DataAccess
         #region override protected QueryBuilder BuildCreateQuery()
         protected override QueryBuilder BuildCreateQuery()
         {
-            // Both 1.7 and 1.8 inherit this script, because neither overrides this method.
+            // 1.7 overrides this method, so 1.7 and later steps do not run this script again.
             return Storage.CreateQueryBuilder() + DataAccess.Schema.Data.JE.Data_JEAvocat_SchemaRes_1_6.data;
         }
         #endregion

@@ -6,7 +6,7 @@ using OBVATO.Utilities.Logging;
 namespace OBVATO.Core.DataAccess
 {
     /// <summary>
-    /// Case-data schema step 1.7. It overrides no query, so it inherits 1.6's creation script.
+    /// Case-data schema step 1.7, built on 1.6. It has no creation script of its own.
     /// </summary>
     internal class DAData_JEAvocat_Schema_1_7 : DAData_JEAvocat_Schema_1_6
     {
@@ -35,6 +35,17 @@ namespace OBVATO.Core.DataAccess
         }
         #endregion
         
+        //---------------------------------------------
+        // overriden protected methods
+        //---------------------------------------------
+        #region override protected QueryBuilder BuildCreateQuery()
+        protected override QueryBuilder BuildCreateQuery()
+        {
+            // An empty builder, so 1.6's script does not run again (1.8 inherits this).
+            return Storage.CreateQueryBuilder();
+        }
+        #endregion
+
         //---------------------------------------------
         // private properties
         //---------------------------------------------
