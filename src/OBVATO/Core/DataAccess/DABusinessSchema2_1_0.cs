@@ -16,11 +16,11 @@ namespace OBVATO.Core.DataAccess
         #endregion
 
         /// <summary>
-        /// This constructor maps to the BusinessEntity type, while version 1.4 passes
-        /// BusinessEntity2 through the four-argument constructor.
+        /// This constructor maps to the BusinessEntity2 type, as the later versions pass it through
+        /// the four-argument constructor.
         /// </summary>
         public DABusinessSchema2_1_0(Version version, DbStorage storage)
-            : base(typeof(BusinessEntity), c_name, version, storage)
+            : base(typeof(BusinessEntity2), c_name, version, storage)
         {
         }
 
