@@ -90,17 +90,17 @@ namespace OBVATO.Core.UI
             else
             {
                
-                // In descending order the signs are mirrored so nulls still end up last when
-                // nullValuesFirst is false.
+                // These returns come before the sign is mirrored below, so nulls still end up last
+                // when nullValuesFirst is false.
                 if (!this.nullValuesFirst)
                 {
                     if (xvalue == null && yvalue != null)
                     {
-                        return -1;
+                        return 1;
                     }
                     else if (xvalue != null && yvalue == null)
                     {
-                        return 1;
+                        return -1;
                     }
                 }
                 result = Comparer.Default.Compare(xvalue, yvalue) * -1;
