@@ -37,13 +37,10 @@ namespace OBVATO.Core.UI
     #region PUBLIC METHODS
 
     /// <summary>
-    /// The lookup is cleared first, so afterwards Items lists only the tags matched by this one
-    /// item.
+    /// Adds the tags matched by this item to the entries already there, so Items lists them too.
     /// </summary>
     public void Add(object item)
     {
-      this.m_ItemsLookup.Clear();
-
       int hasTags = (int)GetValue(item);
       // Zero or negative flags add no entries.
       if (hasTags > 0)
