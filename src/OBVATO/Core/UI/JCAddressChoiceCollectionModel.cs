@@ -26,16 +26,15 @@ namespace OBVATO.Core.UI
         }
 
         /// <summary>
-        /// Shows modally and always returns true, whatever the user did in the window.
+        /// Shows modally; true only when the window closed with true (an address was picked), false
+        /// when it was closed or cancelled.
         /// </summary>
         public bool Show()
         {
             JCEmptyWindow window = new JCEmptyWindow();
             window.JCIconPath = Singleton<JCCoreResource>.Instance.Dictionary["ReminderIcon"] as Style;
             window.SizeToContent = System.Windows.SizeToContent.Height;
-            ContainerManager.ShowModal(window, this.Title, this.ControlView, this);
-
-            return true;
+            return ContainerManager.ShowModal(window, this.Title, this.ControlView, this);
         }
 
         /// <summary>
