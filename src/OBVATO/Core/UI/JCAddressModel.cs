@@ -177,10 +177,9 @@ namespace OBVATO.Core.UI
                         m_RightToolbarItems = new System.Collections.ObjectModel.ObservableCollection<IJCExecutableItem>();
                         m_RightToolbarItems.Add(new JCStandardToolbarItemModel(GetIsConfidentialCommandButton()));
 
-                        // A North American address offers conversion to international, and the
-                        // reverse. The NA field and handler names are crossed with what they
-                        // convert to, so check the handler before renaming.
-                        if (Data.Format == AddressFormat.NorthAmerica)
+                        // An international address offers conversion to North American, and the
+                        // reverse; each button is named after the format it converts to.
+                        if (Data.Format == AddressFormat.International)
                         {
                             if (m_ConvertToNAButton == null)
                             {
