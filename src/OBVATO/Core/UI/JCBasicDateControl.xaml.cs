@@ -74,11 +74,9 @@ namespace OBVATO.Core.UI
         }
 
 
-        public int DateFontFamily
+        public FontFamily DateFontFamily
         {
-            // The registered type is FontFamily, so this cast to int fails for any non-null stored
-            // value.
-            get { return (int)GetValue(DateFontFamilyProperty); }
+            get { return (FontFamily)GetValue(DateFontFamilyProperty); }
             set { SetValue(DateFontFamilyProperty, value); }
         }
         #endregion
