@@ -23,11 +23,14 @@ namespace OBVATO.Core.UI
 
 		private void Do(object parameter)
 		{
-			// Steps back until only the first content remains. If a PreviewPreviousContent handler
-			// cancels, the history does not shrink and this loop never ends.
+			// Steps back until only the first content remains, or until a PreviewPreviousContent
+			// handler cancels a step and the same content stays on top.
 			while(m_ContainerManager.HasPreviousContent())
 			{
+				FrameworkElement content = m_ContainerManager.CurrentContent;
 				m_ContainerManager.PreviousContent();
+				if (m_ContainerManager.CurrentContent == content)
+					break;
 			}
 		}
 
