@@ -449,12 +449,11 @@ namespace OBVATO.Core.UI
             if (intColumnDef.Command is NamedRelayCommand)
             {
                 cmdFE.SetValue(JCButton.ToolTipProperty, (intColumnDef.Command as NamedRelayCommand).Name);
+                // The icon style is looked up by the command's resource key; other command types
+                // keep the default button look.
+                cmdFE.SetValue(JCButton.StyleProperty, Singleton<JCCoreResource>.Instance.Dictionary[(intColumnDef.Command as NamedRelayCommand).IconResourceKey] as Style);
             }
             
-            // Assumes the command is a NamedRelayCommand whose IconResourceKey exists in the
-            // shared dictionary; any other command type throws a null reference here even though
-            // the tooltip step above checks the type.
-            cmdFE.SetValue(JCButton.StyleProperty, Singleton<JCCoreResource>.Instance.Dictionary[(intColumnDef.Command as NamedRelayCommand).IconResourceKey] as Style);
             cmdFE.SetValue(JCButton.BackgroundProperty, Brushes.Transparent);
             cmdFE.SetValue(JCButton.BorderThicknessProperty, new Thickness(0.0));
             // Buttons are fixed at 18 by 18 with a 3-unit margin so icon columns keep a constant
