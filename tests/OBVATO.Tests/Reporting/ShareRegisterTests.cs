@@ -59,8 +59,17 @@ namespace OBVATO.Tests.Reporting
         }
 
         [Fact]
-        public void TheCompaniesOnFileAreReadOnePageAtATime()
+        public void TheCompaniesAndPersonsOnFileAreReadOnePageAtATime()
         {
+            foreach (string name in new[] { "Côté", "Dion" })
+                Assert.Equal(Status.Success, new PhysicalActor(m_context) { FirstName = "Anne", LastName = name }.Save());
+
+            PhysicalActorReport persons = new PhysicalActorReport(m_context);
+            Assert.Equal(Status.Success, persons.Load(null, 0, 1));
+            int firstPerson = Assert.Single(persons).Id;
+            Assert.Equal(Status.Success, persons.Load(null, 1, 1));
+            Assert.NotEqual(firstPerson, Assert.Single(persons).Id);
+
             foreach (string name in new[] { "Gestion Côté inc.", "Gestion Dion inc." })
                 Assert.Equal(Status.Success, new MoralActor(m_context) { Name = name }.Save());
 

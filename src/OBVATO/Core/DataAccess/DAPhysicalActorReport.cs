@@ -17,8 +17,7 @@ namespace OBVATO.Core.DataAccess
     }
 
     /// <summary>
-    /// Offset and limit are accepted but never applied here, so every matching person is returned.
-    /// Rows are ordered by last name, then first name.
+    /// Rows are ordered by last name, then first name, and the offset and limit asked are applied.
     /// </summary>
     public override QueryBuilder BuildLoadQuery(OBVATO.Core.Filter.ICriteria criteria, SortDescriptor sortDescriptor, int offset = 0, int limit = 0)
     {
@@ -58,6 +57,7 @@ namespace OBVATO.Core.DataAccess
       // step with these names.
       sql += $@"ORDER BY {Column(PhysicalActorReportAttributes.LastName)}";
       sql += $@"         ,{Column(PhysicalActorReportAttributes.FirstName)}";
+      AppendOffsetLimit(sql, offset, limit);
 
       return sql;
     }
