@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace OBVATO.DataImporter.MatterXml
 {
     /// <summary>
-    /// The matter of the file. Dates and amounts are text (amounts with a dot as decimal point);
+    /// The matter of the file. Dates and amounts are text (amounts with a comma or a dot as decimal mark);
     /// matter_language is "Français" or another language, matter_plaintiff_defender "Demandeur" when
     /// the client sues.
     /// </summary>

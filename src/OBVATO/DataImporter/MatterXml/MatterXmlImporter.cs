@@ -677,9 +677,11 @@ namespace OBVATO.DataImporter.MatterXml
 		private decimal GetAmount(string mntStr)
 		{
 			decimal amount;
-			// Parsed with the invariant culture, so "1234.50" reads as 1234.50; a French-style
-			// "1234,50" is not read as that amount.
-			if (decimal.TryParse(mntStr, NumberStyles.Any, CultureInfo.InvariantCulture, out amount))
+			// Read first with the comma as decimal mark, as French-language files write
+			// "1234,50", then with the invariant culture, so "1234.50" and "1,234.50" read as
+			// written.
+			if (decimal.TryParse(mntStr, NumberStyles.Any, CultureInfo.GetCultureInfo("fr-CA"), out amount)
+				|| decimal.TryParse(mntStr, NumberStyles.Any, CultureInfo.InvariantCulture, out amount))
 			{
 				return amount;
 			}
