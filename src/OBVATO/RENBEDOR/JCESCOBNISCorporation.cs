@@ -22,6 +22,7 @@ namespace OBVATO.RENBEDOR
         private const string c_IncorporationDate = "Incorporation Date";
         private const string c_CorporationType = "Corporation Type";
         private const string c_Status = "Status";
+        private const string c_EffectiveDate = "Effective Date";
 
         private const string c_MailingAddress = "Mailing Address";
         private const string c_Administrator = "Administrator";
@@ -121,14 +122,16 @@ namespace OBVATO.RENBEDOR
                 groups.Add(new RENBEDORSoap.RENBEDORGroup { instance = (ctr + 1), name = c_Administrator, values = JCESCOBNISCorporationMapper.MapAdministrators(this.Administrators[ctr]) });
             }
 
+            // A name history entry goes out as its name then its effective date, and an amalgamating
+            // corporation as its name then its number, in the order the parsers read them back.
             for (int ctr = 0; ctr < this.CorporateNameHistory.Count; ctr++)
             {
-                groups.Add(new RENBEDORSoap.RENBEDORGroup { instance = (ctr + 1), name = c_Administrator, values = JCESCOBNISCorporationMapper.MapAdministrators(this.Administrators[ctr]) });
+                groups.Add(new RENBEDORSoap.RENBEDORGroup { instance = (ctr + 1), name = c_CorporateNameHistory, values = new[] { new RENBEDORSoap.RENBEDORValue { instance = 1, name = c_CorporationName, value = this.CorporateNameHistory[ctr].CorporateName }, new RENBEDORSoap.RENBEDORValue { instance = 1, name = c_EffectiveDate, value = this.CorporateNameHistory[ctr].EffectiveDate != null ? this.CorporateNameHistory[ctr].EffectiveDate.Value.ToString(c_DateFormat, this.provider) : string.Empty } } });
             }
 
             for (int ctr = 0; ctr < this.AmalgamatingCorporation.Count; ctr++)
             {
-                groups.Add(new RENBEDORSoap.RENBEDORGroup { instance = (ctr + 1), name = c_Administrator, values = JCESCOBNISCorporationMapper.MapAdministrators(this.Administrators[ctr]) });
+                groups.Add(new RENBEDORSoap.RENBEDORGroup { instance = (ctr + 1), name = c_AmalgamatingCorporation, values = new[] { new RENBEDORSoap.RENBEDORValue { instance = 1, name = c_CorporationName, value = this.AmalgamatingCorporation[ctr].CorporateName }, new RENBEDORSoap.RENBEDORValue { instance = 1, name = c_CorporationNumber, value = this.AmalgamatingCorporation[ctr].CorporateNumber.ToString() } } });
             }
         }
 

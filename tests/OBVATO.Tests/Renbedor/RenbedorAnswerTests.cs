@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Business.Model;
 using OBVATO.RENBEDOR;
@@ -77,6 +78,29 @@ namespace OBVATO.Tests.Renbedor
             JCESCOBNISAddress none;
             JCESCOBNISCorporationMapper.MapAddress(new[] { V("Line2", "1 MAIN ST") }, out none);
             Assert.Null(none);
+        }
+
+        [Fact]
+        public void ACorporationProfileWrittenBackReadsAsTheSameSections()
+        {
+            var read = new JCESCOBNISCorporation(new[] { new RENBEDORData
+            {
+                values = new[] { V("Corporation Name", "ACME LTD.") },
+                groups = new[]
+                {
+                    G("Mailing Address", V("Line1", "C/O ANN")), G("Administrator", V("Name1", "JANE"), V("Name3", "DOE")),
+                    G("Corporate_name_history", V("Name", "ACME INC."), V("Date", "01/31/2019")), G("Corporate_name_history", V("Name", "1234 ONTARIO"), V("Date", "03/07/2015")),
+                    G("Amalgamating_Corporation", V("Name", "ROE CO."), V("Number", "987")), G("Last_Document_Recorded", V("Form", "1"))
+                }
+            } });
+            var values = new List<RENBEDORValue>();
+            var groups = new List<RENBEDORGroup> { G("Last_Document_Recorded", V("Form", "1")) };
+            read.MapCorporationToRENBEDOR(ref values, ref groups);
+
+            var back = new JCESCOBNISCorporation(new[] { new RENBEDORData { values = values.ToArray(), groups = groups.ToArray() } });
+            Assert.Equal("DOE", Assert.Single(back.Administrators).LastName);
+            Assert.Equal(new[] { "ACME INC. 2019-01-31", "1234 ONTARIO 2015-03-07" }, back.CorporateNameHistory.Select(x => x.CorporateName + " " + x.EffectiveDate.Value.ToString("yyyy-MM-dd")));
+            Assert.Equal(987, Assert.Single(back.AmalgamatingCorporation).CorporateNumber);
         }
 
         [Fact]
