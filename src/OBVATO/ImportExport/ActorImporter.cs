@@ -159,7 +159,10 @@ namespace OBVATO.ImportExport
                                                                 actor.Title,
                                                                 Context);
 
-            // A company not yet imported maps to 0, and the link is then left as CopyFrom set it.
+            // A company not yet imported in this run (the order is by name) is imported first, so
+            // the person links to its copy in the target.
+            if (actor.Company != null && !Context.Mappings.ActorMapping.ContainsKey(actor.CompanyId))
+                Import(actor.Company);
             var companyId = Context.Mappings.ActorMapping.Get(actor.CompanyId);
             if (companyId != 0)
                 actorTo.CompanyId = companyId;

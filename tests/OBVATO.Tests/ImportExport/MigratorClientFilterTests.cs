@@ -44,9 +44,11 @@ namespace OBVATO.Tests.ImportExport
             return BTClassification.GetClassificationItemBySystemId(systemId, ClassificationSystemIds.IntervenorRole, m_context).Id;
         }
 
-        private int SavedActor(string name)
+        private int SavedActor(string name, int companyId = 0)
         {
             PhysicalActor actor = new PhysicalActor(m_context) { FirstName = name, LastName = "Test" };
+            if (companyId != 0)
+                actor.CompanyId = companyId;
             Assert.Equal(Status.Success, actor.Save());
             return actor.Id;
         }
@@ -109,12 +111,15 @@ namespace OBVATO.Tests.ImportExport
         public void TwoPeopleAndTheirMattersMoveToAnotherFirmDatabase()
         {
             int clientRole = RoleItemId(IntervenorRoleSystemIds.Client);
-            // Jeanne is the client of her matter; Marc is a party of his with no role (older data).
-            foreach (var (name, role) in new[] { ("Jeanne", clientRole), ("Marc", 0) })
+            // Jeanne is the client of her matter and works for Zinc, not a party; Marc is a party of
+            // his with no role (older data).
+            MoralActor zinc = new MoralActor(m_context) { Name = "Zinc" };
+            Assert.Equal(Status.Success, zinc.Save());
+            foreach (var (name, role, company) in new[] { ("Jeanne", clientRole, zinc.Id), ("Marc", 0, 0) })
             {
                 Matter matter = new Matter(m_context) { Number = "2024-05" + name, Description = "Bail",
                     MatterTypeId = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, m_context).Id };
-                Intervenor party = new Intervenor(m_context) { ActorId = SavedActor(name) };
+                Intervenor party = new Intervenor(m_context) { ActorId = SavedActor(name, company) };
                 if (role != 0)
                     party.RoleId = role;
                 matter.Intervenors.Add(party);
@@ -141,6 +146,7 @@ namespace OBVATO.Tests.ImportExport
                 MatterCollection matters = new MatterCollection(target);
                 Assert.Equal(Status.Success, matters.Load(new Criterion(MatterEntity.Matter, MatterAttributes.Number, new[] { "2024-05Jeanne", "2024-05Marc" }, Criterion.Operators.In)));
                 Assert.Equal(new[] { "2024-05Jeanne Jeanne", "2024-05Marc Marc" }, matters.Select(x => x.Number + " " + ((PhysicalActor)x.Intervenors.Single().Actor).FirstName).OrderBy(x => x));
+                Assert.Equal(new[] { "Zinc" }, matters.Select(x => ((PhysicalActor)x.Intervenors.Single().Actor).Company?.Name).Where(x => x != null));
             }
         }
     }
