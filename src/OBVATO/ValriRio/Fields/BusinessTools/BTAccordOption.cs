@@ -132,9 +132,7 @@ namespace OBVATO.ValriRio.Fields.BusinessTools
         public static void SetCorpoTitle(JDAccordOption accord, string corpoTitleSelection, Context context, List<Tuple<string, string>> CorpoTitleSelectionAvailable = null)
         {
             if (string.IsNullOrEmpty(corpoTitleSelection)) return;
-            // When no list is passed, this falls back to the intervenor selection list, not a
-            // corporate title list, so callers wanting title codes should pass their own list.
-            if (CorpoTitleSelectionAvailable == null) CorpoTitleSelectionAvailable = BTFieldOption.GetIntervenorSelection(context);
+            if (CorpoTitleSelectionAvailable == null) CorpoTitleSelectionAvailable = BTFieldOption.GetCorpoActorTitleSelection(context);
             var tuple = CorpoTitleSelectionAvailable.FirstOrDefault(x => x.Item2.ToLower() == corpoTitleSelection.ToLower());
             if (tuple != null) accord.SelectedCorpoTitle = tuple.Item1;            
         }
@@ -142,9 +140,8 @@ namespace OBVATO.ValriRio.Fields.BusinessTools
         public static void SetCorpoFunction(JDAccordOption accord, string corpoFunctionSelection, Context context, List<Tuple<string, string>> CorpoFunctionSelectionAvailable = null)
         { 
             if (string.IsNullOrEmpty(corpoFunctionSelection)) return;
-            // The default list here is also the intervenor selection list, so passing the intended
-            // function list matters.
-            if (CorpoFunctionSelectionAvailable == null) CorpoFunctionSelectionAvailable = BTFieldOption.GetIntervenorSelection(context);
+            // The default list is the functions of the title already set on the accord.
+            if (CorpoFunctionSelectionAvailable == null) CorpoFunctionSelectionAvailable = BTFieldOption.GetCorpoActorFunctionSelection(context, BTFieldOption.GetCorpoActorTitleSelection(context).Where(x => x.Item1 == accord.SelectedCorpoTitle).Select(x => x.Item2).FirstOrDefault());
             var tuple = CorpoFunctionSelectionAvailable.FirstOrDefault(x => x.Item2.ToLower() == corpoFunctionSelection.ToLower());
             if (tuple != null) accord.SelectedCorpoFunction = tuple.Item1;
         }
