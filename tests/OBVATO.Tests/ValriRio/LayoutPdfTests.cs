@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using OBVATO.Classes;
 using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
@@ -23,9 +26,11 @@ namespace OBVATO.Tests.ValriRio
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "obvato-pdf-" + Guid.NewGuid().ToString("N"));
         private readonly Context m_context;
+        private readonly DatabaseFixture m_db;
 
         public LayoutPdfTests(DatabaseFixture db)
         {
+            m_db = db;
             Directory.CreateDirectory(m_folder);
             PostgresDbStorage storage = db.CreateStorage(new JCDb(db.DatabaseName));
             Assert.True(storage.Initialize(null, true));
@@ -83,6 +88,30 @@ namespace OBVATO.Tests.ValriRio
             File.Delete(file);
             Assert.Equal("Section : Statuts", Assert.Single(pages));
             Assert.Equal(new double[] { 612, 1008 }, sizes[0]);
+        }
+
+        [Fact]
+        public void AMinuteBookHoldsTheSectionPageThenThePdfFiledUnderItOnTheMatter()
+        {
+            Context context = NewFirm.Open(m_db);
+            Assert.True(CoreModule.GetCoreModule(context).SetJCDocumentPath(m_folder));
+            Matter matter = NewFirm.NewMatter(context, NewFirm.NewPerson(context, "Anne", "Roy"), NewFirm.NewPerson(context, "Luc", "Roy"));
+            string language = Path.Combine(m_folder, CultureInfo.CurrentCulture.TwoLetterISOLanguageName);
+            Write(Path.Combine(language, "Section.xml"), Layout(Cell("Section : {RPT_SectionName}", 1), ""));
+            WritePagePdf(Path.Combine(language, "page.pdf"), 612, 1008);
+            WritePagePdf("acte.pdf", 500, 500);
+            JaltetroDoc doc;
+            Assert.Equal(Status.Success, BTJaltetro.CreateJALTETRODoc(out doc, context, matter.Id, matter.ClassId, "acte.pdf", new MemoryStream(File.ReadAllBytes(Path.Combine(m_folder, "acte.pdf")))));
+            ClassificationItem section = BTClassification.CreateClassificationItem(BTClassification.GetClassificationDef(context, ClassificationSystemIds.MinuteBookSection), new Dictionary<string, string> { { "fr", "Statuts" }, { "en", "Statuts" } }, context);
+            Assert.Equal(Status.Success, section.Save());
+            doc.Classifications.Add(new ClassificationItemLink(context) { ClassificationItemId = section.Id, ObjectClassId = doc.ClassId, ObjectId = doc.Id });
+            Assert.Equal(Status.Success, doc.Save());
+
+            string file = new PdfBuilder { TemplateBasePath = m_folder, DestinationPath = m_folder }.AssemblePdfs(context, null, new List<int> { section.Id }, matter);
+
+            // The document also starts on a right page, after a blank one.
+            Assert.Equal(new[] { "Section : Statuts", "", "" }, PdfPages.Texts(file, out var sizes));
+            Assert.Equal(new double[] { 500, 500 }, sizes[2]);
         }
 
         [Fact]

@@ -42,9 +42,9 @@ namespace OBVATO.ValriRio.Pdf
         /// <summary>
         /// Returns the merged file path. It returns an empty string when nothing was found, and
         /// also as soon as any section has a document that failed to flatten; no merge happens in
-        /// that case.
+        /// that case. The documents are those filed on relatedObject and its mapped objects.
         /// </summary>
-        public string AssemblePdfs(Context context, IJCProgress progress, List<int> classificationItemIds)
+        public string AssemblePdfs(Context context, IJCProgress progress, List<int> classificationItemIds, BusinessObject relatedObject)
         {
             Context = context;
 
@@ -68,9 +68,7 @@ namespace OBVATO.ValriRio.Pdf
                     progress.IncrementValue(null, currentItemLabel);
                 if (classificationItem != null)
                 {
-                    // relatedObject is passed as null while the item is non-null. GetDocSection
-                    // then reads relatedObject.Context and builds the mappings from it.
-                    var docSection = GetDocSection(null, classificationItem);
+                    var docSection = GetDocSection(relatedObject, classificationItem);
                     if (docSection.Any())
                     {
                         if (docSection.Any(x => x.Item3 != Status.OK))
