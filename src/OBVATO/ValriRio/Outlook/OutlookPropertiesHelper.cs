@@ -33,10 +33,10 @@ namespace OBVATO.ValriRio.Outlook
         /// </summary>
         static string c_schema = "http://schemas.microsoft.com/mapi/string/{027B42C3-34B1-4747-BE57-132DAB904A2C}/";
         /// <summary>
-        /// Search prefix for DASL queries. Its GUID differs from c_schema, so a query matches only
-        /// values stored under this namespace, not under c_schema.
+        /// Search prefix for DASL queries, in the same namespace as c_schema, so a query matches
+        /// the values stored through PropertyAccessor.
         /// </summary>
-        const string c_SqlBase = "@SQL=\"http://schemas.microsoft.com/mapi/string/{00020329-0000-0000-C000-000000000046}/";
+        const string c_SqlBase = "@SQL=\"http://schemas.microsoft.com/mapi/string/{027B42C3-34B1-4747-BE57-132DAB904A2C}/";
         const string c_SqlNumeric = "{0}/0x00000005\" = {1}";
         /// <summary>
         /// The value is inserted verbatim, without quotes. A caller passing text must supply any
