@@ -8,6 +8,7 @@ using OBVATO.Core.BusinessTools.Ledger;
 using OBVATO.Core.DataObjects;
 using OBVATO.Core.MetaData;
 using OBVATO.Core.Storage;
+using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
@@ -113,6 +114,10 @@ namespace OBVATO.Tests.BusinessModel
             credit.Postings.Add(Expense(matter, 0m, 100m));
             Assert.Equal(Status.Success, credit.Save());
             Assert.Equal(-credit.TotalWithTax, Reread((SubLedgerTransaction)credit.GetData()).Balance);
+            // The payables detail aging of the matter lists the purchase and the credit still open.
+            var aging = (RpDetailAging)new APAgingDetailReport(matter.Context) { Dates = new DateRange(DateTime.Today, DateTime.Today), MatterIds = new[] { matter.Id } }.FetchData();
+            Assert.Equal(new[] { purchase.GetSubLedgerTransaction().Id, ((SubLedgerTransaction)credit.GetData()).Id }.OrderBy(x => x),
+                aging.AgingItems.Cast<RpTransAgingItem>().Select(x => x.TransId).OrderBy(x => x));
 
             SupplierPaymentModel payment = new SupplierPaymentModel(BTLedgerSupplier.CreatePaymentTransaction(matter)) { PaymentMode = SubLedgerTransactionMode.Check };
             payment.Amount = purchase.TotalWithTax - credit.TotalWithTax;

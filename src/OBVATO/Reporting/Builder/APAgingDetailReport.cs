@@ -79,7 +79,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     if (MatterIds.Any())
                     {
-                        AddMatterCriteria(topCriteria, null, StandardAttributes.Id);
+                        AddMatterCriteria(topCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                         this.PresetCriteria = topCriteria;
                     }
                 }
@@ -92,7 +92,7 @@ namespace OBVATO.Reporting.Builder
                     {
                         // Adds to the caller's criteria in place; if PresetCriteria is not a
                         // Criteria instance the cast yields null.
-                        AddMatterCriteria(PresetCriteria as Criteria, null, StandardAttributes.Id);
+                        AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                     }
                 }
             }
