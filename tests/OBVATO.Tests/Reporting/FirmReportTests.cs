@@ -18,6 +18,7 @@ using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
 using OBVATO.Reporting.Templates;
 using OBVATO.Tests.Support;
+using OBVATO.Utilities.Excel;
 using OBVATO.Utilities.Helpers;
 using Xunit;
 
@@ -207,6 +208,20 @@ namespace OBVATO.Tests.Reporting
             Assert.Equal(dates.OrderBy(x => x), dates);
         }
 
+        [Fact]
+        public void TheOpenMatterSheetsListTheMattersNotClosed()
+        {
+            var report = new GeneralLedger(m_context) { Dates = Year };
+            object[] cells = report.Matters(true).Tables[0].Rows.Cast<DataRow>().SelectMany(x => x.ItemArray).ToArray();
+            Assert.Contains("2024-0201", cells);
+            Assert.Contains("2024-0202", cells);
+            // The preferences sheet, written into the workbook: a row for each open matter under its header.
+            Assert.True(report.OpenMatterPreferenceRows(Path.Combine(m_firm.Folder, "preferences.xlsx")) > 2);
+            // The closed matters' sheet without an end date: none of them.
+            report.Dates = new DateRange(Year.Start, null);
+            Assert.Empty(report.Matters(false).Tables[0].Rows);
+        }
+
         /// <summary>The general ledger sheet's rows, as the report hands them to the database export.</summary>
         private sealed class GeneralLedger : GLAndActivityXltm
         {
@@ -219,6 +234,26 @@ namespace OBVATO.Tests.Reporting
                 SheetDataSetFilled += (sender, e) => sheet = e.SheetDataSet;
                 PopulateF360GeneralLedgerSheet(null, c_Tab360JournalGeneral, null);
                 return sheet;
+            }
+
+            public DataSet Matters(bool open)
+            {
+                DataSet sheet = null;
+                DoNotGenerateXltmFile = true;
+                SheetDataSetFilled += (sender, e) => sheet = e.SheetDataSet;
+                PopulateF360MattersDetailSheet(null, c_Tab360DossierDetailO, null, open);
+                return sheet;
+            }
+
+            public int OpenMatterPreferenceRows(string path)
+            {
+                var creator = new ExcelFileCreator();
+                var empty = new DataSet();
+                empty.Tables.Add(c_Tab360DossierPreferences);
+                creator.ExportDataSet(empty, new CellFormatting[0], path);
+                PopulateF360MattersPreferencesSheet(creator, c_Tab360DossierPreferences, path, true);
+                using (SpreadsheetDocument document = SpreadsheetDocument.Open(path, false))
+                    return document.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Row>().Count();
             }
         }
 

@@ -207,24 +207,24 @@ namespace OBVATO.Reporting.Builder
                 crit = new OBVATO.Core.Filter.Criteria();
                 if (open == true)
                 {
-                    crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNotNull));
+                    crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNull));
                     if (Dates.End != null)
                     {
-                        // Joined with Or to the IsNotNull condition just added, not with And.
+                        // Joined with Or to the IsNull condition just added, not with And.
                         crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.GreaterThan), Criteria.LogicalOperartors.Or);
                     }
                 }
                 else
                 {
                     // With a cut-off date, a matter counts as closed if it closed on or before
-                    // that date. Without one, the IsNull condition is used instead.
+                    // that date. Without one, the IsNotNull condition is used instead.
                     if (Dates.End != null)
                     {
                         crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.LessThanOrEqual));
                     }
                     else
                     {
-                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNull));
+                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNotNull));
                     }
                 }
             }
@@ -324,7 +324,7 @@ namespace OBVATO.Reporting.Builder
                 crit = new OBVATO.Core.Filter.Criteria();
                 if (open == true)
                 {
-                    crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNotNull));
+                    crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNull));
                     if (Dates.End != null)
                     {
                         crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, Dates.End, OBVATO.Core.Filter.Criterion.Operators.GreaterThan), Criteria.LogicalOperartors.Or);
@@ -338,7 +338,7 @@ namespace OBVATO.Reporting.Builder
                     }
                     else
                     {
-                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNull));
+                        crit.Add(new OBVATO.Core.Filter.Criterion(MatterEntity.Matter, OBVATO.Core.DataObjects.LifetimeAttributes.Matter_CloseDate, null, OBVATO.Core.Filter.Criterion.Operators.IsNotNull));
                     }
                 }
             }
