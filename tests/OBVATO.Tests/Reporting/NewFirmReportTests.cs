@@ -162,6 +162,16 @@ namespace OBVATO.Tests.Reporting
         }
 
         [Fact]
+        public void AMatterSummaryOpenedFromTheReportListShowsTheMatterChosen()
+        {
+            // The report list makes the builder by its report id and gives it the matter of the screen.
+            Matter matter = NewFirm.NewMatter(m_firm.Context, NewFirm.NewPerson(m_firm.Context, "Paul", "Roy"), m_firm.Lawyer);
+            IReportBuilder summary = BTBuilder.NewInstance(32, m_firm.Context);
+            summary.MatterIds = new[] { matter.Id };
+            Assert.Equal(matter.Number, ((RpCivilMatterSummary)summary.FetchData()).MatterInfos.MatterNumber);
+        }
+
+        [Fact]
         public void TheAuthorizedAdvancesReportOpensOnAFirmWithoutAny()
         {
             Assert.Empty((System.Collections.IEnumerable)new OBVATO.Reporting.Builder.InvoiceTrustWithdrawalReport(m_firm.Context) { Dates = Year }.FetchData());

@@ -373,9 +373,9 @@ namespace OBVATO.Reporting.Builder
             }
         }
         /// <summary>
-        /// Loads the matter on first call and returns the same instance afterwards. Model.Id is
-        /// read without a check, so a model is required. If Create returns null, nothing is cached
-        /// and the next call tries again.
+        /// Loads the matter on first call and returns the same instance afterwards: the model's
+        /// matter, or without a model (a report made by its id) the first of MatterIds. If Create
+        /// returns null, nothing is cached and the next call tries again.
         /// </summary>
         public Matter GetMatter()
         {
@@ -383,7 +383,7 @@ namespace OBVATO.Reporting.Builder
             {
                 // The cache lives on this report instance only, so each new report loads the
                 // matter afresh.
-                m_Matter = Singleton<MatterCreator>.Instance.Create(Model.Id, Context);
+                m_Matter = Singleton<MatterCreator>.Instance.Create(Model != null ? Model.Id : MatterIds[0], Context);
             }
 
             return m_Matter;
