@@ -78,8 +78,8 @@ namespace OBVATO.Reporting
 
         /// <summary>
         /// Walks a form tree depth first and adds one row per non-section item in document order.
-        /// Sections add no row of their own; their labels are pushed onto parentsSectionName, so
-        /// every row below them records the section path above it.
+        /// Sections add no row of their own; each passes its children a copy of parentsSectionName
+        /// with its label added, so every row below it records the section path above it.
         /// </summary>
         private void GenerateAnswer(List<RpFormAnswerItem> answers, MatterFormItemLinkCollectionItemModel item, List<string> parentsSectionName = null)
         {
@@ -89,15 +89,15 @@ namespace OBVATO.Reporting
             {
                 answers.Add(new RpFormAnswerItem(item, parentsSectionName));
             }
-            // The first call gets a fresh list. Recursive calls share the one list, so a section
-            // label added here stays for every later sibling, and closed sections are never popped
-            // off.
+            // The first call gets a fresh list. A section adds its label to a copy, so the label
+            // reaches its own children only, not its later siblings.
             if (parentsSectionName == null)
             {
                 parentsSectionName = new List<string>();
             }
             if (link.Type == FormItemTypes.Section)
             {
+                parentsSectionName = new List<string>(parentsSectionName);
                 parentsSectionName.Add(link.Label.Value);
             }
             

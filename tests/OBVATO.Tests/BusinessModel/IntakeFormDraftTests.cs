@@ -53,6 +53,35 @@ namespace OBVATO.Tests.BusinessModel
         }
 
         [Fact]
+        public void TheFormsReportPutsEachAnswerUnderItsOwnSections()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                Form form = new Form(context) { Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("form_name", new Dictionary<string, string> { { "fr", "Demande" }, { "en", "Request" } }, context) };
+                Assert.Equal(Status.Success, form.Save());
+                // Section "Client" holding section "Adresse" (with "Rue"), then "Nom" after it.
+                List<int> links = new List<int>();
+                foreach (var x in new[] { new { Name = "Client", Type = FormItemTypes.Section, Parent = 0 }, new { Name = "Adresse", Type = FormItemTypes.Section, Parent = 1 }, new { Name = "Rue", Type = FormItemTypes.Text, Parent = 2 }, new { Name = "Nom", Type = FormItemTypes.Text, Parent = 1 } })
+                {
+                    FormItem item = new FormItem(context) { Name = x.Name, ItemType = x.Type, Label = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("form_item", new Dictionary<string, string> { { "fr", x.Name }, { "en", x.Name } }, context) };
+                    Assert.Equal(Status.Success, item.Save());
+                    FormItemLink link = new FormItemLink(context) { FormId = form.Id, FormItemId = item.Id, Rank = links.Count + 1, ParentId = x.Parent > 0 ? links[x.Parent - 1] : (int?)null };
+                    Assert.Equal(Status.Success, link.Save());
+                    links.Add(link.Id);
+                }
+                ClassificationItem draftType = BTMatter.GetMatterTypeFromSystemId(MatterTypeSystemIds.FormDraft, context, true);
+                MatterFormWizardModel wizard = new MatterFormWizardModel(context, context, null, draftType, NewFirm.NewPerson(context, "Julie", "Côté").Id) { FormId = form.Id };
+                Assert.True(wizard.ExecuteNext());
+                Assert.True(wizard.SaveFormDraft(), wizard.GetErrorMsg());
+                Assert.True(wizard.SubmitMatterForm(), wizard.GetErrorMsg());
+
+                var answers = new OBVATO.Reporting.RpMatterFormMandate(wizard.MatterModel.Id, context).Answers;
+                Assert.Equal(new[] { "Rue|Client|Adresse", "Nom|Client|" }, answers.Select(x => x.Question + "|" + x.FirstSection + "|" + x.SecondSection));
+            }
+        }
+
+        [Fact]
         public void ASubmittedFormDescribesItsMatterByTheFormsTemplate()
         {
             using (DatabaseFixture db = new DatabaseFixture())
