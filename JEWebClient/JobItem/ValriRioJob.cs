@@ -228,9 +228,9 @@ namespace JEWebClient.JobItem
 
             if (m_JobInfo.TemplateId == 0 || !string.IsNullOrEmpty(templatePath))
             {
-                var wb = ExcelApplicationHelper.NewWorkbook(false);
                 try
                 {
+                    var wb = ExcelApplicationHelper.NewWorkbook(false);
                     // These custom properties carry the connection context into the workbook so it
                     // can reach the web service after this process lets go of it.
                     ExcelPropertiesHelper.SetCustomProperties("JCUserName", wb, api.UserName);
@@ -323,9 +323,9 @@ namespace JEWebClient.JobItem
                             JCMsgBox.ShowWarning(JDUIStrings.WarnEditLibrary);
                         }
 
-                        var doc = (m_JobInfo.TemplateId == 0) ? WordApplicationHelper.NewDocument(false) : WordApplicationHelper.OpenDocument(fullpath, false);
                         try
                         {
+                            var doc = (m_JobInfo.TemplateId == 0) ? WordApplicationHelper.NewDocument(false) : WordApplicationHelper.OpenDocument(fullpath, false);
                             // Stamps the connection and template identity into the document so it
                             // can talk back to the web service while it is being edited.
                             WordPropertiesHelper.SetCustomProperties("JCUserName", doc, api.UserName);
