@@ -163,9 +163,10 @@ namespace OBVATO.Business.Model
                 //Retreive associated matter. If metter not found, create it
                 EmployeeMatter employeeMatter = null;
                 // The status returned by the creation or lookup of the employee case file becomes
-                // the status of the whole transaction, so this step runs on every save, whether or
-                // not the employee has a user account.
-                status = BTMatter.CreateOrGetEmployeeMatter(Employee, out employeeMatter);
+                // the status of the whole transaction, so this step runs on every save that has
+                // succeeded so far, whether or not the employee has a user account.
+                if (status == Status.Ok)
+                    status = BTMatter.CreateOrGetEmployeeMatter(Employee, out employeeMatter);
                 // The settings are keyed by the login id. The id is assigned here, after
                 // userLogin.Save(), because a login created in this save has no id before it.
                 ConsignoSettings.UserLoginId = userLogin.Id;
