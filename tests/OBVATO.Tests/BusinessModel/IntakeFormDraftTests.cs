@@ -53,6 +53,25 @@ namespace OBVATO.Tests.BusinessModel
         }
 
         [Fact]
+        public void AnApproverChosenForAReopenedDraftWithNoneIsAddedToIt()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                PhysicalActor requester = NewFirm.NewPerson(context, "Julie", "Côté"), approver = NewFirm.NewPerson(context, "Paul", "Roy");
+                Form form = new Form(context) { Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("form_name", new Dictionary<string, string> { { "fr", "Demande" }, { "en", "Request" } }, context) };
+                Assert.Equal(Status.Success, form.Save());
+                MatterFormWizardModel wizard = new MatterFormWizardModel(context, context, null, BTMatter.GetMatterTypeFromSystemId(MatterTypeSystemIds.FormDraft, context, true), requester.Id) { FormId = form.Id };
+                Assert.True(wizard.ExecuteNext());
+                Assert.True(wizard.SaveFormDraft(), wizard.GetErrorMsg());
+
+                MatterFormWizardModel reopened = new MatterFormWizardModel(context, context, wizard.MatterModel.Id);
+                Assert.True(reopened.ChangeApprovingActor(approver.Id), reopened.GetErrorMsg());
+                Assert.Equal(approver.Id, new MatterFormWizardModel(context, context, wizard.MatterModel.Id).MatterModel.Approving.ActorId);
+            }
+        }
+
+        [Fact]
         public void TheFormsReportPutsEachAnswerUnderItsOwnSections()
         {
             using (DatabaseFixture db = new DatabaseFixture())

@@ -323,7 +323,7 @@ namespace OBVATO.Business.Model
         {
             if (this.MatterModel != null)
             {
-                if (this.MatterModel.Approving.Actor != null)
+                if (this.MatterModel.Approving != null && this.MatterModel.Approving.Actor != null)
                 {
                     this.MatterModel.Approving.ActorId  = actorId;
                 }
