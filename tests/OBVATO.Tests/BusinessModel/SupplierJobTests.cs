@@ -20,7 +20,7 @@ namespace OBVATO.Tests.BusinessModel
     /// <summary>
     /// The supplier jobs of a new firm (initialised as the program does an empty database: its
     /// office, the number rules given to it) through the screens' models: the supplier matter and
-    /// its card, purchases, a credit, a payment and cheques, the tax rebate.
+    /// its card and invoice address, purchases, a credit, a payment and cheques, the tax rebate.
     /// </summary>
     public class SupplierJobTests : IClassFixture<DatabaseFixture>
     {
@@ -73,6 +73,26 @@ namespace OBVATO.Tests.BusinessModel
         private static PostingCollectionItemModel Expense(Matter matter, decimal debit, decimal credit = 0m)
         {
             return new PostingCollectionItemModel(new GLPosting(matter.Context) { AccountId = BTGL.GetAccount("5110", matter.Context).Id, InfoBureauId = matter.InfoBureauId }) { AsDebit = debit - credit };
+        }
+
+        [Fact]
+        public void TheSuppliersInvoiceAddressIsKeptWhenTheMatterIsReopened()
+        {
+            Matter matter = SaveSupplierMatter();
+            Intervenor supplier = matter.Intervenors.First(x => x.HasRole(IntervenorRoleSystemIds.Supplier));
+            supplier.Actor.Addresses.Add(new NorthAmericanAddress(supplier.Actor, matter.Context) { CivicAddress = "12 rue Principale", City = "Laval", Rank = 1 });
+            Assert.Equal(Status.Success, supplier.Actor.Save());
+
+            // The supplier, as the invoice address list of the matter's parameters offers it, billed at its address.
+            MatterInvoiceAddressCollectionModel addresses = new MatterInvoiceAddressCollectionModel(matter, matter.Context, ((MatterParameterBaseMetaData)matter.MatterParameterMetaData.MetaDataObject).InvoiceAddresses);
+            Assert.Contains(addresses.AvailableIntervenors, x => x.Id == supplier.Id);
+            addresses.Add(new MatterInvoiceAddressCollectionItemModel(matter.Context, new MatterInvoiceAddress { IntervenorId = supplier.Id }) { AddressId = supplier.Actor.Addresses.Single().Id });
+            Assert.True(addresses.IsValid());
+            Assert.Equal(Status.Success, matter.Save());
+
+            Matter read = Singleton<MatterCreator>.Instance.Create(matter.Id, matter.Context);
+            addresses = new MatterInvoiceAddressCollectionModel(read, read.Context, ((MatterParameterBaseMetaData)read.MatterParameterMetaData.MetaDataObject).InvoiceAddresses);
+            Assert.Equal(supplier.Id, Assert.Single(addresses).IntervenorId);
         }
 
         [Fact]

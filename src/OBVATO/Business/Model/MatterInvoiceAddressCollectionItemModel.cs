@@ -91,9 +91,8 @@ namespace OBVATO.Business.Model
 
 		public bool IsIntervenorValid()
 		{
-            // Only Client or FacturedToPerson roles count here, a narrower set than the
-            // collection's AvailableIntervenors offers.
-            return Intervenor != null && Intervenor.Classifications.Any(x => x.ClassificationItem != null && (x.ClassificationItem.SystemId == IntervenorRoleSystemIds.Client || x.ClassificationItem.SystemId == IntervenorRoleSystemIds.FacturedToPerson));
+            // The roles that the collection's AvailableIntervenors offers count here.
+            return Intervenor != null && Intervenor.Classifications.Any(x => x.ClassificationItem != null && (x.ClassificationItem.SystemId == IntervenorRoleSystemIds.Client || x.ClassificationItem.SystemId == IntervenorRoleSystemIds.Supplier || x.ClassificationItem.SystemId == IntervenorRoleSystemIds.ClientRespondant || x.ClassificationItem.SystemId == IntervenorRoleSystemIds.FacturedToPerson));
 		}
 
 		internal MatterInvoiceAddress InvoiceAddress { get; set; }
