@@ -191,6 +191,14 @@ namespace OBVATO.Tests.Reporting
             RpARMatterAgingItem owed = Assert.Single(aging.AgingItems);
             Assert.Equal("2024-0201", owed.MatterMatterNumber);
             Assert.Equal(330m, owed.AgingTotal);
+
+            // The detail aging and the payers' detail aging of the same matters: the invoice's row.
+            foreach (BaseReport report in new BaseReport[] { new ARAgingDetailReport(m_context), new ARAgingPayorDetailReport(m_context) })
+            {
+                report.Dates = Year;
+                report.MatterIds = new[] { m_firm.Billed.Id, m_firm.Unbilled.Id };
+                Assert.Single(((RpDetailAging)report.FetchData()).AgingItems);
+            }
         }
 
         [Fact]

@@ -80,7 +80,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     if (MatterIds.Any())
                     {
-                        AddMatterCriteria(topCriteria, null, StandardAttributes.Id);
+                        AddMatterCriteria(topCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                         this.PresetCriteria = topCriteria;
                     }
                 }
@@ -93,7 +93,7 @@ namespace OBVATO.Reporting.Builder
                     {
                         // Adds to the caller's criteria in place, so calling FetchData twice adds
                         // the matter criterion twice.
-                        AddMatterCriteria(PresetCriteria as Criteria, null, StandardAttributes.Id);
+                        AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                     }
                 }
             }

@@ -77,7 +77,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     if (MatterIds.Any())
                     {
-                        AddMatterCriteria(topCriteria, null, StandardAttributes.Id);
+                        AddMatterCriteria(topCriteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                         this.PresetCriteria = topCriteria;
                     }
                 }
@@ -88,7 +88,7 @@ namespace OBVATO.Reporting.Builder
                 {
                     if (MatterIds.Any())
                     {
-                        AddMatterCriteria(PresetCriteria as Criteria, null, StandardAttributes.Id);
+                        AddMatterCriteria(PresetCriteria as Criteria, IndexedDataEntity.Matter, StandardAttributes.Id);
                     }
                 }
             }
