@@ -1,6 +1,8 @@
 using OBVATO.Business.Model;
 using OBVATO.Core;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.Tests.Support;
 using OBVATO.Utilities;
@@ -39,6 +41,20 @@ namespace OBVATO.Tests.BusinessModel
             Assert.Equal("RED", stored.Code);
             Assert.Equal(3, stored.TaxGroupTypeId);
             Assert.Equal(250m, stored.Price);
+        }
+
+        [Fact]
+        public void AListOnSomeKindsKeepsToThemWhateverTheActiveFilter()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                Assert.Equal(Status.Success, new ActivityDefinition(context) { Code = "MEDIA", IsActive = false }.Save());
+                // The list's preset, read with the active kinds only, then with all kinds.
+                Criteria preset = new Criteria().Add(null, ActivityDefinitionReportAttributes.Code, "MEDIA");
+                Assert.Equal(0, BTActivityDefinition.GetActDefReportCount(context, additionalCritria: BTActivityDefinition.GetActDefReportAdditionalCriteria(true, context, preset)));
+                Assert.Equal(1, BTActivityDefinition.GetActDefReportCount(context, additionalCritria: BTActivityDefinition.GetActDefReportAdditionalCriteria(null, context, preset)));
+            }
         }
     }
 }

@@ -337,9 +337,9 @@ namespace OBVATO.Business.UI
 
         protected override void DoToggleFilterActive()
         {
-            // PresetCriteria is not passed here, unlike in CreateCollection and SyncFilters, so
-            // toggling replaces the criteria with the active-only ones alone.
-            ActivityDefinitionReport.PresetCriteria = BTActivityDefinition.GetActDefReportAdditionalCriteria(ShowFilterActive, Context);
+            // PresetCriteria is passed here as in CreateCollection and SyncFilters, so toggling
+            // changes only the active-only part and keeps the view's restriction.
+            ActivityDefinitionReport.PresetCriteria = BTActivityDefinition.GetActDefReportAdditionalCriteria(ShowFilterActive, Context, PresetCriteria);
         }
 
         protected override void OnCollectionRefreshed()

@@ -633,9 +633,9 @@ namespace OBVATO.Core.BusinessTools
             }
             else
             {
-               // The preset criteria is cast with "as", so a preset ICriteria that is not a
-               // Criteria becomes null here.
-               criteria = presetCriteria as Criteria;
+               // The preset criteria is kept as a group of a new Criteria, so the condition added
+               // below never lands in the caller's preset.
+               criteria = new Criteria().Add(presetCriteria);
             }
 
             // A null isActive adds no condition, so both active and inactive definitions match.
