@@ -157,5 +157,22 @@ namespace OBVATO.Tests.BusinessTools
             Assert.Equal(new[] { "E", "15.00", "E666", "TOTAL GST" }, new[] { lines[1][9], lines[1][12], lines[1][15], lines[1][18] });
             Assert.Equal(new[] { "E", "29.93", "E667", "TOTAL PST" }, new[] { lines[2][9], lines[2][12], lines[2][15], lines[2][18] });
         }
+
+        [Fact]
+        public void ClosingTheMappingScreenAddsNoInputCode()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                ActivityCodeMapping mapping = new ActivityCodeMapping(context) { Name = "UTBMS", RelationType = ActivityCodeMappingType.LEDES };
+                var outputs = new OBVATO.Business.UI.OutputActivityCodeCollectionView(new OBVATO.Business.Model.OutputActivityCodeCollectionModel(mapping.Items), context);
+                outputs.AttachCollection();
+                outputs.AddItemCommand.Execute(null);
+                Assert.Single(outputs.OutputActivityItems);
+                int rows = mapping.Items.Count;
+                outputs.DetachCollection();
+                Assert.Equal(rows, mapping.Items.Count);
+            }
+        }
     }
 }

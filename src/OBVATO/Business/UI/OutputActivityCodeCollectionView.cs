@@ -199,9 +199,10 @@ namespace OBVATO.Business.UI
             base.DetachCollection();
             if (m_OutputActivityItems != null)
             {
-                // Each item's input list is detached before the views are dropped; reading
-                // InputActivityCodes here builds it first if it was never opened.
-                foreach(OutputActivityCodeCollectionItemView item in m_OutputActivityItems)
+                // Each item's input list is detached before the views are dropped. An item whose
+                // model has no input code is skipped: reading InputActivityCodes would build its
+                // never-opened list and add an empty input code to the model.
+                foreach(OutputActivityCodeCollectionItemView item in m_OutputActivityItems.Where(x => x.Model.InputActivityCodes.Count > 0))
                 {
                     item.InputActivityCodes.DetachCollection();
                 }
