@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using OBVATO.Business.Model;
+using OBVATO.Classes;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Tests.Support;
@@ -122,6 +123,19 @@ namespace OBVATO.Tests.BusinessModel
                 Matter matter = wizard.MatterModel.GetMatter();
                 matter.MatterForms.First().Form.MatterDescription = "[form:Nom] à rappeler";
                 Assert.Equal(" à rappeler", BTFormData.FormatMatterDescription(matter, false));
+            }
+        }
+
+        [Fact]
+        public void AFormPersonGetsTheRoleItsLinkNames()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                ClassificationItem role = BTClassification.GetClassificationDef(context, ClassificationSystemIds.IntervenorRole, false).Items.GetRecursiveList().First();
+                FormFieldData data = new FormFieldData();
+                data.Actors.Add(new FormActorData { Link = role.Value["fr"], FirstName = "Marc", LastName = "Roy" });
+                Assert.Equal(role.Id, Assert.Single(BTFormData.GetIntervenor(data, new Matter(context))).Role.Id);
             }
         }
     }

@@ -833,7 +833,7 @@ namespace OBVATO.Core.BusinessTools
                     break;
             }
 
-            role = def.Items.GetRecursiveList().FirstOrDefault(x => x.Code.RemoveDiatrics().ToUpper() == code);
+            role = def.Items.GetRecursiveList().FirstOrDefault(x => x.Code.RemoveDiatrics()?.ToUpper() == code);
             if (role == null)
             {
                 role = def.Items.GetRecursiveList().FirstOrDefault(x => x.Value["fr"].RemoveDiatrics().ToUpper() == mapping);
