@@ -135,7 +135,9 @@ namespace OBVATO.Tests.BusinessModel
                 ClassificationItem role = BTClassification.GetClassificationDef(context, ClassificationSystemIds.IntervenorRole, false).Items.GetRecursiveList().First();
                 FormFieldData data = new FormFieldData();
                 data.Actors.Add(new FormActorData { Link = role.Value["fr"], FirstName = "Marc", LastName = "Roy" });
+                // The second build finds the person already set on the form entry.
                 Assert.Equal(role.Id, Assert.Single(BTFormData.GetIntervenor(data, new Matter(context))).Role.Id);
+                Assert.Equal(role.Id, Assert.Single(BTFormData.GetIntervenor(data, new Matter(context))).Role?.Id);
             }
         }
     }

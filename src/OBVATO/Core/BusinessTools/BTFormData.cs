@@ -385,11 +385,10 @@ namespace OBVATO.Core.BusinessTools
 
         #region private functions
         /// <summary>
-        /// Resolves or builds a person from form data. An actor already attached to the item is
-        /// reused as-is, with no update and no role lookup, so role stays null. Otherwise the role
-        /// is mapped and the actor is looked up or created. The fields, addresses, phones, e-mails,
-        /// id numbers, categories and notes are then merged in, and the actor is cached on the
-        /// item.
+        /// Resolves or builds a person from form data. The role is mapped first. An actor already
+        /// attached to the item is reused as-is, with no update. Otherwise the actor is looked up
+        /// or created. The fields, addresses, phones, e-mails, id numbers, categories and notes are
+        /// then merged in, and the actor is cached on the item.
         /// </summary>
         private static void DoGetPhysicalIntervenor(FormActorData item, Matter matter, CountryCollection countries, Country canada, IdNumberDescriptor pijDesc, ClassificationDef roles, Context context, ref List<Intervenor> results)
         {
@@ -398,6 +397,7 @@ namespace OBVATO.Core.BusinessTools
             ClassificationItem role = null;
             var isEmployee = false;
 
+            role = GetIntervenorType(roles, item.Link);
             if (item.Actor != null)
             {
                 // This cast throws if a person entry holds a non-person actor.
@@ -457,7 +457,6 @@ namespace OBVATO.Core.BusinessTools
                     }
                 }
 
-                role = GetIntervenorType(roles, item.Link);
                 if (actor == null)
                 {
                     // The last top-level intervenor added serves as the anchor for finding a child
