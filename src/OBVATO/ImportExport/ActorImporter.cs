@@ -160,8 +160,8 @@ namespace OBVATO.ImportExport
                                                                 Context);
 
             // A company not yet imported in this run (the order is by name) is imported first, so
-            // the person links to its copy in the target.
-            if (actor.Company != null && !Context.Mappings.ActorMapping.ContainsKey(actor.CompanyId))
+            // the person links to its copy in the target; Import skips one already mapped.
+            if (actor.Company != null)
                 Import(actor.Company);
             var companyId = Context.Mappings.ActorMapping.Get(actor.CompanyId);
             if (companyId != 0)
