@@ -36,7 +36,7 @@ namespace OBVATO.ValriRio.Outlook
         /// Search prefix for DASL queries, in the same namespace as c_schema, so a query matches
         /// the values stored through PropertyAccessor.
         /// </summary>
-        const string c_SqlBase = "@SQL=\"http://schemas.microsoft.com/mapi/string/{027B42C3-34B1-4747-BE57-132DAB904A2C}/";
+        static string c_SqlBase = "@SQL=\"" + c_schema;
         const string c_SqlNumeric = "{0}/0x00000005\" = {1}";
         /// <summary>
         /// The value is inserted verbatim, without quotes. A caller passing text must supply any
