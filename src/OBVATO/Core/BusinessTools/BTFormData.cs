@@ -394,10 +394,9 @@ namespace OBVATO.Core.BusinessTools
         {
             var pijNumber = string.Empty;
             PhysicalActor actor = null;
-            ClassificationItem role = null;
+            ClassificationItem role = GetIntervenorType(roles, item.Link);
             var isEmployee = false;
 
-            role = GetIntervenorType(roles, item.Link);
             if (item.Actor != null)
             {
                 // This cast throws if a person entry holds a non-person actor.
