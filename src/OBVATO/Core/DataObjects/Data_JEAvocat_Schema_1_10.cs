@@ -24,8 +24,8 @@ namespace OBVATO.Core.DataObjects
         /// </summary>
         protected override Status Migrate(DbStorage storage, IJCProgress progress)
         {
-            // The base migration status is returned unchanged. The save results of the account
-            // links below are not checked.
+            // The base migration status is returned unless an account link below fails to save;
+            // the first failed save stops the migration and returns its status.
             var status = base.Migrate(storage, progress);
 
             var context = new Context();
@@ -45,7 +45,11 @@ namespace OBVATO.Core.DataObjects
                     SystemId = item.Key,
                     AccountRef = BTGL.GetAccount(item.Value, context)
                 };
-                saccount.Save();
+                var saved = saccount.Save();
+                if (saved != Status.Success)
+                {
+                    return saved;
+                }
             }
 
             return status;
