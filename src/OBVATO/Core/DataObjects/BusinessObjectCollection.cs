@@ -341,9 +341,9 @@ namespace OBVATO.Core.DataObjects
             else
                 queryBuilder += "WHERE";
 
-            // The ids are joined straight into the SQL text. An empty sequence produces "IN ()".
-            var idsStr = String.Join(",", ids);
-            queryBuilder.Append("{0} IN ({1})", ColumnName(StandardAttributes.Id), idsStr);
+            // An empty sequence gives "IN (NULL)", which matches nothing.
+            var idsStr = queryBuilder.FormatParam(ids, true);
+            queryBuilder.Append("{0} IN {1}", ColumnName(StandardAttributes.Id), idsStr);
             AppendPermissionQuery(1, queryBuilder);
 
             return queryBuilder;
@@ -357,8 +357,8 @@ namespace OBVATO.Core.DataObjects
             else
                 queryBuilder += "WHERE";
 
-            var idsStr = String.Join(",", ids);
-            queryBuilder.Append("{0} IN ({1})", ColumnName(entity, StandardAttributes.Id), idsStr);
+            var idsStr = queryBuilder.FormatParam(ids, true);
+            queryBuilder.Append("{0} IN {1}", ColumnName(entity, StandardAttributes.Id), idsStr);
             AppendPermissionQuery(1, queryBuilder);
 
             return queryBuilder;
