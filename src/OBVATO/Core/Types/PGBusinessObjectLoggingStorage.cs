@@ -465,7 +465,7 @@ namespace OBVATO.Core.Types
             }
 
             string attributeMapping = "";
-            string asName = "";
+            string asName = (asAlias ?? attribute).ToString();
             // A literal attribute on a MultiFilter replaces the field mapping.
             if (filter is MultiFilter && (filter as MultiFilter).AttributeLitteral != null)
             {
@@ -481,8 +481,6 @@ namespace OBVATO.Core.Types
             {
                 if (isEmptyFilterAttribute)
                 {
-                    // asName is always empty here, so these array expressions end with "AS"
-                    // followed by no name.
                     queryBuilder += "Array_agg(DISTINCT array_to_string(" + attributeMapping + ", ';')) :: Text[]  AS " + asName;
                 }
                 else
