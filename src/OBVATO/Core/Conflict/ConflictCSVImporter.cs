@@ -475,12 +475,12 @@ namespace OBVATO.Core.Conflict
 		}
 
 		/// <summary>
-		/// Key built from both role columns with empty text for null. For example, role_fr "Client"
-		/// with an empty role_en gives "Client|".
+		/// Key built from both role columns, each empty one taking the other as the stored
+		/// descriptions do. For example, role_fr "Client" with an empty role_en gives "Client|Client".
 		/// </summary>
 		private string GetRelationKey(ConflictCSVRow conflictCSVRow)
 		{
-			return conflictCSVRow.RelationFr.Coalesce("") + "|" + conflictCSVRow.RelationEn.Coalesce("");
+			return conflictCSVRow.RelationFr.Coalesce(conflictCSVRow.RelationEn) + "|" + conflictCSVRow.RelationEn.Coalesce(conflictCSVRow.RelationFr);
 		}
 
 		private int ImportRelation(ConflictCSVRow conflictCSVRow, ConflictEntity entity, string relationKey)
