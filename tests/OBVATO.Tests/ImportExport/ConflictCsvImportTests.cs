@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,13 +16,30 @@ namespace OBVATO.Tests.ImportExport
     /// The conflict import (ConflictCSVImporter: a firm's parties, one a matter a line) on a new firm,
     /// then its update run on the same firm.
     /// </summary>
-    public class ConflictCsvImportTests : IClassFixture<DatabaseFixture>
+    public class ConflictCsvImportTests : IClassFixture<ConflictCsvImportTests.Firm>
     {
-        private readonly DatabaseFixture m_db;
-
-        public ConflictCsvImportTests(DatabaseFixture db)
+        public sealed class Firm : IDisposable
         {
-            m_db = db;
+            private readonly DatabaseFixture m_db = new DatabaseFixture();
+
+            public Firm()
+            {
+                Context = NewFirm.Open(m_db);
+            }
+
+            public Context Context { get; private set; }
+
+            public void Dispose()
+            {
+                m_db.Dispose();
+            }
+        }
+
+        private readonly Context m_context;
+
+        public ConflictCsvImportTests(Firm firm)
+        {
+            m_context = firm.Context;
         }
 
         private static void Import(ConflictEntity firm, bool isUpdate, params string[] lines)
@@ -33,9 +51,9 @@ namespace OBVATO.Tests.ImportExport
             File.Delete(file);
         }
 
-        private static ConflictEntity NewConflictFirm(Context context)
+        private ConflictEntity NewConflictFirm(string name)
         {
-            ConflictEntity firm = new ConflictEntity(context) { Name = "Cabinet Aubé", RegistrationKey = "aube", IsActive = true };
+            ConflictEntity firm = new ConflictEntity(m_context) { Name = name, RegistrationKey = name, IsActive = true };
             Assert.Equal(Status.Success, firm.Save());
             return firm;
         }
@@ -43,13 +61,22 @@ namespace OBVATO.Tests.ImportExport
         [Fact]
         public void AnUpdateRunOfAFileWithItsRolesInFrenchOnlyKeepsItsOneRole()
         {
-            Context context = NewFirm.Open(m_db);
-            ConflictEntity firm = NewConflictFirm(context);
+            ConflictEntity firm = NewConflictFirm("Cabinet Aubé");
             string line = "1;m;Bouchard inc.;;;;A-1;Bail;2024-01-10;;;;C1;Client;;0;";
             Import(firm, false, line);
             Import(firm, true, line);
 
-            Assert.Single(BTConflictRelation.GetRelationsFromEntityId(firm.Id, context));
+            Assert.Single(BTConflictRelation.GetRelationsFromEntityId(firm.Id, m_context));
+        }
+
+        [Fact]
+        public void AnUpdateRunThatAddsAMatterOfAKnownTypeGivesItThatType()
+        {
+            ConflictEntity firm = NewConflictFirm("Étude Caron");
+            Import(firm, false, "1;m;Bouchard inc.;;;;A-1;Bail;2024-01-10;;Bail;;C1;Client;Client;0;");
+            Import(firm, true, "1;m;Bouchard inc.;;;;A-2;Bail;2024-02-10;;Bail;;C1;Client;Client;0;");
+
+            Assert.Single(BTConflictMatterType.GetMatterTypesFromEntityId(firm.Id, m_context));
         }
     }
 }

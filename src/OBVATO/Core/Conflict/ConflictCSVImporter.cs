@@ -337,6 +337,7 @@ namespace OBVATO.Core.Conflict
 				FillClientMappings(conflictEntity);
 				FillMattterMappings(conflictEntity);
 				FillRelationMappings(conflictEntity);
+				FillMatterTypeMappings(conflictEntity);
 				m_ActorUpdated = new HashSet<string>();
 				m_MatterUpdated = new HashSet<string>();
 
@@ -349,6 +350,7 @@ namespace OBVATO.Core.Conflict
 				AdjustClientExternalId(conflictEntity);
 				AdjustMatterExternalId(conflictEntity);
 				AdjustRelationExternalId(conflictEntity);
+				AdjustMatterTypeExternalId(conflictEntity);
 			}
 		}
 
@@ -537,7 +539,7 @@ namespace OBVATO.Core.Conflict
 
 		private string GetMatterTypeKey(ConflictCSVRow conflictCSVRow)
 		{
-			return conflictCSVRow.MatterTypeFr.Coalesce("") + "|" + conflictCSVRow.MatterTypeEn.Coalesce("");
+			return conflictCSVRow.MatterTypeFr.Coalesce(conflictCSVRow.MatterTypeEn) + "|" + conflictCSVRow.MatterTypeEn.Coalesce(conflictCSVRow.MatterTypeFr);
 		}
 
 		private int ImportMatterType(ConflictCSVRow conflictCSVRow, ConflictEntity entity)
@@ -775,6 +777,17 @@ namespace OBVATO.Core.Conflict
 			}
 		}
 
+		private void FillMatterTypeMappings(ConflictEntity conflictEntity)
+		{
+			var matterTypeCollection = new ConflictMatterTypeCollection(conflictEntity.Context);
+			matterTypeCollection.Load(new Criterion(ConflictEntities.MatterType, ConflictMatterTypeAttributes.EntityId, conflictEntity.Id));
+
+			foreach (var matterType in matterTypeCollection)
+			{
+				m_MatterTypeMappings[matterType.Value["fr"] + "|" + matterType.Value["en"]] = matterType.Id;
+			}
+		}
+
 		private string GetRelationKey(ConflictRelation relation)
 		{
 			return relation.Description["fr"] + "|" + relation.Description["en"];
@@ -909,6 +922,19 @@ namespace OBVATO.Core.Conflict
 			if (conflictRelationCollection.Any())
 			{
 				m_RelationExternalId = conflictRelationCollection.First().ExternalId;
+			}
+		}
+
+		private void AdjustMatterTypeExternalId(ConflictEntity conflictEntity)
+		{
+			var conflictMatterTypeCollection = new ConflictMatterTypeCollection(conflictEntity.Context);
+			conflictMatterTypeCollection.SortDescriptor = new SortDescriptor();
+			conflictMatterTypeCollection.SortDescriptor.Add(ConflictEntities.MatterType, ConflictMatterTypeAttributes.ExternalId, SortOrder.Descending);
+			conflictMatterTypeCollection.Load(new Criterion(ConflictEntities.MatterType, ConflictMatterTypeAttributes.EntityId, conflictEntity.Id), 0, 1);
+
+			if (conflictMatterTypeCollection.Any())
+			{
+				m_MatterTypeExternalId = conflictMatterTypeCollection.First().ExternalId;
 			}
 		}
 
