@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using OBVATO.Business.Model;
 using OBVATO.Core;
 using OBVATO.Core.BusinessTools;
 using OBVATO.Core.Corporate.DataObjects;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.DocGenerator.DataObjects;
 using OBVATO.Core.Types;
 using OBVATO.Reporting;
 using OBVATO.Reporting.Builder;
@@ -134,6 +137,21 @@ namespace OBVATO.Tests.Reporting
             RpShareTransfertRegister row = Assert.Single(((RpShareTransfertRegisters)transfers.FetchData()).Registers);
             Assert.Equal(new object[] { "Anne Roy", "Marc Roy", 40m }, new object[] { row.Transferor, row.Assignee, row.NumberOfShares });
             Assert.Contains("Anne Roy|Marc Roy|40", ReportExport.Pdf(m_firm, transfers));
+        }
+
+        [Fact]
+        public void TheCorporateSummaryIsPrintedFromTheSummaryTemplate()
+        {
+            CorporationInfo corporation = new CorporationInfo(WithAddress(new MoralActor(m_context) { Name = "Fiducie Roy inc." }, "4000 rue Peel", "Montréal", "H3A 2W7"), m_context)
+                { CurrentLegalSystem = LocalizableStringManager.Instance.GetStringList("corpo_legal_system", m_context).First(x => x.SystemId == 0) };
+            Assert.Equal(Status.Success, corporation.Save());
+            // The firm's one template of the corporate summary (509); none of the beneficiary register.
+            File.WriteAllText(Path.Combine(m_firm.TemplateFolder, "Summary.mrt"), "<StiSerializer><ReportName>Summary</ReportName></StiSerializer>");
+            Assert.Equal(Status.Success, new ReportTemplate(m_context) { SystemId = new CorporateSummaryReport(m_context).GetReportSystemId(), Filename = "Summary.mrt",
+                Name = LocalizableStringManager.Instance.CreateLocalisableString("report_template_name", new Dictionary<string, string> { { "fr", "Sommaire" } }, m_context) }.Save());
+
+            string pdf = new CorpoPdfBuilder { DestinationPath = m_firm.Folder }.GetCorporateSummaryRegister(null, corporation, new DateRange(null, new DateTime(2024, 12, 31)));
+            Assert.True(File.Exists(pdf));
         }
 
         [Fact]

@@ -888,9 +888,7 @@ namespace OBVATO.Reporting.Builder
             report.LanguageCode = CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower();
             report.Title = !string.IsNullOrEmpty(sectionName) ? sectionName : JCReportingStrings.CorporateSummaryReportTitle;
 
-            // This reuses template id 508, the same as the beneficiary register, unless a template
-            // is passed.
-            report.TemplateRef = template ?? BTReportTemplate.GetReportTemplate(corpo.CurrentLegalSystem, corpo.LegalForm, 508, m_Context);
+            report.TemplateRef = template ?? BTReportTemplate.GetReportTemplate(corpo.CurrentLegalSystem, corpo.LegalForm, 509, m_Context);
 
             this.ExportPdfDocument(report, filename);
             PdfName = "";
