@@ -277,12 +277,12 @@ namespace OBVATO.ImportExport
 
         /// <summary>
         /// Marks the activity Done when its end time has already passed, otherwise Scheduled. With
-        /// no end time, GetValueOrDefault gives DateTime.MinValue, so it is marked Done.
+        /// no end time, its start time is taken.
         /// </summary>
         private void SetState(Activity activity)
         {
             int classicationId = ActivityStatusIds.Scheduled;
-            if ( activity.EndTime.GetValueOrDefault() < DateTime.Now )
+            if ( (activity.EndTime ?? activity.StartTime) < DateTime.Now )
             {
                 classicationId = ActivityStatusIds.Done;
             }

@@ -1,6 +1,9 @@
 using System.IO;
+using System.Linq;
 using System.Text;
+using OBVATO.Classes;
 using OBVATO.Core.DataObjects;
+using OBVATO.Core.Filter;
 using OBVATO.ImportExport;
 using OBVATO.Tests.Support;
 using Xunit;
@@ -38,6 +41,27 @@ namespace OBVATO.Tests.ImportExport
             File.Delete(file);
             Assert.Equal(1, import.NumberFailedImport);
             Assert.Equal(1, import.NumberSucceededImport);
+        }
+
+        [Fact]
+        public void AFutureActivityWithoutEndTimeIsScheduled()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                PhysicalActor lawyer = NewFirm.NewPerson(context, "Eve", "Roy");
+                lawyer.Emails.Add(new Email(lawyer, context) { Address = "eve@cabinet.example" });
+                Assert.Equal(Status.Success, lawyer.Save());
+                Matter matter = NewFirm.NewMatter(context, NewFirm.NewPerson(context, "Anne", "Côté"), lawyer);
+                string file = Path.GetTempFileName();
+                File.WriteAllLines(file, new[] { new ActivityCSV(context).CsvHeader, matter.Number + ";eve@cabinet.example;RED;Audience;2099-03-05 9:30;;;;;;" }, Encoding.GetEncoding(1252));
+                Assert.Equal(Status.Succeeded, new ActivityCSV(context).Import(file));
+                File.Delete(file);
+
+                ActivityCollection activities = new ActivityCollection(context);
+                activities.Load(new Criterion(EventEntity.Activity, ActivityAttributes.MatterId, matter.Id, Criterion.Operators.Equal));
+                Assert.Equal(ActivityStatusIds.Scheduled, activities.Single(x => x.Description == "Audience").ActivityState.SystemId);
+            }
         }
     }
 }
