@@ -172,9 +172,9 @@ namespace OBVATO.ImportExport
                     matterTypeIds.Add(matterTypeId);
             }
 
-            // If none can be translated, the target keeps whatever CopyFrom set.
-            if (matterTypeIds.Any())
-                feeTo.MatterTypeIds = matterTypeIds.ToArray();
+            // If none can be translated, the list stays empty: the fee applies to no type (null would
+            // mean every type).
+            feeTo.MatterTypeIds = matterTypeIds.ToArray();
         }
 
         /// <summary>
@@ -195,8 +195,7 @@ namespace OBVATO.ImportExport
                     employeeOverrideIds.Add(matterTypeId);
             }
 
-            if (employeeOverrideIds.Any())
-                feeTo.EmployeeOverrideIds = employeeOverrideIds.ToArray();
+            feeTo.EmployeeOverrideIds = employeeOverrideIds.ToArray();
         }
     }
 }

@@ -6,6 +6,7 @@ using OBVATO.Core.DataObjects;
 using OBVATO.Core.Filter;
 using OBVATO.Core.Storage;
 using OBVATO.ImportExport;
+using OBVATO.Utilities;
 using OBVATO.Tests.Support;
 using Xunit;
 
@@ -148,6 +149,21 @@ namespace OBVATO.Tests.ImportExport
                 Assert.Equal(new[] { "2024-05Jeanne Jeanne", "2024-05Marc Marc" }, matters.Select(x => x.Number + " " + ((PhysicalActor)x.Intervenors.Single().Actor).FirstName).OrderBy(x => x));
                 Assert.Equal(new[] { "Zinc" }, matters.Select(x => ((PhysicalActor)x.Intervenors.Single().Actor).Company?.Name).Where(x => x != null));
             }
+        }
+
+        [Fact]
+        public void AFeeForMatterTypesThatAreNotMigratedTakesNoneOfTheSourceIds()
+        {
+            Employee lawyer = new Employee(Singleton<ActorCreator>.Instance.Create(SavedActor("Paul"), m_context), m_context);
+            Assert.Equal(Status.Success, lawyer.Save());
+            int civil = BTClassification.GetClassificationItemBySystemId(MatterTypeSystemIds.Civil, ClassificationSystemIds.MatterTypes, m_context).Id;
+            Fee fee = new Fee(m_context) { Code = "CIV", Amount = 250m, ObjectClassId = ClassIds.Get(typeof(Employee)), ObjectId = lawyer.Id, MatterTypeIds = new[] { civil } };
+            Assert.Equal(Status.Success, fee.Save());
+
+            var migration = new MigrationContext(m_context, m_context);
+            migration.Mappings.EmployeeMapping.Add(lawyer.Id, lawyer.Id);
+            Assert.True(new FeeImporter(migration).Import());
+            Assert.Empty(Singleton<FeeCreator>.Instance.Create(migration.Mappings.FeeMapping.Get(fee.Id), m_context).MatterTypeIds);
         }
     }
 }
