@@ -56,7 +56,7 @@ namespace OBVATO.Reporting
             {
                 v1 = matter.Intervenors.FirstOrDefault(x => x.HasRole(IntervenorRoleSystemIds.JurisMandatAssigne));
             }
-            if (v1 != null)
+            if (v1 != null && v1.Actor != null)
             {
                 JurisMandatAssigneeName = v1.Actor.DisplayName;
             }

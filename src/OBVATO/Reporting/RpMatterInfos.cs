@@ -212,7 +212,7 @@ namespace OBVATO.Reporting
                     // The actor is loaded through the cache by id rather than taken from the
                     // intervenor.
                     Actor actor = Singleton<ActorCachedCreator>.Instance.Create(erd.ActorId, matter.Context);
-                    this.ERDName = actor.DisplayName;
+                    this.ERDName = actor?.DisplayName;
 
                     this.ERDFirstAndLastName = BTRpData.GetFirstAndLastName(actor);
 
@@ -230,7 +230,7 @@ namespace OBVATO.Reporting
                     {
                         this.ERCId = erc.ActorId;
                         Actor actor = Singleton<ActorCachedCreator>.Instance.Create(erc.ActorId, matter.Context);
-                        this.ERCName = actor.DisplayName;
+                        this.ERCName = actor?.DisplayName;
 
                         this.ERCFirstAndLastName = BTRpData.GetFirstAndLastName(actor);
                         this.ERCWithTitle = BTRpData.GetFirstAndLastName(actor, true);
@@ -243,7 +243,7 @@ namespace OBVATO.Reporting
                     {
                         this.ERCId = ers.ActorId;
                         Actor actor = Singleton<ActorCachedCreator>.Instance.Create(ers.ActorId, matter.Context);
-                        this.ERCName = actor.DisplayName;
+                        this.ERCName = actor?.DisplayName;
 
                         this.ERCFirstAndLastName = BTRpData.GetFirstAndLastName(actor);
                         this.ERCWithTitle = BTRpData.GetFirstAndLastName(actor, true);

@@ -102,6 +102,19 @@ namespace OBVATO.Tests.BusinessModel
         }
 
         [Fact]
+        public void TheFormsReportIsBuiltForAMatterWhoseLawyerWasDeleted()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                PhysicalActor lawyer = NewFirm.NewPerson(context, "Paul", "Roy");
+                Matter matter = NewFirm.NewMatter(context, NewFirm.NewPerson(context, "Julie", "Côté"), lawyer);
+                Assert.Equal(Status.Success, BTActor.DeleteActor(lawyer, context));
+                Assert.Null(new OBVATO.Reporting.RpMatterFormMandate(matter.Id, context).JurisMandatAssigneeName);
+            }
+        }
+
+        [Fact]
         public void ASubmittedFormDescribesItsMatterByTheFormsTemplate()
         {
             using (DatabaseFixture db = new DatabaseFixture())
