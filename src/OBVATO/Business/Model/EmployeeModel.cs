@@ -1193,7 +1193,7 @@ namespace OBVATO.Business.Model
                 // itself.
                 if (UserLogin != null)
                     c.Add(new Criterion(CoreLoginEntity.UserLogin, StandardAttributes.Id, UserLogin.Id, Criterion.Operators.Different));
-                c.Add(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.Identifiant, Identifiant, Criterion.Operators.LikeAnywhere));
+                c.Add(new Criterion(CoreLoginEntity.UserLogin, UserLoginAttributes.Identifiant, Identifiant, Criterion.Operators.EqualIgnoreCase));
                 if (userCol.QueryCount(c) > 0)
                 {
                     result.ErrorMessage = CoreStrings.IdentifierInUse;
