@@ -1,4 +1,6 @@
+using System;
 using OBVATO.Business.Model;
+using OBVATO.Core.BusinessTools;
 using OBVATO.Core.DataObjects;
 using OBVATO.Tests.Support;
 using Xunit;
@@ -6,7 +8,8 @@ using Xunit;
 namespace OBVATO.Tests.BusinessModel
 {
     /// <summary>
-    /// The employee card (EmployeeModel), its field checks as the card shows them.
+    /// The employee card (EmployeeModel), its field checks as the card shows them, and the
+    /// settings of the employee's file (EmployeeParametersModel).
     /// </summary>
     public class EmployeeCardTests : IClassFixture<DatabaseFixture>
     {
@@ -26,6 +29,22 @@ namespace OBVATO.Tests.BusinessModel
             Assert.Null(card["Identifiant"]);
             card.Identifiant = "lroy";
             Assert.NotNull(card["Identifiant"]);
+        }
+
+        [Fact]
+        public void AnEmployeeWithNoLoginHasTheDefaultCalendarSettings()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                Employee employee = new Employee(NewFirm.NewPerson(context, "Julie", "Côté"), context);
+                Assert.Equal(Status.Success, employee.Save());
+                EmployeeMatter file;
+                Assert.Equal(Status.Success, BTMatter.CreateOrGetEmployeeMatter(employee, out file));
+                EmployeeParametersModel settings = new EmployeeParametersModel(file);
+                settings.Load();
+                Assert.Equal(DateTime.Today.AddHours(9), settings.SyncDateTimeToDefaultStartTime(DateTime.Today));
+            }
         }
     }
 }

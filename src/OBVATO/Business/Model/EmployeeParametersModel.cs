@@ -16,7 +16,7 @@ namespace OBVATO.Business.Model
         #region Members
         private List<UITheme> m_AvailableColorsTheme;
         private string m_SelectedColorTheme;
-        private ActivitiesCalendarSettings m_ActivitiesSettings;
+        private ActivitiesCalendarSettings m_ActivitiesSettings = new ActivitiesCalendarSettings();
         private double m_ContentSize;
         private TimeUnits m_TimeQuantityFormat;
         private CoreModule m_CoreModule;
@@ -106,8 +106,8 @@ namespace OBVATO.Business.Model
         }
 
         /// <summary>
-        /// The calendar properties dereference m_ActivitiesSettings, which is null until Load
-        /// succeeds, so any access before that throws.
+        /// The calendar properties read m_ActivitiesSettings, which holds the default settings
+        /// until Load succeeds.
         /// </summary>
         public string ActivitiesCalendarTimeStart
         {
