@@ -140,6 +140,33 @@ namespace OBVATO.Tests.BusinessModel
         }
 
         [Fact]
+        public void AnAnsweredSlotStillOpenKeepsItsAnswerAtTheClassificationStep()
+        {
+            using (DatabaseFixture db = new DatabaseFixture())
+            {
+                Context context = NewFirm.Open(db);
+                Form form = new Form(context) { Name = Singleton<LocalizableStringManager>.Instance.CreateLocalisableString("form_name", new Dictionary<string, string> { { "fr", "Demande" }, { "en", "Request" } }, context) };
+                Assert.Equal(Status.Success, form.Save());
+                FormItem slot = new FormItem(context) { Name = "Rendez-vous", ItemType = FormItemTypes.Appointment };
+                Assert.Equal(Status.Success, slot.Save());
+                Assert.Equal(Status.Success, new FormItemLink(context) { FormId = form.Id, FormItemId = slot.Id, Rank = 1 }.Save());
+                MatterFormWizardModel wizard = new MatterFormWizardModel(context, context, null, BTMatter.GetMatterTypeFromSystemId(MatterTypeSystemIds.FormDraft, context, true), NewFirm.NewPerson(context, "Julie", "Côté").Id) { FormId = form.Id };
+                Assert.True(wizard.ExecuteNext());
+
+                // Two slots offered, the second one open (its chrono started now) and chosen.
+                Activity[] slots = new Activity[2];
+                for (int i = 0; i < 2; i++)
+                    Assert.Equal(Status.Success, (slots[i] = new Activity(context) { Matter = wizard.MatterModel.GetMatter(), Definition = BTActivityDefinition.GetActivityDefinition("CORR", context), StartTime = System.DateTime.Today.AddDays(1) }).Save());
+                Assert.Equal(Status.Success, new ActivityChrono(context) { ActivityId = slots[1].Id, Active = true, LastActivation = System.DateTime.Now }.Save());
+                MatterFormItemLinkCollectionItemModel answer = Assert.Single(wizard.AppointmentAnswers);
+                answer.Answer = slots[1].Id.ToString();
+
+                Assert.True(wizard.ExecuteNext());
+                Assert.Equal(slots[1].Id.ToString(), answer.Answer);
+            }
+        }
+
+        [Fact]
         public void AFormPersonGetsTheRoleItsLinkNames()
         {
             using (DatabaseFixture db = new DatabaseFixture())

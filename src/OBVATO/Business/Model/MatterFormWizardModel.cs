@@ -1176,7 +1176,7 @@ namespace OBVATO.Business.Model
                     {
                         ActivityChronoCollection actChronoCol = new ActivityChronoCollection(this.Context);
                         Criteria crit = new Criteria();
-                        crit.Add(new Criterion(EventEntity.ActivityChrono, StandardAttributes.Id, arrRdvIds, Criterion.Operators.IN));
+                        crit.Add(new Criterion(EventEntity.ActivityChrono, ActivityChronoAttributes.ActivityId, arrRdvIds, Criterion.Operators.IN));
                         crit.Add(new Criterion(EventEntity.ActivityChrono, ActivityChronoAttributes.StartDate, null, Criterion.Operators.DIFFERENT_NULL));
                         crit.Add(new Criterion(EventEntity.ActivityChrono, ActivityChronoAttributes.IsOpened, true, Criterion.Operators.EQUAL));
 
