@@ -839,11 +839,10 @@ namespace OBVATO.Business.UI
         public LimitedTimeUnits DelayUnit
         {
             get { return Data.DelayUnit.GetLimitedTimeUnits(); }
-            // Compared against the last value set through this property, not Data.DelayUnit;
-            // before any set the field holds TimeUnits' default value.
+            // Compared against the unit the template holds, as the getter shows it.
             set
             {
-                if (value != m_DelayUnit.GetLimitedTimeUnits())
+                if (value != Data.DelayUnit.GetLimitedTimeUnits())
                 {
                     m_DelayUnit = value.GetTimeUnits();
                     Data.DelayUnit = m_DelayUnit;
