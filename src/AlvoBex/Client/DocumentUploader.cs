@@ -125,11 +125,12 @@ namespace AlvoBex.Client
                         {
                             FormBody = parameters
                         };
-                        // Chunks go out one by one in order; each reply overwrites result, so an
-                        // error in an earlier part is lost unless a later POST throws.
+                        // Chunks go out one by one in order; a part that the server does not
+                        // accept ends the upload with its reply.
                         var webResult = api.Post(request, false);
 
                         result = Newtonsoft.Json.JsonConvert.DeserializeObject<UploadResultViewModel>(webResult.Body);
+                        if (result?.Success != true) break;
                         index++;
                     }
                 } while (stream != null);
