@@ -1079,9 +1079,20 @@ namespace OBVATO.Jaltetro.Common
 
                         if (!newOnly)
                         {
+                            // A document locked by another user is not replaced; the warning and
+                            // the failure are those of the other secure paths.
+                            if (doc.IsCheckedout && doc.CheckoutUserId != this.Context.CurrentLoginId)
+                            {
+                                string message = UIString.Txt_LockedUnknown;
+                                OBVATO.Core.DataObjects.UserLogin usw = doc.CheckoutUser;
+                                if (usw != null) message = string.Format(UIString.Txt_LockedUser, usw.UserName.Trim());
+                                OBVATO.Core.UI.JCMsgBox.ShowWarning(message, "");
+                                status = false;
+                                if (allowMove) ignoredFile += 1;
+                            }
                             // The source file is always deleted after a successful upload here,
                             // because deleteOriginalFile is passed as true.
-                            if (!(this.SecureSelectedDoc(fileName, doc, true, allowMove) > 0))
+                            else if (!(this.SecureSelectedDoc(fileName, doc, true, allowMove) > 0))
                             {
                                 status = false;
                                 // ignoredFile counts failures only when allowMove is set. Without
