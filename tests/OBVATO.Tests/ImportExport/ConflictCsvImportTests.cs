@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,6 +6,7 @@ using OBVATO.Core.Conflict;
 using OBVATO.Core.Conflict.BusinessTools;
 using OBVATO.Core.Conflict.DataObjects;
 using OBVATO.Core.DataObjects;
+using OBVATO.Tests.BusinessModel;
 using OBVATO.Tests.Support;
 using Xunit;
 
@@ -16,28 +16,11 @@ namespace OBVATO.Tests.ImportExport
     /// The conflict import (ConflictCSVImporter: a firm's parties, one a matter a line) on a new firm,
     /// then its update run on the same firm.
     /// </summary>
-    public class ConflictCsvImportTests : IClassFixture<ConflictCsvImportTests.Firm>
+    public class ConflictCsvImportTests : IClassFixture<EventHookTests.Firm>
     {
-        public sealed class Firm : IDisposable
-        {
-            private readonly DatabaseFixture m_db = new DatabaseFixture();
-
-            public Firm()
-            {
-                Context = NewFirm.Open(m_db);
-            }
-
-            public Context Context { get; private set; }
-
-            public void Dispose()
-            {
-                m_db.Dispose();
-            }
-        }
-
         private readonly Context m_context;
 
-        public ConflictCsvImportTests(Firm firm)
+        public ConflictCsvImportTests(EventHookTests.Firm firm)
         {
             m_context = firm.Context;
         }
